@@ -1,0 +1,12 @@
+using Scenes;
+using UnityEngine;
+using UnityEngine.UI;
+using Tools;
+
+/// <summary>
+/// Shared base for battle sprite animations; Canvas is the UI canvas they draw on.
+/// </summary>
+public class BattleSpriteAnimBase : EngineBehaviour
+{
+	public UnityEngine.Canvas Canvas;
+}

@@ -1,0 +1,23 @@
+using BuildSetting;
+using Fbl;
+using EasyLocalization;
+using LitJson;
+using MasterData;
+using Dl;
+
+namespace Information
+{
+	/// <summary>
+	/// タイトル判定用
+	/// </summary>
+	public enum EInformationType
+	{
+		/// <summary>
+		/// Values run from 0 to 3 in order, and Operation is what an unset field holds.
+		/// </summary>
+		Operation ,
+		Event ,
+		Apology ,
+		Emergency ,
+	};
+}

@@ -1,0 +1,10 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Only None is declared, so other ids exist only as cast integers.
+    /// </summary>
+    public enum AvatarId
+    {
+        None
+    }
+}

@@ -1,0 +1,12 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Vehicle kind; None is zero, the default for an unset field.
+    /// </summary>
+    public enum CarType
+    {
+        None,
+        Normal,
+        Truck
+    }
+}

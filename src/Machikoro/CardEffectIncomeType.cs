@@ -1,0 +1,12 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Normal is zero, so an unset income type reads as Normal.
+    /// </summary>
+    public enum CardEffectIncomeType
+    {
+        Normal,
+        Special,
+        Undetermined
+    }
+}

@@ -1,0 +1,13 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Chat channel; Global is zero, the default.
+    /// </summary>
+    public enum ChatChannelType
+    {
+        Global,
+        Team,
+        OneToOne,
+        Promotion
+    }
+}

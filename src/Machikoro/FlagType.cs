@@ -1,0 +1,12 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Kind of unlockable flag.
+    /// </summary>
+    public enum FlagType
+    {
+        None,
+        PlayerTitle,
+        TownBg
+    }
+}

@@ -1,0 +1,11 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Scene the home screen opens to.
+    /// </summary>
+    public enum HomeSceneStartPoint
+    {
+        Home,
+        Gacha
+    }
+}

@@ -1,0 +1,14 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Bronze ranks lowest and Miracle highest.
+    /// </summary>
+    public enum PlayerTitleRarityType
+    {
+        None,
+        Bronze,
+        Silver,
+        Gold,
+        Miracle
+    }
+}

@@ -1,0 +1,12 @@
+namespace Machikoro
+{
+    /// <summary>
+    /// Individual or team ranking board.
+    /// </summary>
+    public enum RankingType
+    {
+        None,
+        Individual,
+        Team
+    }
+}

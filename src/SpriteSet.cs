@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Holds a sprite array assigned on the component.
+/// </summary>
+public class SpriteSet : EngineBehaviour {
+
+	public Sprite[] Sprites;
+}

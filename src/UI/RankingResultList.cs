@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UI
+{
+  /// <summary>
+  /// ランキング結果画面のリスト.
+  /// </summary>
+  public class RankingResultList : BasicList
+  {
+  }
+}

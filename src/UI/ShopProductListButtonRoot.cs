@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace UI
+{
+    public class ShopProductListButtonRoot : ShopProductListButtonRootBase
+    {
+
+    }
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Machikoro;
+
+namespace UI
+{
+    public class ShopProductMenuRoot : ShopMenuRootBase
+    {
+
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Mk.View;
+
+namespace UI
+{
+    /// <summary>
+    /// Only toggles the root object's visibility.
+    /// </summary>
+    public class TermsOfServiceRoot : EngineBehaviour
+    {
+        public void HideMenu()
+        {
+            gameObject.SetActive(false);
+        }
+        public void ShowMenu()
+        {
+            gameObject.SetActive(true);
+        }
+    }
+}

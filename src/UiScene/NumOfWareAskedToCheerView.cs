@@ -1,0 +1,19 @@
+using Machikoro;
+using UI;
+using WebApi;
+using Effect;
+using ResourceDefine;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UiScene
+{
+    /// <summary>ビュー</summary>
+	public class NumOfWareAskedToCheerView : StatusNotificationAfterLoginView
+	{
+        /// <summary>コンストラクタ</summary>
+		public NumOfWareAskedToCheerView ()
+		{
+		}
+    }
+}
