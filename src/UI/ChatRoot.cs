@@ -1,0 +1,181 @@
+using UnityEngine;
+using Machikoro;
+
+namespace UI
+{
+	/// <summary>
+	/// Chat of the global menu: the open button on the screen edge and the chat window it opens.
+	/// Screens show or hide the button; the window lists the channels of the selected group from
+	/// ChatManager.
+	/// </summary>
+	public class ChatRoot : EngineBehaviour
+	{
+		/// <summary>
+		/// チャンネルのグループ。ChatWindow のグループボタンの並び順。
+		/// </summary>
+		public enum ChannelGroupKind
+		{
+			Global,
+			Team,
+			Friend,
+			Recently,
+		}
+
+		/// <summary>
+		/// チャット開くボタン
+		/// </summary>
+		public GameObject OpenButtonRoot;
+		/// <summary>
+		/// チャットウィンドウ
+		/// </summary>
+		public ChatWindow Window;
+
+		/// <summary>
+		/// Seconds left before the open button appears; negative when no show is pending.
+		/// </summary>
+		float showWait = -1.0f;
+		/// <summary>
+		/// Whether the button was showing when a tutorial hid it.
+		/// </summary>
+		bool shownBeforeTutorial;
+
+		/// <summary>
+		/// Height of the open button, the wait a scene passes when it shows the chat after a
+		/// tutorial page.
+		/// </summary>
+		public float OpenButtonPosY
+		{
+			get { return OpenButtonRoot != null ? OpenButtonRoot.transform.localPosition.y : 0.0f; }
+		}
+
+		public bool IsShowWindow
+		{
+			get { return Window != null && Window.IsShow; }
+		}
+
+		bool IsShowButton
+		{
+			get { return OpenButtonRoot != null && OpenButtonRoot.activeSelf; }
+		}
+
+		/// <summary>
+		/// Shows the open button after wait seconds.
+		/// </summary>
+		public void ShowChat(float wait = 0.0f)
+		{
+			gameObject.SetActive(true);
+			if (wait <= 0.0f)
+			{
+				showWait = -1.0f;
+				SetButtonActive(true);
+			}
+			else
+			{
+				showWait = wait;
+			}
+		}
+
+		/// <summary>
+		/// Hides the button and the window, and cancels a pending show.
+		/// </summary>
+		public void HideChat()
+		{
+			showWait = -1.0f;
+			SetButtonActive(false);
+			HideChatWindow();
+		}
+
+		/// <summary>
+		/// Shows the button for a screen that does not keep the chat, without a wait.
+		/// </summary>
+		public void ShowTemporary()
+		{
+			ShowChat(0.0f);
+		}
+
+		public void HideForTutorial()
+		{
+			shownBeforeTutorial = IsShowButton || showWait >= 0.0f;
+			HideChat();
+		}
+
+		public void ShowPostTutorial()
+		{
+			if (shownBeforeTutorial)
+			{
+				ShowChat(0.0f);
+			}
+			shownBeforeTutorial = false;
+		}
+
+		/// <summary>
+		/// Opens the window on the given channel group.
+		/// </summary>
+		public void ShowChatWindow(ChannelGroupKind kind)
+		{
+			if (Window == null)
+			{
+				return;
+			}
+			Window.Show();
+			Window.SetSelectedChannelGroupKind(kind, false);
+			if (ChatManager.IsInstanced)
+			{
+				Window.ResetChannelList(ChatManager.Instance.GetChatChannelList(kind), null);
+			}
+		}
+
+		/// <summary>
+		/// Closes the window; true when it was open, so a back press is taken by the chat.
+		/// </summary>
+		public bool HideChatWindow()
+		{
+			if (!IsShowWindow)
+			{
+				return false;
+			}
+			Window.Hide();
+			return true;
+		}
+
+		public bool IsContainChatWindow(Vector2 inputPos)
+		{
+			return IsShowWindow && Window.IsContainInput(inputPos);
+		}
+
+		public override bool ButtonClicked(ButtonBase buttonPressed)
+		{
+			switch (buttonPressed.ButtonID)
+			{
+				case EButtonID.Chat_Open:
+				case EButtonID.New_Chat_Open:
+					ShowChatWindow(ChannelGroupKind.Recently);
+					return true;
+				case EButtonID.New_Chat_Close:
+					return HideChatWindow();
+			}
+			return false;
+		}
+
+		void Update()
+		{
+			if (showWait < 0.0f)
+			{
+				return;
+			}
+			showWait -= Time.deltaTime;
+			if (showWait < 0.0f)
+			{
+				SetButtonActive(true);
+			}
+		}
+
+		void SetButtonActive(bool active)
+		{
+			if (OpenButtonRoot != null)
+			{
+				OpenButtonRoot.SetActive(active);
+			}
+		}
+	}
+}
