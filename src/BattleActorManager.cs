@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Engine;
 
 using Machikoro;
 using Machikoro.Battle;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine;
 
 public class BattleBG : EngineBehaviour {
     public GameObject BGSky;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Engine;
 using Machikoro.Battle;
 
 public class BattleCameraController : EngineBehaviour

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Def;
-using Tools;
-using Scenes;
 using Message = Machikoro.Battle.Message;
 using EvtId = Machikoro.EvtId;
 using CardType = Machikoro.CardType;

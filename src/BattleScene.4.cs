@@ -1,5 +1,3 @@
-using Carbuncle;
-using Carbuncle.NetworkData;
 using Machikoro.Battle;
 using Machikoro.Battle.Message;
 using System;

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
-using Gsf.Core;
 using Machikoro;
 using Machikoro.Battle.Message;
 using System;
 using Machikoro.Battle;
-using Gsf.UnityEx;
-using Gsf.UnityEx.Graphics;
-using Machikoro.UI;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using GekiAtoZ;
 using Machikoro;
-using Machikoro.Network;
 using Machikoro.Battle;
 using Machikoro.Battle.Message;
-using Machikoro.Battle.ManualRollDice;
-using Machikoro.Udon;
 using UI;
-using Machikoro.AppMessage;
 
 
 public partial class BattleScene : SceneBase {

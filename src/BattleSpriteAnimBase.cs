@@ -1,7 +1,5 @@
-using Scenes;
 using UnityEngine;
 using UnityEngine.UI;
-using Tools;
 
 /// <summary>
 /// Shared base for battle sprite animations; Canvas is the UI canvas they draw on.

@@ -1,4 +1,3 @@
-using EnumConstant;
 
 public class iOSInfo
 {

@@ -6,7 +6,6 @@ using UI;
 using System.Collections.Generic;
 using Machikoro;
 using Machikoro.Model;
-using Engine;
 using Thinksquirrel.Fluvio;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
-using Logic;
-using OutGame;
 using MasterData;
 using LitJson;
 

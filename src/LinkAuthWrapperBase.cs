@@ -1,5 +1,4 @@
 using UnityEngine;
-using LibLink;
 
 /// <summary>
 /// [LINK-337] PlatformManagerの共通ラッパー

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LibLink;
 
 /// <summary>
 /// PlatformManagerの共通ラッパー

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using FoxGAnalytics;
 
 /// <summary>
 /// Only holds a file name; Start is empty, so nothing is loaded here.

@@ -5,7 +5,6 @@ using Machikoro.Event;
 using UiScene;
 using UI;
 using Machikoro;
-using GameUtil;
 
 /// <summary>
 /// Plays the splash logo animation once, then loads Title behind a wipe.

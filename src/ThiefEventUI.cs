@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using Machikoro;
-using SmartPhone;
 using Mk.View;
 
 public class ThiefEventUI : EngineBehaviour

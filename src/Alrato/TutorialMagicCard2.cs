@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alrato.Battle;
-using Alrato.Server.Menu;
 using UI;
 using UnityEngine;
 

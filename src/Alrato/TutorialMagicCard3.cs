@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alrato.Battle;
-using Alrato.Server.Menu;
 using UI;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Alrato.Battle;
-using Alrato.Server.Menu;
 using UI;
 using UnityEngine;
 

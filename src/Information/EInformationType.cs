@@ -1,9 +1,6 @@
-using BuildSetting;
-using Fbl;
 using EasyLocalization;
 using LitJson;
 using MasterData;
-using Dl;
 
 namespace Information
 {

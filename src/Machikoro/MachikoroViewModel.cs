@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using Machikoro.Model;
 using Machikoro.LocalModel;
-using Machikoro.Util;
 using Machikoro.LocalKludgyModel;
 
 namespace Machikoro

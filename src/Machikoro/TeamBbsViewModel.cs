@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Machikoro.Model;
 
-using EngineUtils;
 
 namespace Machikoro
 {

@@ -1,7 +1,6 @@
 namespace Machikoro
 {
 	using Machikoro.Model;
-	using Machikoro.Utility;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;

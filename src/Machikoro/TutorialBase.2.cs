@@ -1,9 +1,5 @@
 using UnityEngine;
-using MultiLinkList;
 using Machikoro;
-using Machikoro.Network;
-using Machikoro.Network.API;
-using Machikoro.Scene;
 namespace Machikoro
 {
 	  /// <summary>

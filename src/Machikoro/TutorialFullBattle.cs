@@ -1,8 +1,5 @@
 using System;
 using Machikoro.Battle;
-using Machikoro.Data;
-using Machikoro.Tutorial;
-using Machikoro.UI;
 using UnityEngine;
 
 namespace Machikoro {

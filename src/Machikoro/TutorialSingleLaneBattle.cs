@@ -1,6 +1,4 @@
 using Machikoro.Battle;
-using MachikoroClient;
-using MachikoroClient.ViewModel;
 using UI;
 
 

@@ -1,11 +1,7 @@
 using UnityEngine;
 using System;
-using MultiLinkList;
 using Machikoro;
 using Machikoro.Battle;
-using Machikoro.Network;
-using Machikoro.Network.API;
-using Machikoro.Scene;
 using UI;
 namespace Machikoro
 {

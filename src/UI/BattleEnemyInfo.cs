@@ -7,7 +7,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Machikoro.Battle;
-using QuickieUI;
 
 namespace UI
 {

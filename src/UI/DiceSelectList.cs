@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Dsh;
 using Machikoro;
-using UiScene.Character;
 
 namespace UI
 {

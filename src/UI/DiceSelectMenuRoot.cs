@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UI;
-using UiScene.Character;
 using Machikoro;
 
 namespace UI

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Machikoro;
-using Engine;
 
 namespace UI
 {

@@ -1,4 +1,3 @@
-using UI.Tips;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using Machikoro;
 using UI;
 using UnityEngine.UI;
-using Engine;
 using UiScene;
 
 namespace UI

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Machikoro;
-using MyUtility;
 
 namespace UI
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Machikoro;
 using UnityEngine.UI;
-using Rewards;
 
 namespace UI
 {

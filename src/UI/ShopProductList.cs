@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine;
 using Machikoro;
 using System.Collections.Generic;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jalrotra.Utility;
-using Jalrotra.Tutorial;
 using Machikoro;
 
 namespace UI

@@ -1,12 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Machikoro;
-using SpriteNameDefine;
-using PartyLoader;
 using WebApi;
-using ResultData;
-using ParameterType;
-using popUpType;
 
 namespace UiScene
 {

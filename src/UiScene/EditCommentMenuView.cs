@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Plugins.MessagePackSerialize;
 using Machikoro;
-using SpriteNameDefine;
-using popUpType;
 
 namespace UiScene
 {

@@ -1,5 +1,4 @@
 using System;
-using Engine;
 using Machikoro;
 using UI;
 using WebApi;

@@ -4,7 +4,6 @@ namespace UiScene
     using UI;
     using UnityEngine;
     using WebApi;
-    using WebApi.Item;
 
     /// <summary>
     /// Holds the book list, the sort set and the Min/Max level toggle for the collection book.

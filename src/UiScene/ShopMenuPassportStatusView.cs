@@ -1,12 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using Constant;
 using DeviceKit;
 using Machikoro;
-using Machikoro.Appli;
-using Machikoro.Appli.Notification;
-using Machikoro.WebApi;
-using Machikoro.WebApi.Response;
-using Machikoro.WebApi.Request;
 using Machikoro.Model;
 using UI;
 

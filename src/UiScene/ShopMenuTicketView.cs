@@ -1,10 +1,6 @@
-using DeviceKit.Data;
 using Machikoro;
-using Machikoro.Constant;
 using UI;
 using UnityEngine;
-using Machikoro.WebApi;
-using Machikoro.Appli;
 
 namespace UiScene
 {

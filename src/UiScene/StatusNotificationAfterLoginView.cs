@@ -1,6 +1,5 @@
 using UI;
 using UnityEngine;
-using Machikoro.Constant;
 using DeviceKit;
 
 namespace UiScene

@@ -1,7 +1,6 @@
 using Machikoro;
 using UnityEngine;
 using UI;
-using Engine;
 using UiScene;
 using WebApi;
 

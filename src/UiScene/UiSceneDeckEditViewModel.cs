@@ -1,6 +1,5 @@
 namespace UiScene
 {
-	using Machikoro.Protocol;
 
 
 	// This ViewModel serves to carry the deck edit information, as well as provide common information to handle set on multiple deck edit related areas.

@@ -1,4 +1,3 @@
-using ParamConst;
 using WebApi;
 using Machikoro;
 using Machikoro.Model;

@@ -1,5 +1,4 @@
 using UI;
-using Engine;
 using Machikoro;
 
 namespace UiScene

@@ -1,6 +1,5 @@
 using WebApi;
 using UI;
-using Engine;
 
 namespace UiScene
 {

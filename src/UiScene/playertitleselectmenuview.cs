@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UI;
 using Machikoro;
-using Machikoro.Network;
 using WebApi;
 
 namespace UiScene

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UI;
 using Machikoro;
-using Machikoro.Network;
 
 namespace UiScene
 {

@@ -1,6 +1,4 @@
-using Machikoro.UI;
 using Machikoro.Model;
-using Machikoro.Executer;
 
 namespace Machikoro.Battle
 {

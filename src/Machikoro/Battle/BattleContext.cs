@@ -6,7 +6,6 @@ using Machikoro.Battle.Command;
 using MessagePack;
 using UnityEngine.UI;
 using ExitGames.Client.Photon;
-using Machikoro.UI;
 
 
 namespace Machikoro.Battle

@@ -1,5 +1,4 @@
 using Machikoro.Battle;
-using Machikoro.Util;
 
 namespace Machikoro.Battle 
 {

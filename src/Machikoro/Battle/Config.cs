@@ -1,6 +1,4 @@
 using Machikoro.Model;
-using Machikoro.Executer;
-using Machikoro.UI;
 using Machikoro.Battle.Command;
 
 namespace Machikoro.Battle

@@ -1,4 +1,3 @@
-using Machikoro.Util;
 
 namespace Machikoro.Battle.Message
 {
