@@ -19,7 +19,7 @@ namespace UI
         /// </summary>
         public void Reset()
         {
-            MissionListViewModel vm = EngineSingleton<UiSceneManager>.Instance.GetViewModel<MissionListViewModel>( (int)EUiSceneId.Mission1 );
+            MissionListViewModel vm = EngineSingleton<UiSceneManager>.Instance.GetViewModel<MissionListViewModel>( (int)UiSceneId.MissionMenuMain );
 
             dataList = vm.GetList( vm.CurrentTabType );
 

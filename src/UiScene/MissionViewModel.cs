@@ -5,34 +5,6 @@ using Machikoro;
 namespace UiScene
 {
     /// <summary>
-    /// ミッション一覧のタブ
-    /// </summary>
-    public enum MissionTabType
-    {
-        RecommendApproach,
-        RecommendCollection,
-
-        Main,
-        Mission,
-        LargeMission,
-        HasLimite,
-        Daily,
-
-        Max,
-    };
-
-    // 各リストの状態0:何もない　1:未読　2:クリア
-    public enum MissionListState
-    {
-        // 通常時
-        None = 0,
-        // 未読
-        New,
-        // クリア済み
-        Clear,
-    };
-
-    /// <summary>
     /// ミッション表示情報
     /// </summary>
     public class MissionListData
