@@ -238,9 +238,12 @@ namespace UiScene
 			}
 
 			var vm = MachikoroClient.ViewModel;
-			int maxListNum = listState == ListState.Mute ? vm.MuteCount : vm.PlayerInfo.MaxFriends;
-			friendMenu.UpdateDisp(listState, sortSet, dataList.Count, maxListNum,
-				vm.PlayerInfo.CheerCount, vm.FriendCount, vm.NewFriendCount, vm.RequestedPlayerCount, initialize);
+			// A list not fetched yet counts as empty.
+			int friendCount = vm.FriendList == null ? 0 : vm.FriendCount;
+			int requestedCount = vm.FriendRequestedList == null ? 0 : vm.RequestedPlayerCount;
+			// Each friend can be cheered once, so the friends are the most cheers there can be.
+			friendMenu.UpdateDisp(listState, sortSet, dataList.Count, vm.PlayerInfo.MaxFriends,
+				vm.PlayerInfo.CheerCount, friendCount, vm.NewFriendCount, requestedCount, initialize);
 			friendMenu.ResetList(dataList);
 		}
 	}
