@@ -1,0 +1,198 @@
+using UnityEngine;
+using UI;
+using Machikoro;
+
+namespace UiScene
+{
+	/// <summary>
+	/// Player profile: the profile, battle score and replay tabs, and the sub menu of actions on
+	/// the player (friend request, cheer, mute, chat, report). Each action that changes the
+	/// friendship goes to the server and the sub menu is rebuilt from the answer.
+	/// </summary>
+	public class PlayerProfileView : HomeMenuViewBase
+	{
+		private enum State
+		{
+			None,
+			Main,
+			ApiAction,
+		}
+
+		private PlayerProfileViewModel viewModel;
+		private PlayerProfileMenuRoot profileMenu;
+		private State currentState;
+
+		protected override bool Init(bool isFirstFrame)
+		{
+			viewModel = GetViewModel<PlayerProfileViewModel>();
+			profileMenu = UIManager.Instance.GetGlobalMenuUi().PlayerProfileRoot;
+			return true;
+		}
+
+		protected override bool FadeIn(bool isFirstFrame)
+		{
+			if (isFirstFrame)
+			{
+				viewModel.UpdateButtonList();
+				bool hasSubMenu = viewModel.SubMenuButtonList != null && viewModel.SubMenuButtonList.Count > 0;
+				profileMenu.ShowMenu(viewModel.IsMyProfile, viewModel.IsEditable, viewModel.CanGoTown, viewModel.CanPlayReplay,
+					viewModel.IsFriend, viewModel.CanViewPlayerIndex, hasSubMenu, viewModel.ProfileType, false);
+				profileMenu.SetSubMenu(viewModel.SubMenuButtonList);
+				profileMenu.StartOpenAnimation();
+				return false;
+			}
+			if (profileMenu.IsPlayingOpeningAnimation())
+			{
+				return false;
+			}
+			currentState = State.Main;
+			return true;
+		}
+
+		protected override void OnTopSceneChanged(bool isTopScene)
+		{
+			profileMenu.SetEnableInput(isTopScene);
+		}
+
+		protected override void Tick(bool isFirstFrame)
+		{
+			base.Tick(isFirstFrame);
+			if (!IsTopScene || currentState != State.ApiAction)
+			{
+				return;
+			}
+			currentState = State.Main;
+			profileMenu.SetEnableInput(true);
+			if (WebApi.WebApiManager.WebApi.IsSucceeded)
+			{
+				viewModel.RefreshPlayerProfile();
+				viewModel.UpdateButtonList();
+				profileMenu.SetSubMenu(viewModel.SubMenuButtonList);
+			}
+		}
+
+		protected override bool FadeOut(bool isFirstFrame)
+		{
+			if (isFirstFrame)
+			{
+				profileMenu.StartCloseAnimation();
+				return false;
+			}
+			if (profileMenu.IsPlayingAnimation())
+			{
+				return false;
+			}
+			profileMenu.HideMenu();
+			return true;
+		}
+
+		public override void Uninit()
+		{
+			if (profileMenu != null)
+			{
+				profileMenu.HideMenu();
+			}
+		}
+
+		public override bool OnButtonClicked(ButtonBase buttonPressed)
+		{
+			if (base.OnButtonClicked(buttonPressed))
+			{
+				return true;
+			}
+			if (currentState != State.Main)
+			{
+				return false;
+			}
+			switch (buttonPressed.ButtonID)
+			{
+			case EButtonID.ProfileTabProfile:
+				ChangeTab(PlayerProfileMenuRoot.TabType.Profile);
+				return true;
+			case EButtonID.ProfileTabBattleScore:
+				ChangeTab(PlayerProfileMenuRoot.TabType.BattleScore);
+				return true;
+			case EButtonID.ProfileTabReplay:
+				ChangeTab(PlayerProfileMenuRoot.TabType.Replay);
+				return true;
+			case EButtonID.ProfileSubButton:
+				{
+					PlayerProfileSubMenuButton button = buttonPressed.GetComponentInParent<PlayerProfileSubMenuButton>();
+					if (button == null)
+					{
+						return false;
+					}
+					AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+					return ExecSubMenu(button.ButtonType);
+				}
+			}
+			return false;
+		}
+
+		private void ChangeTab(PlayerProfileMenuRoot.TabType tabType)
+		{
+			AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_SELECT);
+			profileMenu.ChangeTab(tabType);
+		}
+
+		/// <summary>
+		/// Runs a sub menu action on the shown player.
+		/// </summary>
+		private bool ExecSubMenu(ProfileButtonType buttonType)
+		{
+			ulong playerId = viewModel.PlayerId;
+			WebApi.WebApiBase api = null;
+			switch (buttonType)
+			{
+			case ProfileButtonType.CopyId:
+				GUIUtility.systemCopyBuffer = viewModel.PlayerSearchId;
+				return true;
+			case ProfileButtonType.SendChat:
+				ChatManager.Instance.BeginOneToOneChat(playerId, viewModel.PlayerName, viewModel.AvatarId);
+				return true;
+			case ProfileButtonType.NoticeBreach:
+				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ViolationReport, SceneId);
+				return true;
+			case ProfileButtonType.ApplyFriend:
+				api = new WebApi.FriendsRequest(playerId);
+				break;
+			case ProfileButtonType.ApplyFriendWithdraw:
+				api = new WebApi.FriendsReject(playerId);
+				break;
+			case ProfileButtonType.Assist:
+				api = new WebApi.FriendsCheer(playerId);
+				break;
+			case ProfileButtonType.Mute:
+				api = new WebApi.MutesPlayerIdAdd(playerId);
+				break;
+			case ProfileButtonType.ReleaseMute:
+				api = new WebApi.MutesPlayerIdRemove(playerId);
+				break;
+			case ProfileButtonType.InviteTeam:
+				api = new WebApi.TeamTeamIdInvite(MachikoroClient.ViewModel.MyTeamId, playerId);
+				break;
+			case ProfileButtonType.PermissionTeam:
+				api = new WebApi.TeamTeamIdAccept(MachikoroClient.ViewModel.MyTeamId, playerId);
+				break;
+			case ProfileButtonType.RejectTeam:
+			case ProfileButtonType.CancelInviteTeam:
+				api = new WebApi.TeamTeamIdRequestPlayerIdReject(MachikoroClient.ViewModel.MyTeamId, playerId);
+				break;
+			}
+			if (api == null)
+			{
+				return false;
+			}
+			profileMenu.SetEnableInput(false);
+			if (ExecWebApi(api))
+			{
+				currentState = State.ApiAction;
+			}
+			else
+			{
+				profileMenu.SetEnableInput(true);
+			}
+			return true;
+		}
+	}
+}
