@@ -151,6 +151,7 @@ namespace UiScene
 				ChatManager.Instance.BeginOneToOneChat(playerId, viewModel.PlayerName, viewModel.AvatarId);
 				return true;
 			case ProfileButtonType.NoticeBreach:
+				GetViewModel<ViolationReportWindowViewModel>((int)UiSceneId.ViolationReport).Setup(MachikoroClient.ViewModel.PlayerInfo.PlayerId, playerId, viewModel.PlayerName);
 				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ViolationReport, SceneId);
 				return true;
 			case ProfileButtonType.ApplyFriend:
