@@ -29,11 +29,6 @@ namespace UnityEngine
         }
     }
 
-    public class RuntimeAnimatorController : Object
-    {
-        protected RuntimeAnimatorController() { }
-    }
-
     public class Animator : Behaviour
     {
         const string BaseLayer = "Base Layer";
@@ -49,7 +44,6 @@ namespace UnityEngine
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         /// <summary>The engine's name hash: CRC-32 of the UTF-8 name.</summary>
         public static int StringToHash(string name)
@@ -146,7 +140,6 @@ namespace UnityEngine
     {
         public AnimationClip() { }
         public float length { get; set; } = Animator.ClipLength;
-        public WrapMode wrapMode { get; set; }
     }
 
     public class AnimationState

@@ -38,15 +38,12 @@ namespace UnityEngine
         public float gravityModifier { get; set; }
         public bool playOnAwake { get; set; } = true;
         public int maxParticles { get; set; } = 1000;
-        public float time { get { return clock; } }
 
         /// <summary>Playing from Play until stopped, or, were it not looping, until its duration and last particle end.</summary>
         public bool isPlaying
         {
             get { return playing && (Looping || clock < startDelay + Duration + startLifetime || particles.Count > 0); }
         }
-        public bool isStopped { get { return !playing && particles.Count == 0; } }
-        public int particleCount { get { return particles.Count; } }
 
         public void Play() { Play(true); }
         public void Play(bool withChildren)

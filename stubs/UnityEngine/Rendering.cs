@@ -28,8 +28,6 @@ namespace UnityEngine
     {
         Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { this.format = format; }
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
     }
 
     public sealed class Sprite : Object
@@ -117,7 +115,6 @@ namespace UnityEngine
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingOrder { get; set; }
 
         // The engine gives each renderer its own copies of its materials the first time they are read
         // through material/materials; sharedMaterial reads the material itself.
