@@ -129,6 +129,9 @@ namespace UnityEngine
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(CultureInfo.InvariantCulture, format, args)); }
+        public static void LogFormat(Object context, string format, params object[] args) { LogFormat(format, args); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarningFormat(format, args); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { LogErrorFormat(format, args); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(CultureInfo.InvariantCulture, format, args)); }

@@ -8,7 +8,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-namespace UnityEngine.Assertions { }
+namespace UnityEngine.Assertions
+{
+    // The scripts import this namespace and call nothing in it; a namespace needs a type to be seen from another assembly.
+    public static class Assert { }
+}
 
 namespace UnityEngine.Profiling
 {
