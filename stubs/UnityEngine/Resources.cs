@@ -79,17 +79,29 @@ namespace UnityEngine
         static Object LoadNew(string path, Type type)
         {
             string file = FindFile(path);
-            if (type == typeof(TextAsset) || (type == typeof(Object) && file != null))
-                return file != null ? new TextAsset(File.ReadAllBytes(file)) : null;
+            return FromData(Path.GetFileName(path), file != null ? File.ReadAllBytes(file) : null, type);
+        }
+
+        /// <summary>Makes the asset of the requested type from a data file's bytes (null: not shipped).
+        /// A ScriptableObject's data names its class in "m_Script" where it is a subclass of the one asked for.</summary>
+        internal static Object FromData(string name, byte[] data, Type type)
+        {
+            if (type == typeof(TextAsset) || (type == typeof(Object) && data != null))
+                return data != null ? new TextAsset(data) : null;
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                ScriptableObject so = ScriptableObject.CreateInstance(type);
-                if (file != null) JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+                string json = data != null ? Encoding.UTF8.GetString(data).TrimStart('\uFEFF') : null;
+                Type actual = type;
+                if (json != null && System.Text.Json.Nodes.JsonNode.Parse(json)?["m_Script"] is System.Text.Json.Nodes.JsonNode script)
+                    actual = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script.GetValue<string>(), false))
+                        .FirstOrDefault(t => t != null && type.IsAssignableFrom(t)) ?? type;
+                ScriptableObject so = ScriptableObject.CreateInstance(actual);
+                if (json != null) JsonUtility.FromJsonOverwrite(json, so);
                 return so;
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                GameObject prefab = GameObject.CreatePlaceholder(Path.GetFileName(path));
+                GameObject prefab = GameObject.CreatePlaceholder(name);
                 return type == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(type);
             }
             if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null && type.GetConstructors(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Length == 0)
