@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
-public static class PhotonPropertyEnumExtention {
+public static partial class PhotonPropertyEnumExtention {
     /// <summary>
     /// Returns the enum member name, the same text as ToString; the result is the key used for
     /// custom properties.

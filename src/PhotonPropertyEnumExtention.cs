@@ -2,7 +2,7 @@
 /// Keys are string literals rather than enum names. Renaming an enum member keeps its synced key,
 /// but editing a literal changes the key that other clients read.
 /// </summary>
-public static class PhotonPropertyEnumExtention
+public static partial class PhotonPropertyEnumExtention
 {
     public static string ToPropertyName(this PhotonClient.PlayerProperty property)
     {
