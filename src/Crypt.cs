@@ -5,6 +5,7 @@ using System.Text;
 /// <summary>
 /// ルームのカスタムプロパティに載せる文字列の暗号化/復号
 /// (AES、毎回ランダムなIVを先頭に付けてBase64にする)
+/// 空文字列は空のまま(ルーム作成時のプロパティの初期値)
 /// </summary>
 public static class Crypt {
 
@@ -12,6 +13,9 @@ public static class Crypt {
 
     /// <summary>暗号化</summary>
     public static string EncryptString(string text) {
+        if (string.IsNullOrEmpty(text)) {
+            return text;
+        }
         using (var aes = Aes.Create()) {
             aes.Key = Key;
             aes.GenerateIV();
@@ -26,6 +30,9 @@ public static class Crypt {
 
     /// <summary>復号 (EncryptStringの結果でなければ例外)</summary>
     public static string DecryptString(string text) {
+        if (string.IsNullOrEmpty(text)) {
+            return text;
+        }
         byte[] data = Convert.FromBase64String(text);
         using (var aes = Aes.Create()) {
             aes.Key = Key;

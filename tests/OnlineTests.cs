@@ -128,6 +128,7 @@ public class OnlineTests : IClassFixture<GameServerFixture>
         Assert.NotEqual(json, a);
         Assert.NotEqual(a, Crypt.EncryptString(json));
         Assert.Equal(json, Crypt.DecryptString(a));
+        Assert.Equal(string.Empty, Crypt.DecryptString(string.Empty));
         Assert.ThrowsAny<CryptographicException>(() => Crypt.DecryptString(Convert.ToBase64String(new byte[8])));
     }
 }

@@ -8,6 +8,7 @@ namespace Machikoro
         Global,
         Team,
         OneToOne,
-        Promotion
+        Promotion,
+        Unknown
     }
 }
