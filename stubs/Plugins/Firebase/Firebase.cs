@@ -188,8 +188,14 @@ internal class FirebaseRef : IFirebase
     internal void Raise(string kind, DataSnapshot snapshot)
     {
         var handler = kind == "added" ? childAdded : kind == "changed" ? childChanged : childRemoved;
-        if (handler != null) {
+        if (handler == null) {
+            return;
+        }
+        // a handler that throws on one child does not keep the others from being reported
+        try {
             handler(this, new ChangedEventArgs(snapshot));
+        } catch (Exception e) {
+            Debug.LogException(e);
         }
     }
 }
