@@ -1,18 +1,15 @@
-using UnityEngine;
-
 namespace UiScene
 {
-	/// <summary>
-	/// Answer of the multi battle resume screen: Resumes is set when the player chooses to go back
-	/// into the interrupted battle. Setup clears it before the screen opens.
-	/// </summary>
-	public class MultiBattleResumeViewModel : UiSceneViewModel
-	{
-		public bool Resumes { get; set; }
+    /// <summary>マルチバトル再開画面のビューモデル</summary>
+    public class MultiBattleResumeViewModel : UiSceneViewModel
+    {
+        /// <summary>再開するか(trueならバトルへ、falseならホームへ)</summary>
+        public bool Resumes { get; set; }
 
-		public void Setup()
-		{
-			Resumes = false;
-		}
-	}
+        /// <summary>画面を開く前の初期化: 再開はまだ決まっていない</summary>
+        public void Setup()
+        {
+            this.Resumes = false;
+        }
+    }
 }
