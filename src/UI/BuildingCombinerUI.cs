@@ -36,20 +36,9 @@ namespace UI
 			CombinerList.gameObject.SetActive(false);
 		}
 
-		/// <summary>
-		/// A missing prefab gives an empty object holding the component.
-		/// </summary>
 		T Create<T>(GameObject prefab) where T : Component
 		{
-			GameObject obj = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
-			obj.transform.SetParent(transform, false);
-			RegisterButtons(obj);
-			T root = obj.GetComponentInChildren<T>(true);
-			if (root == null)
-			{
-				root = obj.AddComponent<T>();
-			}
-			return root;
+			return CommonMenuUi.CreateRoot<T>(this, prefab);
 		}
 	}
 }

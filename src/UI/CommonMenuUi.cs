@@ -111,16 +111,23 @@ namespace UI
 			Loaded = true;
 		}
 
-		/// <summary>
-		/// Instantiates the prefab under this menu and returns its root component. A missing
-		/// prefab gives an empty object holding the component, so callers never get null.
-		/// </summary>
 		T Create<T>(GameObject prefab) where T : Component
 		{
+			T root = CreateRoot<T>(this, prefab);
+			objects.Add(root.gameObject);
+			return root;
+		}
+
+		/// <summary>
+		/// Instantiates a menu prefab under its owner, registers its buttons and returns its root
+		/// component. A missing prefab gives an empty object holding the component, so callers
+		/// never get null.
+		/// </summary>
+		public static T CreateRoot<T>(EngineBehaviour owner, GameObject prefab) where T : Component
+		{
 			GameObject obj = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
-			obj.transform.SetParent(transform, false);
-			objects.Add(obj);
-			RegisterButtons(obj);
+			obj.transform.SetParent(owner.transform, false);
+			owner.RegisterButtons(obj);
 			T root = obj.GetComponentInChildren<T>(true);
 			if (root == null)
 			{

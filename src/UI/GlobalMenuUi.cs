@@ -87,21 +87,9 @@ namespace UI
 			Hide(false);
 		}
 
-		/// <summary>
-		/// Instantiates the prefab under this menu and returns its root component. A missing
-		/// prefab gives an empty object holding the component, so callers never get null.
-		/// </summary>
 		T Create<T>(GameObject prefab) where T : Component
 		{
-			GameObject obj = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
-			obj.transform.SetParent(transform, false);
-			RegisterButtons(obj);
-			T root = obj.GetComponentInChildren<T>(true);
-			if (root == null)
-			{
-				root = obj.AddComponent<T>();
-			}
-			return root;
+			return CommonMenuUi.CreateRoot<T>(this, prefab);
 		}
 
 		/// <summary>
