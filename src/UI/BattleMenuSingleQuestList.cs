@@ -368,11 +368,11 @@ namespace UI
             switch (buttonPressed.ButtonID)
             {
                 case EButtonID.BattleMenuNextQuest:
-                    AudioManager.PlaySystemSound((int)SystemSE.tap, 1.0f, false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                     OnNext();
                     return true;
                 case EButtonID.BattleMenuPrevQuest:
-                    AudioManager.PlaySystemSound((int)SystemSE.tap, 1.0f, false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                     OnPrev();
                     return true;
                 case EButtonID.BattleMenuQuestModeSelectIcon:
@@ -391,7 +391,7 @@ namespace UI
                             }
 
                             IsReqDecide = false;
-                            AudioManager.PlaySystemSound((int)SystemSE.tap, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                             prevIndex = currentIndex;
                             ChangeCurrentQuest(buttonIndex, prevIndex);
                         }

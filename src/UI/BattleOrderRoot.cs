@@ -173,7 +173,7 @@ namespace UI
             }
 
             //　SEの再生
-            AudioManager.PlaySystemSound(SystemSound.BattleMagic_Select, 1f);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 
             this.CardList[index].SetPlayer(player);
             this.CardList[index].PlaySelectCard();
@@ -189,7 +189,7 @@ namespace UI
             }
 
             //　SEの再生
-            AudioManager.PlaySystemSound(SystemSound.BattleMagic_Select, 1f);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 
             List<int> tmpCardList = new List<int>();
             for (int i = 0; i < this.CardList.Count; ++i)

@@ -111,12 +111,12 @@ namespace UI
                 // sound.
                 if (selectedPlayer != -1)
                 {
-                    AudioManager.PlaySystemSound(SystemSound.Common_Ok_3, 1f);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
                     HideMenu();
                 }
                 else
                 {
-                    AudioManager.PlaySystemSound(SystemSound.Common_Ng_1, 1f);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_02, 1f);
                 }
 
                 return true;
@@ -134,7 +134,7 @@ namespace UI
             PlayerSelectButton playerSelect = buttonPressed.GetComponent<PlayerSelectButton>();
             if (playerSelect != null)
             {
-                AudioManager.PlaySystemSound(SystemSound.BattleMagic_Select, 1f);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
                 selectedPlayer = playerSelect.PlayerData.PlayerIndex;
             }
 

@@ -21,7 +21,7 @@ namespace UI
 
         public void StartRental()
         {
-            AudioManager.PlaySystemSound(SystemSound.Common_CaNow, 1f);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_02, 1f);
 
             this.RootObject.SetActive(true);
             this.RentalRoot.SetActive(true);
@@ -32,7 +32,7 @@ namespace UI
 
         public void StartFriend()
         {
-            AudioManager.PlaySystemSound(SystemSound.Common_CaNow, 1f);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_02, 1f);
 
             this.RootObject.SetActive(true);
             this.RentalRoot.SetActive(false);

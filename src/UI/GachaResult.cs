@@ -313,32 +313,32 @@ namespace UI
             // a rarity sound.
             if (card == null)
             {
-                AudioManager.PlaySystemSound(SystemSE.SYS_00006, 1.0f, loop: false);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_06, 1.0f, loop: false);
             }
             else
             {
                 //新規か、非新規かで違う音を鳴らします
                 if (card.IsNew)
                 {
-                    AudioManager.PlaySystemSound(SystemSE.SYS_00007, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_07, 1.0f, loop: false);
                 }
                 else
                 {
-                    AudioManager.PlaySystemSound(SystemSE.SYS_00006, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_06, 1.0f, loop: false);
                 }
 
                 // Rarityによって音を鳴らし分けます
                 if (card.Rarity < BuildingRank.Epic)
                 {
-                    AudioManager.PlaySystemSound(SystemSE.SYS_00024, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_24, 1.0f, loop: false);
                 }
                 else if (card.Rarity >= BuildingRank.Epic && card.Rarity <= BuildingRank.Legend)
                 {
-                    AudioManager.PlaySystemSound(SystemSE.SYS_00025, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_25, 1.0f, loop: false);
                 }
                 else
                 {
-                    AudioManager.PlaySystemSound(SystemSE.SYS_00026, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_26, 1.0f, loop: false);
                 }
             }
         }

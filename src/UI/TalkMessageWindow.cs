@@ -171,7 +171,7 @@ namespace UI
 			}
 			else if(CurrentState == State.NextWait)
 			{
-				AudioManager.PlaySystemSound(AudioCommonSe.Next);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 				//---
 				currentTextIndex++;
 				if(currentTextIndex < textList.Count)

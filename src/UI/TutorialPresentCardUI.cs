@@ -216,7 +216,7 @@ namespace UI
 			waitTime = 0.65f;
             currentState = State.StartEffect;
 
-			AudioManager.PlaySystemSound(SystemSound.tutorial_presentcard, 1.0f, false);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 
 			// 次のカードを開く
 			openCardIndex++;

@@ -175,7 +175,7 @@ namespace UiScene
 				var avatarButtonRoot = buttonPressed.GetComponent<UI.AvatarButtonRoot>();
 				if (avatarButtonRoot != null)
 					{
-					AudioManager.PlaySystemSound(SystemSound.menu_select, 1.0f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
 
 					selectIndex = avatarButtonRoot.ButtonIndex;
 					LocalAvatarData data = this.viewModel.GetAvatarData(selectIndex);
@@ -191,11 +191,11 @@ namespace UiScene
 				// アバターが選ばれていない、なにもしない
 				if (this.selectedAvatarId <= 0)
 					{
-					AudioManager.PlaySystemSound(SystemSound.menu_no, 1.0f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1.0f, false);
 					return true;
 					}
 
-				AudioManager.PlaySystemSound(SystemSound.menu_yes, 1.0f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f, false);
 
 				// AVATAR_1 送信
 				this.ApiPlayerAvatar();

@@ -74,7 +74,7 @@ namespace UiScene
 		{
 			switch (buttonPressed.ButtonID) {
 			case EButtonID.Common_Back:
-				AudioManager.PlaySystemSound(SystemSoundID.Cancel2, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1.0f);
 				// Hidden here as well as in Uninit so the window closes before OnBack moves away.
 				homeMenu.AvatarWindow.HideMenu();
 				OnBack();

@@ -218,7 +218,7 @@ namespace UiScene
 			
 			switch (buttonPressed.ButtonID) {
 			case EButtonID.BattleMenuHelperSelectDecide:
-				AudioManager.PlaySystemSound(SystemSoundID.CardSet2, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 				selectedFriend = buttonPressed.GetComponentInParent<BattleMenuHelperSelectListItem>().GetDispData();
 
 				var questInfoViewModel = UiSceneView.GetViewModel<BattleMenuQuestInfoViewModel>((int)UiSceneID.BattleMenu_QuestInfo);

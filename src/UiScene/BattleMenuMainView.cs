@@ -147,23 +147,23 @@ namespace UiScene
 			}
 			switch (buttonPressed.ButtonID) {
 			case EButtonID.BattleMenuRankingBattle:
-				AudioManager.PlaySystemSound(SystemSoundID.Select2, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 				PushQuestButton(QuestCategory.Ranking);
 				return true;
 			case EButtonID.BattleMenuQuest:
-				AudioManager.PlaySystemSound(SystemSoundID.Select2, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 				PushQuestButton(QuestCategory.Quest);
 				return true;
 			case EButtonID.BattleMenuEvent:
-				AudioManager.PlaySystemSound(SystemSoundID.Select2, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 				PushQuestButton(QuestCategory.Event);
 				return true;
 			case EButtonID.BattleMenuFriendBattle:
-				AudioManager.PlaySystemSound(SystemSoundID.Select2, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 				PushQuestButton(QuestCategory.Friend);
 				return true;
 			case EButtonID.BattleMenuConvergeFriend:
-				AudioManager.PlaySystemSound(SystemSoundID.Select2, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 				SearchFriendRoom();
 				return true;
 			}

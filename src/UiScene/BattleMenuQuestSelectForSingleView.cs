@@ -337,7 +337,7 @@ namespace UiScene
 			switch (buttonPressed.ButtonID)
 			{
 			case EButtonID.BattleMenuQuestDetail:
-				AudioManager.PlaySystemSound(SystemSE.SYS_CHOICE, 1.0f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
 				battleMenu.SingleQuestSelect.SetEnableScroll(false);
 				int questId = battleMenu.SingleQuestSelect.SelectedQuestId;
 				var rewardInfoViewModel = UiSceneView.GetViewModel<BattleMenuRewardInfoViewModel>(98);
@@ -401,7 +401,7 @@ namespace UiScene
 				{
 					if (reward.ItemType == Machikoro.ItemType.Flag)
 					{
-						AudioManager.PlaySystemSound(SystemSE.SYS_CHOICE, 1.0f, false);
+						AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
 						int titleId = reward.TitleId;
 						var titleViewModel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>(47);
 						titleViewModel.Setup(titleId);
@@ -409,7 +409,7 @@ namespace UiScene
 					}
 					else if (reward.ItemType == Machikoro.ItemType.Item)
 					{
-						AudioManager.PlaySystemSound(SystemSE.SYS_CHOICE, 1.0f, false);
+						AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
 						var itemViewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(46);
 						itemViewModel.Setup(reward.ItemId, reward.ItemNum);
 						EngineSingleton<UiSceneManager>.Instance.CreateScene(46, SceneId, false);
@@ -446,10 +446,10 @@ namespace UiScene
 		{
 			if (viewModel.IsQuestTypeTutorial || viewModel.QuestGroup == Machikoro.QuestGroup.RaidQuest)
 			{
-				AudioManager.PlaySystemSound(SystemSE.SYS_NG, 1.0f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_02, 1.0f, false);
 				return;
 			}
-			AudioManager.PlaySystemSound(SystemSE.SYS_CHOICE, 1.0f, false);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
 
 			// The index wraps around. Example: with 3 selectable difficulties, index 2 goes to 0.
 			int index = viewModel.CurrentDifficultyIndex;
@@ -614,7 +614,7 @@ namespace UiScene
 
 		void OnSelectQuest()
 		{
-			AudioManager.PlaySystemSound( SystemSE.SYS_DECISION, 1.0f, false );
+			AudioManager.PlaySystemSound( (int)Sound.SeId.SE_04, 1.0f, false );
 			battleMenu.SingleQuestSelect.SetEnableScroll(false);
 
 			int questId = battleMenu.SingleQuestSelect.SelectedQuestId;

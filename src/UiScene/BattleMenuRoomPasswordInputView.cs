@@ -293,7 +293,7 @@ namespace UiScene
 				case EButtonID.BattleMenuKeyNum7:
 				case EButtonID.BattleMenuKeyNum8:
 				case EButtonID.BattleMenuKeyNum9:
-					AudioManager.PlaySystemSound( (int)SoundEvents.SystemIds.Decide2 );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_04 );
 					{
 						// Relies on the ten digit button IDs being consecutive, starting at
 						// BattleMenuKeyNum0, so 7 maps to "7".
@@ -304,17 +304,17 @@ namespace UiScene
 					return true;
 
 				case EButtonID.BattleMenuKeyBackSpace:
-					AudioManager.PlaySystemSound((int)SoundEvents.SystemIds.Cancel1);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 					this.viewModel.DeleteRoomPasscode();
 					this.updateText();
 					return true;
 
 				case EButtonID.BattleMenuJoinRoom:
-					AudioManager.PlaySystemSound((int)SoundEvents.SystemIds.Decide1);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					return SearchRoom();
 
 				case EButtonID.BattleMenuRoomInvite:
-					AudioManager.PlaySystemSound((int)SoundEvents.SystemIds.Decide1);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					return SetPasscode();
 
 				default:

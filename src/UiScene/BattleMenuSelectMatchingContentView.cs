@@ -144,17 +144,17 @@ namespace UiScene
 			switch (buttonPressed.ButtonID)
 			{
 				case EButtonID.BattleMenuRandomMatching:
-					AudioManager.PlaySystemSound((int)SoundEvents.SystemIds.Decide1);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					this.SelectMatchingType(BattleMenuSelectMatchingContentViewModel.MatchingType.RandomPartnerMatching);
 					return true;
 
 				case EButtonID.BattleMenuPasswordMatching:
-					AudioManager.PlaySystemSound((int)SoundEvents.SystemIds.Decide1);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					this.SelectMatchingType(BattleMenuSelectMatchingContentViewModel.MatchingType.PasscodeMatching);
 					return true;
 
 				case EButtonID.BattleMenuTeamMatching:
-					AudioManager.PlaySystemSound((int)SoundEvents.SystemIds.Decide1);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					this.SelectMatchingType(BattleMenuSelectMatchingContentViewModel.MatchingType.TeamPartnerMatching);
 					return true;
 

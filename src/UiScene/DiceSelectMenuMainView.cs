@@ -191,7 +191,7 @@ namespace UiScene
 					}
 					
 					// The sound plays even when the same entry is tapped again.
-					AudioManager.PlaySystemSound((int)SystemSound.SelectMenuPush, 1f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
 				}
 			}
 			

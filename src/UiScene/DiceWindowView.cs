@@ -72,7 +72,7 @@ namespace UiScene
 				diceWindow.SetupDiceData(dice.Id, dice.Name, dice.Help, viewModel.Stock, bHideStock);
 				
 				// Fade-in finishes in a single frame; no open animation is waited on.
-				AudioManager.PlaySystemSound((int)SystemSound.CatalogPop, 1f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1f, false);
 			}
 			
 			return true;
@@ -126,8 +126,8 @@ namespace UiScene
 				// サイコロウインドウを非表示
 				OnBack();
 				// メニューを非表示
-				AudioManager.PlaySystemSound((int)SystemSound.MenuHide, 1f, false);
-				AudioManager.PlaySystemSound((int)SystemSound.MenuClose, 1f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1f, false);
 				
 				return true;
 			}

@@ -84,7 +84,7 @@ namespace UiScene
 				return true;
 			case UI.EButtonID.Common_Window_No:
 				// メニューを非表示
-				AudioManager.PlaySystemSound((int)SystemSound.MenuHide, 1f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1f, false);
 				OnBack();
 				return true;
 			default:

@@ -208,7 +208,7 @@ namespace UiScene
 
             if (buttonPressed.ButtonID == EButtonID.Option_OptionListId)
             {
-                AudioManager.PlaySystemSound(SystemSe.Decide);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                 // ボタンデータのインデックスが指定データ
                 EtcAnotherListButton pListButton = buttonPressed.GetComponent<EtcAnotherListButton>();

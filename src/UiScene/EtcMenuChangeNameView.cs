@@ -122,7 +122,7 @@ namespace UiScene
             {
             case EButtonID.InputNameRename: Confirm(); return true;
             case EButtonID.Common_Window_No:
-                AudioManager.PlaySystemSound(SystemSe.Cancel);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
                 OnBack();
                 return true;
             default: return false;

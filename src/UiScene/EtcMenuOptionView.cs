@@ -134,7 +134,7 @@ namespace UiScene
                     {
                         return false;
                     }
-                    AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     ApplySwitch(button.GetListId(), buttonPressed.ButtonID == EButtonID.Option_On, button.ButtonId);
                     ETCMenu.OptionMenuRoot.SetSelectButton(button);
                 }

@@ -122,7 +122,7 @@ namespace UiScene
 
             if (buttonPressed.ButtonID == EButtonID.Option_OptionListId)
             {
-                AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                 EtcAnotherListButton pListButton = buttonPressed.GetComponent<EtcAnotherListButton>();
                 int sceneId = (int)UiSceneId.PictureBook;

@@ -149,14 +149,14 @@ namespace UiScene
 				return true;
 			case EButtonID.Friend_Search:
 				{
-					AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					int sceneId = (int)UiSceneId.FriendSearchMenu;
 					GetViewModel<FriendSearchViewModel>(sceneId).Setup();
 					ChangeNextScene(sceneId, false);
 				}
 				return true;
 			case EButtonID.Friend_Sort:
-				AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 				UIManager.Instance.GetCommonMenuUi().SortWindow.ShowMenu();
 				currentState = State.SortSelect;
 				return true;
@@ -168,7 +168,7 @@ namespace UiScene
 					{
 						return false;
 					}
-					AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					OpenProfile(data.Id);
 				}
 				return true;
@@ -182,7 +182,7 @@ namespace UiScene
 			{
 				return;
 			}
-			AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_SELECT);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 			RequestList(listState);
 		}
 

@@ -317,7 +317,7 @@ namespace UiScene
 
 		private static void Decide()
 		{
-			AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 		}
 	}
 }

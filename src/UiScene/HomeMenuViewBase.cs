@@ -270,7 +270,7 @@ namespace UiScene
 						return true;
 					}
 
-					AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_SELECT );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 
 					// バトルメニューへ
 					GetBattleList();
@@ -285,7 +285,7 @@ namespace UiScene
 					InputCodeViewModel viewModel = UiSceneView.GetViewModel<InputCodeViewModel>( ID_INPUT_CODE );
 					viewModel.Setup();
 					EngineSingleton<UiSceneManager>.Instance.CreateScene( ID_INPUT_CODE, SceneId, IS_UI_CAMERA );
-					AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_DECIDE );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_04 );
 				}
 				return true;
 				
@@ -301,7 +301,7 @@ namespace UiScene
 				{
 					// API送信かけてOnTeamProfileでシーンに遷移
 					ApiTeamProfileMyself();
-					AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_SELECT );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 				}
 				return true;
 
@@ -364,7 +364,7 @@ namespace UiScene
 
 					ChangeNextScene( ID_MENU_GACHA, false );
 					
-					AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_SELECT );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 				}
 				this.state = State.None;
 			}
@@ -388,7 +388,7 @@ namespace UiScene
 					viewModel.Setup();
 					
 					ChangeNextScene( ID_OTHER_MISSION, false );
-					AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_SELECT );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 				}
 				state = State.None;
 			}
@@ -423,7 +423,7 @@ namespace UiScene
 			}
 
 			// クリック音
-			AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_DECIDE );
+			AudioManager.PlaySystemSound( (int)Sound.SeId.SE_04 );
 
 			UI.HomeMenuBannerRoot homeMenuBanner = buttonPressed.GetComponent<UI.HomeMenuBannerRoot>();
 			if ( null == homeMenuBanner || null == homeMenuBanner.BannerData )
@@ -449,20 +449,20 @@ namespace UiScene
 			// サブメニュー開いてたら閉じる
 			if ( ui.FooterMenuRoot.IsOpenedAnySubMenu() )
 			{
-				AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_CLOSE_WIN );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
 				ui.FooterMenuRoot.CloseAllSubMenu();
 			}
 
 			// 開いてたら閉じる
 			if ( ui.RankingMenu.IsOpened )
 			{
-				AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_CLOSE_WIN );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
 				ui.RankingMenu.Close();
 			}
 			// 開く
 			else
 			{
-				AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_DECIDE );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_04 );
 
 				// A TeamId of 0 is read as not being in a team.
 				bool joinedTeam = Machikoro.MachikoroClient.ViewModel.PlayerInfo.TeamId != 0;
@@ -483,13 +483,13 @@ namespace UiScene
 			// 開いていたサブメニューをタップしたので当該サブメニューを閉じる
 			if ( ui.FooterMenuRoot.IsOpenedSubMenu( subMenuType ) )
 			{
-				AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_CLOSE_WIN );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
 				ui.FooterMenuRoot.CloseSubMenu( subMenuType );
 			}
 			// 同タブ内の別のサブメニューが開いていたらつられて閉じる
 			else
 			{
-				AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_DECIDE );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_04 );
 
 				ui.FooterMenuRoot.OpenSubMenu( subMenuType );
 				ExecHelpMessage( subMenuType );
@@ -546,12 +546,12 @@ namespace UiScene
 
 			if ( ui.RankingMenu.IsOpened )
 			{
-				AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_CLOSE_WIN );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
 				ret = ret || ui.RankingMenu.Close();
 			}
 			if ( ui.FooterMenuRoot.IsOpenedAnySubMenu() )
 			{
-				AudioManager.PlaySystemSound( AudioManager.ESystemSound.SYSTEM_SE_CLOSE_WIN );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
 				ret = ret || ui.FooterMenuRoot.CloseAllSubMenu();
 			}
 

@@ -138,7 +138,7 @@ namespace UiScene
             switch (buttonPressed.ButtonID)
             {
                 case EButtonID.ItemBoxItemUse:
-                    AudioManager.PlaySystemSound(AudioIDSystem.SE_SYSTEM_DECIDE);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     StartItemUseConfirmation(buttonPressed.GetComponentInParent<ItemBoxListIcon>());
                     break;
                 case EButtonID.ItemBoxItemList:
@@ -166,7 +166,7 @@ namespace UiScene
 
         private void OpenDiceDetail(ItemBoxListIcon DiceData)
         {
-            AudioManager.PlaySystemSound(AudioIDSystem.SE_SYSTEM_DECIDE);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
             // For dice entries, Param is used as the dice database key.
             var diceData = ResourceManager.DiceDatabase.GetDiceData(DiceData.BaseData.Param);
             var haveNum = DiceData.BaseData.ItemNum;
@@ -184,7 +184,7 @@ namespace UiScene
 
         private void OpenItemDetail(ItemBoxListIcon itemData)
         {
-            AudioManager.PlaySystemSound(AudioIDSystem.SE_SYSTEM_DECIDE);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
             var viewModelId = UiSceneId.ItemDetaileWindowView;
 

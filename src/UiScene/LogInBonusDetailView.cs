@@ -95,7 +95,7 @@ namespace UiScene
 
             EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.LogInBonusMenuView, SceneId);
 
-            AudioManager.PlaySystemSound(AudioIDSystem.SE_SYSTEM_DECIDE);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
         }
     }
 }

@@ -147,7 +147,7 @@ namespace UiScene
             {
                 return;
             }
-            AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_SELECT);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
             viewModel.SetTabType(tabType);
             UpdateList();
         }
@@ -164,7 +164,7 @@ namespace UiScene
             }
             MissionListData data = list[index];
 
-            AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
             int infoSceneId = (int)UiSceneId.MissionMenuInfo;
             MissinMenuInfoViewModel infoViewModel = GetViewModel<MissinMenuInfoViewModel>(infoSceneId);

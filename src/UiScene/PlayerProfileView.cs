@@ -122,7 +122,7 @@ namespace UiScene
 					{
 						return false;
 					}
-					AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					return ExecSubMenu(button.ButtonType);
 				}
 			}
@@ -131,7 +131,7 @@ namespace UiScene
 
 		private void ChangeTab(PlayerProfileMenuRoot.TabType tabType)
 		{
-			AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_SELECT);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 			profileMenu.ChangeTab(tabType);
 		}
 

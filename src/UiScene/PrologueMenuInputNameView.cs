@@ -201,7 +201,7 @@ namespace UiScene
 			switch(buttonPressed.ButtonID)
 			{
 				case EButtonID.InputNameRename:
-					AudioManager.PlaySystemSound(AudioPlayerSystemSound.SoundID.OnDecide, 1.0f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f);
 					InputeName();
 					AnalysisManager.PlayerName2();
 					return true;

@@ -253,7 +253,7 @@ namespace UiScene
 						// window; other types only consume the click.
 						if(itemIcon.ItemData.item_type == Machikoro.ItemType.Flag)
 						{
-							AudioManager.PlaySystemSound(AudioPlayerSystemSound.SoundID.OnOpenWindow, 1.0f);
+							AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f);
 
 							Machikoro.FlagData flagData = ResourceManager.FlagDatabase.GetData(itemIcon.ItemData.id);
 							if(flagData != null)
@@ -272,7 +272,7 @@ namespace UiScene
 						else
 						if(itemIcon.ItemData.item_type == Machikoro.ItemType.Item)
 						{
-							AudioManager.PlaySystemSound(AudioPlayerSystemSound.SoundID.OnOpenWindow, 1.0f);
+							AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f);
 
 							UiSceneItemDetaileWindowViewModel messageWindowViewModel = GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneManager.SceneId.ItemDetaileWindow);
 							messageWindowViewModel.Setup(itemIcon.ItemData.id, itemIcon.ItemData.num);

@@ -260,7 +260,7 @@ namespace UiScene
                             var text = ResourceManager.CommonTextTable.GetText("TeamBoardListDeleteDialog");
                             var popupInfo = new UI.PopUpInfo(UI.EPopUpLayout.Button2, text);
                             Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpWindow(popupInfo, false, false);
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.ConfirmPopup, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
                         }
                     }
                     return true;
@@ -277,7 +277,7 @@ namespace UiScene
                             popupInfo.inputLimit = Machikoro.MachikoroClient.GameConfig.TeamBbsTitleNameMax;
                             popupInfo.text = ResourceManager.CommonTextTable.GetFormatText("TeamBoardListNameEditPopup", popupInfo.inputLimit);
                             Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpInputWindow(true, popupInfo, false);
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                     }
                     return true;
@@ -287,7 +287,7 @@ namespace UiScene
                         if (buttonIndex >= 0)
                         {
                             this.viewModel.selectBoardIndex = buttonIndex;
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                             if (this.ApiTeamBbsGetItem())
                             {
                                 this.state = State.WaitBbsGetItem;
@@ -304,7 +304,7 @@ namespace UiScene
                         rvm.Setup();
                         //ターゲットのシーンへ遷移
                         Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamBoardCreate, this.SceneId, false);
-                        AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                     }
                     return true;
             }

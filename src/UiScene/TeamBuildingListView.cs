@@ -162,7 +162,7 @@ namespace UiScene
 
                             //ターゲットのシーンへ遷移
                             Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamCardStatus, this.SceneId, false);
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                     }
                     return true;

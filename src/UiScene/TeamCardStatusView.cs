@@ -144,7 +144,7 @@ namespace UiScene
                             rvm.Setup(UiSceneId.TeamCardStatus);
                             //ターゲットのシーンへ遷移
                             this.ChangeNextScene(UiSceneId.TeamDonation, false);
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                         else
                         {
@@ -203,7 +203,7 @@ namespace UiScene
             }
 
             var ui = Machikoro.EngineSingleton<UI.UIManager>.Instance;
-            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.TeamFacility, 1.0f, false);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
             if (this.newBuild)
             {
                 var cardName = this.viewModel.TeamCard.ReferenceCard.Name;
@@ -321,7 +321,7 @@ namespace UiScene
                 case UI.EButtonID.Common_Window_Ok:
                     if (this.state == EState.View)
                     {
-                        AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         var cardName = this.viewModel.TeamCard.ReferenceCard.Name;
                         // Cost of the next step, e.g. Next 50000, Current 20000 gives 30000; the
                         // team must hold at least that, so a zero or negative cost always passes.

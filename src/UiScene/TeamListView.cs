@@ -143,7 +143,7 @@ namespace UiScene
 			switch (buttonPressed.ButtonID)
 			{
 			case EButtonID.Team_List_Filter:
-				AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 				UIManager.Instance.GetCommonMenuUi().SortWindow.ShowMenu();
 				currentState = State.FilterSelect;
 				return true;
@@ -155,7 +155,7 @@ namespace UiScene
 					{
 						return false;
 					}
-					AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 					listRoot.SetAllButtonInterracterble(false);
 					if (ExecWebApi(new WebApi.TeamTeamId(data.TeamId)))
 					{

@@ -454,7 +454,7 @@ namespace UiScene
             switch (buttonPressed.ButtonID)
             {
                 case EButtonID.Team_MemberList_Item:
-                    AudioManager.PlaySystemSound((int)SoundId.Confirm, 1, false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1, false);
 
                     // The pressed button sits inside a list row, and the row supplies the player
                     // data.
@@ -469,16 +469,16 @@ namespace UiScene
                     this.currentState = State.SortSelect;
                     return true;
                 case EButtonID.Team_MemberList_Member:
-                    AudioManager.PlaySystemSound((int)SoundId.Confirm, 1, false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1, false);
                     this.SetTabType(UI.TeamMemberListRoot.ETeamTabType.Member);
                     // Tab switches return false, so the click is reported as not consumed.
                     break;
                 case EButtonID.Team_MemberList_Requested:
-                    AudioManager.PlaySystemSound((int)SoundId.Confirm, 1, false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1, false);
                     this.SetTabType(UI.TeamMemberListRoot.ETeamTabType.Requested);
                     break;
                 case EButtonID.Team_MemberList_Invited:
-                    AudioManager.PlaySystemSound((int)SoundId.Confirm, 1, false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1, false);
                     this.SetTabType(UI.TeamMemberListRoot.ETeamTabType.Invited);
                     break;
             }

@@ -220,7 +220,7 @@ namespace UiScene
                         var vmdl = UiSceneView.GetViewModel<TeamCreateMenuViewModel>(71);
                         vmdl.Setup();
                         this.ChangeNextScene(71);
-                        AudioManager.PlaySystemSound((int)SoundId.Confirm, 1, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1, false);
                     }
                     return true;
                 case UI.EButtonID.Team_Search:
@@ -228,7 +228,7 @@ namespace UiScene
                         var viewModel = UiSceneView.GetViewModel<TeamListViewModel>(79);
                         viewModel.Setup(TeamListView.ListState.Recommend);
                         this.ChangeNextScene(79);
-                        AudioManager.PlaySystemSound((int)SoundId.Confirm, 1, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1, false);
                     }
                     return true;
                 case UI.EButtonID.Team_Invite:
@@ -236,7 +236,7 @@ namespace UiScene
                         var viewModel = UiSceneView.GetViewModel<TeamListViewModel>(79);
                         viewModel.Setup(TeamListView.ListState.Invited);
                         this.ChangeNextScene(79);
-                        AudioManager.PlaySystemSound((int)SoundId.Confirm, 1, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1, false);
                     }
                     return true;
             }

@@ -488,17 +488,17 @@ namespace UiScene
 			switch (buttonPressed.ButtonID)
             {
 				case EButtonID.Team_Setting_Name:
-					AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
 				    OpenNameEditDialog();
 				    return true;
 				case EButtonID.Team_Setting_Recruit:
 					viewModel.IsMemberRecruit = !viewModel.IsMemberRecruit;
 					TeamMenu.TopSettingMenuRoot.ChangeRecruitBtn(viewModel.IsMemberRecruit);
-					AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
 					viewModel.UpdateSettingChanged();
 					return true;
 				case EButtonID.Team_Setting_Comment:
-					AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
 				    OpenCommentEditDialog();
 				    return true;
 				case EButtonID.Team_Setting_Leave:
@@ -525,7 +525,7 @@ namespace UiScene
 					PopUpInfo popUpInfo = new PopUpInfo(EPopUpLayout.Button2, leaveText);
 			        EngineSingleton<UIManager>.Instance.ShowPopUpWindow(popUpInfo, false, false);
 					}
-					AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
 					state = State.TeamLeaveDialog;
 					return true;
 				case EButtonID.Team_Setting_Style:
@@ -533,11 +533,11 @@ namespace UiScene
 					var info = new PopUpInfo(EPopUpLayout.Button4, ResourceManager.CommonTextTable.GetText("TeamStyleDialog"));
         			EngineSingleton<UIManager>.Instance.ShowPopUpWindow(info, false, false);
 					}
-					AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
         			state = State.TeamStyleDialog;
 					return true;
 				case EButtonID.Team_Change_Emblem:
-					AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
 					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>(SceneID.TeamEmblemSelect);
 					// The final true argument is passed to the emblem picker's Setup, along with
 					// the current emblem ids.

@@ -146,14 +146,14 @@ namespace UiScene
 	            // The agreement is recorded before the scene closes, so it is already set when
 	            // Uninit marks the scene complete.
 	            state = State.Agree;
-	            AudioManager.PlaySystemSound(SoundID.Global.Agree, 1);
+	            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1);
 	            TermsViewModel.Agree();
 				OnBack();
 	            AnalysisManager.Agree();
 				return true;
 			case EButtonID.TermsOfService_Detail:
 	            state = State.Detail;
-	            AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+	            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
 	            EtcMenuPolicyViewModel policyViewModel = GetViewModel<EtcMenuPolicyViewModel>(SceneID.EtcMenuPolicy);
 				policyViewModel.Setup();
 	            EngineSingleton<UiSceneManager>.Instance.CreateScene(SceneID.EtcMenuPolicy, this.SceneId);
@@ -167,7 +167,7 @@ namespace UiScene
 		void DisAgree()
 		{
             state = State.DisAgre;
-            AudioManager.PlaySystemSound(SoundID.Global.Action, 1, false);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
             // Declining only shows a message. The scene stays open until the player agrees.
             this.StartMessage(ResourceManager.BuiltInTextTable.GetFormatText("TermsOfServiceDisAgree"), UiSceneView.MessageButtonType.OneButton, UiSceneView.MessageErrorType.None);
 		}

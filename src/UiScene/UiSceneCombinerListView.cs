@@ -287,7 +287,7 @@ namespace UiScene
 				{
 				case EButtonID.Building_Type:
 				{
-					AudioManager.PlaySystemSound(AudioManager.SystemSound.Tap, 1f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
 					BuildingListButton componentInChildren = buttonPressed.GetComponentInChildren<BuildingListButton>();
 					if (componentInChildren != null)
 					{
@@ -301,15 +301,15 @@ namespace UiScene
 					break;
 				}
 				case EButtonID.Combiner_Confirm:
-					AudioManager.PlaySystemSound(AudioManager.SystemSound.Tap, 1f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
 					this.ConfirmCombiner();
 					break;
 				case EButtonID.Combiner_Reset:
-					AudioManager.PlaySystemSound(AudioManager.SystemSound.Reset, 1f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1f, false);
 					this.combinerList.ResetPressed();
 					break;
 				case EButtonID.Deck_Sort:
-					AudioManager.PlaySystemSound(AudioManager.SystemSound.Tap, 1f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
 					this.cardListWindow.ShowSortWindow();
 					break;
 				case EButtonID.CardListTab_Battle:
@@ -351,7 +351,7 @@ namespace UiScene
 
 		private void UpdateTab(CardListTabButtonGroup.ETabType type)
 		{
-			AudioManager.PlaySystemSound(AudioManager.SystemSound.Tap, 1f, false);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
 			// The card list base is set before the combiner list refreshes, so the refresh reads
 			// the new tab's cards.
 			this.cardListWindow.SetCardListBase(type, CardListRoot.ECardReferenceType.HaveCardList);

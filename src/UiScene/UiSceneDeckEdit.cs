@@ -84,7 +84,7 @@ namespace UiScene
 			case EButtonID.Deck_ArrowR:
 				return ChangeDeck(1);
 			case EButtonID.Deck_Set_Main:
-				AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 				viewModel.SaveCurrentDeckIndex();
 				return true;
 			case EButtonID.Deck_Start_Edit:
@@ -92,7 +92,7 @@ namespace UiScene
 				{
 					return false;
 				}
-				AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_DECIDE);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 				if (deckMenu != null)
 				{
 					deckMenu.ShowEditMenu();
@@ -109,7 +109,7 @@ namespace UiScene
 			// The edit menu's end button goes back to choosing a deck.
 			if (State == EState.DeckEdit && deckTop != null && buttonPressed == deckTop.ButtonEnd)
 			{
-				AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_CLOSE_WIN);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 				if (deckMenu != null)
 				{
 					deckMenu.ShowSelectMenu();
@@ -136,7 +136,7 @@ namespace UiScene
 			{
 				return false;
 			}
-			AudioManager.PlaySystemSound(AudioManager.ESystemSound.SYSTEM_SE_SELECT);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 			int position = (viewModel.DeckIndex - MachikoroViewModel.MinBattleDeckIndex + step + battleDeckCount) % battleDeckCount;
 			viewModel.SetDeckIndex(position + MachikoroViewModel.MinBattleDeckIndex);
 			ShowDeck(false);

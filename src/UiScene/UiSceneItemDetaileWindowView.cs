@@ -57,7 +57,7 @@ namespace UiScene
                 itemWindow.ResetData();
                 itemWindow.SetupData(viewModel.ItemId, viewModel.Stock);
 
-                AudioManager.PlaySystemSound(AudioIDSystem.SE_SYSTEM_WINDOW_OPEN);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
             }
 
             return true;
@@ -107,8 +107,8 @@ namespace UiScene
             if (buttonPressed.ButtonID == EButtonID.Common_Back)
             {
                 OnBack();
-                AudioManager.PlaySystemSound(AudioIDSystem.SE_SYSTEM_CHANGE);
-                AudioManager.PlaySystemSound(AudioIDSystem.SE_SYSTEM_WINDOW_CLOSED);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
                 return true;
             }
 

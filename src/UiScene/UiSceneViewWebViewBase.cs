@@ -132,7 +132,7 @@ namespace UiScene
 			{
 			// 画面全体
 			case UI.EButtonID.Common_Window_Close:
-				AudioManager.PlaySystemSound(SystemSE.Button_Cancel);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 				OnBack();
 				return true;
 			default:
