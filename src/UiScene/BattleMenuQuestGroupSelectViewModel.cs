@@ -667,11 +667,11 @@ namespace UiScene
 			switch(buttonPressed.ButtonID)
 			{
 				case EButtonID.BattleMenuQuestModeSelectIcon:
-					AudioManager.PlaySystemSound( SoundTable.(int)Sound.SeId.SE_01 );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 					return PushQuestButton(buttonPressed);
 
 				case EButtonID.BattleMenuQuestDetail:
-					AudioManager.PlaySystemSound( SoundTable.(int)Sound.SeId.SE_01 );
+					AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 					OpenQuestDetaile(buttonPressed.GetComponentInParent<BattleMenuTopQuestButton>() );
 					return true;
 
@@ -754,7 +754,7 @@ namespace UiScene
 				// The picker opens as a child of this scene; its result is read back in
 				// OnTopSceneChanged when it closes.
 				EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.BattleRanking_SelectMatchingType, SceneId );
-				AudioManager.PlaySystemSound( SoundTable.(int)Sound.SeId.SE_01 );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 			}
 
 			return true;
@@ -877,7 +877,7 @@ namespace UiScene
 			if (questData.BattleMode != BattleMode.TwoOnTwo)
 			{
 				SelectRankingBattleQuest( questId );
-				AudioManager.PlaySystemSound( SoundTable.(int)Sound.SeId.SE_01 );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 			}
 			else
 			{

@@ -137,7 +137,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 
 			if (Result == UI.EButtonID.Common_Window_Yes)
 			{
-				AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_04, 1f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
 				// Pending requests or invitations bring up a second confirmation first. Creating
 				// goes ahead only if the player also answers Yes there.
@@ -178,7 +178,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 
 			if (Result == UI.EButtonID.Common_Window_Yes)
 			{
-				AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_04, 1f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
 				if (ApiTeamCreate())
 				{
@@ -303,7 +303,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 				// 募集状態変更
 				case UI.EButtonID.Team_Create_Member:
 					TeamMenu.TopCreateMenuRoot.ChangeRecruitingButton();
-					AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_04, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 					ret = true;
 					break;
 
@@ -325,7 +325,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 						return true;
 					}
 
-					AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_04, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
 					string str = ResourceManager.CommonTextTable.GetFormatText("TeamCreateDialogInfo", viewModel.TeamName);
 
@@ -339,12 +339,12 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 					break;
 
 				case EButtonID.Team_Create_Style:
-					AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_01, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 					ret = true;
 					break;
 
 				case EButtonID.Team_Change_Emblem:
-					AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_01, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 
 					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelectMenu);
 					// The last argument turns off the emblem-set request. While a team is being

@@ -63,7 +63,7 @@ public class TeamDonationViewModel : UiSceneViewModel
 			teamMenu.DonationWindow.ShowMenu();
 			teamMenu.DonationWindow.Setup(donationValues);
 
-			AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_100, 1f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1f);
 
 			if (EngineSingleton<TutorialManager>.Instance.ShowsHelp(HelpFlags.TeamHome_Donatyion))
 			{
@@ -103,11 +103,11 @@ public class TeamDonationViewModel : UiSceneViewModel
 							// Selection is turned off while the request runs, so another amount
 							// can't be chosen.
 							teamMenu.DonationWindow.SetEnabled(false);
-							AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_04, 1f);
+							AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 						}
 						else
 						{
-							AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_01, 1f);
+							AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 							teamMenu.DonationWindow.ShowMenu();
 							teamMenu.DonationWindow.Setup(donationValues);
 							state = EState.Select;
@@ -124,7 +124,7 @@ public class TeamDonationViewModel : UiSceneViewModel
 				case EState.Result:
 					if (!uiManager.IsShowingPopUpWindow(PopUpWindowType.Normal))
 					{
-						AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_01, 1f);
+						AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 						teamMenu.DonationWindow.ShowMenu();
 						teamMenu.DonationWindow.Setup(donationValues);
 						state = EState.Select;
@@ -211,7 +211,7 @@ public class TeamDonationViewModel : UiSceneViewModel
 					// opening while one is pending or a request is running.
 					if (state == EState.Select)
 					{
-						AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_01, 1f);
+						AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 
 						TeamDonationButton button = buttonPressed.GetComponent<UI.TeamDonationButton>();
 						donateValue = button.Value;
@@ -234,8 +234,8 @@ public class TeamDonationViewModel : UiSceneViewModel
 				// 終了
 				case EButtonID.Common_Window_Close:
 
-					AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_03, 1f);
-					AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_03, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1f);
 
 					OnBack();
 

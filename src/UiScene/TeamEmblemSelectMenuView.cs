@@ -332,7 +332,7 @@ public class TeamEmblemSelectMenuViewModel : UiSceneViewModel
 				return;
 			}
 
-			AudioManager.PlaySystemSound((int)AudioManager.(int)Sound.SeId.SE_01, 1f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 
 			// Compared by reference. Tapping the emblem already selected skips the list rebuild.
 			bool isEqual = (selectEmblemData == listButton.TeamEmblemData);
