@@ -144,9 +144,6 @@ namespace UiScene
 			WebApi.WebApiBase api = null;
 			switch (buttonType)
 			{
-			case ProfileButtonType.CopyId:
-				GUIUtility.systemCopyBuffer = viewModel.PlayerSearchId;
-				return true;
 			case ProfileButtonType.SendChat:
 				ChatManager.Instance.BeginOneToOneChat(playerId, viewModel.PlayerName, viewModel.AvatarId);
 				return true;
