@@ -221,7 +221,7 @@ namespace UiScene
 				AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 				selectedFriend = buttonPressed.GetComponentInParent<BattleMenuHelperSelectListItem>().GetDispData();
 
-				var questInfoViewModel = UiSceneView.GetViewModel<BattleMenuQuestInfoViewModel>((int)UiSceneID.BattleMenu_QuestInfo);
+				var questInfoViewModel = UiSceneView.GetViewModel<BattleMenuQuestInfoViewModel>((int)UiSceneId.BattleMenuQuestInfo);
 				// The leading empty slot, or a friend with no helper card, clears the quest's
 				// helper.
 				if (selectedFriend == null || selectedFriend.HelperCard == null) {

@@ -182,13 +182,13 @@ namespace UiScene
 			// other category opens the plain group select, both with -1 as the second argument.
 			default:
 				if(category == QuestCategory.Quest){
-					BattleMenuQuestGroupMapSelectViewModel vm = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestGroupMapSelectViewModel>((int)UiSceneID.BattleMenu_QuestGroupMapSelect);
+					BattleMenuQuestGroupMapSelectViewModel vm = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestGroupMapSelectViewModel>((int)UiSceneId.BattleMenuQuestMapSelect);
 					vm.Setup(category, -1);
-					ChangeNextScene((int)UiSceneID.BattleMenu_QuestGroupMapSelect);
+					ChangeNextScene((int)UiSceneId.BattleMenuQuestMapSelect);
 				}else{
-					BattleMenuQuestGroupSelectViewModel vm = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestGroupSelectViewModel>((int)UiSceneID.BattleMenu_QuestGroupSelect);
+					BattleMenuQuestGroupSelectViewModel vm = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestGroupSelectViewModel>((int)UiSceneId.BattleMenuQuestGroupSelect);
 					vm.Setup(category, -1);
-					ChangeNextScene((int)UiSceneID.BattleMenu_QuestGroupSelect);
+					ChangeNextScene((int)UiSceneId.BattleMenuQuestGroupSelect);
 				}
 				break;
 			}
@@ -198,7 +198,7 @@ namespace UiScene
 
 		private bool SearchFriendRoom()
 		{
-			int ui_scene = (int)UiSceneID.BattleMenu_RoomPassword;
+			int ui_scene = (int)UiSceneId.BattleMenuRoomPasswordInput;
 			BattleMenuRoomPasswordInputViewModel vm = GetViewModel<BattleMenuRoomPasswordInputViewModel>(ui_scene);
 			// Passes this scene id so the password screen can return here; the two zeros are
 			// unused in search mode as far as this call shows.

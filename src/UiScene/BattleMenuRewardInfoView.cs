@@ -180,13 +180,13 @@ namespace UiScene {
                                 int titleId = reward.TitleId;
 
                                 // 称号情報窓のViewModel取得
-                                var viewModel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneIdTable.PlayerTitleDetailWindow);
+                                var viewModel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneId.PlayerTitleDetailWindow);
 
                                 // 称号情報窓にパラメータ設定
                                 viewModel.Setup(titleId);
 
                                 // 称号情報窓を表示
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneIdTable.PlayerTitleDetailWindow, this.SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.PlayerTitleDetailWindow, this.SceneId);
 
 
                             }
@@ -194,11 +194,11 @@ namespace UiScene {
                                 AudioManager.PlaySystemSound(AudioManager.SoundSystemId.Decide);
 
                                 //ITEMの表示
-                                var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneIdTable.ItemDetailWindow);
+                                var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneId.ItemDetaileWindow);
                                 viewModel.Setup(reward.ItemId, reward.ItemNum);
 
                                 // アイテム情報窓を表示
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneIdTable.ItemDetailWindow, this.SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ItemDetaileWindow, this.SceneId);
                             }
                         }
                         return true;

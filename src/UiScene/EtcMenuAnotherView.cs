@@ -49,7 +49,7 @@ namespace UiScene
             if (isFirstFrame)
             {
                 //1つ前に開いていたシーンID
-                PrevSceneId = (int)SceneList.Options;
+                PrevSceneId = (int)UiSceneId.EtcMenuOption;
 
 
                 //BGMのメニューが見えなくならないように表示
@@ -220,25 +220,25 @@ namespace UiScene
                     {
                         // The view model is set up before the scene changes, so the next scene
                         // reads prepared data.
-                        DiamondBalanceMenuViewModel vm = GetViewModel<DiamondBalanceMenuViewModel>((int)SceneList.DiamondBalance);
+                        DiamondBalanceMenuViewModel vm = GetViewModel<DiamondBalanceMenuViewModel>((int)UiSceneId.DiamondBalance);
                         vm.Setup();
                         // Diamond balance replaces this scene, while the web pages below are
                         // stacked on it with this scene as parent.
-                        ChangeNextScene((int)SceneList.DiamondBalance);
+                        ChangeNextScene((int)UiSceneId.DiamondBalance);
                     }
                     break;
                 case Machikoro.EEtcItem.Copyright:
                     {
-                        EtcMenuCopyrightViewModel vm = GetViewModel<EtcMenuCopyrightViewModel>((int)SceneList.EtcMenuCopyright);
+                        EtcMenuCopyrightViewModel vm = GetViewModel<EtcMenuCopyrightViewModel>((int)UiSceneId.EtcMenuCopyright);
                         vm.Setup();
-                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneList.EtcMenuCopyright, SceneId);
+                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.EtcMenuCopyright, SceneId);
                     }
                     break;
                 case Machikoro.EEtcItem.Credit:
                     {
-                        EtcMenuCreditViewModel vm = GetViewModel<EtcMenuCreditViewModel>((int)SceneList.EtcMenuCredit);
+                        EtcMenuCreditViewModel vm = GetViewModel<EtcMenuCreditViewModel>((int)UiSceneId.EtcMenuCredit);
                         vm.Setup();
-                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneList.EtcMenuCredit, SceneId);
+                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.EtcMenuCredit, SceneId);
                     }
                     break;
                 case Machikoro.EEtcItem.DataTakeOver:
@@ -246,16 +246,16 @@ namespace UiScene
                     break;
                 case Machikoro.EEtcItem.Inquiry:
                     {
-                        EtcMenuInquiryViewModel vm = GetViewModel<EtcMenuInquiryViewModel>((int)SceneList.EtcMenuInquiry);
+                        EtcMenuInquiryViewModel vm = GetViewModel<EtcMenuInquiryViewModel>((int)UiSceneId.EtcMenuInquiry);
                         vm.Setup();
-                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneList.EtcMenuInquiry, SceneId);
+                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.EtcMenuInquiry, SceneId);
                     }
                     break;
                 case Machikoro.EEtcItem.Policy:
                     {
-                        EtcMenuPolicyViewModel vm = GetViewModel<EtcMenuPolicyViewModel>((int)SceneList.EtcMenuPolicy);
+                        EtcMenuPolicyViewModel vm = GetViewModel<EtcMenuPolicyViewModel>((int)UiSceneId.EtcMenuPolicy);
                         vm.Setup();
-                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneList.EtcMenuPolicy, SceneId);
+                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.EtcMenuPolicy, SceneId);
                     }
                     break;
                 }

@@ -294,10 +294,10 @@ namespace UiScene
 
 			EngineSingleton<UiSceneManager>.Instance.Clear();
 
-			var viewModelHomeMain = GetViewModel<HomeMenuMainViewModel>(UiSceneViewID.Home_Main);
+			var viewModelHomeMain = GetViewModel<HomeMenuMainViewModel>(UiSceneId.HomeMenuMain);
 			viewModelHomeMain.Setup();
 
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneViewID.Home_Main);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.HomeMenuMain);
 
 			Engine.TransitionManager.EndTransition();
 

@@ -355,16 +355,16 @@ namespace UiScene
 					if (itemicon.ItemType == Machikoro.ItemType.Flag) {
 						AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
 						int flagId = itemicon.ItemDataId;
-						var viewmodel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel> ((int)SceneId.Common_PlayerTitleDetail);
+						var viewmodel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel> ((int)UiSceneId.PlayerTitleDetailWindow);
 						viewmodel.Setup (flagId);
-						UiSceneManager.Instance.CreateScene ((int)SceneId.Common_PlayerTitleDetail, SceneId);
+						UiSceneManager.Instance.CreateScene ((int)UiSceneId.PlayerTitleDetailWindow, SceneId);
 					}
 
 					if (itemicon.ItemType == Machikoro.ItemType.Item) {
 						AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
-						var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel> ((int)SceneId.Common_ItemDetail);
+						var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel> ((int)UiSceneId.ItemDetaileWindow);
 						viewModel.Setup (itemicon.ItemDataId, itemicon.ItemNum);
-						UiSceneManager.Instance.CreateScene ((int)SceneId.Common_ItemDetail, SceneId);
+						UiSceneManager.Instance.CreateScene ((int)UiSceneId.ItemDetaileWindow, SceneId);
 					}
 				}
 				return true;
@@ -552,9 +552,9 @@ namespace UiScene
 				message = ResourceManager.CommonTextTable.GetFormatText ("MailGetPresentComplete2", realcount);
 			}
 
-			var window = UiSceneManager.Instance.GetViewModel<UiScenePresentListViewModel> ((int)SceneId.Common_PresentList);
+			var window = UiSceneManager.Instance.GetViewModel<UiScenePresentListViewModel> ((int)UiSceneId.PresentList);
 			window.Setup (PresentListType.MailPresent, message, CreateItemPresentList);
-			UiSceneManager.Instance.CreateScene ((int)SceneId.Common_PresentList, SceneId);
+			UiSceneManager.Instance.CreateScene ((int)UiSceneId.PresentList, SceneId);
 
 			AudioManager.PlaySystemSound (AudioManager.SoundType.Present);
 			Machikoro.MachikoroClient.Instance.RefreshPlayerStatus ();

@@ -244,7 +244,7 @@ namespace UiScene
         {
             AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_PAGEOPEN);
 
-            var detailViewModel = GetViewModel<ShopMenuGachaListViewModel>((int)SceneId.GachaList);
+            var detailViewModel = GetViewModel<ShopMenuGachaListViewModel>((int)UiSceneId.ShopMenuGachaDetail);
             // A parking gacha shows three related gachas spaced by the group range. Example: base
             // 100, range 10 gives ids 120, 110, 100 in that order.
             if (viewModel.SelectGachaProduct.GachaType.IsParkingGacha())
@@ -268,16 +268,16 @@ namespace UiScene
             {
                 detailViewModel.Setup(viewModel.SelectGachaProduct.GachaId, viewModel.SelectGachaProduct.Title);
             }
-            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneId.GachaList, SceneId, false);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuGachaDetail, SceneId, false);
         }
 
         private void PushedBoxGachaDetaileButton()
         {
             AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_PAGEOPEN);
 
-            var detailViewModel = GetViewModel<ShopMenuBoxGachaListViewModel>((int)SceneId.BoxGachaList);
+            var detailViewModel = GetViewModel<ShopMenuBoxGachaListViewModel>((int)UiSceneId.ShopMenuBoxGachaDetail);
             detailViewModel.Setup(viewModel.InitialGachaId);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneId.BoxGachaList, SceneId, false);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuBoxGachaDetail, SceneId, false);
         }
 
         private void PushedGachaChangeButton(ButtonBase buttonPressed)
@@ -302,9 +302,9 @@ namespace UiScene
             {
                 // This local hides the viewModel field only inside this branch; the else branch
                 // still uses the field.
-                var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>((int)SceneId.OverMaxCardNumPopup);
+                var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>((int)UiSceneId.OverMaxCardNum);
                 viewModel.Setup();
-                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneId.OverMaxCardNumPopup, SceneId, false);
+                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.OverMaxCardNum, SceneId, false);
             }
             else
             {
@@ -325,9 +325,9 @@ namespace UiScene
         {
             if (IsCardOverflow())
             {
-                var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>((int)SceneId.OverMaxCardNumPopup);
+                var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>((int)UiSceneId.OverMaxCardNum);
                 viewModel.Setup();
-                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneId.OverMaxCardNumPopup, SceneId, false);
+                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.OverMaxCardNum, SceneId, false);
             }
             else
             {
@@ -340,9 +340,9 @@ namespace UiScene
         {
             if (IsCardOverflow())
             {
-                var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>((int)SceneId.OverMaxCardNumPopup);
+                var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>((int)UiSceneId.OverMaxCardNum);
                 viewModel.Setup();
-                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneId.OverMaxCardNumPopup, SceneId, false);
+                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.OverMaxCardNum, SceneId, false);
             }
             else
             {
@@ -939,7 +939,7 @@ namespace UiScene
         {
             if (calledFromHomeScene)
             {
-                ChangeNextScene((int)SceneId.Home, false);
+                ChangeNextScene((int)UiSceneId.HomeMenuMain, false);
                 return true;
             }
 
@@ -1060,10 +1060,10 @@ namespace UiScene
         /// </summary>
         private void ReqDiamondShop()
         {
-            var viewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>((int)SceneId.DiamondShop);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>((int)UiSceneId.ShopMenuDiamond);
             // The diamond shop is told to go back to the gacha scene.
-            viewModel.Setup((int)SceneId.Gacha);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneId.DiamondShop, this.SceneId, false);
+            viewModel.Setup((int)UiSceneId.ShopMenuGacha);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuDiamond, this.SceneId, false);
         }
 
         /// <summary>
@@ -1071,9 +1071,9 @@ namespace UiScene
         /// </summary>
         private void ReqGoldShop()
         {
-            var viewModel = UiSceneView.GetViewModel<ShopMenuGoldViewModel>((int)SceneId.GoldShop);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuGoldViewModel>((int)UiSceneId.ShopMenuGold);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)SceneId.GoldShop, this.SceneId, false);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuGold, this.SceneId, false);
         }
 
         #endregion

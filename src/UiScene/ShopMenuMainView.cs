@@ -383,74 +383,74 @@ namespace UiScene
 
 		private void StartOverMaxCardNum()
 		{
-			var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>(UiSceneName.OverCard);
+			var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>(UiSceneId.OverMaxCardNum);
 			viewModel.Setup();
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.OverCard, this.SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.OverMaxCardNum, this.SceneId);
 		}
 
         private void PushedShopDiamond()
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>(UiSceneName.Shop_Diamond);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>(UiSceneId.ShopMenuDiamond);
 			// Diamond is the only sub-screen that receives the shop scene id as its previous
 			// scene. The others receive 0.
-			viewModel.Setup((int)UiSceneName.Shop);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.Shop_Diamond, this.SceneId);
+			viewModel.Setup((int)UiSceneId.ShopMenuMain);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuDiamond, this.SceneId);
         }
 
         private void PushedShopGold()
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-			var viewModel = UiSceneView.GetViewModel<ShopMenuGoldViewModel>(UiSceneName.Shop_Gold);
+			var viewModel = UiSceneView.GetViewModel<ShopMenuGoldViewModel>(UiSceneId.ShopMenuGold);
 			viewModel.Setup(0);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.Shop_Gold, this.SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuGold, this.SceneId);
         }
 
         private void PushedShopHeart()
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-			var viewModel = UiSceneView.GetViewModel<ShopMenuHeartViewModel>(UiSceneName.Shop_Heart);
+			var viewModel = UiSceneView.GetViewModel<ShopMenuHeartViewModel>(UiSceneId.ShopMenuHeart);
 			viewModel.Setup(0);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.Shop_Heart, this.SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuHeart, this.SceneId);
         }
 
         private void PushedShopStamina()
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuStaminaViewModel>(UiSceneName.Shop_Stamina);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuStaminaViewModel>(UiSceneId.ShopMenuStamina);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.Shop_Stamina, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuStamina, this.SceneId);
         }
 
         private void PushedShopTown()
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuTownViewModel>(UiSceneName.Shop_Town);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuTownViewModel>(UiSceneId.ShopMenuTown);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.Shop_Town, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuTown, this.SceneId);
         }
 
         private void PushedShopEvent()
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuEventContentViewModel>(UiSceneName.Shop_Event);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuEventContentViewModel>(UiSceneId.ShopMenuEventContent);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.Shop_Event, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuEventContent, this.SceneId);
         }
 
         private void PushedShopPassport()
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuPassportViewModel>(UiSceneName.Shop_Passport);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuPassportViewModel>(UiSceneId.ShopMenuPassport);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.Shop_Passport, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuPassport, this.SceneId);
         }
     }
 }

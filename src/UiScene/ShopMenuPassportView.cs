@@ -124,10 +124,10 @@ namespace UiScene
         {
             AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
 
-            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>(UiSceneName.PassportDetail);
+            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>(UiSceneId.ShopMenuPassportDetail);
             viewModel.Setup();
             EngineSingleton<UiSceneManager>.Instance.CreateScene(
-                UiSceneName.PassportDetail, this.SceneId);
+                UiSceneId.ShopMenuPassportDetail, this.SceneId);
         }
 
         protected override bool FadeOut(bool isFirstFrame)

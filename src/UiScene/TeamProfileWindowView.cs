@@ -391,7 +391,7 @@ namespace UiScene
 					{
 						// This local shadows the viewModel field; the field is still the team
 						// profile model.
-						var viewModel = UiSceneView.GetViewModel<TeamCardStatusViewModel>((int)ViewId.TeamCardStatus);
+						var viewModel = UiSceneView.GetViewModel<TeamCardStatusViewModel>((int)UiSceneId.TeamCardStatus);
 						viewModel.Setup(menu.TeamCard, UiSceneId.None, false);
 						EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamCardStatus, SceneId);
 
@@ -404,7 +404,7 @@ namespace UiScene
 				//カード詳細ボタン
 				case EButtonID.Team_Profile_CardDetail:
 				{
-					var viewModel = UiSceneView.GetViewModel<TeamBuildingListViewModel>((int)ViewId.TeamBuildingList);
+					var viewModel = UiSceneView.GetViewModel<TeamBuildingListViewModel>((int)UiSceneId.TeamBuildingList);
 					List<TeamCardViewModel> cardlist = null;
 					// Card list source depends on whether the shown team is the player's own team
 					// or a referenced one.
@@ -648,7 +648,7 @@ namespace UiScene
 		{
 			if (WebApi.WebApiManager.WebApi.IsSucceeded)
 			{
-				var viewModel = UiSceneView.GetViewModel<PlayerProfileViewModel>((int)ViewId.PlayerProfile);
+				var viewModel = UiSceneView.GetViewModel<PlayerProfileViewModel>((int)UiSceneId.PlayerProfile);
 				var playerProfile = Machikoro.MachikoroClient.ViewModel.PlayerProfile;
 				var isFriendRequest = !playerProfile.IsMyProfile;
 				// Always passed as true for profiles opened from the team member list.

@@ -53,7 +53,7 @@ namespace UiScene
         protected override bool FadeIn(bool isFirstFrame)
         {
             // Back from this screen always leads to the team main menu.
-            PrevSceneId = (int)SceneID.TeamMenuMain;
+            PrevSceneId = (int)UiSceneId.TeamMenuMain;
 
 			TeamMenu.TopSettingMenuRoot.ShowMenu(viewModel.MyTeamMemberStatus);
 			TeamMenu.TopSettingMenuRoot.StartAnimation();
@@ -456,7 +456,7 @@ namespace UiScene
 			// there.
 			if (GoesBack)
 			{
-				TeamMenuMainViewModel teamMenuMainViewModel = GetViewModel<TeamMenuMainViewModel>(SceneID.TeamMenuMain);
+				TeamMenuMainViewModel teamMenuMainViewModel = GetViewModel<TeamMenuMainViewModel>(UiSceneId.TeamMenuMain);
 				teamMenuMainViewModel.Setup();
 			}
 		}
@@ -538,11 +538,11 @@ namespace UiScene
 					return true;
 				case EButtonID.Team_Change_Emblem:
 					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
-					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>(SceneID.TeamEmblemSelect);
+					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>(UiSceneId.TeamEmblemSelect);
 					// The final true argument is passed to the emblem picker's Setup, along with
 					// the current emblem ids.
 					emblemViewModel.Setup(viewModel.EmblemIconId, viewModel.EmblemBgId, viewModel.EmblemFrameId, true);
-					EngineSingleton<UiSceneManager>.Instance.CreateScene(SceneID.TeamEmblemSelect, this.SceneId);
+					EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamEmblemSelect, this.SceneId);
 					state = State.ChangeEmblem;
 					return true;
 

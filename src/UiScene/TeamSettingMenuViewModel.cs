@@ -47,7 +47,7 @@ namespace UiScene
 		/// </summary>
 		public void UpdateEmblem()
 		{
-			var model = UiSceneView.GetViewModel<TeamEmblemSelectMenuViewModel>((int)ViewId.TeamEmblemMenu);
+			var model = UiSceneView.GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelect);
 			if(model != null)
 			{
 				EmblemIconId = model.DecideEmblemIconId;

@@ -151,9 +151,9 @@ namespace UiScene
 		/// </summary>
 		private void OpenInfoWindow()
 		{
-			var informationModel = GetViewModel<InformationViewModel>(SceneId.Information);
+			var informationModel = GetViewModel<InformationViewModel>(UiSceneId.Infomation);
 			informationModel.Setup();
-			ChangeNextScene(SceneId.Information, false);
+			ChangeNextScene(UiSceneId.Infomation, false);
 		}
 
 		/// <summary>
