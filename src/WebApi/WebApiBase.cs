@@ -21,7 +21,7 @@ namespace WebApi
     {
         public const string StatusOk = "OK";
 
-        protected WebApiBase(int apiId, string apiUrlFormat, bool isPostApi, bool isWebApi, bool isNewVersion = false)
+        protected WebApiBase(ApiId apiId, string apiUrlFormat, bool isPostApi, bool isWebApi, bool isNewVersion = false)
         {
             this.ApiId = apiId;
             this.ApiUrlFormat = apiUrlFormat;
@@ -39,7 +39,7 @@ namespace WebApi
 
         private static int TicketCounter = 0; // 通信でサーバーに送るチケットに利用する
 
-        public int ApiId { get; private set; }
+        public ApiId ApiId { get; private set; }
         public string ApiUrlFormat { get; private set; }
         public virtual string ApiUrl { get { return ApiUrlFormat; } }
         public virtual bool IsResolverApi { get { return false; } }

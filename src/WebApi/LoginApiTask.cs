@@ -1,0 +1,42 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Machikoro;
+
+namespace WebApi
+{
+    /// <summary>
+    /// タイトルからのログイン: バージョン確認 -> (初回なら) プレイヤー作成 -> トークン -> ログイン
+    /// </summary>
+    public class LoginApiTask : AppWebApiTask
+    {
+        public LoginApiTask(bool agreesTos)
+        {
+            this.AgreesTos = agreesTos;
+        }
+
+        // 規約に同意し直した時だけ、その規約のハッシュを送る
+        public bool AgreesTos { get; private set; }
+
+        public override bool UsesInputBlockPlane { get { return true; } }
+
+        public override IEnumerator TaskCoroutine()
+        {
+            var vm = MachikoroClient.ViewModel;
+            vm.OnPreLogin();
+            return RunSteps(new Func<WebApiBase>[] {
+                () => new VersionCheck(),
+                () => vm.IsUnregistered ? new PlayerNew(MachikoroClient.GenerateUdid()) : null,
+                () => {
+                    var playerNew = PrevWebApi as PlayerNew;
+                    if (playerNew != null)
+                    {
+                        vm.OnNewGame(playerNew.response.d_id, playerNew.response.s_id);
+                    }
+                    return new Token();
+                },
+                () => new Login(AgreesTos ? vm.VersionModel.contract_hash : null),
+            });
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Machikoro;
+
+namespace WebApi
+{
+    /// <summary>
+    /// ログイン後・バトル後にプレイヤー、クエスト、ランキングなどをまとめて取り直す
+    /// </summary>
+    public class VariousInfoUpdateApiTask : AppWebApiTask
+    {
+        public VariousInfoUpdateApiTask(bool afterLogin)
+        {
+            this.AfterLogin = afterLogin;
+        }
+
+        // ログイン直後はデッキやチェッカーも含めて全て取る
+        public bool AfterLogin { get; private set; }
+
+        public override bool UsesInputBlockPlane { get { return true; } }
+
+        public override IEnumerator TaskCoroutine()
+        {
+            var steps = new List<Func<WebApiBase>>();
+            steps.Add(() => new Player(Player.Flags.All, true));
+            if (AfterLogin)
+            {
+                steps.Add(() => new DecksAll());
+            }
+            steps.Add(() => new Quests());
+            steps.Add(() => new Ranking());
+            if (AfterLogin)
+            {
+                steps.Add(() => new Checker(0));
+            }
+            return RunSteps(steps);
+        }
+    }
+}
