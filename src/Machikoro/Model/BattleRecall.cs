@@ -1,0 +1,14 @@
+using System;
+
+namespace Machikoro.Model
+{
+	/// <summary>
+	/// 中断したバトル
+	/// </summary>
+	[Serializable]
+	public class BattleRecall
+	{
+		public Battle battle;
+		public string detail_json;
+	}
+}

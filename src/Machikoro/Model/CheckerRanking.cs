@@ -1,0 +1,14 @@
+using System;
+
+namespace Machikoro.Model
+{
+	/// <summary>
+	/// ランキングの更新要否
+	/// </summary>
+	[Serializable]
+	public class CheckerRanking
+	{
+		public ulong ranking_id;
+		public bool need_update;
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace Machikoro.Model
+{
+	/// <summary>
+	/// ログインボーナス
+	/// </summary>
+	[Serializable]
+	public class LoginBonusModel
+	{
+		public int id;
+		public string type;
+		public string end_at;
+		public int page_size;
+		public int rewards_count;
+		public ItemModelEx[] current;
+		public ItemModelEx[] next;
+	}
+}
