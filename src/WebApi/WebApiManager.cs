@@ -261,6 +261,7 @@ namespace WebApi
                         errorCode = WebApiErrorCode.OK;
                         wwwText = www.text;
                         pfCookie = www.responseHeaders.ContainsKey("SET-COOKIE") ? www.responseHeaders["SET-COOKIE"] : null;
+                        Machikoro.PlatformCookieClient.OnSetCookie(pfCookie);
                     }
                     else
                     {

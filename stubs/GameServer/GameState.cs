@@ -1,0 +1,304 @@
+// Stand-in for the game server's data: players with their cards, decks and items, kept in a JSON
+// file (state.json) under the data folder; the catalog (catalog.json there, written with
+// defaults on first start) lists the starter cards and what each gacha can draw.
+using System.Security.Cryptography;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace GameServer;
+
+public class CardData
+{
+    public ulong Id { get; set; }
+    public int CardId { get; set; }
+    public int Level { get; set; } = 1;
+    public int Exp { get; set; }
+    public bool New { get; set; } = true;
+    public bool Protected { get; set; }
+}
+
+public class DeckCard
+{
+    public ulong Id { get; set; }
+    public int X { get; set; }
+    public int Y { get; set; }
+}
+
+public class DeckData
+{
+    public ulong Id { get; set; }
+    public string Name { get; set; }
+    public int MapBase { get; set; }
+    public List<DeckCard> Cards { get; set; } = new List<DeckCard>();
+    public int[][] Tiles { get; set; } = new int[0][];
+}
+
+public class PlayerData
+{
+    public ulong Id { get; set; }
+    public string DId { get; set; }
+    public string SId { get; set; }
+    public string Platform { get; set; }
+    public string Name { get; set; } = "";
+    public string Comment { get; set; } = "";
+    public int AvatarId { get; set; }
+    public int Level { get; set; } = 1;
+    public int Exp { get; set; }
+    public int Gold { get; set; }
+    public int Diamond { get; set; }
+    public string AgreedContract { get; set; }
+    public int LoginCount { get; set; }
+    public List<CardData> Cards { get; set; } = new List<CardData>();
+    public List<DeckData> Decks { get; set; } = new List<DeckData>();
+    public ulong DisplayDeck { get; set; }
+    public ulong GhostDeck { get; set; }
+    public Dictionary<int, int> Items { get; set; } = new Dictionary<int, int>();
+    public Dictionary<int, int> QuestClears { get; set; } = new Dictionary<int, int>();
+}
+
+public class GachaData
+{
+    public int Id { get; set; }
+    public string PriceType { get; set; } = "Gold";
+    public int Price { get; set; }
+    public int[] Cards { get; set; } = new int[0];
+}
+
+public class Catalog
+{
+    public string ContractHash { get; set; } = "terms-1";
+    public int[] StarterCards { get; set; } = { 90001 };
+    public int StarterGold { get; set; } = 1000;
+    public int StarterDiamond { get; set; } = 50;
+    public int[] Quests { get; set; } = { 1, 2, 3 };
+    public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 90001, 90002, 90003 } } };
+}
+
+public class SavedState
+{
+    public ulong NextId { get; set; } = 1;
+    public List<PlayerData> Players { get; set; } = new List<PlayerData>();
+}
+
+public class GameState
+{
+    private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { WriteIndented = true };
+    private readonly string dir;
+    private readonly Catalog catalog;
+    private readonly SavedState saved;
+    private readonly Dictionary<string, PlayerData> tokens = new Dictionary<string, PlayerData>();
+
+    public string ContractHash => catalog.ContractHash;
+
+    private GameState(string dir, Catalog catalog, SavedState saved)
+    {
+        this.dir = dir;
+        this.catalog = catalog;
+        this.saved = saved;
+    }
+
+    public static GameState Load(string dir)
+    {
+        Directory.CreateDirectory(dir);
+        string catalogPath = Path.Combine(dir, "catalog.json");
+        if (!File.Exists(catalogPath)) File.WriteAllText(catalogPath, JsonSerializer.Serialize(new Catalog(), Options));
+        var catalog = JsonSerializer.Deserialize<Catalog>(File.ReadAllText(catalogPath));
+        string statePath = Path.Combine(dir, "state.json");
+        var saved = File.Exists(statePath) ? JsonSerializer.Deserialize<SavedState>(File.ReadAllText(statePath)) : new SavedState();
+        return new GameState(dir, catalog, saved);
+    }
+
+    public void Save()
+    {
+        string path = Path.Combine(dir, "state.json");
+        File.WriteAllText(path + ".tmp", JsonSerializer.Serialize(saved, Options));
+        File.Move(path + ".tmp", path, true);
+    }
+
+    private ulong NextId() => saved.NextId++;
+
+    //------------------------------------------------------------------ players and sessions
+
+    public JsonObject Version(string baseUrl) => new JsonObject
+    {
+        ["ver"] = "1",
+        ["assets"] = "local",
+        ["host_api"] = baseUrl,
+        ["host_dl"] = baseUrl + "assets/",
+        ["host_site"] = baseUrl,
+        ["host_news"] = baseUrl + "news/",
+        ["host_photon"] = baseUrl,
+        ["host_firebase"] = baseUrl + "chat/",
+        ["host_link"] = baseUrl,
+        ["photon_app_id"] = "local",
+        ["photon_region"] = "local",
+        ["contract_hash"] = catalog.ContractHash,
+    };
+
+    public PlayerData NewPlayer(string dId, string platform)
+    {
+        if (string.IsNullOrEmpty(dId)) throw new ApiError("PLAYER_0002", "no device id");
+        var p = new PlayerData
+        {
+            Id = NextId(),
+            DId = dId,
+            SId = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)),
+            Platform = platform,
+            Gold = catalog.StarterGold,
+            Diamond = catalog.StarterDiamond,
+            // A new player agrees to the terms in force when the account is made.
+            AgreedContract = catalog.ContractHash,
+        };
+        foreach (int cardId in catalog.StarterCards) p.Cards.Add(new CardData { Id = NextId(), CardId = cardId });
+        var deck = new DeckData { Id = NextId(), Name = "Deck 1" };
+        for (int i = 0; i < p.Cards.Count; i++) deck.Cards.Add(new DeckCard { Id = p.Cards[i].Id, X = i, Y = 0 });
+        p.Decks.Add(deck);
+        p.DisplayDeck = p.GhostDeck = deck.Id;
+        saved.Players.Add(p);
+        return p;
+    }
+
+    public PlayerData FindPlayer(string dId, string sId) => saved.Players.FirstOrDefault(p => p.DId == dId && p.SId == sId);
+
+    public PlayerData PlayerById(ulong id) => saved.Players.FirstOrDefault(p => p.Id == id) ?? throw new ApiError("PLAYER_0004", "no such player");
+
+    public string NewToken(PlayerData p)
+    {
+        string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+        tokens[token] = p;
+        return token;
+    }
+
+    public PlayerData PlayerOfToken(string token) => tokens.TryGetValue(token, out var p) ? p : null;
+
+    //------------------------------------------------------------------ models (the client's JSON names)
+
+    public JsonObject Status(PlayerData p) => new JsonObject
+    {
+        ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
+        ["avatar_id"] = p.AvatarId, ["level"] = p.Level, ["exp"] = p.Exp, ["gold"] = p.Gold,
+        ["diamond_free"] = p.Diamond, ["diamond_ios"] = 0, ["diamond_android"] = 0,
+        ["heart"] = 5, ["heart_max"] = 5, ["stamina"] = 10, ["stamina_max"] = 10, ["friend_max"] = 30,
+        ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
+    };
+
+    public JsonObject Profile(PlayerData p) => new JsonObject
+    {
+        ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
+        ["avatar_id"] = p.AvatarId, ["level"] = p.Level,
+    };
+
+    public JsonObject Card(CardData c) => new JsonObject
+    {
+        ["id"] = c.Id, ["card_id"] = c.CardId, ["level"] = c.Level, ["exp"] = c.Exp,
+        ["new_flg"] = c.New, ["protected_flg"] = c.Protected,
+    };
+
+    public JsonArray Items(PlayerData p) => new JsonArray(p.Items.Where(kv => kv.Value > 0)
+        .Select(kv => (JsonNode)new JsonObject { ["id"] = kv.Key, ["quantity"] = kv.Value }).ToArray());
+
+    public JsonObject FullModel(PlayerData p) => new JsonObject
+    {
+        ["player"] = Status(p),
+        ["player_cards"] = new JsonArray(p.Cards.Select(c => (JsonNode)Card(c)).ToArray()),
+        ["player_items"] = Items(p),
+        ["deck_header"] = DeckHeader(p),
+    };
+
+    public JsonObject DeckHeader(PlayerData p) => new JsonObject
+    {
+        ["deck_list"] = new JsonArray(p.Decks.Select(d => (JsonNode)new JsonObject { ["id"] = d.Id, ["name"] = d.Name }).ToArray()),
+        ["display"] = p.DisplayDeck,
+        ["ghost"] = p.GhostDeck,
+    };
+
+    public JsonObject Deck(DeckData d) => new JsonObject
+    {
+        ["id"] = d.Id,
+        ["name"] = d.Name,
+        ["map_base"] = d.MapBase,
+        ["cards"] = new JsonArray(d.Cards.Select(c => (JsonNode)new JsonObject { ["id"] = c.Id, ["x"] = c.X, ["y"] = c.Y }).ToArray()),
+        ["tiles"] = JsonSerializer.SerializeToNode(d.Tiles),
+    };
+
+    //------------------------------------------------------------------ changes
+
+    /// <summary>The client sends cards and tiles as JSON text; every card must be the player's own.</summary>
+    public void SaveDeck(PlayerData p, DeckData deck, Request req)
+    {
+        var cards = JsonSerializer.Deserialize<List<DeckCard>>(req.Str("cards") ?? "[]", new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+        if (cards.Any(c => p.Cards.All(owned => owned.Id != c.Id)) || cards.Select(c => c.Id).Distinct().Count() != cards.Count)
+        {
+            throw new ApiError("DECK_0002", "a card is not owned or used twice");
+        }
+        deck.Cards = cards;
+        deck.Tiles = JsonSerializer.Deserialize<int[][]>(req.Str("tiles") ?? "[]");
+        if (req.Has("name")) deck.Name = req.Str("name");
+        // map_base comes as the town background's flag id; the number is what the deck keeps.
+        if (req.Has("map_base")) deck.MapBase = (int)(req.Long("map_base") % 100000);
+    }
+
+    public void SetDefaultDecks(PlayerData p, ulong ghost, ulong display)
+    {
+        if (p.Decks.All(d => d.Id != ghost) || p.Decks.All(d => d.Id != display)) throw new ApiError("DECK_0001", "no such deck");
+        p.GhostDeck = ghost;
+        p.DisplayDeck = display;
+    }
+
+    public JsonArray Quests(PlayerData p) => new JsonArray(catalog.Quests.Select(q => (JsonNode)new JsonObject
+    {
+        ["quest_id"] = q,
+        ["clear_count"] = p.QuestClears.GetValueOrDefault(q),
+        ["try_count"] = 0, ["try_count_today"] = 0, ["try_max"] = 0,
+        ["challenge_status"] = "", ["playable"] = true,
+    }).ToArray());
+
+    public JsonObject Ranking(PlayerData p)
+    {
+        var ordered = saved.Players.OrderByDescending(x => x.Level).ThenByDescending(x => x.Exp).ToList();
+        JsonObject Entry(PlayerData x) => new JsonObject
+        {
+            ["id"] = x.Id, ["name"] = x.Name, ["avatar_id"] = x.AvatarId, ["level"] = x.Level,
+            ["ranking"] = new JsonObject { ["league"] = "None", ["group"] = 0, ["rank"] = ordered.IndexOf(x) + 1, ["point"] = x.Exp },
+        };
+        var current = new JsonObject
+        {
+            ["my_player"] = Entry(p),
+            ["rankers"] = new JsonObject { ["solo"] = new JsonArray(ordered.Take(100).Select(x => (JsonNode)Entry(x)).ToArray()), ["team"] = new JsonArray() },
+        };
+        return new JsonObject { ["current_ranking"] = current };
+    }
+
+    public JsonArray GachaList() => new JsonArray(catalog.Gachas.Select(g => (JsonNode)new JsonObject
+    {
+        ["id"] = g.Id, ["price_type"] = g.PriceType, ["price"] = g.Price,
+    }).ToArray());
+
+    /// <summary>Pays the price, draws count cards from the gacha's list; the cards are owned afterwards.</summary>
+    public JsonObject GachaBuy(PlayerData p, int gachaId, int count)
+    {
+        var gacha = catalog.Gachas.FirstOrDefault(g => g.Id == gachaId) ?? throw new ApiError("GACHA_0001", "no such gacha");
+        if (count < 1 || gacha.Cards.Length == 0) throw new ApiError("GACHA_0002", "nothing to draw");
+        int cost = gacha.Price * count;
+        if (gacha.PriceType == "Diamond")
+        {
+            if (p.Diamond < cost) throw new ApiError("GACHA_0003", "not enough diamonds");
+            p.Diamond -= cost;
+        }
+        else
+        {
+            if (p.Gold < cost) throw new ApiError("GACHA_0003", "not enough gold");
+            p.Gold -= cost;
+        }
+        var drawn = new JsonArray();
+        for (int i = 0; i < count; i++)
+        {
+            var card = new CardData { Id = NextId(), CardId = gacha.Cards[RandomNumberGenerator.GetInt32(gacha.Cards.Length)] };
+            p.Cards.Add(card);
+            drawn.Add(Card(card));
+        }
+        var model = FullModel(p);
+        model["product_player_cards"] = drawn;
+        return model;
+    }
+}
