@@ -13,7 +13,7 @@ namespace Machikoro.Model
 		public string end_at;
 		public int page_size;
 		public int rewards_count;
-		public ItemModelEx[] current;
-		public ItemModelEx[] next;
+		public ItemModel[][] current;
+		public ItemModel[][] next;
 	}
 }

@@ -51,6 +51,9 @@ namespace Machikoro.Model
 		public ScheduleBuffEffectModel[] buff_effects;
 		public ReviewPointModel[] review_points;
 		public Checker checker;
+		public TeamBbs team_bbs;
+		public TeamBbsListItem[] team_bbs_list;
+		public MissionStatsModel mission_stats;
 		public MissionStatusModel[] mission_list;
 		public DynamicConfig dynamic_config;
 		public AndroidInfo[] android_list;

@@ -1,0 +1,14 @@
+using System;
+
+namespace Machikoro.Model
+{
+	/// <summary>
+	/// マルチバトルの部屋の接続先
+	/// </summary>
+	[Serializable]
+	public class BattlePhotonParam
+	{
+		public string room_name;
+		public string app_version;
+	}
+}

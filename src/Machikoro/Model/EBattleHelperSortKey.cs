@@ -1,0 +1,10 @@
+namespace Machikoro.Model
+{
+	/// <summary>
+	/// 助っ人選択の並び替えの種類 (並び替え設定の配列の添字)
+	/// </summary>
+	public enum EBattleHelperSortKey
+	{
+		Category = 0,
+	}
+}
