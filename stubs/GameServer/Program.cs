@@ -31,9 +31,8 @@ public static class Program
         var app = builder.Build();
         var api = new Api(state);
         app.Map("/api/{**path}", api.Handle);
-        // The online part adds the rooms and the chat tree:
-        // Rooms.RoomEndpoints.Map(app);
-        // Rooms.ChatEndpoints.Map(app);
+        RoomEndpoints.Map(app);
+        ChatEndpoints.Map(app);
         return app;
     }
 }
