@@ -1,0 +1,6 @@
+/// <summary>
+/// Growth analytics on Android.
+/// </summary>
+internal class GrowthAnalyticsAndroid : IGrowthAnalytics
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Growth analytics of one platform, made by GrowthAnalyticsFactory.
+/// </summary>
+internal interface IGrowthAnalytics
+{
+}
