@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using Machikoro;
+using UnityEngine;
+using WebApi;
+using Xunit;
+
+/// <summary>The game server stand-in on 127.0.0.1:18080 (the hostap address): reused when it answers, else started.</summary>
+public class LinkServerFixture : IDisposable
+{
+    private const string Url = "http://127.0.0.1:18080/link/auth/token";
+    private readonly Process process;
+
+    public LinkServerFixture()
+    {
+        if (Answers()) return;
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "Assembly-CSharp.csproj"))) dir = Path.GetDirectoryName(dir);
+        process = Process.Start(new ProcessStartInfo("dotnet", "run --project " + Path.Combine(dir, "stubs/GameServer/GameServer.csproj")) { UseShellExecute = false });
+        for (int i = 0; i < 600 && !Answers(); i++) Thread.Sleep(200);
+    }
+
+    private static bool Answers()
+    {
+        try {
+            using (var http = new HttpClient { Timeout = TimeSpan.FromSeconds(1) })
+                return http.PostAsync(Url, new StringContent("{}")).GetAwaiter().GetResult().IsSuccessStatusCode;
+        } catch (Exception) {
+            return false;
+        }
+    }
+
+    public void Dispose()
+    {
+        if (process != null && !process.HasExited) process.Kill(true);
+    }
+}
+
+public class SdkTests : IClassFixture<LinkServerFixture>
+{
+    private class Runner : MonoBehaviour { }
+
+    /// <summary>Runs a client-side (Co*) API's routine on the frame loop until it ends.</summary>
+    private static T Run<T>(T api) where T : AppWebApi
+    {
+        bool done = false;
+        new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(api.PostProcessRoutine(), () => done = true));
+        Assert.True(Frames(() => done));
+        return api;
+    }
+
+    /// <summary>Runs frames while the Link server answers in real time (up to 10 s).</summary>
+    private static bool Frames(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++) {
+            PlayerLoop.Frame();
+            Thread.Sleep(10);
+        }
+        return done();
+    }
+
+    private static IEnumerator Wrap(IEnumerator routine, Action onEnd)
+    {
+        yield return routine;
+        onEnd();
+    }
+
+    [Fact]
+    public void TakeoverCodeRestoresTheAccountOnAnotherDevice()
+    {
+        // First device: the account's token, connected to a takeover code.
+        LinkAuth.ClearLinkAuthToken();
+        Assert.Equal(WebApiErrorCode.OK, Run(new CoLinkAuthTokenRequest()).Error);
+        string token = LinkManager.LinkAuthToken;
+        Assert.False(string.IsNullOrEmpty(token));
+        LinkAuth.ConnectLinkAuthTokenWithProvider();
+        Assert.True(Frames(() => PlayerPrefs.GetString("LinkTakeoverCode", "") != ""));
+        string code = PlayerPrefs.GetString("LinkTakeoverCode", "");
+
+        // Second device: no token of its own; the restore dialog is given the code.
+        LinkAuth.ClearLinkAuthToken();
+        Environment.SetEnvironmentVariable("LINK_TAKEOVER_CODE", code);
+        try {
+            Assert.Equal(WebApiErrorCode.OK, Run(new CoLinkRestoreAuthToken()).Error);
+        } finally {
+            Environment.SetEnvironmentVariable("LINK_TAKEOVER_CODE", null);
+        }
+        Assert.Equal(token, LinkManager.RestoredLinkAuthToken);
+        Assert.Equal(WebApiErrorCode.OK, Run(new CoLinkAuthTokenRequest()).Error);
+        Assert.Equal(token, LinkManager.LinkAuthToken);
+    }
+
+    [Fact]
+    public void PurchaseIsRefusedWithoutAnAdultBirthDate()
+    {
+        PlayerPrefs.DeleteKey("LinkBirthDate");
+        Assert.Equal(WebApiErrorCode.OK, Run(new CoLinkPurchaseInit()).Error);
+        Assert.Equal(WebApiErrorCode.LinkLib_ERROR_BIRTHDATE_NOT_REGISTERED, Run(new CoLinkPurchaseItem("diamond_120", 120, true)).Error);
+
+        Environment.SetEnvironmentVariable("LINK_BIRTH_DATE", DateTime.Today.AddYears(-12).ToString("yyyy-MM-dd"));
+        try {
+            LinkErrorHandle.ResultCode input = LinkErrorHandle.ResultCode.ERROR_UNKNOWN;
+            LinkPurchase.InputAge(result => input = result);
+            Assert.Equal(LinkErrorHandle.ResultCode.REGISTERED, input);
+        } finally {
+            Environment.SetEnvironmentVariable("LINK_BIRTH_DATE", null);
+        }
+        Assert.Equal(WebApiErrorCode.LinkLib_UNAVAILABLE_CHILD_WITHOUT_PARENT, Run(new CoLinkPurchaseItem("diamond_120", 120, true)).Error);
+        PlayerPrefs.DeleteKey("LinkBirthDate");
+    }
+}
