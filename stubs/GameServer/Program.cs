@@ -33,6 +33,7 @@ public static class Program
         app.Map("/api/{**path}", api.Handle);
         RoomEndpoints.Map(app);
         ChatEndpoints.Map(app);
+        LinkEndpoints.Map(app);
         return app;
     }
 }

@@ -109,11 +109,13 @@ namespace UnityEngine
         protected string ClassName { get; private set; }
 
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public T Call<T>(string methodName, params object[] args) { return Blank<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public T Get<T>(string fieldName) { return default(T); }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Blank<T>(methodName); }
+        public T Get<T>(string fieldName) { return Blank<T>(fieldName); }
+        public T GetStatic<T>(string fieldName) { return Blank<T>(fieldName); }
+        // A Java object answer (the current activity, a context ...) is an object whose calls answer nothing.
+        static T Blank<T>(string name) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default(T); }
         public void Dispose() { }
     }
 
