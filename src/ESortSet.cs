@@ -4,7 +4,6 @@ using UnityEngine;
 using Color = UnityEngine.Color;
 using Quaternion = UnityEngine.Quaternion;
 using Light = UnityEngine.Light;
-using MasterData;
 
 /// <summary>
 /// Values are implicit, starting at 0 in declaration order. Inserting or reordering a member shifts

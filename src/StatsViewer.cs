@@ -1,6 +1,7 @@
 using UnityEngine;
 using Machikoro;
 using UnityEngine.UI;
+using UnityEngine.Profiling;
 
 /// <summary>
 /// fps, 画面サイズ, メモリ使用量等の表示を行います.
