@@ -21,7 +21,7 @@ public class AvatarManager : EngineSingleton<AvatarManager> {
     private GameObject instantiateAvatar(GameObject parent,Texture texture) {
         // The prefab is looked up again on every call, so the cached field always holds whatever
         // the current scene base returns.
-        AvatarPrefab = Instance.Engine.SceneBase.GetScenePrefab(AvatarPrefabName);
+        AvatarPrefab = Engine.SceneBase.GetScenePrefab(AvatarPrefabName);
         var instance = EngineBehaviour.InstantiatePrefab(AvatarPrefab, parent, true);
         MeshRenderer meshRenderer = instance.GetComponentInChildren<MeshRenderer>();
         // Reading .material gives this renderer its own material instance, so the texture change
@@ -38,7 +38,7 @@ public class AvatarManager : EngineSingleton<AvatarManager> {
     /// Same steps as the normal avatar, but it uses the town prefab name.
     /// </summary>
     private GameObject instantiateAvatarForTown(GameObject parent, Texture texture) {
-        AvatarTownPrefab = Instance.Engine.SceneBase.GetScenePrefab(AvatarTownPrefabName);
+        AvatarTownPrefab = Engine.SceneBase.GetScenePrefab(AvatarTownPrefabName);
         var instance = EngineBehaviour.InstantiatePrefab(AvatarTownPrefab, parent, true);
         MeshRenderer meshRenderer = instance.GetComponentInChildren<MeshRenderer>();
         meshRenderer.material.mainTexture = texture;
