@@ -27,12 +27,12 @@ public static class Utils
 		return list != null ? list.Count : 0;
 	}
 
-	public static bool IsValidIndex<T>(T[] list, int index)
+	public static bool IsValidIndex<T>(this T[] list, int index)
 	{
 		return 0 <= index && index < list.SafeLength();
 	}
 
-	public static bool IsValidIndex<T>(List<T> list, int index)
+	public static bool IsValidIndex<T>(this List<T> list, int index)
 	{
 		return 0 <= index && index < list.SafeCount();
 	}
@@ -109,7 +109,7 @@ public static class Utils
 	/// Null or empty returns default(T) quietly; an unknown name logs an error first. Numeric
 	/// strings are not accepted.
 	/// </summary>
-	public static T ToEnum<T>(string s)
+	public static T ToEnum<T>(this string s)
 		where T : struct
 	{
 		T value;
@@ -202,6 +202,14 @@ public static class Utils
 		}
 	}
 
+
+	/// <summary>
+	/// 条件が true を返すまで毎フレーム待つ（Time.timeScale の影響を受けない実時間の待ち）
+	/// </summary>
+	public static CustomYieldInstruction WaitForRealSeconds(Func<bool> isDone)
+	{
+		return new WaitUntil(isDone);
+	}
 
 	private static float StartTime = 0;
 	private static float PrevTime = 0;
