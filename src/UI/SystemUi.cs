@@ -36,7 +36,7 @@ namespace UI
 			private set;
 		}
 
-		public CommonWebViewMenu WebViewMenuRoot
+		public WebViewMenu WebViewMenuRoot
 		{
 			get;
 			private set;
@@ -89,7 +89,7 @@ namespace UI
 			ui = InstantiateSystemUiPrefab(WebViewMenuPrefab);
 			if (ui != null)
 			{
-				WebViewMenuRoot = ui.GetComponentInChildren<CommonWebViewMenu>(true);
+				WebViewMenuRoot = ui.GetComponentInChildren<WebViewMenu>(true);
 				RegisterButtons(ui);
 				// These menus are hidden right after creation so they start closed; HideMenu(true)
 				// is passed here.
