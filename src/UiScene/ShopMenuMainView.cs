@@ -53,7 +53,7 @@ namespace UiScene
 		protected override bool FadeIn(bool isFirstFrame)
 		{
 			// Going back from the shop always returns to the main scene.
-			this.PrevSceneId = (int)UiSceneName.Main;
+			this.PrevSceneId = (int)UiSceneId.HomeMenuMain;
 			this.currentState = State.None;
             // Every fade-in reloads the shop list before the menu is shown.
             this.StartApi();
@@ -376,9 +376,9 @@ namespace UiScene
 
         private void StartCardMaxUp()
         {
-            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<CardBoxLevelUpMenuViewModel>(UiSceneName.CardLimit);
+            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<CardBoxLevelUpMenuViewModel>(UiSceneId.CardBoxLevelUp);
             viewModel.Setup();
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneName.CardLimit, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.CardBoxLevelUp, this.SceneId);
         }
 
 		private void StartOverMaxCardNum()
