@@ -251,9 +251,9 @@ namespace UiScene
                             else if(item.ItemType == ItemType.Item)
                             {
 								AudioManager.PlaySystemSound((int)eSoundId.feed_in_behind, 1.0f, false);
-								var model = GetViewModel<UiSceneItemDetaileWindowViewModel>((int)UiSceneId.ItemDetailWindow);
+								var model = GetViewModel<UiSceneItemDetaileWindowViewModel>((int)UiSceneId.ItemDetaileWindow);
                                 model.Setup(item.ItemId, item.ItemNum);
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ItemDetailWindow, SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ItemDetaileWindow, SceneId);
                             }
                         }
                         return true;

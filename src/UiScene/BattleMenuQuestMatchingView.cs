@@ -65,7 +65,7 @@ namespace UiScene
 
 		public void UpdatePlayerDiceId()
 		{
-			DiceSelectMenuMainViewModel DiceSelectMenuMainViewModel = GetViewModel<DiceSelectMenuMainViewModel>((int)UiSceneId.DiceSelect);
+			DiceSelectMenuMainViewModel DiceSelectMenuMainViewModel = GetViewModel<DiceSelectMenuMainViewModel>((int)UiSceneId.DiceSelectMenuMain);
 			DiceId = DiceSelectMenuMainViewModel.SelectDiceId;
 		}
 
@@ -528,18 +528,18 @@ namespace UiScene
 			// the previous scene.
 			if (Machikoro.QuestTypeUtil.IsFriendBattle(viewModel.Room.QuestData.QuestGroup))
 			{
-				sceneId = (int)UiSceneId.BattleMenuFriendBattle;
+				sceneId = (int)UiSceneId.BattleMenuFriendSubMenu;
 			}
 			if (BattleUtils.IsTeamBattle(viewModel.Room.QuestData.BattleMode))
 			{
-				sceneId = (int)UiSceneId.BattleMenuFriendBattle;
+				sceneId = (int)UiSceneId.BattleMenuFriendSubMenu;
 			}
 
 			return sceneId;
 		}
 		private int GetBackSceneIdForError()
 		{
-			return (int)UiSceneId.BattleMenuFriendBattle;
+			return (int)UiSceneId.BattleMenuFriendSubMenu;
 		}
 
 		private void Back(int backSceneId)

@@ -84,7 +84,7 @@ namespace UiScene
 
             // クエストマップシーンも難易度を更新する
 			BattleMenuQuestGroupMapSelectViewModel model =
-				UiSceneView.GetViewModel<BattleMenuQuestGroupMapSelectViewModel>((int)UiSceneId.BattleMenuQuestGroupMapSelect);
+				UiSceneView.GetViewModel<BattleMenuQuestGroupMapSelectViewModel>((int)UiSceneId.BattleMenuQuestMapSelect);
 			// Keeps the group map scene on the same difficulty and asks it to refresh its map
 			// data.
 			if (model != null)
@@ -131,7 +131,7 @@ namespace UiScene
         public void UpdateSelectMachingType()
         {
             BattleMenuSelectMatchingContentViewModel model =
-                UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatchingContent);
+                UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
             SelectedMatchingType = model.SelectedMatchingType;
 
             if (SelectedMatchingType != BattleMenuSelectMatchingContentViewModel.MatchingType.None)
@@ -163,7 +163,7 @@ namespace UiScene
 		/// A quest id of 0 or less asks for the recommended quest. Tutorial groups are forced to
 		/// difficulty 0.
 		/// </summary>
-		public void Setup(int groupId, int questId = -1, int prevSceneId = (int)UiSceneId.BattleMenuSelectForSingle, int difficulty = 0)
+		public void Setup(int groupId, int questId = -1, int prevSceneId = (int)UiSceneId.BattleMenuQuestSelectForSingle, int difficulty = 0)
 		{
 			PrevUiSceneId = prevSceneId;
 			GroupId = groupId;
@@ -257,7 +257,7 @@ namespace UiScene
 
 
             BattleMenuSelectMatchingContentViewModel matchingModel =
-                UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatchingContent);
+                UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
             matchingModel.Setup();
             UpdateSelectMachingType();
 		}

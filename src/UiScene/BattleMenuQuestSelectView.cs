@@ -650,10 +650,10 @@ namespace UiScene
             else
             {
                 BattleMenuSelectMatchingContentViewModel model =
-                    UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatchingContent);
+                    UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
                 model.Setup();
 
-                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.BattleMenuSelectMatchingContent, SceneId, false);
+                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.BattleMenuSelectMatching, SceneId, false);
                 AudioManager.PlaySystemSound(SystemSoundId.FixDecide, 1f, false);
             }
             return true;

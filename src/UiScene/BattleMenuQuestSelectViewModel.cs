@@ -64,7 +64,7 @@ namespace UiScene
 			get { return ! EngineSingleton<TutorialManager>.Instance.IsPlaying && EngineSingleton<TutorialManager>.Instance.IsRankingBattleUnlocked; }
 		}
 
-		public void Setup(int questGroupId, string passcode = "", int prevSceneId = (int)UiSceneId.BattleMenuTop, int initialQuestId = -1)
+		public void Setup(int questGroupId, string passcode = "", int prevSceneId = (int)UiSceneId.BattleTopMenu, int initialQuestId = -1)
 		{
 			PrevUiSceneId = prevSceneId;
 

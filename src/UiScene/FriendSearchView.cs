@@ -58,7 +58,7 @@ namespace UiScene
 
 		protected override bool FadeIn (bool isFirstFrame)
 		{
-			PrevSceneId = (int)UiSceneId.Home;
+			PrevSceneId = (int)UiSceneId.HomeMenuMain;
 			friendSearchMenu.ShowMenu();
 			friendSearchMenu.UpdateDisp( currentSearchKind );
 			friendSearchMenu.StartAnimation();
@@ -312,9 +312,9 @@ namespace UiScene
 		
 		private void OnEndSearchIdApi()
 		{
-			var model = GetViewModel<FriendMenuViewModel>( UiSceneId.FriendMenu );
+			var model = GetViewModel<FriendMenuViewModel>( UiSceneId.FriendMenuMain );
 			model.Setup( FriendMenuView.ListState.SearchResult );
-			ChangeNextScene( UiSceneId.FriendMenu, false );
+			ChangeNextScene( UiSceneId.FriendMenuMain, false );
 			currentState = State.End;
 		}
 	
@@ -334,9 +334,9 @@ namespace UiScene
 		
 		private void OnEndSearchNameApi()
 		{
-			var model = GetViewModel<FriendMenuViewModel>( UiSceneId.FriendMenu );
+			var model = GetViewModel<FriendMenuViewModel>( UiSceneId.FriendMenuMain );
 			model.Setup( FriendMenuView.ListState.SearchResult );
-			ChangeNextScene( UiSceneId.FriendMenu, false );
+			ChangeNextScene( UiSceneId.FriendMenuMain, false );
 			currentState = State.End;
 		}
 	}

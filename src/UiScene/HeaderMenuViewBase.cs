@@ -88,7 +88,7 @@ namespace UiScene
 			var model = GetViewModel<ShopMenuDiamondViewModel>( UiSceneId.ShopMenuDiamond );
 			// The diamond shop is given ShopMenu as its scene id, while the other shops are given
 			// Null.
-			model.Setup(UiSceneId.ShopMenu);
+			model.Setup(UiSceneId.ShopMenuMain);
 			EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuDiamond, SceneId, false);
 		}
 
@@ -102,7 +102,7 @@ namespace UiScene
 			}
 
 			var model = GetViewModel<ShopMenuGoldViewModel>( UiSceneId.ShopMenuGold );
-			model.Setup(UiSceneId.Null);
+			model.Setup(UiSceneId.None);
 			EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuGold, SceneId, false);
 		}
 
@@ -116,7 +116,7 @@ namespace UiScene
             }
 
             var model = GetViewModel<ShopMenuHeartViewModel>( UiSceneId.ShopMenuHeart );
-            model.Setup(UiSceneId.Null);
+            model.Setup(UiSceneId.None);
             EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuHeart, SceneId, false);
         }
 
@@ -130,7 +130,7 @@ namespace UiScene
 			}
 
 			var model = GetViewModel<ShopMenuStaminaViewModel>( UiSceneId.ShopMenuStamina );
-			model.Setup(UiSceneId.Null);
+			model.Setup(UiSceneId.None);
 			EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuStamina, SceneId, false);
 		}
 		
@@ -139,22 +139,22 @@ namespace UiScene
 			if ( sceneId == UiSceneId.ShopMenuDiamond )
 			{
 				var model = GetViewModel<ShopMenuDiamondViewModel>( UiSceneId.ShopMenuDiamond );
-				model.Setup(UiSceneId.ShopMenu);
+				model.Setup(UiSceneId.ShopMenuMain);
 			}
 			else if ( sceneId == UiSceneId.ShopMenuGold )
 			{
 				var model = GetViewModel<ShopMenuGoldViewModel>( UiSceneId.ShopMenuGold );
-				model.Setup(UiSceneId.Null);
+				model.Setup(UiSceneId.None);
 			}
             else if ( sceneId == UiSceneId.ShopMenuHeart )
             {
                 var model = GetViewModel<ShopMenuHeartViewModel>( UiSceneId.ShopMenuHeart );
-                model.Setup(UiSceneId.Null);
+                model.Setup(UiSceneId.None);
             }
 			else if ( sceneId == UiSceneId.ShopMenuStamina )
 			{
 				var model = GetViewModel<ShopMenuStaminaViewModel>( UiSceneId.ShopMenuStamina );
-				model.Setup(UiSceneId.Null);
+				model.Setup(UiSceneId.None);
 			}
 			
 			ChangeNextScene( sceneId, false );
@@ -178,7 +178,7 @@ namespace UiScene
 			for(int i=0; i<sceneIdList.Length; i++)
 			{
 				var sceneId = sceneIdList[i];
-				if ( sceneId == UiSceneId.Null ){ continue; }
+				if ( sceneId == UiSceneId.None ){ continue; }
 				
 				var sceneInfo = EngineSingleton<UiSceneManager>.Instance.GetSceneInfo( sceneId );
 				var view = sceneInfo == null ? null : sceneInfo.View;

@@ -171,7 +171,7 @@ namespace UiScene
             var diceData = ResourceManager.DiceDatabase.GetDiceData(DiceData.BaseData.Param);
             var haveNum = DiceData.BaseData.ItemNum;
 
-            var viewModelId = UiSceneId.DiceWindowView;
+            var viewModelId = UiSceneId.DiceWindow;
 
             // The detail scene's view model is filled in before CreateScene, so the new scene
             // reads the data during its Init.
@@ -186,7 +186,7 @@ namespace UiScene
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
-            var viewModelId = UiSceneId.ItemDetaileWindowView;
+            var viewModelId = UiSceneId.ItemDetaileWindow;
 
             var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiSceneItemDetaileWindowViewModel>(viewModelId);
 

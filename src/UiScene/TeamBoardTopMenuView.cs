@@ -30,7 +30,7 @@ namespace UiScene
 
         protected override bool FadeIn(bool isFirstFrame)
         {
-            this.PrevSceneId = (int)UiSceneId.Team;
+            this.PrevSceneId = (int)UiSceneId.TeamMenuMain;
             this.state = State.None;
             // -1 means no board picked; every button handler sets a real index before any web call
             // reads it through GetSelectBoardId.
@@ -131,14 +131,14 @@ namespace UiScene
                     if (this.OnApiTeamBbsGetItem())
                     {
                         //ターゲットのシーンのビューモデルを取得
-                        TeamBoardDetailViewModel rvm = UiSceneView.GetViewModel<TeamBoardDetailViewModel>(UiSceneId.TeamBoardDetail);
+                        TeamBoardDetailViewModel rvm = UiSceneView.GetViewModel<TeamBoardDetailViewModel>(UiSceneId.TeamMenuBoardDetail);
 
                         // Hands over the list index, not the board id, so the detail view model
                         // must read the same board list this screen shows.
                         rvm.Setup(this.viewModel.selectBoardIndex);
 
                         //ターゲットのシーンへ遷移
-                        this.ChangeNextScene(UiSceneId.TeamBoardDetail, false);
+                        this.ChangeNextScene(UiSceneId.TeamMenuBoardDetail, false);
                     }
                     this.state = State.None;
                     break;
@@ -298,12 +298,12 @@ namespace UiScene
                 case UI.EButtonID.Team_BoardList_Create:
                     {
                         //ターゲットのシーンのビューモデルを取得
-                        TeamBoardCreateMenuViewModel rvm = UiSceneView.GetViewModel<TeamBoardCreateMenuViewModel>(UiSceneId.TeamBoardCreate);
+                        TeamBoardCreateMenuViewModel rvm = UiSceneView.GetViewModel<TeamBoardCreateMenuViewModel>(UiSceneId.TeamMenuBoardCreate);
                         // The view model is reset before the create scene is made, so that scene
                         // opens with fresh defaults.
                         rvm.Setup();
                         //ターゲットのシーンへ遷移
-                        Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamBoardCreate, this.SceneId, false);
+                        Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamMenuBoardCreate, this.SceneId, false);
                         AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                     }
                     return true;

@@ -45,7 +45,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 		protected override bool FadeIn(bool isFirstFrame)
 		{
 			// Back from this screen goes to the team search menu.
-			PrevSceneId = (int)UiSceneId.TeamFindMenu;
+			PrevSceneId = (int)UiSceneId.TeamList;
 
 			TeamMenu.TopCreateMenuRoot.ShowMenu();
 			TeamMenu.TopCreateMenuRoot.UpdateEmblem(viewModel.EmblemIconId, viewModel.EmblemBgId, viewModel.EmblemFrameId);
@@ -80,7 +80,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 				// the emblem.
 				if (state == State.ChangeEmblem)
 				{
-					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelectMenu);
+					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelect);
 					viewModel.EmblemIconId = emblemViewModel.DecideEmblemIconId;
 					viewModel.EmblemBgId = emblemViewModel.DecideEmblemBgId;
 					viewModel.EmblemFrameId = emblemViewModel.DecideEmblemFrameId;
@@ -224,10 +224,10 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 			{
 				// The team home view model is set up before the scene change, so it is ready when
 				// the scene opens.
-				TeamHomeViewModel viewModel = GetViewModel<TeamHomeViewModel>((int)UiSceneId.TeamHomeMenu);
+				TeamHomeViewModel viewModel = GetViewModel<TeamHomeViewModel>((int)UiSceneId.TeamHome);
 				viewModel.Setup();
 
-				ChangeNextScene((int)UiSceneId.TeamHomeMenu);
+				ChangeNextScene((int)UiSceneId.TeamHome);
 
 				return true;
 			}
@@ -346,12 +346,12 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 				case EButtonID.Team_Change_Emblem:
 					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 
-					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelectMenu);
+					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelect);
 					// The last argument turns off the emblem-set request. While a team is being
 					// created, the picker only records the choice.
 					emblemViewModel.Setup(viewModel.EmblemIconId, viewModel.EmblemBgId, viewModel.EmblemFrameId, false);
 
-					EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamEmblemSelectMenu, SceneId);
+					EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamEmblemSelect, SceneId);
 
 					state = State.ChangeEmblem;
 

@@ -259,10 +259,10 @@ namespace UiScene
                         {
                             AudioManager.PlaySystemSound(3, 1f, false);
 
-                            UiSceneItemDetaileWindowViewModel vm = GetViewModel<UiSceneItemDetaileWindowViewModel>(GetSceneId(UiSceneId.DetailWindow_Item)); 
+                            UiSceneItemDetaileWindowViewModel vm = GetViewModel<UiSceneItemDetaileWindowViewModel>(GetSceneId(UiSceneId.ItemDetaileWindow)); 
                             vm.Setup(itemReward.ItemId, itemReward.ItemNum);
 
-                            EngineSingleton<UiSceneManager>.Instance.CreateScene(GetSceneId(UiSceneId.DetailWindow_Item), this.SceneId, false);
+                            EngineSingleton<UiSceneManager>.Instance.CreateScene(GetSceneId(UiSceneId.ItemDetaileWindow), this.SceneId, false);
                         }
                     }
                     // Icons of other item types are consumed with no effect.
