@@ -93,7 +93,7 @@ internal class FirebaseConnection
         if (link == null) {
             string baseUrl = RoomServerLink.ResolveBaseUrl();
             if (baseUrl == null) {
-                Debug.LogError("Firebase: no server address (GAMESERVER_URL or hostap)");
+                UnityEngine.Debug.LogError("Firebase: no server address (GAMESERVER_URL or hostap)");
                 return null;
             }
             link = new RoomServerLink(baseUrl);
@@ -102,7 +102,7 @@ internal class FirebaseConnection
         try {
             return link.Post(path, body);
         } catch (Exception e) {
-            Debug.LogError("Firebase: " + path + " failed: " + e.Message);
+            UnityEngine.Debug.LogError("Firebase: " + path + " failed: " + e.Message);
             return null;
         }
     }
@@ -151,7 +151,7 @@ internal class FirebaseRef : IFirebase
         JsonNode node = value == null ? null : JsonSerializer.SerializeToNode(value, value.GetType(), jsonOptions);
         var answer = connection.Call("/chat/set", new JsonObject { ["path"] = path, ["value"] = node });
         if (answer != null && answer["error"] != null) {
-            Debug.LogError("Firebase: write to " + path + " refused: " + answer["message"]);
+            UnityEngine.Debug.LogError("Firebase: write to " + path + " refused: " + answer["message"]);
         }
     }
 
@@ -195,7 +195,7 @@ internal class FirebaseRef : IFirebase
         try {
             handler(this, new ChangedEventArgs(snapshot));
         } catch (Exception e) {
-            Debug.LogException(e);
+            UnityEngine.Debug.LogException(e);
         }
     }
 }

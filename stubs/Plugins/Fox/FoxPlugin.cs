@@ -39,6 +39,6 @@ public static class FoxPlugin
     {
         string sent = parameters.Count == 0 ? string.Empty : " " + string.Join(" ", parameters.Select(p => p.Key + "=" + p.Value));
         parameters.Clear();
-        Debug.Log("[FOX] " + what + sent);
+        UnityEngine.Debug.Log("[FOX] " + what + sent);
     }
 }

@@ -23,12 +23,12 @@ public class GrowthPush
 
     public void RequestDeviceToken(string senderId, Environment environment)
     {
-        Debug.Log("[GrowthPush] device token requested (" + senderId + ", " + environment + "): no push service");
+        UnityEngine.Debug.Log("[GrowthPush] device token requested (" + senderId + ", " + environment + "): no push service");
     }
 
     public void TrackEvent(string name)
     {
-        Debug.Log("[GrowthPush] event " + name);
+        UnityEngine.Debug.Log("[GrowthPush] event " + name);
     }
 
     /// <summary>Sets a tag; a tag already set to the same value is not sent again.</summary>
@@ -40,7 +40,7 @@ public class GrowthPush
             return;
         }
         tags[name] = value;
-        Debug.Log("[GrowthPush] tag " + name + "=" + value);
+        UnityEngine.Debug.Log("[GrowthPush] tag " + name + "=" + value);
     }
 
     /// <summary>The device's own tags.</summary>

@@ -15,16 +15,16 @@ public class Growthbeat
     public void Initialize(string applicationId, string credentialId)
     {
         ApplicationId = applicationId;
-        Debug.Log("[Growthbeat] initialize " + applicationId);
+        UnityEngine.Debug.Log("[Growthbeat] initialize " + applicationId);
     }
 
     public void Start()
     {
-        Debug.Log("[Growthbeat] start " + ApplicationId);
+        UnityEngine.Debug.Log("[Growthbeat] start " + ApplicationId);
     }
 
     public void Stop()
     {
-        Debug.Log("[Growthbeat] stop " + ApplicationId);
+        UnityEngine.Debug.Log("[Growthbeat] stop " + ApplicationId);
     }
 }

@@ -110,7 +110,7 @@ internal class LinkServerAuthWrapper : LinkAuthWrapperBase
             string code = (string)reply["takeover_code"];
             PlayerPrefs.SetString(TakeoverCodeKey, code);
             PlayerPrefs.Save();
-            Debug.Log("Link takeover code: " + code);
+            UnityEngine.Debug.Log("Link takeover code: " + code);
         });
     }
 

@@ -50,7 +50,7 @@ public static class LinkSystem
     {
         if (debugEnabled)
         {
-            Debug.Log("[Link] " + message);
+            UnityEngine.Debug.Log("[Link] " + message);
         }
     }
 

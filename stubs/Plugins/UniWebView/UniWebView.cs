@@ -99,7 +99,7 @@ public class UniWebView : MonoBehaviour
         }
         if (showSpinnerWhenLoading)
         {
-            Debug.Log("[UniWebView] " + spinnerLabelText);
+            UnityEngine.Debug.Log("[UniWebView] " + spinnerLabelText);
         }
         loading = new WWW(url);
     }
@@ -121,7 +121,7 @@ public class UniWebView : MonoBehaviour
         loading = null;
         if (!string.IsNullOrEmpty(done.error))
         {
-            Debug.LogWarning("[UniWebView] load failed: " + url + " " + done.error);
+            UnityEngine.Debug.LogWarning("[UniWebView] load failed: " + url + " " + done.error);
             return;
         }
         OnLoaded(done.text);
@@ -130,7 +130,7 @@ public class UniWebView : MonoBehaviour
     private void OnLoaded(string html)
     {
         Html = html;
-        Debug.Log("[UniWebView] loaded " + url + " (" + html.Length + " chars)");
+        UnityEngine.Debug.Log("[UniWebView] loaded " + url + " (" + html.Length + " chars)");
         if (autoShowWhenLoadComplete)
         {
             Show(false, UniWebViewTransitionEdge.None, 0f);
@@ -145,7 +145,7 @@ public class UniWebView : MonoBehaviour
         Frame = new Rect(insets.left, insets.top, Screen.width - insets.left - insets.right, Screen.height - insets.top - insets.bottom);
         if (!IsShowing)
         {
-            Debug.Log("[UniWebView] show " + url + " in " + Frame);
+            UnityEngine.Debug.Log("[UniWebView] show " + url + " in " + Frame);
         }
         IsShowing = true;
     }
