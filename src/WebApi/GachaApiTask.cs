@@ -1,0 +1,32 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Machikoro;
+
+namespace WebApi
+{
+    /// <summary>
+    /// ガチャを引き、在庫と次に引ける時間が変わるのでガチャ一覧を取り直す
+    /// </summary>
+    public class GachaApiTask : AppWebApiTask
+    {
+        public GachaApiTask(int gachaId, int count)
+        {
+            this.GachaId = gachaId;
+            this.Count = count;
+        }
+
+        public int GachaId { get; private set; }
+        public int Count { get; private set; }
+
+        public override bool UsesInputBlockPlane { get { return true; } }
+
+        public override IEnumerator TaskCoroutine()
+        {
+            return RunSteps(new Func<WebApiBase>[] {
+                () => new GachaGachaIdBuy(GachaId, Count),
+                () => new GachaList(),
+            });
+        }
+    }
+}
