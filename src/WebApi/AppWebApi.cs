@@ -251,12 +251,25 @@ namespace WebApi
             {
                 return WebApiErrorCode.JsonParamError;
             }
+            UpdatePlayerModel(body, updatePlayerStatus);
+            return WebApiErrorCode.OK;
+        }
+
+        public static void UpdatePlayerModel(MachikoroModel body, bool updatePlayerStatus)
+        {
             UpdatePlayerModel(body);
             if (updatePlayerStatus)
             {
                 MachikoroClient.ViewModel.OnPlayerStatusChanged();
             }
-            return WebApiErrorCode.OK;
+        }
+
+        /// <summary>
+        /// The player's status alone (a reply that changes only coins, gems, exp ...).
+        /// </summary>
+        public static void UpdatePlayerModel(PlayerStatus player)
+        {
+            UpdatePlayerModel(new MachikoroModel { player = player }, true);
         }
 
         /// <summary>

@@ -13,5 +13,6 @@ namespace Machikoro.Model
 		public int gold;
 		public int exp;
 		public CardModel[] cards;
+		public BattleResultRankingPoints[] ranking_points;
 	}
 }
