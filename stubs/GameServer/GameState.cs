@@ -54,6 +54,33 @@ public class PlayerData
     public ulong GhostDeck { get; set; }
     public Dictionary<int, int> Items { get; set; } = new Dictionary<int, int>();
     public Dictionary<int, int> QuestClears { get; set; } = new Dictionary<int, int>();
+    public Dictionary<ulong, int> OpenBattles { get; set; } = new Dictionary<ulong, int>();
+    public Dictionary<string, long> Counters { get; set; } = new Dictionary<string, long>();
+    public Dictionary<int, int> MissionProgress { get; set; } = new Dictionary<int, int>();
+    public HashSet<int> ClearedMissions { get; set; } = new HashSet<int>();
+}
+
+/// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
+public class ItemAmount
+{
+    public string Type { get; set; }
+    public int Id { get; set; }
+    public int Num { get; set; }
+}
+
+public class ShopProduct
+{
+    public int Id { get; set; }
+    public string Group { get; set; } = "Gold";
+    public ItemAmount Cost { get; set; }
+    public ItemAmount[] Product { get; set; } = new ItemAmount[0];
+}
+
+public class MissionData
+{
+    public int Id { get; set; }
+    public int Goal { get; set; } = 1;
+    public ItemAmount Reward { get; set; }
 }
 
 public class GachaData
@@ -72,6 +99,16 @@ public class Catalog
     public int StarterDiamond { get; set; } = 50;
     public int[] Quests { get; set; } = { 1, 2, 3 };
     public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 90001, 90002, 90003 } } };
+    public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
+    {
+        new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
+        new ShopProduct { Id = 2, Group = "Gold", Cost = new ItemAmount { Type = "Diamond", Num = 10 }, Product = new[] { new ItemAmount { Type = "Gold", Num = 1000 }, new ItemAmount { Type = "Gold", Num = 100 } } },
+    };
+    public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Goal = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
+    public int WinGold { get; set; } = 100;
+    public int WinExp { get; set; } = 20;
+    public int LoseExp { get; set; } = 5;
+    public int ExpPerLevel { get; set; } = 100;
 }
 
 public class SavedState
@@ -300,5 +337,129 @@ public class GameState
         var model = FullModel(p);
         model["product_player_cards"] = drawn;
         return model;
+    }
+
+    //------------------------------------------------------------------ shop, items, battles, missions
+
+    private static JsonObject Amount(ItemAmount a) => new JsonObject { ["type"] = a.Type, ["id"] = a.Id, ["num"] = a.Num };
+
+    public JsonArray ShopList(string group) => new JsonArray(catalog.Shop.Where(x => group == null || x.Group == group).Select(x => (JsonNode)new JsonObject
+    {
+        ["id"] = x.Id, ["name"] = "", ["description"] = "", ["shop_group"] = x.Group, ["stock_cycle"] = "None",
+        ["cost"] = Amount(x.Cost).ToJsonString(),
+        ["product"] = new JsonArray(x.Product.Select(a => (JsonNode)Amount(a)).ToArray()).ToJsonString(),
+    }).ToArray());
+
+    /// <summary>Takes a price from the player; a price in money is paid to the store, never here.</summary>
+    private void Pay(PlayerData p, ItemAmount cost)
+    {
+        switch (cost.Type)
+        {
+        case "Gold":
+            if (p.Gold < cost.Num) throw new ApiError("SHOP_0003", "not enough gold");
+            p.Gold -= cost.Num;
+            break;
+        case "Diamond":
+            if (p.Diamond < cost.Num) throw new ApiError("SHOP_0003", "not enough diamonds");
+            p.Diamond -= cost.Num;
+            break;
+        case "Item":
+            if (p.Items.GetValueOrDefault(cost.Id) < cost.Num) throw new ApiError("SHOP_0003", "not enough items");
+            p.Items[cost.Id] -= cost.Num;
+            break;
+        default:
+            throw new ApiError("SHOP_0002", "bought in the store only");
+        }
+    }
+
+    private void Give(PlayerData p, ItemAmount a)
+    {
+        switch (a.Type)
+        {
+        case "Gold": p.Gold += a.Num; break;
+        case "Diamond": case "DiamondCharge": p.Diamond += a.Num; break;
+        case "Exp": AddExp(p, a.Num); break;
+        default: p.Items[a.Id] = p.Items.GetValueOrDefault(a.Id) + a.Num; break;
+        }
+    }
+
+    public JsonObject ShopBuy(PlayerData p, int productId)
+    {
+        var product = catalog.Shop.FirstOrDefault(x => x.Id == productId) ?? throw new ApiError("SHOP_0001", "no such product");
+        Pay(p, product.Cost);
+        foreach (var a in product.Product) Give(p, a);
+        return FullModel(p);
+    }
+
+    public JsonObject UseItem(PlayerData p, int itemId)
+    {
+        if (p.Items.GetValueOrDefault(itemId) <= 0) throw new ApiError("ITEM_0001", "no such item left");
+        p.Items[itemId]--;
+        return new JsonObject { ["item"] = new JsonObject { ["id"] = itemId, ["quantity"] = p.Items[itemId] }, ["player"] = Status(p) };
+    }
+
+    private void AddExp(PlayerData p, int exp)
+    {
+        p.Exp += exp;
+        p.Level = 1 + p.Exp / catalog.ExpPerLevel;
+    }
+
+    public JsonObject BattleStart(PlayerData p, int questId)
+    {
+        if (!catalog.Quests.Contains(questId)) throw new ApiError("BATTLE_0001", "no such quest");
+        ulong id = NextId();
+        p.OpenBattles[id] = questId;
+        return new JsonObject { ["battle"] = new JsonObject { ["id"] = id, ["quest_id"] = questId } };
+    }
+
+    /// <summary>Closes an open battle of the player: a win (rank 1) gives coins and clears the quest, every end gives exp.</summary>
+    public JsonObject BattleResult(PlayerData p, ulong battleId, int rank)
+    {
+        if (!p.OpenBattles.Remove(battleId, out int questId)) throw new ApiError("BATTLE_0002", "no such battle in progress");
+        bool won = rank == 1;
+        int gold = won ? catalog.WinGold : 0, exp = won ? catalog.WinExp : catalog.LoseExp;
+        p.Gold += gold;
+        AddExp(p, exp);
+        if (won) p.QuestClears[questId] = p.QuestClears.GetValueOrDefault(questId) + 1;
+        var model = FullModel(p);
+        model["battle"] = new JsonObject { ["battle_id"] = battleId, ["rank"] = rank, ["gold"] = gold, ["exp"] = exp, ["cards"] = new JsonArray() };
+        return model;
+    }
+
+    public JsonArray MissionList(PlayerData p) => new JsonArray(catalog.Missions.Select(m => (JsonNode)new JsonObject
+    {
+        ["mission_id"] = m.Id, ["progress"] = p.MissionProgress.GetValueOrDefault(m.Id),
+        ["clear_at"] = p.ClearedMissions.Contains(m.Id) ? "cleared" : null,
+        ["rewards"] = new JsonArray(Amount(m.Reward)),
+    }).ToArray());
+
+    public JsonObject Counters(PlayerData p) => new JsonObject { ["counters"] = JsonSerializer.SerializeToNode(p.Counters) };
+
+    /// <summary>Adds the counters the client sends (a JSON object of name to count, as text).</summary>
+    public void AddCounters(PlayerData p, string json)
+    {
+        var add = JsonSerializer.Deserialize<Dictionary<string, long>>(string.IsNullOrEmpty(json) ? "{}" : json);
+        foreach (var kv in add) p.Counters[kv.Key] = p.Counters.GetValueOrDefault(kv.Key) + kv.Value;
+    }
+
+    /// <summary>Takes the client's progress (mission id to progress, as text); progress never goes down.</summary>
+    public void SetProgress(PlayerData p, string json)
+    {
+        var progress = JsonSerializer.Deserialize<Dictionary<string, int>>(string.IsNullOrEmpty(json) ? "{}" : json);
+        foreach (var kv in progress)
+        {
+            int id = int.Parse(kv.Key);
+            if (catalog.Missions.Any(m => m.Id == id)) p.MissionProgress[id] = Math.Max(p.MissionProgress.GetValueOrDefault(id), kv.Value);
+        }
+    }
+
+    public JsonObject ClearMission(PlayerData p, int missionId)
+    {
+        var mission = catalog.Missions.FirstOrDefault(m => m.Id == missionId) ?? throw new ApiError("MISSION_0001", "no such mission");
+        if (p.ClearedMissions.Contains(missionId)) throw new ApiError("MISSION_0002", "already cleared");
+        if (p.MissionProgress.GetValueOrDefault(missionId) < mission.Goal) throw new ApiError("MISSION_0003", "not reached yet");
+        p.ClearedMissions.Add(missionId);
+        Give(p, mission.Reward);
+        return new JsonObject { ["mission_list"] = MissionList(p), ["unlocked_mission_ids"] = new JsonArray() };
     }
 }

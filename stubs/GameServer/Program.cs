@@ -113,6 +113,9 @@ public class Api
     private JsonNode Dispatch(Request req, HttpContext ctx)
     {
         string path = string.Join("/", req.Path.Select(p => long.TryParse(p, out _) ? "#" : p));
+        // A shop list of one shop names the shop (its group) after the path.
+        if (req.Path.Length == 3 && req.Path[0] == "shop" && req.Path[1] == "list")
+            return new JsonObject { ["shop_items"] = state.ShopList(req.Path[2]) };
         switch (path)
         {
         case "version/check":
@@ -198,7 +201,27 @@ public class Api
         case "gacha/#/buy":
             return state.GachaBuy(Me(req), int.Parse(req.Path[1]), (int)req.Long("count", 1));
         case "missions":
-            return new JsonObject { ["mission_list"] = new JsonArray() };
+            return new JsonObject { ["mission_list"] = state.MissionList(Me(req)) };
+        case "missions/mission/counters":
+            return state.Counters(Me(req));
+        case "missions/mission/counters/update":
+            state.AddCounters(Me(req), req.Str("counters"));
+            return state.Counters(Me(req));
+        case "missions/progress/bulk":
+            state.SetProgress(Me(req), req.Str("progress"));
+            return new JsonObject { ["mission_list"] = state.MissionList(Me(req)) };
+        case "missions/#/clear":
+            return state.ClearMission(Me(req), int.Parse(req.Path[1]));
+        case "shop/list":
+            return new JsonObject { ["shop_items"] = state.ShopList(null) };
+        case "shop/buy/#":
+            return state.ShopBuy(Me(req), int.Parse(req.Path[2]));
+        case "items/#/use":
+            return state.UseItem(Me(req), int.Parse(req.Path[1]));
+        case "battle/com/start":
+            return state.BattleStart(Me(req), (int)req.Long("quest_id"));
+        case "battle/com/result":
+            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
         case "present/list":
             return new JsonObject { ["present_list"] = new JsonArray() };
         case "mail/list":
