@@ -609,7 +609,7 @@ namespace Machikoro.Battle
 		public DiceValueSimulation GetSavedPlayerDiceSimulation(int dicePlayerIndex, int playerIndex, int diceValue) { return Players[dicePlayerIndex].SavedDiceSimulations[playerIndex].DiceValues[diceValue]; }
 
 		public void RefreshDiceSimulation(
-			bool fullIncomeValues,
+			bool fullIncomeValues = false,
 			int currentPlayerIndex = -1,
 			ulong battleCardId = 0,
 			List<ulong> overwritingBattleCardIds = null
