@@ -50,10 +50,10 @@ namespace Machikoro.Battle
 				if (!ps.IsNpc) { ClientCount = Math.Max(ClientCount, ps.ClientIndex + 1); }
 			}
 
-			// A resume starts from the saved model and replays its commands; otherwise the model is new.
-			bool initializeModel = !IsResumeMode;
-			Model = initializeModel ? new BattleModel(PlayerCount, settings.MapWidth, Constant.MaxStageRowCount) : resume.Model;
-			if (!initializeModel) { AdjustRandomToRandCount(); }
+			// A resume or a replay starts from a new model with the same seed and applies the saved
+			// commands again, which brings every seat back to the same place.
+			bool initializeModel = true;
+			Model = new BattleModel(PlayerCount, settings.MapWidth, Constant.MaxStageRowCount);
 			Model.StartPlayerIndex = settings.StartPlayerIndex;
 
 			// Battle card ids index Cards; 0 stays the invalid id.
@@ -186,7 +186,7 @@ namespace Machikoro.Battle
 		public ChatMessage GetChatMessage() { return chatMessageQueue.Dequeue(); }
 		public void SendChatCommand(int playerIndex, int stampId)
 		{
-			if (IsOnlineMode && PhotonClient != null) { PhotonClient.EventChat(playerIndex, stampId); }
+			if (IsOnlineMode && PhotonClient != null) { PhotonClient.SendChatMessage(playerIndex, stampId); }
 			else { PushChatMessage(playerIndex, stampId); }
 		}
 		public void CheckAIChatMessage(StateMachine.State state)
@@ -249,7 +249,7 @@ namespace Machikoro.Battle
 
 		public void CheckCommandSaveData()
 		{
-			if (SavesResumeCommands) { BattleResumeDataManager.Instance.SaveCommands(this); }
+			if (SavesResumeCommands) { BattleResumeDataManager.Instance.SaveBattleCommands(this); }
 		}
 
 		public void LeaveGame()
@@ -263,10 +263,10 @@ namespace Machikoro.Battle
 		public void UpdateConnection()
 		{
 			if (PhotonClient == null) { return; }
-			IsConnected = PhotonClient.IsConnected;
+			IsConnected = PhotonClient.IsJoinedRoom;
 			for (int i = 0; i < PlayerCount; i++)
 			{
-				if (!IsNpc(i) && Players[i].ClientIndex != ClientIndex) { Players[i].IsConnected = PhotonClient.IsPlayerInRoom(Players[i].Settings.PhotonId); }
+				if (!IsNpc(i) && Players[i].ClientIndex != ClientIndex) { Players[i].IsConnected = PhotonClient.CurrentRoom != null && PhotonClient.CurrentRoom.Players.ContainsKey(PlayerSettings[i].PhotonId); }
 			}
 		}
 
@@ -275,7 +275,7 @@ namespace Machikoro.Battle
 			while (playerStateCommandQueue.Count > 0)
 			{
 				PlayerStateCommand command = playerStateCommandQueue.Dequeue();
-				if (command.Type == PlayerStateCommandType.PlayerStateReady && IsValidPlayerIndex(command.PlayerIndex))
+				if (command.Type == PlayerStateCommandType.Ready && IsValidPlayerIndex(command.PlayerIndex))
 				{
 					Players[command.PlayerIndex].IsReady = true;
 				}
@@ -505,19 +505,9 @@ namespace Machikoro.Battle
 			PushMessage(RolledDiceValue.Create(this, playerIndex, dice0, dice1, GetDiceValueOffset(), PlayerTurnState.CanRoll, false, false));
 		}
 
-		int RolledDiceTotal
-		{
-			get
-			{
-				int total = 0;
-				for (int i = 0; i < PlayerTurnState.RolledDiceNum; i++) { total += PlayerTurnState.RollValues[i]; }
-				return total + PlayerTurnState.DiceValueOffset;
-			}
-		}
-
 		void ProcFixDiceValue(int playerIndex)
 		{
-			int total = RolledDiceTotal;
+			int total = PlayerTurnState.RolledTotalDiceValue;
 			PushMessage(Message.FixDiceValue.Create(this, playerIndex, total));
 
 			RollResult.DicePlayerIndex = playerIndex;
@@ -779,8 +769,7 @@ namespace Machikoro.Battle
 		{
 			int cur = CurrentPlayerIndex;
 			// Matching dice give the same seat another turn when the landmark rule allows it.
-			bool again = Players[cur].IsAlive && PlayerTurnState.RollsAgainIfDiceMatched && PlayerTurnState.RolledDiceNum >= 2
-				&& PlayerTurnState.RollValues[0] == PlayerTurnState.RollValues[1];
+			bool again = Players[cur].IsAlive && PlayerTurnState.RollsAgain;
 			for (int i = 0; i < PlayerCount; i++) { Players[i].NoticeTurnEnd(cur, again); }
 			if (again)
 			{
@@ -941,19 +930,64 @@ namespace Machikoro.Battle
 		// ---------------------------------------------------------------- challenges
 
 		/// <summary>
-		/// Marks which of the quest's challenges this finished battle met: a challenge counts when the
-		/// battle was won within its round limit.
+		/// One flag a challenge of the quest, 1 when it is met by this battle or was met before, in
+		/// the order of QuestData.Challenge.
 		/// </summary>
-		public bool[] CheckChallengesCleared(QuestData quest, QuestStatusViewModel status)
+		public int[] CheckChallengesCleared(QuestData quest, QuestStatusViewModel status)
 		{
-			int count = quest == null ? 0 : Utils.SafeLength(quest.ChallengeIds);
-			bool[] cleared = new bool[count];
+			int count = quest == null ? 0 : Utils.SafeLength(quest.Challenge);
+			int[] cleared = new int[count];
+			int me = LocalPlayerIndex;
 			for (int i = 0; i < count; i++)
 			{
-				ChallengeData challenge = ChallengeDatabase.GetChallengeData(quest.ChallengeIds[i]);
-				cleared[i] = IsCleared && (challenge == null || challenge.Round <= 0 || Round <= challenge.Round);
+				bool before = status != null && status.IsChallengeCleared(i);
+				ChallengeData challenge = ChallengeDatabase.GetChallengeData(quest.Challenge[i]);
+				cleared[i] = (before || (IsCleared && challenge != null && IsChallengeMet(challenge, me))) ? 1 : 0;
 			}
 			return cleared;
+		}
+
+		bool IsChallengeMet(ChallengeData challenge, int me)
+		{
+			PlayerViewModel player = Players[me];
+			int p0 = Utils.SafeLength(challenge.Param) > 0 ? challenge.Param[0] : 0;
+			switch (challenge.ChallengeType)
+			{
+				case ChallengeType.None: return true;
+				case ChallengeType.TotalIncome: return player.TotalIncomeCoin >= p0;
+				case ChallengeType.RemainingCoin: return player.Coin >= p0;
+				case ChallengeType.ActivateLandmark: return IsValidBattleCardId(FindLandmark(challenge.CardId)) && Stage.GetPlacementInfo(FindLandmark(challenge.CardId)).PlayerIndex == me;
+				case ChallengeType.OverActivateLandmarkCount: return Stage.GetPlayerLandmarkCount(me) >= p0;
+				case ChallengeType.AchieveCombo: return player.MaxmumComboCount >= p0;
+				case ChallengeType.NotAchieveCombo: return player.MaxmumComboCount < p0;
+				case ChallengeType.ClearInGivenTurns: return Round <= p0;
+				case ChallengeType.AllBanklupted: return GetAlivePlayerCount() == 1;
+				case ChallengeType.NoOneBanklpted: return GetAlivePlayerCount() == PlayerCount;
+				case ChallengeType.GivenCardInDeck: return player.CheckCardIdInDeck(challenge.CardId);
+				case ChallengeType.GivenTypeInDeck: return player.CheckCardTypeInDeck(challenge.CardType);
+				case ChallengeType.NotGivenTypeInDeck: return !player.CheckCardTypeInDeck(challenge.CardType);
+				case ChallengeType.AllGivenTypeInDeck: return player.CheckAllCardTypeInDeck(challenge.CardType);
+				case ChallengeType.OverGivenCategoryCountInDeck: return player.CountCardCategoryInDeck(challenge.CardCategory) >= p0;
+				case ChallengeType.NotOverwriteFacility: return player.FacilityOverwriteCount == 0;
+				case ChallengeType.OverwriteFacility: return player.FacilityOverwriteCount >= Math.Max(p0, 1);
+				case ChallengeType.UnderCardCountInDeck: return player.GetDeckCardCount() <= p0;
+				case ChallengeType.OverCardCountInDeck: return player.GetDeckCardCount() >= p0;
+				case ChallengeType.OverBuiltCount: return player.FixedPlacement >= p0;
+				case ChallengeType.UnderBuiltCount: return player.FixedPlacement <= p0;
+				case ChallengeType.OverOwnCoin: return player.MaximumOwnCoin >= p0;
+				case ChallengeType.EmptyOwnCoin: return player.Coin == 0;
+				case ChallengeType.GivenZeroDigitOfOwnCoin: return player.Coin % 10 == 0;
+				case ChallengeType.UseDice: return player.DiceId == challenge.Dice;
+				case ChallengeType.UseBattleItem: return player.InvokedBattleItems.Contains(challenge.BattleItem);
+			}
+			// Challenges this client keeps no record of count as not met.
+			return false;
+		}
+
+		ulong FindLandmark(int cardId)
+		{
+			foreach (ulong id in LandmarkBattleCardIdList) { if (GetBattleCard(id).Id == cardId) { return id; } }
+			return InvalidBattleCardId;
 		}
 	}
 }
