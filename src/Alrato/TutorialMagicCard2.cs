@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Alrato.Battle;
+using Machikoro.Battle;
 using UI;
 using UnityEngine;
 
 // カードを消去する魔法
-namespace Alrato
+namespace Machikoro
 {
     /// <summary>
     /// Tutorial for a magic card that removes a card. Steps advance only when a battle hook sets
@@ -106,7 +106,7 @@ namespace Alrato
 
         protected override bool Init()
         {
-            this.talkMsg = Alrato.EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
+            this.talkMsg = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
 
             IncrementState   = false;
             currentState     = State.Start;

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using Alrato.Battle;
+using Machikoro.Battle;
 using UI;
 using UnityEngine;
 
 // ターン間、訪れると修理する魔法
-namespace Alrato
+namespace Machikoro
 {
     /// <summary>
     /// Tutorial for a magic card used between turns. It walks through picking the card, pointing at
@@ -102,7 +102,7 @@ namespace Alrato
 
         protected override bool Init()
         {
-            this.talkMsg = Alrato.EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
+            this.talkMsg = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
 
             IncrementState = false;
             currentState = State.Start;

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alrato.Battle;
+using Machikoro.Battle;
 using UI;
 using UnityEngine;
 
 // 複数ダイスを振る（ダイスランダム）
-namespace Alrato
+namespace Machikoro
 {
     /// <summary>
     /// Tutorial for multi-dice rolling. The first roll gets a random fixed value, and the second
@@ -82,7 +82,7 @@ namespace Alrato
 
         protected override bool Init()
         {
-            this.talkMsg = Alrato.EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
+            this.talkMsg = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
 
             IncrementState = false;
             currentState   = State.Start;

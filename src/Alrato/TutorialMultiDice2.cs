@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alrato.Battle;
+using Machikoro.Battle;
 using UI;
 using UnityEngine;
 
 // 複数ダイスを振る（ダイスランダム）
-namespace Alrato
+namespace Machikoro
 {
     /// <summary>
     /// Same flow as TutorialMultiDice1, but the second roll watches for a change to one die, and
@@ -78,7 +78,7 @@ namespace Alrato
 
         protected override bool Init()
         {
-            this.talkMsg = Alrato.EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
+            this.talkMsg = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
 
             IncrementState = false;
             currentState   = State.Start;

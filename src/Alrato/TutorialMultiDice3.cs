@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using Alrato.Battle;
+using Machikoro.Battle;
 using UI;
 using UnityEngine;
 
 // 複数サイコロを取る(披露宴)
-namespace Alrato
+namespace Machikoro
 {
     /// <summary>
     /// Tutorial showing an opponent build. The only guided step waits for the turn of player index
@@ -81,7 +81,7 @@ namespace Alrato
 
         protected override bool Init()
         {
-            this.talkMsg = Alrato.EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
+            this.talkMsg = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi().TalkMessageWindowRoot;
 
             IncrementState = false;
             currentState = State.Start;

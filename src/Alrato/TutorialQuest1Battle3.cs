@@ -1,8 +1,8 @@
-using Alrato.Battle;
+using Machikoro.Battle;
 using UI;
 using UnityEngine;
 
-namespace Alrato
+namespace Machikoro
 {
     /// <summary>
     /// Adds one preset building for the third entry on top of the TutorialControlWin base setup.

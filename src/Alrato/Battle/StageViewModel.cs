@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace Alrato.Battle {
+namespace Machikoro.Battle {
 
 public class StageViewModel {
 	public StageViewModel(BattleContext battle)
