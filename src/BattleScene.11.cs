@@ -74,12 +74,6 @@ public partial class BattleScene : SceneBase
 		Done,
 	}
 
-	enum BGMType
-	{
-		Normal		= 0,
-		Reach		= 1,
-		Pinch		= 2,
-	}
 
 	enum BattleStartState
 	{
@@ -204,15 +198,6 @@ public partial class BattleScene : SceneBase
 		UnplayableDone,
 	}
 
-	enum DiscardState
-	{
-		PlayerStart,
-		PlayerSelect,
-		PlayerConfirm,
-		WaitMessage,
-		DiscardCards,
-		End,
-	}
 
 	enum EEntryState
 	{

@@ -3,32 +3,6 @@ using System.Collections.Generic;
 using Machikoro;
 
 public partial class BattleScene : SceneBase {
-	public const float CardSelectionWaitTime = 0.6f;
-
-	BattleCameraController battleCameraController;
-	public BattleStage battleStage;
-	BattleStageOverlay BattleStageOverlay;
-	public UI.BattleEnemyInfoRoot enemyInfo;
-	public BattleInfoWindow battleInfoWindow;
-	public UI.BattleTurnButtons turnButtons;
-	int PlayerCount;
-
-	public Machikoro.Battle.BattleContext Battle;
-	Machikoro.Battle.BattleMessage lastMessage;
-	Machikoro.Battle.Message.CardEffectTarget lastCardEffectTargetMessage;
-	BattleStageCard selectedCard;
-	bool cancelReq;
-	bool confirmReq;
-	Machikoro.Battle.Location SwapCardLocation;
-	Machikoro.Battle.Location GiveCardLocation;
-	bool sendCommandAutoCardEffectTarget;
-	bool IsPrintingLog {
-		get {
-			return true;
-		}
-	}
-
-	bool isRedistributeActivated;
 
 	public void OnTurnCardBlocked_Tick(StateMachine sm) {
 		switch (sm.CurrentState.Step) {
@@ -90,7 +64,7 @@ public partial class BattleScene : SceneBase {
 		// The selection UI is shown only when this client controls the player, the player was not
 		// away at entry, and the battle is not in the CardEffectWithTarget state. In every other
 		// case the step jumps straight to End.
-		if( Battle.ControlsPlayer( lastCardEffectTargetMessage.Message.PlayerIndex ) && ! IsAwayFromKeyboardInState && Battle.State != Machikoro.Battle.BattleContext.BattleState.CardEffectWithTarget ) {
+		if( Battle.ControlsPlayer( lastCardEffectTargetMessage.Message.PlayerIndex ) && ! IsAwayFromKeyboardInState && Battle.State != Machikoro.Battle.BattleState.CardEffectWithTarget ) {
 
 			var message = lastCardEffectTargetMessage.Message;
 			int playerIndex = message.PlayerIndex;

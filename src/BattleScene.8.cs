@@ -4,9 +4,9 @@ using Machikoro.Battle;
 using UI;
 using Machikoro;
 
-public partial class BattleScene : kr.SceneBase
+public partial class BattleScene : SceneBase
 {
-    public void OnCardEffect_Tick(kr.StateMachine sm)
+    public void OnCardEffect_Tick(StateMachine sm)
     {
         // The state machine stores the step as an int, so the cast relies on the step values
         // matching CardEffectState's numbering.
