@@ -705,7 +705,7 @@ public partial class BattleScene : SceneBase {
 	//--------------------------------------------------
 	// for Update()
 	public bool IsImportantCard(CardViewModel cardData) {
-		return cardData != null && ( cardData.Type == CardType.Landmark || cardData.Rarity >= CardRarity.Gold );
+		return cardData != null && ( cardData.Type == CardType.Landmark || cardData.Rarity >= CardRarity.S );
 	}
 
 	public bool ShowsCardDetailInfo(CardViewModel card) {

@@ -2319,7 +2319,7 @@ namespace Machikoro.Battle
                     if (card != null && card.IsMagicCard) {
                         // The price must be strictly below the current coins, so the AI keeps at
                         // least one coin after using the card.
-                        if (card.BattlePrice < GetPlayerCoin(playerIndex) && game.CanUseMagicCard(playerIndex, card.UniqueId) == CanUseMagicCardResult.Ok) {
+                        if (card.BattlePrice < GetPlayerCoin(playerIndex) && game.CanUseMagicCard(playerIndex, card.UniqueId) == ECardUnusuableType.None) {
                             cardList.Add(card.UniqueId);
                         }
                     }
@@ -2813,7 +2813,7 @@ namespace Machikoro.Battle
                     }
                     else if (message.PlayerIndex == playerIndex)
                     {
-                        if (card.Rarity >= CardRarity.SuperRare)
+                        if (card.Rarity >= CardRarity.S)
                         {
                             emoticonList.Add(new EmoticonTimingModel(new int[] { 2 }, 24, 1));
                         }
@@ -2826,7 +2826,7 @@ namespace Machikoro.Battle
                     {
                         // Other players' ordinary cards draw no reaction. Only SuperRare and above
                         // do.
-                        if (card.Rarity >= CardRarity.SuperRare)
+                        if (card.Rarity >= CardRarity.S)
                         {
                             if (game.IsSameTeam(playerIndex, message.playerIndex))
                             {

@@ -826,7 +826,7 @@ namespace Machikoro.Battle
 			int availableTargets = 0;
 			// Cards that pick a target are unusable when no player currently meets the target
 			// condition.
-			if (effect.SelectingTarget != CardEffectTargetSelectingTarget.None) {
+			if (effect.SelectingTarget != CardEffectSelectingTarget.None) {
 				switch (effect.TargetCondition) {
 					case CardEffectTargetCondition.None:
 					availableTargets = GetCardSelectingTargetSelectablePlayerBits(CurrentPlayerIndex, effect.SelectingTarget, CardEffectTargetCondition.None, 0);
