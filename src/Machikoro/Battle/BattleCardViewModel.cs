@@ -22,7 +22,7 @@ namespace Machikoro.Battle
 		public int OverwrittenBattlePrice { get; private set; }
 		public int OverwrittenMagicCardTriggerId { get; private set; }
 
-		public MasterData.MagicCardTriggerData MagicCardTrigger
+		public MagicCardTriggerData MagicCardTrigger
 		{
 			get
 			{
