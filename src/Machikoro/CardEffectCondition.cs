@@ -20,6 +20,19 @@ namespace Machikoro
         SameCardPlaced,
         SameCardNotPlaced,
         MyHandCardExist,
-        TargetHandCardExist
+        TargetHandCardExist,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        DiceValue = 1,
+        SumDiceValue = 2,
+        OwnCountAtLeast = 3,
+        OwnCountAtMost = 4,
+        OtherCountAtLeast = 5,
+        OtherCountAtMost = 6,
+        AllCountAtLeast = 7,
+        AllCountAtMost = 8,
+        EqualsRollCount = 9,
+        MiddleOfRollingDice = 10,
+        DuringReroll = 11,
+        IsDouble = 12,
     }
 }

@@ -8,6 +8,10 @@ namespace Machikoro
         None,
         TargetTurnIncome,
         TargetCoin,
-        TargetCardPrice
+        TargetCardPrice,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        DiceValue = 1,
+        ConstValue = 2,
+        ConstValueWhenDiceIsZero = 3,
     }
 }

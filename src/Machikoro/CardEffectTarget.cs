@@ -12,6 +12,15 @@ namespace Machikoro
         AllButTurnPlayer,
         All,
         SelectedPlayer,
-        SelectedCardPlayer
+        SelectedCardPlayer,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        Player = 0,
+        Card = 1,
+        Landmark = 2,
+        DiceValue = 3,
+        LaunchedFacility = 4,
+        Rival = 5,
+        CardType = 6,
+        CardCategory = 7,
     }
 }

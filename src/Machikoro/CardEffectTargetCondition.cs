@@ -8,6 +8,10 @@ namespace Machikoro
         None,
         GeqCoin,
         LeqCoin,
-        Reach
+        Reach,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        SumDiceValue = 1,
+        Item = 2,
+        InPlay = 3,
     }
 }

@@ -12,6 +12,14 @@ namespace Machikoro
         AnyonesTurn,
         Landmark,
         Support,
-        Magic
+        Magic,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        ActivationOfOwner = 0,
+        ActivationOfOther = 1,
+        ActivationOfAll = 2,
+        ActivationWhenSuspend = 3,
+        ActivationWhenDiceChange = 4,
+        ActivationWhenLouunch = 5,
+        ActivationWhenLandmarkCompleted = 6,
     }
 }

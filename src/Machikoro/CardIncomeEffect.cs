@@ -7,6 +7,9 @@ namespace Machikoro
     {
         None,
         GetCoin,
-        TakeCoin
+        TakeCoin,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        Normal = 1,
+        Copy = 2,
     }
 }

@@ -8,6 +8,10 @@ namespace Machikoro
         None,
         UpAndDown,
         LeftAndRight,
-        SameRow
+        SameRow,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        Own = 1,
+        All = 2,
+        Other = 3,
     }
 }

@@ -10,6 +10,12 @@ namespace Machikoro
         IncomeBonusOfCardCategory,
         BlockActivatingCard,
         BlockOverwriteCard,
-        BlockSelectingMagicTarget
+        BlockSelectingMagicTarget,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        DoubleIncome = 1,
+        DoubleAmount = 2,
+        FreeInstallation = 3,
+        DoubleBonus = 4,
+        ReplaceCategory = 5,
     }
 }

@@ -12,6 +12,8 @@ namespace Machikoro
         Adjacent,
         AdjacentAndMySelf,
         SameRow,
-        SameRowAndMySelf
+        SameRowAndMySelf,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        All = 7,
     }
 }

@@ -9,6 +9,11 @@ namespace Machikoro
         Suspended,
         RestTurn,
         BlockActivatingCard,
-        BlockActivatingLandmark
+        BlockActivatingLandmark,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        Card = 1,
+        IncomeBase = 2,
+        IncomeBase2 = 3,
+        IncomeBonus = 4,
     }
 }

@@ -17,6 +17,15 @@ namespace Machikoro
         IncActivatableCardNum,
         SwapCard,
         GiveFacility,
-        GetCoinOnActivate
+        GetCoinOnActivate,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        GetCoin = 2,
+        LoseCoin = 3,
+        FreeInstallation = 4,
+        AnyonesSuspension = 5,
+        ReRollDice = 6,
+        AnyonesDiceRoll = 7,
+        SwapCoin = 8,
+        ItemReward = 9,
     }
 }

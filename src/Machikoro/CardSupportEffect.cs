@@ -11,6 +11,13 @@ namespace Machikoro
         BlueIncomeBonus,
         GreenIncomeBonus,
         RedIncomeBonus,
-        PurpleIncomeBonus
+        PurpleIncomeBonus,
+        // The names the effect tables in CardEnumTypeExtension give the same values.
+        EnhancementOfFactoryProductionLine = 1,
+        TourismDevelopment = 2,
+        ElectricityBillTax = 3,
+        PowerBillsTax = 4,
+        FacilitySoliciting = 5,
+        TokyoEducationDevelopmentRollout = 6,
     }
 }

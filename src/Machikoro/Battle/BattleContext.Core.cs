@@ -224,8 +224,8 @@ namespace Machikoro.Battle
 		public void CommandAutoCardEffectTarget(int playerIndex) { SendCommand(AutoCardEffectTarget.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, Players[playerIndex].AiId)); }
 		public void CommandAutoActivateTurnCard(int playerIndex) { SendCommand(AutoActivateTurnCard.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, Players[playerIndex].AiId)); }
 		public void CommandAutoDiscardCard(int playerIndex) { SendCommand(AutoDiscardCard.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, Players[playerIndex].AiId)); }
-		public void CommandRollDice(bool send, int playerIndex, int diceNum, int meterValue) { SendCommand(RollDice.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, diceNum, meterValue)); }
-		public void CommandFixDiceValue(bool send, int playerIndex) { SendCommand(FixDiceValue.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount)); }
+		public void CommandRollDice(bool send, int playerIndex, int diceNum, int meterValue) { SendCommand(Command.RollDice.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, diceNum, meterValue)); }
+		public void CommandFixDiceValue(bool send, int playerIndex) { SendCommand(Command.FixDiceValue.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount)); }
 		public void CommandCardEffectTarget(bool send, int playerIndex, int target, int target2) { SendCommand(Command.CardEffectTarget.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, target, target2)); }
 		public void CommandActivateLandmark(bool send, int playerIndex, ulong battleCardId) { SendCommand(ActivateLandmark.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, battleCardId)); }
 		public void CommandPlacePlayerCard(bool send, int playerIndex, ulong battleCardId, Location loc) { SendCommand(PlacePlayerCard.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, battleCardId, loc)); }
@@ -234,7 +234,7 @@ namespace Machikoro.Battle
 		{
 			ulong[] c = new ulong[7];
 			for (int i = 0; i < ids.Count && i < c.Length; i++) { c[i] = ids[i]; }
-			SendCommand(DiscardCard.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, c[0], c[1], c[2], c[3], c[4], c[5], c[6]));
+			SendCommand(Command.DiscardCard.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, c[0], c[1], c[2], c[3], c[4], c[5], c[6]));
 		}
 
 		public void DirectPlacePlayerCardForTutorial(int playerIndex, int cardId, Location location)
@@ -335,7 +335,7 @@ namespace Machikoro.Battle
 				case BattleCommandType.RollDice:
 				case BattleCommandType.AutoRollDice:
 					if (!checkState(BattleState.RollDiceWaiting) || !checkDiceCanRoll()) { return false; }
-					int diceNum = command.Type == BattleCommandType.RollDice ? new RollDice(command).DiceNum : Players[player].Ai.ThinkDiceNum(aiData, player);
+					int diceNum = command.Type == BattleCommandType.RollDice ? new Command.RollDice(command).DiceNum : Players[player].Ai.ThinkDiceNum(aiData, player);
 					if (!checkDiceNum(player, diceNum)) { diceNum = CanPlayerRollDices(player, 1) ? 1 : 2; }
 					ProcRollDice(player, diceNum);
 					// Seats played by the AI decide at once whether to use a reroll.
