@@ -9,7 +9,7 @@ namespace Machikoro.Battle
 		/// how it is used is up to the battle's price methods.
 		/// </summary>
 		public BattleCardViewModel(BattleContext battle, CardModel model, int overwrittenBattlePrice = 0, int overwrittenMagicCardTriggerId = 0)
-			: base(model)
+			: base(battle.CardDatabase, model)
 		{
 			this.BattleContext = battle;
 			OverwrittenBattlePrice = overwrittenBattlePrice;

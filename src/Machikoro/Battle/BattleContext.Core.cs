@@ -106,9 +106,10 @@ namespace Machikoro.Battle
 			{
 				// Landmarks wait in their row at the right of the map until a player activates them.
 				int column = 0;
-				foreach (ulong id in LandmarkBattleCardIdList)
+				for (int i = 0; i < LandmarkCount; i++)
 				{
-					Stage.PlaceLandmark(new Location(column, Stage.TotalRowCount - 1), id, GetBattleCard(id).Battle.Width <= 0);
+					ulong id = LandmarkBattleCardIdList[i];
+					Stage.PlaceLandmark(new Location(column, Stage.TotalRowCount - 1), id, settings.Landmarks[i].Actv);
 					column += Math.Max(1, GetBattleCard(id).Battle.Width);
 				}
 			}
@@ -664,7 +665,7 @@ namespace Machikoro.Battle
 				// The price covers the card and any card bought out beneath it.
 				if (loc.IsValid && Stage.CanPlaceOnLocation(playerIndex, battleCardId, loc, out price) && price <= player.Coin)
 				{
-					var overlaps = Stage.GetOverlapPlacementInfoList(battleCardId, loc);
+					var overlaps = Stage.GetOverlapPlacementInfoList(battleCardId, loc) ?? new List<PlacementInfo>();
 					int paid1 = -1, price1 = 0, paid2 = -1, price2 = 0;
 					foreach (var over in overlaps)
 					{
