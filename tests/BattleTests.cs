@@ -7,7 +7,7 @@ using Xunit;
 // context applies turn by turn.
 public class BattleTests
 {
-	const int Wheat = 101, Cafe = 102, Store = 103, Hall = 201, Tower = 202;
+	const int Wheat = 101, Cafe = 102, Store = 103, WideCafe = 104, Hall = 201, Tower = 202, Harbor = 203, Bank = 204;
 
 	static CardDatabase Cards()
 	{
@@ -20,19 +20,22 @@ public class BattleTests
 			new CardEffectData { Id = 2, Turn = CardEffectTurn.MyTurn, IncomeType = CardEffectIncomeType.Normal },
 			new CardEffectData { Id = 3, Turn = CardEffectTurn.OthersTurn, IncomeType = CardEffectIncomeType.Special },
 			new CardEffectData { Id = 4, Turn = CardEffectTurn.Landmark },
+			new CardEffectData { Id = 5, Turn = CardEffectTurn.Landmark, LandmarkEffect = CardLandmarkEffect.SelectableDiceNum },
+			new CardEffectData { Id = 6, Turn = CardEffectTurn.Landmark, LandmarkEffect = CardLandmarkEffect.Bunkrupt },
 		});
 		db.SetupCardData(new[] {
 			Card(Wheat, CardType.Blue, 1, 1, 1), Card(Cafe, CardType.Red, 2, 3, 2), Card(Store, CardType.Green, 2, 2, 3),
 			Card(Hall, CardType.Landmark, 4, 4, 0), Card(Tower, CardType.Landmark, 8, 4, 0),
+			Card(WideCafe, CardType.Red, 2, 3, 2, 6), Card(Harbor, CardType.Landmark, 4, 5, 0), Card(Bank, CardType.Landmark, 4, 6, 0),
 		});
 		return db;
 	}
 
-	static CardData Card(int id, CardType type, int price, int effectId, int income)
+	static CardData Card(int id, CardType type, int price, int effectId, int income, int width = 1)
 	{
 		return new CardData { Id = id, Bid = "c" + id, Type = type, Battle = new CardBattleData {
-			DiceValueMin = 1, DiceValueMax = 6, Width = 1, Price = price, EffectId = effectId,
-			EffectParam = new CardEffectParam { Income = income, Values = new int[4], Cards = new int[4], Types = new CardType[4], Categories = new CardCategory[4] } } };
+			DiceValueMin = 1, DiceValueMax = 6, Width = width, Price = price, EffectId = effectId,
+			EffectParam = new CardEffectParam { Income = income, Values = new[] { 2, 0, 0, 0 }, Cards = new int[4], Types = new CardType[4], Categories = new CardCategory[4] } } };
 	}
 
 	static BattlePlayerSettings Seat(int index, params int[] cards)
@@ -45,10 +48,15 @@ public class BattleTests
 
 	static BattleContext Battle(ulong seed, int landmarksToWin, params BattlePlayerSettings[] seats)
 	{
+		return Battle(seed, landmarksToWin, new List<BattleCardInfo> { new BattleCardInfo { Id = Hall }, new BattleCardInfo { Id = Tower } }, seats);
+	}
+
+	static BattleContext Battle(ulong seed, int landmarksToWin, List<BattleCardInfo> landmarks, params BattlePlayerSettings[] seats)
+	{
 		var settings = new BattleSettings {
 			RandomSeed = seed, MaxInitialCardNum = 0, InitialDrawCount = 1, MaxHandCardNum = 5, MaxHandCardNumInTurn = 7,
 			ComboBonusPecentTable = new[] { 0 }, MapWidth = 6, MapRow = 3, Round = 40, LandmarksToWin = landmarksToWin,
-			Landmarks = new List<BattleCardInfo> { new BattleCardInfo { Id = Hall }, new BattleCardInfo { Id = Tower } },
+			Landmarks = landmarks,
 			BattleType = BattleType.Com, BattleMode = BattleMode.TwoPlayers, StartPlayerIndex = 0, PlayerSettings = seats,
 			TimerSettings = new BattleTimerSettings(),
 		};
@@ -92,5 +100,85 @@ public class BattleTests
 		Run(replay, 5000);
 		Assert.Equal(context.WinnerPlayerIndex, replay.WinnerPlayerIndex);
 		Assert.Equal(context.Round, replay.Round);
+	}
+
+	[Fact]
+	public void IncomeFollowsTheIncomeTypeAndNobodyPaysBelowZero()
+	{
+		var context = Battle(1, 2, Seat(0, Wheat, Store), Seat(1, Cafe));
+		context.DirectPlacePlayerCardForTutorial(0, Wheat, new Location(0, 1));
+		context.DirectPlacePlayerCardForTutorial(0, Store, new Location(1, 1));
+		context.DirectPlacePlayerCardForTutorial(1, Cafe, new Location(1, 2));
+
+		// Seat 0 rolls 2: the red cafe takes 2 of its 3 coins first, then its own store pays 3.
+		Assert.Equal(1, context.GetPlayerDiceSimulation(0, 0, 2).Income);
+		Assert.Equal(2, context.GetPlayerDiceSimulation(0, 1, 2).Income);
+		// Seat 1 rolls 1: a blue card pays its owner on anyone's turn; 2: the cafe pays nothing on its owner's turn.
+		Assert.Equal(1, context.GetPlayerDiceSimulation(1, 0, 1).Income);
+		Assert.Equal(0, context.GetPlayerDiceSimulation(1, 1, 2).Income);
+
+		var poor = Battle(1, 2, Seat(0, Store), Seat(1, Cafe));
+		poor.Players[0].Coin = 1;
+		poor.DirectPlacePlayerCardForTutorial(1, Cafe, new Location(1, 2));
+		Assert.Equal(1, poor.GetPlayerDiceSimulation(0, 1, 2).Income);
+	}
+
+	[Fact]
+	public void AnUnpaidDebtBankruptsTheRollerOnlyUnderTheBankruptcyLandmark()
+	{
+		var bankRule = new List<BattleCardInfo> { new BattleCardInfo { Id = Bank, Actv = true }, new BattleCardInfo { Id = Hall } };
+		var ruined = Battle(3, 1, bankRule, Seat(0, Wheat), Seat(1, WideCafe));
+		ruined.Players[0].Coin = 0;
+		ruined.DirectPlacePlayerCardForTutorial(1, WideCafe, new Location(0, 1));
+		var seen = Run(ruined, 50);
+		Assert.Contains(BattleMessageType.PlayerBankrupted, seen);
+		Assert.True(ruined.Players[0].IsBankrupt);
+		Assert.Equal(1, ruined.WinnerPlayerIndex);
+
+		var floor = Battle(3, 1, Seat(0, Wheat), Seat(1, WideCafe));
+		floor.Players[0].Coin = 0;
+		floor.DirectPlacePlayerCardForTutorial(1, WideCafe, new Location(0, 1));
+		seen = Run(floor, 6);
+		Assert.DoesNotContain(BattleMessageType.PlayerBankrupted, seen);
+		Assert.Contains(BattleMessageType.CardEffectTakeCoin, seen);
+		Assert.False(floor.Players[0].IsBankrupt);
+	}
+
+	[Fact]
+	public void APlayerRollsTwoDiceOnlyWithTheLandmarkThatAllowsIt()
+	{
+		var plain = Battle(5, 2, Seat(0, Wheat), Seat(1, Wheat));
+		Assert.True(plain.CanPlayerRollDices(0, 1));
+		Assert.False(plain.CanPlayerRollDices(0, 2));
+
+		var harbor = new List<BattleCardInfo> { new BattleCardInfo { Id = Harbor, Actv = true }, new BattleCardInfo { Id = Hall } };
+		var two = Battle(5, 2, harbor, Seat(0, Wheat), Seat(1, Wheat));
+		Assert.True(two.CanPlayerRollDices(0, 2));
+	}
+
+	[Fact]
+	public void APlayerBuysTheDrawnCardWithItsCoins()
+	{
+		var human = Seat(0, Store, Store, Store);
+		human.NpcId = 0;
+		human.ClientIndex = 0;
+		var context = Battle(9, 2, human, Seat(1, Wheat));
+		context.CommandClientReady();
+		Run(context, 3);
+		context.CommandClientDecideStartPlayer();
+		Run(context, 3);
+		Assert.Equal(BattleState.RollDiceWaiting, context.State);
+
+		context.CommandRollDice(true, 0, 1, 0);
+		context.CommandFixDiceValue(true, 0);
+		Run(context, 3);
+		Assert.Equal(BattleState.TurnCardWaiting, context.State);
+		ulong card = context.Players[0].DrawnCards[0];
+		int coins = context.Players[0].Coin;
+		context.CommandPlacePlayerCard(true, 0, card, new Location(3, 2));
+		Run(context, 1);
+		Assert.Equal(coins - 2, context.Players[0].Coin);
+		Assert.Equal(0, context.Stage.GetPlacementInfo(card).PlayerIndex);
+		Assert.False(context.Players[0].HasDrawnCard(card));
 	}
 }
