@@ -7,7 +7,7 @@ using Xunit;
 // context applies turn by turn.
 public class BattleTests
 {
-	const int Wheat = 101, Cafe = 102, Store = 103, WideCafe = 104, Hall = 201, Tower = 202, Harbor = 203, Bank = 204;
+	const int Wheat = 101, Cafe = 102, Store = 103, WideCafe = 104, Hall = 201, Tower = 202, Harbor = 203, Bank = 204, Thief = 301;
 
 	static CardDatabase Cards()
 	{
@@ -22,11 +22,13 @@ public class BattleTests
 			new CardEffectData { Id = 4, Turn = CardEffectTurn.Landmark },
 			new CardEffectData { Id = 5, Turn = CardEffectTurn.Landmark, LandmarkEffect = CardLandmarkEffect.SelectableDiceNum },
 			new CardEffectData { Id = 6, Turn = CardEffectTurn.Landmark, LandmarkEffect = CardLandmarkEffect.Bunkrupt },
+			new CardEffectData { Id = 7, Turn = CardEffectTurn.Magic, MagicEffect = CardMagicEffect.TakeCoin, SelectingTarget = CardEffectSelectingTarget.OtherPlayerForAttack },
 		});
 		db.SetupCardData(new[] {
 			Card(Wheat, CardType.Blue, 1, 1, 1), Card(Cafe, CardType.Red, 2, 3, 2), Card(Store, CardType.Green, 2, 2, 3),
 			Card(Hall, CardType.Landmark, 4, 4, 0), Card(Tower, CardType.Landmark, 8, 4, 0),
 			Card(WideCafe, CardType.Red, 2, 3, 2, 6), Card(Harbor, CardType.Landmark, 4, 5, 0), Card(Bank, CardType.Landmark, 4, 6, 0),
+			Card(Thief, CardType.Magic, 1, 7, 5),
 		});
 		return db;
 	}
@@ -180,5 +182,29 @@ public class BattleTests
 		Assert.Equal(coins - 2, context.Players[0].Coin);
 		Assert.Equal(0, context.Stage.GetPlacementInfo(card).PlayerIndex);
 		Assert.False(context.Players[0].HasDrawnCard(card));
+	}
+
+	[Fact]
+	public void AMagicCardTakesCoinsFromTheChosenPlayer()
+	{
+		var human = Seat(0, Thief);
+		human.NpcId = 0;
+		human.ClientIndex = 0;
+		var context = Battle(11, 2, human, Seat(1, Wheat));
+		context.CommandClientReady();
+		Run(context, 3);
+		context.CommandClientDecideStartPlayer();
+		Run(context, 3);
+		ulong thief = context.Players[0].DrawnCards[0];
+		Assert.Equal(ECardUnusuableType.None, context.CanUseMagicCard(0, thief));
+
+		context.CommandUseMagicCard(true, 0, thief, 1, 0);
+		var seen = Run(context, 1);
+		Assert.Contains(BattleMessageType.MagicEffectEnd, seen);
+		// Only the 3 coins the target has can be taken, though the card asks for 5.
+		Assert.Equal(6, context.Players[0].Coin);
+		Assert.Equal(0, context.Players[1].Coin);
+		Assert.False(context.Players[0].HasDrawnCard(thief));
+		Assert.Equal(ECardUnusuableType.Standard, context.CanUseMagicCard(0, thief));
 	}
 }

@@ -336,6 +336,13 @@ namespace Machikoro.Battle
 				case BattleCommandType.RollDice:
 				case BattleCommandType.AutoRollDice:
 					if (!checkState(BattleState.RollDiceWaiting) || !checkDiceCanRoll()) { return false; }
+					if (command.Type == BattleCommandType.AutoRollDice && IsMagicCardEnabled && PlayerTurnState.RolledTimes == 0 && Players[player].Ai.ThinkIsUseMagicCard(aiData))
+					{
+						// A seat played by the AI may use a magic card before its roll.
+						int option0, option1;
+						ulong magicCard = Players[player].Ai.ThinkUseMagicCard(aiData, out option0, out option1);
+						if (IsValidBattleCardId(magicCard)) { ProcUseMagicCard(player, magicCard, option0, option1); }
+					}
 					int diceNum = command.Type == BattleCommandType.RollDice ? new Command.RollDice(command).DiceNum : Players[player].Ai.ThinkDiceNum(aiData, player);
 					if (!checkDiceNum(player, diceNum)) { diceNum = CanPlayerRollDices(player, 1) ? 1 : 2; }
 					ProcRollDice(player, diceNum);
@@ -703,29 +710,76 @@ namespace Machikoro.Battle
 			FinishTurnCard(playerIndex);
 		}
 
+		/// <summary>
+		/// Applies a magic card from the hand: coins, draws and the suspension or removal of a card
+		/// happen at once; the other effects are handed to the receiving players, who keep them for
+		/// the turn.
+		/// </summary>
 		bool ProcUseMagicCard(int playerIndex, ulong battleCardId, int option0, int option1)
 		{
 			if (CanUseMagicCard(playerIndex, battleCardId) != ECardUnusuableType.None) { return false; }
 			PlayerViewModel player = Players[playerIndex];
+			BattleCardViewModel card = GetBattleCard(battleCardId);
+			CardEffectData effect = card.Battle.Effect;
+			CardEffectParam param = card.Battle.EffectParam;
+			int pi = effect.MagicEffectParamInfo_.ParamIndex;
+			int value = (param.Values != null && pi < param.Values.Length) ? param.Values[pi] : 0;
+			ulong target = (ulong)Math.Max(option0, 0);
+			int targetOwner = IsValidBattleCardId(target) && target < (ulong)Cards.Count ? GetBattleCardOwnerIndex(target) : -1;
+
 			player.RemoveDrawnCard(battleCardId, true);
 			player.IsMagicCardUsed = true;
 			PushMessage(Message.MagicEffect.Create(this, playerIndex, battleCardId));
-			BattleCardViewModel card = GetBattleCard(battleCardId);
-			int amount = card.Battle.EffectParam.Income;
-			// The card's income goes to, or is taken from, the chosen player.
-			if (amount != 0 && IsValidPlayerIndex(option0) && option0 != playerIndex)
+			switch (effect.MagicEffect)
 			{
-				int taken = Math.Min(Players[option0].Coin, amount);
-				Players[option0].Coin = Players[option0].Coin - taken;
-				player.Coin = player.Coin + taken;
-				PushMessage(MagicEffectTarget.Create(this, playerIndex, battleCardId, option0, 0, taken));
-			}
-			else if (amount != 0)
-			{
-				player.Coin = player.Coin + amount;
+				case CardMagicEffect.GetCoin:
+					player.Coin = player.Coin + param.Income;
+					PushMessage(MagicEffectTarget.Create(this, playerIndex, battleCardId, playerIndex, 0, param.Income));
+					break;
+				case CardMagicEffect.TakeCoin:
+					if (IsPlayerAlive(option0) && option0 != playerIndex)
+					{
+						int taken = Math.Min(Players[option0].Coin, param.Income);
+						Players[option0].Coin = Players[option0].Coin - taken;
+						player.Coin = player.Coin + taken;
+						PushMessage(MagicEffectTarget.Create(this, playerIndex, battleCardId, option0, 0, taken));
+					}
+					break;
+				case CardMagicEffect.AnotherDraw:
+					for (int i = 0; i < value; i++)
+					{
+						ulong drawn = player.DrawRandomCard();
+						if (!IsValidBattleCardId(drawn)) { break; }
+						PushMessage(DrawCard.Create(this, playerIndex, drawn, true));
+					}
+					break;
+				case CardMagicEffect.SuspendCard:
+					if (targetOwner >= 0 && Stage.SuspendPlayerCard(target)) { PushMessage(MagicEffectTarget.Create(this, playerIndex, battleCardId, targetOwner, target)); }
+					break;
+				case CardMagicEffect.ResumeCard:
+					if (targetOwner >= 0 && Stage.ResumePlayerCard(target)) { PushMessage(MagicEffectTarget.Create(this, playerIndex, battleCardId, targetOwner, target)); }
+					break;
+				case CardMagicEffect.DestroyCard:
+					if (targetOwner >= 0 && !IsLandmarkCard(target) && Stage.RemovePlayerCard(target))
+					{
+						Players[targetOwner].RemovePlayerCard(target);
+						PushMessage(MagicEffectTarget.Create(this, playerIndex, battleCardId, targetOwner, target));
+					}
+					break;
+				default:
+					CardEffectTarget receiver = effect.Receiver == CardEffectTarget.None ? CardEffectTarget.CardPlayer : effect.Receiver;
+					int bits = GetCardEffectTargetPlayerBits(receiver, playerIndex, CurrentPlayerIndex, option0, targetOwner, effect.ReceiverCondition, value);
+					for (int i = 0; i < PlayerCount; i++)
+					{
+						if ((bits & (1 << i)) == 0) { continue; }
+						Players[i].AddMagicEffect(new MagicEffectInfoModel { InvokedPlayerIndex = playerIndex, RestTurnCount = 0, BattleCardId = battleCardId, TargetBattleCardId = targetOwner >= 0 ? target : InvalidBattleCardId });
+						PushMessage(MagicEffectTarget.Create(this, playerIndex, battleCardId, i, target));
+					}
+					break;
 			}
 			bool end = CheckBattleEnd();
 			PushMessage(MagicEffectEnd.Create(this, playerIndex, battleCardId, end));
+			RefreshCombo();
 			RefreshDiceSimulation(false);
 			return true;
 		}
