@@ -411,11 +411,11 @@ public partial class BattleScene : SceneBase
 				if (Battle.IsResumeMode)
 				{
 					// Only the reserved next state changes here; step 4 keeps its value.
-					sm.ReserveState(GameState.Battle_Resume);
+					sm.ReserveState((int)State.ResumeEntry);
 				}
 				else
 				{
-					sm.ReserveState(GameState.Battle_Entry);
+					sm.ReserveState((int)State.Entry);
 				}
  
 				break;

@@ -166,7 +166,7 @@ public partial class BattleScene : SceneBase
         UpdateBattleBGM();
 
         // 次のメッセージの処理へ.
-        sm.ReserveState((int)BattleState.ReceiveMessage);
+        sm.ReserveState((int)State.GameIdle);
         break;
     }
   }
@@ -197,7 +197,7 @@ public partial class BattleScene : SceneBase
   {
     if(!turnPlayerList.IsVisible)
     {
-      sm.ReserveState((int)BattleState.ReceiveMessage);
+      sm.ReserveState((int)State.GameIdle);
     }
   }
 
@@ -228,7 +228,7 @@ public partial class BattleScene : SceneBase
     CloseLog();
 
     // 次のメッセージの処理にすぐに戻る.
-    sm.ReserveState((int)BattleState.ReceiveMessage);
+    sm.ReserveState((int)State.GameIdle);
   }
 
   // プレイヤーターン開始となるとき.
@@ -323,7 +323,7 @@ public partial class BattleScene : SceneBase
           this.waitTimer = 0;
 
           // 次のメッセージの処理へ.
-          sm.ReserveState((int)BattleState.ReceiveMessage);
+          sm.ReserveState((int)State.GameIdle);
         }
         break;
 
@@ -371,7 +371,7 @@ public partial class BattleScene : SceneBase
         if (!this.IsPrintingLog)
         {
           // 次のメッセージの処理へ.
-          sm.ReserveState((int)BattleState.ReceiveMessage);
+          sm.ReserveState((int)State.GameIdle);
         }
         break;
 

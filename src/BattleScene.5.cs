@@ -46,7 +46,7 @@ public partial class BattleScene : SceneBase
         this.lastMessage = this.Battle.GetMessage();
         this.checkMessage(ref this.lastMessage, BattleMessageType.DiceResultDone);
         // The dice result is only consumed here. The turn card state follows directly.
-        sm.ReserveState((int)DiceRollState.TurnCard);
+        sm.ReserveState((int)State.GameIdle);
     }
     public void OnRollResultDone_Exit(StateMachine sm)
     {
@@ -129,7 +129,7 @@ public partial class BattleScene : SceneBase
                 }
                 break;
             default:
-                sm.ReserveState((int)DiceRollState.TurnCard);
+                sm.ReserveState((int)State.GameIdle);
                 break;
         }
     }
@@ -202,7 +202,7 @@ public partial class BattleScene : SceneBase
                 }
                 break;
             default:
-                sm.ReserveState((int)DiceRollState.TurnCard);
+                sm.ReserveState((int)State.GameIdle);
                 break;
         }
     }
@@ -275,7 +275,7 @@ public partial class BattleScene : SceneBase
                 }
                 break;
             default:
-                sm.ReserveState((int)DiceRollState.TurnCard);
+                sm.ReserveState((int)State.GameIdle);
                 break;
         }
     }
@@ -769,7 +769,7 @@ public partial class BattleScene : SceneBase
                 if(this.IsTimeOutInState && !this.IsTappedInState && this.Battle.IsClientPlayer(this.lastMessage.PlayerIndex)) {
                     this.IsAwayFromKeyboard = true;
                 }
-                sm.ReserveState((int)DiceRollState.ActivateTurnCard);
+                sm.ReserveState((int)State.GameIdle);
                 break;
         }
 

@@ -337,7 +337,7 @@ public partial class BattleScene : SceneBase
                 if (IsTimeOutInState && !IsTappedInState && Battle.ControlsPlayer (lastMessage.PlayerIndex)) {
                     this.IsAwayFromKeyboard = true;
                 }
-                sm.ReserveState ((int)CommonState.PopEventList);
+                sm.ReserveState ((int)State.GameIdle);
                 break;
             }
             break;
@@ -906,7 +906,7 @@ public partial class BattleScene : SceneBase
             }
             break;
         case TurnLandmarkBlockedState.Done:
-            sm.ReserveState((int)CommonState.EndTurn);
+            sm.ReserveState((int)State.GameIdle);
             break;
         }
     }

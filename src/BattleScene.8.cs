@@ -344,7 +344,7 @@ public partial class BattleScene : SceneBase
             {
                 // ReserveState schedules the switch back to the turn loop rather than switching
                 // immediately.
-                sm.ReserveState((int)BattleSceneState.MainLoop_Turn);
+                sm.ReserveState((int)State.GameIdle);
             }
         } break;
         }

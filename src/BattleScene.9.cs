@@ -210,7 +210,7 @@ public partial class BattleScene : SceneBase
 
             case 3:
                 battleCameraController.SetDefaultCamera();
-                sm.ReserveState((int)ExecuteState.Main);
+                sm.ReserveState((int)State.GameIdle);
                 break;
         }       
     }
@@ -422,7 +422,7 @@ public partial class BattleScene : SceneBase
                 enemyInfo.UpdateCards(lastMessage.playerIndex, false);
                 enemyInfo.NormalHandCardView(playerIndex);
 
-                sm.ReserveState((int)ExecuteState.Main);
+                sm.ReserveState((int)State.GameIdle);
                 break;
         }
     }
@@ -701,7 +701,7 @@ public partial class BattleScene : SceneBase
                 break;
 
             case PlayerWinState.End:
-                sm.ReserveState((int)ExecuteState.Result);
+                sm.ReserveState((int)State.Result);
                 break;
         }
     }
@@ -750,11 +750,11 @@ public partial class BattleScene : SceneBase
         // Replays skip posting the result and rewards and go straight to End.
         if (Battle.IsReplayMode)
         {
-            sm.ReserveState((int)ExecuteState.End);
+            sm.ReserveState((int)State.End);
         }
         else
         {
-            sm.ReserveState((int)ExecuteState.PostResult);
+            sm.ReserveState((int)State.PostResult);
         }
     }
 
@@ -811,7 +811,7 @@ public partial class BattleScene : SceneBase
             var webApiTask = WebApi.WebApiManager.WebApiTask;
             if (webApiTask != null && webApiTask.IsSucceeded)
             {
-                sm.ReserveState((int)ExecuteState.UpdateRankingList);
+                sm.ReserveState((int)State.UpdateRankingList);
             }
             else
             {
@@ -850,16 +850,16 @@ public partial class BattleScene : SceneBase
                 // there only on the first success, otherwise the flow ends.
                 if (! QuestData.Reward.IsFirstTimeOnly)
                 {
-                    sm.ReserveState((int)ExecuteState.Reward);
+                    sm.ReserveState((int)State.Reward);
                 }
                 else if (isFirstSucceeded)
                 {
-                    sm.ReserveState((int)ExecuteState.Reward);
+                    sm.ReserveState((int)State.Reward);
                 }
                 else
                 {
                     // 終了
-                    sm.ReserveState((int)ExecuteState.End);
+                    sm.ReserveState((int)State.End);
                 }
             }
             else
@@ -960,7 +960,7 @@ public partial class BattleScene : SceneBase
 
         if (battleResult.IsMenuComplete())
         {
-            sm.ReserveState((int)ExecuteState.End);
+            sm.ReserveState((int)State.End);
         }
     }
 
@@ -989,7 +989,7 @@ public partial class BattleScene : SceneBase
         }
         else
         {
-            sm.ReserveState((int)ExecuteState.End);
+            sm.ReserveState((int)State.End);
         }
     }
 
@@ -1001,7 +1001,7 @@ public partial class BattleScene : SceneBase
     {
         if (EngineSingleton<UiSceneManager>.Instance.IsFinished)
         {
-            sm.ReserveState((int)ExecuteState.End);
+            sm.ReserveState((int)State.End);
         }
     }
 
@@ -1090,7 +1090,7 @@ public partial class BattleScene : SceneBase
                 }
             }
 
-            if (sm.PreviousStateId == (int)ExecuteState.Fatal && Battle.IsOnlineMode)
+            if (sm.PreviousStateId == (int)State.Fatal && Battle.IsOnlineMode)
             {
                 MachikoroClient.ViewModel.ReqPlayerIdToOpenProfile = 0;
                 nextLevel = "Title";
@@ -1100,7 +1100,7 @@ public partial class BattleScene : SceneBase
 
             // The state is reset to Opening after the level load is requested, so that a reused
             // scene starts its flow from the beginning.
-            sm.ReserveState((int)ExecuteState.Opening);
+            sm.ReserveState((int)State.None);
 
             // 初回起動Tipsがあってたら出す
             if (Battle.IsEnd)
@@ -1161,7 +1161,7 @@ public partial class BattleScene : SceneBase
     {
         if(EngineSingleton<UIManager>.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal) == false)
         {
-            sm.ReserveState((int)ExecuteState.End);
+            sm.ReserveState((int)State.End);
         }
     }
 

@@ -74,7 +74,7 @@ public partial class BattleScene : SceneBase {
 	/// Profiles may only be opened from BattleBegin onward in enum order, and not once the battle
 	/// is ending.
 	/// </summary>
-	bool IsEnableOpenProfile { get { return GetCurrentState() >= BattleScene.State.BattleBegin && !IsEnding; } }
+	bool IsEnableOpenProfile { get { return GetCurrentState() >= BattleScene.State.GameIdle && !IsEnding; } }
 
 	public bool IsEnding {
 		// A reserved ending state counts too, so the battle reads as ending in the frame before
@@ -230,7 +230,7 @@ public partial class BattleScene : SceneBase {
 	static bool IsEndingState(BattleScene.State state) {
 		// Relies on the enum order: every State declared after WaitingLog counts as ending, so new
 		// states must be placed with that in mind.
-		return state > BattleScene.State.WaitingLog;
+		return state > BattleScene.State.EndingState;
 	}
 
 	public BattleScene.State GetCurrentState() {

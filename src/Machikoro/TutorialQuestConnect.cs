@@ -354,7 +354,7 @@ namespace Machikoro
 		{
 			BattleScene battle = Engine.SceneBase as BattleScene;
 			// Waits for a battle scene that has reached Battle_End or a later state.
-			if( battle == null || battle.GetCurrentState() < BattleScene.State.Battle_End ) return;
+			if( battle == null || battle.GetCurrentState() < BattleScene.State.EndingState ) return;
 			// Battle Result.
 			if( !battle.battleResult.BottomMenu.ButtonNext.interactable ) return;
 
@@ -468,7 +468,7 @@ namespace Machikoro
 		private void ExecTutorial4_WaitEnd()
 		{
 			BattleScene battle = Engine.SceneBase as BattleScene;
-			if( battle == null || battle.GetCurrentState() < BattleScene.State.Battle_End ) return;
+			if( battle == null || battle.GetCurrentState() < BattleScene.State.EndingState ) return;
 			// Battle Result.
 			if( !battle.battleResult.BottomMenu.ButtonNext.interactable ) return;
 
