@@ -228,7 +228,7 @@ public partial class BattleScene : SceneBase {
 	//--------------------------------------------------
 
 	static bool IsEndingState(BattleScene.State state) {
-		// Relies on the enum order: every State declared after WaitingLog counts as ending, so new
+		// Relies on the enum order: every State declared after EndingState counts as ending, so new
 		// states must be placed with that in mind.
 		return state > BattleScene.State.EndingState;
 	}
