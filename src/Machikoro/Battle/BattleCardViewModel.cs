@@ -9,7 +9,7 @@ namespace Machikoro.Battle
 		/// how it is used is up to the battle's price methods.
 		/// </summary>
 		public BattleCardViewModel(BattleContext battle, CardModel model, int overwrittenBattlePrice = 0, int overwrittenMagicCardTriggerId = 0)
-			: base(model)
+			: base(battle.CardDatabase, model)
 		{
 			this.BattleContext = battle;
 			OverwrittenBattlePrice = overwrittenBattlePrice;
@@ -22,7 +22,7 @@ namespace Machikoro.Battle
 		public int OverwrittenBattlePrice { get; private set; }
 		public int OverwrittenMagicCardTriggerId { get; private set; }
 
-		public MasterData.MagicCardTriggerData MagicCardTrigger
+		public MagicCardTriggerData MagicCardTrigger
 		{
 			get
 			{

@@ -608,7 +608,7 @@ namespace Machikoro.Battle
 		public DiceValueSimulation GetSavedPlayerDiceSimulation(int dicePlayerIndex, int playerIndex, int diceValue) { return Players[dicePlayerIndex].SavedDiceSimulations[playerIndex].DiceValues[diceValue]; }
 
 		public void RefreshDiceSimulation(
-			bool fullIncomeValues,
+			bool fullIncomeValues = false,
 			int currentPlayerIndex = -1,
 			ulong battleCardId = 0,
 			List<ulong> overwritingBattleCardIds = null
@@ -826,7 +826,7 @@ namespace Machikoro.Battle
 			int availableTargets = 0;
 			// Cards that pick a target are unusable when no player currently meets the target
 			// condition.
-			if (effect.SelectingTarget != CardEffectTargetSelectingTarget.None) {
+			if (effect.SelectingTarget != CardEffectSelectingTarget.None) {
 				switch (effect.TargetCondition) {
 					case CardEffectTargetCondition.None:
 					availableTargets = GetCardSelectingTargetSelectablePlayerBits(CurrentPlayerIndex, effect.SelectingTarget, CardEffectTargetCondition.None, 0);
