@@ -1,6 +1,5 @@
 using EasyLocalization;
 using LitJson;
-using MasterData;
 
 namespace Information
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Machikoro;
-using gamesystem;
 namespace UI
 {
     /// <summary>

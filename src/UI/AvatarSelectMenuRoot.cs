@@ -1,5 +1,4 @@
 using UnityEngine;
-using gamesystem;
 
 namespace UI
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using gamesystem;
 namespace UI {
     /// <summary>
     /// Avatar overview screen. It opens with the In animation and closes through Out and then

@@ -2,7 +2,6 @@ namespace UI
 {
 	using UnityEngine;
 	using UnityEngine.UI;
-	using EngineBehaviour = UI.EngineBehaviour;
 
 	/// <summary>
 	/// ダイスゲージのタブ.

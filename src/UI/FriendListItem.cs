@@ -1,4 +1,5 @@
 using Machikoro;
+using UiScene;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Machikoro;
-using UiState = UiStates.HomeState;
 
 namespace UI
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Machikoro;
-using UiState = UiStates.HomeState;
 
 namespace UI
 {

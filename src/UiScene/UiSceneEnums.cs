@@ -134,6 +134,7 @@ namespace UiScene
 		RankingBattle = 3,
 		DoublesMatcing = 4,
 		RaidMatching = 5,
+		QrMatching = 6,
 	}
 
 	public enum ShopMenuItemType
