@@ -1,5 +1,4 @@
 using Machikoro;
-using UiState = Machikoro.MachikoroViewModel.UiStateTag;
 
 
 namespace UI

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Machikoro;
 using System.Collections.Generic;
-using UiState = Machikoro.MachikoroViewModel.UiStateTag;
 
 namespace UI
 {

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Machikoro;
-using UiState = Machikoro.MachikoroViewModel.UiStateTag;
 
-using Constants = Machikoro.Constants;
 namespace UI
 {
 /// <summary>

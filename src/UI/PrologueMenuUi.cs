@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Machikoro;
-using UiState = Machikoro.MachikoroViewModel.UiStateTag;
 
 
 namespace UI {

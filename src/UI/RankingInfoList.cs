@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Machikoro;
 
-using SceneState	= Machikoro.MemberListViewModel.StateTags;
 using State			= Machikoro.RankingInfoViewModel.StateTags;
 
 namespace UI

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Machikoro;
-using C = Machikoro.Constants;
 
-using UiState = Machikoro.MachikoroViewModel.UiStateTag;
 
 namespace UI
 {

@@ -1,4 +1,3 @@
-using Common.Scene;
 using Machikoro;
 using UnityEngine;
 
@@ -241,7 +240,7 @@ namespace UI
 
       if (sound)
       {
-        AudioManager.PlaySystemSound(COMMON.CRI.SE.SE_SYSTEM_SE_DECI, 1f);
+        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
       }
     }
 
@@ -263,7 +262,7 @@ namespace UI
 
       if (sound)
       {
-        AudioManager.PlaySystemSound(COMMON.CRI.SE.SE_SYSTEM_SE_CANCEL, 1f);
+        AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1f);
       }
     }
 

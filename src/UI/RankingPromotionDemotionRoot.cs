@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Common.Scene;
 using Machikoro;
 
 namespace UI

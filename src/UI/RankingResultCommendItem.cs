@@ -1,5 +1,4 @@
 using UnityEngine;
-using Common.Scene;
 
 namespace UI
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Machikoro;
-using Common.Scene;
 
 namespace UI
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Machikoro;
-using Machikoro.ResourceManagement;
 using UnityEngine;
 
 namespace UI {

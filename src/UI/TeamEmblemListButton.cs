@@ -1,5 +1,4 @@
 using Machikoro;
-using Machikoro.ResourceManagement;
 using UnityEngine;
 
 namespace UI {

@@ -3,7 +3,6 @@ using Machikoro;
 using UiScene;
 using UnityEngine;
 using UnityEngine.UI;
-using ResourceManager = Machikoro.ResourceManagement.ResourceManager;
 
 namespace UI {
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Mk.View;
 
 namespace UI
 {

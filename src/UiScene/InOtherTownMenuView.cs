@@ -1,6 +1,5 @@
 using System;
 using Machikoro;
-using Machikoro.Net;
 using UI;
 using UnityEngine;
 

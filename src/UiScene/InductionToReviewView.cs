@@ -1,7 +1,6 @@
 using UI;
 using UnityEngine;
 using Machikoro;
-using Machikoro.Net;
 
 namespace UiScene
 {

@@ -4,7 +4,6 @@ using UI;
 using WebApi;
 using UnityEngine;
 using Machikoro.Battle;
-using ResourceDefine;
 
 namespace UiScene
 {

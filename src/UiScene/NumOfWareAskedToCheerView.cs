@@ -1,7 +1,6 @@
 using Machikoro;
 using UI;
 using WebApi;
-using ResourceDefine;
 using UnityEngine;
 using UnityEngine.UI;
 

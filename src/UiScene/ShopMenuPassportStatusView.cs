@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using DeviceKit;
 using Machikoro;
 using Machikoro.Model;
 using UI;
@@ -90,17 +89,17 @@ namespace UiScene
 		}
 		public void ShowPassportDetail( )
 		{
-			AudioManager.PlaySystemSound(UiSceneView.AppConstant.SE_ID_PRESS_BUTTON , 1f );
-			var viewModel = GetViewModel<PassportDetailViewModel>((int)Scene_id.PassportDetail);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01 , 1f );
+			var viewModel = GetViewModel<PassportDetailViewModel>((int)UiSceneId.ShopMenuPassportDetail);
 			viewModel.Setup();
-			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)Scene_id.PassportDetail, this.SceneId, false );
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuPassportDetail, this.SceneId, false );
 		}
 		public void ShowPassportShop( )
 		{
-			AudioManager.PlaySystemSound(UiSceneView.AppConstant.SE_ID_PRESS_BUTTON , 1f );
-			var viewModel = GetViewModel<ShopMenuPassportViewModel>((int)Scene_id.ShopPassport);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01 , 1f );
+			var viewModel = GetViewModel<ShopMenuPassportViewModel>((int)UiSceneId.ShopMenuPassport);
 			viewModel.Setup(this.SceneId);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)Scene_id.ShopPassport, this.SceneId, false );
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuPassport, this.SceneId, false );
 		}
 		/// <summary>
 		/// Close animation starts on the first frame and the fade-out keeps returning false until

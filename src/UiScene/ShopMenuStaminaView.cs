@@ -61,7 +61,7 @@ namespace UiScene
 			string messageText = ResourceManager.CommonTextTable.GetFormatText(message, totalNum);
 			StartMessage(messageText, UiSceneView.MessageButtonType.OneButton,UiSceneView.MessageErrorType.None);
 			
-			AudioManager.PlaySystemSound(UiSceneView.AppConstant.SE_ID_BUY_ITEM, 1f );
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_24, 1f );
 
 			// Stamina already includes the purchase here, so the effect counts up from before it.
 			// Example: stamina 30 after buying 5 animates from 25 to 30.

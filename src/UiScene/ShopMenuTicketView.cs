@@ -84,7 +84,7 @@ namespace UiScene
 			string itemName = product.Title;
 			string messageText = ResourceManager.CommonTextTable.GetFormatText(message, itemName);
 			StartMessage(messageText, UiSceneView.MessageButtonType.OneButton, UiSceneView.MessageErrorType.None);
-			AudioManager.PlaySystemSound(UiSceneView.AppConstant.SE_ID_BUY_ITEM, 1f );
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_24, 1f );
 		}
 
 		protected override void OnTopSceneChanged(bool isTopScene)
@@ -209,7 +209,7 @@ namespace UiScene
 			shopType = ShopMenuTicketViewModel.TabShopTypes[tabIndex];
 
 			AudioManager.PlaySystemSound(
-				UiSceneView.AppConstant.SE_ID_PRESS_BUTTON ,
+				(int)Sound.SeId.SE_01 ,
 				1f );
 			TicketProductMenuRoot.ChangeShopType(shopType);
 			viewModel.ShopType = shopType;
@@ -286,7 +286,7 @@ namespace UiScene
 		}
 		private void OpenDiceDetaile(int diceId, int diceNum)
 		{
-			AudioManager.PlaySystemSound(UiSceneView.AppConstant.SE_ID_PRESS_BUTTON , 1f );
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01 , 1f );
 			var diceData = Machikoro.ResourceManager.DiceDatabase.GetDiceData(diceId);
 			var dispNum = diceNum;
 			// Scene id of the dice detail window, reused for both the view model and the scene.

@@ -61,7 +61,7 @@ namespace UiScene
 			var totalNum = product.TotalNum;
 			string messageText = ResourceManager.CommonTextTable.GetFormatText(message, totalNum);
 			StartMessage(messageText, UiSceneView.MessageButtonType.OneButton,UiSceneView.MessageErrorType.None);
-			AudioManager.PlaySystemSound(UiSceneView.AppConstant.SE_ID_BUY_ITEM, 1f );
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_24, 1f );
 			EngineSingleton <Machikoro.MachikoroClient>.Instance.RefreshPlayerStatus();
 		}
 	}

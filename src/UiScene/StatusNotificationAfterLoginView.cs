@@ -1,6 +1,5 @@
 using UI;
 using UnityEngine;
-using DeviceKit;
 
 namespace UiScene
 {

@@ -1,5 +1,4 @@
 using Machikoro;
-using DeviceKit;
 
 namespace UiScene
 {

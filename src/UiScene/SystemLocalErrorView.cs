@@ -2,7 +2,6 @@ using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using DeviceKit;
 
 namespace UiScene
 {

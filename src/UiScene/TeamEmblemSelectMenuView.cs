@@ -114,7 +114,7 @@ public class TeamEmblemSelectMenuViewModel : UiSceneViewModel
 				{
 					continue;
 				}
-				TeamEmblemViewModel teamEmblemViewModel = new TeamEmblemViewModel();
+				UI.TeamEmblemViewModel teamEmblemViewModel = new UI.TeamEmblemViewModel();
 				teamEmblemViewModel.Data = emblemMap[i];
 				teamEmblemViewModel.IsSelect = false;
 				teamEmblemViewModel.IsNew = false;
@@ -172,7 +172,7 @@ public class TeamEmblemSelectMenuViewModel : UiSceneViewModel
 		private UI.GlobalMenuUi globalMenuUi;
 		private UI.TeamEmblemSelectMenu menu;
 
-		private TeamEmblemViewModel selectEmblemData = null;
+		private UI.TeamEmblemViewModel selectEmblemData = null;
 
 		private State currentState = State.None;
 

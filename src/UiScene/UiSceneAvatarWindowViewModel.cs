@@ -5,7 +5,7 @@ namespace UiScene
 	/// <summary>
 	/// アバター情報を参照するViewModel.
 	/// </summary>
-	public class UiSceneAvatarWindowViewModel : UiScene.UiSceneViewModel
+	public class UiSceneAvatarWindowViewModel : UiSceneViewModel
 		{
 		public UiSceneAvatarWindowViewModel()
 			{
