@@ -278,19 +278,19 @@ namespace UiScene
 				
 			switch(buttonPressed.ButtonID) {
 			case UI.EButtonID.Mail_Tab_Present:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 				ChangeListState (ListState.AdminPresent);
 				return true;
 			case UI.EButtonID.Mail_Tab_Reception:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 				ChangeListState (ListState.Mail);
 				return true;
 			case UI.EButtonID.Mail_Tab_Frend:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 				ChangeListState (ListState.FriendPresent);
 				return true;
 			case UI.EButtonID.Mail_ListButtonId:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 				var buttonned = buttonPressed.GetComponent<UI.MailListButton> ();
 				if (buttonned != null) {
 					var dataId = buttonned.GetDataId ();
@@ -320,7 +320,7 @@ namespace UiScene
 				}
 				return true;
 			case UI.EButtonID.Mail_Bundle:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 				if (viewModel.ListState == ListState.Mail) {
 					StartMessage (ResourceManager.CommonTextTable.GetText ("MailDeleteAll"), UiSceneView.MessageButtonType.YesNo);
 					currentState = State.ConfirmDeleteAllMail;
@@ -332,14 +332,14 @@ namespace UiScene
 				mailMenu.SetEnableInput (false);
 				return true;
 			case UI.EButtonID.Mail_WithoutCard:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 				StartMessage (ResourceManager.CommonTextTable.GetText ("MailGetPresentWithoutCardQuestion"), UiSceneView.MessageButtonType.YesNo);
 				currentState = State.ConfirmGetWithoutCard;
 				mailMenu.SetEnableInput (false);
 				return true;
 
 			case UI.EButtonID.Building_Type:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 				if (cp != null) {
 					cp.ShowMenu (UI.CardDetailBase.SoundMode.Anytime);
 					// Assumes the button sits under a MailPresentCardIcon; GetComponentInParent
@@ -353,7 +353,7 @@ namespace UiScene
 				var itemicon = buttonPressed.GetComponent<UI.MailPresentBaseIcon> ();
 				if (itemicon != null) {
 					if (itemicon.ItemType == Machikoro.ItemType.Flag) {
-						AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+						AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 						int flagId = itemicon.ItemDataId;
 						var viewmodel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel> ((int)UiSceneId.PlayerTitleDetailWindow);
 						viewmodel.Setup (flagId);
@@ -361,7 +361,7 @@ namespace UiScene
 					}
 
 					if (itemicon.ItemType == Machikoro.ItemType.Item) {
-						AudioManager.PlaySystemSound (AudioManager.SoundType.UIButtonEnter);
+						AudioManager.PlaySystemSound ((int)Sound.SeId.SE_01);
 						var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel> ((int)UiSceneId.ItemDetaileWindow);
 						viewModel.Setup (itemicon.ItemDataId, itemicon.ItemNum);
 						UiSceneManager.Instance.CreateScene ((int)UiSceneId.ItemDetaileWindow, SceneId);
@@ -556,7 +556,7 @@ namespace UiScene
 			window.Setup (PresentListType.MailPresent, message, CreateItemPresentList);
 			UiSceneManager.Instance.CreateScene ((int)UiSceneId.PresentList, SceneId);
 
-			AudioManager.PlaySystemSound (AudioManager.SoundType.Present);
+			AudioManager.PlaySystemSound ((int)Sound.SeId.SE_04_02);
 			Machikoro.MachikoroClient.Instance.RefreshPlayerStatus ();
 		}
 

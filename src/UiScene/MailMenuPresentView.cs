@@ -129,11 +129,11 @@ namespace UiScene
 				
 			switch(buttonPressed.ButtonID) {
 			case UI.EButtonID.Common_Window_Yes:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.WindowYes);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_04);
 				KickGetPresentApi ();
 				return true;
 			case UI.EButtonID.Common_Window_No:
-				AudioManager.PlaySystemSound (AudioManager.SoundType.WindowNo);
+				AudioManager.PlaySystemSound ((int)Sound.SeId.SE_03);
 				End ();
 				return true;
 			}
@@ -172,7 +172,7 @@ namespace UiScene
 		private void OnEndGetPresentApi(WebApi.WebApiBase api)
 		{
 			presentMenu.SetAllButtonInterracterble (true);
-			AudioManager.PlaySystemSound (AudioManager.SoundType.Present);
+			AudioManager.PlaySystemSound ((int)Sound.SeId.SE_04_02);
 			Machikoro.MachikoroClient.Instance.RefreshPlayerStatus ();
 			// The scene closes after a successful claim; the list scene rebuilds its list on its
 			// next tick.
