@@ -202,7 +202,7 @@ namespace UI
                 // back on under the same animator condition, so the two calls stay paired.
                 EngineSingleton<UIManager>.Instance.SetUIEnableState(EUITag.Common_UI, false);
             }
-            AudioManager.PlaySystemSound(SystemSeType.SE_Menu_Common_Open);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
         }
 
         /// <summary>

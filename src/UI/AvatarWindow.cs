@@ -47,7 +47,7 @@ namespace UI {
 
             StartOpenAnimation();
 
-            AudioManager.PlaySystemSound(SystemSeType.SE_Menu_Avatar_Open);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace UI {
                 // argument is never read.
                 StartCoroutine("HideRoutine", AnimationNameHash_Out);
             }
-            AudioManager.PlaySystemSound(SystemSeType.SE_Menu_Common_Close);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
         }
 
         /// <summary>

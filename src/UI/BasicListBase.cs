@@ -594,7 +594,7 @@ namespace UI
         {
             // Throttles the sound to at most once per 0.08 s while dragging.
             if (maxScroll <= 0 || scrollSoundWait > 0) { return; }
-            AudioManager.PlaySystemSound(SYSTEM_SE.LIST); //音を鳴らす
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01); //音を鳴らす
             scrollSoundWait = 0.08f; //ウェイトを入れる
         }
     }

@@ -72,33 +72,33 @@ namespace UI
             switch (buttonPressed.ButtonID)
             {
                 case EButtonID.Common_Back: //戻る
-                    AudioManager.PlaySystemSound(SYSTEM_SE.CANCEL);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
                     HideMenu();
                     return true;
                 case EButtonID.Battle_AI_EarnMoney: //お金を稼ぐ
-                    AudioManager.PlaySystemSound(SYSTEM_SE.CONFIRM);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     // Choosing a strategy writes it to the player's local AI id and to the
                     // battle-setting profile, then closes the window.
                     SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.EarnMoney));
                     HideMenu();
                     return true;
                 case EButtonID.Battle_AI_BuyLand: //土地を購入
-                    AudioManager.PlaySystemSound(SYSTEM_SE.CONFIRM);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.BuyLand));
                     HideMenu();
                     return true;
                 case EButtonID.Battle_AI_Conserve: //資金を節約
-                    AudioManager.PlaySystemSound(SYSTEM_SE.CONFIRM);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.Conserve));
                     HideMenu();
                     return true;
                 case EButtonID.Battle_AI_Hinder: //邪魔をする
-                    AudioManager.PlaySystemSound(SYSTEM_SE.CONFIRM);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.Hinder));
                     HideMenu();
                     return true;
 				case EButtonID.Battle_Leave:    //退出ボタン
-					AudioManager.PlaySystemSound(SYSTEM_SE.CONFIRM);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     string detailtext = ResourceManager.BattleTextTable.GetFormatText("LeaveBattle");
                     PopUpInfo data = new PopUpInfo(EPopUpLayout.Button2, detailtext);
                     popUpWindow.ShowMenu(data);

@@ -60,7 +60,7 @@ namespace UI
 
 			Animator.Play(AnimationNameHash_In);
 			showTimer = showTime;
-			AudioManager.PlaySystemSound(CRI.HunterNetwork.ECriSystemSE.Battle_Balloon_IN, 1.0f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f);
 		}
 
 		public void HideMenu()

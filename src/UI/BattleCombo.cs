@@ -63,7 +63,7 @@ namespace UI
 			StartCoroutine("HideRoutine", AnimationNameHash_BattleCombo);
 
 			// SE再生
-			AudioManager.PlaySystemSound(CRI.HunterNetwork.ECriSystemSE.Rate, 1.0f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 		}
 
 		private void Update()
@@ -83,7 +83,7 @@ namespace UI
 		public void PlayOutSound()
 		{
 			playedSound = true;
-			AudioManager.PlaySystemSound(CRI.HunterNetwork.ECriSystemSE.Rate_out, 1.0f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1.0f);
 		}
 
 		public IEnumerator HideRoutine(int animNameHash)

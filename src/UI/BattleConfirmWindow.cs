@@ -38,7 +38,7 @@ namespace UI
 			{
 				IsOk = true;
 				HideMenu();
-				AudioManager.PlaySystemSound(CRI.HunterNetwork.ECriSystemSE.Systems_OK, 1.0f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f);
 				return true;
 			}
 

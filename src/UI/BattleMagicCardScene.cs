@@ -149,7 +149,7 @@ namespace UI
             }
 
             //　勝負演出中のサウンド再生
-            AudioManager.PlaySystemSound(SystemSound.Battle_CardAnim_SE_1, 1f);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
         }
     }
 }

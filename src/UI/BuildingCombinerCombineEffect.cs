@@ -75,7 +75,7 @@ namespace UI
 
             if(activeSoundList[playSoundCount])
             {
-                AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_MONYO_SELECT);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
             }
             playSoundCount++;
         }

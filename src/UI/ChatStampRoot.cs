@@ -45,24 +45,24 @@ public class ChatStampRoot : EngineInitializeBehaviour
         // On send, the selection is taken from the window before CloseMenu clears the window's
         // selection display.
         case EButtonID.Stamp_Send:
-            AudioManager.PlaySystemSound( EAudioID.c_win_cancel );
-            AudioManager.PlaySystemSound( EAudioID.c_win_decide );
+            AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
+            AudioManager.PlaySystemSound( (int)Sound.SeId.SE_04 );
 
             this.SelectedData = window.GetSelectedStampData();
             this.CloseMenu();
             return true;
         
         case EButtonID.Stamp_Item:
-    		AudioManager.PlaySystemSound( EAudioID.c_win_menu_item_slide_in_2 );
+    		AudioManager.PlaySystemSound( (int)Sound.SeId.SE_100 );
             return true;
             
         case EButtonID.Stamp_Type:
-    		AudioManager.PlaySystemSound( EAudioID.c_win_menu_item_slide_in_2 );
+    		AudioManager.PlaySystemSound( (int)Sound.SeId.SE_100 );
             return true;
             
         case EButtonID.Stamp_Tab:
         case EButtonID.Common_Window_Close:
-    		AudioManager.PlaySystemSound( EAudioID.c_win_back );
+    		AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
             // Tab and close both cancel: SelectedData is cleared so callers see that nothing was
             // sent.
             this.SelectedData = null;
@@ -130,7 +130,7 @@ public class ChatStampRoot : EngineInitializeBehaviour
 	{
         // The close sound only plays when the window was open, but the reset and hide always run.
         if( IsShowing ){
-            AudioManager.PlaySystemSound( EAudioID.win_close );
+            AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
         }
         window.ResetSelectedStampDisp();
         window.Hide();

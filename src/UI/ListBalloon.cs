@@ -247,7 +247,7 @@ namespace UI
 			bool returnValue = isShowing;
 
 			if( isShowing ) {
-				AudioManager.PlaySystemSound( AudioManager.ESystemSE.SE_PUSH, 1f, false );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01, 1f, false );
 			}
 
 			// ふきだし終了

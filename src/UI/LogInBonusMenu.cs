@@ -264,7 +264,7 @@ namespace UI
 				{
 					// The stamp sound plays only for the StartStamp animation, so idle stamps
 					// restored on reopening stay silent.
-					AudioManager.PlaySystemSound(Sound.ID.Se_Stmp,1.0f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01,1.0f);
 				}
 			}
 		}

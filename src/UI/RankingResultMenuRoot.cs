@@ -235,15 +235,15 @@ namespace UI
       // placements play the same sound.
       if (placement <= 1)
       {
-        AudioManager.PlaySystemSound(CRI.SE.SE_SYSTEM_SE_GACHA_FEVER, 1f);
+        AudioManager.PlaySystemSound((int)Sound.SeId.SE_77, 1f);
       }
       else if (placement <= 10)
       {
-        AudioManager.PlaySystemSound(CRI.SE.SE_SYSTEM_SE_GACHA_HAZURE, 1f);
+        AudioManager.PlaySystemSound((int)Sound.SeId.SE_02, 1f);
       }
       else
       {
-        AudioManager.PlaySystemSound(CRI.SE.SE_SYSTEM_SE_GACHA_HAZURE, 1f);
+        AudioManager.PlaySystemSound((int)Sound.SeId.SE_02, 1f);
       }
 
       this.currentState = State.StartOpen;

@@ -77,7 +77,7 @@ namespace UI
 
             if (AutoSoundModeOn && soundOn)
             {
-                AudioManager.PlaySystemSound(AudioManager.SystemSEnum.BUTTON,1, false);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_01,1, false);
             }
             // A button not found among the children leaves selectedIndex unchanged, yet the change
             // event still fires with it.

@@ -419,7 +419,7 @@ namespace UI
 		/// </summary>
 		public void ShowMenu()
 		{	
-			AudioManager.PlaySystemSound( EAudioID.c_win_menu_item_slide_in_2 );
+			AudioManager.PlaySystemSound( (int)Sound.SeId.SE_100 );
 			this.gameObject.SetActive(true);
 			// isComplete stays false until HideRoutine finishes, so callers can poll
 			// IsMenuComplete while the window is up.
@@ -537,7 +537,7 @@ namespace UI
 			{
 			// ソートボタンが押された
 			case EButtonID.Sort_Select:
-				AudioManager.PlaySystemSound( EAudioID.c_win_menu_item_slide_in_2 );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_100 );
 				SortButton sortButton = buttonPressed.GetComponent<SortButton>();
 				this.sortSet = sortButton.SortSet;
 				int groupNum = (int)this.sortGroup;
@@ -562,7 +562,7 @@ namespace UI
 				break;
 			// 戻るボタンが押された
 			case EButtonID.Common_Back:
-				AudioManager.PlaySystemSound( EAudioID.c_win_back );
+				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_03 );
 				this.isCancel = true;
 				// ウィンドウを閉じる
 				this.HideMenu();

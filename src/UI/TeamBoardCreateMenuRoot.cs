@@ -64,7 +64,7 @@ namespace UI
             Initialize();
 
             // 画面表示のSE
-            AudioManager.PlaySystemSound(AudioManager.SystemSeType.DialogOpen);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
 		}
 
 		public void HideMenu(bool soundOff = false)
@@ -74,7 +74,7 @@ namespace UI
 			// 画面非表示のSE
 			if (!soundOff)
 			{
-				AudioManager.PlaySystemSound(AudioManager.SystemSeType.DialogClose);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 			}
 		}
 

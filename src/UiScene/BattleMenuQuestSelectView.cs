@@ -422,7 +422,7 @@ namespace UiScene
             {
                 // クエスト報酬アイテム詳細ボタン
                 case EButtonID.BattleMenuQuestDetail:
-                    AudioManager.PlaySystemSound(SystemSoundId.FixDecide, 1f, false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f, false);
 
                     BattleMenuQuestRewardButton selectedQuestRewardButton = buttonPressed.GetComponentInParent<BattleMenuQuestRewardButton>();
 
@@ -654,7 +654,7 @@ namespace UiScene
                 model.Setup();
 
                 EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.BattleMenuSelectMatching, SceneId, false);
-                AudioManager.PlaySystemSound(SystemSoundId.FixDecide, 1f, false);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f, false);
             }
             return true;
         }
@@ -721,7 +721,7 @@ namespace UiScene
             // the API result instead.
             if (isNeedCursorPositionUpdate)
             {
-                AudioManager.PlaySystemSound(SystemSoundId.Decide, 1f, false);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f, false);
                 this.battleMenu.QuestSelect.SetScrollEnabled(false);
             }
         }

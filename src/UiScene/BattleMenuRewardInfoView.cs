@@ -174,7 +174,7 @@ namespace UiScene {
 
                         
                             if (reward.ItemType == ItemType.Flag) {
-                                AudioManager.PlaySystemSound(AudioManager.SoundSystemId.Decide);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                                 //称号の表示
                                 int titleId = reward.TitleId;
@@ -191,7 +191,7 @@ namespace UiScene {
 
                             }
                             else if(reward.ItemType == ItemType.Item) {
-                                AudioManager.PlaySystemSound(AudioManager.SoundSystemId.Decide);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                                 //ITEMの表示
                                 var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneId.ItemDetaileWindow);

@@ -169,7 +169,7 @@ namespace UiScene
 
                 case EButtonID.BattleMenuConvergeFriendIcon:
                     {
-                        AudioManager.PlaySystemSound(AudioManager.SoundSystemId.Decide);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                         var roomButton = buttonPressed.GetComponent<UI.BattleMenuFriendBattleRoomListButton>();
                         if (roomButton != null)
@@ -247,7 +247,7 @@ namespace UiScene
 
                 case EButtonID.BattleMenuSearchButton:
                     {
-                        AudioManager.PlaySystemSound(AudioManager.SoundSystemId.Decide);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                         ApiRefreshRoomList();
                     }
                     return true;

@@ -184,7 +184,7 @@ namespace UiScene
 			{
 				case EButtonID.Common_Back:		//common
 				case EButtonID.Common_Home:
-					AudioManager.PlaySystemSound(AudioDefine.SystemSE.えらぶ_その他１, 1.0f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 					currentState = State.ReqQuestionReturn;
 					return true;
 
@@ -305,7 +305,7 @@ namespace UiScene
 
 		private void PushedProfile()
 		{
-			AudioManager.PlaySystemSound(AudioDefine.SystemSE.せんたく, 1.0f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 			OpenProfile(viewModel.Id);
 		}
 
@@ -315,7 +315,7 @@ namespace UiScene
 		/// </summary>
 		private void PushedComment()
 		{
-			AudioManager.PlaySystemSound(AudioDefine.SystemSE.せんたく, 1.0f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 
 			var id = (UInt64)0;
 

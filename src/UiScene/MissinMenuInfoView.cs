@@ -112,7 +112,7 @@ namespace UiScene
             else if (mode == Mode.First)
             {
                 // サウンド
-                AudioManager.PlaySystemSound(SystemSoundType.MenuOpen);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
 
                 // 表示開始
                 globalMenuUi.MissionInfoRoot.ShowMenu();
@@ -236,7 +236,7 @@ namespace UiScene
                 {
                     globalMenuUi.MissionInfoRoot.StartHide();
 
-                    AudioManager.PlaySystemSound(SystemSoundType.MenuClose);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 
                     CardDetailPopup ui = UIManager.Instance.GetBuildingWindow();
                     if (ui != null && !ui.IsMenuComplete)
@@ -310,7 +310,7 @@ namespace UiScene
                 case EButtonID.Common_Window_Ok:   // ウインドウを閉じる
                     {
                         // SE
-                        AudioManager.PlaySystemSound(SystemSoundType.Decision);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                         OnBack();
                     }
@@ -350,7 +350,7 @@ namespace UiScene
                             // 称号アイコンだったら
                             if (missionReward.ItemType == ItemType.Flag)
                             {
-                                AudioManager.PlaySystemSound(SystemSoundType.Decision);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                                 int titleId = missionReward.TitleId;
 
                                 // ビューモデルを取り、設定する
@@ -363,7 +363,7 @@ namespace UiScene
                             // アイテムアイコンだったら
                             else if (missionReward.ItemType == ItemType.Item)
                             {
-                                AudioManager.PlaySystemSound(SystemSoundType.Decision);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                                 int itemId = missionReward.ItemId;
                                 int num = missionReward.ItemNum;
                                 // ビューモデルを取り、設定する

@@ -393,7 +393,7 @@ namespace UiScene
                     PushedBuildingTypeButton(buttonPressed);
                     return true;
                 case EButtonID.Book_Change_Level:
-                    AudioManager.PlaySystemSound(AudioManager.ESystemSoundType.DecideBack, 1.0f);     // 戻る音
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f);     // 戻る音
                     ChangeLevelType();
                     return true;
                 case EButtonID.Book_Avatar_Voice:
@@ -432,7 +432,7 @@ namespace UiScene
             bool isAvatar = (viewModel.PictureBookType == EEtcPictureBookItem.Chara);
             if (!isAvatar)
             {
-                AudioManager.PlaySystemSound(AudioManager.ESystemSoundType.DecideBack, 1.0f);     // 戻る音
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f);     // 戻る音
                 ETCMenu.PictureBookMenuRoot.SetCardDetaile(card);
             }
             else
@@ -450,7 +450,7 @@ namespace UiScene
 
                 if (!isSamePushed)
                 {
-                    AudioManager.PlaySystemSound(AudioManager.ESystemSoundType.DecideBack, 1.0f);     // 戻る音
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f);     // 戻る音
                     ETCMenu.PictureBookMenuRoot.SetCardDetaile(card);
                 }
                 else
@@ -465,11 +465,11 @@ namespace UiScene
             var selectedCard = ETCMenu.PictureBookMenuRoot.GetCardDetaile();
             if (selectedCard == null)
             {
-                AudioManager.PlaySystemSound(AudioManager.ESystemSoundType.Error);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_02);
                 return;
             }
 
-            AudioManager.PlaySystemSound(AudioManager.ESystemSoundType.DecideBack, 1.0f);     // 戻る音
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f);     // 戻る音
             // The detail window's view model is set before scene 67 is created, as that scene
             // reads it in FadeIn.
             var viewModel = UiSceneView.GetViewModel<PictureBookDetaileWindowViewModel>(67);
@@ -482,14 +482,14 @@ namespace UiScene
             var selectedCard = ETCMenu.PictureBookMenuRoot.GetCardDetaile();
             if (selectedCard == null)
             {
-                AudioManager.PlaySystemSound(AudioManager.ESystemSoundType.Error);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_02);
                 return;
             }
 
             // CharaData is not checked for null here, unlike the detail window.
             if (selectedCard.CharaData.VoiceList == null || selectedCard.CharaData.VoiceList.Length <= 0)
             {
-                AudioManager.PlaySystemSound(AudioManager.ESystemSoundType.Error);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_02);
                 return;
             }
             int rand = UnityEngine.Random.Range(0, selectedCard.CharaData.VoiceList.Length);

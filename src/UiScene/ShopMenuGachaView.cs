@@ -242,7 +242,7 @@ namespace UiScene
 
         private void PushedDetaileButton()
         {
-            AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_PAGEOPEN);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
 
             var detailViewModel = GetViewModel<ShopMenuGachaListViewModel>((int)UiSceneId.ShopMenuGachaDetail);
             // A parking gacha shows three related gachas spaced by the group range. Example: base
@@ -273,7 +273,7 @@ namespace UiScene
 
         private void PushedBoxGachaDetaileButton()
         {
-            AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_PAGEOPEN);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
 
             var detailViewModel = GetViewModel<ShopMenuBoxGachaListViewModel>((int)UiSceneId.ShopMenuBoxGachaDetail);
             detailViewModel.Setup(viewModel.InitialGachaId);
@@ -289,7 +289,7 @@ namespace UiScene
             if (gachaListButtonRoot == null)
                 return;
 
-            AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_PAGEOPEN);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
 
             StartChangeGacha(gachaListButtonRoot.GachaId);
         }
@@ -317,7 +317,7 @@ namespace UiScene
                     drawCount = viewModel.MaxGachaDrawableCount;
                 }
                 StartGachaConfirm(viewModel.SelectGachaProduct, drawCount);
-                AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_DECIDE);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
             }
         }
 
@@ -332,7 +332,7 @@ namespace UiScene
             else
             {
                 StartGachaConfirm(viewModel.SelectGachaProduct, viewModel.MaxGachaDrawableCount);
-                AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_DECIDE);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
             }
         }
 
@@ -357,7 +357,7 @@ namespace UiScene
                     drawCount = viewModel.MaxGachaDrawableCount;
                 }
                 StartGachaConfirm(gacha, drawCount);
-                AudioManager.PlaySystemSound(SoundCommon.CommonSE.SYSTEM_DECIDE);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
             }
         }
 

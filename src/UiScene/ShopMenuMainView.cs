@@ -370,7 +370,7 @@ namespace UiScene
 
         private void PushedCardMaxUp()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
             StartCardMaxUp();
         }
 
@@ -390,7 +390,7 @@ namespace UiScene
 
         private void PushedShopDiamond()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
             var viewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>(UiSceneId.ShopMenuDiamond);
 			// Diamond is the only sub-screen that receives the shop scene id as its previous
@@ -401,7 +401,7 @@ namespace UiScene
 
         private void PushedShopGold()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
 			var viewModel = UiSceneView.GetViewModel<ShopMenuGoldViewModel>(UiSceneId.ShopMenuGold);
 			viewModel.Setup(0);
@@ -410,7 +410,7 @@ namespace UiScene
 
         private void PushedShopHeart()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
 			var viewModel = UiSceneView.GetViewModel<ShopMenuHeartViewModel>(UiSceneId.ShopMenuHeart);
 			viewModel.Setup(0);
@@ -419,7 +419,7 @@ namespace UiScene
 
         private void PushedShopStamina()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
             var viewModel = UiSceneView.GetViewModel<ShopMenuStaminaViewModel>(UiSceneId.ShopMenuStamina);
             viewModel.Setup(0);
@@ -428,7 +428,7 @@ namespace UiScene
 
         private void PushedShopTown()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
             var viewModel = UiSceneView.GetViewModel<ShopMenuTownViewModel>(UiSceneId.ShopMenuTown);
             viewModel.Setup(0);
@@ -437,7 +437,7 @@ namespace UiScene
 
         private void PushedShopEvent()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
             var viewModel = UiSceneView.GetViewModel<ShopMenuEventContentViewModel>(UiSceneId.ShopMenuEventContent);
             viewModel.Setup(0);
@@ -446,7 +446,7 @@ namespace UiScene
 
         private void PushedShopPassport()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
             var viewModel = UiSceneView.GetViewModel<ShopMenuPassportViewModel>(UiSceneId.ShopMenuPassport);
             viewModel.Setup(0);

@@ -122,7 +122,7 @@ namespace UiScene
 
         public void ShowPassportDetail()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
             var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>(UiSceneId.ShopMenuPassportDetail);
             viewModel.Setup();

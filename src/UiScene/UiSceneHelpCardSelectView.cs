@@ -154,7 +154,7 @@ namespace UiScene
             switch (buttonId)
             {
                 case EButtonID.Building_Type:
-                    AudioManager.PlaySystemSound(SystemSeName.Ok, 1f);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
                     cardList.HelpCardSelectButtonClicked(buttonPressed);
                     return true;
                 default:

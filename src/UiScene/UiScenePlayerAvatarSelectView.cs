@@ -274,7 +274,7 @@ namespace UiScene
 			selectCard = cardList.GetSelectedCardInfo();
 			if (card != selectCard)
             {
-  			  AudioManager.PlaySystemSound(SystemSoundManager.ESE_System.UI_Reward, 1.0f );
+  			  AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f );
             }
 			else
 			{
@@ -293,11 +293,11 @@ namespace UiScene
                 }
                 else
                 {
-                    AudioManager.PlaySystemSound(SystemSoundManager.ESE_System.UI_Cancel, 1.0f );
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_03, 1.0f );
                     return;
                 }
             }
-            AudioManager.PlaySystemSound(SystemSoundManager.ESE_System.UI_Reward, 1.0f );
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f );
 
 		  	PictureBookDetaileWindowViewModel pictureBookDetaileWindowViewModel = GetViewModel<PictureBookDetaileWindowViewModel>((int)SceneId.HomeProfilePictureBook);
     		pictureBookDetaileWindowViewModel.Setup( detailCard );

@@ -244,7 +244,7 @@ namespace UiScene
             {
                 case UI.EButtonID.RewardList_Player:
                 case UI.EButtonID.RewardList_Team:
-                    AudioManager.PlaySystemSound(SystemSeName.Ok, 1f);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
                     var individual = (buttonPressed.ButtonID == UI.EButtonID.RewardList_Player);
                     var newRankingType = individual ? RankingType.Individual : RankingType.Team;
@@ -263,14 +263,14 @@ namespace UiScene
                 case UI.EButtonID.RewardList_LeagueSS:
                 case UI.EButtonID.RewardList_LeagueSSS:
                     {
-                        AudioManager.PlaySystemSound(SystemSeName.Ok, 1f);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
                         var newLeagueType = ButtonIdToLeague(buttonPressed.ButtonID);
                         viewModel.Reset(newLeagueType);
                         RankingRewardMenuRoot.SelectRankingLeagueTab(newLeagueType);
                     }
                     break;
                 case UI.EButtonID.Building_Type:
-                    AudioManager.PlaySystemSound(SystemSeName.Ok, 1f);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
                     if (buildingWindow != null)
                     {
                         buildingWindow.ShowMenu(UI.CardDetailBase.SoundMode.Anytime);
@@ -290,7 +290,7 @@ namespace UiScene
                             // are ignored but still consume the click.
                             if (itemIcon.ItemData.item_type == ItemType.Flag)
                             {
-                                AudioManager.PlaySystemSound(SystemSeName.Ok, 1f);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
                                 var flagData = ResourceManager.FlagDatabase.GetData(itemIcon.ItemData.id);
                                 if (flagData != null)
@@ -305,7 +305,7 @@ namespace UiScene
                             }
                             else if (itemIcon.ItemData.item_type == ItemType.Item)
                             {
-                                AudioManager.PlaySystemSound(SystemSeName.Ok, 1f);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
                                 var detailWindow = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneDefine.UiSceneId.ItemDetailWindowScene);
                                 detailWindow.Setup(itemIcon.ItemData.id, itemIcon.ItemData.num);
 
