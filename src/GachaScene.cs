@@ -6,8 +6,6 @@ using UI;
 using System.Collections.Generic;
 using Machikoro;
 using Machikoro.Model;
-using Engine;
-using Thinksquirrel.Fluvio;
 
 /// <summary>
 /// The gacha draw scene: loads the drawn cards, plays the bingo machine, reveals new cards one by

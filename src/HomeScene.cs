@@ -2,16 +2,13 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using EngineConfigData;
-using G5Helper;
 using UiScene;
 using UnityEngine.SceneManagement;
 using Machikoro;
-using PublicConstants;
 
 using TownCreation;
-using ActiveNpc;
 using UI;
+using Sound;
 
 public class HomeScene : SceneBase
 {

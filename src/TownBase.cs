@@ -321,7 +321,7 @@ public class TownBase : EngineBehaviour
     int buildingNum = townData.BuildingList.Count;
     for (int i = 0; i < buildingNum; i++)
     {
-      Model.CardModel deckCard = townData.BuildingList[i];
+      Machikoro.Model.CardModel deckCard = townData.BuildingList[i];
 
       // id > 0 = 所持、id = 0 = 他人
       CardViewModel card = null;
@@ -336,7 +336,7 @@ public class TownBase : EngineBehaviour
       }
       else
       {
-        var model = new Model.CardModel();
+        var model = new Machikoro.Model.CardModel();
         model.id = 0;
         model.card_id = deckCard.card_id;
         model.exp = deckCard.exp;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Engine;
 using UnityEngine;
 using UI;
 using Machikoro;
@@ -56,6 +55,8 @@ public class TownBuilding : EngineBehaviour
 	public bool IsForTeam { get; private set; }
 	public bool IsBringBuilt { get { return (CardData == null) ? false : (IsForTeam && CardData.ModelLevel == 0); } }
 	public Vector2 Size { get; private set; }
+	SceneBase SceneBase { get { return Engine.SceneBase; } }
+	static float GameDeltaTime { get { return Engine.GameDeltaTime; } }
 
 	public Vector3 GetPosition()
 	{
@@ -770,7 +771,7 @@ public class TownBuilding : EngineBehaviour
 	public override bool ButtonEntered (ButtonBase buttonPressed)
 	{
 		if ( buttonPressed.ButtonID == EButtonID.Town_GatherCoin ){
-			if (InputManager.IsInputNone())
+			if (InputManager.IsInputNone(0))
 			{
 				//処理無し
 				return false;

@@ -348,7 +348,7 @@ public class TownEditor : EngineBehaviour
         }
     }
     //---------------------
-    public bool ResetTown(TownData townData, TownNpcActorManager.SceneType sceneType = TownNpcActorManager.SceneType.Town)
+    public bool ResetTown(TownData townData, TownNpcActorManager.SceneType sceneType = TownNpcActorManager.SceneType.TopScene)
     {
         // Runs the coroutine to completion in one call. Every yield is skipped, so the whole reset
         // happens within the current frame.
@@ -356,7 +356,7 @@ public class TownEditor : EngineBehaviour
         while (itr.MoveNext()) ;     //同期
         return true;
     }
-    public System.Collections.IEnumerator ResetTownCoroutine(TownData townData, TownNpcActorManager.SceneType sceneType = TownNpcActorManager.SceneType.Town)
+    public System.Collections.IEnumerator ResetTownCoroutine(TownData townData, TownNpcActorManager.SceneType sceneType = TownNpcActorManager.SceneType.TopScene)
     {
         // Marks the editor initialized so that Update does not rebuild an empty grid over the
         // loaded town.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine.ServerTime;
 
 public class TownTimeManager : EngineBehaviour
 {
