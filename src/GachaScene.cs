@@ -6,6 +6,7 @@ using UI;
 using System.Collections.Generic;
 using Machikoro;
 using Machikoro.Model;
+using Thinksquirrel.Fluvio;
 
 /// <summary>
 /// The gacha draw scene: loads the drawn cards, plays the bingo machine, reveals new cards one by
