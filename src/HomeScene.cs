@@ -706,10 +706,10 @@ public class HomeScene : SceneBase
 
         TownCamera.Zoom((float)0.35);
 
-        UiScene.HomeMenuMainViewModel homeMenuMainViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.HomeMenuMainViewModel>((int)UiSceneDefine.UiSceneID.HOME_MENU_MAIN);
+        UiScene.HomeMenuMainViewModel homeMenuMainViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.HomeMenuMainViewModel>((int)UiSceneId.HomeMenuMain);
         homeMenuMainViewModel.Setup();
 
-        int targetSceneId = (int)UiSceneDefine.UiSceneID.HOME_MENU_MAIN;
+        int targetSceneId = (int)UiSceneId.HomeMenuMain;
 
         Machikoro.TutorialProgress tutorialProgress = EngineSingleton<TutorialManager>.Instance.CurrentProgress;
         // The tutorial step after the first combine opens the combiner list. Returning from the
@@ -717,15 +717,15 @@ public class HomeScene : SceneBase
         // home menu opens.
         if (tutorialProgress == Machikoro.TutorialProgress.PostCombiner1)
         {
-            targetSceneId = (int)UiSceneDefine.UiSceneID.MENU_COMBINER_LIST;
+            targetSceneId = (int)UiSceneId.CombinerList;
             UiScene.UiSceneCombinerListViewModel combinerListViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.UiSceneCombinerListViewModel>(targetSceneId);
             combinerListViewModel.Setup(UI.BuildingCombinerList.EMode.Combine);
         }
         else if (EngineSingleton<MachikoroClient>.Instance.HomeStartPoint == Machikoro.HomeSceneStartPoint.Gacha)
         {
             int gachaId = Machikoro.MachikoroClient.ViewModel.LastGachaId;
-            targetSceneId = (int)UiSceneDefine.UiSceneID.GACHA_RESULT;
-            int hemmedSceneId = (int)UiSceneDefine.UiSceneID.HOME_MENU_MAIN;
+            targetSceneId = (int)UiSceneId.ShopMenuGacha;
+            int hemmedSceneId = (int)UiSceneId.HomeMenuMain;
             UiScene.ShopMenuGahcaViewModel gahcaViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.ShopMenuGahcaViewModel>(targetSceneId);
             gahcaViewModel.Setup(gachaId, true, hemmedSceneId);
         }
@@ -897,7 +897,7 @@ public class HomeScene : SceneBase
     {
         if (Machikoro.MachikoroClient.ViewModel.IsCardOverflow)
         {
-            int welcomeSceneId = (int)UiSceneDefine.UiSceneID.NOTIFY_CARD_OVER_MAX;
+            int welcomeSceneId = (int)UiSceneId.OverMaxCardNum;
             UiScene.OverMaxCardNumMenuViewModel overMaxCardNumMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.OverMaxCardNumMenuViewModel>(welcomeSceneId);
             overMaxCardNumMenuViewModel.Setup();
             EngineSingleton<UiSceneManager>.Instance.CreateScene(welcomeSceneId, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
@@ -927,8 +927,8 @@ public class HomeScene : SceneBase
             // Returning to the home menu from a sub-scene with a higher id re-runs the entry
             // checks and, unless SkipCheckMissions was set, the mission checks. The card-overflow
             // notice is left out of this.
-            if (EngineSingleton<UiSceneManager>.Instance.TopSceneId == (int)UiSceneDefine.UiSceneID.HOME_MENU_MAIN &&
-                this.prevSceneId > (int)UiSceneDefine.UiSceneID.HOME_MENU_MAIN && this.prevSceneId != (int)UiSceneDefine.UiSceneID.NOTIFY_CARD_OVER_MAX)
+            if (EngineSingleton<UiSceneManager>.Instance.TopSceneId == (int)UiSceneId.HomeMenuMain &&
+                this.prevSceneId > (int)UiSceneId.HomeMenuMain && this.prevSceneId != (int)UiSceneId.OverMaxCardNum)
             {
                 if (this.SkipCheckMissions)
                 {
@@ -945,7 +945,7 @@ public class HomeScene : SceneBase
         }
         // Cleared missions take priority over progress updates. The flag is cleared whether or not
         // a state was reserved.
-        if (this.CheckMissions && EngineSingleton<UiSceneManager>.Instance.TopSceneId == (int)UiSceneDefine.UiSceneID.HOME_MENU_MAIN)
+        if (this.CheckMissions && EngineSingleton<UiSceneManager>.Instance.TopSceneId == (int)UiSceneId.HomeMenuMain)
         {
             Machikoro.MachikoroClient.ViewModel.UpdateMissions();
             if (Machikoro.MachikoroClient.ViewModel.ClearedMissions.Count > 0)
@@ -987,7 +987,7 @@ public class HomeScene : SceneBase
         // the view model must report completion in that case too.
         if (loginBonusId >= 0)
         {
-            int loginBounsSceneId = (int)UiSceneDefine.UiSceneID.LOGIN_BONUS;
+            int loginBounsSceneId = (int)UiSceneId.LoginBonusMenu;
             UiScene.LogInBonusMenuViewModel logInBonusMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.LogInBonusMenuViewModel>(loginBounsSceneId);
             bool checkPullDownUi = true;
             logInBonusMenuViewModel.Setup(loginBonusId, true, checkPullDownUi);
@@ -999,7 +999,7 @@ public class HomeScene : SceneBase
     public void LoginBonus_Tick(StateMachine sm)
     {
         bool isFinished = false;
-        UiScene.LogInBonusMenuViewModel logInBonusMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.LogInBonusMenuViewModel>((int)UiSceneDefine.UiSceneID.LOGIN_BONUS);
+        UiScene.LogInBonusMenuViewModel logInBonusMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.LogInBonusMenuViewModel>((int)UiSceneId.LoginBonusMenu);
         isFinished = logInBonusMenuViewModel.IsMenuComplete;
         if (isFinished)
         {
@@ -1027,7 +1027,7 @@ public class HomeScene : SceneBase
         Machikoro.RankingType rankingType = Machikoro.RankingType.Individual;
         if (Machikoro.MachikoroClient.ViewModel.PlaysRankingResult(rankingType))
         {
-            int rankingResultSceneId = (int)UiSceneDefine.UiSceneID.RANKING_RESULT_COMPLETE;
+            int rankingResultSceneId = (int)UiSceneId.RankingResult;
             UiScene.RankingResultViewModel rankingResultViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.RankingResultViewModel>(rankingResultSceneId);
             rankingResultViewModel.Setup(rankingType);
             EngineSingleton<UiSceneManager>.Instance.CreateScene(rankingResultSceneId, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
@@ -1043,7 +1043,7 @@ public class HomeScene : SceneBase
     {
         bool isFinished = false;
 
-        UiScene.RankingResultViewModel rankingResultViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.RankingResultViewModel>((int)UiSceneDefine.UiSceneID.RANKING_RESULT_COMPLETE);
+        UiScene.RankingResultViewModel rankingResultViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.RankingResultViewModel>((int)UiSceneId.RankingResult);
         isFinished = rankingResultViewModel.IsMenuComplete;
         if (isFinished)
         {
@@ -1065,7 +1065,7 @@ public class HomeScene : SceneBase
         Machikoro.RankingType rankingType = Machikoro.RankingType.Team;
         if (Machikoro.MachikoroClient.ViewModel.PlaysRankingResult(rankingType))
         {
-            int rankingResultSceneId = (int)UiSceneDefine.UiSceneID.RANKING_RESULT_COMPLETE;
+            int rankingResultSceneId = (int)UiSceneId.RankingResult;
             UiScene.RankingResultViewModel rankingResultViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.RankingResultViewModel>(rankingResultSceneId);
             rankingResultViewModel.Setup(rankingType);
             EngineSingleton<UiSceneManager>.Instance.CreateScene(rankingResultSceneId, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
@@ -1081,7 +1081,7 @@ public class HomeScene : SceneBase
     {
         bool isFinished = false;
 
-        UiScene.RankingResultViewModel rankingResultViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.RankingResultViewModel>((int)UiSceneDefine.UiSceneID.RANKING_RESULT_COMPLETE);
+        UiScene.RankingResultViewModel rankingResultViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.RankingResultViewModel>((int)UiSceneId.RankingResult);
         isFinished = rankingResultViewModel.IsMenuComplete;
         if (isFinished)
         {
@@ -1132,7 +1132,7 @@ public class HomeScene : SceneBase
         // missions remain, so they are shown one at a time.
         if (Machikoro.MachikoroClient.ViewModel.ClearedMissions.Count > 0)
         {
-            int missionInfoSceneId = (int)UiSceneDefine.UiSceneID.MISSIONMENU_DETAIL;
+            int missionInfoSceneId = (int)UiSceneId.MissionMenuInfo;
             UiScene.MissinMenuInfoViewModel missionInfoViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.MissinMenuInfoViewModel>(missionInfoSceneId);
 
             Machikoro.MissionViewModel missionViewModel = Machikoro.MachikoroClient.ViewModel.GetMissionViewModel(Machikoro.MachikoroClient.ViewModel.ClearedMissions[0]);
@@ -1145,7 +1145,7 @@ public class HomeScene : SceneBase
     
     public void MissionResult_Tick(StateMachine sm)
     {
-        UiScene.MissinMenuInfoViewModel missionInfoViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.MissinMenuInfoViewModel>((int)UiSceneDefine.UiSceneID.MISSIONMENU_DETAIL);
+        UiScene.MissinMenuInfoViewModel missionInfoViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.MissinMenuInfoViewModel>((int)UiSceneId.MissionMenuInfo);
         if (missionInfoViewModel.IsMenuComplete)
         {
             // エラー処理
@@ -1291,7 +1291,7 @@ public class HomeScene : SceneBase
 
     private void StartViewHelpCount()
     {
-        int numOfSelectedAsHelpScene = (int)UiSceneDefine.UiSceneID.NUM_OF_SELECTED_AS_HELP;
+        int numOfSelectedAsHelpScene = (int)UiSceneId.NumOfSelectedAsHelp;
         UiScene.NumOfSelectedAsHelpMenuViewModel numOfSelectedAsHelpViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.NumOfSelectedAsHelpMenuViewModel>(numOfSelectedAsHelpScene);
         numOfSelectedAsHelpViewModel.Setup();
         EngineSingleton<UiSceneManager>.Instance.CreateScene(numOfSelectedAsHelpScene, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
@@ -1308,7 +1308,7 @@ public class HomeScene : SceneBase
 
     private void StartViewCheeredCount()
     {
-        int numOfWareAskScene = (int)UiSceneDefine.UiSceneID.NUM_OF_WARE_ASKED_TO_CHEER;
+        int numOfWareAskScene = (int)UiSceneId.NumOfWareAsledToCheer;
         UiScene.NumOfWareAskedToCheerViewModel numOfWareAskedViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.NumOfWareAskedToCheerViewModel>(numOfWareAskScene);
         numOfWareAskedViewModel.Setup();
         EngineSingleton<UiSceneManager>.Instance.CreateScene(numOfWareAskScene, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
@@ -1328,7 +1328,7 @@ public class HomeScene : SceneBase
         Machikoro.MachikoroClient.ViewModel.HasShownInformation = true;
 
         this.shopInfomationIndex = 0;
-        int infomationSceneId = (int)UiSceneDefine.UiSceneID.INFORMATION;
+        int infomationSceneId = (int)UiSceneId.Infomation;
         UiScene.InformationViewModel informationViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.InformationViewModel>(infomationSceneId);
         informationViewModel.Setup();
         EngineSingleton<UiSceneManager>.Instance.CreateScene(infomationSceneId, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
@@ -1344,7 +1344,7 @@ public class HomeScene : SceneBase
             sm.ReserveState((int)State.Entry);
             break;
         case InfomationState.Infmation: // インフォメーションが終わるまで待つ
-            if (EngineSingleton<UiSceneManager>.Instance.TopSceneId != (int)UiSceneDefine.UiSceneID.INFORMATION)
+            if (EngineSingleton<UiSceneManager>.Instance.TopSceneId != (int)UiSceneId.Infomation)
             {
                 // ログ：インフォメーション演出終了
                 AnalysisManager.CloseInfo();
@@ -1363,7 +1363,7 @@ public class HomeScene : SceneBase
             break;
         case InfomationState.ShopInfomation:    // ショップインフォ
             // The next product is shown only after the previous detail scene has left the stack.
-            if (!EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneDefine.UiSceneID.SHOP_EVENT_CONTENT_DETAIL))
+            if (!EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.ShopMenuEventContentDetail))
             {
                 if (HasViewShopInfomation())
                 {
@@ -1440,7 +1440,7 @@ public class HomeScene : SceneBase
     private void StartViewShopInfomation()
     {
         List<ShopProductViewModel> shopInfomationProducts = Machikoro.MachikoroClient.ViewModel.GetShopProducts(Machikoro.ShopType.ItemSet);
-        int shopInfomationSceneId = (int)UiSceneDefine.UiSceneID.SHOP_EVENT_CONTENT_DETAIL;
+        int shopInfomationSceneId = (int)UiSceneId.ShopMenuEventContentDetail;
         UiScene.ShopMenuEventContentDetailViewModel shopViewModel = UiSceneView.GetViewModel<UiScene.ShopMenuEventContentDetailViewModel>(shopInfomationSceneId);
         shopViewModel.Setup(shopInfomationProducts[this.shopInfomationIndex], /* announceState */true);
         EngineSingleton<UiSceneManager>.Instance.CreateScene(shopInfomationSceneId, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
@@ -1463,7 +1463,7 @@ public class HomeScene : SceneBase
     
     public void ViewReview_Tick(StateMachine sm)
     {
-        if (!EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneDefine.UiSceneID.RANKING_RESULT_INDUCTION_TO_REVIEW))
+        if (!EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.InductionToReview))
         {
             sm.ReserveState((int)State.Entry);
         }
@@ -1518,20 +1518,20 @@ public class HomeScene : SceneBase
             case OpenProfileState.WaitApi:
                 // The request has finished once its API scene is off the stack. On failure,
                 // openProfileState becomes End with no state reserved, so the scene stays here.
-                if (!EngineSingleton<UiSceneManager>.Instance.IsSceneStacked( (int)UiSceneDefine.UiSceneID.APP_UI_SCENE_VIEW))
+                if (!EngineSingleton<UiSceneManager>.Instance.IsSceneStacked( (int)UiSceneId.SystemConnecting))
                 {
                     this.openProfileState = OpenProfileState.End;
                     if (WebApi.WebApiManager.WebApi.IsSucceeded)
                     {
                         string openingScene = SceneManager.GetActiveScene().name;
                         
-                        UiScene.PlayerProfileViewModel profileMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.PlayerProfileViewModel>((int)UiSceneDefine.UiSceneID.PLAYER_PROFILE);
+                        UiScene.PlayerProfileViewModel profileMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.PlayerProfileViewModel>((int)UiSceneId.PlayerProfile);
                         Machikoro.PlayerProfileViewModel playerProfile = Machikoro.MachikoroClient.ViewModel.PlayerProfile;
                         bool viewDetailButton = !playerProfile.IsMyProfile;
                             
                         bool canSelfBack = true;
-                        profileMenuViewModel.Setup(playerProfile, UiScene.ProfileType.HomeProfile, viewDetailButton, canSelfBack, /* subject */ null, (int)UiSceneDefine.UiSceneID.APP_UI_SCENE_VIEW);
-                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneDefine.UiSceneID.PLAYER_PROFILE, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
+                        profileMenuViewModel.Setup(playerProfile, UiScene.ProfileType.HomeProfile, viewDetailButton, canSelfBack, /* subject */ null, (int)UiSceneId.SystemConnecting);
+                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.PlayerProfile, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
                         sm.ReserveState((int)State.Main);
                     }
                 }
@@ -1556,7 +1556,7 @@ public class HomeScene : SceneBase
         {
             // Nothing is sent while another API call's scene is stacked. The Update timer tries
             // again on a later interval.
-            if (EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneDefine.UiSceneID.APP_UI_SCENE_VIEW))
+            if (EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.SystemConnecting))
                 return false;
 
             // 集金API
@@ -1622,7 +1622,7 @@ public class HomeScene : SceneBase
                     WebApi.WebApiBase webApi = WebApi.WebApiManager.WebApi;
                     if (webApi != null && webApi.IsSucceeded)
                     {
-                        int avatarGetInfoUISceneId = (int)UiSceneDefine.UiSceneID.AVATAR_GET_INFO_MENU;
+                        int avatarGetInfoUISceneId = (int)UiSceneId.AvatarGetInfo;
                         UiScene.AvatarGetInfoViewModel avatarGetInfoViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.AvatarGetInfoViewModel>(avatarGetInfoUISceneId);
                         avatarGetInfoViewModel.Setup(this.TownEditor.HitAvatarId, true /* isFromHomeScene */); 
                         EngineSingleton<UiSceneManager>.Instance.CreateScene(avatarGetInfoUISceneId, this.currentTopUISceneId, false);
@@ -1844,7 +1844,7 @@ public class HomeScene : SceneBase
         // the two calls.
         sm.ReserveState((int)State.ViewReview);
         
-        int inductionReviewSceneId = (int)UiSceneDefine.UiSceneID.RANKING_RESULT_INDUCTION_TO_REVIEW;
+        int inductionReviewSceneId = (int)UiSceneId.InductionToReview;
         UiScene.InductionToReviewViewModel inductionReviewViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.InductionToReviewViewModel>(inductionReviewSceneId);
         
         inductionReviewViewModel.Setup( new int[] { GetCurrentViewReviewPoint() } );
@@ -1989,7 +1989,7 @@ public class HomeScene : SceneBase
         }
         else if ((int)tutorialProgress <= (int)TutorialProgress.GetBronze)
         {
-            bgm = (int)BgmId.BGM_1;        //安らかな音色
+            bgm = (int)BgmId.BGM_01;        //安らかな音色
         }
         else if ((int)tutorialProgress <= (int)TutorialProgress.GetBronze)
         {

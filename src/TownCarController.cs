@@ -1,5 +1,6 @@
 using UnityEngine;
 using Machikoro;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// 車
