@@ -4,7 +4,7 @@ using Machikoro.Model;
 using TownCreation;
 using Xunit;
 
-public class TownTests
+public class TownEditTests
 {
     static DeckViewModel TownDeck(params CardModel[] cards)
     {
