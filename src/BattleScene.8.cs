@@ -4,9 +4,9 @@ using Machikoro.Battle;
 using UI;
 using Machikoro;
 
-public partial class BattleScene : kr.SceneBase
+public partial class BattleScene : SceneBase
 {
-    public void OnCardEffect_Tick(kr.StateMachine sm)
+    public void OnCardEffect_Tick(StateMachine sm)
     {
         // The state machine stores the step as an int, so the cast relies on the step values
         // matching CardEffectState's numbering.
@@ -344,7 +344,7 @@ public partial class BattleScene : kr.SceneBase
             {
                 // ReserveState schedules the switch back to the turn loop rather than switching
                 // immediately.
-                sm.ReserveState((int)BattleSceneState.MainLoop_Turn);
+                sm.ReserveState((int)State.GameIdle);
             }
         } break;
         }
