@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Machikoro;
 
-using State			= Machikoro.RankingInfoViewModel.StateTags;
+using State			= Machikoro.RankingState;
 
 namespace UI
 {
