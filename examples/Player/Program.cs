@@ -1,0 +1,93 @@
+// The Player: does the engine's part and no more. It points Resources at Resources/, lays the first
+// scene's engine content (the tagged cameras and transition canvas that Engine.Start looks up, added
+// when each scene loads), loads "SplashScreen" and runs frames, printing each scene that loads and
+// each menu screen that opens.
+// Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press clicks the active button of that name)
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        int frames = 3000;
+        var presses = new Queue<KeyValuePair<string, int>>();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--frames" && i + 1 < args.Length) frames = int.Parse(args[++i]);
+            else if (args[i] == "--press" && i + 1 < args.Length)
+            {
+                string[] p = args[++i].Split('@');
+                presses.Enqueue(new KeyValuePair<string, int>(p[0], p.Length > 1 ? int.Parse(p[1]) : 0));
+            }
+        }
+        string resources = Environment.GetEnvironmentVariable("RESOURCES_PATH");
+        if (!string.IsNullOrEmpty(resources)) Resources.RootPath = resources;
+
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            Console.WriteLine("scene: " + scene.name);
+            LayEngineContent();
+        };
+        SceneManager.LoadScene(AppScene.SplashScreen);
+
+        string lastScreen = null;
+        for (int frame = 0; frame < frames; frame++)
+        {
+            PlayerLoop.Frame();
+            string screen = CurrentScreen();
+            if (screen != null && screen != lastScreen)
+            {
+                Console.WriteLine("screen: " + screen);
+                lastScreen = screen;
+            }
+            if (presses.Count > 0 && frame >= presses.Peek().Value && Press(presses.Peek().Key))
+            {
+                Console.WriteLine("press: " + presses.Dequeue().Key);
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>The scene's engine content: the main and UI cameras and the transition canvas.</summary>
+    static void LayEngineContent()
+    {
+        if (GameObject.FindGameObjectWithTag(Tag.MainCamera) == null)
+        {
+            var main = new GameObject("MainCamera", typeof(Camera)) { tag = Tag.MainCamera };
+            main.AddComponent<MainCamera>();
+            main.AddComponent<EnvironmentController>();
+            UnityEngine.Object.DontDestroyOnLoad(main);
+        }
+        if (GameObject.FindGameObjectWithTag(Tag.UiCamera) == null)
+        {
+            var ui = new GameObject("UiCamera", typeof(Camera)) { tag = Tag.UiCamera };
+            UnityEngine.Object.DontDestroyOnLoad(ui);
+        }
+        if (GameObject.FindGameObjectWithTag(Tag.TransitionCanvas) == null)
+        {
+            var canvas = new GameObject("TransitionCanvas", typeof(Canvas)) { tag = Tag.TransitionCanvas };
+            UnityEngine.Object.DontDestroyOnLoad(canvas);
+        }
+    }
+
+    /// <summary>The top menu screen of the stacked menu system.</summary>
+    static string CurrentScreen()
+    {
+        if (!UiSceneManager.IsInstanced) return null;
+        UiSceneView view = UnityEngine.Object.FindObjectsOfType<UiSceneView>().LastOrDefault();
+        return view != null ? view.GetType().Name : null;
+    }
+
+    static bool Press(string name)
+    {
+        Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.interactable);
+        if (button == null) return false;
+        button.onClick.Invoke();
+        return true;
+    }
+}
