@@ -1,11 +1,6 @@
-using System;
-
 namespace Machikoro.LocalModel
 {
-	/// <summary>
-	/// 端末に保存するチャットチャンネルの情報（チームは ChannelId 0）.
-	/// </summary>
-	[Serializable]
+	// チャンネル1つ分の保存データ(チームはChannelId 0)
 	public class ChatChannelSaveData
 	{
 		public ulong ChannelId;
