@@ -80,6 +80,11 @@ public class EngineBehaviour : MonoBehaviour
 		return InstantiatePrefab(prefab, UIManager.Instance.SystemUIRoot);
     }
 
+    public static GameObject InstantiateUiPrefab(GameObject prefab)
+    {
+        return InstantiateUiPrefab(prefab, true);
+    }
+
     public static GameObject InstantiateUiPrefab(GameObject prefab, bool sceneUI)
     {
         if (sceneUI) {
@@ -89,6 +94,8 @@ public class EngineBehaviour : MonoBehaviour
             return InstantiatePrefab(prefab, UIManager.Instance.PersistantUI);
         }
     }
+
+    public static float GameDeltaTime { get { return Engine.GameDeltaTime; } }
 
     public static void ClearPrefabTimes()
     {

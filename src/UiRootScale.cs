@@ -1,3 +1,6 @@
+// The other names the screens use for the screen id.
+global using UiSceneID = UiSceneId;
+global using EUiSceneId = UiSceneId;
 using UnityEngine;
 
 /// <summary>
@@ -250,7 +253,47 @@ public enum UiSceneId
     /// UnderMaintenance is the last member. Add new ids after it so that every existing value stays
     /// the same.
     /// </summary>
-    UnderMaintenance
+    UnderMaintenance,
+
+    // Other names callers use for the ids above.
+    TITLE_MENU_MAIN = TitleMenuMain,
+    PROLOGUE_MENU_MAIN = PrologueMenuMain,
+    HOME_MENU_MAIN = HomeMenuMain,
+    MULTI_BATTLE_RESUME = MultiBattleResume,
+    PLAYER_PROFILE = PlayerProfile,
+    LOGIN_BONUS = LoginBonusMenu,
+    INFORMATION = Infomation,
+    MISSIONMENU_DETAIL = MissionMenuInfo,
+    MENU_COMBINER_LIST = CombinerList,
+    NOTIFY_CARD_OVER_MAX = OverMaxCardNum,
+    NUM_OF_SELECTED_AS_HELP = NumOfSelectedAsHelp,
+    NUM_OF_WARE_ASKED_TO_CHEER = NumOfWareAsledToCheer,
+    RANKING_RESULT_COMPLETE = RankingResult,
+    RANKING_RESULT_INDUCTION_TO_REVIEW = InductionToReview,
+    SHOP_EVENT_CONTENT_DETAIL = ShopMenuEventContentDetail,
+    AVATAR_GET_INFO_MENU = AvatarGetInfo,
+    BattleMenu_QuestGroupMapSelect = BattleMenuQuestMapSelect,
+    BattleMenu_QuestGroupSelect = BattleMenuQuestGroupSelect,
+    BattleMenu_QuestInfo = BattleMenuQuestInfo,
+    BattleMenu_RoomPassword = BattleMenuRoomPasswordInput,
+    BattleMenuQuestGroupMapSelect = BattleMenuQuestMapSelect,
+    BattleMenuSelectMatchingContent = BattleMenuSelectMatching,
+    BattleMenuSelectForSingle = BattleMenuQuestSelectForSingle,
+    Mission1 = MissionMenuMain,
+    FriendMenu = FriendMenuMain,
+    ShopMenu = ShopMenuMain,
+    RankingReward = RankingRewardList,
+    TeamEmblemSelectMenu = TeamEmblemSelect,
+    TeamHomeMenu = TeamHome,
+    TeamBoardDetail = TeamMenuBoardDetail,
+    TeamBoardCreate = TeamMenuBoardCreate,
+    ItemDetailWindow = ItemDetaileWindow,
+    ItemDetaileWindowView = ItemDetaileWindow,
+    DetailWindow_Item = ItemDetaileWindow,
+    LogInBonusMenuView = LoginBonusMenu,
+    DiceSelect = DiceSelectMenuMain,
+    DiceWindowView = DiceWindow,
+    InputCodeView = EtcInputCodeMenu,
 }
 
 /// <summary>

@@ -166,6 +166,10 @@ public abstract class UiSceneView
     {
         return EngineSingleton<UiSceneManager>.Instance.GetViewModel<T>(sceneId);
     }
+    public static int GetSceneId(UiSceneId sceneId)
+    {
+        return (int)sceneId;
+    }
     // Creatorが使う
     public void OnCreate(UiSceneManager manager, UiSceneViewModel viewModel, int sceneId, int fromSceneId, bool isBacked)
     {
