@@ -5,24 +5,6 @@ using Machikoro.LocalModel;
 namespace Machikoro.LocalKludgyModel
 {
 	/// <summary>
-	/// 接続先などのバージョン情報（バージョン確認APIで受け取る）.
-	/// </summary>
-	[Serializable]
-	public class MachikoroVersionModel
-	{
-		public string host_api;
-		public string host_dl;
-		public string host_firebase;
-		public string host_photon;
-		public string host_link;
-		public string assets;
-		public string photon_app_id;
-		public string photon_region;
-		public string link_access_token;
-		public string link_base64_public_key;
-	}
-
-	/// <summary>
 	/// 端末の認証情報.
 	/// </summary>
 	[Serializable]
@@ -47,16 +29,6 @@ namespace Machikoro.LocalKludgyModel
 		public int LocalTeamMemberStatus;
 		public int LastBattleDeckId;
 		public List<ulong> ConfirmedFriendIds = new List<ulong>();
-	}
-
-	/// <summary>
-	/// 端末に保存するチャット情報.
-	/// </summary>
-	[Serializable]
-	public class ChatModel
-	{
-		public ulong CurrentGlobalChatRoomId;
-		public List<ChatChannelSaveData> ChatChannelSaveDataList = new List<ChatChannelSaveData>();
 	}
 
 	/// <summary>
