@@ -17,7 +17,7 @@ namespace Machikoro
 	public class MachikoroClient : EngineSingleton<MachikoroClient>
 	{
 		#region Save File Names
-		private const string SaveExtension = "json";
+		private const string SaveExtension = ".json";
 		private const string AuthFileName = "auth";
 		private const string SaveFileName = "save";
 		private const string ChatFileName = "chat";
