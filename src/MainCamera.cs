@@ -94,7 +94,7 @@ public class MainCamera : EngineBehaviour
 		Camera.fieldOfView = fieldOfView;
 	}
 
-	/// <summary>カメラのアニメーションを再生する.</summary>
+	/// <summary>カメラのアニメーションを再生する(animName はクリップの名前).</summary>
 	public void SetCameraAnimation(AnimationClip clip, string animName)
 	{
 		Animation anim = GetComponent<Animation>();
@@ -102,11 +102,9 @@ public class MainCamera : EngineBehaviour
 		{
 			anim = gameObject.AddComponent<Animation>();
 		}
-		if (anim.GetClip(animName) == null)
-		{
-			anim.AddClip(clip, animName);
-		}
-		anim.Play(animName);
+		// The clip becomes the default clip, so the component plays it whatever its state name.
+		anim.clip = clip;
+		anim.Play();
 	}
 
 	/// <summary>現在の注視点・回転・距離から位置を求めてカメラに反映する.</summary>
