@@ -279,6 +279,7 @@ public enum UiSceneId
     BattleMenuQuestGroupMapSelect = BattleMenuQuestMapSelect,
     BattleMenuSelectMatchingContent = BattleMenuSelectMatching,
     BattleMenuSelectForSingle = BattleMenuQuestSelectForSingle,
+    BattleMenuTop = BattleTopMenu,
     Mission1 = MissionMenuMain,
     FriendMenu = FriendMenuMain,
     ShopMenu = ShopMenuMain,

@@ -183,7 +183,7 @@ namespace Machikoro
 		/// </summary>
 		public void RefreshPlayerStatus()
 		{
-			foreach (PlayerStatusRoot root in FindObjectsOfType<PlayerStatusRoot>())
+			foreach (UI.PlayerStatusRoot root in FindObjectsOfType<UI.PlayerStatusRoot>())
 			{
 				if (!root.DisableUpdateInfo)
 				{
@@ -422,14 +422,14 @@ namespace Machikoro
 		#region Obtained Effects
 		private const float CountUpTime = 1.0f;
 
-		private static PlayerStatusRoot[] StatusRoots()
+		private static UI.PlayerStatusRoot[] StatusRoots()
 		{
-			return FindObjectsOfType<PlayerStatusRoot>();
+			return FindObjectsOfType<UI.PlayerStatusRoot>();
 		}
 
 		public static void PlayObtainedDiamondEffect(int before, int now)
 		{
-			foreach (PlayerStatusRoot root in StatusRoots())
+			foreach (UI.PlayerStatusRoot root in StatusRoots())
 			{
 				root.SetDiamondValue(before, now, CountUpTime, 0f);
 			}
@@ -437,7 +437,7 @@ namespace Machikoro
 
 		public static void PlayObtainedGoldEffect(int before, int now)
 		{
-			foreach (PlayerStatusRoot root in StatusRoots())
+			foreach (UI.PlayerStatusRoot root in StatusRoots())
 			{
 				root.SetCoinValue(before, now, CountUpTime, 0f);
 			}
@@ -446,7 +446,7 @@ namespace Machikoro
 		public static void PlayObtainedHeartEffect(int before, int now)
 		{
 			PlayerInfoViewModel info = ViewModel.PlayerInfo;
-			foreach (PlayerStatusRoot root in StatusRoots())
+			foreach (UI.PlayerStatusRoot root in StatusRoots())
 			{
 				root.SetPlayerInfo(info);
 			}
@@ -455,7 +455,7 @@ namespace Machikoro
 		public static void PlayObtainedStaminaEffect(int before, int now)
 		{
 			PlayerInfoViewModel info = ViewModel.PlayerInfo;
-			foreach (PlayerStatusRoot root in StatusRoots())
+			foreach (UI.PlayerStatusRoot root in StatusRoots())
 			{
 				root.SetPlayerInfo(info);
 			}

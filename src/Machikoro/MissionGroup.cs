@@ -7,6 +7,9 @@ namespace Machikoro
     {
         Main,
         Daily,
-        LimitedTime
+        LimitedTime,
+        // The total slot of ClearedMissionCount, and the length of that array.
+        Total,
+        Num
     }
 }
