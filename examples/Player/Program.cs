@@ -2,13 +2,12 @@
 // scene's engine content (the Engine object with its transition manager prefab, the tagged cameras,
 // the transition canvas that Engine.Start looks up and an event system, added when each scene loads),
 // loads "SplashScreen" and runs frames, printing each scene that loads and each menu screen that opens.
-// Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press clicks the active button of that name)
+// Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press taps the active game button of that ButtonID or name)
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 static class Program
 {
@@ -61,12 +60,14 @@ static class Program
         return view != null ? view.GetType().Name : null;
     }
 
+    /// <summary>Taps the active, interactable game button whose ButtonID or object has that name: it fires
+    /// onReleased, where the game counts a click.</summary>
     static bool Press(string name)
     {
-        Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.interactable);
+        UI.ButtonBase button = UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
+            .FirstOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
         if (button == null) return false;
-        button.onClick.Invoke();
+        button.onReleased.Invoke();
         return true;
     }
 }
-
