@@ -334,7 +334,7 @@ public class ResourceManager : EngineSingleton<ResourceManager>
     {
         TextTable textTable = null;
 
-        var req = this.LoadAssetAsync<SOBase>("SO" + fileName + languages[(int)lang]);
+        var req = LoadAssetAsync<SOBase>("SO" + fileName + languages[(int)lang]);
         // Assumes LoadAssetAsync returned a request. A null result throws here.
         yield return new WaitUntil(() => req.IsDone);
 
@@ -363,7 +363,7 @@ public class ResourceManager : EngineSingleton<ResourceManager>
     {
         TextList textList = null;
 
-        var req = this.LoadAssetAsync<SOBase>("SO" + fileName + languages[(int)lang]);
+        var req = LoadAssetAsync<SOBase>("SO" + fileName + languages[(int)lang]);
         yield return new WaitUntil(() => req.IsDone);
 
         var data = req.GetScriptableObject<TextList.TextPair[]>();
@@ -404,7 +404,7 @@ public class ResourceManager : EngineSingleton<ResourceManager>
     {
         TextList textList = null;
 
-        var req = this.LoadAssetAsync<SOBase>("SO" + fileName);
+        var req = LoadAssetAsync<SOBase>("SO" + fileName);
         yield return new WaitUntil(() => req.IsDone);
         
         var data = req.GetScriptableObject<TextList.TextPair[]>();
@@ -435,7 +435,7 @@ public class ResourceManager : EngineSingleton<ResourceManager>
         // Enum to string, so renaming a MasterData member changes the asset name it loads.
         var filename = masterData + "";
 
-        var req = this.LoadAssetAsync<SOBase>("SO" + filename);
+        var req = LoadAssetAsync<SOBase>("SO" + filename);
         yield return new WaitUntil(()=>req.IsDone);
             
         var data = req.GetScriptableObject<object>();
@@ -918,7 +918,7 @@ public class ResourceManager : EngineSingleton<ResourceManager>
 	{
 		// The floor prefab is looked up by enum name in the common scene assets, so it returns
 		// null before those are loaded.
-		if (floorType == BuildingControl.EFloorSize.OFF)
+		if (floorType == BuildingControl.EFloorSize.None)
 		{
 			return null;
 		}

@@ -3,6 +3,8 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
+using UI;
+using Machikoro;
 
 /// <summary>
 /// シーンのロード終了を基準に処理を行う機能を持つ基底クラス.

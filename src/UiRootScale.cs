@@ -1,6 +1,7 @@
 // The other names the screens use for the screen id.
 global using UiSceneID = UiSceneId;
 global using EUiSceneId = UiSceneId;
+global using EngineScene = UiSceneId;
 using UnityEngine;
 
 /// <summary>
@@ -254,8 +255,11 @@ public enum UiSceneId
     /// the same.
     /// </summary>
     UnderMaintenance,
+    // グローバルメニュー
+    GlobalMenu,
 
     // Other names callers use for the ids above.
+    GLOBAL_MENU = GlobalMenu,
     TITLE_MENU_MAIN = TitleMenuMain,
     PROLOGUE_MENU_MAIN = PrologueMenuMain,
     HOME_MENU_MAIN = HomeMenuMain,

@@ -225,6 +225,12 @@ public class UiSceneManager : EngineSingleton<UiSceneManager>
         uiSceneDelegateMap[sceneId] = info;
     }
 
+    // シーンの最初の画面（遷移元なし）
+    public bool CreateScene(int sceneId)
+    {
+        return CreateScene(sceneId, -1, false);
+    }
+
     // Simgle用
     public bool CreateScene(int sceneId, int fromSceneId, bool isBacked = false)
     {

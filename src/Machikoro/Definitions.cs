@@ -107,6 +107,10 @@ namespace Machikoro
 		Member = 5,
 		SubLeader = 6,
 		Leader = 7,
+		// Names the local save of MachikoroViewModel uses for the same states.
+		NotMember = None,
+		RequestedForJoin = Requesting,
+		Representative = Member,
 	}
 
 	/// <summary>

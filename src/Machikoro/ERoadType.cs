@@ -10,6 +10,8 @@ namespace Machikoro
         Type_Road,
         Type_Gravel,
         Type_Rail,
-        Type_Num
+        Type_Num,
+        // The name MachikoroViewModel uses for the gravel road, the road kind besides road and rail.
+        Vertical_Road = Type_Gravel,
     }
 }

@@ -650,7 +650,7 @@ namespace Machikoro
 					setting.HelperCard = cut.HelperCard;
 					setting.HelperPlayerInfo = cut.HelperPlayerInfo;
 				}
-				BattlePlayerDetail detail = details == null ? null : details.FirstOrDefault(d => d.player_id == key);
+				BattlePlayerDetail detail = details == null ? null : details.FirstOrDefault(d => d.player_id.ToString() == key);
 				if (detail == null)
 				{
 					continue;

@@ -62,7 +62,7 @@ namespace Machikoro.LocalKludgyModel
 	public class MiscModel
 	{
 		public ulong LastPlayedRankingId;
-		public int ToPlayResultRankingId;
+		public ulong ToPlayResultRankingId;
 		public long RecommendShopItemHiddenAt;
 		public List<int> QuestUnlockEventStoryIds = new List<int>();
 		public List<int> QuestUnlockEventGroupIds = new List<int>();
