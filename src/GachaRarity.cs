@@ -28,9 +28,9 @@ public class GachaRarity : EngineBehaviour
 			if (i == (int)card.Rarity - 1)
 			{
 				Rarity[i].SetActive(true);
-				// From Diamond up the loop stops after the match, so markers after it keep their
+				// From SS up the loop stops after the match, so markers after it keep their
 				// previous state.
-				if (card.Rarity >= CardRarity.Diamond)
+				if (card.Rarity >= CardRarity.SS)
 				{
 					break;
 				}

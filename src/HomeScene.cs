@@ -1829,7 +1829,7 @@ public class HomeScene : SceneBase
             return -1;
 
         // リーグが一定以上ならレビュー誘導を表示する
-        if ((int)Machikoro.MachikoroClient.ViewModel.PlayerInfo.Ranking.League >= (int)Machikoro.RankingLeague.Golds && !Machikoro.MachikoroClient.ViewModel.LocalReviewModel.ReviewPointDoneList[6])
+        if ((int)Machikoro.MachikoroClient.ViewModel.PlayerInfo.Ranking.League >= (int)Machikoro.RankingLeagueType.S && !Machikoro.MachikoroClient.ViewModel.LocalReviewModel.ReviewPointDoneList[6])
         {
             return 6;
         }
@@ -1985,19 +1985,19 @@ public class HomeScene : SceneBase
         // #4846 チュートリアルの流れが変わったのでBGMも修正
         if ((int)tutorialProgress <= (int)TutorialProgress.GachaResultAndQuest1_1)
         {
-            bgm = (int)BgmId.TUTORIAL_1;    //ポン！
+            bgm = (int)BgmId.BGM_10_2;    //ポン！
         }
-        else if ((int)tutorialProgress <= (int)TutorialProgress.GetBronze)
+        else if ((int)tutorialProgress <= (int)TutorialProgress.Quest1_3)
         {
             bgm = (int)BgmId.BGM_01;        //安らかな音色
         }
-        else if ((int)tutorialProgress <= (int)TutorialProgress.GetBronze)
+        else if ((int)tutorialProgress <= (int)TutorialProgress.Quest1_3)
         {
-            bgm = (int)BgmId.TUTORIAL_1;    //ポン！
+            bgm = (int)BgmId.BGM_10_2;    //ポン！
         }
         else 
         {
-            bgm = (int)BgmId.TUTORIAL_1;    //初期BGM
+            bgm = (int)BgmId.BGM_10_2;    //初期BGM
         }
 
         AudioManager.PlayBgm(bgm, 0f, false);

@@ -2199,7 +2199,7 @@ public class ResourceManager : EngineSingleton<ResourceManager>
         Utils.CheckCoroutineReturnTiming();
     }
 
-    public static void PreLoadBundleWithAsset(string assetName, bool dontClear, bool addToCount)
+    public static void PreLoadBundleWithAsset(string assetName, bool dontClear = false, bool addToCount = false)
     {
         if (string.IsNullOrEmpty(assetName))
             return;

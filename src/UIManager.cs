@@ -298,7 +298,7 @@ public class UIManager : EngineSingleton<UIManager>
 		}
 
 		// 「ポップアップ...」を出します
-		AudioManager.PlaySystemSound((uint)SystemSoundID.POPUP, 1.0f, false);
+		AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 	}
 
 	public void ShowPopUpWindowForError(PopUpInfo info, bool enableCloseButton = false, bool dontEnableButtons = false)
@@ -313,7 +313,7 @@ public class UIManager : EngineSingleton<UIManager>
 		}
 
 		// 「ポップアップ...エラー」を出します
-		AudioManager.PlaySystemSound((uint)SystemSoundID.POPUP_ERROR, 1.0f, false);
+		AudioManager.PlaySystemSound((int)Sound.SeId.SE_02, 1.0f, false);
 	}
 
 	public void ShowPopUpWindowForTutorial(PopUpInfo info, bool enableCloseButton = false, bool dontEnableButtons = false)
@@ -328,7 +328,7 @@ public class UIManager : EngineSingleton<UIManager>
 		}
 
 		// 「ポップアップ...」を出します
-		AudioManager.PlaySystemSound((uint)SystemSoundID.POPUP, 1.0f, false);
+		AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 	}
 
 	/// <summary>
@@ -434,7 +434,7 @@ public class UIManager : EngineSingleton<UIManager>
 		}
 
 		// 「ポップアップ...」を出します
-		AudioManager.PlaySystemSound((uint)SystemSoundID.POPUP, 1.0f, false);
+		AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 	}
 
 	public bool IsShowingPopUpInputWindow(bool isSingleLine)

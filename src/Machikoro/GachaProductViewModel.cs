@@ -112,7 +112,7 @@ namespace Machikoro
 		/// <summary>
 		/// MaxBonusのレアリティ情報.
 		/// </summary>
-		public GachaRarity[] GachaMaxBonus { get; private set; }
+		public CardRarity[] GachaMaxBonus { get; private set; }
 		/// <summary>
 		/// GachaMaxBonusをビット単位で表したもの.
 		/// </summary>

@@ -72,7 +72,7 @@ namespace Machikoro
         /// random.
         /// </summary>
         public int draw_max;			// {pattern: sequential/limited}
-        public GachaRarity[] draw_max_rarity_list;
+        public CardRarity[] draw_max_rarity_list;
         public string pickup;				// {pattern: random}
         public int wait_time;				// 次回引ける時間（秒）
         public string wait_end_at;			// 次回引ける時間
