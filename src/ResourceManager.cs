@@ -2336,4 +2336,10 @@ public class ResourceManager : EngineSingleton<ResourceManager>
     public static void UnloadNonPersistantBundles(bool full, string prevSceneName, string nextSceneName)
     {
     }
+
+    // アセットバンドルの開発者情報（AdditionalInfoList の JSON）の URL. ダウンロード先のプラットフォームフォルダにある.
+    public static string AssetBundleDeveloperConfigUrl
+    {
+        get { return Machikoro.MachikoroClient.ViewModel.GetAssetBundleUrl("developer_config.json"); }
+    }
 }

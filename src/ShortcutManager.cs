@@ -355,8 +355,8 @@ using System.Collections.Generic;
 			{
 				int sceneId = (int)reqCloseList[i];
 
-				// The Launcher scene is never closed because it sits under every other UI scene.
-				if ( sceneId == (int)UiSceneId.Launcher )
+				// The GlobalMenu scene is never closed because it sits under every other UI scene.
+				if ( sceneId == (int)UiSceneId.GlobalMenu )
 				{
 					continue;
 				}
@@ -387,9 +387,9 @@ using System.Collections.Generic;
 			{
 				int sceneId = (int)reqCloseList[i];
 				
-				// Must skip the same ids CloseReqUiScene skips, otherwise the Launcher would keep
+				// Must skip the same ids CloseReqUiScene skips, otherwise the GlobalMenu would keep
 				// this waiting forever.
-				if ( sceneId == (int)UiSceneId.Launcher )
+				if ( sceneId == (int)UiSceneId.GlobalMenu )
 				{
 					continue;
 				}

@@ -247,7 +247,7 @@ public class TownNpcPawn : EngineBehaviour
             // already showing.
             if (visible && townCommentPlateUI.IsVisible() != visible)
             {
-                AudioManager.PlaySystemSound(AudioData.SystemSE.REQUIRE_SE_SEND);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
             }
             townCommentPlateUI.SetActive(visible);
         }

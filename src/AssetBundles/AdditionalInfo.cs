@@ -11,6 +11,7 @@ namespace AssetBundles
 		public uint crc;
 		public long size;
 		public int version;
+		public string url;
 	}
 
 	public class AdditionalInfoList
@@ -18,6 +19,7 @@ namespace AssetBundles
 		public string versionText;
 		public int version;
 		public AdditionalInfo[] list;
+		public AdditionalInfo assetBundleInfo;
 
 		public string ToString()
 		{

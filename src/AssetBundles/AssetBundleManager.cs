@@ -28,7 +28,7 @@ namespace AssetBundles
 
 		public static string WwwError { get; private set; }
 
-		private static string BundlePath { get { return Path.Combine(Application.persistentDataPath, BundleFolder); } }
+		internal static string BundlePath { get { return Path.Combine(Application.persistentDataPath, BundleFolder); } }
 
 		public static void InitializeManager()
 		{

@@ -62,7 +62,7 @@ namespace Machikoro
         /// Kicked and Leaved strings are not parsed, and "nothing" maps to None only through the
         /// default. ToApiStatus is therefore not a full inverse of this method.
         /// </summary>
-        public static TeamMemberStatus FromApiStatus(string status)
+        public static TeamMemberStatus FromApiStatus(this string status)
         {
             switch (status)
             {

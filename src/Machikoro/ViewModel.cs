@@ -52,7 +52,7 @@ namespace Machikoro
             get
             {
                 return
-                    FriendState == FriendState.None ||
+                    FriendState == FriendState.nothing ||
                     FriendState == FriendState.requested;
             }
         }

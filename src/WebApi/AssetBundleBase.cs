@@ -58,8 +58,8 @@ namespace WebApi
             // which may be OK.
             if ( !string.IsNullOrEmpty( error ) )
             {
-                console.LogError( "AssetBundleInfo Get Failed :" + error );
-                console.LogError( "URL:" + url );
+                Debug.LogError( "AssetBundleInfo Get Failed :" + error );
+                Debug.LogError( "URL:" + url );
                 www.Dispose();
                 yield break;
             }
@@ -100,7 +100,7 @@ namespace WebApi
                 error = nairaWww.error;
                 if ( !string.IsNullOrEmpty( error ) )
                 {
-                    console.LogError( "AssetBundleInfo Get Failed :" + error );
+                    Debug.LogError( "AssetBundleInfo Get Failed :" + error );
                     nairaWww.Dispose();
                     yield break;
                 }
@@ -113,14 +113,14 @@ namespace WebApi
                 if ( !isSuccess )
                 {
                     // インフォシートの取得失敗
-                    console.LogError( "infoList fail." );
+                    Debug.LogError( "infoList fail." );
                     yield break;
                 }
             }
             else
             {
                 // インフォシートの取得失敗
-                console.LogError( "infoList fail." );
+                Debug.LogError( "infoList fail." );
                 yield break;
             }
 
@@ -132,7 +132,7 @@ namespace WebApi
             }
             catch ( Exception e )
             {
-                console.LogError( e );
+                Debug.LogError( e );
                 // バージョン情報がない場合
                 // アセットバンドル格納ディレクトリ作成・バンドルワークアレイ作成
                 AssetBundlePaths.SetupBasePath();
@@ -151,7 +151,7 @@ namespace WebApi
             }
             catch ( Exception e )
             {
-                console.LogError( e );
+                Debug.LogError( e );
                 // バージョン情報がない場合
                 // アセットバンドル格納ディレクトリ作成・バンドルワークアレイ作成
                 AssetBundlePaths.SetupBasePath();

@@ -54,8 +54,8 @@ namespace WebApi
 			// プレイヤーの応援さした数を更新する
 			viewModel.ServerModel.player.cheer.sent_count = ResponceData.SentCount;
 
-			// Diamond counts are copied from the reply only when SenderStatus is None.
-			if (ResponceData.SenderStatus == FriendSenderStatus.None) {
+			// Diamond counts are copied from the reply only when SenderStatus is success.
+			if (ResponceData.SenderStatus == FriendCheerState.success) {
 				// 無償ダイヤ　購入
 				viewModel.ServerModel.player.diamond_free   = response.player.diamond_free;
 				viewModel.ServerModel.player.diamond_ios    = response.player.diamond_ios;

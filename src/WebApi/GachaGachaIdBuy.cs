@@ -53,7 +53,7 @@ namespace WebApi
 				// the card database are skipped.
 				for (int i = 0; i < response.product_player_cards.Length; ++i) {
 					var data = ResourceManager.CardDatabase.GetCardData(response.product_player_cards[i].card_id);
-					if (data != null && data.Rarity >= Card.RareLevel.H4) {
+					if (data != null && data.Rarity >= CardRarity.A) {
 						ChatManager.Instance.SendPromotionChatMessage(data.Id);
 					}
 				}

@@ -140,10 +140,10 @@ namespace WebApi
                     sendTime = 0;
                 }
 
-                clientVersion = GameConfig.ClientVersion;
+                clientVersion = BuildConfig.VersionId;
                 assetsVersion = Machikoro.MachikoroClient.AssetsVersion;
                 pfCookie = Machikoro.PlatformCookieClient.CookieHeader;
-                errorCode = WebApiErrorCode.WebError;
+                errorCode = WebApiErrorCode.WwwError;
 
                 if (webApi.IsPostApi)
                 {
@@ -265,7 +265,7 @@ namespace WebApi
                     }
                     else
                     {
-                        errorCode = WebApiErrorCode.WebError;
+                        errorCode = WebApiErrorCode.WwwError;
                         wwwText = www.text;
                         wwwError = www.error;
                     }
@@ -274,7 +274,7 @@ namespace WebApi
                 }
                 else
                 {
-                    errorCode = WebApiErrorCode.CreateError;
+                    errorCode = WebApiErrorCode.WwwError;
                 }
             }
 

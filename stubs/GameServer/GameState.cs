@@ -213,6 +213,7 @@ public class GameState
     public JsonObject Status(PlayerData p) => new JsonObject
     {
         ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
+        ["safe_name"] = p.Name, ["safe_comment"] = p.Comment, ["card_max"] = 200,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level, ["exp"] = p.Exp, ["gold"] = p.Gold,
         ["diamond_free"] = p.Diamond, ["diamond_ios"] = 0, ["diamond_android"] = 0,
         ["heart"] = 5, ["heart_max"] = 5, ["stamina"] = 10, ["stamina_max"] = 10, ["friend_max"] = 30,
@@ -222,6 +223,7 @@ public class GameState
     public JsonObject Profile(PlayerData p) => new JsonObject
     {
         ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
+        ["safe_name"] = p.Name, ["safe_comment"] = p.Comment,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level,
     };
 

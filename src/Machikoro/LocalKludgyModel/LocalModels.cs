@@ -28,6 +28,8 @@ namespace Machikoro.LocalKludgyModel
 		public ulong AnalysisFlags;
 		public int LocalTeamMemberStatus;
 		public int LastBattleDeckId;
+		public long LoginAt;
+		public int LoginDays;
 		public List<ulong> ConfirmedFriendIds = new List<ulong>();
 	}
 

@@ -9,6 +9,6 @@ namespace Machikoro.Model
 	public class BattleRecall
 	{
 		public Battle battle;
-		public string detail_json;
+		public BattlePlayerDetail[] detail_json;
 	}
 }

@@ -14,7 +14,7 @@ namespace Machikoro.Model
 		public int quest_id;
 		public string battle_type;
 		public string battle_mode;
-		public string[] members;
+		public ulong[] members;
 		public string[] member_names;
 		public int[] member_ranks;
 		public int my_rank;

@@ -14,5 +14,6 @@ namespace Machikoro.Model
 		public int exp;
 		public CardModel[] cards;
 		public BattleResultRankingPoints[] ranking_points;
+		public BattleResultPartner partner;
 	}
 }

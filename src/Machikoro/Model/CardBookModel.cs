@@ -9,6 +9,6 @@ namespace Machikoro.Model
 	public class CardBookModel
 	{
 		public int card_id;
-		public int status;
+		public string status;
 	}
 }

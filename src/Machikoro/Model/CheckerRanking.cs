@@ -9,6 +9,8 @@ namespace Machikoro.Model
 	public class CheckerRanking
 	{
 		public ulong ranking_id;
+		public ulong new_id;
+		public ulong old_id;
 		public bool need_update;
 	}
 }

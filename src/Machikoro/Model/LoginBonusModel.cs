@@ -11,6 +11,7 @@ namespace Machikoro.Model
 		public int id;
 		public string type;
 		public string end_at;
+		public bool is_get;
 		public int page_size;
 		public int rewards_count;
 		public ItemModel[][] current;

@@ -9,7 +9,7 @@ namespace Machikoro.Model
 	public class MissionStatusModel
 	{
 		public int mission_id;
-		public int progress;
+		public string progress;
 		public string clear_at;
 		public string start_at;
 		public string end_at;

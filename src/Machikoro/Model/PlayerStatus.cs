@@ -12,6 +12,8 @@ namespace Machikoro.Model
 		public string s_id;
 		public string name;
 		public string comment;
+		public string safe_name;			// 表示用の名前
+		public string safe_comment;			// 表示用のコメント
 		public int avatar_id;
 		public int title_id;
 		public int level;
@@ -26,12 +28,16 @@ namespace Machikoro.Model
 		public int stamina;
 		public int stamina_max;
 		public int friend_max;
+		public int card_max;
+		public bool has_link_auth_id;
 		public CheerModel cheer;
 		public RankingInfo ranking;
 		public RankingInfo ranking_best;
 		public BattleAchievementModel battle_summary;
 		public CardModel helper_card;
-		public string passport_end_at_;
-		public string novice_end_at_;
+		public long passport_end_at_;
+		public long novice_end_at_;
+		public long last_stamina_heal_at_;
+		public long last_heal_at_;
 	}
 }

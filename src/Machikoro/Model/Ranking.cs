@@ -8,6 +8,9 @@ namespace Machikoro.Model
 	[Serializable]
 	public class Ranking
 	{
+		public ulong ranking_id;
+		public string start_at;
+		public string end_at;
 		public PlayerDataModel my_player;
 		public Team my_team;
 		public RankersModel rankers;

@@ -18,8 +18,9 @@ namespace Machikoro.Model
 		public bool wanted_flg;
 		public string membership_of;
 		public string style;
-		public string flags;
+		public TeamFlagsModel flags;
 		public string emblem;
 		public int team_point;
+		public PlayerDataModel leader;
 	}
 }

@@ -3,13 +3,13 @@ using System;
 namespace Machikoro.Model
 {
 	/// <summary>
-	/// チームのエンブレム (CSV)
+	/// チームのエンブレム
 	/// </summary>
 	[Serializable]
 	public class TeamFlagsModel
 	{
-		public string team_emblem_1;
-		public string team_emblem_2;
-		public string team_emblem_3;
+		public int[] team_emblem_1;
+		public int[] team_emblem_2;
+		public int[] team_emblem_3;
 	}
 }
