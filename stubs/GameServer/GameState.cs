@@ -56,7 +56,8 @@ public class PlayerData
     public Dictionary<int, int> QuestClears { get; set; } = new Dictionary<int, int>();
     public Dictionary<ulong, int> OpenBattles { get; set; } = new Dictionary<ulong, int>();
     public Dictionary<string, long> Counters { get; set; } = new Dictionary<string, long>();
-    public Dictionary<int, int> MissionProgress { get; set; } = new Dictionary<int, int>();
+    // The client's progress text per mission: "rate,num,btm,idx,tmp,dbg,new"; done is tmp - btm.
+    public Dictionary<int, string> MissionProgress { get; set; } = new Dictionary<int, string>();
     public HashSet<int> ClearedMissions { get; set; } = new HashSet<int>();
 }
 
@@ -444,22 +445,28 @@ public class GameState
         foreach (var kv in add) p.Counters[kv.Key] = p.Counters.GetValueOrDefault(kv.Key) + kv.Value;
     }
 
-    /// <summary>Takes the client's progress (mission id to progress, as text); progress never goes down.</summary>
+    /// <summary>Takes the client's progress (mission id to progress text); progress never goes down.</summary>
     public void SetProgress(PlayerData p, string json)
     {
-        var progress = JsonSerializer.Deserialize<Dictionary<string, int>>(string.IsNullOrEmpty(json) ? "{}" : json);
+        var progress = JsonSerializer.Deserialize<Dictionary<string, string>>(string.IsNullOrEmpty(json) ? "{}" : json);
         foreach (var kv in progress)
         {
             int id = int.Parse(kv.Key);
-            if (catalog.Missions.Any(m => m.Id == id)) p.MissionProgress[id] = Math.Max(p.MissionProgress.GetValueOrDefault(id), kv.Value);
+            if (catalog.Missions.Any(m => m.Id == id) && Done(kv.Value) >= Done(p.MissionProgress.GetValueOrDefault(id))) p.MissionProgress[id] = kv.Value;
         }
+    }
+
+    static int Done(string progress)
+    {
+        string[] f = (progress ?? "").Split(',');
+        return f.Length >= 7 ? int.Parse(f[4]) - int.Parse(f[2]) : 0;
     }
 
     public JsonObject ClearMission(PlayerData p, int missionId)
     {
         var mission = catalog.Missions.FirstOrDefault(m => m.Id == missionId) ?? throw new ApiError("MISSION_0001", "no such mission");
         if (p.ClearedMissions.Contains(missionId)) throw new ApiError("MISSION_0002", "already cleared");
-        if (p.MissionProgress.GetValueOrDefault(missionId) < mission.Goal) throw new ApiError("MISSION_0003", "not reached yet");
+        if (Done(p.MissionProgress.GetValueOrDefault(missionId)) < mission.Goal) throw new ApiError("MISSION_0003", "not reached yet");
         p.ClearedMissions.Add(missionId);
         Give(p, mission.Reward);
         return new JsonObject { ["mission_list"] = MissionList(p), ["unlocked_mission_ids"] = new JsonArray() };
