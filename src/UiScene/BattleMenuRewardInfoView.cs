@@ -180,13 +180,13 @@ namespace UiScene {
                                 int titleId = reward.TitleId;
 
                                 // 称号情報窓のViewModel取得
-                                var viewModel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneId.PlayerTitleDetailWindow);
+                                var viewModel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>((int)UiSceneId.PlayerTitleDetailWindow);
 
                                 // 称号情報窓にパラメータ設定
                                 viewModel.Setup(titleId);
 
                                 // 称号情報窓を表示
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.PlayerTitleDetailWindow, this.SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.PlayerTitleDetailWindow, this.SceneId);
 
 
                             }
@@ -194,11 +194,11 @@ namespace UiScene {
                                 AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                                 //ITEMの表示
-                                var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneId.ItemDetaileWindow);
+                                var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>((int)UiSceneId.ItemDetaileWindow);
                                 viewModel.Setup(reward.ItemId, reward.ItemNum);
 
                                 // アイテム情報窓を表示
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ItemDetaileWindow, this.SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ItemDetaileWindow, this.SceneId);
                             }
                         }
                         return true;

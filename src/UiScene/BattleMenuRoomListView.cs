@@ -45,7 +45,7 @@ namespace UiScene
             battleMenu = EngineSingleton<UIManager>.Instance.GetBattleMenuUi();
 
             // Back leads to the passcode input screen rather than whatever opened this one.
-            PrevSceneId = UiSceneId.BattleMenuRoomPasswordInput;
+            PrevSceneId = (int)UiSceneId.BattleMenuRoomPasswordInput;
 
             return true;
         }
@@ -408,11 +408,11 @@ namespace UiScene
             if (isYesButtonClicked)
             {
                 //購入画面へ遷移
-                var vm = GetViewModel<ShopMenuStaminaViewModel>(UiSceneId.ShopMenuStamina);
+                var vm = GetViewModel<ShopMenuStaminaViewModel>((int)UiSceneId.ShopMenuStamina);
                 vm.Setup(PurchaseType.QuestStamina);
 
                 //シーンの追加
-                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuStamina, this.SceneId);
+                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuStamina, this.SceneId);
             }
 
             currentState = State.None;
@@ -434,11 +434,11 @@ namespace UiScene
             if (isYesButtonClicked)
             {
                 //購入画面へ遷移
-                var vm = GetViewModel<ShopMenuHeartViewModel>(UiSceneId.ShopMenuHeart);
+                var vm = GetViewModel<ShopMenuHeartViewModel>((int)UiSceneId.ShopMenuHeart);
                 vm.Setup(PurchaseType.QuestHeart);
 
                 //シーンの追加
-                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuHeart, this.SceneId);
+                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuHeart, this.SceneId);
             }
 
             currentState = State.None;
@@ -460,11 +460,11 @@ namespace UiScene
             if (isYesButtonClicked)
             {
                 //購入画面へ遷移
-                var vm = GetViewModel<ShopMenuDiamondViewModel>(UiSceneId.ShopMenuDiamond);
+                var vm = GetViewModel<ShopMenuDiamondViewModel>((int)UiSceneId.ShopMenuDiamond);
                 vm.Setup(ShopType.QuestDiamond);
 
                 //シーンの追加
-                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuDiamond, this.SceneId);
+                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuDiamond, this.SceneId);
             }
 
             currentState = State.None;
@@ -502,8 +502,8 @@ namespace UiScene
             {
                 currentState = State.End;
 
-                int prevQuestGroupScene = UiSceneId.BattleMenuQuestGroupSelect;
-                int nextSceneId = UiSceneId.BattleMenuQuestInfo;
+                int prevQuestGroupScene = (int)UiSceneId.BattleMenuQuestGroupSelect;
+                int nextSceneId = (int)UiSceneId.BattleMenuQuestInfo;
                 int nextDeckIndex = MachikoroClient.ViewModel.CurrentDeckIndex;
 
                 var viewModel = GetViewModel<BattleMenuQuestInfoViewModel>(nextSceneId);

@@ -21,7 +21,7 @@ namespace UiScene
 		protected override bool FadeIn(bool isFirstFrame)
 		{
 			if (isFirstFrame) {
-				PrevSceneId = UiSceneId.EtcMenuDataTakeOver;
+				PrevSceneId = (int)UiSceneId.EtcMenuDataTakeOver;
 				etcMenuTop.GrantCodeMenuRoot.ShowMenu();
 				etcMenuTop.GrantCodeMenuRoot.StartOpenAnimation();
 

@@ -312,9 +312,9 @@ namespace UiScene
 		
 		private void OnEndSearchIdApi()
 		{
-			var model = GetViewModel<FriendMenuViewModel>( UiSceneId.FriendMenuMain );
+			var model = GetViewModel<FriendMenuViewModel>( (int)UiSceneId.FriendMenuMain );
 			model.Setup( FriendMenuView.ListState.SearchResult );
-			ChangeNextScene( UiSceneId.FriendMenuMain, false );
+			ChangeNextScene( (int)UiSceneId.FriendMenuMain, false );
 			currentState = State.End;
 		}
 	
@@ -334,9 +334,9 @@ namespace UiScene
 		
 		private void OnEndSearchNameApi()
 		{
-			var model = GetViewModel<FriendMenuViewModel>( UiSceneId.FriendMenuMain );
+			var model = GetViewModel<FriendMenuViewModel>( (int)UiSceneId.FriendMenuMain );
 			model.Setup( FriendMenuView.ListState.SearchResult );
-			ChangeNextScene( UiSceneId.FriendMenuMain, false );
+			ChangeNextScene( (int)UiSceneId.FriendMenuMain, false );
 			currentState = State.End;
 		}
 	}

@@ -76,7 +76,7 @@ namespace UiScene
 		{
 			// Does nothing if this shop is already on the stack, so pressing twice never opens it
 			// twice.
-			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked(UiSceneId.ShopMenuDiamond) ){ return; }
+			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.ShopMenuDiamond) ){ return; }
 			// If another shop is on top, this scene switches to the requested shop instead of
 			// stacking a new one over it.
 			if ( CloseAllWindowView() )
@@ -85,79 +85,79 @@ namespace UiScene
 				return;
 			}
 
-			var model = GetViewModel<ShopMenuDiamondViewModel>( UiSceneId.ShopMenuDiamond );
+			var model = GetViewModel<ShopMenuDiamondViewModel>( (int)UiSceneId.ShopMenuDiamond );
 			// The diamond shop is given ShopMenu as its scene id, while the other shops are given
 			// Null.
-			model.Setup(UiSceneId.ShopMenuMain);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuDiamond, SceneId, false);
+			model.Setup((int)UiSceneId.ShopMenuMain);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene( (int)UiSceneId.ShopMenuDiamond, SceneId, false);
 		}
 
 		private void ReqStartGoldShop()
 		{
-			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked(UiSceneId.ShopMenuGold) ){ return; }
+			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.ShopMenuGold) ){ return; }
 			if ( CloseAllWindowView() )
 			{
 				ReqChangeSceneToEndScene( UiSceneId.ShopMenuGold );
 				return;
 			}
 
-			var model = GetViewModel<ShopMenuGoldViewModel>( UiSceneId.ShopMenuGold );
-			model.Setup(UiSceneId.None);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuGold, SceneId, false);
+			var model = GetViewModel<ShopMenuGoldViewModel>( (int)UiSceneId.ShopMenuGold );
+			model.Setup((int)UiSceneId.None);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene( (int)UiSceneId.ShopMenuGold, SceneId, false);
 		}
 
         private void ReqStartHeartShop()
         {
-            if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked(UiSceneId.ShopMenuHeart) ){ return; }
+            if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.ShopMenuHeart) ){ return; }
             if ( CloseAllWindowView() )
             {
                 ReqChangeSceneToEndScene( UiSceneId.ShopMenuHeart );
                 return;
             }
 
-            var model = GetViewModel<ShopMenuHeartViewModel>( UiSceneId.ShopMenuHeart );
-            model.Setup(UiSceneId.None);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuHeart, SceneId, false);
+            var model = GetViewModel<ShopMenuHeartViewModel>( (int)UiSceneId.ShopMenuHeart );
+            model.Setup((int)UiSceneId.None);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene( (int)UiSceneId.ShopMenuHeart, SceneId, false);
         }
 
 		private void ReqStartStaminaShop()
 		{
-			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked(UiSceneId.ShopMenuStamina) ){ return; }
+			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.ShopMenuStamina) ){ return; }
 			if ( CloseAllWindowView() )
 			{
 				ReqChangeSceneToEndScene( UiSceneId.ShopMenuStamina );
 				return;
 			}
 
-			var model = GetViewModel<ShopMenuStaminaViewModel>( UiSceneId.ShopMenuStamina );
-			model.Setup(UiSceneId.None);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.ShopMenuStamina, SceneId, false);
+			var model = GetViewModel<ShopMenuStaminaViewModel>( (int)UiSceneId.ShopMenuStamina );
+			model.Setup((int)UiSceneId.None);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene( (int)UiSceneId.ShopMenuStamina, SceneId, false);
 		}
 		
 		private void ReqChangeSceneToEndScene( UiSceneId sceneId )
 		{
 			if ( sceneId == UiSceneId.ShopMenuDiamond )
 			{
-				var model = GetViewModel<ShopMenuDiamondViewModel>( UiSceneId.ShopMenuDiamond );
-				model.Setup(UiSceneId.ShopMenuMain);
+				var model = GetViewModel<ShopMenuDiamondViewModel>( (int)UiSceneId.ShopMenuDiamond );
+				model.Setup((int)UiSceneId.ShopMenuMain);
 			}
 			else if ( sceneId == UiSceneId.ShopMenuGold )
 			{
-				var model = GetViewModel<ShopMenuGoldViewModel>( UiSceneId.ShopMenuGold );
-				model.Setup(UiSceneId.None);
+				var model = GetViewModel<ShopMenuGoldViewModel>( (int)UiSceneId.ShopMenuGold );
+				model.Setup((int)UiSceneId.None);
 			}
             else if ( sceneId == UiSceneId.ShopMenuHeart )
             {
-                var model = GetViewModel<ShopMenuHeartViewModel>( UiSceneId.ShopMenuHeart );
-                model.Setup(UiSceneId.None);
+                var model = GetViewModel<ShopMenuHeartViewModel>( (int)UiSceneId.ShopMenuHeart );
+                model.Setup((int)UiSceneId.None);
             }
 			else if ( sceneId == UiSceneId.ShopMenuStamina )
 			{
-				var model = GetViewModel<ShopMenuStaminaViewModel>( UiSceneId.ShopMenuStamina );
-				model.Setup(UiSceneId.None);
+				var model = GetViewModel<ShopMenuStaminaViewModel>( (int)UiSceneId.ShopMenuStamina );
+				model.Setup((int)UiSceneId.None);
 			}
 			
-			ChangeNextScene( sceneId, false );
+			ChangeNextScene( (int)sceneId, false );
 		}
 		
 		/// <summary>
@@ -180,7 +180,7 @@ namespace UiScene
 				var sceneId = sceneIdList[i];
 				if ( sceneId == UiSceneId.None ){ continue; }
 				
-				var sceneInfo = EngineSingleton<UiSceneManager>.Instance.GetSceneInfo( sceneId );
+				var sceneInfo = EngineSingleton<UiSceneManager>.Instance.GetSceneInfo( (int)sceneId );
 				var view = sceneInfo == null ? null : sceneInfo.View;
 				if ( view == null ) { continue; }
 				if ( !view.IsPlaying ) { continue; }

@@ -293,10 +293,10 @@ namespace UiScene
 
 			EngineSingleton<UiSceneManager>.Instance.Clear();
 
-			var viewModelHomeMain = GetViewModel<HomeMenuMainViewModel>(UiSceneId.HomeMenuMain);
+			var viewModelHomeMain = GetViewModel<HomeMenuMainViewModel>((int)UiSceneId.HomeMenuMain);
 			viewModelHomeMain.Setup();
 
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.HomeMenuMain);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.HomeMenuMain);
 
 			Engine.TransitionManager.EndTransition();
 

@@ -44,7 +44,7 @@ namespace UiScene
             if (isFirstFrame)
             {
                 // 前のシーンを設定.
-                PrevSceneId = UiSceneId.EtcInputCodeMenu;
+                PrevSceneId = (int)UiSceneId.EtcInputCodeMenu;
 
                 etcMenuTop.InputCodeRoot.ShowMenu();
                 etcMenuTop.InputCodeRoot.SetInfoText(

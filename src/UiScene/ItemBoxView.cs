@@ -175,11 +175,11 @@ namespace UiScene
 
             // The detail scene's view model is filled in before CreateScene, so the new scene
             // reads the data during its Init.
-            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiSceneDiceWindowViewModel>(viewModelId);
+            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiSceneDiceWindowViewModel>((int)viewModelId);
 
             viewModel.Setup(diceData, haveNum);
 
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(viewModelId, SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)viewModelId, SceneId);
         }
 
         private void OpenItemDetail(ItemBoxListIcon itemData)
@@ -188,12 +188,12 @@ namespace UiScene
 
             var viewModelId = UiSceneId.ItemDetaileWindow;
 
-            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiSceneItemDetaileWindowViewModel>(viewModelId);
+            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiSceneItemDetaileWindowViewModel>((int)viewModelId);
 
             viewModel.Setup(itemData.BaseData.ItemId, itemData.BaseData.ItemNum);
 
             // 表示.
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(viewModelId,SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)viewModelId,SceneId);
 
         }
 

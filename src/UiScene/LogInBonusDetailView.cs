@@ -53,7 +53,7 @@ namespace UiScene
         {
 
             // このVeiwModelはデータを持たない為GetById.
-            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<LogInBonusMenuViewModel>(UiSceneId.LoginBonusMenu);
+            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<LogInBonusMenuViewModel>((int)UiSceneId.LoginBonusMenu);
 
             // カードが進んで行く度にメニューが表示される.
             if (viewModel.IsMenuComplete)
@@ -88,12 +88,12 @@ namespace UiScene
                 return;
             }
 
-            var viewModel = UiSceneView.GetViewModel<LogInBonusMenuViewModel>(UiSceneId.LoginBonusMenu);
+            var viewModel = UiSceneView.GetViewModel<LogInBonusMenuViewModel>((int)UiSceneId.LoginBonusMenu);
             var isFlare = false;
             // 先に並び順.
             viewModel.Setup(loginBonusViewModel.Id, false, isFlare);
 
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.LoginBonusMenu, SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.LoginBonusMenu, SceneId);
 
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
         }

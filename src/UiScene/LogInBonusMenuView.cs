@@ -398,10 +398,10 @@ namespace UiScene
 								// the title detail window.
 								int id = FlagTypeUtils.FlagIdToId( config.Type, logInItem.ItemId );
 
-								var vm = GetViewModel<PlayerTitleDetailWindowViewModel>( UiSceneId.PlayerTitleDetailWindow );
+								var vm = GetViewModel<PlayerTitleDetailWindowViewModel>( (int)UiSceneId.PlayerTitleDetailWindow );
 								vm.Setup( id );
 
-								UiSceneManager.Instance.CreateScene( UiSceneId.PlayerTitleDetailWindow , SceneId , false );
+								UiSceneManager.Instance.CreateScene( (int)UiSceneId.PlayerTitleDetailWindow , SceneId , false );
 							}
 						}
 						// アイテム

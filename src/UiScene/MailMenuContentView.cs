@@ -38,7 +38,7 @@ namespace UiScene
 		protected override bool FadeIn( bool isFirstFrame )
 		{
 			// Going back from the content view always returns to the mail list.
-			PrevSceneId = UiSceneId.MailMenuMain;
+			PrevSceneId = (int)UiSceneId.MailMenuMain;
 			homeMenu.MailContentsRoot.ShowMenu();
 			homeMenu.MailContentsRoot.SetInfo( viewModel.Body );
 

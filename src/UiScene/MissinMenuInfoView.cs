@@ -157,7 +157,7 @@ namespace UiScene
                 // 新たな情報画面をチェックしていたならばミッション情報を更新する
                 if (data.state == MissionListState.New)
                 {
-                    MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>(UiSceneId.MissionMenuMain);
+                    MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>((int)UiSceneId.MissionMenuMain);
                     missionViewModel.RefreshMissionList();
                 }
 
@@ -354,11 +354,11 @@ namespace UiScene
                                 int titleId = missionReward.TitleId;
 
                                 // ビューモデルを取り、設定する
-                                PlayerTitleDetailWindowViewModel viewModel = GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneId.PlayerTitleDetailWindow);
+                                PlayerTitleDetailWindowViewModel viewModel = GetViewModel<PlayerTitleDetailWindowViewModel>((int)UiSceneId.PlayerTitleDetailWindow);
                                 viewModel.Setup(titleId);
 
                                 // シーン生成
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.PlayerTitleDetailWindow, SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.PlayerTitleDetailWindow, SceneId);
                             }
                             // アイテムアイコンだったら
                             else if (missionReward.ItemType == ItemType.Item)
@@ -367,11 +367,11 @@ namespace UiScene
                                 int itemId = missionReward.ItemId;
                                 int num = missionReward.ItemNum;
                                 // ビューモデルを取り、設定する
-                                UiSceneItemDetaileWindowViewModel viewModel = GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneId.ItemDetaileWindow);
+                                UiSceneItemDetaileWindowViewModel viewModel = GetViewModel<UiSceneItemDetaileWindowViewModel>((int)UiSceneId.ItemDetaileWindow);
                                 viewModel.Setup(itemId, num);
 
                                 // シーン生成
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ItemDetaileWindow, SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ItemDetaileWindow, SceneId);
                             }
                          }
                     }
@@ -495,7 +495,7 @@ namespace UiScene
             EngineSingleton<MachikoroClient>.Instance.RefreshPlayerStatus();
 
             // ミッション情報を更新する
-            MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>(UiSceneId.MissionMenuMain);
+            MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>((int)UiSceneId.MissionMenuMain);
             missionViewModel.RefreshMissionList();
 
             mode = Mode.None;

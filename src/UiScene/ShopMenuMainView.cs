@@ -376,81 +376,81 @@ namespace UiScene
 
         private void StartCardMaxUp()
         {
-            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<CardBoxLevelUpMenuViewModel>(UiSceneId.CardBoxLevelUp);
+            var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<CardBoxLevelUpMenuViewModel>((int)UiSceneId.CardBoxLevelUp);
             viewModel.Setup();
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.CardBoxLevelUp, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.CardBoxLevelUp, this.SceneId);
         }
 
 		private void StartOverMaxCardNum()
 		{
-			var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>(UiSceneId.OverMaxCardNum);
+			var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<OverMaxCardNumMenuViewModel>((int)UiSceneId.OverMaxCardNum);
 			viewModel.Setup();
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.OverMaxCardNum, this.SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.OverMaxCardNum, this.SceneId);
 		}
 
         private void PushedShopDiamond()
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>(UiSceneId.ShopMenuDiamond);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>((int)UiSceneId.ShopMenuDiamond);
 			// Diamond is the only sub-screen that receives the shop scene id as its previous
 			// scene. The others receive 0.
 			viewModel.Setup((int)UiSceneId.ShopMenuMain);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuDiamond, this.SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuDiamond, this.SceneId);
         }
 
         private void PushedShopGold()
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-			var viewModel = UiSceneView.GetViewModel<ShopMenuGoldViewModel>(UiSceneId.ShopMenuGold);
+			var viewModel = UiSceneView.GetViewModel<ShopMenuGoldViewModel>((int)UiSceneId.ShopMenuGold);
 			viewModel.Setup(0);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuGold, this.SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuGold, this.SceneId);
         }
 
         private void PushedShopHeart()
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-			var viewModel = UiSceneView.GetViewModel<ShopMenuHeartViewModel>(UiSceneId.ShopMenuHeart);
+			var viewModel = UiSceneView.GetViewModel<ShopMenuHeartViewModel>((int)UiSceneId.ShopMenuHeart);
 			viewModel.Setup(0);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuHeart, this.SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuHeart, this.SceneId);
         }
 
         private void PushedShopStamina()
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuStaminaViewModel>(UiSceneId.ShopMenuStamina);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuStaminaViewModel>((int)UiSceneId.ShopMenuStamina);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuStamina, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuStamina, this.SceneId);
         }
 
         private void PushedShopTown()
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuTownViewModel>(UiSceneId.ShopMenuTown);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuTownViewModel>((int)UiSceneId.ShopMenuTown);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuTown, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuTown, this.SceneId);
         }
 
         private void PushedShopEvent()
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuEventContentViewModel>(UiSceneId.ShopMenuEventContent);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuEventContentViewModel>((int)UiSceneId.ShopMenuEventContent);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuEventContent, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuEventContent, this.SceneId);
         }
 
         private void PushedShopPassport()
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<ShopMenuPassportViewModel>(UiSceneId.ShopMenuPassport);
+            var viewModel = UiSceneView.GetViewModel<ShopMenuPassportViewModel>((int)UiSceneId.ShopMenuPassport);
             viewModel.Setup(0);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ShopMenuPassport, this.SceneId);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuPassport, this.SceneId);
         }
     }
 }

@@ -124,10 +124,10 @@ namespace UiScene
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>(UiSceneId.ShopMenuPassportDetail);
+            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>((int)UiSceneId.ShopMenuPassportDetail);
             viewModel.Setup();
             EngineSingleton<UiSceneManager>.Instance.CreateScene(
-                UiSceneId.ShopMenuPassportDetail, this.SceneId);
+                (int)UiSceneId.ShopMenuPassportDetail, this.SceneId);
         }
 
         protected override bool FadeOut(bool isFirstFrame)

@@ -131,14 +131,14 @@ namespace UiScene
                     if (this.OnApiTeamBbsGetItem())
                     {
                         //ターゲットのシーンのビューモデルを取得
-                        TeamBoardDetailViewModel rvm = UiSceneView.GetViewModel<TeamBoardDetailViewModel>(UiSceneId.TeamMenuBoardDetail);
+                        TeamBoardDetailViewModel rvm = UiSceneView.GetViewModel<TeamBoardDetailViewModel>((int)UiSceneId.TeamMenuBoardDetail);
 
                         // Hands over the list index, not the board id, so the detail view model
                         // must read the same board list this screen shows.
                         rvm.Setup(this.viewModel.selectBoardIndex);
 
                         //ターゲットのシーンへ遷移
-                        this.ChangeNextScene(UiSceneId.TeamMenuBoardDetail, false);
+                        this.ChangeNextScene((int)UiSceneId.TeamMenuBoardDetail, false);
                     }
                     this.state = State.None;
                     break;
@@ -298,7 +298,7 @@ namespace UiScene
                 case UI.EButtonID.Team_BoardList_Create:
                     {
                         //ターゲットのシーンのビューモデルを取得
-                        TeamBoardCreateMenuViewModel rvm = UiSceneView.GetViewModel<TeamBoardCreateMenuViewModel>(UiSceneId.TeamMenuBoardCreate);
+                        TeamBoardCreateMenuViewModel rvm = UiSceneView.GetViewModel<TeamBoardCreateMenuViewModel>((int)UiSceneId.TeamMenuBoardCreate);
                         // The view model is reset before the create scene is made, so that scene
                         // opens with fresh defaults.
                         rvm.Setup();

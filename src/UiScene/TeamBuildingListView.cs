@@ -154,7 +154,7 @@ namespace UiScene
                         if (icon != null)
                         {
                             //ターゲットのシーンのビューモデルを取得
-                            TeamCardStatusViewModel rvm = UiSceneView.GetViewModel<TeamCardStatusViewModel>(UiSceneId.TeamCardStatus);
+                            TeamCardStatusViewModel rvm = UiSceneView.GetViewModel<TeamCardStatusViewModel>((int)UiSceneId.TeamCardStatus);
 
                             // UiSceneId.None is passed as the return scene, and the upgrade guard
                             // passes through unchanged.

@@ -139,11 +139,11 @@ namespace UiScene
                         if (uiManager.GetPopUpWindowButtonID(UI.PopUpWindowType.Normal) == UI.EButtonID.Common_Window_Yes)
                         {
                             //ターゲットのシーンのビューモデルを取得
-                            TeamDonationViewModel rvm = UiSceneView.GetViewModel<TeamDonationViewModel>(UiSceneId.TeamDonation);
+                            TeamDonationViewModel rvm = UiSceneView.GetViewModel<TeamDonationViewModel>((int)UiSceneId.TeamDonation);
                             // The donation scene is told to return to this card screen.
                             rvm.Setup(UiSceneId.TeamCardStatus);
                             //ターゲットのシーンへ遷移
-                            this.ChangeNextScene(UiSceneId.TeamDonation, false);
+                            this.ChangeNextScene((int)UiSceneId.TeamDonation, false);
                             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                         else

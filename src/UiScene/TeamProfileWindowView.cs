@@ -57,7 +57,7 @@ namespace UiScene
 		{
 			// Cleared on each fade-in so backing out of this screen does not return to a scene
 			// recorded on an earlier visit.
-			PrevSceneId = UiSceneId.None;
+			PrevSceneId = (int)UiSceneId.None;
 			state = State.None;
 
 			TeamMenu.TopProfileWindowRoot.ShowMenu();
@@ -393,7 +393,7 @@ namespace UiScene
 						// profile model.
 						var viewModel = UiSceneView.GetViewModel<TeamCardStatusViewModel>((int)UiSceneId.TeamCardStatus);
 						viewModel.Setup(menu.TeamCard, UiSceneId.None, false);
-						EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamCardStatus, SceneId);
+						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamCardStatus, SceneId);
 
 						AudioManager.PlaySystemSound(3, 1f, false);
 					}
@@ -417,7 +417,7 @@ namespace UiScene
 						cardlist = Machikoro.MachikoroClient.ViewModel.RefTeam.TeamCardList;
 					}
 					viewModel.Setup(UiSceneId.None, null, cardlist, false);
-					EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamBuildingList, SceneId);
+					EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamBuildingList, SceneId);
 
 					AudioManager.PlaySystemSound(3, 1f, false);
 					return true;
@@ -654,7 +654,7 @@ namespace UiScene
 				// Always passed as true for profiles opened from the team member list.
 				var isSnsAccount = true;
 				viewModel.Setup(playerProfile, ProfileType.HomeProfile, isFriendRequest, isSnsAccount, null);
-				ChangeNextScene(UiSceneId.PlayerProfile, false);
+				ChangeNextScene((int)UiSceneId.PlayerProfile, false);
 				return true;
 			}
 			

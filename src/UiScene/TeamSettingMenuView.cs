@@ -456,7 +456,7 @@ namespace UiScene
 			// there.
 			if (GoesBack)
 			{
-				TeamMenuMainViewModel teamMenuMainViewModel = GetViewModel<TeamMenuMainViewModel>(UiSceneId.TeamMenuMain);
+				TeamMenuMainViewModel teamMenuMainViewModel = GetViewModel<TeamMenuMainViewModel>((int)UiSceneId.TeamMenuMain);
 				teamMenuMainViewModel.Setup();
 			}
 		}
@@ -538,11 +538,11 @@ namespace UiScene
 					return true;
 				case EButtonID.Team_Change_Emblem:
 					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
-					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>(UiSceneId.TeamEmblemSelect);
+					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelect);
 					// The final true argument is passed to the emblem picker's Setup, along with
 					// the current emblem ids.
 					emblemViewModel.Setup(viewModel.EmblemIconId, viewModel.EmblemBgId, viewModel.EmblemFrameId, true);
-					EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamEmblemSelect, this.SceneId);
+					EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamEmblemSelect, this.SceneId);
 					state = State.ChangeEmblem;
 					return true;
 

@@ -154,9 +154,9 @@ namespace UiScene
 			case EButtonID.TermsOfService_Detail:
 	            state = State.Detail;
 	            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1, false);
-	            EtcMenuPolicyViewModel policyViewModel = GetViewModel<EtcMenuPolicyViewModel>(UiSceneId.EtcMenuPolicy);
+	            EtcMenuPolicyViewModel policyViewModel = GetViewModel<EtcMenuPolicyViewModel>((int)UiSceneId.EtcMenuPolicy);
 				policyViewModel.Setup();
-	            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.EtcMenuPolicy, this.SceneId);
+	            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.EtcMenuPolicy, this.SceneId);
 				return true;
 			case EButtonID.TermsOfService_DisAgree:
 	            DisAgree();

@@ -400,15 +400,15 @@ namespace UiScene
 			state = State.TermsOfServiceExpired;
 			// The terms scene is created on top of this one. Because Tick only runs for the top
 			// scene, OnTermsOfServiceExpired is reached only after the player returns.
-			var viewModel = GetViewModel<TermsOfServiceViewModel>(UiSceneId.TermsOfService);
+			var viewModel = GetViewModel<TermsOfServiceViewModel>((int)UiSceneId.TermsOfService);
 			viewModel.Setup();
 
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TermsOfService, SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TermsOfService, SceneId);
 		}
 
 		private bool OnTermsOfServiceExpired()
 		{
-			var viewModel = GetViewModel<TermsOfServiceViewModel>(UiSceneId.TermsOfService);
+			var viewModel = GetViewModel<TermsOfServiceViewModel>((int)UiSceneId.TermsOfService);
 			// Agreement retries the login with agreesTos set. Otherwise the title returns to idle
 			// with the start button shown.
 			if (viewModel.IsAgreed)

@@ -151,9 +151,9 @@ namespace UiScene
 		/// </summary>
 		private void OpenInfoWindow()
 		{
-			var informationModel = GetViewModel<InformationViewModel>(UiSceneId.Infomation);
+			var informationModel = GetViewModel<InformationViewModel>((int)UiSceneId.Infomation);
 			informationModel.Setup();
-			ChangeNextScene(UiSceneId.Infomation, false);
+			ChangeNextScene((int)UiSceneId.Infomation, false);
 		}
 
 		/// <summary>
