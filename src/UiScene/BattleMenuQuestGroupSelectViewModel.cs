@@ -46,7 +46,7 @@ namespace UiScene
 
 		public void UpdateSelectMachingType()
 		{
-			var maching = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>(UiSceneId.BattleRanking_SelectMatchingType);
+			var maching = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
 			SelectedMatchingType = maching.SelectedMatchingType;
 			// A chosen type arms the start flag once and is then reset on the matching view model,
 			// so returning to this scene again does not start a second battle with the same
@@ -82,7 +82,7 @@ namespace UiScene
 			}
 
 			// マッチング方法選択データセットアップ
-			var maching = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>(UiSceneId.BattleRanking_SelectMatchingType);
+			var maching = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
 			maching.Setup();
 			// Setup on the matching view model runs first so any stale choice is cleared before it
 			// is read; otherwise a leftover choice would set CanStartRankingBattle on entry.
@@ -499,7 +499,7 @@ namespace UiScene
 			if( isFirstFrame == true )
 			{
 				// 戻るシーン ID (フェードイン中は、効かない）
-				this.PrevSceneId = UiSceneId.BattleRanking_Top;
+				this.PrevSceneId = (int)UiSceneId.BattleMenuMain;
 
 				// Ui表示開始
 				battleMenu.QuestGroupSelect.Show();
@@ -693,9 +693,9 @@ namespace UiScene
 		{
 			viewModel.SetSelectQuestGroupId(questGroupId);
 			// 対象クエストがあるので、一覧に進む
-			int sceneId = UiSceneId.BattleNormal_SelectQuest;
+			int sceneId = (int)UiSceneId.BattleMenuQuestSelectForSingle;
 			var scene = UiSceneView.GetViewModel<BattleMenuQuestSelectForSingleViewModel>(sceneId);
-			scene.Setup(questGroupId, -1, UiSceneId.BattleRanking_SelectQuestGroup);
+			scene.Setup(questGroupId, -1, (int)UiSceneId.BattleMenuQuestGroupSelect);
 			ChangeNextScene(sceneId);
 			return true;
 		}
@@ -714,9 +714,9 @@ namespace UiScene
 			// source list index.
 			viewModel.SetSelectQuestGroupId(questList[questIndex].Id);
 			// 対象クエストがあるので、一覧に進む
-			int sceneId = UiSceneId.BattleFriend_SelectQuest;
+			int sceneId = (int)UiSceneId.BattleMenuQuestSelect;
 			var scene = UiSceneView.GetViewModel<BattleMenuQuestSelectViewModel>(sceneId);
-			scene.Setup(questGroupId, string.Empty, UiSceneId.BattleRanking_SelectQuestGroup);
+			scene.Setup(questGroupId, string.Empty, (int)UiSceneId.BattleMenuQuestGroupSelect);
 			ChangeNextScene(sceneId);
 			return true;
 		}
@@ -749,11 +749,11 @@ namespace UiScene
 				viewModel.CanStartRankingBattle = true;
 			} else {
 				// This local shadows the field of the same name for the rest of the block.
-				BattleMenuSelectMatchingContentViewModel viewModel = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>(UiSceneId.BattleRanking_SelectMatchingType);
+				BattleMenuSelectMatchingContentViewModel viewModel = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
 				viewModel.Setup();
 				// The picker opens as a child of this scene; its result is read back in
 				// OnTopSceneChanged when it closes.
-				EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.BattleRanking_SelectMatchingType, SceneId );
+				EngineSingleton<UiSceneManager>.Instance.CreateScene( (int)UiSceneId.BattleMenuSelectMatching, SceneId );
 				AudioManager.PlaySystemSound( (int)Sound.SeId.SE_01 );
 			}
 
@@ -842,9 +842,9 @@ namespace UiScene
 		/// <returns></returns>
 		private bool SearchFriendRoom()
 		{
-			int sceneId = UiSceneId.BattleFriend_TypePasscode;
+			int sceneId = (int)UiSceneId.BattleMenuRoomPasswordInput;
 			var scene = UiSceneView.GetViewModel<BattleMenuRoomPasswordInputViewModel>(sceneId);
-			scene.Setup(SceneId, PasscodeInputMode.SearchRoom);
+			scene.Setup(SceneId, PasscodeInputMode.SearchRoom, 0);
 			ChangeNextScene(sceneId);
 			return true;
 		}
@@ -862,9 +862,9 @@ namespace UiScene
 
 			var questId = viewModel.GetQuestIdFromQuestGroupId(questGroupId);
 
-			BattleMenuQuestMapDetailViewModel detailViewModel = UiSceneView.GetViewModel<BattleMenuQuestMapDetailViewModel>(UiSceneId.BattleNormal_MapDetail);
+			BattleMenuQuestMapDetailViewModel detailViewModel = UiSceneView.GetViewModel<BattleMenuQuestMapDetailViewModel>((int)UiSceneId.BattleMenuMapDetail);
 			detailViewModel.Setup(questId);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene( UiSceneId.BattleNormal_MapDetail, SceneId );
+			EngineSingleton<UiSceneManager>.Instance.CreateScene( (int)UiSceneId.BattleMenuMapDetail, SceneId );
 		}
 		/// <summary>
 		/// ランキングバトル選択処理(選択したクエストのIDを処理する)
@@ -910,7 +910,7 @@ namespace UiScene
 			// クエストが選ばれていたら次のシーンへ
 			if (questId > 0)
 			{
-				int sceneId = UiSceneId.BattleNormal_SeleteQuestInfo;
+				int sceneId = (int)UiSceneId.BattleMenuQuestInfo;
 				var viewModel = UiSceneView.GetViewModel<BattleMenuQuestInfoViewModel>(sceneId);
 				viewModel.Setup(SceneId, questId, deckIndex);
 				ChangeNextScene(sceneId);
@@ -1046,23 +1046,23 @@ namespace UiScene
 			{
 				case ItemType.Stamina:
 					{
-						ShopMenuStaminaViewModel shopViewModel = UiSceneView.GetViewModel<ShopMenuStaminaViewModel>(UiSceneId.Shop_BuyStamina);
+						ShopMenuStaminaViewModel shopViewModel = UiSceneView.GetViewModel<ShopMenuStaminaViewModel>((int)UiSceneId.ShopMenuStamina);
 						shopViewModel.Setup(0);
-						EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.Shop_BuyStamina, SceneId);
+						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuStamina, SceneId);
 						break;
 					}
 				case ItemType.Heart:
 					{
-						ShopMenuHeartViewModel shopViewModel = UiSceneView.GetViewModel<ShopMenuHeartViewModel>(UiSceneId.Shop_BuyHeart);
+						ShopMenuHeartViewModel shopViewModel = UiSceneView.GetViewModel<ShopMenuHeartViewModel>((int)UiSceneId.ShopMenuHeart);
 						shopViewModel.Setup(0);
-						EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.Shop_BuyHeart, SceneId);
+						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuHeart, SceneId);
 						break;
 					}
 				case ItemType.Diamond:
 					{
-						ShopMenuDiamondViewModel shopViewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>(UiSceneId.Shop_BuyDiamond);
-						shopViewModel.Setup(UiSceneId.Battle_Quest_Menu);
-						EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.Shop_BuyDiamond, SceneId);
+						ShopMenuDiamondViewModel shopViewModel = UiSceneView.GetViewModel<ShopMenuDiamondViewModel>((int)UiSceneId.ShopMenuDiamond);
+						shopViewModel.Setup((int)UiSceneId.BattleMenuQuestGroupSelect);
+						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuDiamond, SceneId);
 						break;
 					}
 			}
@@ -1118,7 +1118,7 @@ namespace UiScene
 		/// <returns></returns>
 		private bool ChangeInputPasscodeScene(int questId)
 		{
-			int sceneId = UiSceneId.BattleFriend_TypePasscode;
+			int sceneId = (int)UiSceneId.BattleMenuRoomPasswordInput;
 			var scene = UiSceneView.GetViewModel<BattleMenuRoomPasswordInputViewModel>(sceneId);
 			PasscodeInputMode mode = PasscodeInputMode.CreateFriendRoom;
 			scene.Setup(SceneId, mode, questId);
@@ -1182,7 +1182,7 @@ namespace UiScene
 				// クエストが選ばれていたら次のシーンへ
 				if (questId > 0)
 				{
-					int sceneId = UiSceneId.BattleNormal_SeleteQuestInfo;
+					int sceneId = (int)UiSceneId.BattleMenuQuestInfo;
 					var infoViewModel = UiSceneView.GetViewModel<BattleMenuQuestInfoViewModel> (sceneId);
 					infoViewModel.Setup (SceneId, questId, deckIndex);
 					ChangeNextScene (sceneId);

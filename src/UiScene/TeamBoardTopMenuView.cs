@@ -24,7 +24,7 @@ namespace UiScene
         {
             this.SetDisableBottombutton(false);
             this.viewModel = base.GetViewModel<TeamBoardTopMenuViewModel>();
-            this.TeamMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetTeamMenuUi();
+            this.TeamMenu = EngineSingleton<UIManager>.Instance.GetTeamMenuUi();
             return true;
         }
 
@@ -42,8 +42,8 @@ namespace UiScene
             this.TeamMenu.TopBoardMenuRoot.ShowMenu();
             this.TeamMenu.TopBoardMenuRoot.StartAnimation();
 
-            var globalMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetGlobalMenuUi();
-            var commonMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetCommonMenuUi();
+            var globalMenu = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi();
+            var commonMenu = EngineSingleton<UIManager>.Instance.GetCommonMenuUi();
             // Only commonMenu is null-checked, yet globalMenu is also used inside; both come from
             // the same UIManager.
             if (commonMenu != null)
@@ -58,9 +58,9 @@ namespace UiScene
             // is the first fill on fade-in.
             this.TeamMenu.TopBoardMenuRoot.UpdateList(this.viewModel, true);
 
-            if (Machikoro.EngineSingleton<Machikoro.TutorialManager>.Instance.ShowsHelp(Machikoro.HelpFlags.TeamHome_Note))
+            if (EngineSingleton<Machikoro.TutorialManager>.Instance.ShowsHelp(Machikoro.HelpFlags.TeamHome_Note))
             {
-                Machikoro.EngineSingleton<Machikoro.TutorialManager>.Instance.ShowHelp("SceneTips_TeamHome_Note", Machikoro.HelpFlags.TeamHome_Note);
+                EngineSingleton<Machikoro.TutorialManager>.Instance.ShowHelp("SceneTips_TeamHome_Note", Machikoro.HelpFlags.TeamHome_Note);
             }
             return true;
         }
@@ -70,7 +70,7 @@ namespace UiScene
         {
             if (isTopScene)
             {
-                var commonMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetGlobalMenuUi();
+                var commonMenu = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi();
                 if (commonMenu != null)
                 {
                     commonMenu.HeaderMenuRoot.ShowMenu(false);
@@ -153,14 +153,14 @@ namespace UiScene
         {
             // Returns while the popup is still open; Tick calls this each frame until the user
             // answers.
-            if (Machikoro.EngineSingleton<UI.UIManager>.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal))
+            if (EngineSingleton<UIManager>.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal))
             {
                 return false;
             }
 
             // Any answer other than Yes, or a delete call that cannot start, ends in None with
             // nothing sent.
-            bool yes = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetPopUpWindowButtonID(UI.PopUpWindowType.Normal) == UI.EButtonID.Common_Window_Yes;
+            bool yes = EngineSingleton<UIManager>.Instance.GetPopUpWindowButtonID(UI.PopUpWindowType.Normal) == UI.EButtonID.Common_Window_Yes;
             if (yes && this.ApiBbsDeleteAll())
             {
                 this.state = State.WaitBbsDeleteAll;
@@ -176,12 +176,12 @@ namespace UiScene
         {
             // Same polling as the delete dialog, but for the text-input popup, where OK means
             // confirm.
-            if (Machikoro.EngineSingleton<UI.UIManager>.Instance.IsShowingPopUpInputWindow(true))
+            if (EngineSingleton<UIManager>.Instance.IsShowingPopUpInputWindow(true))
             {
                 return false;
             }
 
-            bool yes = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetPopUpInputWindowButtonID(true) == UI.EButtonID.Common_Window_Ok;
+            bool yes = EngineSingleton<UIManager>.Instance.GetPopUpInputWindowButtonID(true) == UI.EButtonID.Common_Window_Ok;
             // The typed name is read inside ApiBbsRename, so it must run before the input window
             // is reused.
             if (yes && this.ApiBbsRename())
@@ -202,7 +202,7 @@ namespace UiScene
             if (isFirstFrame)
             {
                 this.TeamMenu.TopBoardMenuRoot.CloseAnimation();
-                var commonMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetCommonMenuUi();
+                var commonMenu = EngineSingleton<UIManager>.Instance.GetCommonMenuUi();
                 if (commonMenu != null)
                 {
                     commonMenu.TitleMenuRoot.HideMenu(false);
@@ -228,8 +228,8 @@ namespace UiScene
             {
                 this.TeamMenu.TopBoardMenuRoot.HideMenu();
             }
-            var globalMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetGlobalMenuUi();
-            var commonMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetCommonMenuUi();
+            var globalMenu = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi();
+            var commonMenu = EngineSingleton<UIManager>.Instance.GetCommonMenuUi();
             if (commonMenu != null)
             {
                 globalMenu.HeaderMenuRoot.HideMenu();
@@ -259,7 +259,7 @@ namespace UiScene
 
                             var text = ResourceManager.CommonTextTable.GetText("TeamBoardListDeleteDialog");
                             var popupInfo = new UI.PopUpInfo(UI.EPopUpLayout.Button2, text);
-                            Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpWindow(popupInfo, false, false);
+                            EngineSingleton<UIManager>.Instance.ShowPopUpWindow(popupInfo, false, false);
                             AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
                         }
                     }
@@ -276,7 +276,7 @@ namespace UiScene
                             // cannot drift apart.
                             popupInfo.inputLimit = Machikoro.MachikoroClient.GameConfig.TeamBbsTitleNameMax;
                             popupInfo.text = ResourceManager.CommonTextTable.GetFormatText("TeamBoardListNameEditPopup", popupInfo.inputLimit);
-                            Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpInputWindow(true, popupInfo, false);
+                            EngineSingleton<UIManager>.Instance.ShowPopUpInputWindow(true, popupInfo, false);
                             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                     }
@@ -303,7 +303,7 @@ namespace UiScene
                         // opens with fresh defaults.
                         rvm.Setup();
                         //ターゲットのシーンへ遷移
-                        Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamMenuBoardCreate, this.SceneId, false);
+                        EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamMenuBoardCreate, this.SceneId, false);
                         AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                     }
                     return true;
@@ -352,7 +352,7 @@ namespace UiScene
         private bool ApiBbsRename()
         {
             ulong boardId = this.viewModel.GetSelectBoardId();
-            string name = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetPopupInputWindowText(true);
+            string name = EngineSingleton<UIManager>.Instance.GetPopupInputWindowText(true);
             var teamBoardApi = new WebApi.TeamBoardIdEdit(boardId, name);
             if (this.ExecWebApi(teamBoardApi))
             {

@@ -29,7 +29,7 @@ namespace UiScene
         {
             this.viewModel = base.GetViewModel<TeamBuildingListViewModel>();
 
-            this.ListWindow = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetCommonMenuUi().TeamBuildingListWindow;
+            this.ListWindow = EngineSingleton<UIManager>.Instance.GetCommonMenuUi().TeamBuildingListWindow;
 
             return true;
         }
@@ -48,9 +48,9 @@ namespace UiScene
                 this.ListWindow.ShowMenu();
                 this.ListWindow.SetData(this.viewModel.CardList, this.viewModel.Deck);
 
-                if (Machikoro.EngineSingleton<Machikoro.TutorialManager>.Instance.ShowsHelp(Machikoro.HelpFlags.TeamHome_TeamFacility))
+                if (EngineSingleton<Machikoro.TutorialManager>.Instance.ShowsHelp(Machikoro.HelpFlags.TeamHome_TeamFacility))
                 {
-                    Machikoro.EngineSingleton<Machikoro.TutorialManager>.Instance.ShowHelp("SceneTips_TeamHome_TeamFacility", Machikoro.HelpFlags.TeamHome_TeamFacility);
+                    EngineSingleton<Machikoro.TutorialManager>.Instance.ShowHelp("SceneTips_TeamHome_TeamFacility", Machikoro.HelpFlags.TeamHome_TeamFacility);
                 }
                 return false;
             }
@@ -161,7 +161,7 @@ namespace UiScene
                             rvm.Setup(icon.Card, UiSceneId.None, this.viewModel.CanUpgrade);
 
                             //ターゲットのシーンへ遷移
-                            Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamCardStatus, this.SceneId, false);
+                            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamCardStatus, this.SceneId, false);
                             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                     }

@@ -65,8 +65,8 @@ namespace UiScene
         {
             this.SetDisableBottombutton(false);
             this.viewModel = base.GetViewModel<TeamCardStatusViewModel>();
-            this.teamMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetTeamMenuUi();
-            this.commonMenu = Machikoro.EngineSingleton<UI.UIManager>.Instance.GetCommonMenuUi();
+            this.teamMenu = EngineSingleton<UIManager>.Instance.GetTeamMenuUi();
+            this.commonMenu = EngineSingleton<UIManager>.Instance.GetCommonMenuUi();
             this.ShowsBg = false;
             return true;
         }
@@ -109,7 +109,7 @@ namespace UiScene
                 return;
             }
 
-            var uiManager = Machikoro.EngineSingleton<UI.UIManager>.Instance;
+            var uiManager = EngineSingleton<UIManager>.Instance;
             switch (this.state)
             {
                 case EState.View:
@@ -202,7 +202,7 @@ namespace UiScene
                 return;
             }
 
-            var ui = Machikoro.EngineSingleton<UI.UIManager>.Instance;
+            var ui = EngineSingleton<UIManager>.Instance;
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
             if (this.newBuild)
             {
@@ -336,7 +336,7 @@ namespace UiScene
                                 this.addValue = val;
                                 var text = ResourceManager.CommonTextTable.GetFormatText("TeamCardCreateConfirm", cardName, val, total);
                                 var info = new UI.PopUpInfo(UI.EPopUpLayout.Button2, text);
-                                Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpWindow(info, false, false);
+                                EngineSingleton<UIManager>.Instance.ShowPopUpWindow(info, false, false);
                                 this.state = EState.Confirm;
                             }
                             else
@@ -344,7 +344,7 @@ namespace UiScene
                                 this.addValue = val;
                                 var text = ResourceManager.CommonTextTable.GetFormatText("TeamCardUpgradeConfirm", cardName, val, total);
                                 var info = new UI.PopUpInfo(UI.EPopUpLayout.Button2, text);
-                                Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpWindow(info, false, false);
+                                EngineSingleton<UIManager>.Instance.ShowPopUpWindow(info, false, false);
                                 this.state = EState.Confirm;
                             }
                         }
@@ -354,14 +354,14 @@ namespace UiScene
                             {
                                 var text = ResourceManager.CommonTextTable.GetFormatText("TeamCardInsufficient", cardName);
                                 var info = new UI.PopUpInfo(UI.EPopUpLayout.Button2, text);
-                                Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpWindow(info, false, false);
+                                EngineSingleton<UIManager>.Instance.ShowPopUpWindow(info, false, false);
                                 this.state = EState.ErrorFunds;
                             }
                             else
                             {
                                 var text = ResourceManager.CommonTextTable.GetFormatText("TeamCardInsufficientUpgrade", cardName);
                                 var info = new UI.PopUpInfo(UI.EPopUpLayout.Button2, text);
-                                Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpWindow(info, false, false);
+                                EngineSingleton<UIManager>.Instance.ShowPopUpWindow(info, false, false);
                                 this.state = EState.ErrorFunds;
                             }
                         }

@@ -66,7 +66,7 @@ namespace UiScene
 		protected override bool Init( bool isFirstFrame )
 		{
 			this.viewModel = GetViewModel<TitleMenuMainViewModel>();
-			this.titleMenuUi = EngineSingleton<UI.UIManager>.Instance.GetTitleMenuUi();
+			this.titleMenuUi = EngineSingleton<UIManager>.Instance.GetTitleMenuUi();
 			this.state = State.None;
 
 			return true;
