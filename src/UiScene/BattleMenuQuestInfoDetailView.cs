@@ -228,7 +228,7 @@ namespace UiScene
 					}
 				case EButtonID.BattleMenuQuestDetail:
 					{
-						AudioManager.PlaySystemSound((int)eSoundId.feed_in_behind, 1.0f, false);
+						AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 						var model = GetViewModel<BattleMenuRewardInfoViewModel>((int)UiSceneId.BattleMenuRewardInfo);
 						model.Setup(viewModel.QuestId);
 						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.BattleMenuRewardInfo, this.SceneId);
@@ -242,7 +242,7 @@ namespace UiScene
                         {
                             if(item.ItemType == ItemType.Flag)
                             {
-								AudioManager.PlaySystemSound((int)eSoundId.feed_in_behind, 1.0f, false);
+								AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 								int titleId = item.TitleId;
                                 var model = GetViewModel<PlayerTitleDetailWindowViewModel>((int)UiSceneId.PlayerTitleDetailWindow);
                                 model.Setup(titleId);
@@ -250,7 +250,7 @@ namespace UiScene
                             }
                             else if(item.ItemType == ItemType.Item)
                             {
-								AudioManager.PlaySystemSound((int)eSoundId.feed_in_behind, 1.0f, false);
+								AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 								var model = GetViewModel<UiSceneItemDetaileWindowViewModel>((int)UiSceneId.ItemDetaileWindow);
                                 model.Setup(item.ItemId, item.ItemNum);
                                 EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ItemDetaileWindow, SceneId);

@@ -163,7 +163,7 @@ namespace UiScene
 					}
 				case EButtonID.BattleMenuQuestDetail:
 					{
-						AudioManager.PlaySystemSound((int)eSoundId.feed_in_behind, 1.0f, false);
+						AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
 						var model = GetViewModel<BattleMenuRewardInfoViewModel>((int)UiSceneId.BattleMenuRewardInfo);
 						model.Setup(viewModel.QuestId);
 						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.BattleMenuRewardInfo, this.SceneId);

@@ -343,7 +343,7 @@ namespace UiScene
 				else
 				{
 					state = State.OnlineBattle;
-					AudioManager.PlaySystemSound((int)eSoundId.se_547_quest_generator, 1.0f, false);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f, false);
 					ChangeLevel("Battle");
 				}
 			}
@@ -391,7 +391,7 @@ namespace UiScene
 				// The setup result is ignored here; the battle level is loaded either way.
 				EngineSingleton<MachikoroClient>.Instance.SetupMultiplayerBattle(battle);
 
-				AudioManager.PlaySystemSound((int)eSoundId.se_547_quest_generator, 1.0f, false);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1.0f, false);
 				ChangeLevel("Battle");
 			}
 			else

@@ -91,7 +91,7 @@ namespace UiScene
                 str,
                 MessageButtonType.OneButton,
                 MessageErrorType.None);
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.TowerTownB);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_24);
 
             // エフェクト用のプレイヤー所持金情報を保持する
             var nowGold = Machikoro.MachikoroClient.ViewModel.PlayerInfo.Gold;

@@ -77,7 +77,7 @@ namespace UiScene
                 str,
                 MessageButtonType.OneButton,
                 MessageErrorType.None);
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.TowerTownB);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_24);
 
             // エフェクト用のプレイヤー所持ハート情報を保持する
             var nowHeart = Machikoro.MachikoroClient.ViewModel.PlayerInfo.Heart;

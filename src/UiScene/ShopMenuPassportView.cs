@@ -75,7 +75,7 @@ namespace UiScene
                 str,
                 UiSceneView.MessageButtonType.OneButton,
                 UiSceneView.MessageErrorType.None);
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.TowerTownB);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_24);
             // 購入直後なので、サーバーへのリクエストを行う前で、情報が変わっていないので更新を行わないと、以前の値を返してくる為、更新を行う。
             EngineSingleton<Machikoro.MachikoroClient>.Instance.RefreshPlayerStatus();
 

@@ -268,17 +268,17 @@ namespace UiScene
 				} else {
 					this.Login();
 				}
-				AudioManager.PlaySystemSound(Sound.SeId.SE_08);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04_02);
 				return true;
 
 
 			case EButtonID.Title_InputCode:	// ID引継ぎ
-				AudioManager.PlaySystemSound(Sound.SeId.SE_03);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 				RestoreLinkAuthToken();
 				return true;
 
 			case EButtonID.Title_ClearCash:
-				AudioManager.PlaySystemSound(Sound.SeId.SE_03);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 				StartCacheClearConfirm();
 				return true;
 			}
