@@ -196,7 +196,7 @@ namespace UiScene
 
         private bool OnWaitRejoinRoom()
         {
-            if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApi.WebApiErrorCode.Succeeded)
+            if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApiErrorCode.Succeeded)
             {
                 // バトルレジュームコマンドの受信＆タイムアウトを待つ。
                 limitTimeOfWaitStartResumeCommand =
@@ -206,7 +206,7 @@ namespace UiScene
                 state = State.WaitStartResumeCommand;
                 return true;
             }
-            else if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApi.WebApiErrorCode.Busy)
+            else if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApiErrorCode.Busy)
             {
                 return false;
             }

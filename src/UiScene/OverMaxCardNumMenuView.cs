@@ -98,7 +98,7 @@ namespace UiScene
             }
             else
             {
-                HomeScene homeScene = this.Engine.SceneBase as HomeScene;
+                HomeScene homeScene = Engine.SceneBase as HomeScene;
                 if (homeScene != null)
                 {
                     // Set on the way out so the home scene skips its own entry update after this

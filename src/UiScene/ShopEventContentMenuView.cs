@@ -45,7 +45,7 @@ public class ShopMenuEventContentView : ShopMenuView
 			}
 
             ShopMenuEventContentViewModel viewModel =
-                GetViewModel<ShopMenuEventContentViewModel>((int) Machikoro.Global.UISceneId.SHOP_MENU_EVENT_CONTENT);
+                GetViewModel<ShopMenuEventContentViewModel>((int) UiSceneId.ShopMenuEventContent);
 
             if (viewModel.IsReqRefreshList)
             {
@@ -79,11 +79,11 @@ public class ShopMenuEventContentView : ShopMenuView
 	protected override bool SelectButtonConduct(ShopProductViewModel product)
 	{
         // イベントコンテンツの詳細表示
-        ShopMenuEventContentDetailViewModel viewModel = GetViewModel<ShopMenuEventContentDetailViewModel>((int)Machikoro.Global.UISceneId.SHOP_MENU_EVENT_CONTENT_DETAIL);
+        ShopMenuEventContentDetailViewModel viewModel = GetViewModel<ShopMenuEventContentDetailViewModel>((int)UiSceneId.ShopMenuEventContentDetail);
         // Instead of a Yes/No dialog, the detail scene opens; the state stays Normal and this
         // scene does not run the buy itself.
         viewModel.Setup(product, false);
-        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)Machikoro.Global.UISceneId.SHOP_MENU_EVENT_CONTENT_DETAIL, SceneId, false);
+        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuEventContentDetail, SceneId, false);
         return true;
 	}
 }

@@ -978,34 +978,34 @@ namespace UiScene
                 case ItemType.Diamond:
                     if (MachikoroClient.IsEnableBuyDiamond())
                     {
-                        message = this.ResourceManager.CommonTextTable.GetText("ShopRestoreError");
+                        message = ResourceManager.CommonTextTable.GetText("ShopRestoreError");
                         buttonType = MessageButtonType.YesNo;
                     }
                     else
                     {
-                        message = this.ResourceManager.CommonTextTable.GetText("ShopRestoreError_DisableAccounting");
+                        message = ResourceManager.CommonTextTable.GetText("ShopRestoreError_DisableAccounting");
                         buttonType = MessageButtonType.OneButton;
                     }
                     break;
                 case ItemType.Gold:
-                    message = this.ResourceManager.CommonTextTable.GetText("ShopErrorToGold");
+                    message = ResourceManager.CommonTextTable.GetText("ShopErrorToGold");
                     buttonType = MessageButtonType.OneButton;
                     break;
                 case ItemType.Item:
                 {
-                    var data = this.ResourceManager.MiscItemDatabase.GetData(priceInfo.Id);
+                    var data = ResourceManager.MiscItemDatabase.GetData(priceInfo.Id);
                     if (data == null)
                         return;
-                    message = this.ResourceManager.CommonTextTable.GetFormatText("ShopErrorToCard", new object[]{data.Name});
+                    message = ResourceManager.CommonTextTable.GetFormatText("ShopErrorToCard", new object[]{data.Name});
                     buttonType = MessageButtonType.OneButton;
                     break;
                 }
                 case ItemType.Card:
                 {
-                    var data = this.ResourceManager.CardDatabase.GetCardData(priceInfo.Id);
+                    var data = ResourceManager.CardDatabase.GetCardData(priceInfo.Id);
                     if (data == null)
                         return;
-                    message = this.ResourceManager.CommonTextTable.GetFormatText("ShopErrorToCard", new object[]{data.FullName});
+                    message = ResourceManager.CommonTextTable.GetFormatText("ShopErrorToCard", new object[]{data.FullName});
                     buttonType = MessageButtonType.OneButton;
                     break;
                 }

@@ -287,7 +287,7 @@ namespace UiScene
 		private void OpenDiceDetaile(int diceId, int diceNum)
 		{
 			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01 , 1f );
-			var diceData = Machikoro.ResourceManager.DiceDatabase.GetDiceData(diceId);
+			var diceData = ResourceManager.DiceDatabase.GetDiceData(diceId);
 			var dispNum = diceNum;
 			// Scene id of the dice detail window, reused for both the view model and the scene.
 			const int sceneId = 25;

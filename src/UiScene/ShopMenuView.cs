@@ -185,9 +185,9 @@ public class ShopMenuView : HomeMenuViewBase
 	{
 		// 下に店舗シーンがあるのに、背景のウィンドウを消すと表示がおかしくなる
 		// 店舗シーン - ディアマント
-		if(SceneId != (int)Machikoro.Global.UISceneId.SHOP_MENU_DIAMOND)
+		if(SceneId != (int)UiSceneId.ShopMenuDiamond)
 		{
-			if(EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)Machikoro.Global.UISceneId.SHOP_MENU_DIAMOND))
+			if(EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.ShopMenuDiamond))
 			{
 				return false;
 			}
@@ -606,10 +606,10 @@ public class ShopMenuView : HomeMenuViewBase
 					if(MachikoroClient.IsEnableBuyDiamond())
 					{
 						// 宝石購入画面に移動
-						ShopMenuDiamondViewModel diamondViewModel = GetViewModel<ShopMenuDiamondViewModel>((int)Machikoro.Global.UISceneId.SHOP_MENU_DIAMOND);
+						ShopMenuDiamondViewModel diamondViewModel = GetViewModel<ShopMenuDiamondViewModel>((int)UiSceneId.ShopMenuDiamond);
 						diamondViewModel.Setup(SceneId);
 						// The gem shop opens on top of this scene with this scene as its parent.
-						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)Machikoro.Global.UISceneId.SHOP_MENU_DIAMOND, SceneId, false);
+						EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuDiamond, SceneId, false);
 					}
 				}
 				break;
@@ -839,17 +839,17 @@ public class ShopMenuView : HomeMenuViewBase
 	public void ShopAgreementMoney()
 	{
 		AudioManager.PlaySystemSound(3, 1);
-		AgreementMenuViewModel viewModel = GetViewModel<AgreementMenuViewModel>((int)Machikoro.Global.UISceneId.SHOP_AGREEMENT);
+		AgreementMenuViewModel viewModel = GetViewModel<AgreementMenuViewModel>((int)UiSceneId.ShopAgreement);
 		viewModel.Setup(AgreementMenuViewModel.Type.Money);
-	    EngineSingleton<UiSceneManager>.Instance.CreateScene((int)Machikoro.Global.UISceneId.SHOP_AGREEMENT, SceneId, false);
+	    EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopAgreement, SceneId, false);
 	}
 
 	public void ShopAgreementShop()
 	{
 		AudioManager.PlaySystemSound(3, 1);
-		AgreementMenuViewModel viewModel = GetViewModel<AgreementMenuViewModel>((int)Machikoro.Global.UISceneId.SHOP_AGREEMENT);
+		AgreementMenuViewModel viewModel = GetViewModel<AgreementMenuViewModel>((int)UiSceneId.ShopAgreement);
 		viewModel.Setup(AgreementMenuViewModel.Type.Shop);
-	    EngineSingleton<UiSceneManager>.Instance.CreateScene((int)Machikoro.Global.UISceneId.SHOP_AGREEMENT, SceneId, false);
+	    EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopAgreement, SceneId, false);
 	}
 
 	// ヘッダー表示
