@@ -408,9 +408,9 @@ namespace UiScene
 						else if ( logInItem.ItemType == ItemType.Item )
 						{
 							AudioManager.PlaySystemSound( 3, 1f, false );
-							var vm = GetViewModel<UiSceneItemDetaileWindowViewModel>( UiSceneManager.UiSceneId.MailMenuItemDetailWindow );
+							var vm = GetViewModel<UiSceneItemDetaileWindowViewModel>( (int)UiSceneId.ItemDetaileWindow );
 							vm.Setup( logInItem.ItemId, logInItem.ItemNum );
-							UiSceneManager.Instance.CreateScene( UiSceneManager.UiSceneId.MailMenuItemDetailWindow , SceneId , false );
+							UiSceneManager.Instance.CreateScene( (int)UiSceneId.ItemDetaileWindow , SceneId , false );
 						}
 					}
 					// Returns true even when the icon has no LogInBonusMenuItem or a type other
@@ -508,9 +508,9 @@ namespace UiScene
         private void OpenPassportShop()
         {
             AudioManager.PlaySystemSound(3, 1f, false);
-            var vm = GetViewModel<ShopMenuPassportViewModel>( UiSceneManager.UiSceneId.SilverPassportDetailWindow );
+            var vm = GetViewModel<ShopMenuPassportViewModel>( (int)UiSceneId.ShopMenuPassport );
             vm.Setup( this.SceneId );
-            UiSceneManager.Instance.CreateScene( UiSceneManager.UiSceneId.SilverPassportDetailWindow , SceneId , false );
+            UiSceneManager.Instance.CreateScene( (int)UiSceneId.ShopMenuPassport , SceneId , false );
         }
 	}
 }

@@ -299,9 +299,9 @@ namespace UiScene
 					case ListState.FriendPresent:
 				case ListState.AdminPresent:
 						{
-							var vm = UiSceneView.GetViewModel<MailMenuPresentViewModel> ((int)SceneId.Mail_PresentRecieve);
+							var vm = UiSceneView.GetViewModel<MailMenuPresentViewModel> ((int)UiSceneId.MailMenuPresent);
 							vm.Setup(selectedDispData);
-							UiSceneManager.Instance.CreateScene((int)SceneId.Mail_PresentRecieve, SceneId);
+							UiSceneManager.Instance.CreateScene((int)UiSceneId.MailMenuPresent, SceneId);
 							// The receive scene is created over this one; ConfirmGetPresent
 							// rebuilds the list on every tick while it stays in that state.
 							currentState = State.ConfirmGetPresent;
@@ -471,9 +471,9 @@ namespace UiScene
 
 		public void OpenMailContentView()
 		{
-			var vm = UiSceneView.GetViewModel<MailMenuContentViewModel> ((int)SceneId.Mail_Content);
+			var vm = UiSceneView.GetViewModel<MailMenuContentViewModel> ((int)UiSceneId.MailMenuContent);
 			vm.Setup (Machikoro.MachikoroClient.ViewModel.GetMailBody(selectedDispData.Id));
-			UiSceneManager.Instance.CreateScene ((int)SceneId.Mail_Content, SceneId);
+			UiSceneManager.Instance.CreateScene ((int)UiSceneId.MailMenuContent, SceneId);
 		}
 
 		private void KickGetPresentAllApi()

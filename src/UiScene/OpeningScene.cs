@@ -42,7 +42,7 @@ namespace UiScene
 			if(isFirstFrame)
 			{
 				// 前シーンないよとする
-				PrevSceneId				= UiSceneManager.SceneId.None;
+				PrevSceneId				= (int)UiSceneId.None;
 
 				// Input is ignored for half a second after the opening starts.
 				inputInhibitionTime		= 0.5f;

@@ -262,11 +262,11 @@ namespace UiScene
 								int flagUuid = Machikoro.FlagTypeUtils.FlagIdToId(flagData.Type, itemIcon.ItemData.id);
 
 								// ポップアップウィンドウの設定
-								PlayerTitleDetailWindowViewModel messageWindowViewModel = GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneManager.SceneId.PlayerTitleDetailWindow);
+								PlayerTitleDetailWindowViewModel messageWindowViewModel = GetViewModel<PlayerTitleDetailWindowViewModel>((int)UiSceneId.PlayerTitleDetailWindow);
 								messageWindowViewModel.Setup(flagUuid);
 
 								// ポップアップウィンドウのオープン
-								EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneManager.SceneId.PlayerTitleDetailWindow, SceneId, false);
+								EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.PlayerTitleDetailWindow, SceneId, false);
 							}
 						}
 						else
@@ -274,10 +274,10 @@ namespace UiScene
 						{
 							AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f);
 
-							UiSceneItemDetaileWindowViewModel messageWindowViewModel = GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneManager.SceneId.ItemDetaileWindow);
+							UiSceneItemDetaileWindowViewModel messageWindowViewModel = GetViewModel<UiSceneItemDetaileWindowViewModel>((int)UiSceneId.ItemDetaileWindow);
 							messageWindowViewModel.Setup(itemIcon.ItemData.id, itemIcon.ItemData.num);
 
-							EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneManager.SceneId.ItemDetaileWindow, SceneId, false);
+							EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ItemDetaileWindow, SceneId, false);
 						}
 					}
 				}
@@ -299,7 +299,7 @@ namespace UiScene
 		private void ExecViewRankingResult()
 		{
 			// 演出が完了するまで待つ
-			if(EngineSingleton<UiSceneManager>.Instance.IsSceneStacked(UiSceneManager.SceneId.RankingResultEffect) == false)
+			if(EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.RankingResultEffect) == false)
 			{
 				// ランキングの昇格降格を行わない場合
 				if(IsPlayLeaguePromotion() == false)
@@ -318,7 +318,7 @@ namespace UiScene
 		private void ExecViewRankUpResult()
 		{
 			// 演出が完了するまで待つ
-			if(EngineSingleton<UiSceneManager>.Instance.IsSceneStacked(UiSceneManager.SceneId.RankingPromotionDemotion) == false)
+			if(EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.RankingPromotionDemotion) == false)
 			{
 				// ランキングメニューが出現する
 				currentState = State.Wait;
@@ -329,11 +329,11 @@ namespace UiScene
 		/** ランキング結果演出開始 */
 		private void StartViewRankingResult()
 		{
-			RankingResultEffectViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<RankingResultEffectViewModel>(UiSceneManager.SceneId.RankingResultEffect);
+			RankingResultEffectViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<RankingResultEffectViewModel>((int)UiSceneId.RankingResultEffect);
 			viewModel.Setup(this.viewModel.RankingType, this.viewModel.RankingLeague, this.viewModel.RankingPlacement);
 			// The effect is stacked on top of the current top scene, which makes this scene stop
 			// ticking until the effect closes.
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneManager.SceneId.RankingResultEffect, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.RankingResultEffect, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
 
 			currentState = State.ViewRankingResult;
 		}
@@ -349,9 +349,9 @@ namespace UiScene
 		/** ランキング昇格降格演出開始 */
 		private void StartPlayLeaguePromotion()
 		{
-			RankingPromotionDemotionViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<RankingPromotionDemotionViewModel>(UiSceneManager.SceneId.RankingPromotionDemotion);
+			RankingPromotionDemotionViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<RankingPromotionDemotionViewModel>((int)UiSceneId.RankingPromotionDemotion);
 			viewModel.Setup(this.viewModel.RankingType, this.viewModel.RankingLeague, this.viewModel.RankingLeagueNext);
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneManager.SceneId.RankingPromotionDemotion, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.RankingPromotionDemotion, EngineSingleton<UiSceneManager>.Instance.TopSceneId, false);
 			currentState = State.ViewRankUpResult;
 		}
 	}

@@ -299,10 +299,10 @@ namespace UiScene
             }
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f );
 
-		  	PictureBookDetaileWindowViewModel pictureBookDetaileWindowViewModel = GetViewModel<PictureBookDetaileWindowViewModel>((int)SceneId.HomeProfilePictureBook);
+		  	PictureBookDetaileWindowViewModel pictureBookDetaileWindowViewModel = GetViewModel<PictureBookDetaileWindowViewModel>((int)UiSceneId.PictureBookDetaile);
     		pictureBookDetaileWindowViewModel.Setup( detailCard );
 			
-		    EngineSingleton<UiSceneManager>.Instance.CreateScene(SceneId.HomeProfilePictureBook, SceneId );
+		    EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.PictureBookDetaile, SceneId );
 		}
 		//======================================================
 		//アバターを選択(デッキ外)

@@ -298,18 +298,18 @@ namespace UiScene
                                     // The flag's id is converted into a title id before opening
                                     // the title detail window.
                                     var flagId = FlagTypeUtils.FlagIdToId(flagData.Type, itemIcon.ItemData.id);
-                                    var flagWindow = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneDefine.UiSceneId.PlayerTitleDetailWindowScene);
+                                    var flagWindow = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>((int)UiSceneId.PlayerTitleDetailWindow);
                                     flagWindow.Setup(flagId);
-                                    EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneDefine.UiSceneId.PlayerTitleDetailWindowScene, this.SceneId);
+                                    EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.PlayerTitleDetailWindow, this.SceneId);
                                 }
                             }
                             else if (itemIcon.ItemData.item_type == ItemType.Item)
                             {
                                 AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
-                                var detailWindow = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneDefine.UiSceneId.ItemDetailWindowScene);
+                                var detailWindow = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>((int)UiSceneId.ItemDetaileWindow);
                                 detailWindow.Setup(itemIcon.ItemData.id, itemIcon.ItemData.num);
 
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneDefine.UiSceneId.ItemDetailWindowScene, this.SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ItemDetaileWindow, this.SceneId);
                             }
                         }
                     }

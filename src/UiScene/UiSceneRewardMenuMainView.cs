@@ -42,7 +42,7 @@ namespace UiScene
         protected override bool FadeIn(bool isFirstFrame)
         {
             // Back from this menu always returns to the mission menu scene.
-            PrevSceneId = (int)UiSceneDefine.UiSceneId.MissionMenuMainScene;
+            PrevSceneId = (int)UiSceneId.MissionMenuMain;
 
             var uiCommonMenu = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi();
             if (uiCommonMenu != null)
