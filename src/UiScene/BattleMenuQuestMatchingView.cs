@@ -65,7 +65,7 @@ namespace UiScene
 
 		public void UpdatePlayerDiceId()
 		{
-			DiceSelectMenuMainViewModel DiceSelectMenuMainViewModel = GetViewModel<DiceSelectMenuMainViewModel>((int)UiSceneId.DiceSelectMenuMain);
+			DiceSelectMenuMainViewModel DiceSelectMenuMainViewModel = UiSceneView.GetViewModel<DiceSelectMenuMainViewModel>((int)UiSceneId.DiceSelectMenuMain);
 			DiceId = DiceSelectMenuMainViewModel.SelectDiceId;
 		}
 

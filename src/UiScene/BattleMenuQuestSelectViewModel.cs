@@ -38,9 +38,9 @@ namespace UiScene
 		/// </summary>
 		public void UpdateSelectMachingType()
 		{
-			BattleMenuSelectMatchingContentViewModel model = GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
+			BattleMenuSelectMatchingContentViewModel model = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
 			SelectedMatchingType = model.SelectedMatchingType;
-			if (SelectedMatchingType != BattleMenuSelectMatchingContentViewModel.MatchingType.MatchingTypeNone)
+			if (SelectedMatchingType != BattleMenuSelectMatchingContentViewModel.MatchingType.None)
 			{
 				CanStartQuestInfo = true;
 				model.ResetSelectMatchingType();
@@ -107,7 +107,7 @@ namespace UiScene
 			// enable it.
 			CanStartQuestInfo = false;
 			{
-				BattleMenuSelectMatchingContentViewModel model = GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
+				BattleMenuSelectMatchingContentViewModel model = UiSceneView.GetViewModel<BattleMenuSelectMatchingContentViewModel>((int)UiSceneId.BattleMenuSelectMatching);
 				model.Setup();
 				UpdateSelectMachingType();
 			}
