@@ -150,7 +150,7 @@ namespace UiScene {
                             cardModel.card_id = battleMenuLandmark.CardData.Id;
 
                             CardViewModel cardVM = new CardViewModel(cardModel);
-                            cardDetail.SetCard(cardVM);
+                            cardDetail.SetCard(cardVM, false);
                         }
 
                         return true;
@@ -162,7 +162,7 @@ namespace UiScene {
 
                         if (cardDetail != null) {
                             cardDetail.ShowMenu(UI.CardDetailBase.SoundMode.Anytime);
-                            cardDetail.SetCard(button.GetCard());
+                            cardDetail.SetCard(button.GetCard(), false);
                         }
                         return true;
                     }

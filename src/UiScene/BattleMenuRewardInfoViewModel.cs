@@ -75,8 +75,8 @@ namespace UiScene {
 
             // Reward.Rank holds reward ids with index 0 for a win and 1 for a loss; SafeAt
             // supplies the lookup key when an entry is absent.
-            long winIdx = Utils.SafeAt<long>(questData.Reward.Rank, 0);
-            long loseIdx = Utils.SafeAt<long>(questData.Reward.Rank, 1);
+            long winIdx = Utils.SafeAt<long>(questData.Reward.Rank, 0, 0);
+            long loseIdx = Utils.SafeAt<long>(questData.Reward.Rank, 1, 0);
 
             QuestRewardData winData = ResourceManager.QuestDatabase.GetQuestReward(winIdx);
             QuestRewardData loseData = ResourceManager.QuestDatabase.GetQuestReward(loseIdx);

@@ -276,7 +276,7 @@ namespace UiScene
                         buildingWindow.ShowMenu(UI.CardDetailBase.SoundMode.Anytime);
 
                         var listbutton = buttonPressed.gameObject.GetComponent<UI.BuildingListButton>();
-                        buildingWindow.SetCard(listbutton.GetCard());
+                        buildingWindow.SetCard(listbutton.GetCard(), false);
                     }
                     // Returns before the reward list refresh at the end, since the list itself has
                     // not changed.
