@@ -409,7 +409,7 @@ namespace UiScene
             {
                 //購入画面へ遷移
                 var vm = GetViewModel<ShopMenuStaminaViewModel>((int)UiSceneId.ShopMenuStamina);
-                vm.Setup(PurchaseType.QuestStamina);
+                vm.Setup(this.SceneId);
 
                 //シーンの追加
                 EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuStamina, this.SceneId);
@@ -435,7 +435,7 @@ namespace UiScene
             {
                 //購入画面へ遷移
                 var vm = GetViewModel<ShopMenuHeartViewModel>((int)UiSceneId.ShopMenuHeart);
-                vm.Setup(PurchaseType.QuestHeart);
+                vm.Setup(this.SceneId);
 
                 //シーンの追加
                 EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuHeart, this.SceneId);
@@ -461,7 +461,7 @@ namespace UiScene
             {
                 //購入画面へ遷移
                 var vm = GetViewModel<ShopMenuDiamondViewModel>((int)UiSceneId.ShopMenuDiamond);
-                vm.Setup(ShopType.QuestDiamond);
+                vm.Setup(this.SceneId);
 
                 //シーンの追加
                 EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ShopMenuDiamond, this.SceneId);
@@ -509,7 +509,7 @@ namespace UiScene
                 var viewModel = GetViewModel<BattleMenuQuestInfoViewModel>(nextSceneId);
                 viewModel.SetupOnJoin(prevQuestGroupScene, nextDeckIndex);
 
-                ChangeNextScene(nextSceneId, permanent: false);
+                ChangeNextScene(nextSceneId, resetsScene: false);
             }
             else {
                 enableButtons();
