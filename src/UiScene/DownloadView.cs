@@ -61,7 +61,7 @@ namespace UiScene
 					// 成功時
 					var webApiErrorCode = string.IsNullOrEmpty(AssetBundles.AssetBundleManager.WwwError)
 						? WebApiErrorCode.WebApiError
-							: WebApiErrorCode.DownloadError;
+							: WebApiErrorCode.WwwError;
 
 					if (webApiErrorCode == WebApiErrorCode.WebApiError)
 					{
@@ -100,7 +100,7 @@ namespace UiScene
 					// 成功時
 					var webApiErrorCode = string.IsNullOrEmpty(AssetBundles.AssetBundleManager.WwwError)
 						? WebApiErrorCode.WebApiError
-							: WebApiErrorCode.DownloadError;
+							: WebApiErrorCode.WwwError;
 					
 					if (webApiErrorCode == WebApiErrorCode.WebApiError)
 					{
@@ -152,7 +152,7 @@ namespace UiScene
 			// ダイアログ表示
 			var webApiErrorCode = string.IsNullOrEmpty(AssetBundles.AssetBundleManager.WwwError)
 				? WebApiErrorCode.WebApiError
-					: WebApiErrorCode.DownloadError;
+					: WebApiErrorCode.WwwError;
 			
 			string message = null;
 			
