@@ -42,7 +42,7 @@ namespace UiScene
                 // The length limits are set before Show, so the initial name is shown under the
                 // current config limits.
                 etcMenuTop.InputNameRoot.SetTextLength(viewModel.NameMinLength, viewModel.NameMaxLength);
-                etcMenuTop.InputNameRoot.Show(viewModel.DefaultPlayerName, true);
+                etcMenuTop.InputNameRoot.Show(viewModel.DefaultPlayerName, true, false);
                 etcMenuTop.InputNameRoot.StartOpenAnimation();
 
                 GlobalMenuUi globalUi = EngineSingleton<UIManager>.Instance.GetGlobalMenuUi();

@@ -12,7 +12,7 @@ namespace UiScene
 			string title = ResourceManager.CommonTextTable.GetText("Help");
 			string url = ResourceManager.UrlTextTable.GetText("HELP_URL");
 			
-			Setup( url, title, isSpui:false );
+			Setup( url, title, forInquiry:false );
 		}
 	}
 }
