@@ -113,7 +113,7 @@ namespace UiScene
 
 			if ( loginBonusObj != null )
 			{
-				DestroyObject( loginBonusObj );
+				UnityEngine.Object.DestroyObject( loginBonusObj );
 				loginBonusObj = null;
 			}
 		}
