@@ -709,5 +709,17 @@ namespace Machikoro
 			}
 		}
 		#endregion
+		/// <summary>
+		/// 中断したマルチバトルの再開: ルームのコマンド履歴とモデルから組み直した中断データで.
+		/// </summary>
+		public void SetupBattleForResume(ulong battleId, Battle.BattleResume resume)
+		{
+			battleParams = new BattleParams
+			{
+				BattleId = battleId,
+				BattleSettings = resume.Settings,
+				BattleResume = resume,
+			};
+		}
 	}
 }

@@ -45,16 +45,16 @@ namespace UiScene
             if (isFirstFrame)
             {
                 // 100%で止まっているので、ここまで待たせない。
-                TransitionManager.EndTransition();
+                Engine.TransitionManager.EndTransition();
 
                 // Forces the transition to ready so the check below can pass in this same frame.
-                TransitionManager.SetReadyForce();
+                Engine.TransitionManager.SetReadyForce();
 
                 this.multiBattleResumeMenu.Show();
                 this.multiBattleResumeMenu.ProgressDispRoot.SetText(string.Empty);
             }
 
-            if (TransitionManager.IsReady)
+            if (Engine.TransitionManager.IsReady)
             {
                 // Starting the state machine only once the fade is ready keeps Tick from running
                 // the rejoin earlier.
@@ -358,7 +358,7 @@ namespace UiScene
                                 }
 
                                 // バトルレジュームの振る舞いを要求する。
-                                photonClient.EventPlayerStateCommand(Command.StartResume.Create(seatIndex, seatIndex));
+                                photonClient.EventPlayerStateCommand(StartResume.Create(seatIndex, seatIndex));
 
                                 this.broadcastStartResumeCommand = true;
                             }

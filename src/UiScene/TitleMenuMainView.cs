@@ -83,7 +83,7 @@ namespace UiScene
 			titleMenuUi.TitleMenuRoot.HideMenu();
 
 			titleMenuUi.TitleBgRoot.SetActive(true);
-			if (TransitionManager.IsReady) {
+			if (Engine.TransitionManager.IsReady) {
 				titleMenuUi.TitleLogoRoot.ShowMenu();
 				state = State.Start;
 			}
@@ -116,7 +116,7 @@ namespace UiScene
 			if (IsTopScene) {
 				switch (state) {
 				case State.FadeWait:
-					if (TransitionManager.IsReady) {
+					if (Engine.TransitionManager.IsReady) {
 						titleMenuUi.TitleLogoRoot.ShowMenu();
 						state = State.Start;
 					}
