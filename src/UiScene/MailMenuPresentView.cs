@@ -35,7 +35,7 @@ namespace UiScene
 			presentMenu = UIManager.Instance.GetHomeMenuUi().MailPresentRoot;
 			currentState = State.None;
 			// Back returns to the present list scene.
-			PrevSceneId = (int)SceneId.Mail_PresentList;
+			PrevSceneId = (int)UiSceneId.PresentList;
 			return true;
 		}
 

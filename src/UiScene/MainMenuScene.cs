@@ -90,14 +90,14 @@ namespace UiScene
 		{
 			// The name-entry model is set up before the avatar screen, which receives
 			// PrologueMenuInputName as its next scene.
-			PrologueMenuInputNameViewModel viewModelInputName = GetViewModel<PrologueMenuInputNameViewModel>(UiSceneManager.SceneId.PrologueMenuInputName);
+			PrologueMenuInputNameViewModel viewModelInputName = GetViewModel<PrologueMenuInputNameViewModel>((int)UiSceneId.PrologueMenuInputName);
 			viewModelInputName.Setup();
 			
-			AvatarSelectMenuMainViewModel viewModelAvatarSelect = GetViewModel<AvatarSelectMenuMainViewModel>(UiSceneManager.SceneId.AvatarSelectMenuMain);
-			viewModelAvatarSelect.Setup(false, UiSceneManager.SceneId.PrologueMenuInputName);
+			AvatarSelectMenuMainViewModel viewModelAvatarSelect = GetViewModel<AvatarSelectMenuMainViewModel>((int)UiSceneId.AvatarSelectMenuMain);
+			viewModelAvatarSelect.Setup(false, (int)UiSceneId.PrologueMenuInputName);
 			
 			// Leaving the scene here makes State.Main run only once while this scene is on top.
-			ChangeNextScene(UiSceneManager.SceneId.AvatarSelectMenuMain, false);
+			ChangeNextScene((int)UiSceneId.AvatarSelectMenuMain, false);
 			return true;
 		}
 	}

@@ -196,7 +196,7 @@ namespace UiScene
 
         private bool OnWaitRejoinRoom()
         {
-            if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApiErrorCode.Succeeded)
+            if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApiErrorCode.OK)
             {
                 // バトルレジュームコマンドの受信＆タイムアウトを待つ。
                 limitTimeOfWaitStartResumeCommand =

@@ -366,7 +366,7 @@ namespace UiScene
 		{
 			// While the error popup is open nothing happens. Each time it is closed, the store
 			// page opens and the popup is shown again, so this state never leaves on its own.
-			if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Error))
+			if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Error))
 			{
 				return true;
 			}
@@ -376,7 +376,7 @@ namespace UiScene
 			var tt = ResourceManager.WebApiErrorTextTable;
 			var text = tt.GetFormatText(WebApiErrorCode.SystemAppVersionExpired.ToString());
 			var popupWindowInfo = new PopUpInfo(EPopUpLayout.Button1, text);
-			UIManager.ShowPopUpWindowForError(popupWindowInfo, false);
+			UIManager.Instance.ShowPopUpWindowForError(popupWindowInfo, false);
 			return true;
 		}
 
@@ -387,7 +387,7 @@ namespace UiScene
 
 		private bool OnAssetBundleExpired()
 		{
-			if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Error))
+			if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Error))
 			{
 				return true;
 			}
@@ -462,7 +462,7 @@ namespace UiScene
 					if (unlocked) {
 						string text = ResourceManager.CommonTextTable.GetFormatText("OfflineBattleResumeConfirm");
 						var popupWindowInfo = new PopUpInfo(EPopUpLayout.Button2, text);
-						UIManager.ShowPopUpWindow(popupWindowInfo, false);
+						UIManager.Instance.ShowPopUpWindow(popupWindowInfo, false);
 						state = State.BattleResumeConfirm;
 					}
 					else {
@@ -474,7 +474,7 @@ namespace UiScene
 				else if (MachikoroClient.ViewModel.RecallMultiBattle != null) {
 					string text = ResourceManager.CommonTextTable.GetFormatText("OnlineBattleResumeConfirm");
 					var popupWindowInfo = new PopUpInfo(EPopUpLayout.Button2, text);
-					UIManager.ShowPopUpWindow(popupWindowInfo, true);
+					UIManager.Instance.ShowPopUpWindow(popupWindowInfo, true);
 					state = State.BattleResumeConfirm;
 				}
 				else {
@@ -540,14 +540,14 @@ namespace UiScene
 	    private bool OnBattleResumeConfirm()
 	    {
 	        // Waits for the popup to close. The return value is ignored by Tick.
-	        if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal))
+	        if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal))
 	        {
                 return false;
 	        }
 
 	        // Any answer other than Yes counts as No, including closing the popup without a
 	        // button. Yes resumes through OnBack.
-	        bool isNo = (UIManager.GetPopUpWindowButtonID(PopUpWindowType.Normal) != EButtonID.Common_Window_Yes);
+	        bool isNo = (UIManager.Instance.GetPopUpWindowButtonID(PopUpWindowType.Normal) != EButtonID.Common_Window_Yes);
 
 	        if (isNo)
 	        {
@@ -654,12 +654,12 @@ namespace UiScene
         /// Polled each tick until the Yes/No popup closes. Anything but Yes cancels.
         /// </summary>
         private void ExecCacheClearConfirm(){
-            if( UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal) )
+            if( UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal) )
             {
                 return;
             }
 
-            bool isYes = (UIManager.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
+            bool isYes = (UIManager.Instance.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
             if(isYes){
                 StartCacheClear();
             }
@@ -686,7 +686,7 @@ namespace UiScene
         }
 
         private void ExecCacheClearEnd(){
-            if( UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal) )
+            if( UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal) )
             {
                 return;
             }
@@ -705,14 +705,14 @@ namespace UiScene
 
         private void ExitGameConfirm()
         {
-            if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal))
+            if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal))
             {
                 return;
             }
 
             // Quit is requested, then state returns to None in case the app keeps running for a
             // frame.
-            bool isYes = (UIManager.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
+            bool isYes = (UIManager.Instance.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
             if (isYes)
             {
                 QuitGame();

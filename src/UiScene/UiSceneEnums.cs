@@ -79,6 +79,7 @@ namespace UiScene
 	{
 		ShopSetItem = 0,
 		MailPresent = 1,
+		DropList = 2,
 	}
 
 	/// <summary>

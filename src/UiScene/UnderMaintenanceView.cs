@@ -125,12 +125,12 @@ namespace UiScene
 		private void ConfrimExec()
 		{
 			// Nothing is decided until the popup has closed.
-			if ( UIManager.IsShowingPopUpWindow ( UI.PopUpWindowType.Normal ) )
+			if ( UIManager.Instance.IsShowingPopUpWindow ( UI.PopUpWindowType.Normal ) )
 			{
 				return;
 			}
 
-			EButtonID buttonID = UIManager.GetPopUpWindowButtonID ( UI.PopUpWindowType.Normal );
+			EButtonID buttonID = UIManager.Instance.GetPopUpWindowButtonID ( UI.PopUpWindowType.Normal );
 			switch ( buttonID )
 			{
 			case EButtonID.UnderMaintenance_Info:

@@ -89,7 +89,7 @@ namespace UiScene
 		protected override bool Init(bool isFirstFrame)
 		{
 			viewModel	= GetViewModel<ViolationReportWindowViewModel>();
-			homeTop		= UIManager.GetHomeMenuUi();
+			homeTop		= UIManager.Instance.GetHomeMenuUi();
 
 			state = State.Start;
 
@@ -189,7 +189,7 @@ namespace UiScene
 		public override bool OnButtonClicked( ButtonBase buttonPressed )
 		{
 			// While a popup is open, the click is left unhandled so the popup can take it.
-			if ( UIManager.IsShowingPopUpWindow ( PopUpWindowType.Normal ) )
+			if ( UIManager.Instance.IsShowingPopUpWindow ( PopUpWindowType.Normal ) )
 			{
 				return false;
 			}
@@ -210,7 +210,7 @@ namespace UiScene
 				StartConfirm();
 				return true;
 			case EButtonID.Common_Window_No:
-				AudioManager.PlaySystemSound(Sound.SeId.SE_05);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_05);
 				OnBack();
 				return true;
 			}
@@ -224,19 +224,19 @@ namespace UiScene
 
 		private void StartConfirm()
 		{
-			AudioManager.PlaySystemSound(Sound.SeId.SE_03);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 			StartMessage( ResourceManager.CommonTextTable.GetFormatText("ProfileNoticeBreachConfirm", viewModel.TargetPlayerName) , UiSceneView.MessageButtonType.YesNo );
 			state = State.Confirm;
 		}
 
 		private void ExecConfirm()
 		{
-			if ( UIManager.IsShowingPopUpWindow ( PopUpWindowType.Normal ) )
+			if ( UIManager.Instance.IsShowingPopUpWindow ( PopUpWindowType.Normal ) )
 			{
 				return;
 			}
 
-			bool isYes = ( UIManager.GetPopUpWindowButtonID ( PopUpWindowType.Normal ) == EButtonID.Common_Window_Yes );
+			bool isYes = ( UIManager.Instance.GetPopUpWindowButtonID ( PopUpWindowType.Normal ) == EButtonID.Common_Window_Yes );
 			if(isYes){
 				StartViolationReport();
 			}
@@ -281,7 +281,7 @@ namespace UiScene
 		}
 
 		private void ExecInfomation(){
-			if( UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal) )
+			if( UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal) )
 			{
 				return;
 			}
@@ -293,7 +293,7 @@ namespace UiScene
 		/// Returns to the form once no popup is showing. The text is not cleared.
 		/// </summary>
 		private void ExecError(){
-			if( UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal) )
+			if( UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal) )
 			{
 				return;
 			}
