@@ -37,7 +37,7 @@ public class ShopMenuView : HomeMenuViewBase
 	public ShopMenuViewModel viewModel;
 	public ShopMenuUi ShopMenu;
 	public CommonMenuUi CommonMenu;
-	public ShopProductMenuRoot ShopMenuRoot;
+	public ShopMenuRootBase ShopMenuRoot;
 
 	public ShopState currentState = ShopState.Close;
 

@@ -21,7 +21,7 @@ namespace UiScene
 		protected override bool FadeIn(bool isFirstFrame)
 		{
 			AudioManager.PlaySystemSound(
-				Constant.SE_ID.SystemGetObj ,
+				(int)Sound.SeId.SE_100 ,
 				1f );
 			string messageText = ResourceManager.CommonTextTable.GetFormatText(
 				viewModel.MessageKey, (object)viewModel.Count);

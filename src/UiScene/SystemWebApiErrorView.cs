@@ -366,7 +366,7 @@ namespace UiScene
 
 		/// メッセージ文字列の取得
 		private string GetErrorString( webapi.WebApiBase webApi ) {
-			var apiId = webApi.ApiId;
+			var apiId = (int)webApi.ApiId;
 			var error = webApi.Error;
 			var text = GetErrorString(apiId, error, null);
 			return text;
