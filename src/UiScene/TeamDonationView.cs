@@ -61,7 +61,7 @@ public class TeamDonationViewModel : UiSceneViewModel
 			PrevSceneId = (int)viewModel.PrevSceneId;
 
 			teamMenu.DonationWindow.ShowMenu();
-			teamMenu.DonationWindow.Setup(donationValues);
+			teamMenu.DonationWindow.Setup(donationValues, null);
 
 			AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1f);
 
@@ -109,7 +109,7 @@ public class TeamDonationViewModel : UiSceneViewModel
 						{
 							AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 							teamMenu.DonationWindow.ShowMenu();
-							teamMenu.DonationWindow.Setup(donationValues);
+							teamMenu.DonationWindow.Setup(donationValues, null);
 							state = EState.Select;
 						}
 					}
@@ -126,7 +126,7 @@ public class TeamDonationViewModel : UiSceneViewModel
 					{
 						AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 						teamMenu.DonationWindow.ShowMenu();
-						teamMenu.DonationWindow.Setup(donationValues);
+						teamMenu.DonationWindow.Setup(donationValues, null);
 						state = EState.Select;
 					}
 					break;
@@ -175,7 +175,7 @@ public class TeamDonationViewModel : UiSceneViewModel
 				else
 				{
 					teamMenu.DonationWindow.ShowMenu();
-					teamMenu.DonationWindow.Setup(donationValues);
+					teamMenu.DonationWindow.Setup(donationValues, null);
 					state = EState.Select;
 				}
 			}
