@@ -323,7 +323,7 @@ namespace UiScene
 			// Reset first, so a failure path leaves the title idle unless it sets a new state
 			// itself.
 			state = State.None;
-			WebApiTaskLogin task = viewModel.LoginWebApiTask;
+			LoginApiTask task = viewModel.LoginWebApiTask;
 			if (task.IsSucceeded) {
 				MachikoroClient.ViewModel.OnLogin();
 				RankingList();
@@ -529,7 +529,7 @@ namespace UiScene
 		private bool OnRestoreLinkAuthToken()
 		{
 			state = State.None;
-			WebApiTaskLinkAuthRestore task = viewModel.LinkAuthRestoreApiTask;
+			LinkAuthRestoreApiTask task = viewModel.LinkAuthRestoreApiTask;
 			if (task.IsSucceeded)
 			{
 			}
