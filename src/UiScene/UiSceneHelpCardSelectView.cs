@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using UI;
 using Machikoro;
+using WebApi;
 
 namespace UiScene
 {

@@ -85,7 +85,7 @@ namespace UiScene
 
 			MachikoroViewModel client = MachikoroClient.ViewModel;
 			int deckIndex = client.GetTownDeckIndex();
-			TownData town = editor.ConvertCurrentTownToTownData();
+			TownCreation.TownData town = editor.ConvertCurrentTownToTownData();
 			town.SaveToDeck();
 			DeckViewModel deck = client.GetDeck(deckIndex);
 			var api = new WebApi.DecksDeckIdPost(client.GetDeckId(deckIndex), MachikoroViewModel.CreateDeckModel(deck));
