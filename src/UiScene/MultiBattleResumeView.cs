@@ -358,7 +358,7 @@ namespace UiScene
                                 }
 
                                 // バトルレジュームの振る舞いを要求する。
-                                photonClient.EventPlayerStateCommand(StartResume.Create(seatIndex, seatIndex));
+                                photonClient.EventPlayerStateCommand(Machikoro.Battle.Command.StartResume.Create(seatIndex, seatIndex));
 
                                 this.broadcastStartResumeCommand = true;
                             }

@@ -303,7 +303,7 @@ namespace UiScene
                         // opens with fresh defaults.
                         rvm.Setup();
                         //ターゲットのシーンへ遷移
-                        EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamMenuBoardCreate, this.SceneId, false);
+                        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamMenuBoardCreate, this.SceneId, false);
                         AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                     }
                     return true;

@@ -161,7 +161,7 @@ namespace UiScene
                             rvm.Setup(icon.Card, UiSceneId.None, this.viewModel.CanUpgrade);
 
                             //ターゲットのシーンへ遷移
-                            EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamCardStatus, this.SceneId, false);
+                            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamCardStatus, this.SceneId, false);
                             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                     }
