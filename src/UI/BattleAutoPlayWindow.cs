@@ -79,22 +79,22 @@ namespace UI
                     AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                     // Choosing a strategy writes it to the player's local AI id and to the
                     // battle-setting profile, then closes the window.
-                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.EarnMoney));
+                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.EarnMoney, battleContext.IsMagicCardEnabled));
                     HideMenu();
                     return true;
                 case EButtonID.Battle_AI_BuyLand: //土地を購入
                     AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
-                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.BuyLand));
+                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.BuyLand, battleContext.IsMagicCardEnabled));
                     HideMenu();
                     return true;
                 case EButtonID.Battle_AI_Conserve: //資金を節約
                     AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
-                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.Conserve));
+                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.Conserve, battleContext.IsMagicCardEnabled));
                     HideMenu();
                     return true;
                 case EButtonID.Battle_AI_Hinder: //邪魔をする
                     AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
-                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.Hinder));
+                    SelectAiType(battleContext.AIDatabase.GetPlayerAIId(PlayerAiType.Hinder, battleContext.IsMagicCardEnabled));
                     HideMenu();
                     return true;
 				case EButtonID.Battle_Leave:    //退出ボタン

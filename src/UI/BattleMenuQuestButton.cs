@@ -99,7 +99,7 @@ namespace UI
 				// 曜日イベントかどうか
 				bool isDayOfTheWeekEvent = questData.UnlockCheckScript.IsDayOfTheWeekEvent();
 				// レイド
-				int battleMode = questData.BattleMode;
+				BattleMode battleMode = questData.BattleMode;
 				// Raid quests shift the title background index down by one (listIndex 3 gives 2),
 				// day-of-week events use listIndex as it is, and other quests use Difficulty+1
 				// (Difficulty 0 gives 1).

@@ -97,7 +97,7 @@ if (ButtonTitle == null || WaitingPlayerText == null)
                 }
 
                 // ボタンIDを初期値に戻す
-                ReadyButton.ButtonID = ButtonBase.EButtonID.BattleMenuBattleStart;
+                ReadyButton.ButtonID = EButtonID.BattleMenuBattleStart;
 
                 switch(state)
                 {
@@ -116,7 +116,7 @@ if (ButtonTitle == null || WaitingPlayerText == null)
                         ButtonTitle.text = ResourceManager.CommonTextTable.GetText("BattleReady");
                         break;
                     case RoomState.OnlineReady: // オンラインルームプレイヤー準備完了時
-                        ReadyButton.ButtonID = ButtonBase.EButtonID.BattleMenuRoomReadyCancel;
+                        ReadyButton.ButtonID = EButtonID.BattleMenuRoomReadyCancel;
                         ButtonTitle.text = ResourceManager.CommonTextTable.GetText("BattleCancel");
                         break;
                     default:

@@ -227,7 +227,7 @@ namespace UI
 					continue;
 				}
 
-				if (BattleUtils.IsRaidBattle(questData.BattleMode) && questData.LeaderCostType != LeaderCostType.None && questData.LeaderCost != null )
+				if (BattleUtils.IsRaidBattle(questData.BattleMode) && questData.LeaderCostType != ItemType.None && questData.LeaderCost != null )
 				{
 					var leaderCostViewModel = new RaidTicketBattleMenuViewModel();
 					leaderCostViewModel.ticketId = questData.LeaderCost.id;

@@ -194,8 +194,8 @@ namespace UI
 				// ファイル名画像切替
 				ResourceManager.QuestIconType iconType =
 					pictureType == UiScene.QuestPictureType.RaidJoinPicture ?
-					ResourceManager.QuestIconType.Raid :
-					ResourceManager.QuestIconType.Default;
+					ResourceManager.QuestIconType.RaidJoin :
+					ResourceManager.QuestIconType.Normal;
 				// A missing icon hides the picture object even when the picture type asked for it,
 				// and lets the title text show instead.
 				Sprite sprite = ResourceManager.GetQuestIcon(fileName, iconType);

@@ -63,7 +63,7 @@ namespace UI
 			return targetValue;
 		}
 
-		public void SetValue( int value , float time ){
+		public void SetValue( int value , float time = 0.0f ){
 
 			transferTime = time;
 

@@ -311,7 +311,7 @@ namespace UI {
         /// <param name="info">表示情報(テキストなど).</param>
         /// <param name="enableCloseButton">右上のバツボタンを有効にするかどうか.</param>
         /// <param name="dontEnableButtons">ウィンドウを閉じたときに他のボタンを有効化しないかどうか.</param>
-        public void ShowMenu(PopUpInfo info, bool enableCloseButton, bool dontEnableButtons) {
+        public void ShowMenu(PopUpInfo info, bool enableCloseButton = false, bool dontEnableButtons = false) {
             popUpInfo = info;
 
             if (DummyBGRoot != null) {

@@ -35,12 +35,12 @@ public class TownCoin : EngineBehaviour
 	private void LateUpdate()
 	{
 		Camera uiCamera = Engine.MainCamera.Camera;
-		CameraController camCtrl = Engine.MainCamera;
+		MainCamera camCtrl = Engine.MainCamera;
 		// Offset from camera to target, used for the facing test and the near-plane distance test.
-		Vector3 wpos = worldPosition - camCtrl.Transform.position; //positionはカメラ位置
+		Vector3 wpos = worldPosition - camCtrl.transform.position; //positionはカメラ位置
 		IsInMainCamera = false;
 		//カメラの正面への投射ベクトルを調べ0か正ならカメラ内（厳密には画角90度に入ってる）
-		if (Vector3.Dot(camCtrl.Transform.forward,wpos)>=0)
+		if (Vector3.Dot(camCtrl.transform.forward,wpos)>=0)
 		{
 			// Compared as squared lengths to skip a square root; a target within the near-plane
 			// distance counts as outside the view.

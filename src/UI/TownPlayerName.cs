@@ -40,10 +40,10 @@ public class TownPlayerName : EngineBehaviour
 		// camera moves.
 		worldPosition = worldPos;
 		Camera uiCamera = Engine.MainCamera.Camera;
-		CameraController camCtrl = Engine.MainCamera;
-		Vector3 wpos = worldPosition - camCtrl.Transform.position;
+		MainCamera camCtrl = Engine.MainCamera;
+		Vector3 wpos = worldPosition - camCtrl.transform.position;
 		IsInMainCamera = false;
-		if ( Vector3.Dot( camCtrl.Transform.forward, wpos ) >=0 ){
+		if ( Vector3.Dot( camCtrl.transform.forward, wpos ) >=0 ){
 			float disSq =  (uiCamera.nearClipPlane*uiCamera.nearClipPlane);
 			if ( disSq  < wpos.sqrMagnitude ){
 				IsInMainCamera = true;
