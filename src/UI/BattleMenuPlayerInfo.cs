@@ -139,7 +139,7 @@ namespace UI
 			{
 				this.helperCardIcon.SetCardListItem(new Machikoro.CardListItem(helperCard));
 				this.helperCardIcon.SetButtonActive(true);
-				this.helperCardIcon.SetVisibleInfomation(Machikoro.ECardViewInfo.Level);
+				this.helperCardIcon.SetVisibleInfomation(ECardViewInfo.Level);
 			}
 			else
 			{

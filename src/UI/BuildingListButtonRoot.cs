@@ -494,7 +494,7 @@ namespace UI
         {
             // Each entry gets a random 1–2 s period, so many list entries don't all poll on the
             // same frame. The loop ends once the card is cleared.
-            float waitTime = Random.Range(1.0f, 2.0f);
+            float waitTime = UnityEngine.Random.Range(1.0f, 2.0f);
             WaitForSeconds waitForSeconds = new WaitForSeconds(waitTime);
 
             while(cardListItem != null)

@@ -600,7 +600,7 @@ namespace UI {
 
 				if (DisableOtherUI)
 				{
-                    UIManager.Instance.SetUIEnableState(UI.EUITag.Common_UI, false);
+                    UIManager.Instance.SetUIEnableState(EUITag.Common_UI, false);
 				}
             }
 			
@@ -754,7 +754,7 @@ namespace UI {
 
 				if (DisableOtherUI)
 				{
-                    UIManager.Instance.SetUIEnableState(UI.EUITag.Common_UI, false);
+                    UIManager.Instance.SetUIEnableState(EUITag.Common_UI, false);
 				}
             }
 
@@ -910,7 +910,7 @@ namespace UI {
 
 			if (DisableOtherUI)
 			{
-                UIManager.Instance.SetUIEnableState(UI.EUITag.Common_UI, true);
+                UIManager.Instance.SetUIEnableState(EUITag.Common_UI, true);
             }
 
             NewWait = 0.0f;
@@ -982,7 +982,7 @@ namespace UI {
                         if (cardVm.IsFavorite)
                         {
                             var api = new WebApi.CardsCardIdProtectOn(cardVm.UniqueId);
-                            UI.UiScene.AppUiSceneView.ExecWebApi(api, UI.UiSceneManager.Instance.TopSceneId, true);
+                            UiScene.AppUiSceneView.ExecWebApi(api, UiSceneManager.Instance.TopSceneId, true);
                             // The favorite-set count only ever increases; turning a favorite off
                             // does not lower it.
                             Machikoro.MachikoroClient.ViewModel.Stats.FavoriteSetCount += 1;
@@ -990,7 +990,7 @@ namespace UI {
                         else
                         {
                             var api = new WebApi.CardsCardIdProtectOff(cardVm.UniqueId);
-                            UI.UiScene.AppUiSceneView.ExecWebApi(api, UI.UiSceneManager.Instance.TopSceneId, true);
+                            UiScene.AppUiSceneView.ExecWebApi(api, UiSceneManager.Instance.TopSceneId, true);
                         }
                     }
                 }

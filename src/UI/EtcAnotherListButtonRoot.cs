@@ -22,7 +22,7 @@ namespace UI
                 trans = GetComponent<RectTransform>();
             }
 
-            float screenHalfY = ScreenManager.VirtualGameHeight * 0.5f;
+            float screenHalfY = Engine.ScreenManager.VirtualGameHeight * 0.5f;
             var isOut = ( trans.position.y < -screenHalfY ) || ( trans.position.y > screenHalfY );
 
             if( isOut )

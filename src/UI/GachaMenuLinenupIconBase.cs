@@ -186,6 +186,22 @@ namespace UI
         }
 
         /// <summary>
+        /// 枠スプライトの並び(CardTypeの順、Noneなし)
+        /// </summary>
+        enum FrameSprite
+        {
+            Blue,
+            Green,
+            Red,
+            Purple,
+            Landmark,
+            Boost,
+            House,
+            Deco,
+            Magic,
+        }
+
+        /// <summary>
         /// 引数のCardTypeと対応する枠スプライトのインデックスを返す
         /// </summary>
         /// <param name="type">属性</param>

@@ -104,7 +104,7 @@ namespace UI
             }
 
             // カードの画像をキャッシュしておく
-            ResourceManager.PreLoadBundleWithAsset(card.Bid, enableCb: true);
+            ResourceManager.PreLoadBundleWithAsset(card.Bid, false, true);
 
             RarityImage.SetRarity(card.Rarity);
         }
@@ -313,32 +313,32 @@ namespace UI
             // a rarity sound.
             if (card == null)
             {
-                AudioManager.PlaySystemSound((int)Sound.SeId.SE_06, 1.0f, loop: false);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_06, 1.0f);
             }
             else
             {
                 //新規か、非新規かで違う音を鳴らします
                 if (card.IsNew)
                 {
-                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_07, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_07, 1.0f);
                 }
                 else
                 {
-                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_06, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_06, 1.0f);
                 }
 
                 // Rarityによって音を鳴らし分けます
                 if (card.Rarity < BuildingRank.Epic)
                 {
-                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_24, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_24, 1.0f);
                 }
                 else if (card.Rarity >= BuildingRank.Epic && card.Rarity <= BuildingRank.Legend)
                 {
-                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_25, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_25, 1.0f);
                 }
                 else
                 {
-                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_26, 1.0f, loop: false);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_26, 1.0f);
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace UI
 			
 			if( BuildingImage != null )
 			{
-				ResourceManager.PreLoadBundleWithAsset( cardListItem.Card.Bid );
+				ResourceManager.PreLoadBundleWithAsset( cardListItem.Card.Bid, false, true );
 				// Started by name so the coroutine can also be stopped by name.
 				StartCoroutine( "LoadCoroutine" );
 			}

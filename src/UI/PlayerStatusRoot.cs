@@ -66,7 +66,7 @@ public class PlayerStatusRoot : EngineBehaviour {
 		Diamond.SetValueOverTime(from, to, time, delay);
 	}
 	
-	public void AddDiamondValue(int inc, float time, float delay) {
+	public void AddDiamondValue(int inc, float time, float delay = 0.0f) {
 		// This starts from the stored value, which may still be mid-tween. SetValueOverTime then
 		// continues from the running target instead.
 		var from = Diamond.Value;
@@ -80,7 +80,7 @@ public class PlayerStatusRoot : EngineBehaviour {
 	public void SetCoinValue(int from, int to, float time, float delay) {
 		Coin.SetValueOverTime(from, to, time, delay);
 	}
-	public void AddCoinValue(int inc, float time, float delay) {
+	public void AddCoinValue(int inc, float time, float delay = 0.0f) {
 		var from = Coin.CoinValue;
 		var to = from + inc;
 		SetCoinValue(from, to, time, delay);

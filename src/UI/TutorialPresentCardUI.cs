@@ -234,11 +234,11 @@ namespace UI
 
 			// Rarity is compared with >=, so every rank at or above a threshold gets that
 			// threshold's clip.
-			if(card.Rarity >= CardRarity.EXTRA_RARE )
+			if(card.Rarity >= CardRarity.SS )
 			{
 				return "CardOpenRainbow";
 			}
-			else if(card.Rarity >= CardRarity.SUPER_RARE )
+			else if(card.Rarity >= CardRarity.S )
 			{
 				return "CardOpenGorld";
 			}
@@ -264,11 +264,11 @@ namespace UI
 			// EEffectType order: Silver 0, Gold 1, Rainbow 2.
 			int effectId = (int)TutorialPresentCardUI.EEffectType.Silver;
 
-			if( card.Rarity >= CardRarity.EXTRA_RARE )
+			if( card.Rarity >= CardRarity.SS )
 			{
 				effectId = (int)TutorialPresentCardUI.EEffectType.Rainbow;
 			}
-			else if( card.Rarity >= CardRarity.SUPER_RARE )
+			else if( card.Rarity >= CardRarity.S )
 			{
 				effectId = (int)TutorialPresentCardUI.EEffectType.Gold;
 			}
