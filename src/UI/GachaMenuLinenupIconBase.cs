@@ -186,7 +186,7 @@ namespace UI
         }
 
         /// <summary>
-        /// 枠スプライトの並び(CardTypeの順、Noneなし)
+        /// 枠スプライトの並び
         /// </summary>
         enum FrameSprite
         {
@@ -196,7 +196,6 @@ namespace UI
             Purple,
             Landmark,
             Boost,
-            House,
             Deco,
             Magic,
         }
