@@ -103,23 +103,23 @@ namespace UI
                 switch(onSoundCount)
                 {
                     case 0:
-                        AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_SWEAT_BUI);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
                         break;
 
                     case 1:
-                        AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_INVESTMENT);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_24);
                         break;
 
                     case 2:
-                        AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_KUNYUNYU);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_64_usual);
                         break;
 
                     case 3:
-                        AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_BUN);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_65);
                         break;
 
                     case 4:
-                        AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_TYUN);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_119);
                         break;
 
                     default:

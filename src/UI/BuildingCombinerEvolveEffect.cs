@@ -9,17 +9,17 @@ namespace UI
     {
         public void PlayStartSound()
         {
-            AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_EVOLVE_DON);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
         }
 
         public void PlayLightUpSound()
         {
-            AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_EVOLVE_LIGHT);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_119);
         }
 
         public void PlayMoveSound()
         {
-            AudioManager.PlaySystemSound(SystemSoundMsg.SYSTEM_SOUND_EVOLVE_MOVE);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_65);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace UI
 				CantSendConfirm = true;
 				return false;
 			}
-			SentConfirm = AppUiSceneView.ExecWebApi(CreateConfirmApi(), -1, true);
+			SentConfirm = UiScene.AppUiSceneView.ExecWebApi(CreateConfirmApi(), -1, true);
 			CantSendConfirm = !SentConfirm;
 			return SentConfirm;
 		}

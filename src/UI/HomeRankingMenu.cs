@@ -122,7 +122,7 @@ namespace UI
         public void GetRankingList(bool hasTeam, bool force = false)
         {
             RankingApiTask = new WebApi.RankingApiTask();
-            UiScene.AppUiSceneView.ExecWebApiTask(RankingApiTask);
+            UiScene.AppUiSceneView.ExecWebApiTask(RankingApiTask, UiSceneManager.Instance.TopSceneId);
             _hasTeam = hasTeam;
             _force = force;
 

@@ -260,7 +260,7 @@ namespace UI
 			{
 				LoginStamp[index].StampAnime(AnimeNum);
 
-				if (AnimeNum == LogInBonusMenuStamp.StampAnimNameNum.StartStamp)
+				if (AnimeNum == LogInBonusMenuStamp.StampAnimNameNum.Stamp)
 				{
 					// The stamp sound plays only for the StartStamp animation, so idle stamps
 					// restored on reopening stay silent.

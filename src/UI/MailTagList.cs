@@ -61,7 +61,7 @@ namespace UI
 				{
 					// Moved last among its siblings so the selected tab draws on top.
 					TagPresent.transform.SetAsLastSibling();
-					TagPresent.SetSelected( true, disableImage:false, changeEnable:false );
+					TagPresent.SetSelected( true );
 				}
 				break;
 				
@@ -69,7 +69,7 @@ namespace UI
 				if( TagReception != null )
 				{
 					TagReception.transform.SetAsLastSibling();
-					TagReception.SetSelected( true, disableImage:false, changeEnable:false );
+					TagReception.SetSelected( true );
 				}
 				break;
 				
@@ -77,7 +77,7 @@ namespace UI
 				if( TagFriend != null )
 				{
 					TagFriend.transform.SetAsLastSibling();
-					TagFriend.SetSelected( true, disableImage:false, changeEnable:false );
+					TagFriend.SetSelected( true );
 				}
 				break;
 				

@@ -240,7 +240,7 @@ namespace UI
                         
                 if( gachaResult != null )
                 {
-                    var buildingWindow = UI.EngineSingleton<UIManager>.Instance.GetBuildingWindow();
+                    var buildingWindow = EngineSingleton<UIManager>.Instance.GetBuildingWindow();
                     buildingWindow.ShowMenu( UI.CardDetailBase.SoundMode.Anytime );
                     buildingWindow.SetCard( gachaResult.CardData , gachaResult.IsNewCard );
                 }

@@ -229,7 +229,7 @@ namespace UI
 		public void ChangeTeamStyle(Machikoro.TeamStyle style)
 		{
 			TeamSettingButton button = GetSettingItem(SettingItem.TeamStyle);
-			button.SetText(style.GetText());
+			button.SetText(Machikoro.TeamStyleExtention.GetText(style));
 		}
 
 		/// <summary>

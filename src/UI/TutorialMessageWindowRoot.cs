@@ -60,7 +60,7 @@ namespace UI
 
 		protected override void Tick ()
 		{
-			bool input = InputManager.IsInputEnded();
+			bool input = InputManager.IsInputEnded(0);
 
 			// Taps during OpenWait are ignored so the opening animation is not skipped. The click
 			// is handled before base.Tick runs.

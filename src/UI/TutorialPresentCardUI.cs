@@ -160,7 +160,7 @@ namespace UI
 				break;
 			case State.Wait:
 				// 画面タッチ
-				if (!InputManager.IsInputNone() )
+				if (!InputManager.IsInputNone(0) )
 				{
 				}
 				break;
