@@ -231,7 +231,7 @@ namespace UI
 
         public void ShowWinner(int index)
         {
-            AudioManager.PlaySystemSound(SystemSound.BattleOrder_Win, 1f);
+            AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_39_01, 1f);
             AudioManager.PlayRandomlyVoice(new string[] { "Oneshotvoice_Neko_03a", "Oneshotvoice_Neko_03b", "Oneshotvoice_Neko_03c", "Oneshotvoice_Neko_03d" });
 
             for (int i = 0; i < this.CardList.Count; ++i)
