@@ -211,10 +211,10 @@ public class BattleMenuScene : SceneBase
 		}
 
 		// sceneId is the screen to go back to from quest detail; -1 during a tutorial.
-		int sceneId = (int)BattleMenuSceneId.QuestGroupSelect;
+		int sceneId = (int)UiSceneId.BattleMenuQuestGroupSelect;
 		if (category == QuestCategory.Quest)
 		{
-			sceneId = (int)BattleMenuSceneId.QuestGroupMapSelect;
+			sceneId = (int)UiSceneId.BattleMenuQuestMapSelect;
 		}
 
 		if (tutorial.IsPlaying || tutorial.IsHomeMenuUnlocked == false)
@@ -223,7 +223,7 @@ public class BattleMenuScene : SceneBase
 			sceneId = -1;
 		}
 
-		int mainSceneId = (int)BattleMenuSceneId.Main;
+		int mainSceneId = (int)UiSceneId.BattleMenuMain;
 		BattleMenuMainViewModel mainViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuMainViewModel>(mainSceneId);
 		// The main view model is always set up, even when another screen is opened first, because
 		// it is the root to return to.
@@ -236,13 +236,13 @@ public class BattleMenuScene : SceneBase
 		{
 			if (category == QuestCategory.Quest)
 			{
-				int sceneIdQuestGroupMapSelect = (int)BattleMenuSceneId.QuestGroupMapSelect;
+				int sceneIdQuestGroupMapSelect = (int)UiSceneId.BattleMenuQuestMapSelect;
 				BattleMenuQuestGroupMapSelectViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestGroupMapSelectViewModel>(sceneIdQuestGroupMapSelect);
 				viewModel.Setup(category, questGroupId);
 			}
 			else
 			{
-				int sceneIdQuestGroupSelect = (int)BattleMenuSceneId.QuestGroupSelect;
+				int sceneIdQuestGroupSelect = (int)UiSceneId.BattleMenuQuestGroupSelect;
 				BattleMenuQuestGroupSelectViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestGroupSelectViewModel>(sceneIdQuestGroupSelect);
 				viewModel.Setup(category, questGroupId);
 			}
@@ -254,14 +254,14 @@ public class BattleMenuScene : SceneBase
 			if (nextQuest.QuestGroup.IsRankingBattle())
 			{
 				// ランキングバトルはクエスト詳細がない
-				int nextSceneId = (int)BattleMenuSceneId.QuestGroupSelect;
+				int nextSceneId = (int)UiSceneId.BattleMenuQuestGroupSelect;
 				EngineSingleton<UiSceneManager>.Instance.CreateScene(nextSceneId);
 				isScroll = false;
 			}
 			else if (nextQuest.QuestGroup.IsOnlineMode() && nextQuest.QuestGroup != QuestGroup.RaidQuest)
 			{
 				// Raid Event以外のオンライン対戦
-				int sceneQuestSelect = (int)BattleMenuSceneId.QuestSelect;
+				int sceneQuestSelect = (int)UiSceneId.BattleMenuQuestSelect;
 				BattleMenuQuestSelectViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestSelectViewModel>(sceneQuestSelect);
 				viewModel.Setup(nextQuest.QuestGroupId, string.Empty, sceneId, nextQuestId);
 
@@ -270,7 +270,7 @@ public class BattleMenuScene : SceneBase
 			else
 			{
 				// イベントなどの推奨クエスト表示
-				int nextSceneId = (int)BattleMenuSceneId.QuestSelectForSingle;
+				int nextSceneId = (int)UiSceneId.BattleMenuQuestSelectForSingle;
 				BattleMenuQuestSelectForSingleViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestSelectForSingleViewModel>(nextSceneId);
 				viewModel.Setup(nextQuest.QuestGroupId, nextQuestId, sceneId, nextQuest.Difficulty);
 
@@ -281,12 +281,12 @@ public class BattleMenuScene : SceneBase
 		{
 			if (category == QuestCategory.Quest)
 			{
-				int sceneIdQuestGroupMapSelect = (int)BattleMenuSceneId.QuestGroupMapSelect;
+				int sceneIdQuestGroupMapSelect = (int)UiSceneId.BattleMenuQuestMapSelect;
 				EngineSingleton<UiSceneManager>.Instance.CreateScene(sceneIdQuestGroupMapSelect);
 			}
 			else
 			{
-				int sceneIdQuestGroupSelect = (int)BattleMenuSceneId.QuestGroupSelect;
+				int sceneIdQuestGroupSelect = (int)UiSceneId.BattleMenuQuestGroupSelect;
 				EngineSingleton<UiSceneManager>.Instance.CreateScene(sceneIdQuestGroupSelect);
 
 				if (category == QuestCategory.Ranking)
@@ -449,7 +449,7 @@ public class BattleMenuScene : SceneBase
 	/// </summary>
 	private int GetTipsId()
 	{
-		var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestInfoViewModel>((int)BattleMenuSceneId.QuestInfo);
+		var viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestInfoViewModel>((int)UiSceneId.BattleMenuQuestInfo);
 		int tipsId = TipsMenuViewModel.GetRandomTipsId(Tips.TipsCategory.BattleStart, viewModel.Room.QuestId);
 
 		return tipsId;

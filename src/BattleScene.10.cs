@@ -365,7 +365,7 @@ public partial class BattleScene : SceneBase
             if (GetCurrentState() == State.End)
             {
                 //終了シーンが表示できるようになったらプロフィールの対戦終了処理を実行
-                UiSceneInfo info = UiSceneManager.Instance.GetSceneInfo(UiSceneType.PlayerProfile);
+                UiSceneInfo info = UiSceneManager.Instance.GetSceneInfo((int)UiSceneId.PlayerProfile);
                 UiSceneView view = info == null ? null : info.View;
                 UiScene.PlayerProfileView profile = view as UiScene.PlayerProfileView;
                 if (profile != null)
@@ -491,7 +491,7 @@ public partial class BattleScene : SceneBase
         {
             Battle.LeaveGame();
         }
-        else if (IsEnableOpenProfile && UiSceneManager.Instance.TopSceneId != UiSceneType.PlayerProfile)
+        else if (IsEnableOpenProfile && UiSceneManager.Instance.TopSceneId != (int)UiSceneId.PlayerProfile)
         {
             OpenPlayerProfile(PosIndexToPlayerIndex(0));
             return;
@@ -549,9 +549,9 @@ public partial class BattleScene : SceneBase
             chatList.CloseMenu();
         }
 
-        if (UiSceneManager.Instance.TopSceneId == UiSceneType.PlayerProfile)
+        if (UiSceneManager.Instance.TopSceneId == (int)UiSceneId.PlayerProfile)
         {
-            UiSceneInfo info = UiSceneManager.Instance.GetSceneInfo(UiSceneType.PlayerProfile);
+            UiSceneInfo info = UiSceneManager.Instance.GetSceneInfo((int)UiSceneId.PlayerProfile);
             UiSceneView view = info == null ? null : info.View;
             if (view != null)
             {
@@ -733,7 +733,7 @@ public partial class BattleScene : SceneBase
                 {
                     return true;
                 }
-                AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Submenu_Open);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
                 isBattleChat = true;    //バトルチャットフラグをたてる
                 chatList.ShowMenu();
                 return true;
@@ -744,7 +744,7 @@ public partial class BattleScene : SceneBase
                 {
                     return true;
                 }
-                AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Submenu_Open);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
                 int i = PosIndexToPlayerIndex(0);
                 autoPlayWindow.ShowMenu(Battle.Players[i]);
                 return true;
@@ -771,19 +771,19 @@ public partial class BattleScene : SceneBase
 
             case UI.EButtonID.Battle_Start_Auto_Play:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Submenu_Open);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
                     StartAutoPlay();
                     return true;
                 }
             case UI.EButtonID.Battle_Auto_Play:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Button_Back);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
                     StopAutoPlay();
                     return true;
                 }
             case UI.EButtonID.Battle_SwitchCards:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Submenu_Open);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
                     var enabled = GetCurrentState() == State.OnTurnCard &&
                         Battle.ControlsPlayer(Battle.CurrentPlayerIndex);
                     if (enemyInfo.ShowingLandmarks)
@@ -798,32 +798,32 @@ public partial class BattleScene : SceneBase
                 }
             case UI.EButtonID.Battle_EndTurn:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Button_Normal);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
                     endTurn = true;
                     AnalysisManager.EndTurn(BattleSettings.QuestId);
                     return true;
                 }
             case UI.EButtonID.Battle_Cancel:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Button_Back);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
                     cancelReq = true;
                     return true;
                 }
             case UI.EButtonID.Battle_Confirm:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Button_Normal);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
                     confirmReq = true;
                     return true;
                 }
             case UI.EButtonID.Battle_Character:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Button_Normal);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
                     showMagicCards = true;
                     return true;
                 }
             case UI.EButtonID.Battle_SelectOrder:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Submenu_Open);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
                     var order = buttonPressed.GetComponentInParent<UI.BattleOrderCard>();
                     // Only the first choice of an order card that nobody has taken yet is kept,
                     // until orderReqCardIndex is set back to -1.
@@ -835,7 +835,7 @@ public partial class BattleScene : SceneBase
                 }
             case UI.EButtonID.Battle_Map_View:
                 {
-                    AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Button_Normal);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
                     showMapReq = true;
                     return true;
                 }
@@ -1160,13 +1160,13 @@ public partial class BattleScene : SceneBase
         {
             return;
         }
-        AudioManager.PlaySystemSound((int)SoundEffectID.Systemse_Submenu_Open);
+        AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
         bool enableFollow = false;
         var showProfileFromCommunityRanking = false;
         var aiId = Battle.Players[playerIndex].AiId;
-        var vm = UiSceneManager.Instance.GetViewModel<UiScene.PlayerProfileViewModel>(UiSceneType.PlayerProfile);
+        var vm = UiSceneManager.Instance.GetViewModel<UiScene.PlayerProfileViewModel>(UiSceneId.PlayerProfile);
         vm.Setup(playerProfile, UiScene.ProfileType.BattleProfile, enableFollow, showProfileFromCommunityRanking, Battle, aiId);
-        UiSceneManager.Instance.CreateScene(UiSceneType.PlayerProfile, UiSceneManager.Instance.TopSceneId);
+        UiSceneManager.Instance.CreateScene(UiSceneId.PlayerProfile, UiSceneManager.Instance.TopSceneId);
     }
 
     // カードの上にボタン表示を追従させる

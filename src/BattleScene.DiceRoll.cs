@@ -195,7 +195,7 @@ public partial class BattleScene : SceneBase
                         {
                             BattleResumeDataManager.SaveBattleCommands(Battle);
                         }
-                        AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_25_Dice_DiceThrow, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_35_one_dice, 1f, false);
                         // Jumps straight to message waiting. The showMagicCards and showMapReq
                         // checks below still run this frame and can overwrite this step if either
                         // flag was set.
@@ -405,16 +405,16 @@ public partial class BattleScene : SceneBase
                     battleRolledDice[playerIndex].transform.localRotation = DiceRotList[posIndex];
                     battleRolledDice[playerIndex].Play(num, diceValues, diceRollType);
 
-                    AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_26_Dice_DiceClatter2, 1f, false);
-                    AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_20_Dice_Dmy004, 1f, false);
+                    AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_35_two_dices, 1f, false);
+                    AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_35_two_dices, 1f, false);
 
                     if (num == 1)
                     {
-                        AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_04_Dice_DiceNoiiz01, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_35_two_dices, 1f, false);
                     }
                     else
                     {
-                        AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_05_Dice_DiceNoiiz02, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_35_two_dices, 1f, false);
                     }
 
                     diceRollTimer = 1.5f;
@@ -555,22 +555,22 @@ public partial class BattleScene : SceneBase
 
                     if (messageRolledDiceValue.IsDiceControlled)
                     {
-                        AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_31_ControlRun, 1f, false);
-                        AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_57_SystemSE_Gauge, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1f, false);
                     }
                     else
                     {
                         if(messageRolledDiceValue.IsDiceControlFailed)
                         {
-                            AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_56_Buy, 1f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_24, 1f, false);
                         }
                         if (controlsPlayer)
                         {
-                            AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_25_Dice_DiceThrow, 1f, false);
+                            AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_35_one_dice, 1f, false);
                         }
                         else
                         {
-                            AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_24_Dice_DiceResult, 1f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f, false);
                         }
                     }
 
@@ -592,7 +592,7 @@ public partial class BattleScene : SceneBase
 
                     if( hasEffect )
                     {
-                        AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_02_ARoom_Button11, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
                     }
 
                     ++sm.CurrentState.Step;
@@ -750,7 +750,7 @@ public partial class BattleScene : SceneBase
                         string toastString = ResourceManager.BattleTextTable.GetFormatText("StatusEffAnotherTurn");
                         int toastPos = PlayerIndexToPosIndex(lastMessage.playerIndex);
                         statusEffect.StartEffectPlayerPos(BattlePrefabs.EffBattlePlus1, toastPos, toastString);
-                        AudioManager.PlaySystemSound((int)CueSheet.SystemSE.SE_55_SystemSE_Toast, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1f, false);
 
                         UI.BattleCard battleCard = EngineSingleton<UIManager>.Instance.GetBattleCard();
 
@@ -783,7 +783,7 @@ public partial class BattleScene : SceneBase
                         IsAwayFromKeyboard = true;
                     }
 
-                    sm.ReserveState((int)RootState.BuyBuildingWaiting);
+                    sm.ReserveState((int)State.GameIdle);
                     break;
                 }
             case DiceRollState.PlayableMagicCardSelect:
@@ -1342,7 +1342,7 @@ public partial class BattleScene : SceneBase
                         {
                             diceGauge.HideMenu();
                             enemyInfo.SetTimer(lastMessage.PlayerIndex, 0f);
-                            sm.ReserveState((int)RootState.BuyBuildingWaiting);
+                            sm.ReserveState((int)State.GameIdle);
                         }
                         else if (controlsPlayer)
                         {

@@ -154,7 +154,7 @@ namespace UI
             SelectedAIId = aiId;
             playerData.AiIdLocal = SelectedAIId;
 
-            UiScene.PlayerProfileViewModel profileViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.PlayerProfileViewModel>(UiSceneLabels.BattleSetting);
+            UiScene.PlayerProfileViewModel profileViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.PlayerProfileViewModel>((int)UiSceneId.PlayerProfile);
             profileViewModel.SetAiId(SelectedAIId);
 
             IsAIConfirmed = true;

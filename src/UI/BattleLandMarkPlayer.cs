@@ -26,7 +26,7 @@ namespace UI
         {
             for (int i = 0; i < playerLable.Length; ++i)
             {
-                playerLable[i].SetPlayerColorIndex((Alrato.Battle.EPlayerColor)playerID);
+                playerLable[i].SetPlayerColorIndex((Machikoro.Battle.EPlayerColor)playerID);
             }
         }
     }

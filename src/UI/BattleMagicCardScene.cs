@@ -104,7 +104,7 @@ namespace UI
         /// index picks both the animation trigger and the particle set. It must be below
         /// AnimTriggerNames.Length, and the Particles array is expected to follow the same order.
         /// </summary>
-        public void Play(int index, Alrato.CardViewModel card)
+        public void Play(int index, Machikoro.CardViewModel card)
         {
             this.Root.SetActive(true);
 

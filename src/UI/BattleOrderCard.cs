@@ -9,7 +9,7 @@ namespace UI
     /// </summary>
     public class BattleOrderCard : EngineBehaviour
     {
-        public Alrato.Battle.PlayerViewModel PlayerData
+        public Machikoro.Battle.PlayerViewModel PlayerData
         {
             get;
             private set;
@@ -35,7 +35,7 @@ namespace UI
 
         public PlayerTitleIconBase PlayerTitle;
 
-        private Alrato.Battle.BattleContext battleContext = null;       //<! 現在のバトル情報
+        private Machikoro.Battle.BattleContext battleContext = null;       //<! 現在のバトル情報
 
         private static readonly int AnimationNameHash_BattleOrderIn = Animator.StringToHash("Base Layer.BattleOrderIn");
         private static readonly int AnimationNameHash_BattleOrderCheck = Animator.StringToHash("Base Layer.BattleOrderCheck");
@@ -45,7 +45,7 @@ namespace UI
         /// <summary>
         /// type indexes BoxTopSprites and BoxBottomSprites and must be in range for both.
         /// </summary>
-        public void Setup(Alrato.Battle.BattleContext context, int index, int type)
+        public void Setup(Machikoro.Battle.BattleContext context, int index, int type)
         {
             this.CardIndex = index;
             this.battleContext = context;
@@ -57,13 +57,13 @@ namespace UI
         /// <summary>
         /// If the title ID has no data, the title badge is hidden instead of showing stale text.
         /// </summary>
-        public void SetPlayer(Alrato.Battle.PlayerViewModel player)
+        public void SetPlayer(Machikoro.Battle.PlayerViewModel player)
         {
             this.PlayerData = player;
             this.AvatarImage.sprite = ResourceManager.GetAvatarBustImage(this.PlayerData.AvatarImageId);
             this.NameText.text = player.Name;
 
-            Alrato.PlayerTitleData titleData = ResourceManager.PlayerTitleDatabase.GetPlayerTitleData(player.PlayerTitleId);
+            Machikoro.PlayerTitleData titleData = ResourceManager.PlayerTitleDatabase.GetPlayerTitleData(player.PlayerTitleId);
             if (titleData != null)
             {
                 this.PlayerTitle.gameObject.SetActive(true);

@@ -38,7 +38,7 @@ namespace UI
 
         private List<BattleOrderCard> CardList = new List<BattleOrderCard>();
 
-        private Alrato.Battle.BattleContext battleContext = null;       //<! 現在のバトル情報
+        private Machikoro.Battle.BattleContext battleContext = null;       //<! 現在のバトル情報
 
         private static readonly int AnimationNameHash_BattleOrderTimerTextOut = Animator.StringToHash("Base Layer.BattleOrderTimerTextOut");
         private static readonly int AnimationNameHash_BattleOrderTimerTextIn = Animator.StringToHash("Base Layer.BattleOrderTimerTextIn");
@@ -55,7 +55,7 @@ namespace UI
             }
         }
 
-        public void SetContext(Alrato.Battle.BattleContext battle)
+        public void SetContext(Machikoro.Battle.BattleContext battle)
         {
             this.battleContext = battle;
 
@@ -117,7 +117,7 @@ namespace UI
                 return;
             }
 
-            Alrato.Battle.PlayerViewModel myPlayerData = null;
+            Machikoro.Battle.PlayerViewModel myPlayerData = null;
             // The local human player is looked up to colour the gauge. It stays null when only
             // NPCs are local.
             for (int i = 0; i < this.battleContext.PlayerCount; ++i)
@@ -158,7 +158,7 @@ namespace UI
             SetTimer(initTime, initTime);
         }
 
-        public void SelectCard(Alrato.Battle.PlayerViewModel player, int index)
+        public void SelectCard(Machikoro.Battle.PlayerViewModel player, int index)
         {
             // Re-selecting the same card for the same player does nothing, including the sound.
             if (this.CardList[index].PlayerData == player)
@@ -179,7 +179,7 @@ namespace UI
             this.CardList[index].PlaySelectCard();
         }
 
-        public bool SelectRandomCard(Alrato.Battle.PlayerViewModel player)
+        public bool SelectRandomCard(Machikoro.Battle.PlayerViewModel player)
         {
             // Each player may hold only one card. Returns false if the player already has one or
             // no free card remains.
@@ -216,7 +216,7 @@ namespace UI
             return (this.CardList[index].PlayerData != null);
         }
 
-        public bool IsPlayerSelected(Alrato.Battle.PlayerViewModel player)
+        public bool IsPlayerSelected(Machikoro.Battle.PlayerViewModel player)
         {
             for (int i = 0; i < this.CardList.Count; ++i)
             {

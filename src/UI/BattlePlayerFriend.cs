@@ -26,7 +26,7 @@ namespace UI
             this.gameObject.SetActive(set);
         }
 
-        public void Setup(Alrato.Battle.PlayerViewModel player, Alrato.PlayerProfileViewModel profile)
+        public void Setup(Machikoro.Battle.PlayerViewModel player, Machikoro.PlayerProfileViewModel profile)
         {
             if (player == null)
             {

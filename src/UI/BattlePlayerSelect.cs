@@ -19,7 +19,7 @@ namespace UI
         private int selectedPlayer = -1;
 
         private BattleScene battleScene;
-        private Alrato.Battle.BattleContext battleContext;
+        private Machikoro.Battle.BattleContext battleContext;
 
         public bool IsMenuComplete
         {
@@ -42,7 +42,7 @@ namespace UI
             RegisterButtons(this.gameObject);
         }
 
-        public void SetBattleContext(Alrato.Battle.BattleContext context, BattleScene scene)
+        public void SetBattleContext(Machikoro.Battle.BattleContext context, BattleScene scene)
         {
             this.battleContext = context;
             this.battleScene = scene;
