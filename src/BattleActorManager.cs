@@ -36,7 +36,7 @@ public class	BattleActorManager	: EngineBehaviour
 	// Use this for initialization
 	void Awake()
 	{
-		crowdAvatarPrefab = SceneBase.GetScenePrefab( "BattleCrowdAvatarPrefab" );
+		crowdAvatarPrefab = Engine.SceneBase.GetScenePrefab( "BattleCrowdAvatarPrefab" );
 
 		roadData.Setup();
 	}

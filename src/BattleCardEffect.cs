@@ -92,7 +92,7 @@ public class BattleCardEffect : EngineBehaviour
 
     private CardViewModel cardData = null;
 	private int playerIndex = 0;
-	private EPlayerColor playerColorIndex = EPlayerColor.Red;
+	private EPlayerColor playerColorIndex = EPlayerColor.P2;
 
 	public bool IsSuspendedCard
 	{

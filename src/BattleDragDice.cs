@@ -16,7 +16,7 @@ public class BattleDragDice
 		#region Create Dice model instance
 		// The dice created by new is thrown away straight after, replaced by the prefab's
 		// component.
-		GameObject go = BattleResources.Prefabs[(int)BattleResources.rePrefab.Dice];
+		GameObject go = BattleResources.Prefabs[(int)BattlePrefabs.Dice];
 		dice = new BattleRolledDice();
 		GameObject parObj = Engine.SceneRoot;
 

@@ -8,6 +8,6 @@ public class BattleMagicCardAnimationManager : EngineBehaviour
     //カードのフェードアウト音
     public void PlaySoundFadeOut()
     {
-        AudioManager.PlaySystemSound(SystemSound.Battle_CardAnim_SE_4, 1f);
+        AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_34, 1f);
     }
 }

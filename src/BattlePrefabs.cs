@@ -128,4 +128,11 @@ public enum BattlePrefabs
 	/// 保護効果発現時
 	EffBattleProtect1,
 	EffBattleProtect2,
+	/// 振ったサイコロ
+	Dice,
+	/// 建物モデルがない時
+	BuildingModelNull,
+	/// 破産効果発現時
+	EffectBankrupt,
+	EffectBankrupt_2,
 }

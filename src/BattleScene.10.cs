@@ -1164,9 +1164,9 @@ public partial class BattleScene : SceneBase
         bool enableFollow = false;
         var showProfileFromCommunityRanking = false;
         var aiId = Battle.Players[playerIndex].AiId;
-        var vm = UiSceneManager.Instance.GetViewModel<UiScene.PlayerProfileViewModel>(UiSceneId.PlayerProfile);
+        var vm = UiSceneManager.Instance.GetViewModel<UiScene.PlayerProfileViewModel>((int)UiSceneId.PlayerProfile);
         vm.Setup(playerProfile, UiScene.ProfileType.BattleProfile, enableFollow, showProfileFromCommunityRanking, Battle, aiId);
-        UiSceneManager.Instance.CreateScene(UiSceneId.PlayerProfile, UiSceneManager.Instance.TopSceneId);
+        UiSceneManager.Instance.CreateScene((int)UiSceneId.PlayerProfile, UiSceneManager.Instance.TopSceneId);
     }
 
     // カードの上にボタン表示を追従させる

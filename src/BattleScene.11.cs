@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Message = Machikoro.Battle.Message;
-using EvtId = Machikoro.EvtId;
 using CardType = Machikoro.CardType;
 
 public partial class BattleScene : SceneBase
@@ -325,6 +324,14 @@ public partial class BattleScene : SceneBase
 		End,
 
 		Fatal,
+	}
+
+	enum TurnLandmarkBlockedState
+	{
+		PrintLog,
+		WaitPrintLog,
+		WaitPrintLogDone,
+		Done,
 	}
 
 	enum TurnCardState

@@ -392,13 +392,13 @@ public partial class BattleScene : SceneBase
 				}
 
 				// バトル用TOPメニューのセットアップ
-				UiScene.BattleTopMenuViewModel topViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.BattleTopMenuViewModel>(UiSceneDefine.ID.BATTLE_TOP_MENU);
+				UiScene.BattleTopMenuViewModel topViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.BattleTopMenuViewModel>((int)UiSceneId.BattleTopMenu);
 				// The view model is set up before the scene is created, so the new scene reads
 				// initialised data.
 				topViewModel.Setup();
 
 				// シーン化リクエスト
-				EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneDefine.ID.BATTLE_TOP_MENU, UiSceneDefine.StackType.NON_STACK, false);
+				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.BattleTopMenu, -1, false);
 
 				break;
 

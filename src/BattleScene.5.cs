@@ -585,7 +585,7 @@ public partial class BattleScene : SceneBase
                 else {
                     BattleStageCard card = this.GetTouchedStageCard(this.GetTouchedCollider(true));
                     if (card != null && card.TouchEffectActive) {
-                        AudioManager.PlaySystemSound((int)SystemSE.BUTTON_TAP, 1f, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
                         // A tap outside the tutorial's forced location is ignored after the tap
                         // sound plays.
                         if (tutorialController != null && tutorialController.ForceLocation != Machikoro.Battle.Location.InvalidLocation && 
@@ -727,7 +727,7 @@ public partial class BattleScene : SceneBase
                         int diceValue;
                         if (stageCheck.CanPlaceOnLocation(playerIndex, confirmedCardCheck.UniqueId, card.Location, out diceValue) &&
                             diceValue <= this.Battle.Players[playerIndex].Coin) {
-                            AudioManager.PlaySystemSound((int)SystemSE.BUTTON_TAP, 1f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f, false);
                             this.battleStage.StopPlaceableEffect(this.selectedLoc, true);
                             this.selectedLoc = card.Location;
                             this.battleStage.PlayPlaceableEffect(playerIndex, selectedLoc, confirmedCardCheck.Battle.Width);
@@ -759,7 +759,7 @@ public partial class BattleScene : SceneBase
                     break;
                 }
                 Machikoro.Battle.BattleMessage nextMessage = this.Battle.PeekMessage();
-                if (nextMessage.Type == BattleMessageType.Invalid) {
+                if (nextMessage.Type == BattleMessageType.None) {
                     break;
                 }
                 CloseWaitingLog();

@@ -393,7 +393,7 @@ public partial class BattleScene : SceneBase
 
                     enemyInfo.ConfirmDiscard(lastMessage.PlayerIndex, discardList);
 
-                    AudioManager.PlaySystemSound(AudioManager.AudioSEId.End_Card);
+                    AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_34);
                     // Holds the discard presentation for 1.5 seconds before the hand view is
                     // refreshed in End.
                     waitTimer = 1.5f;
@@ -582,11 +582,11 @@ public partial class BattleScene : SceneBase
                                 battleStage.RaiseDiceLane(i, 0.01f, i * 0.1f);
                             }
 
-                            AudioManager.PlaySystemSound(AudioManager.AudioSEId.Fanfare_Victory);
+                            AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_39_01);
                         }
                         else
                         {
-                            AudioManager.PlaySystemSound(AudioManager.AudioSEId.Fanfare_Defeat);
+                            AudioManager.PlaySystemSound((int)Sound.BattleSeId.SE_40);
                         }
 
                         AudioManager.StopBgm(0.0f);
@@ -880,9 +880,9 @@ public partial class BattleScene : SceneBase
             PlayBGM(32);
         }
 
-        UiScene.BattleTopMenuViewModel battleTopMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.BattleTopMenuViewModel>((int)UiScene.UiControllerId.BattleTopMenu);
+        UiScene.BattleTopMenuViewModel battleTopMenuViewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.BattleTopMenuViewModel>((int)UiSceneId.BattleTopMenu);
         battleTopMenuViewModel.Setup();
-        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiScene.UiControllerId.BattleTopMenu, 0, false);
+        EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.BattleTopMenu, 0, false);
 
         battleResult.Root.SetActive(true);
 
@@ -973,7 +973,7 @@ public partial class BattleScene : SceneBase
         // TipsのPopupを出してから終わる
         if (Battle.IsEnd)
         {
-            UiScene.TipsMenuViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.TipsMenuViewModel>((int)UiScene.UiControllerId.TipsMenu);
+            UiScene.TipsMenuViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<UiScene.TipsMenuViewModel>((int)UiSceneId.TipsMenu);
 
             Tips.TipsCategory category = Tips.TipsCategory.BattleLose;
 
@@ -984,7 +984,7 @@ public partial class BattleScene : SceneBase
 
             int tipsId = UiScene.TipsMenuViewModel.GetRandomTipsId(category);
             viewModel.Setup(tipsId, true);
-            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiScene.UiControllerId.TipsMenu, -1, false);
+            EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TipsMenu, -1, false);
             EngineSingleton<UiSceneManager>.Instance.SetNextLevel(null);
         }
         else

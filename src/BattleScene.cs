@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GekiAtoZ;
 using Machikoro;
 using Machikoro.Battle;
 using Machikoro.Battle.Message;
@@ -103,7 +102,7 @@ public partial class BattleScene : SceneBase {
 	BattleMessage lastMessage;
 	RollDice lastRollDiceMessage;
 	FixDiceValue lastFixDiceValueMessage;
-	CardEffectTarget lastCardEffectTargetMessage;
+	Machikoro.Battle.Message.CardEffectTarget lastCardEffectTargetMessage;
 	float waitTimer;
 	float unskippableTimer;
 	public bool IsAwayFromKeyboard { get; private set; }
@@ -114,9 +113,9 @@ public partial class BattleScene : SceneBase {
 	bool isPrintingWaitingLog;
 
 	public Vector3[] PlayerEffectPosListInCanvas;
-	public Vector3[] PlayerEffectDestPosList = new Vector3[Consts.MaxPlayerCount];   //バトルプレイヤー演出表示場所
-	public Vector3[] PlayerEffectSpawnPosList = new Vector3[Consts.MaxPlayerCount];  //バトルプレイヤー演出生成場所
-	public Vector3[] PlayerEffectFarSpawnPosList = new Vector3[Consts.MaxPlayerCount];
+	public Vector3[] PlayerEffectDestPosList = new Vector3[Constant.MaxPlayers];   //バトルプレイヤー演出表示場所
+	public Vector3[] PlayerEffectSpawnPosList = new Vector3[Constant.MaxPlayers];  //バトルプレイヤー演出生成場所
+	public Vector3[] PlayerEffectFarSpawnPosList = new Vector3[Constant.MaxPlayers];
 	public Vector3 MasterEffectPos = Vector3.zero;
 	public Vector3 StageCenterEffectPos = Vector3.zero;
 	public Vector3 SystemEffectPos = new Vector3(0, 0, 1);
@@ -187,7 +186,7 @@ public partial class BattleScene : SceneBase {
 	float autoPlayInputTimer;
 	bool orderSelected;
 	int orderReqCardIndex = -1;
-	int[] tempCoinValueList = new int[Consts.MaxPlayerCount];
+	int[] tempCoinValueList = new int[Constant.MaxPlayers];
 
 	public bool MovesCameraOnPlaceInitialCard = false;
 
@@ -283,7 +282,7 @@ public partial class BattleScene : SceneBase {
 	public int PosIndexToPlayerIndex(int posIndex) {
         // PosIndex is based on LocalPlayerIndex as 0, and PlayerIndex is index that is memorized in BattleModel
         // index moves like: **(0)**(1)(2)(3) -> (3)**(0)(1)(2) ~ (1)(2)(3)**(0).
-		int playerIndex = (posIndex + ClientPosIndex) % (int)Consts.MaxPlayerCount;
+		int playerIndex = (posIndex + ClientPosIndex) % (int)Constant.MaxPlayers;
 		// The table row is PlayerCount, so PlayerCount must be 0-4 and columns outside the table's
 		// filled entries give -1 for unused seats.
 		return PosIndexToPlayerIndexTable[PlayerCount, playerIndex];
@@ -296,7 +295,7 @@ public partial class BattleScene : SceneBase {
 		if (posIndex >= 0) {
 			// Adding MaxPlayerCount before the modulo keeps the result non-negative. Example:
 			// table seat 0 with ClientPosIndex 2 gives (0 - 2 + 4) % 4 = 2.
-			posIndex = (posIndex - ClientPosIndex + (int)Consts.MaxPlayerCount) % (int)Consts.MaxPlayerCount;
+			posIndex = (posIndex - ClientPosIndex + (int)Constant.MaxPlayers) % (int)Constant.MaxPlayers;
 		}
 		return posIndex;
 	}
@@ -326,11 +325,11 @@ public partial class BattleScene : SceneBase {
 		// Canvas positions of the player panels are captured only once, from the first call that
 		// finds a player with data; later calls reuse them even if the panels move.
 		if( this.PlayerEffectPosListInCanvas == null || this.PlayerEffectPosListInCanvas.Length == 0 ) {
-			for (int i = 0; i < (int)Consts.MaxPlayerCount; i++ ) {
+			for (int i = 0; i < (int)Constant.MaxPlayers; i++ ) {
 				BattleEnemyInfo playerInfo = this.enemyInfo.EnemyList[i];
 				if (playerInfo != null && playerInfo.PlayerData != null) {
 					if (this.PlayerEffectPosListInCanvas == null || this.PlayerEffectPosListInCanvas.Length == 0) {
-						this.PlayerEffectPosListInCanvas = new Vector3[(int)Consts.MaxPlayerCount];
+						this.PlayerEffectPosListInCanvas = new Vector3[(int)Constant.MaxPlayers];
 					}
 					this.PlayerEffectPosListInCanvas[i] = playerInfo.transform.position;
 				}
@@ -338,7 +337,7 @@ public partial class BattleScene : SceneBase {
 		}
 
 		if( this.PlayerEffectPosListInCanvas != null && this.PlayerEffectPosListInCanvas.Length > 0 ) {
-			for (int i = 0; i < (int)Consts.MaxPlayerCount; i++) {
+			for (int i = 0; i < (int)Constant.MaxPlayers; i++) {
 				BattleEnemyInfo playerInfo = this.enemyInfo.EnemyList[i];
 				if (playerInfo != null && playerInfo.PlayerData != null) {
 					Vector3 unprojectedDest = this.PlayerEffectPosListInCanvas[i];
@@ -719,7 +718,7 @@ public partial class BattleScene : SceneBase {
 		return true;
 	}
 
-	public void ShowPlayerSelect(int selectablePlayerBits, bool allowCancel) {
+	public void ShowPlayerSelect(int selectablePlayerBits, bool allowCancel = false) {
 		playerSelectWindow.SetupList();
 		playerSelectWindow.ShowMenu(allowCancel);
 		battleInfoWindow.SetText(ResourceManager.BattleTextTable.GetFormatText("SelectPlayer"));
@@ -750,7 +749,7 @@ public partial class BattleScene : SceneBase {
 
 	public void ShowSelectStageLoc(int playerIndex,
 		CardEffectSelectingTarget targetType,
-		int selectablePlayerBits, int diceValueMin, int diceValueMax, bool isMagicCard) {
+		int selectablePlayerBits, int diceValueMin, int diceValueMax, bool isMagicCard = false) {
 		bool isCard = targetType.SelectsCardType();
 		bool isLandmark = targetType.SelectsLandmarkType();
 		bool isDiceValue = targetType.SelectsDiceValueType();

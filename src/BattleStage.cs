@@ -671,7 +671,7 @@ public class BattleStage : EngineInitializeBehaviour {
             Machikoro.CardType optionCardType,
             Machikoro.CardCategory optionCardCategory,
             int optionLocation,
-            bool isMagicCard) {
+            bool isMagicCard = false) {
         ClearSelectableLocationsWork();
 
         bool selectsDice = false;
@@ -1002,7 +1002,7 @@ public class BattleStage : EngineInitializeBehaviour {
         }
     }
 
-    public void StopPlaceableEffect(Machikoro.Battle.Location loc, bool keepTouch) {
+    public void StopPlaceableEffect(Machikoro.Battle.Location loc, bool keepTouch = false) {
         if(!battleContext.IsValidLocation(loc)) {
             return;
         }
@@ -1060,7 +1060,7 @@ public class BattleStage : EngineInitializeBehaviour {
     /// For a placed card, every cell of it is raised from its primary cell onward, so the card
     /// moves as one piece. An empty cell is raised alone. This method does no bounds check.
     /// </summary>
-    public void RaiseStageCard(Machikoro.Battle.Location loc, float duration, float delay) {
+    public void RaiseStageCard(Machikoro.Battle.Location loc, float duration, float delay = 0.0f) {
         BattleStageCard stageCard = cardInstances[loc.DiceValueIndex][loc.RowIndex];
         if(stageCard.Card != null) {
             int primaryDiceIndex = loc.DiceValueIndex - stageCard.WidthIndex;

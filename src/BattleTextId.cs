@@ -151,4 +151,5 @@ public enum BattleTextId
 	MagicEffectRedIncomeRateOnus,	//!< $1ターンの間、赤属性の収益が減少する発動中は「もう一回振る」を１回多く取得。
 	MagicEffectPurpleIncomeRateOnus,	//!< $1ターンの間、紫属性の収益が減少する発動中は「もう一回振る」を１回多く取得。
 	MagicEffectTargetCardIncomeRateOnus,	//!< $1ターンの間、指定建物の収益が減少する発動中は「もう一回振る」を１回多く取得。
+	CardMagicType,	//!< $1：$2（マジックカードの名前と説明）
 }

@@ -102,7 +102,7 @@ namespace Machikoro
         /// The background is shown only when a UI scene is needed and the top scene is not in its
         /// tick state. With no top scene, it follows needUiScene.
         /// </summary>
-        public void UpdatePreventableButtonBG( bool needUiScene )
+        public void UpdatePreventableButtonBG( bool needUiScene = true )
         {
             if ( prebentableButtonBG == null ) return;
             bool buttonBGActive = needUiScene;

@@ -332,7 +332,7 @@ namespace Machikoro {
 		}
 
 
-		public override bool RewardTick_Check( BattleResult resultUI )
+		public override bool RewardTick_Check( UI.BattleResult resultUI )
 		{
 			// Waits for the result screen's Next button to become usable before the tutorial can
 			// finish.

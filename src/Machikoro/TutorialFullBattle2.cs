@@ -329,7 +329,7 @@ namespace Machikoro
 			HideWindow();
 			return true;
 		}
-		public override bool RewardTick_Check( BattleResult resultUI )
+		public override bool RewardTick_Check( UI.BattleResult resultUI )
 		{
 			// Wait until the Next button can be pressed before moving on.
 			if( !resultUI.BottomMenu.ButtonNext.interactable )

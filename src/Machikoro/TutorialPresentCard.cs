@@ -12,7 +12,7 @@ namespace Machikoro
 	/// </summary>
 	public class TutorialPresentCard : TutorialBase
 	{
-		const GameProgress TargetGameProgress = GameProgress.TutorialPresentCard;
+		const GameProgress TargetGameProgress = GameProgress.CardPresent1Done;
 
 		/// <summary>
 		/// Steps run in order from Start; Init enters at Start or at GotPresent depending on the

@@ -254,7 +254,7 @@ namespace Machikoro
 			}
 		}
 
-		public override bool RewardTick_Check(BattleResult resultUI)
+		public override bool RewardTick_Check(UI.BattleResult resultUI)
 		{
 			if (!resultUI.BottomMenu.ButtonNext.interactable)
 				return false;

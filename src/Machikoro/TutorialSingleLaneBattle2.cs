@@ -299,7 +299,7 @@ namespace Machikoro
 			      return true;
 		    }
       
-		    public override bool RewardTick_Check( BattleResult resultUI )
+		    public override bool RewardTick_Check( UI.BattleResult resultUI )
 		    {
 			      // The result screen's Next button must be interactable before any talk step is
 			      // taken.

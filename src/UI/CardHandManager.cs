@@ -38,6 +38,9 @@ namespace UI
         // One entry a state (Rest, View, Select)
         public SStateParams[] StateParams;
 
+        // Select layout used while the select root is moved (tutorials)
+        public SStateParams MovedSelectParams;
+
         // Card shown large from the map
         public BattleCard MapDetailCard;
 
@@ -54,6 +57,7 @@ namespace UI
         ulong confirmedCardId = 0;
         ulong playerConfirmedCardId = 0;
         bool confirmIconVisible = false;
+        bool selectRootMoved = false;
 
         public EHandState CurrentState { get { return state; } }
         public bool StateChanged { get; set; }
@@ -326,6 +330,15 @@ namespace UI
             }
         }
 
+        public void ClearTouchingCard(bool clearConfirmed)
+        {
+            TouchingCard = null;
+            if (clearConfirmed)
+            {
+                confirmedCardId = 0;
+            }
+        }
+
         public void SetConfirmCardIconVisible(bool set)
         {
             confirmIconVisible = set;
@@ -356,8 +369,18 @@ namespace UI
         }
 
         // ************************ 配置 ************************
+        public void MoveSelectStateRoot(bool set)
+        {
+            selectRootMoved = set;
+            RequsetPostionAdjust(MaxAdjustCount);
+        }
+
         SStateParams GetStateParams(EHandState handState)
         {
+            if (handState == EHandState.Select && selectRootMoved && MovedSelectParams.rootPos != null)
+            {
+                return MovedSelectParams;
+            }
             int index = (int)handState;
             if (StateParams == null || index >= StateParams.Length)
             {

@@ -92,7 +92,7 @@ namespace WebApi
         public static string CreateReplay(BattleContext battle, int playerIndex)
         {
             var replay = new BattleReplay();
-            replay.PlayerId = battle.Players[playerIndex].Settings.PlayerId;
+            replay.PlayerId = battle.PlayerSettings[playerIndex].PlayerId;
             replay.Settings = battle.Settings;
             replay.Commands = BattleCommand.CompressCommandArray(battle.CommandHistory);
             return JsonMapper.ToJson(replay);

@@ -238,9 +238,8 @@ namespace Machikoro.Battle
 			SendCommand(Command.DiscardCard.Create(ClientIndex, playerIndex, Turn, ContinuousTurnCount, c[0], c[1], c[2], c[3], c[4], c[5], c[6]));
 		}
 
-		public void DirectPlacePlayerCardForTutorial(int playerIndex, int cardId, Location location)
+		public void DirectPlacePlayerCardForTutorial(int playerIndex, ulong id, Location location)
 		{
-			ulong id = Players[playerIndex].GetBattleCardId(cardId);
 			if (!IsValidBattleCardId(id) || Stage.PlacePlayerCard(playerIndex, id, location) < 0) { return; }
 			Players[playerIndex].CardsInTalon.Remove(id);
 			Players[playerIndex].DrawnCards.Remove(id);
