@@ -1,6 +1,7 @@
 using System;
 using Machikoro.Battle;
 using UnityEngine;
+using UI;
 
 namespace Machikoro {
 	/// <summary>

@@ -234,7 +234,7 @@ namespace Machikoro
 		{
 			var result = new List<CardModel>();
 			// An empty list is returned when the character gift progress entry has no items.
-			var data = ResourceManager.GameProgressDatabase.GetData((int)GameProgress.CharaCardPresent);
+			var data = ResourceManager.GameProgressDatabase.GetData((int)GameProgress.CharaCardPresent1Done);
 			if (data.Items == null)
 			{
 				return result;

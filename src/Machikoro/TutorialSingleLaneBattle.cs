@@ -774,7 +774,7 @@ namespace Machikoro
 			CardDetailPopup window = EngineSingleton<UIManager>.Instance.GetBuildingWindow();
 			window.HideMenu();
 
-			string TutorialRewardPlayerName = PlayerInfo.Name;
+			string TutorialRewardPlayerName = MachikoroClient.ViewModel.PlayerInfo.Name;
 
 			//	「もぐら塾の」勝利セリフ
 			talkMsg.ResetAssigmentText();
