@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using gamesystem;
 namespace UI {
     /// <summary>
     /// Avatar overview screen. It opens with the In animation and closes through Out and then
@@ -48,7 +47,7 @@ namespace UI {
 
             StartOpenAnimation();
 
-            AudioManager.PlaySystemSound(SystemSeType.SE_Menu_Avatar_Open);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
         }
 
         /// <summary>
@@ -143,7 +142,7 @@ namespace UI {
                 // argument is never read.
                 StartCoroutine("HideRoutine", AnimationNameHash_Out);
             }
-            AudioManager.PlaySystemSound(SystemSeType.SE_Menu_Common_Close);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
         }
 
         /// <summary>

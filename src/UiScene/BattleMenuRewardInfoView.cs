@@ -174,31 +174,31 @@ namespace UiScene {
 
                         
                             if (reward.ItemType == ItemType.Flag) {
-                                AudioManager.PlaySystemSound(AudioManager.SoundSystemId.Decide);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                                 //称号の表示
                                 int titleId = reward.TitleId;
 
                                 // 称号情報窓のViewModel取得
-                                var viewModel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneIdTable.PlayerTitleDetailWindow);
+                                var viewModel = UiSceneView.GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneId.PlayerTitleDetailWindow);
 
                                 // 称号情報窓にパラメータ設定
                                 viewModel.Setup(titleId);
 
                                 // 称号情報窓を表示
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneIdTable.PlayerTitleDetailWindow, this.SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.PlayerTitleDetailWindow, this.SceneId);
 
 
                             }
                             else if(reward.ItemType == ItemType.Item) {
-                                AudioManager.PlaySystemSound(AudioManager.SoundSystemId.Decide);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                                 //ITEMの表示
-                                var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneIdTable.ItemDetailWindow);
+                                var viewModel = UiSceneView.GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneId.ItemDetaileWindow);
                                 viewModel.Setup(reward.ItemId, reward.ItemNum);
 
                                 // アイテム情報窓を表示
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneIdTable.ItemDetailWindow, this.SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ItemDetaileWindow, this.SceneId);
                             }
                         }
                         return true;

@@ -1,6 +1,5 @@
 using System;
 using Machikoro;
-using Machikoro.Net;
 using UI;
 using UnityEngine;
 
@@ -185,7 +184,7 @@ namespace UiScene
 			{
 				case EButtonID.Common_Back:		//common
 				case EButtonID.Common_Home:
-					AudioManager.PlaySystemSound(AudioDefine.SystemSE.えらぶ_その他１, 1.0f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 					currentState = State.ReqQuestionReturn;
 					return true;
 
@@ -294,10 +293,10 @@ namespace UiScene
 
 			EngineSingleton<UiSceneManager>.Instance.Clear();
 
-			var viewModelHomeMain = GetViewModel<HomeMenuMainViewModel>(UiSceneViewID.Home_Main);
+			var viewModelHomeMain = GetViewModel<HomeMenuMainViewModel>(UiSceneId.HomeMenuMain);
 			viewModelHomeMain.Setup();
 
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneViewID.Home_Main);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.HomeMenuMain);
 
 			Engine.TransitionManager.EndTransition();
 
@@ -306,7 +305,7 @@ namespace UiScene
 
 		private void PushedProfile()
 		{
-			AudioManager.PlaySystemSound(AudioDefine.SystemSE.せんたく, 1.0f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 			OpenProfile(viewModel.Id);
 		}
 
@@ -316,7 +315,7 @@ namespace UiScene
 		/// </summary>
 		private void PushedComment()
 		{
-			AudioManager.PlaySystemSound(AudioDefine.SystemSE.せんたく, 1.0f);
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f);
 
 			var id = (UInt64)0;
 

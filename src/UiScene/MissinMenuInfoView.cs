@@ -112,7 +112,7 @@ namespace UiScene
             else if (mode == Mode.First)
             {
                 // サウンド
-                AudioManager.PlaySystemSound(SystemSoundType.MenuOpen);
+                AudioManager.PlaySystemSound((int)Sound.SeId.SE_100);
 
                 // 表示開始
                 globalMenuUi.MissionInfoRoot.ShowMenu();
@@ -157,7 +157,7 @@ namespace UiScene
                 // 新たな情報画面をチェックしていたならばミッション情報を更新する
                 if (data.state == MissionListState.New)
                 {
-                    MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>(SceneId.MissionList);
+                    MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>(UiSceneId.MissionMenuMain);
                     missionViewModel.RefreshMissionList();
                 }
 
@@ -236,7 +236,7 @@ namespace UiScene
                 {
                     globalMenuUi.MissionInfoRoot.StartHide();
 
-                    AudioManager.PlaySystemSound(SystemSoundType.MenuClose);
+                    AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 
                     CardDetailPopup ui = UIManager.Instance.GetBuildingWindow();
                     if (ui != null && !ui.IsMenuComplete)
@@ -310,7 +310,7 @@ namespace UiScene
                 case EButtonID.Common_Window_Ok:   // ウインドウを閉じる
                     {
                         // SE
-                        AudioManager.PlaySystemSound(SystemSoundType.Decision);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 
                         OnBack();
                     }
@@ -350,28 +350,28 @@ namespace UiScene
                             // 称号アイコンだったら
                             if (missionReward.ItemType == ItemType.Flag)
                             {
-                                AudioManager.PlaySystemSound(SystemSoundType.Decision);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                                 int titleId = missionReward.TitleId;
 
                                 // ビューモデルを取り、設定する
-                                PlayerTitleDetailWindowViewModel viewModel = GetViewModel<PlayerTitleDetailWindowViewModel>(SceneId.PlayerTitleDetailWindow);
+                                PlayerTitleDetailWindowViewModel viewModel = GetViewModel<PlayerTitleDetailWindowViewModel>(UiSceneId.PlayerTitleDetailWindow);
                                 viewModel.Setup(titleId);
 
                                 // シーン生成
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(SceneId.PlayerTitleDetailWindow, SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.PlayerTitleDetailWindow, SceneId);
                             }
                             // アイテムアイコンだったら
                             else if (missionReward.ItemType == ItemType.Item)
                             {
-                                AudioManager.PlaySystemSound(SystemSoundType.Decision);
+                                AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
                                 int itemId = missionReward.ItemId;
                                 int num = missionReward.ItemNum;
                                 // ビューモデルを取り、設定する
-                                UiSceneItemDetaileWindowViewModel viewModel = GetViewModel<UiSceneItemDetaileWindowViewModel>(SceneId.ItemDetailWindow);
+                                UiSceneItemDetaileWindowViewModel viewModel = GetViewModel<UiSceneItemDetaileWindowViewModel>(UiSceneId.ItemDetaileWindow);
                                 viewModel.Setup(itemId, num);
 
                                 // シーン生成
-                                EngineSingleton<UiSceneManager>.Instance.CreateScene(SceneId.ItemDetailWindow, SceneId);
+                                EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.ItemDetaileWindow, SceneId);
                             }
                          }
                     }
@@ -495,7 +495,7 @@ namespace UiScene
             EngineSingleton<MachikoroClient>.Instance.RefreshPlayerStatus();
 
             // ミッション情報を更新する
-            MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>(SceneId.MissionList);
+            MissionListViewModel missionViewModel = GetViewModel<MissionListViewModel>(UiSceneId.MissionMenuMain);
             missionViewModel.RefreshMissionList();
 
             mode = Mode.None;

@@ -122,12 +122,12 @@ namespace UiScene
 
         public void ShowPassportDetail()
         {
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.Click);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>(UiSceneName.PassportDetail);
+            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>(UiSceneId.ShopMenuPassportDetail);
             viewModel.Setup();
             EngineSingleton<UiSceneManager>.Instance.CreateScene(
-                UiSceneName.PassportDetail, this.SceneId);
+                UiSceneId.ShopMenuPassportDetail, this.SceneId);
         }
 
         protected override bool FadeOut(bool isFirstFrame)

@@ -30,7 +30,7 @@ namespace UiScene
 
         protected override bool FadeIn(bool isFirstFrame)
         {
-            this.PrevSceneId = (int)UiSceneId.Team;
+            this.PrevSceneId = (int)UiSceneId.TeamMenuMain;
             this.state = State.None;
             // -1 means no board picked; every button handler sets a real index before any web call
             // reads it through GetSelectBoardId.
@@ -131,14 +131,14 @@ namespace UiScene
                     if (this.OnApiTeamBbsGetItem())
                     {
                         //ターゲットのシーンのビューモデルを取得
-                        TeamBoardDetailViewModel rvm = UiSceneView.GetViewModel<TeamBoardDetailViewModel>(UiSceneId.TeamBoardDetail);
+                        TeamBoardDetailViewModel rvm = UiSceneView.GetViewModel<TeamBoardDetailViewModel>(UiSceneId.TeamMenuBoardDetail);
 
                         // Hands over the list index, not the board id, so the detail view model
                         // must read the same board list this screen shows.
                         rvm.Setup(this.viewModel.selectBoardIndex);
 
                         //ターゲットのシーンへ遷移
-                        this.ChangeNextScene(UiSceneId.TeamBoardDetail, false);
+                        this.ChangeNextScene(UiSceneId.TeamMenuBoardDetail, false);
                     }
                     this.state = State.None;
                     break;
@@ -260,7 +260,7 @@ namespace UiScene
                             var text = ResourceManager.CommonTextTable.GetText("TeamBoardListDeleteDialog");
                             var popupInfo = new UI.PopUpInfo(UI.EPopUpLayout.Button2, text);
                             Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpWindow(popupInfo, false, false);
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.ConfirmPopup, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1.0f, false);
                         }
                     }
                     return true;
@@ -277,7 +277,7 @@ namespace UiScene
                             popupInfo.inputLimit = Machikoro.MachikoroClient.GameConfig.TeamBbsTitleNameMax;
                             popupInfo.text = ResourceManager.CommonTextTable.GetFormatText("TeamBoardListNameEditPopup", popupInfo.inputLimit);
                             Machikoro.EngineSingleton<UI.UIManager>.Instance.ShowPopUpInputWindow(true, popupInfo, false);
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                         }
                     }
                     return true;
@@ -287,7 +287,7 @@ namespace UiScene
                         if (buttonIndex >= 0)
                         {
                             this.viewModel.selectBoardIndex = buttonIndex;
-                            AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                            AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                             if (this.ApiTeamBbsGetItem())
                             {
                                 this.state = State.WaitBbsGetItem;
@@ -298,13 +298,13 @@ namespace UiScene
                 case UI.EButtonID.Team_BoardList_Create:
                     {
                         //ターゲットのシーンのビューモデルを取得
-                        TeamBoardCreateMenuViewModel rvm = UiSceneView.GetViewModel<TeamBoardCreateMenuViewModel>(UiSceneId.TeamBoardCreate);
+                        TeamBoardCreateMenuViewModel rvm = UiSceneView.GetViewModel<TeamBoardCreateMenuViewModel>(UiSceneId.TeamMenuBoardCreate);
                         // The view model is reset before the create scene is made, so that scene
                         // opens with fresh defaults.
                         rvm.Setup();
                         //ターゲットのシーンへ遷移
-                        Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamBoardCreate, this.SceneId, false);
-                        AudioManager.PlaySystemSound((int)AudioManager.SystemSound.Touch, 1.0f, false);
+                        Machikoro.EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TeamMenuBoardCreate, this.SceneId, false);
+                        AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1.0f, false);
                     }
                     return true;
             }

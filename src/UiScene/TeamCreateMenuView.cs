@@ -45,7 +45,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 		protected override bool FadeIn(bool isFirstFrame)
 		{
 			// Back from this screen goes to the team search menu.
-			PrevSceneId = (int)UiSceneId.TeamFindMenu;
+			PrevSceneId = (int)UiSceneId.TeamList;
 
 			TeamMenu.TopCreateMenuRoot.ShowMenu();
 			TeamMenu.TopCreateMenuRoot.UpdateEmblem(viewModel.EmblemIconId, viewModel.EmblemBgId, viewModel.EmblemFrameId);
@@ -80,7 +80,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 				// the emblem.
 				if (state == State.ChangeEmblem)
 				{
-					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelectMenu);
+					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelect);
 					viewModel.EmblemIconId = emblemViewModel.DecideEmblemIconId;
 					viewModel.EmblemBgId = emblemViewModel.DecideEmblemBgId;
 					viewModel.EmblemFrameId = emblemViewModel.DecideEmblemFrameId;
@@ -137,7 +137,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 
 			if (Result == UI.EButtonID.Common_Window_Yes)
 			{
-				AudioManager.PlaySystemSound((int)AudioManager.SystemSoundID.Decision, 1f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
 				// Pending requests or invitations bring up a second confirmation first. Creating
 				// goes ahead only if the player also answers Yes there.
@@ -178,7 +178,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 
 			if (Result == UI.EButtonID.Common_Window_Yes)
 			{
-				AudioManager.PlaySystemSound((int)AudioManager.SystemSoundID.Decision, 1f);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
 				if (ApiTeamCreate())
 				{
@@ -224,10 +224,10 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 			{
 				// The team home view model is set up before the scene change, so it is ready when
 				// the scene opens.
-				TeamHomeViewModel viewModel = GetViewModel<TeamHomeViewModel>((int)UiSceneId.TeamHomeMenu);
+				TeamHomeViewModel viewModel = GetViewModel<TeamHomeViewModel>((int)UiSceneId.TeamHome);
 				viewModel.Setup();
 
-				ChangeNextScene((int)UiSceneId.TeamHomeMenu);
+				ChangeNextScene((int)UiSceneId.TeamHome);
 
 				return true;
 			}
@@ -303,7 +303,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 				// 募集状態変更
 				case UI.EButtonID.Team_Create_Member:
 					TeamMenu.TopCreateMenuRoot.ChangeRecruitingButton();
-					AudioManager.PlaySystemSound((int)AudioManager.SystemSoundID.Decision, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 					ret = true;
 					break;
 
@@ -325,7 +325,7 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 						return true;
 					}
 
-					AudioManager.PlaySystemSound((int)AudioManager.SystemSoundID.Decision, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04, 1f);
 
 					string str = ResourceManager.CommonTextTable.GetFormatText("TeamCreateDialogInfo", viewModel.TeamName);
 
@@ -339,19 +339,19 @@ public class TeamCreateMenuView : HomeMenuWithBgViewBase
 					break;
 
 				case EButtonID.Team_Create_Style:
-					AudioManager.PlaySystemSound((int)AudioManager.SystemSoundID.Tap, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 					ret = true;
 					break;
 
 				case EButtonID.Team_Change_Emblem:
-					AudioManager.PlaySystemSound((int)AudioManager.SystemSoundID.Tap, 1f);
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01, 1f);
 
-					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelectMenu);
+					TeamEmblemSelectMenuViewModel emblemViewModel = GetViewModel<TeamEmblemSelectMenuViewModel>((int)UiSceneId.TeamEmblemSelect);
 					// The last argument turns off the emblem-set request. While a team is being
 					// created, the picker only records the choice.
 					emblemViewModel.Setup(viewModel.EmblemIconId, viewModel.EmblemBgId, viewModel.EmblemFrameId, false);
 
-					EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamEmblemSelectMenu, SceneId);
+					EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamEmblemSelect, SceneId);
 
 					state = State.ChangeEmblem;
 

@@ -1,0 +1,73 @@
+// The Player: does the engine's part and no more. It points Resources at Resources/, lays the first
+// scene's engine content (the Engine object with its transition manager prefab, the tagged cameras,
+// the transition canvas that Engine.Start looks up and an event system, added when each scene loads),
+// loads "SplashScreen" and runs frames, printing each scene that loads and each menu screen that opens.
+// Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press taps the active game button of that ButtonID or name)
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        int frames = 3000;
+        var presses = new Queue<KeyValuePair<string, int>>();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--frames" && i + 1 < args.Length) frames = int.Parse(args[++i]);
+            else if (args[i] == "--press" && i + 1 < args.Length)
+            {
+                string[] p = args[++i].Split('@');
+                presses.Enqueue(new KeyValuePair<string, int>(p[0], p.Length > 1 ? int.Parse(p[1]) : 0));
+            }
+        }
+        string resources = Environment.GetEnvironmentVariable("RESOURCES_PATH");
+        if (!string.IsNullOrEmpty(resources)) Resources.RootPath = resources;
+
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            Console.WriteLine("scene: " + scene.name);
+            EngineContent.Lay();
+        };
+        SceneManager.LoadScene(AppScene.SplashScreen);
+
+        string lastScreen = null;
+        for (int frame = 0; frame < frames; frame++)
+        {
+            PlayerLoop.Frame();
+            string screen = CurrentScreen();
+            if (screen != null && screen != lastScreen)
+            {
+                Console.WriteLine("screen: " + screen);
+                lastScreen = screen;
+            }
+            if (presses.Count > 0 && frame >= presses.Peek().Value && Press(presses.Peek().Key))
+            {
+                Console.WriteLine("press: " + presses.Dequeue().Key);
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>The top menu screen of the stacked menu system.</summary>
+    static string CurrentScreen()
+    {
+        if (!UiSceneManager.IsInstanced) return null;
+        UiSceneView view = UnityEngine.Object.FindObjectsOfType<UiSceneView>().LastOrDefault();
+        return view != null ? view.GetType().Name : null;
+    }
+
+    /// <summary>Taps the active, interactable game button whose ButtonID or object has that name: it fires
+    /// onReleased, where the game counts a click.</summary>
+    static bool Press(string name)
+    {
+        UI.ButtonBase button = UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
+            .FirstOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
+        if (button == null) return false;
+        button.onReleased.Invoke();
+        return true;
+    }
+}
