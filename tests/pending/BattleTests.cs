@@ -95,6 +95,10 @@ public class BattleTests
 		Assert.Contains(BattleMessageType.PlayerWin, seen);
 		Assert.Equal(2, context.Stage.GetTeamLandmarkCount(context.WinnerPlayerIndex));
 		Assert.True(context.CommandHistory.Count > 0);
+		// The result posted to the server ranks the winner first.
+		var ranks = WebApi.BattleResultTask.GetRanks(context);
+		Assert.Equal(0, ranks[context.WinnerPlayerIndex]);
+		Assert.Equal(1, ranks[1 - context.WinnerPlayerIndex]);
 
 		// The same seed and the same commands give the same game on a second client.
 		var replay = Battle(7, 2, Seat(0, Wheat, Wheat, Store, Cafe, Wheat), Seat(1, Wheat, Cafe, Store, Wheat, Cafe));
@@ -108,9 +112,9 @@ public class BattleTests
 	public void IncomeFollowsTheIncomeTypeAndNobodyPaysBelowZero()
 	{
 		var context = Battle(1, 2, Seat(0, Wheat, Store), Seat(1, Cafe));
-		context.DirectPlacePlayerCardForTutorial(0, Wheat, new Location(0, 1));
-		context.DirectPlacePlayerCardForTutorial(0, Store, new Location(1, 1));
-		context.DirectPlacePlayerCardForTutorial(1, Cafe, new Location(1, 2));
+		context.DirectPlacePlayerCardForTutorial(0, context.Players[0].GetBattleCardId(Wheat), new Location(0, 1));
+		context.DirectPlacePlayerCardForTutorial(0, context.Players[0].GetBattleCardId(Store), new Location(1, 1));
+		context.DirectPlacePlayerCardForTutorial(1, context.Players[1].GetBattleCardId(Cafe), new Location(1, 2));
 
 		// Seat 0 rolls 2: the red cafe takes 2 of its 3 coins first, then its own store pays 3.
 		Assert.Equal(1, context.GetPlayerDiceSimulation(0, 0, 2).Income);
@@ -121,7 +125,7 @@ public class BattleTests
 
 		var poor = Battle(1, 2, Seat(0, Store), Seat(1, Cafe));
 		poor.Players[0].Coin = 1;
-		poor.DirectPlacePlayerCardForTutorial(1, Cafe, new Location(1, 2));
+		poor.DirectPlacePlayerCardForTutorial(1, poor.Players[1].GetBattleCardId(Cafe), new Location(1, 2));
 		Assert.Equal(1, poor.GetPlayerDiceSimulation(0, 1, 2).Income);
 	}
 
@@ -131,7 +135,7 @@ public class BattleTests
 		var bankRule = new List<BattleCardInfo> { new BattleCardInfo { Id = Bank, Actv = true }, new BattleCardInfo { Id = Hall } };
 		var ruined = Battle(3, 1, bankRule, Seat(0, Wheat), Seat(1, WideCafe));
 		ruined.Players[0].Coin = 0;
-		ruined.DirectPlacePlayerCardForTutorial(1, WideCafe, new Location(0, 1));
+		ruined.DirectPlacePlayerCardForTutorial(1, ruined.Players[1].GetBattleCardId(WideCafe), new Location(0, 1));
 		var seen = Run(ruined, 50);
 		Assert.Contains(BattleMessageType.PlayerBankrupted, seen);
 		Assert.True(ruined.Players[0].IsBankrupt);
@@ -139,7 +143,7 @@ public class BattleTests
 
 		var floor = Battle(3, 1, Seat(0, Wheat), Seat(1, WideCafe));
 		floor.Players[0].Coin = 0;
-		floor.DirectPlacePlayerCardForTutorial(1, WideCafe, new Location(0, 1));
+		floor.DirectPlacePlayerCardForTutorial(1, floor.Players[1].GetBattleCardId(WideCafe), new Location(0, 1));
 		seen = Run(floor, 6);
 		Assert.DoesNotContain(BattleMessageType.PlayerBankrupted, seen);
 		Assert.Contains(BattleMessageType.CardEffectTakeCoin, seen);
