@@ -270,7 +270,7 @@ public class AudioManager : EngineSingleton<AudioManager> {
 	/// <summary>
 	/// BGM再生
 	/// </summary>
-	public static void PlayBgm(int musicId , float fadeTime , bool isOldBgmStop = false)
+	public static void PlayBgm(int musicId , float fadeTime = 0f, bool isOldBgmStop = false)
 	{
 		// A crossfade is used only when a track is playing and fadeTime is positive; otherwise the
 		// new track starts at once and fades in from zero.
@@ -285,7 +285,7 @@ public class AudioManager : EngineSingleton<AudioManager> {
 	/// <summary>
 	/// BGMストップ
 	/// </summary>
-	public static void StopBgm(float fadeTime)
+	public static void StopBgm(float fadeTime = 0f)
 	{
 		AudioManager.Instance.stopBgm( fadeTime );
 	}

@@ -59,7 +59,7 @@ public class PhotonManager : EngineSingleton<PhotonManager>
     }
 
 
-    public void SendAcks(bool start)
+    public void SendAcks(bool start = true)
     {
         if (start)
         {

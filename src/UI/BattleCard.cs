@@ -112,7 +112,7 @@ namespace UI
 		/// Each call wraps the view model in a fresh CardListItem, so purchase flags from a
 		/// previous card are dropped and UpdatePurchaseState must run again.
 		/// </summary>
-		public void SetCard(CardViewModel card, bool isNew)
+		public void SetCard(CardViewModel card, bool isNew = false)
 		{
 			// 山札
 			this.card = new CardListItem(card);
@@ -360,7 +360,7 @@ namespace UI
 			}
 		}
 
-		public void SetTargetPos(Vector3 pos, bool instant)
+		public void SetTargetPos(Vector3 pos, bool instant = false)
 		{
 			targetPos = pos;
 			// Every new target restarts the one-second easing window, whichever of position,
@@ -382,7 +382,7 @@ namespace UI
 			}
 		}
 
-		public void SetTargetScale(Vector3 scale, bool instant)
+		public void SetTargetScale(Vector3 scale, bool instant = false)
 		{
 			targetScale = scale;
 			checkTime = 1.0f;
@@ -400,7 +400,7 @@ namespace UI
 			lerpRate = rate;
 		}
 
-		public void ShowCard(bool back)
+		public void ShowCard(bool back = false)
 		{
 			hideDelay = 0.0f;
 

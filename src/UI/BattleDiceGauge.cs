@@ -309,7 +309,7 @@ namespace UI
             }
         }
 
-        public void SetInfo(BattleContext context, int player, bool isPurchase)
+        public void SetInfo(BattleContext context, int player, bool isPurchase = false)
         {
             if (context == null)
             {
@@ -659,7 +659,7 @@ namespace UI
             }
         }
 
-        public void HideMenu(bool hideDice)
+        public void HideMenu(bool hideDice = false)
         {
             if (!isVisible)
             {

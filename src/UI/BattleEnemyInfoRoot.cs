@@ -524,7 +524,7 @@ namespace UI
             ShowPurchaseStates(lockState, false);
         }
 
-        public void ShowHandCards(bool lockState, bool magicCards)
+        public void ShowHandCards(bool lockState, bool magicCards = false)
         {
             BattleEnemyInfo info = getEnemyInfo(battleContext.LocalPlayerIndex);
             if (info != null)
@@ -663,7 +663,7 @@ namespace UI
             ShowPurchaseStates(false, false);
         }
 
-        public void LockConfirmHandCardState(bool lockState, bool magicCards)
+        public void LockConfirmHandCardState(bool lockState, bool magicCards = false)
         {
             BattleEnemyInfo info = getEnemyInfo(battleContext.LocalPlayerIndex);
             if (info != null)
