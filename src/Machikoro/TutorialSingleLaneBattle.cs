@@ -254,7 +254,7 @@ namespace Machikoro
 			}
 		}
 
-		public override bool RewardTick_Check(BattleResult resultUI)
+		public override bool RewardTick_Check(UI.BattleResult resultUI)
 		{
 			if (!resultUI.BottomMenu.ButtonNext.interactable)
 				return false;
@@ -774,7 +774,7 @@ namespace Machikoro
 			CardDetailPopup window = EngineSingleton<UIManager>.Instance.GetBuildingWindow();
 			window.HideMenu();
 
-			string TutorialRewardPlayerName = PlayerInfo.Name;
+			string TutorialRewardPlayerName = MachikoroClient.ViewModel.PlayerInfo.Name;
 
 			//	「もぐら塾の」勝利セリフ
 			talkMsg.ResetAssigmentText();
