@@ -284,7 +284,7 @@ public class BattleEnemyInfo : EngineInitializeBehaviour
 		PlayerName.text = playerData.Name;
 
 		MoneyLabel.SetValue( playerData.Coin , 1f );
-		IncomeLabel.SetColor( (EFontValueColor)(EFontValueColor.BoardGame_1P + (int)player.PlayerColorIndex) );
+		IncomeLabel.SetColor( (EFontValueColor)(EFontValueColor.Player1P + (int)player.PlayerColorIndex) );
 		IncomeLabel.SetValue( playerData.TurnIncome , 1f );
 		int placement = playerData.GetWinningPlacement();
 		// The placement returned is used directly as an index into the badge sprites, so the array

@@ -149,7 +149,7 @@ namespace UI
             {
                 DrawTimer -= Engine.GameDeltaTime;
                 // if input, skip particle timer
-                if (InputManager.IsInputBegan() && AllowDrawSkip && DrawTimer < DrawStartWait * 0.75f)
+                if (InputManager.IsInputBegan(0) && AllowDrawSkip && DrawTimer < DrawStartWait * 0.75f)
                 {
                     // Setting the timer to the continue wait makes the check below fire in this
                     // same frame.

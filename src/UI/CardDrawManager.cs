@@ -41,6 +41,10 @@ namespace UI
             MapLeft,
             MapMid,
             MapRight,
+
+            // Seat 0 (this screen) names used with a location index added.
+            Player0Card = Player1Hand,
+            Player0Deck = Player1Deck,
         }
 
         public class DrawCardInfo
@@ -188,7 +192,7 @@ namespace UI
         }
 
         public void AddCard(CardViewModel card, PlayerViewModel player, 
-            EDrawCardPos fromPos, EDrawCardPos toPos, bool immediate)
+            EDrawCardPos fromPos, EDrawCardPos toPos, bool immediate = false)
         {
             if (card == null || fromPos == EDrawCardPos.None || toPos == EDrawCardPos.None)
             {
