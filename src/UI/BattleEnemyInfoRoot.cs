@@ -149,7 +149,7 @@ namespace UI
             {
                 DrawTimer -= Engine.GameDeltaTime;
                 // if input, skip particle timer
-                if (InputManager.IsInputBegan() && AllowDrawSkip && DrawTimer < DrawStartWait * 0.75f)
+                if (InputManager.IsInputBegan(0) && AllowDrawSkip && DrawTimer < DrawStartWait * 0.75f)
                 {
                     // Setting the timer to the continue wait makes the check below fire in this
                     // same frame.
@@ -524,7 +524,7 @@ namespace UI
             ShowPurchaseStates(lockState, false);
         }
 
-        public void ShowHandCards(bool lockState, bool magicCards)
+        public void ShowHandCards(bool lockState, bool magicCards = false)
         {
             BattleEnemyInfo info = getEnemyInfo(battleContext.LocalPlayerIndex);
             if (info != null)
@@ -663,7 +663,7 @@ namespace UI
             ShowPurchaseStates(false, false);
         }
 
-        public void LockConfirmHandCardState(bool lockState, bool magicCards)
+        public void LockConfirmHandCardState(bool lockState, bool magicCards = false)
         {
             BattleEnemyInfo info = getEnemyInfo(battleContext.LocalPlayerIndex);
             if (info != null)
