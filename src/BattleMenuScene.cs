@@ -214,7 +214,7 @@ public class BattleMenuScene : SceneBase
 		int sceneId = (int)UiSceneId.BattleMenuQuestGroupSelect;
 		if (category == QuestCategory.Quest)
 		{
-			sceneId = (int)UiSceneId.BattleMenuQuestGroupMapSelect;
+			sceneId = (int)UiSceneId.BattleMenuQuestMapSelect;
 		}
 
 		if (tutorial.IsPlaying || tutorial.IsHomeMenuUnlocked == false)
@@ -236,7 +236,7 @@ public class BattleMenuScene : SceneBase
 		{
 			if (category == QuestCategory.Quest)
 			{
-				int sceneIdQuestGroupMapSelect = (int)UiSceneId.BattleMenuQuestGroupMapSelect;
+				int sceneIdQuestGroupMapSelect = (int)UiSceneId.BattleMenuQuestMapSelect;
 				BattleMenuQuestGroupMapSelectViewModel viewModel = EngineSingleton<UiSceneManager>.Instance.GetViewModel<BattleMenuQuestGroupMapSelectViewModel>(sceneIdQuestGroupMapSelect);
 				viewModel.Setup(category, questGroupId);
 			}
@@ -281,7 +281,7 @@ public class BattleMenuScene : SceneBase
 		{
 			if (category == QuestCategory.Quest)
 			{
-				int sceneIdQuestGroupMapSelect = (int)UiSceneId.BattleMenuQuestGroupMapSelect;
+				int sceneIdQuestGroupMapSelect = (int)UiSceneId.BattleMenuQuestMapSelect;
 				EngineSingleton<UiSceneManager>.Instance.CreateScene(sceneIdQuestGroupMapSelect);
 			}
 			else

@@ -113,7 +113,7 @@ namespace UiScene
 
 			if ( loginBonusObj != null )
 			{
-				DestroyObject( loginBonusObj );
+				UnityEngine.Object.DestroyObject( loginBonusObj );
 				loginBonusObj = null;
 			}
 		}
@@ -398,19 +398,19 @@ namespace UiScene
 								// the title detail window.
 								int id = FlagTypeUtils.FlagIdToId( config.Type, logInItem.ItemId );
 
-								var vm = GetViewModel<PlayerTitleDetailWindowViewModel>( UiSceneId.PlayerTitleDetailWindow );
+								var vm = GetViewModel<PlayerTitleDetailWindowViewModel>( (int)UiSceneId.PlayerTitleDetailWindow );
 								vm.Setup( id );
 
-								UiSceneManager.Instance.CreateScene( UiSceneId.PlayerTitleDetailWindow , SceneId , false );
+								UiSceneManager.Instance.CreateScene( (int)UiSceneId.PlayerTitleDetailWindow , SceneId , false );
 							}
 						}
 						// アイテム
 						else if ( logInItem.ItemType == ItemType.Item )
 						{
 							AudioManager.PlaySystemSound( 3, 1f, false );
-							var vm = GetViewModel<UiSceneItemDetaileWindowViewModel>( UiSceneManager.UiSceneId.MailMenuItemDetailWindow );
+							var vm = GetViewModel<UiSceneItemDetaileWindowViewModel>( (int)UiSceneId.ItemDetaileWindow );
 							vm.Setup( logInItem.ItemId, logInItem.ItemNum );
-							UiSceneManager.Instance.CreateScene( UiSceneManager.UiSceneId.MailMenuItemDetailWindow , SceneId , false );
+							UiSceneManager.Instance.CreateScene( (int)UiSceneId.ItemDetaileWindow , SceneId , false );
 						}
 					}
 					// Returns true even when the icon has no LogInBonusMenuItem or a type other
@@ -508,9 +508,9 @@ namespace UiScene
         private void OpenPassportShop()
         {
             AudioManager.PlaySystemSound(3, 1f, false);
-            var vm = GetViewModel<ShopMenuPassportViewModel>( UiSceneManager.UiSceneId.SilverPassportDetailWindow );
+            var vm = GetViewModel<ShopMenuPassportViewModel>( (int)UiSceneId.ShopMenuPassport );
             vm.Setup( this.SceneId );
-            UiSceneManager.Instance.CreateScene( UiSceneManager.UiSceneId.SilverPassportDetailWindow , SceneId , false );
+            UiSceneManager.Instance.CreateScene( (int)UiSceneId.ShopMenuPassport , SceneId , false );
         }
 	}
 }

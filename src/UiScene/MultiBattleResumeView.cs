@@ -45,16 +45,16 @@ namespace UiScene
             if (isFirstFrame)
             {
                 // 100%で止まっているので、ここまで待たせない。
-                TransitionManager.EndTransition();
+                Engine.TransitionManager.EndTransition();
 
                 // Forces the transition to ready so the check below can pass in this same frame.
-                TransitionManager.SetReadyForce();
+                Engine.TransitionManager.SetReadyForce();
 
                 this.multiBattleResumeMenu.Show();
                 this.multiBattleResumeMenu.ProgressDispRoot.SetText(string.Empty);
             }
 
-            if (TransitionManager.IsReady)
+            if (Engine.TransitionManager.IsReady)
             {
                 // Starting the state machine only once the fade is ready keeps Tick from running
                 // the rejoin earlier.
@@ -196,7 +196,7 @@ namespace UiScene
 
         private bool OnWaitRejoinRoom()
         {
-            if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApi.WebApiErrorCode.Succeeded)
+            if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApiErrorCode.OK)
             {
                 // バトルレジュームコマンドの受信＆タイムアウトを待つ。
                 limitTimeOfWaitStartResumeCommand =
@@ -206,7 +206,7 @@ namespace UiScene
                 state = State.WaitStartResumeCommand;
                 return true;
             }
-            else if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApi.WebApiErrorCode.Busy)
+            else if (EngineSingleton<PhotonRoom>.Instance.LastError == WebApiErrorCode.Busy)
             {
                 return false;
             }
@@ -358,7 +358,7 @@ namespace UiScene
                                 }
 
                                 // バトルレジュームの振る舞いを要求する。
-                                photonClient.EventPlayerStateCommand(Command.StartResume.Create(seatIndex, seatIndex));
+                                photonClient.EventPlayerStateCommand(Machikoro.Battle.Command.StartResume.Create(seatIndex, seatIndex));
 
                                 this.broadcastStartResumeCommand = true;
                             }

@@ -75,7 +75,7 @@ namespace UiScene
                 str,
                 UiSceneView.MessageButtonType.OneButton,
                 UiSceneView.MessageErrorType.None);
-            AudioManager.PlaySystemSound((int)Machikoro.SeType.TowerTownB);
+            AudioManager.PlaySystemSound((int)Sound.SeId.SE_24);
             // 購入直後なので、サーバーへのリクエストを行う前で、情報が変わっていないので更新を行わないと、以前の値を返してくる為、更新を行う。
             EngineSingleton<Machikoro.MachikoroClient>.Instance.RefreshPlayerStatus();
 
@@ -124,10 +124,10 @@ namespace UiScene
         {
             AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
 
-            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>(UiSceneId.ShopMenuPassportDetail);
+            var viewModel = UiSceneView.GetViewModel<PassportDetailViewModel>((int)UiSceneId.ShopMenuPassportDetail);
             viewModel.Setup();
             EngineSingleton<UiSceneManager>.Instance.CreateScene(
-                UiSceneId.ShopMenuPassportDetail, this.SceneId);
+                (int)UiSceneId.ShopMenuPassportDetail, this.SceneId);
         }
 
         protected override bool FadeOut(bool isFirstFrame)

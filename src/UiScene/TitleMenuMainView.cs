@@ -66,7 +66,7 @@ namespace UiScene
 		protected override bool Init( bool isFirstFrame )
 		{
 			this.viewModel = GetViewModel<TitleMenuMainViewModel>();
-			this.titleMenuUi = EngineSingleton<UI.UIManager>.Instance.GetTitleMenuUi();
+			this.titleMenuUi = EngineSingleton<UIManager>.Instance.GetTitleMenuUi();
 			this.state = State.None;
 
 			return true;
@@ -83,7 +83,7 @@ namespace UiScene
 			titleMenuUi.TitleMenuRoot.HideMenu();
 
 			titleMenuUi.TitleBgRoot.SetActive(true);
-			if (TransitionManager.IsReady) {
+			if (Engine.TransitionManager.IsReady) {
 				titleMenuUi.TitleLogoRoot.ShowMenu();
 				state = State.Start;
 			}
@@ -116,7 +116,7 @@ namespace UiScene
 			if (IsTopScene) {
 				switch (state) {
 				case State.FadeWait:
-					if (TransitionManager.IsReady) {
+					if (Engine.TransitionManager.IsReady) {
 						titleMenuUi.TitleLogoRoot.ShowMenu();
 						state = State.Start;
 					}
@@ -268,17 +268,17 @@ namespace UiScene
 				} else {
 					this.Login();
 				}
-				AudioManager.PlaySystemSound(Sound.SeId.SE_08);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04_02);
 				return true;
 
 
 			case EButtonID.Title_InputCode:	// ID引継ぎ
-				AudioManager.PlaySystemSound(Sound.SeId.SE_03);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 				RestoreLinkAuthToken();
 				return true;
 
 			case EButtonID.Title_ClearCash:
-				AudioManager.PlaySystemSound(Sound.SeId.SE_03);
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_03);
 				StartCacheClearConfirm();
 				return true;
 			}
@@ -323,7 +323,7 @@ namespace UiScene
 			// Reset first, so a failure path leaves the title idle unless it sets a new state
 			// itself.
 			state = State.None;
-			WebApiTaskLogin task = viewModel.LoginWebApiTask;
+			LoginApiTask task = viewModel.LoginWebApiTask;
 			if (task.IsSucceeded) {
 				MachikoroClient.ViewModel.OnLogin();
 				RankingList();
@@ -366,7 +366,7 @@ namespace UiScene
 		{
 			// While the error popup is open nothing happens. Each time it is closed, the store
 			// page opens and the popup is shown again, so this state never leaves on its own.
-			if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Error))
+			if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Error))
 			{
 				return true;
 			}
@@ -376,7 +376,7 @@ namespace UiScene
 			var tt = ResourceManager.WebApiErrorTextTable;
 			var text = tt.GetFormatText(WebApiErrorCode.SystemAppVersionExpired.ToString());
 			var popupWindowInfo = new PopUpInfo(EPopUpLayout.Button1, text);
-			UIManager.ShowPopUpWindowForError(popupWindowInfo, false);
+			UIManager.Instance.ShowPopUpWindowForError(popupWindowInfo, false);
 			return true;
 		}
 
@@ -387,7 +387,7 @@ namespace UiScene
 
 		private bool OnAssetBundleExpired()
 		{
-			if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Error))
+			if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Error))
 			{
 				return true;
 			}
@@ -400,15 +400,15 @@ namespace UiScene
 			state = State.TermsOfServiceExpired;
 			// The terms scene is created on top of this one. Because Tick only runs for the top
 			// scene, OnTermsOfServiceExpired is reached only after the player returns.
-			var viewModel = GetViewModel<TermsOfServiceViewModel>(UiSceneId.TermsOfService);
+			var viewModel = GetViewModel<TermsOfServiceViewModel>((int)UiSceneId.TermsOfService);
 			viewModel.Setup();
 
-			EngineSingleton<UiSceneManager>.Instance.CreateScene(UiSceneId.TermsOfService, SceneId);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TermsOfService, SceneId);
 		}
 
 		private bool OnTermsOfServiceExpired()
 		{
-			var viewModel = GetViewModel<TermsOfServiceViewModel>(UiSceneId.TermsOfService);
+			var viewModel = GetViewModel<TermsOfServiceViewModel>((int)UiSceneId.TermsOfService);
 			// Agreement retries the login with agreesTos set. Otherwise the title returns to idle
 			// with the start button shown.
 			if (viewModel.IsAgreed)
@@ -462,7 +462,7 @@ namespace UiScene
 					if (unlocked) {
 						string text = ResourceManager.CommonTextTable.GetFormatText("OfflineBattleResumeConfirm");
 						var popupWindowInfo = new PopUpInfo(EPopUpLayout.Button2, text);
-						UIManager.ShowPopUpWindow(popupWindowInfo, false);
+						UIManager.Instance.ShowPopUpWindow(popupWindowInfo, false);
 						state = State.BattleResumeConfirm;
 					}
 					else {
@@ -474,7 +474,7 @@ namespace UiScene
 				else if (MachikoroClient.ViewModel.RecallMultiBattle != null) {
 					string text = ResourceManager.CommonTextTable.GetFormatText("OnlineBattleResumeConfirm");
 					var popupWindowInfo = new PopUpInfo(EPopUpLayout.Button2, text);
-					UIManager.ShowPopUpWindow(popupWindowInfo, true);
+					UIManager.Instance.ShowPopUpWindow(popupWindowInfo, true);
 					state = State.BattleResumeConfirm;
 				}
 				else {
@@ -529,7 +529,7 @@ namespace UiScene
 		private bool OnRestoreLinkAuthToken()
 		{
 			state = State.None;
-			WebApiTaskLinkAuthRestore task = viewModel.LinkAuthRestoreApiTask;
+			LinkAuthRestoreApiTask task = viewModel.LinkAuthRestoreApiTask;
 			if (task.IsSucceeded)
 			{
 			}
@@ -540,14 +540,14 @@ namespace UiScene
 	    private bool OnBattleResumeConfirm()
 	    {
 	        // Waits for the popup to close. The return value is ignored by Tick.
-	        if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal))
+	        if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal))
 	        {
                 return false;
 	        }
 
 	        // Any answer other than Yes counts as No, including closing the popup without a
 	        // button. Yes resumes through OnBack.
-	        bool isNo = (UIManager.GetPopUpWindowButtonID(PopUpWindowType.Normal) != EButtonID.Common_Window_Yes);
+	        bool isNo = (UIManager.Instance.GetPopUpWindowButtonID(PopUpWindowType.Normal) != EButtonID.Common_Window_Yes);
 
 	        if (isNo)
 	        {
@@ -654,12 +654,12 @@ namespace UiScene
         /// Polled each tick until the Yes/No popup closes. Anything but Yes cancels.
         /// </summary>
         private void ExecCacheClearConfirm(){
-            if( UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal) )
+            if( UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal) )
             {
                 return;
             }
 
-            bool isYes = (UIManager.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
+            bool isYes = (UIManager.Instance.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
             if(isYes){
                 StartCacheClear();
             }
@@ -686,7 +686,7 @@ namespace UiScene
         }
 
         private void ExecCacheClearEnd(){
-            if( UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal) )
+            if( UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal) )
             {
                 return;
             }
@@ -705,14 +705,14 @@ namespace UiScene
 
         private void ExitGameConfirm()
         {
-            if (UIManager.IsShowingPopUpWindow(PopUpWindowType.Normal))
+            if (UIManager.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal))
             {
                 return;
             }
 
             // Quit is requested, then state returns to None in case the app keeps running for a
             // frame.
-            bool isYes = (UIManager.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
+            bool isYes = (UIManager.Instance.GetPopUpWindowButtonID(PopUpWindowType.Normal) == EButtonID.Common_Window_Yes);
             if (isYes)
             {
                 QuitGame();
