@@ -30,6 +30,10 @@ public class AudioManager : EngineSingleton<AudioManager> {
 		/// ボタン選択（選択SE）
 		/// </summary>
 		public const int BUTTON = (int)Sound.SeId.SE_01;
+		/// <summary>
+		/// 決定SE
+		/// </summary>
+		public const int DECIDED = (int)Sound.SeId.SE_04;
 	}
 
 

@@ -1,5 +1,6 @@
 using System;
 using Machikoro.Battle;
+using UI;
 using UnityEngine;
 
 namespace Machikoro {

@@ -131,7 +131,7 @@ namespace Machikoro
 				}
 				tutorialMsg.HideMenu();
 			}			
-			AudioManager.PlaySystemSound( AudioManager.SystemSoundID.Decided, 1f, false );			
+			AudioManager.PlaySystemSound( AudioManager.SystemSEnum.DECIDED, 1f, false );			
 			var diamonds = MachikoroClient.ViewModel.PlayerInfo.Diamond;
 			giveDiamonds = ResourceManager.GameDatabase.GameConfig.TutorialGachaDiamondPrice;
 			// Only raises the local balance when it is below the draw price, and sets it to

@@ -670,7 +670,7 @@ namespace Machikoro
 		/// </summary>
 		private bool IsBack()
 		{
-			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked( UiSceneManager.StackType.QuestDeck ) )
+			if ( EngineSingleton<UiSceneManager>.Instance.IsSceneStacked( (int)UiSceneId.BattleMenuDeckSelect ) )
 			{
 				return ( false );
 			}
@@ -699,7 +699,7 @@ namespace Machikoro
 				yield return null;
 			}
 
-			UI.TextTable commonTextTable = ResourceManager.CommonTextTable;
+			TextTable commonTextTable = ResourceManager.CommonTextTable;
 			string windowTitle = commonTextTable.GetText( "Title_GameExit" );
 			UI.PopUpInfo info = new UI.PopUpInfo( UI.EPopUpLayout.Button2, windowTitle );
 			EngineSingleton<UIManager>.Instance.ShowPopUpWindowForTutorial( info, false );

@@ -88,7 +88,7 @@ namespace Machikoro
 				&& state != State.FadeOutTown
 				)
 			{
-				UpdatePreventableButtonBG();
+				UpdatePreventableButtonBG(true);
 			}
 
 			switch (state)
@@ -282,7 +282,7 @@ namespace Machikoro
 			WebApi.TutorialNextStep web_api = new WebApi.TutorialNextStep(progress);
 			// If the request cannot be started the state stays EditDeckInfo, so the next tick
 			// retries it.
-			if (AppUiSceneView.ExecWebApi(web_api))
+			if (AppUiSceneView.ExecWebApi(web_api, 0))
 			{
 				state = State.PresentCardWaitApi;
 			}
@@ -325,7 +325,7 @@ namespace Machikoro
 			DeckModel deckModel = CreateDeckModel(editDeckIndex);
 
 			WebApi.DecksDeckIdPost web_api = new WebApi.DecksDeckIdPost(deckId, deckModel);
-			if (AppUiSceneView.ExecWebApi(web_api))
+			if (AppUiSceneView.ExecWebApi(web_api, 0))
 			{
 				state = State.EditDeckWaitApi;
 			}
@@ -447,7 +447,7 @@ namespace Machikoro
 					DeckModel deckModel = CreateDeckModel(editDeckIndex);
 
 					WebApi.DecksDeckIdPost web_api = new WebApi.DecksDeckIdPost(deckId, deckModel);
-					if (AppUiSceneView.ExecWebApi(web_api))
+					if (AppUiSceneView.ExecWebApi(web_api, 0))
 					{
 						return;
 					}
@@ -553,7 +553,7 @@ namespace Machikoro
 			GameProgress progress = GameProgress.HomeMenu1Unlocked;
 			currentTopUISceneId = EngineSingleton<UiSceneManager>.Instance.TopSceneId;
 			WebApi.TutorialNextStep web_api = new WebApi.TutorialNextStep(progress);
-			if (AppUiSceneView.ExecWebApi(web_api))
+			if (AppUiSceneView.ExecWebApi(web_api, 0))
 			{
 				state = State.WaitApi;
 			}

@@ -81,7 +81,7 @@ namespace Machikoro
 			//キャラ演出の終了切り替え時のネットワークを置くロードシーンの割合が多すぎるのでロードシーンで切らないようにする
 			if(state != State.End)
 			{
-				UpdatePreventableButtonBG();
+				UpdatePreventableButtonBG(true);
 			}
 
 			switch (state)
@@ -275,7 +275,7 @@ namespace Machikoro
 			TutorialNextStep web_api = new TutorialNextStep(progress);
 			// The gift UI is hidden again only after the request has started. Otherwise the state
 			// stays PresentCardApi and the next tick retries.
-			if (AppUiSceneView.ExecWebApi(web_api))
+			if (AppUiSceneView.ExecWebApi(web_api, 0))
 			{
 				if (presentCardUi != null)
 				{
@@ -319,7 +319,7 @@ namespace Machikoro
 			DeckModel deckModel = CreateDeckModel(editDeckIndex);
 
 			WebApi.DecksDeckIdPost web_api = new WebApi.DecksDeckIdPost(deckId, deckModel);
-			if (AppUiSceneView.ExecWebApi(web_api))
+			if (AppUiSceneView.ExecWebApi(web_api, 0))
 			{
 				state = State.EditDeckWaitApi;
 			}
@@ -398,7 +398,7 @@ namespace Machikoro
 					DeckModel deckModel = CreateDeckModel(editDeckIndex);
 
 					WebApi.DecksDeckIdPost web_api = new WebApi.DecksDeckIdPost(deckId, deckModel);
-					if (AppUiSceneView.ExecWebApi(web_api))
+					if (AppUiSceneView.ExecWebApi(web_api, 0))
 					{
 						return;
 					}
@@ -585,7 +585,7 @@ namespace Machikoro
 			GameProgress progress = GameProgress.PostCharaCardPresent1Done;
 			currentTopUISceneId = EngineSingleton<UiSceneManager>.Instance.TopSceneId;
 			TutorialNextStep web_api = new TutorialNextStep(progress);
-			if (AppUiSceneView.ExecWebApi(web_api))
+			if (AppUiSceneView.ExecWebApi(web_api, 0))
 			{
 				state = State.WaitApi;
 			}

@@ -575,7 +575,7 @@ namespace Machikoro
 			currentTopUISceneId	= UiSceneManager.Instance.TopSceneId;
 
 			WebApi.TutorialNextStep api = new WebApi.TutorialNextStep(targetProgress);
-			bool bCallApi = AppUiSceneView.ExecWebApi(api, 0, true);
+			bool bCallApi = UiScene.AppUiSceneView.ExecWebApi(api, 0, true);
 			if ( bCallApi )
 			{
 				currentState = State.WaitApi;

@@ -464,7 +464,7 @@ namespace Machikoro
 			ClearNaviagtion();
 
 			CardDetailPopup window = EngineSingleton<UIManager>.Instance.GetBuildingWindow();
-			window.SetCard(RequestedCard);
+			window.SetCard(RequestedCard, false);
 			window.ShowMenu(CardDetailBase.SoundMode.Normal);
 			// This clears any forced location once the scripted payout is over.
 			ForceLocation = Location.InvalidLocation;
@@ -602,7 +602,7 @@ namespace Machikoro
 			ClearNaviagtion();
 
 			CardDetailPopup window = EngineSingleton<UIManager>.Instance.GetBuildingWindow();
-			window.SetCard(RequestedCard);
+			window.SetCard(RequestedCard, false);
 			window.ShowMenu(CardDetailBase.SoundMode.Normal);
 			
 			currentState = State.Dice_Roll2_BLDG;
@@ -708,7 +708,7 @@ namespace Machikoro
 			ClearNaviagtion();
 
 			CardDetailPopup window = EngineSingleton<UIManager>.Instance.GetBuildingWindow();
-			window.SetCard(RequestedCard);
+			window.SetCard(RequestedCard, false);
 			window.ShowMenu(CardDetailBase.SoundMode.Normal);
 
 			currentState = State.Dice_Roll3_BLDG;
@@ -774,7 +774,7 @@ namespace Machikoro
 			CardDetailPopup window = EngineSingleton<UIManager>.Instance.GetBuildingWindow();
 			window.HideMenu();
 
-			string TutorialRewardPlayerName = PlayerInfo.Name;
+			string TutorialRewardPlayerName = MachikoroClient.ViewModel.PlayerInfo.Name;
 
 			//	「もぐら塾の」勝利セリフ
 			talkMsg.ResetAssigmentText();
