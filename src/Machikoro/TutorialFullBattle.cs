@@ -1,7 +1,7 @@
 using System;
 using Machikoro.Battle;
-using UI;
 using UnityEngine;
+using UI;
 
 namespace Machikoro {
 	/// <summary>
@@ -333,7 +333,7 @@ namespace Machikoro {
 		}
 
 
-		public override bool RewardTick_Check( BattleResult resultUI )
+		public override bool RewardTick_Check( UI.BattleResult resultUI )
 		{
 			// Waits for the result screen's Next button to become usable before the tutorial can
 			// finish.

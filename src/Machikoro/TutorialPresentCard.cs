@@ -88,7 +88,7 @@ namespace Machikoro
 				&& state != State.FadeOutTown
 				)
 			{
-				UpdatePreventableButtonBG(true);
+				UpdatePreventableButtonBG();
 			}
 
 			switch (state)

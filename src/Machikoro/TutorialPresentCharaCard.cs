@@ -81,7 +81,7 @@ namespace Machikoro
 			//キャラ演出の終了切り替え時のネットワークを置くロードシーンの割合が多すぎるのでロードシーンで切らないようにする
 			if(state != State.End)
 			{
-				UpdatePreventableButtonBG(true);
+				UpdatePreventableButtonBG();
 			}
 
 			switch (state)
