@@ -120,7 +120,7 @@ namespace Machikoro
 				        {
 					          scene.enemyInfo.LandMarkCards.MoveSelectStateRoot( false );
 					          scene.enemyInfo.ShowHandCards( false, false );
-					          scene.enemyInfo.NormalHandCardView();
+					          scene.enemyInfo.NormalHandCardView( 0 );
 					          scene.battleStage.StopAllPlaceableEffect( false );
 				        }
 			      }
@@ -172,7 +172,7 @@ namespace Machikoro
 			      }
 			      // During the opponent's second turn, the selection wait is also held while the
 			      // opponent can still buy a card.
-			      if( currentState > State.Construct2 && currentState < State.Construct_Landmark && scene.enemyInfo.HasPurchasableCard() )
+			      if( currentState > State.Construct2 && currentState < State.Construct_Landmark && scene.enemyInfo.HasPurchasableCard( 0 ) )
 			      {
 				        IncrementState = true;
 				        return false;
