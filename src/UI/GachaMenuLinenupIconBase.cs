@@ -186,6 +186,21 @@ namespace UI
         }
 
         /// <summary>
+        /// 枠スプライトの並び
+        /// </summary>
+        enum FrameSprite
+        {
+            Blue,
+            Green,
+            Red,
+            Purple,
+            Landmark,
+            Boost,
+            Deco,
+            Magic,
+        }
+
+        /// <summary>
         /// 引数のCardTypeと対応する枠スプライトのインデックスを返す
         /// </summary>
         /// <param name="type">属性</param>
