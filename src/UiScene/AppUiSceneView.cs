@@ -19,7 +19,7 @@ namespace UiScene
 		/// </summary>
 		/// <param name="webApi">WebAPIに渡すパラメーター.nullの場合待機状態となります.</param>
 		/// <param name="fromScene">起動元のシーンID</param>
-		public static bool ExecWebApi (WebApiBase webApi, int fromScene, bool showUI = true)
+		public static bool ExecWebApi (WebApiBase webApi, int fromScene = 0, bool showUI = true)
 			{
 			//+++ 接続中の動作をシーン化 +++
 			var sceneId = 1;
@@ -38,7 +38,7 @@ namespace UiScene
 		/// </summary>
 		/// <param name="webApiTask">WebAPIに渡すパラメーター.nullの場合待機状態となります.</param>
 		/// <param name="fromScene">起動元のシーンID</param>
-		public static bool ExecWebApiTask (WebApiTask webApiTask, int fromScene, bool showUI = true)
+		public static bool ExecWebApiTask (WebApiTask webApiTask, int fromScene = 0, bool showUI = true)
 			{
 			//+++ 接続中の動作をシーン化 +++
 			var sceneId = 1;

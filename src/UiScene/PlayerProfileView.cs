@@ -129,6 +129,14 @@ namespace UiScene
 			return false;
 		}
 
+		/// <summary>
+		/// The battle this profile was opened from has ended: the profile closes as by the back button.
+		/// </summary>
+		public void BattleEnd()
+		{
+			OnBack();
+		}
+
 		private void ChangeTab(PlayerProfileMenuRoot.TabType tabType)
 		{
 			AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
