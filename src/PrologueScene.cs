@@ -217,7 +217,7 @@ public class PrologueScene : TitleSceneBase {
         // The UI scene stack is cleared so that a SceneCount of 0 in the tick means the request's
         // UI has closed.
         EngineSingleton<UiSceneManager>.Instance.Reset();
-        UiScene.AppUiSceneView.ExecWebApi(step, 0);
+        UiScene.AppUiSceneView.ExecWebApi(step);
     }
 
     public void TutorialApi_Exit(StateMachine sm) {

@@ -220,7 +220,7 @@ public abstract class TitleSceneBase : SceneBase {
         // The UI scene stack is cleared so that a SceneCount of 0 in the tick means the request's
         // UI has closed.
         EngineSingleton<UiSceneManager>.Instance.Reset();
-        UiScene.AppUiSceneView.ExecWebApiTask(battle, 0);
+        UiScene.AppUiSceneView.ExecWebApiTask(battle);
     }
 
     public void GotoBattle_Exit(StateMachine sm) {
