@@ -2199,7 +2199,7 @@ public class ResourceManager : EngineSingleton<ResourceManager>
         Utils.CheckCoroutineReturnTiming();
     }
 
-    public static void PreLoadBundleWithAsset(string assetName, bool dontClear, bool addToCount)
+    public static void PreLoadBundleWithAsset(string assetName, bool dontClear = false, bool addToCount = false)
     {
         if (string.IsNullOrEmpty(assetName))
             return;
@@ -2335,5 +2335,11 @@ public class ResourceManager : EngineSingleton<ResourceManager>
 
     public static void UnloadNonPersistantBundles(bool full, string prevSceneName, string nextSceneName)
     {
+    }
+
+    // アセットバンドルの開発者情報（AdditionalInfoList の JSON）の URL. ダウンロード先のプラットフォームフォルダにある.
+    public static string AssetBundleDeveloperConfigUrl
+    {
+        get { return Machikoro.MachikoroClient.ViewModel.GetAssetBundleUrl("developer_config.json"); }
     }
 }
