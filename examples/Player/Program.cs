@@ -56,7 +56,7 @@ static class Program
     static string CurrentScreen()
     {
         if (!UiSceneManager.IsInstanced) return null;
-        UiSceneView view = UnityEngine.Object.FindObjectsOfType<UiSceneView>().LastOrDefault();
+        UiSceneView view = UiSceneManager.Instance.TopSceneView;
         return view != null ? view.GetType().Name : null;
     }
 

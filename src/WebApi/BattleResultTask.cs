@@ -35,11 +35,13 @@ namespace WebApi
             List<int> ranks = GetRanks(Battle);
             string replay = CreateReplay(Battle, PlayerIndex);
             int myRank = ranks[PlayerIndex];
+            QuestResult questResult = CreateQuestResult();
 
             if (Battle.IsOnlineMode)
             {
                 return RunSteps(new Func<WebApiBase>[] {
                     () => new BattleMultiResult(BattleId, myRank, ranks, replay),
+                    () => RecordQuestResult(questResult),
                 });
             }
 
@@ -47,7 +49,33 @@ namespace WebApi
             string battleHash = CreateBattleHash(BattleId, myRank, replay);
             return RunSteps(new Func<WebApiBase>[] {
                 () => new BattleComResult(BattleId, myRank, replay, challengeHashes, battleHash),
+                () => RecordQuestResult(questResult),
             });
+        }
+
+        // The quest's outcome against its status before this battle: first clear, new challenges.
+        QuestResult CreateQuestResult()
+        {
+            QuestStatusViewModel status = MachikoroClient.ViewModel.GetQuestStatus(Battle.Settings.QuestId);
+            var result = new QuestResult();
+            result.QuestId = Battle.Settings.QuestId;
+            result.IsSucceeded = Battle.IsCleared;
+            result.IsFirstSucceeded = Battle.IsCleared && (status == null || !status.IsCleared);
+            for (int i = 0; ChallengesCleared != null && i < ChallengesCleared.Length; ++i)
+            {
+                if (ChallengesCleared[i] != 0 && (status == null || !status.IsChallengeCleared(i)))
+                {
+                    result.HasClearedNewChallenge = true;
+                }
+            }
+            return result;
+        }
+
+        // Once the server took the result, the view model keeps it for the result screens.
+        WebApiBase RecordQuestResult(QuestResult questResult)
+        {
+            MachikoroClient.ViewModel.SetBattleResult(questResult, null);
+            return null;
         }
 
         /// <summary>
