@@ -75,12 +75,36 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             Components.Add(c);
+            FillSerializedDefaults(c);
             if (isPlaceholder) FillPlaceholderFields(c);
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (need != null && GetComponent(need) == null) AddComponent(need);
             if (!isAsset && activeInHierarchy) PlayerLoop.Added(c);
             return c;
+        }
+
+        static IEnumerable<FieldInfo> SerializedFields(Component c)
+        {
+            for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))) yield return f;
+        }
+
+        /// <summary>As the engine deserializes a component, a serialized string, array, list or serializable
+        /// class is never null: an empty one stands where the data has none.</summary>
+        static void FillSerializedDefaults(Component c)
+        {
+            foreach (FieldInfo f in SerializedFields(c))
+            {
+                Type ft = f.FieldType;
+                if (f.GetValue(c) != null || typeof(Object).IsAssignableFrom(ft) || ft.IsInterface || ft.IsAbstract) continue;
+                if (ft == typeof(string)) f.SetValue(c, "");
+                else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                else if (ft.IsClass && ft.IsSerializable && !ft.IsGenericType && ft.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(c, Activator.CreateInstance(ft));
+            }
         }
 
         void FillPlaceholderFields(Component c)
@@ -93,6 +117,13 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.GetValue(c) != null) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                     Type ft = f.FieldType;
+                    if (typeof(Object).IsAssignableFrom(ft) && ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                    {
+                        // A blank asset (mixer, material, clip, sprite ...) for the art that is not shipped.
+                        if (ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                            f.SetValue(c, Activator.CreateInstance(ft, true));
+                        continue;
+                    }
                     if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
                     if (ft.IsAbstract && ft != typeof(Component)) continue;
                     var child = new GameObject(f.Name, isAsset) { isPlaceholder = true, placeholderDepth = placeholderDepth + 1 };

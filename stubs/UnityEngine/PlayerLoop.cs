@@ -40,13 +40,19 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance(FrameTime);
+            // Behaviours made by a Start are started too before the frame's first Update.
+            for (int pass = 0; pass < 100; pass++)
+            {
+                Behaviour[] pending = Running().Where(b => states.TryGetValue(b, out State s) && !s.started).ToArray();
+                if (pending.Length == 0) break;
+                foreach (Behaviour b in pending)
+                    if (IsRunning(b) && states.TryGetValue(b, out State s) && !s.started)
+                    {
+                        s.started = true;
+                        if (Call(b, "Start", null) is IEnumerator e && b is MonoBehaviour mb) StartCoroutine(mb, e);
+                    }
+            }
             Behaviour[] live = Running().ToArray();
-            foreach (Behaviour b in live)
-                if (IsRunning(b) && states.TryGetValue(b, out State s) && !s.started)
-                {
-                    s.started = true;
-                    if (Call(b, "Start", null) is IEnumerator e && b is MonoBehaviour mb) StartCoroutine(mb, e);
-                }
             foreach (Behaviour b in live) if (IsRunning(b)) Call(b, "Update", null);
             RunInvocations();
             StepRoutines(false);

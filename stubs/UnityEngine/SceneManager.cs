@@ -64,10 +64,17 @@ namespace UnityEngine.SceneManagement
             activeName = name;
             Debug.Log("[Scene] " + name);
             var root = new GameObject(name + "SceneRoot");
-            Type sceneType = AppDomain.CurrentDomain.GetAssemblies()
+            Type sceneType = ScriptAssemblies()
                 .Select(a => a.GetType(name + "Scene", false)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
             if (sceneType != null) root.AddComponent(sceneType);
             sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
+        }
+
+        // The game's scripts, loaded as the engine loads them before the first scene.
+        static System.Collections.Generic.IEnumerable<System.Reflection.Assembly> ScriptAssemblies()
+        {
+            try { System.Reflection.Assembly.Load("Assembly-CSharp"); } catch (System.IO.IOException) { }
+            return AppDomain.CurrentDomain.GetAssemblies();
         }
 
         internal static void ResetScenes()
