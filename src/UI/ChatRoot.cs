@@ -59,7 +59,7 @@ namespace UI
 		}
 
 		/// <summary>
-		/// Shows the open button after wait seconds.
+		/// Shows the open button after wait seconds (hidden until then).
 		/// </summary>
 		public void ShowChat(float wait = 0.0f)
 		{
@@ -72,6 +72,7 @@ namespace UI
 			else
 			{
 				showWait = wait;
+				SetButtonActive(false);
 			}
 		}
 

@@ -1,55 +1,20 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net.Http;
 using System.Security.Cryptography;
 using System.Threading;
 using Machikoro.Battle;
 using Xunit;
 
-/// <summary>The game server stand-in on 127.0.0.1 (GAMESERVER_URL): reused when it answers, else started.</summary>
-public class GameServerFixture : IDisposable
-{
-    private Process process;
-
-    public GameServerFixture()
-    {
-        string url = Environment.GetEnvironmentVariable("GAMESERVER_URL");
-        if (string.IsNullOrEmpty(url)) {
-            url = "http://127.0.0.1:18080";
-            Environment.SetEnvironmentVariable("GAMESERVER_URL", url);
-        }
-        if (Answers(url)) return;
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "Assembly-CSharp.csproj"))) dir = Path.GetDirectoryName(dir);
-        process = Process.Start(new ProcessStartInfo("dotnet", "run --project " + Path.Combine(dir, "stubs/GameServer/GameServer.csproj")) { UseShellExecute = false });
-        for (int i = 0; i < 600 && !Answers(url); i++) Thread.Sleep(200);
-    }
-
-    private static bool Answers(string url)
-    {
-        try {
-            using (var http = new HttpClient { Timeout = TimeSpan.FromSeconds(1) }) {
-                http.PostAsync(url + "/photon/lobby", new StringContent("{}")).GetAwaiter().GetResult();
-                return true;
-            }
-        } catch (Exception) {
-            return false;
-        }
-    }
-
-    public void Dispose()
-    {
-        if (process != null && !process.HasExited) process.Kill(true);
-    }
-}
-
-public class OnlineTests : IClassFixture<GameServerFixture>
+public class OnlineTests : IClassFixture<LinkServerFixture>
 {
     private const int QuestId = 3;
 
     private static PhotonClient Connect(string name, ulong userId)
     {
+        // Started and logged in: master data loaded, the login reply's player names the room's master.
+        var resources = ResourceManager.Instance;
+        resources.StartCoroutine(resources.CoSetupMasterData());
+        Assert.True(UnityEngine.PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        WebApi.AppWebApi.UpdatePlayerModel(new Machikoro.Model.PlayerStatus { id = userId, safe_name = name });
         var client = new PhotonClient();
         client.Initialize();
         client.ConnectPhotonServer("127.0.0.1", "app", "1", name, userId);
