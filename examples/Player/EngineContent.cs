@@ -1,20 +1,43 @@
 // The engine content of the first scene that is not shipped (scenes and prefabs are engine data): the
-// Engine object with its transition manager prefab, the tagged cameras, the transition canvas, an event
+// Engine object with its manager prefabs (transitions, audio, input, UI), the tagged cameras, the transition canvas, an event
 // system, and the transitions' animator controller.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 public static class EngineContent
 {
+    /// <summary>The UI prefabs that each scene's assets prefab ("&lt;scene&gt;SceneAssets") lists by name, as
+    /// the scenes' code asks for them; "Common" is the prefab shared by all scenes. The menu prefabs are
+    /// named after the UIManager's fields (TitleMenuUiPrefab: "TitleMenuUi").</summary>
+    static readonly Dictionary<string, string[]> SceneUiPrefabs = new Dictionary<string, string[]>
+    {
+        { "Common", new[] { "GlobalMenuUi", "CommonMenuUi", "PopUpInputWindowSingle", "PopUpInputWindowMulti",
+            "BuildingDetailWindow", "BattleCardCanvas", "BattleCard", "TownUICanvas" } },
+        { "SplashScreen", new[] { "SplashScreenCanvas" } },
+        { "Title", new[] { "VersionCanvas", "TitleMenuUi" } },
+        { "Home", new[] { "HomeMenuUi" } },
+    };
+
     /// <summary>The scene's engine content: the Engine object, the main and UI cameras, the transition
     /// canvas and an event system beside it.</summary>
     public static void Lay()
     {
+        LaySceneObjects();
+        LaySceneAssets("Common");
+        LaySceneAssets(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         if (UnityEngine.Object.FindObjectOfType<Engine>() == null)
         {
             var engine = new GameObject("Engine").AddComponent<Engine>();
-            engine.ManagerPrefabs = new[] { TransitionManagerPrefab() };
+            GameObject ui = ManagerPrefab<UIManager>();
+            var uiManager = ui.GetComponent<UIManager>();
+            uiManager.SystemUiPrefab = SystemUiPrefab();
+            foreach (FieldInfo f in typeof(UIManager).GetFields().Where(f => f.FieldType == typeof(string) && f.Name.EndsWith("Prefab")))
+                f.SetValue(uiManager, f.Name.Substring(0, f.Name.Length - "Prefab".Length));
+            engine.ManagerPrefabs = new[] { TransitionManagerPrefab(), ManagerPrefab<AudioManager>(), ManagerPrefab<InputManager>(), ui };
             UnityEngine.Object.DontDestroyOnLoad(engine.gameObject);
         }
         if (GameObject.FindGameObjectWithTag(Tag.MainCamera) == null)
@@ -38,6 +61,67 @@ public static class EngineContent
         }
     }
 
+    /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
+    /// blank placeholders under the scene root.</summary>
+    static void LaySceneObjects()
+    {
+        SceneBase scene = UnityEngine.Object.FindObjectOfType<SceneBase>();
+        if (scene == null) return;
+        foreach (FieldInfo f in scene.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            Type t = f.FieldType;
+            if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || t.IsAbstract || f.GetValue(scene) != null) continue;
+            if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
+            GameObject obj = UnityEngine.Object.Instantiate(GameObject.CreatePlaceholder(f.Name), scene.transform);
+            obj.name = f.Name;
+            f.SetValue(scene, t == typeof(GameObject) ? (object)obj : obj.GetComponent(t));
+        }
+    }
+
+    /// <summary>The scene's assets prefab with its UI prefabs, blank placeholders of those names.</summary>
+    static void LaySceneAssets(string scene)
+    {
+        if (!SceneUiPrefabs.TryGetValue(scene, out string[] names)) return;
+        GameObject prefab = Resources.Load<GameObject>(scene + "SceneAssets");
+        if (prefab.GetComponents<SceneAssets>().Length > 0) return;
+        prefab.AddComponent<SceneAssets>().UiPrefabs =
+            names.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+        if (scene == "SplashScreen")
+        {
+            // The splash canvas's animator plays the logo clip from its default state.
+            GameObject canvas = prefab.GetComponent<SceneAssets>().UiPrefabs[0].Prefab;
+            canvas.AddComponent<Animator>();
+            canvas.AddComponent<DefaultStateAnimatorController>();
+        }
+    }
+
+    /// <summary>A manager prefab whose serialized objects (the audio mixer, the tap particle, the system UI
+    /// ...) are blank placeholders.</summary>
+    static GameObject ManagerPrefab<T>() where T : Component
+    {
+        GameObject prefab = GameObject.CreatePlaceholder(typeof(T).Name);
+        prefab.AddComponent<T>();
+        return prefab;
+    }
+
+    /// <summary>The system UI prefab (a prefab of its own), with its pop-up windows: their text list holds
+    /// one text block a column.</summary>
+    static GameObject SystemUiPrefab()
+    {
+        GameObject prefab = GameObject.CreatePlaceholder("SystemUi");
+        var systemUi = prefab.AddComponent<UI.SystemUi>();
+        systemUi.PopUpWindowPrefab = PopUpWindowPrefab("PopUpWindow");
+        systemUi.ErrorPopUpWindowPrefab = PopUpWindowPrefab("ErrorPopUpWindow");
+        return prefab;
+    }
+
+    static GameObject PopUpWindowPrefab(string name)
+    {
+        GameObject prefab = GameObject.CreatePlaceholder(name);
+        prefab.AddComponent<UI.PopUpRoot>().TextListRoot.ColumNum = 1;
+        return prefab;
+    }
+
     /// <summary>The transition manager prefab: one transition per TransitionManager.Type (none for None),
     /// each with its animator and the animator controller below.</summary>
     static GameObject TransitionManagerPrefab()
@@ -54,6 +138,15 @@ public static class EngineContent
             manager.TransitionPrefabs[i] = transition;
         }
         return prefab;
+    }
+}
+
+/// <summary>An animator controller of one state, "default" on the base layer, entered when the animator starts.</summary>
+class DefaultStateAnimatorController : MonoBehaviour
+{
+    void Awake()
+    {
+        GetComponent<Animator>().Play("Base Layer.default");
     }
 }
 

@@ -181,7 +181,8 @@ namespace UnityEngine
                 Component c = t.gameObject.Components.FirstOrDefault(type.IsInstanceOfType);
                 if (c != null) return c;
             }
-            return isPlaceholder ? GetComponent(type) : null;
+            // A search of the parents conjures nothing: a button with no list above it has no list.
+            return null;
         }
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
