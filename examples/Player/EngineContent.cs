@@ -85,14 +85,26 @@ public static class EngineContent
         GameObject prefab = Resources.Load<GameObject>(scene + "SceneAssets");
         if (prefab.GetComponents<SceneAssets>().Length > 0) return;
         prefab.AddComponent<SceneAssets>().UiPrefabs =
-            names.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
-        if (scene == "SplashScreen")
+            names.Select(name => new PrefabData { Prefab = UiPrefab(name) }).ToArray();
+    }
+
+    /// <summary>A UI prefab: a blank placeholder, with what the code reads from it laid where it has to be.</summary>
+    static GameObject UiPrefab(string name)
+    {
+        GameObject prefab = GameObject.CreatePlaceholder(name);
+        switch (name)
         {
+        case "SplashScreenCanvas":
             // The splash canvas's animator plays the logo clip from its default state.
-            GameObject canvas = prefab.GetComponent<SceneAssets>().UiPrefabs[0].Prefab;
-            canvas.AddComponent<Animator>();
-            canvas.AddComponent<DefaultStateAnimatorController>();
+            prefab.AddComponent<Animator>();
+            prefab.AddComponent<ClipChainAnimatorController>().Entry = "default";
+            break;
+        case "TitleMenuUi":
+            // The title's start button.
+            prefab.AddComponent<UI.TitleMenuUi>().StartButtonPrefab.GetComponent<PressStart>().Button.ButtonID = UI.EButtonID.Title_Start;
+            break;
         }
+        return prefab;
     }
 
     /// <summary>A manager prefab whose serialized objects (the audio mixer, the tap particle, the system UI
@@ -110,6 +122,10 @@ public static class EngineContent
     {
         GameObject prefab = GameObject.CreatePlaceholder("SystemUi");
         var systemUi = prefab.AddComponent<UI.SystemUi>();
+        // The connecting screen's animator: in, then loop; out, then none.
+        systemUi.ConnectingUiPrefab = GameObject.CreatePlaceholder("ConnectingUi");
+        systemUi.ConnectingUiPrefab.AddComponent<UI.ConnectingUi>().Animator.gameObject
+            .AddComponent<ClipChainAnimatorController>().Next = new[] { "in", "loop", "loop", "loop", "out", "none", "none", "none" };
         systemUi.PopUpWindowPrefab = PopUpWindowPrefab("PopUpWindow");
         systemUi.ErrorPopUpWindowPrefab = PopUpWindowPrefab("ErrorPopUpWindow");
         return prefab;
@@ -141,12 +157,26 @@ public static class EngineContent
     }
 }
 
-/// <summary>An animator controller of one state, "default" on the base layer, entered when the animator starts.</summary>
-class DefaultStateAnimatorController : MonoBehaviour
+/// <summary>An animator controller whose base-layer states each lead to the next when their clip ends: Next
+/// holds pairs (state, next state); Entry, if set, is the state entered when the animator starts.</summary>
+class ClipChainAnimatorController : MonoBehaviour
 {
+    public string Entry;
+    public string[] Next;
+    Animator animator;
+
     void Awake()
     {
-        GetComponent<Animator>().Play("Base Layer.default");
+        animator = GetComponent<Animator>();
+        if (!string.IsNullOrEmpty(Entry)) animator.Play("Base Layer." + Entry);
+    }
+
+    void Update()
+    {
+        AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+        if (state.normalizedTime < 1f) return;
+        for (int i = 0; i + 1 < Next.Length; i += 2)
+            if (state.fullPathHash == Animator.StringToHash("Base Layer." + Next[i])) { animator.Play("Base Layer." + Next[i + 1]); return; }
     }
 }
 
