@@ -95,10 +95,10 @@ public class GachaData
 public class Catalog
 {
     public string ContractHash { get; set; } = "terms-1";
-    public int[] StarterCards { get; set; } = { 90001 };
+    public int[] StarterCards { get; set; } = { 101, 101, 102, 103, 103, 104, 105, 106, 301 };
     public int StarterGold { get; set; } = 1000;
     public int StarterDiamond { get; set; } = 50;
-    public int[] Quests { get; set; } = { 1, 2, 3 };
+    public int[] Quests { get; set; } = { 1001001 };
     public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 90001, 90002, 90003 } } };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
@@ -188,10 +188,15 @@ public class GameState
             AgreedContract = catalog.ContractHash,
         };
         foreach (int cardId in catalog.StarterCards) p.Cards.Add(new CardData { Id = NextId(), CardId = cardId });
-        var deck = new DeckData { Id = NextId(), Name = "Deck 1" };
-        for (int i = 0; i < p.Cards.Count; i++) deck.Cards.Add(new DeckCard { Id = p.Cards[i].Id, X = i, Y = 0 });
-        p.Decks.Add(deck);
-        p.DisplayDeck = p.GhostDeck = deck.Id;
+        // Deck 0 is the home (town) deck, deck 1 the first battle deck; both hold the starter cards.
+        foreach (string name in new[] { "Home", "Deck 1" })
+        {
+            var deck = new DeckData { Id = NextId(), Name = name };
+            for (int i = 0; i < p.Cards.Count; i++) deck.Cards.Add(new DeckCard { Id = p.Cards[i].Id, X = i, Y = 0 });
+            p.Decks.Add(deck);
+        }
+        p.DisplayDeck = p.Decks[0].Id;
+        p.GhostDeck = p.Decks[1].Id;
         saved.Players.Add(p);
         return p;
     }
@@ -300,6 +305,7 @@ public class GameState
         {
             ["id"] = x.Id, ["name"] = x.Name, ["avatar_id"] = x.AvatarId, ["level"] = x.Level,
             ["ranking"] = new JsonObject { ["league"] = "None", ["group"] = 0, ["rank"] = ordered.IndexOf(x) + 1, ["point"] = x.Exp },
+            ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
         };
         var current = new JsonObject
         {
