@@ -59,6 +59,7 @@ public static class EngineContent
             var eventSystem = new GameObject("EventSystem", typeof(EventSystem));
             UnityEngine.Object.DontDestroyOnLoad(eventSystem);
         }
+        LayBattleContent();
     }
 
     /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
@@ -154,6 +155,47 @@ public static class EngineContent
             manager.TransitionPrefabs[i] = transition;
         }
         return prefab;
+    }
+
+    //------------------------------------------------------------------ the battle scene's content
+
+    /// <summary>The prefabs that the battle scene's code asks for by name: the scene prefabs (stage, lights,
+    /// card planes) and the UI prefabs (windows, effects, buttons).</summary>
+    static readonly string[] BattleScenePrefabs = { "BattleStage", "BattleLights", "CardBasePlane", "BattleCardEffect", "StageDiceValue" };
+    static readonly string[] BattleUiPrefabs = { "BattleEnemyWindow", "BattleResult", "Miracle", "BattleInfoWindow", "BattleCombo",
+        "BattlePlayerSelect", "BattleDiceGauge", "BattleNumTurn", "BattleStartTitle", "BattleAutoPlay", "BattleMyTurnButton",
+        "CharacterCardUse", "BattleStatusEffectRoot", "BattleOrderPosition", "BattleRentalFriendCardCutIn", "BattleDiceRollNavigate" };
+
+    static readonly string[] BattleSceneAssignedFields = { "autoPlayWindow", "battleDiceValue", "battleInfoWindow", "battleLight",
+        "battleLog", "battleRerollDice", "battleResult", "battleStage", "comboEffect", "diceGauge", "diceRollNavigate", "enemyInfo",
+        "magicCardScene", "miracleEffect", "orderWindow", "playerSelectWindow", "rentalCardCutIn", "startTitle", "statusEffect",
+        "turnButtons", "turnIncomeEffect", "turnIncomeMedalEffect", "turnPlayerList" };
+
+    /// <summary>What the battle scene reads beyond blank placeholders: the building window's card pop-up
+    /// (common to the scenes past the title), and the battle's scene assets prefab.</summary>
+    static void LayBattleContent()
+    {
+        SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
+        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "BuildingDetailWindow"))
+        {
+            if (data.Prefab.GetComponentsInChildren<UI.CardDetailPopup>(true).Length > 0) continue;
+            GameObject popup = GameObject.CreatePlaceholder("CardDetailPopup");
+            popup.transform.SetParent(data.Prefab.transform, false);
+            popup.AddComponent<UI.CardDetailPopup>();
+        }
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != AppScene.Battle) return;
+        // The battle scene holds none of the objects its code takes from the prefabs it instantiates.
+        BattleScene scene = UnityEngine.Object.FindObjectOfType<BattleScene>();
+        foreach (string name in BattleSceneAssignedFields)
+        {
+            FieldInfo f = typeof(BattleScene).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f.GetValue(scene) is Component c && c != null) { UnityEngine.Object.Destroy(c.gameObject); f.SetValue(scene, null); }
+        }
+        GameObject prefab = Resources.Load<GameObject>("BattleSceneAssets");
+        if (prefab.GetComponents<SceneAssets>().Length > 0) return;
+        var assets = prefab.AddComponent<SceneAssets>();
+        assets.ScenePrefabs = BattleScenePrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+        assets.UiPrefabs = BattleUiPrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
     }
 }
 
