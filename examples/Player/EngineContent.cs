@@ -160,7 +160,7 @@ public static class EngineContent
     //------------------------------------------------------------------ the battle scene's content
 
     /// <summary>The prefabs that the battle scene's code asks for by name: the scene prefabs (stage, lights,
-    /// card planes) and the UI prefabs (windows, effects, buttons).</summary>
+    /// card planes, and one a BattlePrefabs name) and the UI prefabs (windows, effects, buttons).</summary>
     static readonly string[] BattleScenePrefabs = { "BattleStage", "BattleLights", "CardBasePlane", "BattleCardEffect", "StageDiceValue" };
     static readonly string[] BattleUiPrefabs = { "BattleEnemyWindow", "BattleResult", "Miracle", "BattleInfoWindow", "BattleCombo",
         "BattlePlayerSelect", "BattleDiceGauge", "BattleNumTurn", "BattleStartTitle", "BattleAutoPlay", "BattleMyTurnButton",
@@ -194,8 +194,23 @@ public static class EngineContent
         GameObject prefab = Resources.Load<GameObject>("BattleSceneAssets");
         if (prefab.GetComponents<SceneAssets>().Length > 0) return;
         var assets = prefab.AddComponent<SceneAssets>();
-        assets.ScenePrefabs = BattleScenePrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+        assets.ScenePrefabs = BattleScenePrefabs.Concat(Enum.GetNames(typeof(BattlePrefabs)))
+            .Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
         assets.UiPrefabs = BattleUiPrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+        // The lights: one setting a map time.
+        assets.ScenePrefabs[1].Prefab.AddComponent<Machikoro.BattleLights>().LightSettings =
+            new Machikoro.BattleLights.SLightSettings[Enum.GetNames(typeof(Machikoro.MapTime)).Length];
+        // The stages (full, half and one-row boards): a card place for each dice value of each row.
+        foreach (string stage in new[] { "battle_stage", "battle_stage_half", "battle_stage_half_1" })
+        {
+            GameObject board = Resources.Load<GameObject>(stage);
+            for (int i = board.GetComponentsInChildren<BattleStageCard>(true).Length; i < 12 * Machikoro.Battle.Constant.MaxStageRowCount; i++)
+            {
+                GameObject place = GameObject.CreatePlaceholder("card" + i);
+                place.transform.SetParent(board.transform, false);
+                place.AddComponent<BattleStageCard>();
+            }
+        }
     }
 }
 
