@@ -166,6 +166,19 @@ public static class EngineContent
         "BattlePlayerSelect", "BattleDiceGauge", "BattleNumTurn", "BattleStartTitle", "BattleAutoPlay", "BattleMyTurnButton",
         "CharacterCardUse", "BattleStatusEffectRoot", "BattleOrderPosition", "BattleRentalFriendCardCutIn", "BattleDiceRollNavigate" };
 
+    /// <summary>A child of the prefab for each seat, carrying T.</summary>
+    static T[] Seats<T>(GameObject prefab) where T : Component
+    {
+        var seats = new T[(int)Machikoro.Battle.Constant.MaxPlayers];
+        for (int i = 0; i < seats.Length; i++)
+        {
+            GameObject seat = GameObject.CreatePlaceholder(typeof(T).Name + i);
+            seat.transform.SetParent(prefab.transform, false);
+            seats[i] = seat.AddComponent<T>();
+        }
+        return seats;
+    }
+
     static readonly string[] BattleSceneAssignedFields = { "autoPlayWindow", "battleDiceValue", "battleInfoWindow", "battleLight",
         "battleLog", "battleRerollDice", "battleResult", "battleStage", "comboEffect", "diceGauge", "diceRollNavigate", "enemyInfo",
         "magicCardScene", "miracleEffect", "orderWindow", "playerSelectWindow", "rentalCardCutIn", "startTitle", "statusEffect",
@@ -191,12 +204,25 @@ public static class EngineContent
             FieldInfo f = typeof(BattleScene).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (f.GetValue(scene) is Component c && c != null) { UnityEngine.Object.Destroy(c.gameObject); f.SetValue(scene, null); }
         }
+        // The scene's camera controller, with its camera for each dice value's area.
+        var camera = new GameObject("BattleCamera").AddComponent<BattleCameraController>();
+        camera.transform.SetParent(scene.transform, false);
+        for (int i = 0; i < camera.DiceAreaCamera.Length; i++) camera.DiceAreaCamera[i] = new BattleCameraController.CameraParams();
         GameObject prefab = Resources.Load<GameObject>("BattleSceneAssets");
         if (prefab.GetComponents<SceneAssets>().Length > 0) return;
         var assets = prefab.AddComponent<SceneAssets>();
         assets.ScenePrefabs = BattleScenePrefabs.Concat(Enum.GetNames(typeof(BattlePrefabs)))
             .Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
         assets.UiPrefabs = BattleUiPrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+        foreach (string name in new[] { "BattleStartCanvas", "BattleWinCanvas", "BattleLoseCanvas" })
+        {
+            GameObject anim = GameObject.CreatePlaceholder("Anim");
+            anim.transform.SetParent(assets.ScenePrefabs.First(d => d.Prefab.name == name).Prefab.transform, false);
+            anim.AddComponent<LoopAnimController>();
+        }
+        // The enemy window and the target selection: a panel and a button a seat.
+        assets.UiPrefabs[0].Prefab.AddComponent<UI.BattleEnemyInfoRoot>().EnemyList = Seats<UI.BattleEnemyInfo>(assets.UiPrefabs[0].Prefab);
+        assets.UiPrefabs[5].Prefab.AddComponent<UI.BattlePlayerSelect>().ButtonList = Seats<UI.PlayerSelectButton>(assets.UiPrefabs[5].Prefab);
         // The lights: one setting a map time.
         assets.ScenePrefabs[1].Prefab.AddComponent<Machikoro.BattleLights>().LightSettings =
             new Machikoro.BattleLights.SLightSettings[Enum.GetNames(typeof(Machikoro.MapTime)).Length];
