@@ -179,6 +179,13 @@ public static class EngineContent
         return seats;
     }
 
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = GameObject.CreatePlaceholder(name);
+        child.transform.SetParent(parent.transform, false);
+        return child;
+    }
+
     static readonly string[] BattleSceneAssignedFields = { "autoPlayWindow", "battleDiceValue", "battleInfoWindow", "battleLight",
         "battleLog", "battleRerollDice", "battleResult", "battleStage", "comboEffect", "diceGauge", "diceRollNavigate", "enemyInfo",
         "magicCardScene", "miracleEffect", "orderWindow", "playerSelectWindow", "rentalCardCutIn", "startTitle", "statusEffect",
@@ -221,7 +228,12 @@ public static class EngineContent
             anim.AddComponent<LoopAnimController>();
         }
         // The enemy window and the target selection: a panel and a button a seat.
-        assets.UiPrefabs[0].Prefab.AddComponent<UI.BattleEnemyInfoRoot>().EnemyList = Seats<UI.BattleEnemyInfo>(assets.UiPrefabs[0].Prefab);
+        var enemyRoot = assets.UiPrefabs[0].Prefab.AddComponent<UI.BattleEnemyInfoRoot>();
+        enemyRoot.EnemyList = Seats<UI.BattleEnemyInfo>(assets.UiPrefabs[0].Prefab);
+        // Its card draws: a hand a seat, and a spot (a place in the window) for each place a card is drawn from or to.
+        enemyRoot.DrawCards.PlayerCards = Seats<UI.CardHandManager>(enemyRoot.DrawCards.gameObject);
+        enemyRoot.DrawCards.PosParams = Enum.GetNames(typeof(UI.CardDrawManager.EDrawCardPos)).Skip(1)
+            .Select(name => new UI.CardDrawManager.SStateParams { rootPos = Child(enemyRoot.DrawCards.gameObject, name), scale = 1f }).ToArray();
         assets.UiPrefabs[5].Prefab.AddComponent<UI.BattlePlayerSelect>().ButtonList = Seats<UI.PlayerSelectButton>(assets.UiPrefabs[5].Prefab);
         // The lights: one setting a map time.
         assets.ScenePrefabs[1].Prefab.AddComponent<Machikoro.BattleLights>().LightSettings =

@@ -1,3 +1,6 @@
+// Waits in pending/ until the battle scene's engine content is laid as far as its turns: it gets the scene
+// through login, the battle start and the scene's loading to its first turn (Entry), where the placeholder
+// widgets stop it (card pop-ups, font digits; see the runbattle report).
 using System;
 using System.Collections;
 using System.Collections.Generic;
