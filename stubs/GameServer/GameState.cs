@@ -300,6 +300,7 @@ public class GameState
         {
             ["id"] = x.Id, ["name"] = x.Name, ["avatar_id"] = x.AvatarId, ["level"] = x.Level,
             ["ranking"] = new JsonObject { ["league"] = "None", ["group"] = 0, ["rank"] = ordered.IndexOf(x) + 1, ["point"] = x.Exp },
+            ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
         };
         var current = new JsonObject
         {

@@ -1,5 +1,3 @@
-// Waits in pending/ until the start chain joins the build; the first test needs a ProjectReference to
-// examples/Player (EngineContent) in Tests.csproj.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
