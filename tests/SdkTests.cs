@@ -94,6 +94,33 @@ public class SdkTests : IClassFixture<LinkServerFixture>
         Assert.Equal(token, LinkManager.LinkAuthToken);
     }
 
+    /// <summary>Runs a task on the web API manager until it ends.</summary>
+    private static T RunTask<T>(T task) where T : WebApiTask
+    {
+        WebApiManager.StartTask(task);
+        Assert.True(Frames(() => task.IsFinished));
+        return task;
+    }
+
+    [Fact]
+    public void BundlesNotYetSavedSendTheLoginToTheDownloadThatMarksThemCurrent()
+    {
+        AppInitializer.Initialize();
+        Assert.Equal(WebApiErrorCode.SystemAssetBundleExpired, RunTask(new LoginApiTask(false)).Error);
+        Assert.True(MachikoroClient.ViewModel.IsAssetBundleExpired);
+
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
+        Assert.Equal(WebApiErrorCode.OK, RunTask(new AssetBundleDownloadManifestTask()).Error);
+        Assert.Equal(WebApiErrorCode.OK, RunTask(new AssetBundleDownloadAllTask()).Error);
+        Assert.True(AssetBundles.AssetBundleManager.IsDownloadCompleted());
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "bundles", "common")));
+
+        // The next start's check (the login's asset bundle steps) finds them current and loads them.
+        Assert.Equal(WebApiErrorCode.OK, Run(new CoAssetBundleInfo()).Error);
+        Assert.Equal(WebApiErrorCode.OK, Run(new CoAssetBundleSetup()).Error);
+        Assert.True(AssetBundles.AssetBundleManager.IsEnableAssetBundleManager());
+    }
+
     [Fact]
     public void PurchaseIsRefusedWithoutAnAdultBirthDate()
     {

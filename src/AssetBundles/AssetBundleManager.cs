@@ -126,7 +126,7 @@ namespace AssetBundles
 			return Path.Combine(BundlePath, name);
 		}
 
-		/// <summary>保存済みのバンドルを確かめ、足りないものを数える.</summary>
+		/// <summary>保存済みのバンドルを確かめ、最新なら読み込む.</summary>
 		public static IEnumerator SetupDownloadedBundles()
 		{
 			Directory.CreateDirectory(BundlePath);
@@ -134,12 +134,33 @@ namespace AssetBundles
 			{
 				bundleWorkers = bundleInfos.Keys.ToList();
 			}
+			if (!NeedDownload)
+			{
+				foreach (string name in bundleWorkers.Where(name => !loadedBundles.ContainsKey(name)))
+				{
+					AssetBundle bundle = AssetBundle.LoadFromFile(BundleFile(name));
+					if (bundle != null)
+					{
+						loadedBundles[name] = bundle;
+					}
+				}
+			}
 			yield break;
 		}
 
+		/// <summary>保存済みのバンドルのバージョンがサーバーのものと違うか、足りないバンドルがある.</summary>
 		public static bool NeedDownload
 		{
-			get { return bundleWorkers.Any(name => !File.Exists(BundleFile(name))); }
+			get
+			{
+				if (infoList == null)
+				{
+					return false;
+				}
+				string path = Path.Combine(BundlePath, VersionFileName);
+				return !File.Exists(path) || GetClientAppBundleVersion() != infoList.version
+					|| bundleWorkers.Any(name => !File.Exists(BundleFile(name)));
+			}
 		}
 
 		public static void StartLoadBundleManifest()
@@ -165,11 +186,25 @@ namespace AssetBundles
 				string name = downloadQueue.Dequeue();
 				downloading[name] = new WWW(Machikoro.MachikoroClient.ViewModel.GetAssetBundleUrl(name));
 			}
+			if (downloadTotal == 0)
+			{
+				SaveCurrentVersion();
+			}
+		}
+
+		/// <summary>すべてのバンドルが揃ったので、サーバーのバージョンを保存して最新とする.</summary>
+		private static void SaveCurrentVersion()
+		{
+			if (infoList != null)
+			{
+				File.WriteAllText(Path.Combine(BundlePath, VersionFileName), JsonUtility.ToJson(infoList));
+			}
 		}
 
 		/// <summary>ダウンロード中の数. 終わったものは保存して外す.</summary>
 		public static int GetDownloadingCount()
 		{
+			int count = downloading.Count;
 			foreach (KeyValuePair<string, WWW> pair in downloading.ToArray())
 			{
 				if (!pair.Value.isDone)
@@ -187,9 +222,9 @@ namespace AssetBundles
 				pair.Value.Dispose();
 				downloading.Remove(pair.Key);
 			}
-			if (downloading.Count == 0 && string.IsNullOrEmpty(WwwError) && infoList != null)
+			if (count > 0 && downloading.Count == 0 && string.IsNullOrEmpty(WwwError))
 			{
-				File.WriteAllText(Path.Combine(BundlePath, VersionFileName), JsonUtility.ToJson(infoList));
+				SaveCurrentVersion();
 			}
 			return downloading.Count + downloadQueue.Count;
 		}
@@ -210,7 +245,7 @@ namespace AssetBundles
 
 		public static bool IsDownloadCompleted()
 		{
-			return GetDownloadingCount() == 0 && string.IsNullOrEmpty(WwwError);
+			return GetDownloadingCount() == 0 && string.IsNullOrEmpty(WwwError) && infoList != null && !NeedDownload;
 		}
 
 		/// <summary>読み込んだバンドルを外す. deleteFiles なら保存したファイルも消す.</summary>

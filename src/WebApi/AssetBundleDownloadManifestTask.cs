@@ -6,7 +6,7 @@ using Machikoro;
 namespace WebApi
 {
     /// <summary>
-    /// アセットバンドルの情報を取り、保存先を準備してからマニフェストを読み込む
+    /// アセットバンドルの情報を取り（保存先とバンドルワークも準備される）、マニフェストを読み込む
     /// </summary>
     public class AssetBundleDownloadManifestTask : AppWebApiTask
     {
@@ -14,7 +14,6 @@ namespace WebApi
         {
             return RunSteps(new Func<WebApiBase>[] {
                 () => new CoAssetBundleInfo(),
-                () => new CoAssetBundleSetup(),
                 () => new CoAssetBundleDownloadManifest(),
             });
         }

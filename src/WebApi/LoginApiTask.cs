@@ -6,7 +6,7 @@ using Machikoro;
 namespace WebApi
 {
     /// <summary>
-    /// タイトルからのログイン: バージョン確認 -> (初回なら) プレイヤー作成 -> トークン -> ログイン
+    /// タイトルからのログイン: バージョン確認 -> アセットバンドル確認 -> (初回なら) プレイヤー作成 -> トークン -> ログイン
     /// </summary>
     public class LoginApiTask : AppWebApiTask
     {
@@ -26,6 +26,9 @@ namespace WebApi
             vm.OnPreLogin();
             return RunSteps(new Func<WebApiBase>[] {
                 () => new VersionCheck(),
+                // バージョン確認で分かった配信先のアセットバンドルと保存済みのものを比べる
+                () => new CoAssetBundleInfo(),
+                () => new CoAssetBundleSetup(),
                 () => vm.IsUnregistered ? new PlayerNew(MachikoroClient.GenerateUdid()) : null,
                 () => {
                     var playerNew = PrevWebApi as PlayerNew;
