@@ -9,6 +9,7 @@ public class StartTests
     [Fact]
     public void FirstSceneReachesTitleWithItsMenuScreen()
     {
+        PlayerLoop.Reset(); // the program starts with no objects left by other tests
         SceneManager.sceneLoaded += (scene, mode) => EngineContent.Lay();
         SceneManager.LoadScene(AppScene.SplashScreen);
 
