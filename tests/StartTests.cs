@@ -1,5 +1,3 @@
-// Waits in pending/ until the start chain joins the build; the first test needs a ProjectReference to
-// examples/Player (EngineContent) in Tests.csproj.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -11,6 +9,7 @@ public class StartTests
     [Fact]
     public void FirstSceneReachesTitleWithItsMenuScreen()
     {
+        PlayerLoop.Reset(); // the program starts with no objects left by other tests
         SceneManager.sceneLoaded += (scene, mode) => EngineContent.Lay();
         SceneManager.LoadScene(AppScene.SplashScreen);
 
