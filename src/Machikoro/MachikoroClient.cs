@@ -538,6 +538,7 @@ namespace Machikoro
 		public static void LocalCollectTownGold(ulong uniqueId)
 		{
 			int gold = GetTownGoldOfBuilding(uniqueId, ViewModel.GetMyTownGoldMultiplier());
+			GetLastCollectedTime(uniqueId);
 			int index = TownIncome.BuildingIds.IndexOf(uniqueId);
 			TownIncome.CollectedTimes[index] = ServerUnixTime;
 			if (gold > 0)

@@ -342,6 +342,17 @@ public class GameState
         return model;
     }
 
+    /// <summary>The town gold the client collected: its hash is md5("playerId:gold:count:ticket") in lower-case hex.</summary>
+    public JsonObject TownGetGold(PlayerData p, int gold, int count, string ticket, string hash)
+    {
+        string source = string.Join(":", p.Id, gold, count, ticket);
+        string expected = Convert.ToHexString(MD5.HashData(System.Text.Encoding.UTF8.GetBytes(source))).ToLowerInvariant();
+        if (hash != expected) throw new ApiError("TOWN_0001", "the town gold hash does not match");
+        if (gold < 0 || count < 0) throw new ApiError("TOWN_0002", "no negative town gold");
+        p.Gold += gold;
+        return new JsonObject { ["player"] = Status(p) };
+    }
+
     //------------------------------------------------------------------ shop, items, battles, missions
 
     private static JsonObject Amount(ItemAmount a) => new JsonObject { ["type"] = a.Type, ["id"] = a.Id, ["num"] = a.Num };

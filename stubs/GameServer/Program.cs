@@ -197,6 +197,8 @@ public class Api
         case "cards/new/flg/all/off":
             Me(req).Cards.ForEach(c => c.New = false);
             return state.FullModel(Me(req));
+        case "town/get/gold":
+            return state.TownGetGold(Me(req), (int)req.Long("gold"), (int)req.Long("count"), req.Str("ticket"), req.Str("hash"));
         case "gacha/list":
             return new JsonObject { ["gacha_list"] = state.GachaList() };
         case "gacha/#/buy":
