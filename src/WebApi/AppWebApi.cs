@@ -141,6 +141,15 @@ namespace WebApi
 
         //------------------------------------------------------------------ common processing
 
+        // POST の本文: 各 API のパラメータに、送信チケット (ハッシュの照合に使う) を加えた JSON
+        public override string GetPostJson()
+        {
+            JsonData param = new JsonData();
+            AddPostParam(ref param);
+            param["ticket"] = SendTicket;
+            return param.ToJson();
+        }
+
         // バージョン確認の応答は接続先などの情報を持つ
         protected override WebApiErrorCode ProcBaseResponse(WebApiResponseBase response, WebApiErrorCode errorCode, string wwwText, string wwwError)
         {

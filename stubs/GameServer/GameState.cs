@@ -95,11 +95,11 @@ public class GachaData
 public class Catalog
 {
     public string ContractHash { get; set; } = "terms-1";
-    public int[] StarterCards { get; set; } = { 90001 };
+    public int[] StarterCards { get; set; } = { 101, 103 };
     public int StarterGold { get; set; } = 1000;
     public int StarterDiamond { get; set; } = 50;
     public int[] Quests { get; set; } = { 1, 2, 3 };
-    public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 90001, 90002, 90003 } } };
+    public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 101, 102, 103, 104, 105, 106 } } };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
         new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
@@ -243,6 +243,8 @@ public class GameState
         ["player_cards"] = new JsonArray(p.Cards.Select(c => (JsonNode)Card(c)).ToArray()),
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
+        // The card book: every card kind the player has owned is won.
+        ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };
 
     public JsonObject DeckHeader(PlayerData p) => new JsonObject
@@ -311,7 +313,9 @@ public class GameState
 
     public JsonArray GachaList() => new JsonArray(catalog.Gachas.Select(g => (JsonNode)new JsonObject
     {
-        ["id"] = g.Id, ["price_type"] = g.PriceType, ["price"] = g.Price,
+        ["id"] = g.Id, ["sort_key"] = g.Id, ["title"] = "", ["description"] = "",
+        ["price"] = new JsonObject { ["type"] = g.PriceType, ["id"] = 0, ["num"] = g.Price },
+        ["gacha_type"] = g.PriceType.ToLowerInvariant(), ["draw_pattern"] = "random", ["stock_cycle"] = "None",
     }).ToArray());
 
     /// <summary>Pays the price, draws count cards from the gacha's list; the cards are owned afterwards.</summary>

@@ -1,0 +1,84 @@
+using System;
+using System.Collections;
+using System.Threading;
+using Machikoro;
+using UnityEngine;
+using WebApi;
+using Xunit;
+
+/// <summary>Town gold and a gacha draw against the server stand-in, after the title's login.</summary>
+public class TownGoldTests : IClassFixture<LinkServerFixture>
+{
+    static bool Frames(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            PlayerLoop.Frame();
+            Thread.Sleep(10);
+        }
+        return done();
+    }
+
+    static void Run(WebApiTask task)
+    {
+        WebApiManager.StartTask(task);
+        Assert.True(Frames(() => task.IsFinished));
+        Assert.Equal(WebApiErrorCode.OK, task.Error);
+    }
+
+    static void Run(WebApiBase api)
+    {
+        WebApiManager.Start(api);
+        Assert.True(Frames(() => api.IsFinished));
+        Assert.Equal(WebApiErrorCode.OK, api.Error);
+    }
+
+    static IEnumerator Then(IEnumerator routine, Action end)
+    {
+        yield return routine;
+        end();
+    }
+
+    // As a scene's setup does: built-in resources, downloaded bundles, then master data.
+    static IEnumerator MasterData()
+    {
+        yield return ResourceManager.Instance.CoSetupBuiltIn();
+        yield return AssetBundles.AssetBundleManager.SetupDownloadedBundles();
+        yield return ResourceManager.Instance.CoSetupMasterData(false);
+    }
+
+    [Fact]
+    public void CollectedTownGoldIsPostedAndADrawnCardIsOwned()
+    {
+        AppInitializer.Initialize();
+        bool loaded = false;
+        WebApiManager.Instance.StartCoroutine(Then(MasterData(), () => loaded = true));
+        for (int i = 0; i < 20000 && !loaded; i++) PlayerLoop.Frame();
+        Assert.True(loaded);
+        Run(new LoginApiTask(true));
+        var vm = MachikoroClient.ViewModel;
+        int gold = vm.ServerModel.player.gold;
+        ulong building = vm.GetCardByIndex(0).UniqueId;
+
+        // The building's coins were last collected ten minutes ago; one coin a minute.
+        MachikoroClient.GetTownGoldOfBuilding(building, 1f);
+        vm.LocalTownIncomeModel.CollectedTimes[vm.LocalTownIncomeModel.BuildingIds.IndexOf(building)] -= 600;
+        int expected = MachikoroClient.GetTownGoldOfBuilding(building, vm.GetMyTownGoldMultiplier());
+        Assert.Equal(10, expected);
+        MachikoroClient.LocalCollectTownGold(building);
+        Assert.Equal(0, MachikoroClient.GetTownGoldOfBuilding(building, 1f));
+        // A building whose card is not owned gives nothing.
+        MachikoroClient.LocalCollectTownGold(999999UL);
+        Assert.True(MachikoroClient.HasGoldCollectReserve());
+
+        int count = MachikoroClient.GetTownGoldCollectCount();
+        Run(new TownGetGold(MachikoroClient.GetCollectedTownGold(), count));
+        Assert.Equal(gold + expected, vm.ServerModel.player.gold);
+        Assert.False(MachikoroClient.HasGoldCollectReserve());
+
+        int cards = vm.CardCount;
+        Run(new GachaApiTask(20001, 1));
+        Assert.Equal(cards + 1, vm.CardCount);
+        Assert.NotNull(vm.GetCard(vm.ServerModel.gacha_result.cards[0].id));
+    }
+}
