@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Threading;
 using Machikoro;
 using UnityEngine;
@@ -33,28 +32,15 @@ public class TownGoldTests : IClassFixture<LinkServerFixture>
         Assert.Equal(WebApiErrorCode.OK, api.Error);
     }
 
-    static IEnumerator Then(IEnumerator routine, Action end)
-    {
-        yield return routine;
-        end();
-    }
-
-    // As a scene's setup does: built-in resources, downloaded bundles, then master data.
-    static IEnumerator MasterData()
-    {
-        yield return ResourceManager.Instance.CoSetupBuiltIn();
-        yield return AssetBundles.AssetBundleManager.SetupDownloadedBundles();
-        yield return ResourceManager.Instance.CoSetupMasterData(false);
-    }
-
     [Fact]
     public void CollectedTownGoldIsPostedAndADrawnCardIsOwned()
     {
+        // Started as the program starts: master data loaded, bundles downloaded, logged in.
         AppInitializer.Initialize();
-        bool loaded = false;
-        WebApiManager.Instance.StartCoroutine(Then(MasterData(), () => loaded = true));
-        for (int i = 0; i < 20000 && !loaded; i++) PlayerLoop.Frame();
-        Assert.True(loaded);
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        Run(new AssetBundleDownloadManifestTask());
+        Run(new AssetBundleDownloadAllTask());
         Run(new LoginApiTask(true));
         var vm = MachikoroClient.ViewModel;
         int gold = vm.ServerModel.player.gold;
@@ -80,5 +66,7 @@ public class TownGoldTests : IClassFixture<LinkServerFixture>
         Run(new GachaApiTask(20001, 1));
         Assert.Equal(cards + 1, vm.CardCount);
         Assert.NotNull(vm.GetCard(vm.ServerModel.gacha_result.cards[0].id));
+        // The next test starts with no bundles saved, as a first start does.
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 }
