@@ -95,11 +95,11 @@ public class GachaData
 public class Catalog
 {
     public string ContractHash { get; set; } = "terms-1";
-    public int[] StarterCards { get; set; } = { 90001 };
+    public int[] StarterCards { get; set; } = { 101, 103 };
     public int StarterGold { get; set; } = 1000;
     public int StarterDiamond { get; set; } = 50;
     public int[] Quests { get; set; } = { 1, 2, 3 };
-    public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 90001, 90002, 90003 } } };
+    public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 101, 102, 103, 104, 105, 106 } } };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
         new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
@@ -243,6 +243,8 @@ public class GameState
         ["player_cards"] = new JsonArray(p.Cards.Select(c => (JsonNode)Card(c)).ToArray()),
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
+        // The card book: every card kind the player has owned is won.
+        ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };
 
     public JsonObject DeckHeader(PlayerData p) => new JsonObject
@@ -312,7 +314,9 @@ public class GameState
 
     public JsonArray GachaList() => new JsonArray(catalog.Gachas.Select(g => (JsonNode)new JsonObject
     {
-        ["id"] = g.Id, ["price_type"] = g.PriceType, ["price"] = g.Price,
+        ["id"] = g.Id, ["sort_key"] = g.Id, ["title"] = "", ["description"] = "",
+        ["price"] = new JsonObject { ["type"] = g.PriceType, ["id"] = 0, ["num"] = g.Price },
+        ["gacha_type"] = g.PriceType.ToLowerInvariant(), ["draw_pattern"] = "random", ["stock_cycle"] = "None",
     }).ToArray());
 
     /// <summary>Pays the price, draws count cards from the gacha's list; the cards are owned afterwards.</summary>
@@ -341,6 +345,17 @@ public class GameState
         var model = FullModel(p);
         model["product_player_cards"] = drawn;
         return model;
+    }
+
+    /// <summary>The town gold the client collected: its hash is md5("playerId:gold:count:ticket") in lower-case hex.</summary>
+    public JsonObject TownGetGold(PlayerData p, int gold, int count, string ticket, string hash)
+    {
+        string source = string.Join(":", p.Id, gold, count, ticket);
+        string expected = Convert.ToHexString(MD5.HashData(System.Text.Encoding.UTF8.GetBytes(source))).ToLowerInvariant();
+        if (hash != expected) throw new ApiError("TOWN_0001", "the town gold hash does not match");
+        if (gold < 0 || count < 0) throw new ApiError("TOWN_0002", "no negative town gold");
+        p.Gold += gold;
+        return new JsonObject { ["player"] = Status(p) };
     }
 
     //------------------------------------------------------------------ shop, items, battles, missions
