@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Machikoro;
 
 namespace UI
@@ -122,8 +123,65 @@ namespace UI
 			Window.SetSelectedChannelGroupKind(kind, false);
 			if (ChatManager.IsInstanced)
 			{
-				Window.ResetChannelList(ChatManager.Instance.GetChatChannelList(kind), null);
+				ChatManager.Instance.OnUpdated = OnChatUpdated;
+				Window.ResetChannelList(ChatManager.Instance.GetChatChannelList(kind), ChatManager.Instance.initialized ? ChatManager.Instance.CurrentChannel : null);
+				ResetConversation();
 			}
+		}
+
+		/// <summary>
+		/// Shows the messages of ChatManager's current channel and its name.
+		/// </summary>
+		void ResetConversation()
+		{
+			ChatChannelViewModel channel = ChatManager.Instance.initialized ? ChatManager.Instance.CurrentChannel : null;
+			Window.SetSelectedChannelData(channel);
+			Window.ResetConversationList(channel != null ? channel.MessageList : null, channel != null ? channel.ChannelType : ChatChannelType.Unknown);
+		}
+
+		/// <summary>
+		/// ChatManager tells of a message added to or removed from a channel; true when it is the
+		/// current one.
+		/// </summary>
+		void OnChatUpdated(bool isCurrentChannel)
+		{
+			if (!IsShowWindow)
+			{
+				return;
+			}
+			if (isCurrentChannel)
+			{
+				ResetConversation();
+			}
+			Window.UpdateChannelGroupBadgeDisp();
+		}
+
+		/// <summary>
+		/// Sends the text of the window's message field to the current channel.
+		/// </summary>
+		void SendMessage()
+		{
+			InputField field = Window.GetComponentInChildren<InputField>(true);
+			if (field == null || string.IsNullOrEmpty(field.text) || !ChatManager.Instance.initialized || !ChatManager.Instance.IsAuthed || ChatManager.Instance.CurrentChannel == null)
+			{
+				return;
+			}
+			ChatManager.Instance.SendChatMessage(field.text);
+			Window.SetMessageFieldText(string.Empty);
+		}
+
+		/// <summary>
+		/// Makes the channel of the pressed list item the current one and shows its messages.
+		/// </summary>
+		void SelectChannel(ButtonBase item)
+		{
+			ChatChannelItem channelItem = item.GetComponentInParent<ChatChannelItem>();
+			if (channelItem == null || channelItem.GetDispData() == null)
+			{
+				return;
+			}
+			ChatManager.Instance.SetCurrentChannel(channelItem.GetDispData().Channeltype, channelItem.GetDispData().Id);
+			ResetConversation();
 		}
 
 		/// <summary>
@@ -154,6 +212,16 @@ namespace UI
 					return true;
 				case EButtonID.New_Chat_Close:
 					return HideChatWindow();
+				case EButtonID.Chat_Send:
+				case EButtonID.New_Chat_Send:
+					SendMessage();
+					return true;
+				case EButtonID.New_Chat_Channel_Item:
+					SelectChannel(buttonPressed);
+					return true;
+				case EButtonID.New_Chat_Channel_Group:
+					ShowChatWindow(Window.GetSelectedChannelGroupKind());
+					return true;
 			}
 			return false;
 		}

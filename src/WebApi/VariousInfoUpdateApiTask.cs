@@ -33,6 +33,9 @@ namespace WebApi
             if (AfterLogin)
             {
                 steps.Add(() => new Checker(0));
+                // チャットはログイン後に一度だけ認証して開く
+                steps.Add(() => new FirebaseToken());
+                steps.Add(() => new CoFirebaseWait());
             }
             return RunSteps(steps);
         }

@@ -231,6 +231,8 @@ public class Api
         case "friends":
         case "friends/all":
             return new JsonObject { ["friends_friends"] = new JsonArray(), ["friends_requested"] = new JsonArray(), ["friends_requesting"] = new JsonArray() };
+        case "firebase/token":
+            return new JsonObject { ["token"] = ChatEndpoints.IssueToken(Me(req).Id), ["expires_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 24 * 3600 };
         case "login/bonuses/list":
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
         }

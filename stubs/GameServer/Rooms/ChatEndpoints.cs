@@ -34,7 +34,7 @@ public static class ChatEndpoints
             JsonObject answer;
             lock (sync) {
                 // only the auth call goes without the token it hands out
-                answer = path == "/chat/auth" || !string.IsNullOrEmpty((string)body["auth"])
+                answer = path == "/chat/auth" || issuedTokens.ContainsKey((string)body["auth"] ?? string.Empty)
                     ? handler(body)
                     : new JsonObject { ["error"] = "PERMISSION_DENIED", ["message"] = "not authenticated" };
             }
@@ -42,14 +42,27 @@ public static class ChatEndpoints
         });
     }
 
-    /// <summary>A custom token (handed out by the web API) opens the tree; an empty one is refused.</summary>
+    static readonly Dictionary<string, ulong> issuedTokens = new Dictionary<string, ulong>();
+
+    /// <summary>The custom token the web API (firebase/token) hands a logged-in player.</summary>
+    public static string IssueToken(ulong playerId)
+    {
+        string token = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16));
+        lock (sync) {
+            issuedTokens[token] = playerId;
+        }
+        return token;
+    }
+
+    /// <summary>A custom token handed out by the web API opens the tree; any other is refused.</summary>
     public static JsonObject Auth(JsonObject body)
     {
         string token = (string)body["token"];
-        if (string.IsNullOrEmpty(token)) {
-            return new JsonObject { ["error"] = "INVALID_TOKEN", ["message"] = "no custom token" };
+        ulong playerId;
+        if (string.IsNullOrEmpty(token) || !issuedTokens.TryGetValue(token, out playerId)) {
+            return new JsonObject { ["error"] = "INVALID_TOKEN", ["message"] = "not a custom token of this server" };
         }
-        return new JsonObject { ["uid"] = "token:" + token.GetHashCode().ToString("x8"), ["token"] = token, ["expires"] = NowSeconds() + 24 * 3600 };
+        return new JsonObject { ["uid"] = playerId.ToString(), ["token"] = token, ["expires"] = NowSeconds() + 24 * 3600 };
     }
 
     public static JsonObject Get(JsonObject body)
