@@ -1,0 +1,95 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Machikoro;
+using UnityEngine;
+using WebApi;
+using Xunit;
+
+public class ChatTests : IClassFixture<LinkServerFixture>
+{
+    private static readonly string Server = Resources.Load<TextAsset>("hostap").text.Trim() + "api/";
+
+    /// <summary>The login's web API steps without the asset bundle check.</summary>
+    private class LoginSteps : AppWebApiTask
+    {
+        public override IEnumerator TaskCoroutine()
+        {
+            var vm = MachikoroClient.ViewModel;
+            return RunSteps(new Func<WebApiBase>[] {
+                () => new VersionCheck(),
+                () => new PlayerNew(MachikoroClient.GenerateUdid()),
+                () => { var p = (PlayerNew)PrevWebApi; vm.OnNewGame(p.response.d_id, p.response.s_id); return new Token(); },
+                () => new Login(vm.VersionModel.contract_hash),
+            });
+        }
+    }
+
+    private static T RunTask<T>(T task) where T : WebApiTask
+    {
+        WebApiManager.StartTask(task);
+        Assert.True(Frames(() => task.IsFinished));
+        return task;
+    }
+
+    private static bool Frames(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++) {
+            PlayerLoop.Frame();
+            Thread.Sleep(10);
+        }
+        return done();
+    }
+
+    /// <summary>Another player on another device: made, logged in, given its chat token by the web API.</summary>
+    private static (ulong id, string chatToken) OtherPlayer()
+    {
+        using (var http = new HttpClient()) {
+            Func<HttpResponseMessage, JsonNode> body = r => JsonNode.Parse(r.Content.ReadAsStringAsync().Result)["body"];
+            var made = body(http.PostAsync(Server + "player/new", new StringContent("{\"d_id\":\"" + Guid.NewGuid() + "\",\"platform\":\"test\"}")).Result);
+            var session = http.GetAsync(Server + "token?d_id=" + made["d_id"] + "&s_id=" + made["s_id"]).Result;
+            http.DefaultRequestHeaders.Add("Cookie", session.Headers.GetValues("Set-Cookie").First().Split(';')[0]);
+            ulong id = (ulong)body(http.GetAsync(Server + "player").Result)["player"]["id"];
+            return (id, (string)body(http.GetAsync(Server + "firebase/token").Result)["token"]);
+        }
+    }
+
+    [Fact]
+    public void AMessageSentByAnotherPlayerShowsInTheOpenChatWindow()
+    {
+        // Started and logged in; the update after the login starts the chat on the global channel.
+        AppInitializer.Initialize();
+        var resources = ResourceManager.Instance;
+        resources.StartCoroutine(resources.CoSetupMasterData());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        Assert.Equal(WebApiErrorCode.OK, RunTask(new LoginSteps()).Error);
+        MachikoroClient.ViewModel.OnLogin();
+        Assert.Equal(WebApiErrorCode.OK, RunTask(new VariousInfoUpdateApiTask(true)).Error);
+        Assert.True(ChatManager.Instance.IsAuthed);
+        Assert.Equal(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.ChannelType);
+
+        var chat = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ChatWindowPrefab")).GetComponent<UI.ChatRoot>();
+        chat.ShowChatWindow(UI.ChatRoot.ChannelGroupKind.Global);
+        var rows = chat.Window.GetComponentsInChildren<UI.ChatConversationItemMessage>(false);
+        Assert.Empty(rows);
+
+        // The other player's client sends to the same global channel.
+        var other = OtherPlayer();
+        var sender = new ChatClient();
+        sender.Init(MachikoroClient.ViewModel.HostFirebase, other.chatToken);
+        Assert.True(sender.IsAuthed);
+        var me = MachikoroClient.ViewModel.ServerModel.player;
+        AppWebApi.UpdatePlayerModel(new Machikoro.Model.PlayerStatus { id = other.id, name = "neighbour" });
+        sender.Send(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.Id, "hello town", 0);
+        AppWebApi.UpdatePlayerModel(me);
+
+        Assert.True(Frames(() => chat.Window.GetComponentsInChildren<UI.ChatConversationItemMessage>(false).Length == 1));
+        var texts = chat.Window.GetComponentsInChildren<UnityEngine.UI.Text>(false).Select(t => t.text).ToList();
+        Assert.Contains("hello town", texts);
+        Assert.Contains("neighbour", texts);
+        Assert.Contains(DateTime.Today.ToString("yyyy/MM/dd"), texts);
+    }
+}
