@@ -134,8 +134,26 @@ public static class EngineContent
     static GameObject PopUpWindowPrefab(string name)
     {
         GameObject prefab = GameObject.CreatePlaceholder(name);
-        prefab.AddComponent<UI.PopUpRoot>().TextListRoot.ColumNum = 1;
+        var popUp = prefab.AddComponent<UI.PopUpRoot>();
+        popUp.TextListRoot.ColumNum = 1;
+        // One button group a layout (Button1 .. Button4, in that order) with as many buttons; a blank
+        // sprite a button colour.
+        popUp.ButtonGroupList = Enumerable.Range(1, 4).Select(count =>
+        {
+            var group = Child(prefab, "ButtonGroup" + count).AddComponent<UI.PopuUpButtonGroup>();
+            group.ButtonList = Enumerable.Range(0, count)
+                .Select(i => Child(group.gameObject, "Button" + i).AddComponent<UI.PopuUpButton>()).ToArray();
+            return group;
+        }).ToArray();
+        popUp.ButtonColors = new Sprite[Enum.GetNames(typeof(UI.EButtonColor)).Length];
         return prefab;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = GameObject.CreatePlaceholder(name);
+        child.transform.SetParent(parent.transform, false);
+        return child;
     }
 
     /// <summary>The transition manager prefab: one transition per TransitionManager.Type (none for None),

@@ -24,7 +24,7 @@ namespace WebApi
         {
             var vm = MachikoroClient.ViewModel;
             vm.OnPreLogin();
-            return RunSteps(new Func<WebApiBase>[] {
+            IEnumerator steps = RunSteps(new Func<WebApiBase>[] {
                 () => new VersionCheck(),
                 // バージョン確認で分かった配信先のアセットバンドルと保存済みのものを比べる
                 () => new CoAssetBundleInfo(),
@@ -40,6 +40,16 @@ namespace WebApi
                 },
                 () => new Login(AgreesTos ? vm.VersionModel.contract_hash : null),
             });
+            while (steps.MoveNext())
+            {
+                yield return steps.Current;
+                // タイトルは組み込みシーンなのでマスターデータを読まない。保存済みのアセットバンドルが
+                // 最新と分かった所で読む (ログインの応答、ログイン後の更新、タイトル終了時の Tips が使う)
+                if (CurrentWebApi is CoAssetBundleSetup && CurrentWebApi.IsSucceeded)
+                {
+                    yield return ResourceManager.Instance.CoSetupMasterData();
+                }
+            }
         }
     }
 }

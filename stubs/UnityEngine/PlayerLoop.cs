@@ -73,7 +73,7 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Sends OnApplicationPause / OnApplicationQuit to every running behaviour.</summary>
+        /// <summary>Sends OnApplicationPause / OnApplicationQuit / OnLevelWasLoaded to every running behaviour.</summary>
         public static void SendApplicationMessage(string methodName, object value)
         {
             foreach (Behaviour b in Running().ToArray()) Call(b, methodName, value);

@@ -67,6 +67,8 @@ namespace UnityEngine.SceneManagement
             Type sceneType = ScriptAssemblies()
                 .Select(a => a.GetType(name + "Scene", false)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
             if (sceneType != null) root.AddComponent(sceneType);
+            // The loaded scene's message to every running behaviour, the kept ones included.
+            PlayerLoop.SendApplicationMessage("OnLevelWasLoaded", GetActiveScene().buildIndex);
             sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
         }
 
