@@ -19,7 +19,7 @@ public static class EngineContent
             "BuildingDetailWindow", "BattleCardCanvas", "BattleCard", "TownUICanvas" } },
         { "SplashScreen", new[] { "SplashScreenCanvas" } },
         { "Title", new[] { "VersionCanvas", "TitleMenuUi" } },
-        { "Home", new[] { "HomeMenuUi" } },
+        { "Home", new[] { "HomeMenuUi", "TownCoinIcon", "TownPlayerName" } },
     };
 
     /// <summary>The scene's engine content: the Engine object, the main and UI cameras, the transition
@@ -44,7 +44,10 @@ public static class EngineContent
         {
             var main = new GameObject("MainCamera", typeof(Camera)) { tag = Tag.MainCamera };
             main.AddComponent<MainCamera>();
-            main.AddComponent<EnvironmentController>();
+            // The environment under the camera: the town clock that the town's sky and buildings follow.
+            var town = new GameObject("TownTimeManager");
+            town.transform.SetParent(main.transform, false);
+            main.AddComponent<EnvironmentController>().TownTimeManager = town.AddComponent<TownTimeManager>();
             UnityEngine.Object.DontDestroyOnLoad(main);
         }
         if (GameObject.FindGameObjectWithTag(Tag.UiCamera) == null)
@@ -84,8 +87,19 @@ public static class EngineContent
         if (!SceneUiPrefabs.TryGetValue(scene, out string[] names)) return;
         GameObject prefab = Resources.Load<GameObject>(scene + "SceneAssets");
         if (prefab.GetComponents<SceneAssets>().Length > 0) return;
-        prefab.AddComponent<SceneAssets>().UiPrefabs =
-            names.Select(name => new PrefabData { Prefab = UiPrefab(name) }).ToArray();
+        var assets = prefab.AddComponent<SceneAssets>();
+        assets.UiPrefabs = names.Select(name => new PrefabData { Prefab = UiPrefab(name) }).ToArray();
+        if (scene == "Home")
+        {
+            // The town editor, made when the home is set up, and the town camera that the scene holds.
+            GameObject editor = GameObject.CreatePlaceholder("TownEditor");
+            editor.AddComponent<TownEditor>();
+            GameObject camera = GameObject.CreatePlaceholder("TownCamera");
+            camera.AddComponent<CreateTownCameraController>();
+            // The locator that marks a building's place on the editor's grid.
+            assets.ScenePrefabs = new[] { new PrefabData { Prefab = editor }, new PrefabData { Prefab = camera, InstantiatesAuto = true },
+                new PrefabData { Prefab = GameObject.CreatePlaceholder("BLD_locator01") } };
+        }
     }
 
     /// <summary>A UI prefab: a blank placeholder, with what the code reads from it laid where it has to be.</summary>

@@ -6,7 +6,7 @@ using Machikoro;
 namespace WebApi
 {
     /// <summary>
-    /// ログイン後・バトル後にプレイヤー、クエスト、ランキングなどをまとめて取り直す
+    /// ログイン後・バトル後にプレイヤー、クエスト、ミッション、ランキングなどをまとめて取り直す
     /// </summary>
     public class VariousInfoUpdateApiTask : AppWebApiTask
     {
@@ -29,6 +29,8 @@ namespace WebApi
                 steps.Add(() => new DecksAll());
             }
             steps.Add(() => new Quests());
+            // ホームの準備でミッション数を数えるので、ホームに入る前に取る
+            steps.Add(() => new Missions());
             steps.Add(() => new Ranking());
             if (AfterLogin)
             {
