@@ -44,10 +44,12 @@ public static class EngineContent
         {
             var main = new GameObject("MainCamera", typeof(Camera)) { tag = Tag.MainCamera };
             main.AddComponent<MainCamera>();
-            // The environment under the camera: the town clock that the town's sky and buildings follow.
+            // The environment under the camera: the town clock that the town's sky and buildings follow, and its light.
             var town = new GameObject("TownTimeManager");
             town.transform.SetParent(main.transform, false);
-            main.AddComponent<EnvironmentController>().TownTimeManager = town.AddComponent<TownTimeManager>();
+            var environment = main.AddComponent<EnvironmentController>();
+            environment.TownTimeManager = town.AddComponent<TownTimeManager>();
+            environment.TownLight = town.AddComponent<Mk.View.TownLight>();
             UnityEngine.Object.DontDestroyOnLoad(main);
         }
         if (GameObject.FindGameObjectWithTag(Tag.UiCamera) == null)
@@ -93,7 +95,10 @@ public static class EngineContent
         {
             // The town editor, made when the home is set up, and the town camera that the scene holds.
             GameObject editor = GameObject.CreatePlaceholder("TownEditor");
-            editor.AddComponent<TownEditor>();
+            // The town, with one (disabled) effect a kind of weather.
+            GameObject town = editor.AddComponent<TownEditor>().TownPrefab;
+            town.GetComponent<TownBase>().enviromentEffectList = Enum.GetNames(typeof(TownBase.EEnvironment)).Skip(1)
+                .Select(effect => new TownBase.SEnviromentEffect()).ToArray();
             GameObject camera = GameObject.CreatePlaceholder("TownCamera");
             camera.AddComponent<CreateTownCameraController>();
             // The locator that marks a building's place on the editor's grid.
@@ -112,6 +117,10 @@ public static class EngineContent
             // The splash canvas's animator plays the logo clip from its default state.
             prefab.AddComponent<Animator>();
             prefab.AddComponent<ClipChainAnimatorController>().Entry = "default";
+            break;
+        case "HomeMenuUi":
+            // The town clock's sprites: noon, evening.
+            prefab.AddComponent<UI.HomeMenuUi>().TownClockPrefab.GetComponent<UI.TownClockMenu>().TimeSlotTexture = new Sprite[2];
             break;
         case "TitleMenuUi":
             // The title's start button.
