@@ -27,6 +27,8 @@ namespace WebApi
             if (AfterLogin)
             {
                 steps.Add(() => new DecksAll());
+                // ホームのフレンドのバッジが申請数を数える
+                steps.Add(() => new FriendsAll());
             }
             steps.Add(() => new Quests());
             // ホームの準備でミッション数を数えるので、ホームに入る前に取る

@@ -232,7 +232,8 @@ public class Api
             return new JsonObject { ["mail_list"] = new JsonArray() };
         case "friends":
         case "friends/all":
-            return new JsonObject { ["friends_friends"] = new JsonArray(), ["friends_requested"] = new JsonArray(), ["friends_requesting"] = new JsonArray() };
+            // The client sorts the players by their friendship's status (friends, requesting, requested).
+            return new JsonObject { ["friends"] = new JsonArray() };
         case "firebase/token":
             return new JsonObject { ["token"] = ChatEndpoints.IssueToken(Me(req).Id), ["expires_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 24 * 3600 };
         case "login/bonuses/list":
