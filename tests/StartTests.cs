@@ -4,14 +4,19 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class StartTests
+public class StartTests : IClassFixture<LinkServerFixture>
 {
-    [Fact]
-    public void FirstSceneReachesTitleWithItsMenuScreen()
+    static void StartProgram()
     {
         PlayerLoop.Reset(); // the program starts with no objects left by other tests
         SceneManager.sceneLoaded += (scene, mode) => EngineContent.Lay();
         SceneManager.LoadScene(AppScene.SplashScreen);
+    }
+
+    [Fact]
+    public void FirstSceneReachesTitleWithItsMenuScreen()
+    {
+        StartProgram();
 
         var scenes = new List<string>();
         for (int frame = 0; frame < 3000; frame++)
@@ -24,6 +29,38 @@ public class StartTests
 
         Assert.Equal(new[] { AppScene.SplashScreen, AppScene.Title }, scenes);
         Assert.Equal((int)UiSceneId.TitleMenuMain, UiSceneManager.Instance.TopSceneId);
+    }
+
+    [Fact]
+    public void TitleLoginReachesHomeWithItsMenuScreen()
+    {
+        // As a player does: Start; the first login finds no bundles saved (OK on the error pop-up goes to the
+        // download, then back to the title); Start again logs in and goes Home.
+        StartProgram();
+        var scenes = new List<string>();
+        UiSceneView shown = null;
+        int shownSince = 0;
+        for (int frame = 0; frame < 20000 && !(shown is UiScene.HomeMenuMainView); frame++)
+        {
+            PlayerLoop.Frame();
+            string name = SceneManager.GetActiveScene().name;
+            if (scenes.LastOrDefault() != name) scenes.Add(name);
+            UiSceneView top = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;
+            if (top != shown) { shown = top; shownSince = frame; }
+            if (frame - shownSince == 100) Press(top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start);
+        }
+
+        Assert.Equal(new[] { AppScene.SplashScreen, AppScene.Title, AppScene.Download, AppScene.Title, AppScene.Home }, scenes);
+        Assert.IsType<UiScene.HomeMenuMainView>(UiSceneManager.Instance.TopSceneView);
+        Assert.NotNull(Machikoro.MachikoroClient.ViewModel.Missions);
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
+    }
+
+    /// <summary>Taps the active game button of that ID, as the Player's --press does.</summary>
+    static void Press(UI.EButtonID id)
+    {
+        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable);
+        if (button != null) button.onReleased.Invoke();
     }
 
     [Fact]
