@@ -120,7 +120,13 @@ public static class EngineContent
             break;
         case "HomeMenuUi":
             // The town clock's sprites: noon, evening.
-            prefab.AddComponent<UI.HomeMenuUi>().TownClockPrefab.GetComponent<UI.TownClockMenu>().TimeSlotTexture = new Sprite[2];
+            var home = prefab.AddComponent<UI.HomeMenuUi>();
+            home.TownClockPrefab.GetComponent<UI.TownClockMenu>().TimeSlotTexture = new Sprite[2];
+            // The footer menu: a root a sub-menu kind, a badged button a bottom button.
+            var footer = home.FooterMenuPrefab.GetComponent<UI.HomeMenuRoot>();
+            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Skip(1).Select(kind => Child(footer.gameObject, kind)).ToArray();
+            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Skip(1)
+                .Select(kind => Child(footer.gameObject, kind).AddComponent<UI.HomeButtonBadge>()).ToArray();
             break;
         case "TitleMenuUi":
             // The title's start button.
