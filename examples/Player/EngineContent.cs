@@ -19,7 +19,7 @@ public static class EngineContent
             "BuildingDetailWindow", "BattleCardCanvas", "BattleCard", "TownUICanvas" } },
         { "SplashScreen", new[] { "SplashScreenCanvas" } },
         { "Title", new[] { "VersionCanvas", "TitleMenuUi" } },
-        { "Home", new[] { "HomeMenuUi" } },
+        { "Home", new[] { "HomeMenuUi", "TownCoinIcon", "TownPlayerName" } },
     };
 
     /// <summary>The scene's engine content: the Engine object, the main and UI cameras, the transition
@@ -44,7 +44,12 @@ public static class EngineContent
         {
             var main = new GameObject("MainCamera", typeof(Camera)) { tag = Tag.MainCamera };
             main.AddComponent<MainCamera>();
-            main.AddComponent<EnvironmentController>();
+            // The environment under the camera: the town clock that the town's sky and buildings follow, and its light.
+            var town = new GameObject("TownTimeManager");
+            town.transform.SetParent(main.transform, false);
+            var environment = main.AddComponent<EnvironmentController>();
+            environment.TownTimeManager = town.AddComponent<TownTimeManager>();
+            environment.TownLight = town.AddComponent<Mk.View.TownLight>();
             UnityEngine.Object.DontDestroyOnLoad(main);
         }
         if (GameObject.FindGameObjectWithTag(Tag.UiCamera) == null)
@@ -85,8 +90,22 @@ public static class EngineContent
         if (!SceneUiPrefabs.TryGetValue(scene, out string[] names)) return;
         GameObject prefab = Resources.Load<GameObject>(scene + "SceneAssets");
         if (prefab.GetComponents<SceneAssets>().Length > 0) return;
-        prefab.AddComponent<SceneAssets>().UiPrefabs =
-            names.Select(name => new PrefabData { Prefab = UiPrefab(name) }).ToArray();
+        var assets = prefab.AddComponent<SceneAssets>();
+        assets.UiPrefabs = names.Select(name => new PrefabData { Prefab = UiPrefab(name) }).ToArray();
+        if (scene == "Home")
+        {
+            // The town editor, made when the home is set up, and the town camera that the scene holds.
+            GameObject editor = GameObject.CreatePlaceholder("TownEditor");
+            // The town, with one (disabled) effect a kind of weather.
+            GameObject town = editor.AddComponent<TownEditor>().TownPrefab;
+            town.GetComponent<TownBase>().enviromentEffectList = Enum.GetNames(typeof(TownBase.EEnvironment)).Skip(1)
+                .Select(effect => new TownBase.SEnviromentEffect()).ToArray();
+            GameObject camera = GameObject.CreatePlaceholder("TownCamera");
+            camera.AddComponent<CreateTownCameraController>();
+            // The locator that marks a building's place on the editor's grid.
+            assets.ScenePrefabs = new[] { new PrefabData { Prefab = editor }, new PrefabData { Prefab = camera, InstantiatesAuto = true },
+                new PrefabData { Prefab = GameObject.CreatePlaceholder("BLD_locator01") } };
+        }
     }
 
     /// <summary>A UI prefab: a blank placeholder, with what the code reads from it laid where it has to be.</summary>
@@ -99,6 +118,16 @@ public static class EngineContent
             // The splash canvas's animator plays the logo clip from its default state.
             prefab.AddComponent<Animator>();
             prefab.AddComponent<ClipChainAnimatorController>().Entry = "default";
+            break;
+        case "HomeMenuUi":
+            // The town clock's sprites: noon, evening.
+            var home = prefab.AddComponent<UI.HomeMenuUi>();
+            home.TownClockPrefab.GetComponent<UI.TownClockMenu>().TimeSlotTexture = new Sprite[2];
+            // The footer menu: a root a sub-menu kind, a badged button a bottom button.
+            var footer = home.FooterMenuPrefab.GetComponent<UI.HomeMenuRoot>();
+            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Skip(1).Select(kind => Child(footer.gameObject, kind)).ToArray();
+            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Skip(1)
+                .Select(kind => Child(footer.gameObject, kind).AddComponent<UI.HomeButtonBadge>()).ToArray();
             break;
         case "TitleMenuUi":
             // The title's start button.
@@ -135,8 +164,26 @@ public static class EngineContent
     static GameObject PopUpWindowPrefab(string name)
     {
         GameObject prefab = GameObject.CreatePlaceholder(name);
-        prefab.AddComponent<UI.PopUpRoot>().TextListRoot.ColumNum = 1;
+        var popUp = prefab.AddComponent<UI.PopUpRoot>();
+        popUp.TextListRoot.ColumNum = 1;
+        // One button group a layout (Button1 .. Button4, in that order) with as many buttons; a blank
+        // sprite a button colour.
+        popUp.ButtonGroupList = Enumerable.Range(1, 4).Select(count =>
+        {
+            var group = Child(prefab, "ButtonGroup" + count).AddComponent<UI.PopuUpButtonGroup>();
+            group.ButtonList = Enumerable.Range(0, count)
+                .Select(i => Child(group.gameObject, "Button" + i).AddComponent<UI.PopuUpButton>()).ToArray();
+            return group;
+        }).ToArray();
+        popUp.ButtonColors = new Sprite[Enum.GetNames(typeof(UI.EButtonColor)).Length];
         return prefab;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = GameObject.CreatePlaceholder(name);
+        child.transform.SetParent(parent.transform, false);
+        return child;
     }
 
     /// <summary>The transition manager prefab: one transition per TransitionManager.Type (none for None),

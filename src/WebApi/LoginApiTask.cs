@@ -6,7 +6,7 @@ using Machikoro;
 namespace WebApi
 {
     /// <summary>
-    /// タイトルからのログイン: バージョン確認 -> (初回なら) プレイヤー作成 -> トークン -> ログイン
+    /// タイトルからのログイン: バージョン確認 -> アセットバンドル確認 -> (初回なら) プレイヤー作成 -> トークン -> ログイン
     /// </summary>
     public class LoginApiTask : AppWebApiTask
     {
@@ -24,8 +24,11 @@ namespace WebApi
         {
             var vm = MachikoroClient.ViewModel;
             vm.OnPreLogin();
-            return RunSteps(new Func<WebApiBase>[] {
+            IEnumerator steps = RunSteps(new Func<WebApiBase>[] {
                 () => new VersionCheck(),
+                // バージョン確認で分かった配信先のアセットバンドルと保存済みのものを比べる
+                () => new CoAssetBundleInfo(),
+                () => new CoAssetBundleSetup(),
                 () => vm.IsUnregistered ? new PlayerNew(MachikoroClient.GenerateUdid()) : null,
                 () => {
                     var playerNew = PrevWebApi as PlayerNew;
@@ -37,6 +40,16 @@ namespace WebApi
                 },
                 () => new Login(AgreesTos ? vm.VersionModel.contract_hash : null),
             });
+            while (steps.MoveNext())
+            {
+                yield return steps.Current;
+                // タイトルは組み込みシーンなのでマスターデータを読まない。保存済みのアセットバンドルが
+                // 最新と分かった所で読む (ログインの応答、ログイン後の更新、タイトル終了時の Tips が使う)
+                if (CurrentWebApi is CoAssetBundleSetup && CurrentWebApi.IsSucceeded)
+                {
+                    yield return ResourceManager.Instance.CoSetupMasterData();
+                }
+            }
         }
     }
 }

@@ -34,6 +34,7 @@ public static class Program
         RoomEndpoints.Map(app);
         ChatEndpoints.Map(app);
         LinkEndpoints.Map(app);
+        AssetEndpoints.Map(app, dataDir);
         return app;
     }
 }
@@ -197,6 +198,8 @@ public class Api
         case "cards/new/flg/all/off":
             Me(req).Cards.ForEach(c => c.New = false);
             return state.FullModel(Me(req));
+        case "town/get/gold":
+            return state.TownGetGold(Me(req), (int)req.Long("gold"), (int)req.Long("count"), req.Str("ticket"), req.Str("hash"));
         case "gacha/list":
             return new JsonObject { ["gacha_list"] = state.GachaList() };
         case "gacha/#/buy":
@@ -229,7 +232,10 @@ public class Api
             return new JsonObject { ["mail_list"] = new JsonArray() };
         case "friends":
         case "friends/all":
-            return new JsonObject { ["friends_friends"] = new JsonArray(), ["friends_requested"] = new JsonArray(), ["friends_requesting"] = new JsonArray() };
+            // The client sorts the players by their friendship's status (friends, requesting, requested).
+            return new JsonObject { ["friends"] = new JsonArray() };
+        case "firebase/token":
+            return new JsonObject { ["token"] = ChatEndpoints.IssueToken(Me(req).Id), ["expires_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 24 * 3600 };
         case "login/bonuses/list":
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
         }
