@@ -226,13 +226,6 @@ public static class EngineContent
         return seats;
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = GameObject.CreatePlaceholder(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
     static readonly string[] BattleSceneAssignedFields = { "autoPlayWindow", "battleDiceValue", "battleInfoWindow", "battleLight",
         "battleLog", "battleRerollDice", "battleResult", "battleStage", "comboEffect", "diceGauge", "diceRollNavigate", "enemyInfo",
         "magicCardScene", "miracleEffect", "orderWindow", "playerSelectWindow", "rentalCardCutIn", "startTitle", "statusEffect",
