@@ -4,13 +4,22 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class StartTests : IClassFixture<LinkServerFixture>
+public class StartTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
+    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
+
     static void StartProgram()
     {
         PlayerLoop.Reset(); // the program starts with no objects left by other tests
-        SceneManager.sceneLoaded += (scene, mode) => EngineContent.Lay();
+        SceneManager.sceneLoaded += layContent;
         SceneManager.LoadScene(AppScene.SplashScreen);
+    }
+
+    // The program ends with the test: its scenes and objects are not left to the next test.
+    public void Dispose()
+    {
+        SceneManager.sceneLoaded -= layContent;
+        PlayerLoop.Reset();
     }
 
     [Fact]
