@@ -248,17 +248,10 @@ namespace WebApi
         public static WebApiErrorCode UpdatePlayerModel(string bodyJson, bool updatePlayerStatus = true)
         {
             MachikoroModel body;
-            try
+            WebApiErrorCode read = ReadBody(bodyJson, out body);
+            if (read != WebApiErrorCode.OK)
             {
-                body = JsonMapper.ToObject<MachikoroModel>(bodyJson);
-            }
-            catch (Exception)
-            {
-                return WebApiErrorCode.JsonParseError;
-            }
-            if (body == null)
-            {
-                return WebApiErrorCode.JsonParamError;
+                return read;
             }
             UpdatePlayerModel(body, updatePlayerStatus);
             return WebApiErrorCode.OK;
@@ -330,15 +323,12 @@ namespace WebApi
         protected WebApiErrorCode UpdateDecksHeader(string bodyJson)
         {
             DecksModel header;
-            try
+            WebApiErrorCode read = ReadBody(bodyJson, out header);
+            if (read != WebApiErrorCode.OK)
             {
-                header = JsonMapper.ToObject<DecksModel>(bodyJson);
+                return read;
             }
-            catch (Exception)
-            {
-                return WebApiErrorCode.JsonParseError;
-            }
-            if (header == null || header.deck_list == null)
+            if (header.deck_list == null)
             {
                 return WebApiErrorCode.JsonParamError;
             }
@@ -351,15 +341,12 @@ namespace WebApi
         protected WebApiErrorCode UpdateDecksAll(string bodyJson)
         {
             MachikoroModel body;
-            try
+            WebApiErrorCode read = ReadBody(bodyJson, out body);
+            if (read != WebApiErrorCode.OK)
             {
-                body = JsonMapper.ToObject<MachikoroModel>(bodyJson);
+                return read;
             }
-            catch (Exception)
-            {
-                return WebApiErrorCode.JsonParseError;
-            }
-            if (body == null || body.deck_header == null || body.decks == null)
+            if (body.deck_header == null || body.decks == null)
             {
                 return WebApiErrorCode.JsonParamError;
             }
@@ -367,20 +354,28 @@ namespace WebApi
             return WebApiErrorCode.OK;
         }
 
-        public static WebApiErrorCode UpdateDeckModel(int deckIndex, string bodyJson)
+        // A response body read as T: a parse error, or a missing body, answers its error code.
+        static WebApiErrorCode ReadBody<T>(string bodyJson, out T body) where T : class
         {
-            DeckModel deck;
             try
             {
-                deck = JsonMapper.ToObject<DeckModel>(bodyJson);
+                body = JsonMapper.ToObject<T>(bodyJson);
             }
             catch (Exception)
             {
+                body = null;
                 return WebApiErrorCode.JsonParseError;
             }
-            if (deck == null)
+            return body == null ? WebApiErrorCode.JsonParamError : WebApiErrorCode.OK;
+        }
+
+        public static WebApiErrorCode UpdateDeckModel(int deckIndex, string bodyJson)
+        {
+            DeckModel deck;
+            WebApiErrorCode read = ReadBody(bodyJson, out deck);
+            if (read != WebApiErrorCode.OK)
             {
-                return WebApiErrorCode.JsonParamError;
+                return read;
             }
             var vm = MachikoroClient.ViewModel;
             var model = vm.ServerModel;
@@ -401,17 +396,10 @@ namespace WebApi
         public static WebApiErrorCode UpdateRefDeckModel(int refDeckType, string bodyJson)
         {
             DeckModel deck;
-            try
+            WebApiErrorCode read = ReadBody(bodyJson, out deck);
+            if (read != WebApiErrorCode.OK)
             {
-                deck = JsonMapper.ToObject<DeckModel>(bodyJson);
-            }
-            catch (Exception)
-            {
-                return WebApiErrorCode.JsonParseError;
-            }
-            if (deck == null)
-            {
-                return WebApiErrorCode.JsonParamError;
+                return read;
             }
             var vm = MachikoroClient.ViewModel;
             vm.ServerModel.ref_decks[refDeckType] = deck;
