@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public static class EngineContent
+public static partial class EngineContent
 {
     /// <summary>The UI prefabs that each scene's assets prefab ("&lt;scene&gt;SceneAssets") lists by name, as
     /// the scenes' code asks for them; "Common" is the prefab shared by all scenes. The menu prefabs are
@@ -65,7 +65,17 @@ public static class EngineContent
             UnityEngine.Object.DontDestroyOnLoad(eventSystem);
         }
         LayBattleContent();
+        LayMenuContent();
+        LayTownContent();
+        LayOnlineContent();
+        LaySdkContent();
     }
+
+    // The content of each part's screens, laid in that part's file (EngineContent.<part>.cs).
+    static partial void LayMenuContent();
+    static partial void LayTownContent();
+    static partial void LayOnlineContent();
+    static partial void LaySdkContent();
 
     /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
     /// blank placeholders under the scene root.</summary>
