@@ -321,7 +321,7 @@ public class GameState
     {
         ["id"] = g.Id, ["sort_key"] = g.Id, ["title"] = "", ["description"] = "",
         ["price"] = new JsonObject { ["type"] = g.PriceType, ["id"] = 0, ["num"] = g.Price },
-        ["gacha_type"] = g.PriceType.ToLowerInvariant(), ["draw_pattern"] = "random", ["stock_cycle"] = "None",
+        ["gacha_type"] = g.PriceType, ["draw_pattern"] = "SingleOnly", ["stock_cycle"] = "None",
     }).ToArray());
 
     /// <summary>Pays the price, draws count cards from the gacha's list; the cards are owned afterwards.</summary>
