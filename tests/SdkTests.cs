@@ -1,44 +1,11 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
-using System.Net.Http;
 using System.Threading;
 using Machikoro;
 using UnityEngine;
 using WebApi;
 using Xunit;
-
-/// <summary>The game server stand-in on 127.0.0.1:18080 (the hostap address): reused when it answers, else started.</summary>
-public class LinkServerFixture : IDisposable
-{
-    private const string Url = "http://127.0.0.1:18080/link/auth/token";
-    private readonly Process process;
-
-    public LinkServerFixture()
-    {
-        if (Answers()) return;
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "Assembly-CSharp.csproj"))) dir = Path.GetDirectoryName(dir);
-        process = Process.Start(new ProcessStartInfo("dotnet", "run --project " + Path.Combine(dir, "stubs/GameServer/GameServer.csproj")) { UseShellExecute = false });
-        for (int i = 0; i < 600 && !Answers(); i++) Thread.Sleep(200);
-    }
-
-    private static bool Answers()
-    {
-        try {
-            using (var http = new HttpClient { Timeout = TimeSpan.FromSeconds(1) })
-                return http.PostAsync(Url, new StringContent("{}")).GetAwaiter().GetResult().IsSuccessStatusCode;
-        } catch (Exception) {
-            return false;
-        }
-    }
-
-    public void Dispose()
-    {
-        if (process != null && !process.HasExited) process.Kill(true);
-    }
-}
 
 public class SdkTests : IClassFixture<LinkServerFixture>
 {

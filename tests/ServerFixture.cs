@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Xunit;
+
+/// <summary>
+/// The game server stand-in (stubs/GameServer) on a free port of the test run's own, with a fresh data folder.
+/// The client reaches it as the program does: the run reads its assets from a copy of Resources/ whose
+/// hostap text asset names that port (RESOURCES_PATH), and the Photon/Firebase stand-ins read GAMESERVER_URL.
+/// </summary>
+public class LinkServerFixture : IDisposable
+{
+    private static string baseUrl;
+    private static string dataDir;
+    private readonly Process process;
+
+    [ModuleInitializer]
+    internal static void UseServerOnFreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        baseUrl = "http://127.0.0.1:" + port + "/";
+        string run = Path.Combine(Path.GetTempPath(), "server-tests-" + Guid.NewGuid().ToString("N"));
+        dataDir = Path.Combine(run, "data");
+        string resources = Path.Combine(run, "Resources");
+        string source = Path.Combine(ProjectDir(), "Resources");
+        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories)) {
+            string copy = Path.Combine(resources, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        File.WriteAllText(Path.Combine(resources, "hostap.txt"), baseUrl);
+        Environment.SetEnvironmentVariable("RESOURCES_PATH", resources);
+        Environment.SetEnvironmentVariable("GAMESERVER_URL", baseUrl);
+    }
+
+    private static string ProjectDir()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "Assembly-CSharp.csproj"))) dir = Path.GetDirectoryName(dir);
+        return dir;
+    }
+
+    public LinkServerFixture()
+    {
+        string project = Path.Combine(ProjectDir(), "stubs/GameServer/GameServer.csproj");
+        process = Process.Start(new ProcessStartInfo("dotnet", "run --project " + project + " -- --urls " + baseUrl.TrimEnd('/') + " --data " + dataDir) { UseShellExecute = false });
+        for (int i = 0; i < 600 && !Answers(); i++) Thread.Sleep(200);
+        Assert.True(Answers(), "the server stand-in did not start on " + baseUrl);
+    }
+
+    private static bool Answers()
+    {
+        try {
+            using (var http = new HttpClient { Timeout = TimeSpan.FromSeconds(1) })
+                return http.PostAsync(baseUrl + "link/auth/token", new StringContent("{}")).GetAwaiter().GetResult().IsSuccessStatusCode;
+        } catch (Exception) {
+            return false;
+        }
+    }
+
+    public void Dispose()
+    {
+        if (!process.HasExited) process.Kill(true);
+        process.WaitForExit();
+    }
+}
