@@ -1,11 +1,88 @@
 using System.Collections.Generic;
+using System.Linq;
 using Machikoro;
 using Machikoro.Model;
 using TownCreation;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-public class TownEditTests
+public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
+    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
+
+    public void Dispose()
+    {
+        SceneManager.sceneLoaded -= layContent;
+        PlayerLoop.Reset();
+    }
+
+    static bool Frames(System.Func<bool> done, int max = 4000)
+    {
+        for (int i = 0; i < max && !done(); i++)
+        {
+            PlayerLoop.Frame();
+            System.Threading.Thread.Sleep(2);
+        }
+        return done();
+    }
+
+    /// <summary>Taps the active game button of that ID, as the Player's --press does.</summary>
+    static bool Press(UI.EButtonID id)
+    {
+        Frames(() => false, 100); // the screen settles first
+        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable);
+        button?.onReleased.Invoke();
+        return button != null;
+    }
+
+    [Fact]
+    public void ABuildingMovedInTownEditIsSavedAndIsThereAfterTheNextLogin()
+    {
+        // The program goes Home as a first start does: Start, OK on the pop-up (the download), Start.
+        AssetBundles.AssetBundleManager.CleanCache();
+        PlayerLoop.Reset();
+        SceneManager.sceneLoaded += layContent;
+        SceneManager.LoadScene(AppScene.SplashScreen);
+        Assert.True(Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.TitleMenuMainView));
+        Assert.True(Press(UI.EButtonID.Title_Start));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.SystemWebApiErrorView));
+        Assert.True(Press(UI.EButtonID.Common_Window_Yes));
+        Assert.True(Frames(() => SceneManager.GetActiveScene().name == AppScene.Download));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.TitleMenuMainView && SceneManager.GetActiveScene().name == AppScene.Title));
+        Assert.True(Press(UI.EButtonID.Title_Start));
+        HomeScene home = null;
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView && (home = Engine.SceneBase as HomeScene) != null
+            && home.TownEditor != null && home.TownEditor.GetTownBase() != null && home.TownEditor.GetBuildingCount() > 0));
+        TownEditor editor = home.TownEditor;
+        TownBase town = editor.GetTownBase();
+        DeckViewModel deck = MachikoroClient.ViewModel.GetTownDeck();
+        Assert.Equal(deck.Cards.Count, editor.GetBuildingCount());
+
+        // The editor's placement rule: a building stays where it is, or beside another, but not on it.
+        Assert.True(editor.CanPutOnBuildingCurrentPos(0));
+        Assert.False(editor.CanPutOnBuilding(0, town.GetBuildingPos(1)));
+        Assert.True(editor.CanPutOnBuilding(0, town.GetBuildingPos(1) + new Vector3(2.5f, 0, 0)));
+
+        // The town edit: a tap on the first building picks it, its cursor's bottom arrow moves it a row down.
+        Assert.True(Press(UI.EButtonID.Machi_Town));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.UiSceneHomeEdit));
+        ulong moved = editor.GetBuildingInfo(0).UniqueId;
+        int row = deck.Cards.First(c => c.id == moved).y;
+        Input.Tap(Engine.MainCamera.Camera.WorldToScreenPoint(town.GetBuildingPos(0)));
+        Assert.True(Frames(() => editor.IsBuildingSelected()));
+        Assert.True(Press(UI.EButtonID.CreateTown_CursorBottom));
+        Assert.True(Press(UI.EButtonID.Common_Back));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView));
+
+        // The next login brings the town deck from the server with the building a row down.
+        var login = new WebApi.LoginApiTask(true);
+        WebApi.WebApiManager.StartTask(login);
+        Assert.True(Frames(() => login.IsFinished));
+        Assert.Equal(row + 1, MachikoroClient.ViewModel.GetTownDeck().Cards.First(c => c.id == moved).y);
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
+    }
+
     static DeckViewModel TownDeck(params CardModel[] cards)
     {
         var deck = new DeckViewModel { MapType = 1, Cards = new List<CardModel>(cards), Tiles = new MapTile[12][] };
@@ -20,7 +97,7 @@ public class TownEditTests
     [Fact]
     public void EditedTownIsSavedBackToItsDeckAndLoadsAgain()
     {
-        var deck = TownDeck(new CardModel { id = 11, card_id = 2001, x = 0, y = 0 }, new CardModel { id = 12, card_id = 1001, x = 4, y = 4 });
+        var deck = TownDeck(new CardModel { id = 11, card_id = 103, x = 0, y = 0 }, new CardModel { id = 12, card_id = 101, x = 4, y = 4 });
         deck.Tiles[3][5].RoadType = (int)ERoadType.Type_Road;
         var town = new TownData();
         town.SetToDeck(deck, false);

@@ -10,7 +10,7 @@ public class TownTests
         var db = new TownBuildingDatabase();
         Assert.True(db.RegisterBuildings(holder.GetData<TownBuildingData[]>()));
 
-        TownBuildingData bakery = db.GetDataFromBuildingId(2001);
+        TownBuildingData bakery = db.GetDataFromBuildingId(103);
         // The data file lists categories up to Foods only; the rest are filled with zeros.
         Assert.Equal(Utils.EnumLength<TownBuildingBaseCategory>(), bakery.BaseCategoryValue.Count);
         Assert.Equal(Utils.EnumLength<TownBuildingSubCategory>(), bakery.SubCategoryValue.Count);

@@ -16,14 +16,32 @@ public static partial class EngineContent
             GameObject sprites = Resources.Load<GameObject>(set.Item1);
             if (sprites.GetComponents<SpriteSet>().Length == 0) sprites.AddComponent<SpriteSet>().Sprites = new Sprite[set.Item2];
         }
+        // The header's back button (the town edit's way back).
+        SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
+        GameObject header = common.UiPrefabs.First(d => d.Prefab.name == "GlobalMenuUi").Prefab.GetComponent<UI.GlobalMenuUi>().HeaderMenuPrefab;
+        if (header.GetComponents<UI.HeaderMenuRoot>().Length == 0) header.AddComponent<UI.HeaderMenuRoot>().BackButton.ButtonID = UI.EButtonID.Common_Back;
+        // The card shown over the town (a building picked in the town edit).
+        GameObject card = common.UiPrefabs.First(d => d.Prefab.name == "BattleCard").Prefab;
+        if (card.GetComponents<UI.BattleCard>().Length == 0) LayBattleCard(card);
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Gacha") LayGachaSceneAssets();
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Home") return;
         SceneAssets home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>();
         if (home.UiPrefabs.Any(d => d.Prefab.name == "ShopMenuUi")) return;
         GameObject menu = home.UiPrefabs.First(d => d.Prefab.name == "HomeMenuUi").Prefab;
-        // The town's gacha button on the footer's gacha button.
-        GameObject gacha = menu.GetComponent<UI.HomeMenuUi>().FooterMenuPrefab.transform.Find("Gacha").gameObject;
-        Child(gacha, "Machi_Gacha").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Gacha;
+        // The town's gacha button on the footer's gacha button, the town edit button on the footer.
+        GameObject footer = menu.GetComponent<UI.HomeMenuUi>().FooterMenuPrefab;
+        Child(footer.transform.Find("Gacha").gameObject, "Machi_Gacha").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Gacha;
+        Child(footer, "Machi_Town").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Town;
+        // The town editor's building cursor: an arrow a direction (top, left, right, bottom).
+        TownEditor editor = home.ScenePrefabs.First(d => d.Prefab.name == "TownEditor").Prefab.GetComponent<TownEditor>();
+        var cursor = editor.CursorPrefab.AddComponent<TownEditorBuildingCursor>();
+        cursor.Cursors = new[] { UI.EButtonID.CreateTown_CursorTop, UI.EButtonID.CreateTown_CursorLeft, UI.EButtonID.CreateTown_CursorRight,
+            UI.EButtonID.CreateTown_CursorBottom }.Select(id =>
+        {
+            GameObject arrow = Child(cursor.CursorRoot, id.ToString());
+            arrow.AddComponent<UI.ButtonBase>().ButtonID = id;
+            return arrow;
+        }).ToArray();
         home.UiPrefabs = home.UiPrefabs.Concat(new[] { ShopMenuUiPrefab() }.Select(p => new PrefabData { Prefab = p })).ToArray();
         // The gacha of the server stand-in's catalog: its draw button.
         var material = Resources.Load<GameObject>("GachaResource_20001").GetComponent<UI.GachaMenuMaterialData>();
@@ -61,11 +79,21 @@ public static partial class EngineContent
         var root = results.AddComponent<UI.GachaResultRoot>();
         root.GachaPosList = Enumerable.Range(0, 11).Select(i => Child(results, "Pos" + i)).ToArray();
         root.GachaPrefab = GameObject.CreatePlaceholder("GachaCard");
-        // The card's detail view: a background a rarity.
-        GameObject detail = root.GachaPrefab.AddComponent<UI.BattleCard>().CardDetailPrefab = GameObject.CreatePlaceholder("CardDetail");
+        LayBattleCard(root.GachaPrefab);
+        root.CloseButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
+        GameObject rarity = GameObject.CreatePlaceholder("GachaRarerity");
+        rarity.AddComponent<GachaRarity>().Rarity = System.Enum.GetNames(typeof(Machikoro.CardRarity)).Skip(1)
+            .Select(name => Child(rarity, name)).ToArray();
+        assets.UiPrefabs = new[] { results, rarity }.Select(p => new PrefabData { Prefab = p }).ToArray();
+    }
+
+    /// <summary>A card (a building's card): its detail view with a background a rarity and its dice values,
+    /// digits of the image font (digits 0 to 9, plus and minus).</summary>
+    static void LayBattleCard(GameObject card)
+    {
+        GameObject detail = card.AddComponent<UI.BattleCard>().CardDetailPrefab = GameObject.CreatePlaceholder("CardDetail");
         var cardDetail = detail.AddComponent<UI.CardDetailBase>();
         cardDetail.BGRarity.RaritySprites = new Sprite[System.Enum.GetNames(typeof(Machikoro.CardRarity)).Length - 1];
-        // Its dice values, digits of the image font (digits 0 to 9, plus and minus).
         if (!UI.ImageFontValueTextures.IsInstanced)
         {
             var font = new GameObject("ImageFontValueTextures").AddComponent<UI.ImageFontValueTextures>();
@@ -75,10 +103,5 @@ public static partial class EngineContent
         }
         foreach (UI.ImageFontValueDigit digit in new[] { cardDetail.DiceSingleValue, cardDetail.DiceWideLeftValue, cardDetail.DiceWideRightValue })
             digit.gameObject.AddComponent<UnityEngine.UI.Image>().overrideSprite = UI.ImageFontValueTextures.Instance.SpriteLists[0].Sprites[0];
-        root.CloseButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
-        GameObject rarity = GameObject.CreatePlaceholder("GachaRarerity");
-        rarity.AddComponent<GachaRarity>().Rarity = System.Enum.GetNames(typeof(Machikoro.CardRarity)).Skip(1)
-            .Select(name => Child(rarity, name)).ToArray();
-        assets.UiPrefabs = new[] { results, rarity }.Select(p => new PrefabData { Prefab = p }).ToArray();
     }
 }

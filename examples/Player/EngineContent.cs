@@ -108,6 +108,8 @@ public static partial class EngineContent
             GameObject editor = GameObject.CreatePlaceholder("TownEditor");
             // The town, with one (disabled) effect a kind of weather.
             GameObject town = editor.AddComponent<TownEditor>().TownPrefab;
+            // The ground that the editor's taps hit: the grid's cells of 2.5 around the origin.
+            editor.AddComponent<BoxCollider>().size = new Vector3(TownEditor.GridWidthNum * 2.5f, 0.1f, TownEditor.GridHeightNum * 2.5f);
             town.GetComponent<TownBase>().enviromentEffectList = Enum.GetNames(typeof(TownBase.EEnvironment)).Skip(1)
                 .Select(effect => new TownBase.SEnviromentEffect()).ToArray();
             GameObject camera = GameObject.CreatePlaceholder("TownCamera");

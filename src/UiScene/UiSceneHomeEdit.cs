@@ -39,6 +39,11 @@ namespace UiScene
 				{
 					viewModel.TownEditor.IsTownDirty = false;
 					viewModel.TownEditor.EnableTownInput(true);
+					viewModel.TownEditor.StartMoveBuildingMode();
+				}
+				if (viewModel.TownCamera != null)
+				{
+					viewModel.TownCamera.StartEditMode();
 				}
 				GlobalMenuUi globalMenu = UIManager.Instance.GetGlobalMenuUi();
 				globalMenu.HeaderMenuRoot.ShowMenu(false);
@@ -58,6 +63,14 @@ namespace UiScene
 				editMenu.HideMenu();
 				UIManager.Instance.GetGlobalMenuUi().HeaderMenuRoot.HideMenu();
 				UIManager.Instance.GetHomeMenuUi().FooterMenuRoot.ShowMenu();
+				if (viewModel.TownEditor != null)
+				{
+					viewModel.TownEditor.StartNoneMode(false, TownNpcActorManager.SceneType.TopScene, TownEditor.ViewMode.Normal);
+				}
+				if (viewModel.TownCamera != null)
+				{
+					viewModel.TownCamera.StartNormalMode();
+				}
 				if (SaveTown())
 				{
 					state = State.SaveWait;
@@ -72,6 +85,14 @@ namespace UiScene
 			}
 			state = State.None;
 			return true;
+		}
+
+		/// <summary>
+		/// Opened over the home town: back goes to the home menu, through FadeOut and its save.
+		/// </summary>
+		protected override bool ChangeHomeLevel()
+		{
+			return ChangeNextScene((int)UiSceneId.HomeMenuMain, false);
 		}
 
 		private bool SaveTown()
