@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using Machikoro;
 using Machikoro.Model;
 using TownCreation;
@@ -11,10 +14,12 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
 {
     static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
 
+    // The program ends with the test; a next start in this process runs its one-time setup of the common assets again.
     public void Dispose()
     {
         SceneManager.sceneLoaded -= layContent;
         PlayerLoop.Reset();
+        typeof(AppInitializer).GetProperty("HasResourceManagerDependedSetup").SetValue(null, false);
     }
 
     static bool Frames(System.Func<bool> done, int max = 4000)
@@ -36,12 +41,12 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         return button != null;
     }
 
-    [Fact]
-    public void ABuildingMovedInTownEditIsSavedAndIsThereAfterTheNextLogin()
+    /// <summary>Goes Home as a first start does (Start, OK on the pop-up: the download, Start) and waits for the town.</summary>
+    static HomeScene GoHome()
     {
-        // The program goes Home as a first start does: Start, OK on the pop-up (the download), Start.
         AssetBundles.AssetBundleManager.CleanCache();
         PlayerLoop.Reset();
+        typeof(AppInitializer).GetProperty("HasResourceManagerDependedSetup").SetValue(null, false);
         SceneManager.sceneLoaded += layContent;
         SceneManager.LoadScene(AppScene.SplashScreen);
         Assert.True(Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.TitleMenuMainView));
@@ -54,6 +59,20 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         HomeScene home = null;
         Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView && (home = Engine.SceneBase as HomeScene) != null
             && home.TownEditor != null && home.TownEditor.GetTownBase() != null && home.TownEditor.GetBuildingCount() > 0));
+        return home;
+    }
+
+    static void Run(WebApi.WebApiBase api)
+    {
+        WebApi.WebApiManager.Start(api);
+        Assert.True(Frames(() => api.IsFinished));
+        Assert.Equal(WebApiErrorCode.OK, api.Error);
+    }
+
+    [Fact]
+    public void ABuildingMovedInTownEditIsSavedAndIsThereAfterTheNextLogin()
+    {
+        HomeScene home = GoHome();
         TownEditor editor = home.TownEditor;
         TownBase town = editor.GetTownBase();
         DeckViewModel deck = MachikoroClient.ViewModel.GetTownDeck();
@@ -81,6 +100,31 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         Assert.True(Frames(() => login.IsFinished));
         Assert.Equal(row + 1, MachikoroClient.ViewModel.GetTownDeck().Cards.First(c => c.id == moved).y);
         AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
+    }
+
+    [Fact]
+    public void AnotherPlayersTownOpensFromTheirProfile()
+    {
+        // Another player, made as a second device makes one: its starter cards stand in its town.
+        var http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() })
+            { BaseAddress = new System.Uri(System.Environment.GetEnvironmentVariable("GAMESERVER_URL") + "api/") };
+        JsonNode Post(string path, string json) => JsonNode.Parse(http.PostAsync(path, new StringContent(json)).Result.Content.ReadAsStringAsync().Result)["body"];
+        Post("token", Post("player/new", "{\"d_id\":\"" + System.Guid.NewGuid() + "\",\"platform\":\"android\"}").ToJsonString());
+        ulong other = (ulong)Post("player", "{}")["player"]["id"];
+        HomeScene home = GoHome();
+
+        // What the town button of that player's profile does: the profile and its shown deck, then the visit.
+        Run(new WebApi.PlayerPlayerId(other));
+        Run(new WebApi.DecksOthersPlayerIdDisplay(other));
+        PlayerProfileViewModel profile = MachikoroClient.ViewModel.PlayerProfile;
+        UiSceneView.GetViewModel<UiScene.InOtherTownMenuViewModel>((int)UiSceneId.InOtherTownMenu).Setup(profile.Name, profile.AvatarId, profile.Level, profile.PlayerTitleId);
+        UiSceneManager.Instance.CreateScene((int)UiSceneId.InOtherTownMenu);
+        // The visited town stands the other player's buildings, not the visitor's.
+        List<int> kinds = MachikoroClient.ViewModel.GetFriendDeck().Cards.Select(c => c.card_id).ToList();
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.InOtherTownMenuView && home.TownEditor.GetTownBase().IsOthersTown));
+        Assert.Equal(kinds, Enumerable.Range(0, home.TownEditor.GetBuildingCount()).Select(i => home.TownEditor.GetBuildingInfo(i).Id));
+        Assert.Equal(new ulong[] { 0, 0 }, Enumerable.Range(0, home.TownEditor.GetBuildingCount()).Select(i => home.TownEditor.GetBuildingInfo(i).UniqueId));
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
     static DeckViewModel TownDeck(params CardModel[] cards)

@@ -16,6 +16,14 @@ public static partial class EngineContent
             GameObject sprites = Resources.Load<GameObject>(set.Item1);
             if (sprites.GetComponents<SpriteSet>().Length == 0) sprites.AddComponent<SpriteSet>().Sprites = new Sprite[set.Item2];
         }
+        // The image font of the cards' dice values: digits 0 to 9, plus and minus.
+        if (!UI.ImageFontValueTextures.IsInstanced)
+        {
+            var font = new GameObject("ImageFontValueTextures").AddComponent<UI.ImageFontValueTextures>();
+            font.SpriteLists = new[] { new UI.ImageFontValueTextures.SpriteList {
+                Sprites = Enumerable.Range(0, 12).Select(i => Resources.Load<Sprite>("font_digit_" + i)).ToArray() } };
+            Object.DontDestroyOnLoad(font.gameObject);
+        }
         // The header's back button (the town edit's way back).
         SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
         GameObject header = common.UiPrefabs.First(d => d.Prefab.name == "GlobalMenuUi").Prefab.GetComponent<UI.GlobalMenuUi>().HeaderMenuPrefab;
@@ -42,7 +50,9 @@ public static partial class EngineContent
             arrow.AddComponent<UI.ButtonBase>().ButtonID = id;
             return arrow;
         }).ToArray();
-        home.UiPrefabs = home.UiPrefabs.Concat(new[] { ShopMenuUiPrefab() }.Select(p => new PrefabData { Prefab = p })).ToArray();
+        // The shop menu and the team menu (hidden while another player's town is shown).
+        home.UiPrefabs = home.UiPrefabs.Concat(new[] { ShopMenuUiPrefab(), GameObject.CreatePlaceholder("TeamMenuUi") }
+            .Select(p => new PrefabData { Prefab = p })).ToArray();
         // The gacha of the server stand-in's catalog: its draw button.
         var material = Resources.Load<GameObject>("GachaResource_20001").GetComponent<UI.GachaMenuMaterialData>();
         material.GachaButtonPrefab.GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Gacha_Button;
@@ -87,20 +97,13 @@ public static partial class EngineContent
         assets.UiPrefabs = new[] { results, rarity }.Select(p => new PrefabData { Prefab = p }).ToArray();
     }
 
-    /// <summary>A card (a building's card): its detail view with a background a rarity and its dice values,
-    /// digits of the image font (digits 0 to 9, plus and minus).</summary>
+    /// <summary>A card (a building's card): its detail view with a background a rarity and its dice values
+    /// in the image font.</summary>
     static void LayBattleCard(GameObject card)
     {
         GameObject detail = card.AddComponent<UI.BattleCard>().CardDetailPrefab = GameObject.CreatePlaceholder("CardDetail");
         var cardDetail = detail.AddComponent<UI.CardDetailBase>();
         cardDetail.BGRarity.RaritySprites = new Sprite[System.Enum.GetNames(typeof(Machikoro.CardRarity)).Length - 1];
-        if (!UI.ImageFontValueTextures.IsInstanced)
-        {
-            var font = new GameObject("ImageFontValueTextures").AddComponent<UI.ImageFontValueTextures>();
-            font.SpriteLists = new[] { new UI.ImageFontValueTextures.SpriteList {
-                Sprites = Enumerable.Range(0, 12).Select(i => Resources.Load<Sprite>("font_digit_" + i)).ToArray() } };
-            Object.DontDestroyOnLoad(font.gameObject);
-        }
         foreach (UI.ImageFontValueDigit digit in new[] { cardDetail.DiceSingleValue, cardDetail.DiceWideLeftValue, cardDetail.DiceWideRightValue })
             digit.gameObject.AddComponent<UnityEngine.UI.Image>().overrideSprite = UI.ImageFontValueTextures.Instance.SpriteLists[0].Sprites[0];
     }

@@ -231,6 +231,8 @@ public class GameState
         ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
         ["safe_name"] = p.Name, ["safe_comment"] = p.Comment,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level,
+        // No team and no friendship.
+        ["team"] = new JsonObject { ["id"] = 0, ["ranking"] = new JsonObject() }, ["friendship"] = new JsonObject { ["point"] = 0 },
     };
 
     public JsonObject Card(CardData c) => new JsonObject
@@ -264,7 +266,9 @@ public class GameState
         ["id"] = d.Id,
         ["name"] = d.Name,
         ["map_base"] = d.MapBase,
-        ["cards"] = new JsonArray(d.Cards.Select(c => (JsonNode)new JsonObject { ["id"] = c.Id, ["x"] = c.X, ["y"] = c.Y }).ToArray()),
+        // Each card's kind, with which another player's town is built.
+        ["cards"] = new JsonArray(d.Cards.Select(c => (JsonNode)new JsonObject { ["id"] = c.Id, ["x"] = c.X, ["y"] = c.Y,
+            ["card_id"] = saved.Players.First(p => p.Decks.Contains(d)).Cards.FirstOrDefault(o => o.Id == c.Id)?.CardId ?? 0 }).ToArray()),
         ["tiles"] = JsonSerializer.SerializeToNode(d.Tiles),
     };
 
