@@ -91,6 +91,7 @@ public static partial class EngineContent
         root.GachaPrefab = GameObject.CreatePlaceholder("GachaCard");
         LayBattleCard(root.GachaPrefab);
         root.CloseButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
+        root.CloseButton.name = "GachaResultClose";
         GameObject rarity = GameObject.CreatePlaceholder("GachaRarerity");
         rarity.AddComponent<GachaRarity>().Rarity = System.Enum.GetNames(typeof(Machikoro.CardRarity)).Skip(1)
             .Select(name => Child(rarity, name)).ToArray();
