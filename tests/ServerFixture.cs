@@ -17,7 +17,7 @@ public class LinkServerFixture : IDisposable
 {
     private static string baseUrl;
     private static string dataDir;
-    private readonly Process process;
+    private Process process;
 
     [ModuleInitializer]
     internal static void UseServerOnFreePort()
@@ -48,12 +48,27 @@ public class LinkServerFixture : IDisposable
         return dir;
     }
 
+    /// <summary>The server's data folder: its saved state and its catalog (catalog.json), read when it starts.</summary>
+    public string DataDir { get { return dataDir; } }
+
     public LinkServerFixture()
+    {
+        Start();
+    }
+
+    private void Start()
     {
         string project = Path.Combine(ProjectDir(), "stubs/GameServer/GameServer.csproj");
         process = Process.Start(new ProcessStartInfo("dotnet", "run --project " + project + " -- --urls " + baseUrl.TrimEnd('/') + " --data " + dataDir) { UseShellExecute = false });
         for (int i = 0; i < 600 && !Answers(); i++) Thread.Sleep(200);
         Assert.True(Answers(), "the server stand-in did not start on " + baseUrl);
+    }
+
+    /// <summary>Stops the server and starts it again on the same port and data, as after a change to its catalog.</summary>
+    public void Restart()
+    {
+        Dispose();
+        Start();
     }
 
     private static bool Answers()

@@ -1,7 +1,21 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-public class WebApiTests
+public class WebApiTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
+    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
+    private readonly LinkServerFixture server;
+
+    public WebApiTests(LinkServerFixture server)
+    {
+        this.server = server;
+    }
+
     [Fact]
     public void BattleCommandRoundTripsThroughJsonWithoutItsIgnoredProperties()
     {
@@ -42,16 +56,77 @@ public class WebApiTests
     }
 
     [Fact]
-    public void TermsStatusFromTheServerBecomesSystem0007()
+    public void RouteStatusFromTheServerBecomesRouteError()
     {
-        var login = new WebApi.Login();
-        string reply = "{\"status\":\"SYSTEM_0007\",\"ticket\":null,\"time\":\"2020-01-01T00:00:00+00:00\",\"body\":null}";
-        Assert.False(login.OnReceived(WebApiErrorCode.OK, reply, null, "1"));
-        Assert.Equal(WebApiErrorCode.SYSTEM_0007, login.Error);
-
         var route = new WebApi.Login();
         route.OnReceived(WebApiErrorCode.OK, "{\"status\":\"ROUTE_ERROR\"}", null, "1");
         Assert.Equal(WebApiErrorCode.RouteError, route.Error);
+    }
+
+    [Fact]
+    public void NewTermsOnTheServerOpenTheTermsScreenWhoseAgreementLogsIn()
+    {
+        StartUntilLoggedIn(); // a player under the terms in force
+
+        // The terms are raised: the server's catalog names a new contract hash, read when it starts.
+        string catalogPath = Path.Combine(server.DataDir, "catalog.json");
+        JsonNode catalog = JsonNode.Parse(File.ReadAllText(catalogPath));
+        catalog["ContractHash"] = "terms-2";
+        File.WriteAllText(catalogPath, catalog.ToJsonString());
+        server.Restart();
+
+        // The login answers SYSTEM_0007: its error screen passes it on (no pop-up) and the title opens the terms
+        // screen; agreeing logs in again with the new terms.
+        List<string> shown = StartUntilLoggedIn();
+        Assert.Equal(WebApiErrorCode.SYSTEM_0007, loginErrorAtTerms);
+        Assert.Equal(new[] { "TitleMenuMainView", "SystemWebApiErrorView", "TitleMenuMainView", "TermsOfServiceView", "TitleMenuMainView" }, shown);
+        Assert.True(TitleLogin().AgreesTos);
+    }
+
+    private WebApiErrorCode loginErrorAtTerms;
+
+    private static WebApi.LoginApiTask TitleLogin()
+    {
+        return UiSceneView.GetViewModel<UiScene.TitleMenuMainViewModel>((int)UiSceneId.TitleMenuMain).LoginWebApiTask;
+    }
+
+    /// <summary>Starts the program and, as a player does, taps Start on the title, OK on an error pop-up (the first
+    /// login's download) and Agree on the terms screen, until the title's login succeeds; returns the menu screens
+    /// shown (less the connecting screen).</summary>
+    private List<string> StartUntilLoggedIn()
+    {
+        PlayerLoop.Reset();
+        SceneManager.sceneLoaded += layContent;
+        SceneManager.LoadScene(AppScene.SplashScreen);
+        var shown = new List<string>();
+        UiSceneView top = null;
+        for (int frame = 0, since = 0; frame < 20000 && !(top is UiScene.TitleMenuMainView && TitleLogin() != null && TitleLogin().IsSucceeded); frame++) {
+            PlayerLoop.Frame();
+            UiSceneView now = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;
+            if (now != top && now != null && !(now is UiScene.SystemConnectingView) && now.GetType().Name != shown.LastOrDefault()) {
+                shown.Add(now.GetType().Name);
+                if (now is UiScene.TermsOfServiceView) loginErrorAtTerms = TitleLogin().Error;
+            }
+            if (now != top) { top = now; since = frame; }
+            if (frame - since == 100)
+                Press(top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : top is UiScene.TermsOfServiceView ? UI.EButtonID.TermsOfService_Agree : UI.EButtonID.Title_Start);
+        }
+        SceneManager.sceneLoaded -= layContent;
+        Assert.True(TitleLogin().IsSucceeded);
+        return shown;
+    }
+
+    private static void Press(UI.EButtonID id)
+    {
+        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable);
+        if (button != null) button.onReleased.Invoke();
+    }
+
+    // The program ends with the test; the next test starts with no bundles saved.
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
     [Fact]

@@ -142,6 +142,8 @@ public static partial class EngineContent
         case "TitleMenuUi":
             // The title's start button.
             prefab.AddComponent<UI.TitleMenuUi>().StartButtonPrefab.GetComponent<PressStart>().Button.ButtonID = UI.EButtonID.Title_Start;
+            // The terms of service screen's agree button.
+            Child(prefab.GetComponent<UI.TitleMenuUi>().TermsOfServicePrefab, "Agree").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.TermsOfService_Agree;
             break;
         }
         return prefab;
