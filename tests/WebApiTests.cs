@@ -95,7 +95,7 @@ public class WebApiTests : IClassFixture<LinkServerFixture>, System.IDisposable
     /// shown (less the connecting screen).</summary>
     private List<string> StartUntilLoggedIn()
     {
-        PlayerLoop.Reset();
+        TestData.NewProgram();
         SceneManager.sceneLoaded += layContent;
         SceneManager.LoadScene(AppScene.SplashScreen);
         var shown = new List<string>();
