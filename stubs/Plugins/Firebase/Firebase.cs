@@ -1,7 +1,8 @@
 // Stand-in for the legacy Firebase REST client plug-in the chat uses (Firebase.CreateNew, IFirebase,
 // IDataSnapshot, ChangedEventArgs, AuthData, FirebaseError). The tree lives in the chat part of the
 // server stand-in (stubs/GameServer/Rooms/ChatEndpoints.cs); the server address is a setting
-// (GAMESERVER_URL or the hostap asset), the database URL given only gives the root path.
+// (GAMESERVER_URL or the hostap asset); the database URL given names the server's chat endpoints (/chat/), whose
+// tree is the root.
 // ChildAdded/ChildChanged/ChildRemoved are raised on the main thread from a polling listener.
 using System;
 using System.Collections.Generic;
@@ -72,12 +73,7 @@ public static class Firebase
 {
     public static IFirebase CreateNew(string url)
     {
-        string rootPath = string.Empty;
-        Uri uri;
-        if (Uri.TryCreate(url, UriKind.Absolute, out uri)) {
-            rootPath = uri.AbsolutePath.Trim('/');
-        }
-        return new FirebaseRef(new FirebaseConnection(), rootPath);
+        return new FirebaseRef(new FirebaseConnection(), string.Empty);
     }
 }
 

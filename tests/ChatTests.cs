@@ -9,8 +9,10 @@ using UnityEngine;
 using WebApi;
 using Xunit;
 
-public class ChatTests : IClassFixture<LinkServerFixture>
+public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
 {
+    public void Dispose() { PlayerLoop.Reset(); }
+
     private static readonly string Server = Resources.Load<TextAsset>("hostap").text.Trim() + "api/";
 
     /// <summary>The login's web API steps without the asset bundle check.</summary>
@@ -60,18 +62,22 @@ public class ChatTests : IClassFixture<LinkServerFixture>
     [Fact]
     public void AMessageSentByAnotherPlayerShowsInTheOpenChatWindow()
     {
-        // Started and logged in; the update after the login starts the chat on the global channel.
-        AppInitializer.Initialize();
+        // Started (the Engine object with its managers) and logged in; the update after the login starts the chat
+        // on the global channel.
+        PlayerLoop.Reset();
+        EngineContent.Lay();
+        PlayerLoop.Frame();
         var resources = ResourceManager.Instance;
         resources.StartCoroutine(resources.CoSetupMasterData());
-        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        resources.StartCoroutine(resources.CoSetupCommonAssets());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady && ResourceManager.IsCommonAssetReady, 1000));
         Assert.Equal(WebApiErrorCode.OK, RunTask(new LoginSteps()).Error);
         MachikoroClient.ViewModel.OnLogin();
         Assert.Equal(WebApiErrorCode.OK, RunTask(new VariousInfoUpdateApiTask(true)).Error);
         Assert.True(ChatManager.Instance.IsAuthed);
         Assert.Equal(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.ChannelType);
 
-        var chat = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ChatWindowPrefab")).GetComponent<UI.ChatRoot>();
+        var chat = UIManager.Instance.GetGlobalMenuUi().Chat;
         chat.ShowChatWindow(UI.ChatRoot.ChannelGroupKind.Global);
         var rows = chat.Window.GetComponentsInChildren<UI.ChatConversationItemMessage>(false);
         Assert.Empty(rows);
