@@ -16,7 +16,7 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
     private static readonly string Server = Resources.Load<TextAsset>("hostap").text.Trim() + "api/";
 
     /// <summary>The login's web API steps without the asset bundle check.</summary>
-    private class LoginSteps : AppWebApiTask
+    internal class LoginSteps : AppWebApiTask
     {
         public override IEnumerator TaskCoroutine()
         {
@@ -30,7 +30,7 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
         }
     }
 
-    private static T RunTask<T>(T task) where T : WebApiTask
+    internal static T RunTask<T>(T task) where T : WebApiTask
     {
         WebApiManager.StartTask(task);
         Assert.True(Frames(() => task.IsFinished));

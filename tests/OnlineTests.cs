@@ -60,6 +60,34 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
     }
 
     [Fact]
+    public void AFriendRoomMadeFromTheBattleMenuIsJoinedByAnotherPlayerWithItsPasscode()
+    {
+        // Started and logged in (the version check names the room server), as the battle menu's friend match is.
+        UnityEngine.PlayerLoop.Reset();
+        AppInitializer.Initialize();
+        var resources = ResourceManager.Instance;
+        resources.StartCoroutine(resources.CoSetupMasterData());
+        Assert.True(UnityEngine.PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new ChatTests.LoginSteps()).Error);
+        string passcode = new Random().Next(1000, 10000).ToString();
+
+        var make = ChatTests.RunTask(new WebApi.MakeFriendRoomTask(1001001, passcode, 0, false));
+        var host = PhotonManager.Instance.Client;
+        Assert.True(host.IsJoinedRoom);
+        Assert.Equal(passcode, host.RoomPasscode);
+
+        // The friend, on another device, enters the passcode.
+        var guest = Connect("friend", 302);
+        Assert.True(guest.JoinRoom(passcode, 0, make.QuestId, 2));
+        Run(() => { UnityEngine.PlayerLoop.Frame(); return guest.IsJoinedRoom && host.CurrentRoom.PlayerCount == 2; }, guest);
+        Assert.Equal(host.CurrentRoom.Name, guest.CurrentRoom.Name);
+
+        guest.Disconnect();
+        host.Disconnect();
+        UnityEngine.PlayerLoop.Reset();
+    }
+
+    [Fact]
     public void JoinRandomMatchesOnlyRoomsWhoseSqlKeyIsInRangeAndPropertiesEqual()
     {
         var host = Connect("ranked", 201);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using Machikoro;
 
@@ -5,18 +6,13 @@ namespace WebApi {
 	/// <summary>
 	/// Photonのルーム操作(Co*のAPI)を1つ実行するタスク。AppIDとリージョンはバージョン情報から取る。
 	/// </summary>
-	public abstract class PhotonRoomTask : WebApiTask {
+	public abstract class PhotonRoomTask : AppWebApiTask {
 		// ------------------------------ protected methods
 		protected abstract AppWebApi CreateApi(string appId, string region);
 
 		public override IEnumerator TaskCoroutine() {
 			MachikoroViewModel vm = MachikoroClient.ViewModel;
-			CurrentWebApi = CreateApi(vm.PhotonAppId, vm.PhotonRegion);
-			yield return ExecWebApi();
-			if (!TestApi()) {
-				yield break;
-			}
-			IsFinished = true;
+			return RunSteps(new Func<WebApiBase>[] { () => CreateApi(vm.PhotonAppId, vm.PhotonRegion) });
 		}
 	}
 }
