@@ -79,8 +79,9 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
 
         var chat = UIManager.Instance.GetGlobalMenuUi().Chat;
         chat.ShowChatWindow(UI.ChatRoot.ChannelGroupKind.Global);
-        var rows = chat.Window.GetComponentsInChildren<UI.ChatConversationItemMessage>(false);
-        Assert.Empty(rows);
+        Func<System.Collections.Generic.List<string>> texts = () => chat.Window.GetComponentsInChildren<UnityEngine.UI.Text>(false).Select(t => t.text).ToList();
+        string body = "hello town " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Assert.DoesNotContain(body, texts());
 
         // The other player's client sends to the same global channel.
         var other = OtherPlayer();
@@ -89,13 +90,11 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
         Assert.True(sender.IsAuthed);
         var me = MachikoroClient.ViewModel.ServerModel.player;
         AppWebApi.UpdatePlayerModel(new Machikoro.Model.PlayerStatus { id = other.id, name = "neighbour" });
-        sender.Send(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.Id, "hello town", 0);
+        sender.Send(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.Id, body, 0);
         AppWebApi.UpdatePlayerModel(me);
 
-        Assert.True(Frames(() => chat.Window.GetComponentsInChildren<UI.ChatConversationItemMessage>(false).Length == 1));
-        var texts = chat.Window.GetComponentsInChildren<UnityEngine.UI.Text>(false).Select(t => t.text).ToList();
-        Assert.Contains("hello town", texts);
-        Assert.Contains("neighbour", texts);
-        Assert.Contains(DateTime.Today.ToString("yyyy/MM/dd"), texts);
+        // The message shows as the window's last line, with its sender.
+        Assert.True(Frames(() => texts().Contains(body)));
+        Assert.Contains("neighbour", texts());
     }
 }

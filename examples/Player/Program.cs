@@ -2,7 +2,8 @@
 // scene's engine content (the Engine object with its transition manager prefab, the tagged cameras,
 // the transition canvas that Engine.Start looks up and an event system, added when each scene loads),
 // loads "SplashScreen" and runs frames, printing each scene that loads and each menu screen that opens.
-// Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press taps the active game button of that ButtonID or name)
+// Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press taps the active game button of that ButtonID or name;
+// "--press FIELD=TEXT" types TEXT into the active input field of that name). It prints each line the chat window shows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +36,7 @@ static class Program
         SceneManager.LoadScene(AppScene.SplashScreen);
 
         string lastScreen = null;
+        var chatLines = new HashSet<string>();
         for (int frame = 0; frame < frames; frame++)
         {
             PlayerLoop.Frame();
@@ -43,6 +45,11 @@ static class Program
             {
                 Console.WriteLine("screen: " + screen);
                 lastScreen = screen;
+            }
+            foreach (UI.ChatConversationItemMessage row in UnityEngine.Object.FindObjectsOfType<UI.ChatConversationItemMessage>())
+            {
+                string line = "chat: " + string.Join(" ", row.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
+                if (chatLines.Add(line)) Console.WriteLine(line);
             }
             if (presses.Count > 0 && frame >= presses.Peek().Value && Press(presses.Peek().Key))
             {
@@ -64,6 +71,14 @@ static class Program
     /// onReleased, where the game counts a click.</summary>
     static bool Press(string name)
     {
+        int eq = name.IndexOf('=');
+        if (eq > 0)
+        {
+            UnityEngine.UI.InputField field = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>()
+                .FirstOrDefault(f => f.name == name.Substring(0, eq) && f.interactable);
+            if (field != null) field.text = name.Substring(eq + 1);
+            return field != null;
+        }
         UI.ButtonBase button = UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
             .FirstOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
         if (button == null) return false;

@@ -41,14 +41,23 @@ namespace UI
         /// <summary>The distance of the view's bottom from the list's end, kept when rows are added.</summary>
         public float GetListPosOfDispBottom()
         {
-            return maxScroll - currentScroll;
+            return maxScroll - (topObjectIndex * RowSize() + currentScroll);
         }
 
+        /// <summary>Scrolls the view's bottom to pos above the list's end: the top row shown, and the
+        /// offset within it.</summary>
         public void SetListPosOfDispBottom(float pos)
         {
-            SetListPosition(Mathf.Clamp(maxScroll - pos, 0f, maxScroll));
-            SetScrollRate(maxScroll > 0f ? currentScroll / maxScroll : 0f);
+            float scroll = Mathf.Clamp(maxScroll - pos, 0f, maxScroll);
+            topObjectIndex = (int)(scroll / RowSize());
+            SetListPosition(scroll - topObjectIndex * RowSize());
+            SetScrollRate(maxScroll > 0f ? scroll / maxScroll : 0f);
             UpdateObjects(topObjectIndex);
+        }
+
+        private float RowSize()
+        {
+            return objectRect.rect.height + VerticalMargin;
         }
 
         private void Rebuild()

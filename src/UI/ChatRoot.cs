@@ -226,6 +226,15 @@ namespace UI
 			return false;
 		}
 
+		/// <summary>
+		/// The chat takes the clicks of its own buttons (open, send, close, tabs, channels), as the
+		/// stamp window does; the menu that made it registered them first.
+		/// </summary>
+		void Start()
+		{
+			RegisterButtons(gameObject);
+		}
+
 		void Update()
 		{
 			if (showWait < 0.0f)

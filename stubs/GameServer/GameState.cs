@@ -180,7 +180,7 @@ public class GameState
         {
             Id = NextId(),
             DId = dId,
-            SId = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)),
+            SId = RandomNumberGenerator.GetInt32(100000000, int.MaxValue).ToString(), // the search id players give, a number
             Platform = platform,
             Gold = catalog.StarterGold,
             Diamond = catalog.StarterDiamond,
