@@ -180,7 +180,7 @@ public class GameState
         {
             Id = NextId(),
             DId = dId,
-            SId = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)),
+            SId = RandomNumberGenerator.GetInt32(100000000, int.MaxValue).ToString(), // the search id players give, a number
             Platform = platform,
             Gold = catalog.StarterGold,
             Diamond = catalog.StarterDiamond,
@@ -248,6 +248,7 @@ public class GameState
         ["player_cards"] = new JsonArray(p.Cards.Select(c => (JsonNode)Card(c)).ToArray()),
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
+        ["my_team"] = new JsonObject { ["team"] = null }, // the player's team: none (teams are not served)
         // The card book: every card kind the player has owned is won.
         ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };

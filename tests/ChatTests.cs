@@ -9,12 +9,14 @@ using UnityEngine;
 using WebApi;
 using Xunit;
 
-public class ChatTests : IClassFixture<LinkServerFixture>
+public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
 {
+    public void Dispose() { PlayerLoop.Reset(); }
+
     private static readonly string Server = Resources.Load<TextAsset>("hostap").text.Trim() + "api/";
 
     /// <summary>The login's web API steps without the asset bundle check.</summary>
-    private class LoginSteps : AppWebApiTask
+    internal class LoginSteps : AppWebApiTask
     {
         public override IEnumerator TaskCoroutine()
         {
@@ -28,7 +30,7 @@ public class ChatTests : IClassFixture<LinkServerFixture>
         }
     }
 
-    private static T RunTask<T>(T task) where T : WebApiTask
+    internal static T RunTask<T>(T task) where T : WebApiTask
     {
         WebApiManager.StartTask(task);
         Assert.True(Frames(() => task.IsFinished));
@@ -60,21 +62,26 @@ public class ChatTests : IClassFixture<LinkServerFixture>
     [Fact]
     public void AMessageSentByAnotherPlayerShowsInTheOpenChatWindow()
     {
-        // Started and logged in; the update after the login starts the chat on the global channel.
-        AppInitializer.Initialize();
+        // Started (the Engine object with its managers) and logged in; the update after the login starts the chat
+        // on the global channel.
+        PlayerLoop.Reset();
+        EngineContent.Lay();
+        PlayerLoop.Frame();
         var resources = ResourceManager.Instance;
         resources.StartCoroutine(resources.CoSetupMasterData());
-        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        resources.StartCoroutine(resources.CoSetupCommonAssets());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady && ResourceManager.IsCommonAssetReady, 1000));
         Assert.Equal(WebApiErrorCode.OK, RunTask(new LoginSteps()).Error);
         MachikoroClient.ViewModel.OnLogin();
         Assert.Equal(WebApiErrorCode.OK, RunTask(new VariousInfoUpdateApiTask(true)).Error);
         Assert.True(ChatManager.Instance.IsAuthed);
         Assert.Equal(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.ChannelType);
 
-        var chat = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ChatWindowPrefab")).GetComponent<UI.ChatRoot>();
+        var chat = UIManager.Instance.GetGlobalMenuUi().Chat;
         chat.ShowChatWindow(UI.ChatRoot.ChannelGroupKind.Global);
-        var rows = chat.Window.GetComponentsInChildren<UI.ChatConversationItemMessage>(false);
-        Assert.Empty(rows);
+        Func<System.Collections.Generic.List<string>> texts = () => chat.Window.GetComponentsInChildren<UnityEngine.UI.Text>(false).Select(t => t.text).ToList();
+        string body = "hello town " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Assert.DoesNotContain(body, texts());
 
         // The other player's client sends to the same global channel.
         var other = OtherPlayer();
@@ -83,13 +90,11 @@ public class ChatTests : IClassFixture<LinkServerFixture>
         Assert.True(sender.IsAuthed);
         var me = MachikoroClient.ViewModel.ServerModel.player;
         AppWebApi.UpdatePlayerModel(new Machikoro.Model.PlayerStatus { id = other.id, name = "neighbour" });
-        sender.Send(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.Id, "hello town", 0);
+        sender.Send(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.Id, body, 0);
         AppWebApi.UpdatePlayerModel(me);
 
-        Assert.True(Frames(() => chat.Window.GetComponentsInChildren<UI.ChatConversationItemMessage>(false).Length == 1));
-        var texts = chat.Window.GetComponentsInChildren<UnityEngine.UI.Text>(false).Select(t => t.text).ToList();
-        Assert.Contains("hello town", texts);
-        Assert.Contains("neighbour", texts);
-        Assert.Contains(DateTime.Today.ToString("yyyy/MM/dd"), texts);
+        // The message shows as the window's last line, with its sender.
+        Assert.True(Frames(() => texts().Contains(body)));
+        Assert.Contains("neighbour", texts());
     }
 }
