@@ -14,12 +14,10 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
 {
     static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
 
-    // The program ends with the test; a next start in this process runs its one-time setup of the common assets again.
     public void Dispose()
     {
         SceneManager.sceneLoaded -= layContent;
         PlayerLoop.Reset();
-        typeof(AppInitializer).GetProperty("HasResourceManagerDependedSetup").SetValue(null, false);
     }
 
     static bool Frames(System.Func<bool> done, int max = 4000)
@@ -45,8 +43,7 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     static HomeScene GoHome()
     {
         AssetBundles.AssetBundleManager.CleanCache();
-        PlayerLoop.Reset();
-        typeof(AppInitializer).GetProperty("HasResourceManagerDependedSetup").SetValue(null, false);
+        TestData.NewProgram();
         SceneManager.sceneLoaded += layContent;
         SceneManager.LoadScene(AppScene.SplashScreen);
         Assert.True(Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.TitleMenuMainView));
