@@ -1,10 +1,12 @@
 // Stand-in for the Link server (the account side of the sign-in library, stubs/Plugins/Link): issues
 // link auth tokens, connects a token to a takeover code (the stand-in's sign-in provider), gives the
-// token back for its code on another device, answers whether a token is connected, deletes accounts.
+// token back for its code on another device, answers whether a token is connected, deletes accounts;
+// and the game's side of it (the aiming/link API): the game account saved for a token, restored from it.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
+using GameServer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -16,6 +18,29 @@ public static class LinkEndpoints
     static readonly HashSet<string> tokens = new HashSet<string>();
     static readonly Dictionary<string, string> tokenOfCode = new Dictionary<string, string>();
     static readonly Dictionary<string, string> codeOfToken = new Dictionary<string, string>();
+
+    static readonly Dictionary<string, ulong> accountOfToken = new Dictionary<string, ulong>();
+
+    /// <summary>Saves the player's account for the token (aiming/link/save); an unknown token is refused.</summary>
+    public static JsonObject SaveAccount(PlayerData player, string token)
+    {
+        lock (sync) {
+            if (token == null || !tokens.Contains(token)) throw new ApiError("LINK_0001", "unknown link auth token");
+            accountOfToken[token] = player.Id;
+        }
+        return new JsonObject();
+    }
+
+    /// <summary>The ids of the account saved for the token (aiming/link/restore), with which a device logs in to it.</summary>
+    public static JsonObject RestoreAccount(GameState state, string token)
+    {
+        ulong id;
+        lock (sync) {
+            if (token == null || !accountOfToken.TryGetValue(token, out id)) throw new ApiError("LINK_0002", "no account saved for this link auth token");
+        }
+        PlayerData p = state.PlayerById(id);
+        return new JsonObject { ["d_id"] = p.DId, ["s_id"] = p.SId };
+    }
 
     public static void Map(WebApplication app)
     {

@@ -2,7 +2,9 @@
 // through the Link server (the game server stand-in), keeps it in the device's preferences, connects
 // it to a provider (here: a takeover code the server gives), restores it on another device from that
 // code, checks the connection and deletes the account. The restore dialog's answer is the
-// LINK_TAKEOVER_CODE setting; without it the dialog counts as closed.
+// LINK_TAKEOVER_CODE setting; without it the dialog counts as closed. The token request signs the
+// device in with its provider: with that setting, to the token connected to the code (as a restore);
+// else to the kept or a new token, connected to a takeover code that the log shows.
 using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -64,12 +66,19 @@ internal class LinkServerAuthWrapper : LinkAuthWrapperBase
         return string.IsNullOrEmpty(token) ? null : token;
     }
 
-    /// <summary>The kept token, or a new one the server issues (and this device keeps).</summary>
+    /// <summary>The token of the takeover code given, else the kept token, or a new one the server issues
+    /// (this device keeps it), connected to a takeover code.</summary>
     public void RequestLinkAuthToken(LinkAuth.OnGotLinkAuthToken onGotLinkAuthToken)
     {
+        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LINK_TAKEOVER_CODE")))
+        {
+            RestoreLinkAuthToken((result, restored) => onGotLinkAuthToken(result, restored ?? "link auth token not restored: " + result));
+            return;
+        }
         string token = GetLinkAuthToken();
         if (token != null)
         {
+            ConnectLinkAuthTokenWithProvider();
             onGotLinkAuthToken(LinkErrorHandle.ResultCode.SUCCESS, token);
             return;
         }
@@ -82,6 +91,7 @@ internal class LinkServerAuthWrapper : LinkAuthWrapperBase
             }
             token = (string)reply["link_auth_token"];
             Keep(token);
+            ConnectLinkAuthTokenWithProvider();
             onGotLinkAuthToken(LinkErrorHandle.ResultCode.SUCCESS, token);
         });
     }
