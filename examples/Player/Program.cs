@@ -61,11 +61,12 @@ static class Program
     }
 
     /// <summary>Taps the active, interactable game button whose ButtonID or object has that name: it fires
-    /// onReleased, where the game counts a click.</summary>
+    /// onReleased, where the game counts a click. The last made is the instance the game registered (a
+    /// placeholder's nested prefab copy comes before it).</summary>
     static bool Press(string name)
     {
         UI.ButtonBase button = UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
-            .FirstOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
+            .LastOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
         if (button == null) return false;
         button.onReleased.Invoke();
         return true;

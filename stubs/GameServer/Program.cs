@@ -236,6 +236,10 @@ public class Api
             return new JsonObject { ["friends"] = new JsonArray() };
         case "firebase/token":
             return new JsonObject { ["token"] = ChatEndpoints.IssueToken(Me(req).Id), ["expires_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 24 * 3600 };
+        case "aiming/link/save":
+            return LinkEndpoints.SaveAccount(Me(req), req.Str("link_auth_token"));
+        case "aiming/link/restore":
+            return LinkEndpoints.RestoreAccount(state, req.Str("link_auth_token"));
         case "login/bonuses/list":
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
         }
