@@ -34,6 +34,7 @@ public static class Program
         RoomEndpoints.Map(app);
         ChatEndpoints.Map(app);
         LinkEndpoints.Map(app);
+        SiteEndpoints.Map(app);
         AssetEndpoints.Map(app, dataDir);
         return app;
     }
