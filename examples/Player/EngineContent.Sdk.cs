@@ -12,12 +12,41 @@ public static partial class EngineContent
         string scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         if (scene == "Title") LayTitleMenu(Resources.Load<GameObject>("TitleSceneAssets").GetComponent<SceneAssets>()
             .UiPrefabs.First(d => d.Prefab.name == "TitleMenuUi").Prefab.GetComponent<UI.TitleMenuUi>());
+        LayDiamondMenu(Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>()
+            .UiPrefabs.First(d => d.Prefab.name == "CommonMenuUi").Prefab.GetComponent<UI.CommonMenuUi>());
         if (scene != "Home") return;
         SceneAssets assets = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>();
         GameObject home = assets.UiPrefabs.First(d => d.Prefab.name == "HomeMenuUi").Prefab;
         LayHomeFooter(home.GetComponent<UI.HomeMenuUi>().FooterMenuPrefab.GetComponent<UI.HomeMenuRoot>());
         if (assets.UiPrefabs.Any(d => d.Prefab.name == "EtcMenuUi")) return;
-        assets.UiPrefabs = assets.UiPrefabs.Concat(new[] { new PrefabData { Prefab = EtcMenuUiPrefab() } }).ToArray();
+        assets.UiPrefabs = assets.UiPrefabs.Concat(new[] { new PrefabData { Prefab = EtcMenuUiPrefab() }, new PrefabData { Prefab = ShopMenuUiPrefab() } }).ToArray();
+    }
+
+    /// <summary>The shop's UI: its top menu (no list of products), with the diamond shop's button.</summary>
+    static GameObject ShopMenuUiPrefab()
+    {
+        GameObject prefab = GameObject.CreatePlaceholder("ShopMenuUi");
+        var shop = prefab.AddComponent<UI.ShopMenuUi>();
+        var top = GameObject.CreatePlaceholder("ShopTopMenu").AddComponent<UI.ShopMenuRoot>();
+        top.List = null;
+        Child(top.gameObject, "Diamond").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_Diamond;
+        shop.TopMenuPrefab = top.gameObject;
+        return prefab;
+    }
+
+    /// <summary>The diamond shop's menu (common to the scenes): its list of products, a button a product.</summary>
+    static void LayDiamondMenu(UI.CommonMenuUi common)
+    {
+        if (common.DiamondMenuPrefab.GetComponents<UI.ShopProductMenuRoot>().Length > 0) return;
+        GameObject item = GameObject.CreatePlaceholder("ProductItem");
+        item.AddComponent<UI.ShopProductListButtonBase>();
+        item.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_ContentItem;
+        item.AddComponent<ItemName>();
+        var menu = GameObject.CreatePlaceholder("DiamondMenu").AddComponent<UI.ShopProductMenuRoot>();
+        menu.List.ObjectPrefab = item;
+        menu.List.RowNum = 1;
+        menu.List.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 100f);
+        common.DiamondMenuPrefab = menu.gameObject;
     }
 
     /// <summary>The title's menu: the menu, hidden at the start, and beside it the takeover restore button
@@ -38,7 +67,7 @@ public static partial class EngineContent
         if (footer.SubMenuPrefab.GetComponents<UI.HomeSubMenuRoot>().Length > 0) return;
         var tabs = new[] { UI.EButtonID.HomeTab_Menu, UI.EButtonID.HomeTab_Card, UI.EButtonID.HomeTab_Team, UI.EButtonID.HomeTab_Shop };
         for (int i = 0; i < tabs.Length; i++)
-            footer.BottomButtonList[i].gameObject.AddComponent<UI.ButtonBase>().ButtonID = tabs[i];
+            Child(footer.BottomButtonList[i].gameObject, tabs[i].ToString()).AddComponent<UI.ButtonBase>().ButtonID = tabs[i];
         GameObject item = GameObject.CreatePlaceholder("SubMenuItem");
         item.AddComponent<UI.HomeSubMenuListButtonRoot>().ButtonScript.ButtonRoot.ButtonID = UI.EButtonID.Home_SubMenuItem;
         item.AddComponent<ItemName>();
@@ -74,7 +103,7 @@ public static partial class EngineContent
 }
 
 /// <summary>Names a list item's button after the item it shows (the enum name of its id), so that a
-/// press can name it: "AnotherMenu", "Shop", "DataTakeOver", "Inquiry" ...</summary>
+/// press can name it: "AnotherMenu", "Shop", "DataTakeOver", "Inquiry" ..., a product "Product&lt;id&gt;".</summary>
 class ItemName : MonoBehaviour
 {
     // The item enums of the footer's sub-menus, in SubMenuType order (Menu, Card, Social, Shop).
@@ -93,6 +122,8 @@ class ItemName : MonoBehaviour
             subMenuItem.ButtonScript.ButtonRoot.name = Enum.GetName(SubMenuItems[kind], subMenuItem.ButtonScript.ItemId);
             return;
         }
+        var product = GetComponents<UI.ShopProductListButtonBase>().FirstOrDefault();
+        if (product != null) name = "Product" + product.ProuctId;
         var etcItem = GetComponents<UI.EtcAnotherListButtonRoot>().FirstOrDefault();
         if (etcItem != null) etcItem.ButtonRoot.name = ((Machikoro.EEtcItem)etcItem.ButtonScript.GetDataIndex()).ToString();
     }

@@ -1,6 +1,7 @@
 // Stand-in for the Link SDK's purchase module (billing library). This machine has no store that takes
 // payment: the setting check answers once initialized, the age check needs a birth date registered on
-// this device (through the age input dialog, whose answer is the LINK_BIRTH_DATE setting, yyyy-MM-dd)
+// this device (through the age input dialog, shown by the age check while none is registered, whose
+// answer is the LINK_BIRTH_DATE setting, yyyy-MM-dd)
 // and an adult age, the store fetches no products, and every purchase ends unpaid (CANCELED).
 using System;
 using System.Collections.Generic;
@@ -83,10 +84,15 @@ internal class LinkStorePurchaseWrapper : LinkPurchaseWrapperBase
         onResult(initialized ? LinkErrorHandle.ResultCode.AVAILABLE : LinkErrorHandle.ResultCode.UNAVAILABLE_CLIENT_SETTING);
     }
 
-    /// <summary>No birth date: not registered; under 20: a child, and no parent's consent can be given here.</summary>
+    /// <summary>No birth date: the age input dialog asks for it, else not registered; under 20: a child, and
+    /// no parent's consent can be given here.</summary>
     public void CheckAgeAvailable(LinkPurchase.OnAgeAvailableResult onResult)
     {
         DateTime birthDate;
+        if (!TryGetBirthDate(out birthDate))
+        {
+            InputAge(result => { });
+        }
         if (!TryGetBirthDate(out birthDate))
         {
             onResult(LinkErrorHandle.ResultCode.ERROR_BIRTHDATE_NOT_REGISTERED);
@@ -134,7 +140,7 @@ internal class LinkStorePurchaseWrapper : LinkPurchaseWrapperBase
     /// <summary>No payment is taken on this machine: the purchase ends unpaid.</summary>
     public void BuyProduct(string productId, string gameInfo, LinkPurchase.OnBuyResult onBuyResult)
     {
-        LinkSystem.Log("BuyProduct " + productId + ": unpaid");
+        UnityEngine.Debug.Log("[Link] BuyProduct " + productId + ": unpaid");
         onBuyResult(productId, gameInfo, initialized ? LinkErrorHandle.ResultCode.CANCELED : LinkErrorHandle.ResultCode.UNAVAILABLE_CLIENT_SETTING);
     }
 
