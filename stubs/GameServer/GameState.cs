@@ -75,6 +75,8 @@ public class ShopProduct
     public string Group { get; set; } = "Gold";
     public ItemAmount Cost { get; set; }
     public ItemAmount[] Product { get; set; } = new ItemAmount[0];
+    // The product's icon in the shop's list (the client lists only products whose icon it loads).
+    public string AssetName { get; set; } = "shop_icon";
 }
 
 public class MissionData
@@ -369,7 +371,7 @@ public class GameState
 
     public JsonArray ShopList(string group) => new JsonArray(catalog.Shop.Where(x => group == null || x.Group == group).Select(x => (JsonNode)new JsonObject
     {
-        ["id"] = x.Id, ["name"] = "", ["description"] = "", ["shop_group"] = x.Group, ["stock_cycle"] = "None",
+        ["id"] = x.Id, ["name"] = "", ["description"] = "", ["shop_group"] = x.Group, ["stock_cycle"] = "None", ["asset_name"] = x.AssetName,
         ["cost"] = Amount(x.Cost).ToJsonString(),
         ["product"] = new JsonArray(x.Product.Select(a => (JsonNode)Amount(a)).ToArray()).ToJsonString(),
     }).ToArray());
