@@ -182,7 +182,7 @@ public static partial class EngineContent
         // sprite a button colour.
         popUp.ButtonGroupList = Enumerable.Range(1, 4).Select(count =>
         {
-            var group = Child(prefab, "ButtonGroup" + count).AddComponent<UI.PopuUpButtonGroup>();
+            var group = Child(popUp.WindowRoot, "ButtonGroup" + count).AddComponent<UI.PopuUpButtonGroup>();
             group.ButtonList = Enumerable.Range(0, count)
                 .Select(i => Child(group.gameObject, "Button" + i).AddComponent<UI.PopuUpButton>()).ToArray();
             return group;
