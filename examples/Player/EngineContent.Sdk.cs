@@ -54,6 +54,10 @@ public static partial class EngineContent
     static void LayTitleMenu(UI.TitleMenuUi title)
     {
         if (title.TitleMenuPrefab.GetComponentsInChildren<TitleMenu>(true).Length > 0) return;
+        // The title's prefabs are assets of their own, not parts of the title's UI: no copy of their buttons
+        // is made with the UI.
+        foreach (var f in typeof(UI.TitleMenuUi).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.EndsWith("Prefab")))
+            ((GameObject)f.GetValue(title)).transform.SetParent(null, false);
         GameObject prefab = GameObject.CreatePlaceholder("TitleMenu");
         var menu = Child(prefab, "Menu").AddComponent<TitleMenu>();
         menu.InputCodeButton = Child(prefab, "InputCodeButton").AddComponent<UI.ButtonBase>();
