@@ -34,7 +34,7 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     static bool Press(UI.EButtonID id)
     {
         Frames(() => false, 100); // the screen settles first
-        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable);
+        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().LastOrDefault(b => b.ButtonID == id && b.interactable);
         button?.onReleased.Invoke();
         return button != null;
     }

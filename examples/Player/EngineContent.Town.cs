@@ -58,13 +58,18 @@ public static partial class EngineContent
         material.GachaButtonPrefab.GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Gacha_Button;
     }
 
-    /// <summary>The shop menu: its gacha screen.</summary>
+    /// <summary>The shop menu: its gacha screen, and its top menu (no list of products) with the diamond shop's button.</summary>
     static GameObject ShopMenuUiPrefab()
     {
         GameObject prefab = GameObject.CreatePlaceholder("ShopMenuUi");
+        var shop = prefab.AddComponent<UI.ShopMenuUi>();
         // The gacha list: one gacha a row.
-        UI.GachaShopGachaList list = prefab.AddComponent<UI.ShopMenuUi>().GachaMenuPrefab.AddComponent<UI.GachaMenuRoot>().GachaList;
+        UI.GachaShopGachaList list = shop.GachaMenuPrefab.AddComponent<UI.GachaMenuRoot>().GachaList;
         list.ColumNum = list.RowNum = 1;
+        var top = GameObject.CreatePlaceholder("ShopTopMenu").AddComponent<UI.ShopMenuRoot>();
+        top.List = null;
+        Child(top.gameObject, "Diamond").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_Diamond;
+        shop.TopMenuPrefab = top.gameObject;
         return prefab;
     }
 
