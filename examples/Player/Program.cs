@@ -3,7 +3,8 @@
 // the transition canvas that Engine.Start looks up and an event system, added when each scene loads),
 // loads "SplashScreen" and runs frames, printing each scene that loads and each menu screen that opens.
 // Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press taps the active game button of that ButtonID or name;
-// "--press FIELD=TEXT" types TEXT into the active input field of that name). It prints each line the chat window shows.
+// "--press FIELD=TEXT" types TEXT into the active input field of that name; "--tap NAME[@FRAME]" touches the screen
+// over the active object of that name or path, e.g. card_0/building, a town building). It prints each line the chat window shows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,10 +20,10 @@ static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--frames" && i + 1 < args.Length) frames = int.Parse(args[++i]);
-            else if (args[i] == "--press" && i + 1 < args.Length)
+            else if ((args[i] == "--press" || args[i] == "--tap") && i + 1 < args.Length)
             {
                 string[] p = args[++i].Split('@');
-                presses.Enqueue(new KeyValuePair<string, int>(p[0], p.Length > 1 ? int.Parse(p[1]) : 0));
+                presses.Enqueue(new KeyValuePair<string, int>((args[i - 1] == "--tap" ? "tap:" : "") + p[0], p.Length > 1 ? int.Parse(p[1]) : 0));
             }
         }
         string resources = Environment.GetEnvironmentVariable("RESOURCES_PATH");
@@ -72,6 +73,14 @@ static class Program
     /// placeholder's nested prefab copy comes before it).</summary>
     static bool Press(string name)
     {
+        if (name.StartsWith("tap:"))
+        {
+            string[] path = name.Substring(4).Split(new[] { '/' }, 2);
+            GameObject found = GameObject.Find(path[0]);
+            Transform target = found == null ? null : path.Length > 1 ? found.transform.Find(path[1]) : found.transform;
+            if (target != null) Input.Tap(Camera.main.WorldToScreenPoint(target.position));
+            return target != null;
+        }
         int eq = name.IndexOf('=');
         if (eq > 0)
         {
