@@ -1245,7 +1245,7 @@ public class TownEditor : EngineBehaviour
             return;
         }
         GameObject modelObj = data.GameObject.transform.GetChild(0).gameObject;
-        MeshRenderer meshRenderer = modelObj.GetComponentInChildren<MeshRenderer>();
+        MeshRenderer meshRenderer = modelObj.GetComponentInChildren<MeshRenderer>(true);
         meshRenderer.material.SetColor("_AddColor", color);
     }
     /// <summary>

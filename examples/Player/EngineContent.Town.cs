@@ -1,5 +1,6 @@
 // The engine content of the town and gacha screens that is not shipped (prefab content): the home menu's
-// town buttons and the shop menu's gacha screen.
+// town buttons, the shop menu's gacha screen, and the way to another player's town: the friend search, its
+// result list and the player profile's sub menu.
 using System.Linq;
 using UnityEngine;
 
@@ -31,6 +32,7 @@ public static partial class EngineContent
         // The card shown over the town (a building picked in the town edit).
         GameObject card = common.UiPrefabs.First(d => d.Prefab.name == "BattleCard").Prefab;
         if (card.GetComponents<UI.BattleCard>().Length == 0) LayBattleCard(card);
+        LayProfileMenu(common.UiPrefabs.First(d => d.Prefab.name == "GlobalMenuUi").Prefab.GetComponent<UI.GlobalMenuUi>());
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Gacha") LayGachaSceneAssets();
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Home") return;
         SceneAssets home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>();
@@ -40,6 +42,7 @@ public static partial class EngineContent
         GameObject footer = menu.GetComponent<UI.HomeMenuUi>().FooterMenuPrefab;
         Child(footer.transform.Find("Gacha").gameObject, "Machi_Gacha").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Gacha;
         Child(footer, "Machi_Town").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Town;
+        LayFriendSearch(menu.GetComponent<UI.HomeMenuUi>());
         // The town editor's building cursor: an arrow a direction (top, left, right, bottom).
         TownEditor editor = home.ScenePrefabs.First(d => d.Prefab.name == "TownEditor").Prefab.GetComponent<TownEditor>();
         var cursor = editor.CursorPrefab.AddComponent<TownEditorBuildingCursor>();
@@ -56,6 +59,44 @@ public static partial class EngineContent
         // The gacha of the server stand-in's catalog: its draw button.
         var material = Resources.Load<GameObject>("GachaResource_20001").GetComponent<UI.GachaMenuMaterialData>();
         material.GachaButtonPrefab.GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Gacha_Button;
+    }
+
+    /// <summary>The friend search (its field tells the menu of each change, its search and ID buttons), the friend
+    /// menu's list of players (a row a player, the row's button on its item) and the visit's back button.</summary>
+    static void LayFriendSearch(UI.HomeMenuUi menu)
+    {
+        // Prefabs of their own, not children of the menu's prefab.
+        menu.FriendSearchMenuPrefab.transform.SetParent(null, false);
+        menu.FriendMenuPrefeb.transform.SetParent(null, false);
+        var search = menu.FriendSearchMenuPrefab.AddComponent<UI.FriendSearchMenuRoot>();
+        ((UnityEngine.UI.InputField)ChatField(search, "inputField")).gameObject.AddComponent<SearchFieldListener>();
+        ((UI.ButtonBase)ChatField(search, "searchButton")).ButtonID = UI.EButtonID.Friend_Search_Search;
+        ((UI.ButtonBase)ChatField(search, "topButtonSearchName")).ButtonID = UI.EButtonID.Friend_Search_Name;
+        ((UI.ButtonBase)ChatField(search, "topButtonSearchId")).ButtonID = UI.EButtonID.Friend_Search_Id;
+        // The visit's header: its way back home (the global header is hidden in another player's town).
+        Child(menu.InOtherTownMenuPrefab, "InOtherTownBack").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
+        var friends = menu.FriendMenuPrefeb.AddComponent<UI.FriendMenuRoot>();
+        GameObject row = GameObject.CreatePlaceholder("FriendListItem");
+        row.AddComponent<UI.FriendListItemRoot>().GetItem().gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Friend_List_Item;
+        ChatRowList((UI.BasicListBase)ChatField(friends, "friendList"), row);
+    }
+
+    /// <summary>The player profile: its sub menu's list (a row a button, as many as it lists) and the profile tab's
+    /// card (a button); no open animation (the menu shows at once).</summary>
+    static void LayProfileMenu(UI.GlobalMenuUi global)
+    {
+        if (global.PlayerProfilePrefab.GetComponents<UI.PlayerProfileMenuRoot>().Length > 0) return;
+        global.PlayerProfilePrefab.transform.SetParent(null, false);
+        var profile = global.PlayerProfilePrefab.AddComponent<UI.PlayerProfileMenuRoot>();
+        profile.Animator = null;
+        Child(profile.Profile.CardPrefab, "Card").AddComponent<UI.ButtonBase>();
+        profile.ProfileList.ColumNum = 1; // the shown tab, one column
+        GameObject row = GameObject.CreatePlaceholder("ProfileSubButton");
+        ((RectTransform)row.transform).sizeDelta = new Vector2(100f, 10f); // rows a tenth of the list high: all shown
+        row.AddComponent<UI.PlayerProfileSubMenuButton>();
+        row.AddComponent<ProfileButtonName>();
+        row.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ProfileSubButton;
+        ChatRowList(profile.SubMenuList, row);
     }
 
     /// <summary>The shop menu: its gacha screen, and its top menu (no list of products) with the diamond shop's button.</summary>
@@ -112,5 +153,25 @@ public static partial class EngineContent
         cardDetail.BGRarity.RaritySprites = new Sprite[System.Enum.GetNames(typeof(Machikoro.CardRarity)).Length - 1];
         foreach (UI.ImageFontValueDigit digit in new[] { cardDetail.DiceSingleValue, cardDetail.DiceWideLeftValue, cardDetail.DiceWideRightValue })
             digit.gameObject.AddComponent<UnityEngine.UI.Image>().overrideSprite = UI.ImageFontValueTextures.Instance.SpriteLists[0].Sprites[0];
+    }
+}
+
+/// <summary>The friend search field's serialized listener: each change of its text goes to the search menu (which
+/// lets the search button be pressed once an ID's nine digits are in).</summary>
+class SearchFieldListener : MonoBehaviour
+{
+    void Awake()
+    {
+        GetComponent<UnityEngine.UI.InputField>().onValueChanged.AddListener(GetComponentInParent<UI.FriendSearchMenuRoot>().OnInputFieldTextChange);
+    }
+}
+
+/// <summary>Names a profile sub menu's button after the action it shows ("GotoTown", "ApplyFriend" ...), so that a
+/// press can name it.</summary>
+class ProfileButtonName : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        name = GetComponent<UI.PlayerProfileSubMenuButton>().ButtonType.ToString();
     }
 }

@@ -6,8 +6,9 @@ namespace UiScene
 {
 	/// <summary>
 	/// Player profile: the profile, battle score and replay tabs, and the sub menu of actions on
-	/// the player (friend request, cheer, mute, chat, report). Each action that changes the
-	/// friendship goes to the server and the sub menu is rebuilt from the answer.
+	/// the player (friend request, cheer, mute, chat, report, a visit to their town). Each action
+	/// that changes the friendship goes to the server and the sub menu is rebuilt from the answer;
+	/// the visit fetches the player's shown deck and opens their town.
 	/// </summary>
 	public class PlayerProfileView : HomeMenuViewBase
 	{
@@ -63,7 +64,13 @@ namespace UiScene
 			}
 			currentState = State.Main;
 			profileMenu.SetEnableInput(true);
-			if (WebApi.WebApiManager.WebApi.IsSucceeded)
+			if (WebApi.WebApiManager.WebApi.IsSucceeded && WebApi.WebApiManager.WebApi is WebApi.DecksOthersPlayerIdDisplay)
+			{
+				// The player's shown deck is in: their town is visited, the profile's player in its header.
+				GetViewModel<InOtherTownMenuViewModel>((int)UiSceneId.InOtherTownMenu).Setup(viewModel.PlayerName, viewModel.AvatarId, viewModel.PlayerLv, viewModel.PlayerTitleId);
+				ChangeNextScene((int)UiSceneId.InOtherTownMenu, false);
+			}
+			else if (WebApi.WebApiManager.WebApi.IsSucceeded)
 			{
 				viewModel.RefreshPlayerProfile();
 				viewModel.UpdateButtonList();
@@ -159,6 +166,9 @@ namespace UiScene
 				GetViewModel<ViolationReportWindowViewModel>((int)UiSceneId.ViolationReport).Setup(MachikoroClient.ViewModel.PlayerInfo.PlayerId, playerId, viewModel.PlayerName);
 				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.ViolationReport, SceneId);
 				return true;
+			case ProfileButtonType.GotoTown:
+				api = new WebApi.DecksOthersPlayerIdDisplay(playerId);
+				break;
 			case ProfileButtonType.ApplyFriend:
 				api = new WebApi.FriendsRequest(playerId);
 				break;

@@ -182,7 +182,7 @@ public class GameState
         {
             Id = NextId(),
             DId = dId,
-            SId = RandomNumberGenerator.GetInt32(100000000, int.MaxValue).ToString(), // the search id players give, a number
+            SId = RandomNumberGenerator.GetInt32(100000000, 1000000000).ToString(), // the search id players give, nine digits
             Platform = platform,
             Gold = catalog.StarterGold,
             Diamond = catalog.StarterDiamond,
@@ -205,6 +205,7 @@ public class GameState
 
     public PlayerData FindPlayer(string dId, string sId) => saved.Players.FirstOrDefault(p => p.DId == dId && p.SId == sId);
 
+    public PlayerData PlayerBySearchId(string sid) => saved.Players.FirstOrDefault(p => p.SId == sid) ?? throw new ApiError("PLAYER_0004", "no such player");
     public PlayerData PlayerById(ulong id) => saved.Players.FirstOrDefault(p => p.Id == id) ?? throw new ApiError("PLAYER_0004", "no such player");
 
     public string NewToken(PlayerData p)
@@ -233,8 +234,9 @@ public class GameState
         ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
         ["safe_name"] = p.Name, ["safe_comment"] = p.Comment,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level,
-        // No team and no friendship.
+        // No team, no friendship, no cheer sent.
         ["team"] = new JsonObject { ["id"] = 0, ["ranking"] = new JsonObject() }, ["friendship"] = new JsonObject { ["point"] = 0 },
+        ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
     };
 
     public JsonObject Card(CardData c) => new JsonObject

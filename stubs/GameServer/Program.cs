@@ -162,6 +162,9 @@ public class Api
             return new JsonObject { ["player"] = state.Status(Me(req)) };
         case "player/#":
             return new JsonObject { ["player"] = state.Profile(state.PlayerById(ulong.Parse(req.Path[1]))) };
+        case "player/search/sid/#":
+            // The search id a player gives (the profile's "ID"), as the friend search sends it.
+            return new JsonObject { ["player"] = state.Profile(state.PlayerBySearchId(req.Path[3])) };
         case "checker":
             return new JsonObject { ["present_list"] = new JsonArray(), ["ranking"] = new JsonObject { ["need_update"] = false } };
         case "decks":

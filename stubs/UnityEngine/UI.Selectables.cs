@@ -115,6 +115,8 @@ namespace UnityEngine.UI
         public TouchScreenKeyboardType keyboardType { get; set; }
         public CharacterValidation characterValidation { get; set; }
         public OnValidateInput onValidateInput { get; set; }
+        public class OnChangeEvent : Events.UnityEvent<string> { }
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         /// <summary>Sets the validation and keyboard that go with the kind of content.</summary>
         public ContentType contentType
@@ -149,8 +151,10 @@ namespace UnityEngine.UI
                     given = kept;
                 }
                 else if (characterLimit > 0 && given.Length > characterLimit) given = given.Substring(0, characterLimit);
+                bool changed = content != given;
                 content = given;
                 if (textComponent != null) textComponent.text = content;
+                if (changed) onValueChanged.Invoke(content);
             }
         }
 
