@@ -110,15 +110,16 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         ulong other = (ulong)Post("player", "{}")["player"]["id"];
         HomeScene home = GoHome();
 
-        // What the town button of that player's profile does: the profile and its shown deck, then the visit.
+        // That player's profile, opened as a list of players opens it; its sub menu's town button visits the town.
         Run(new WebApi.PlayerPlayerId(other));
-        Run(new WebApi.DecksOthersPlayerIdDisplay(other));
-        PlayerProfileViewModel profile = MachikoroClient.ViewModel.PlayerProfile;
-        UiSceneView.GetViewModel<UiScene.InOtherTownMenuViewModel>((int)UiSceneId.InOtherTownMenu).Setup(profile.Name, profile.AvatarId, profile.Level, profile.PlayerTitleId);
-        UiSceneManager.Instance.CreateScene((int)UiSceneId.InOtherTownMenu);
+        UiSceneView.GetViewModel<UiScene.PlayerProfileViewModel>((int)UiSceneId.PlayerProfile).Setup(MachikoroClient.ViewModel.PlayerProfile, UiScene.ProfileType.HomeProfile, true, true, null);
+        UiSceneManager.Instance.CreateScene((int)UiSceneId.PlayerProfile, UiSceneManager.Instance.TopSceneId, false);
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.PlayerProfileView));
+        Frames(() => false, 100);
+        Object.FindObjectsOfType<UI.ButtonBase>().Last(b => b.name == "GotoTown").onReleased.Invoke();
         // The visited town stands the other player's buildings, not the visitor's.
-        List<int> kinds = MachikoroClient.ViewModel.GetFriendDeck().Cards.Select(c => c.card_id).ToList();
         Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.InOtherTownMenuView && home.TownEditor.GetTownBase().IsOthersTown));
+        List<int> kinds = MachikoroClient.ViewModel.GetFriendDeck().Cards.Select(c => c.card_id).ToList();
         Assert.Equal(kinds, Enumerable.Range(0, home.TownEditor.GetBuildingCount()).Select(i => home.TownEditor.GetBuildingInfo(i).Id));
         Assert.Equal(new ulong[] { 0, 0 }, Enumerable.Range(0, home.TownEditor.GetBuildingCount()).Select(i => home.TownEditor.GetBuildingInfo(i).UniqueId));
         AssetBundles.AssetBundleManager.ResetAssetBundles(true);
