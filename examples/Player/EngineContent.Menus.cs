@@ -11,24 +11,58 @@ using UnityEngine;
 public static partial class EngineContent
 {
     /// <summary>The root component that the code takes from each menu prefab, by the prefab field's name
-    /// (as the code instantiates it: obj.GetComponentInChildren&lt;T&gt;(), Create&lt;T&gt;(prefab)).</summary>
+    /// (owner.field where two owners differ), as the code instantiates it: obj.GetComponentInChildren&lt;T&gt;(),
+    /// Create&lt;T&gt;(prefab).</summary>
     static readonly Dictionary<string, string> MenuPrefabRoots = (
-        "HeaderMenuPrefab:HeaderMenuRoot PlayerStatusPrefab:PlayerStatusRoot ChatPrefab:ChatRoot ChatStampPrefab:ChatStampRoot " +
-        "TalkMessageWindowPrefab:TalkMessageWindowRoot MissionInfoPrefab:MissionInfoRoot ListBalloonPrefab:ListBalloon " +
-        "ItemDetaileWindowPrefab:ItemDetaileWiondow PlayerProfilePrefab:PlayerProfileMenuRoot PlayerTitleDetailWindowPrefab:PlayerTitleDetailWindowMenu " +
-        "CardListWindowPrefab:CardListRoot DiceSelectMenuPrefab:DiceSelectMenuRoot SortWindowPrefab:SortWindow TeamCardWindowPrefab:TeamBuildingWindow " +
-        "TeamBuildingListWindowPrefab:TeamBuildingListWindow HeartMenuPrefab:ShopProductMenuRoot DiamondMenuPrefab:ShopProductMenuRoot " +
-        "GoldMenuPrefab:GoldMenuRoot TutorialPresentCardUIPrefab:TutorialPresentCardUI FooterMenuPrefab:HomeMenuRoot SubMenuPrefab:HomeSubMenuRoot " +
-        "MailMenuPrefab:MailMenuRoot MailContentsPrefab:MailContents MailPresentPrefab:MailPresent MissionMenuPrefab:MissionMenuRoot " +
-        "EditCommentPrefab:EditCommentMenu OverMaxCardNumMenuPrefab:OverMaxCardNumMenu InOtherTownMenuPrefab:InOtherTownMenuRoot " +
-        "RankingResultPrefab:RankingResultMenuRoot AvatarGetInfoPrefab:AvatarGetInfo AvatarWindowPrefab:AvatarWindow MachiEditPrefab:MachiEditMenu " +
-        "FriendMenuPrefeb:FriendMenuRoot FriendSearchMenuPrefab:FriendSearchMenuRoot TownCommentPlatePrefeb:TownCommentPlate " +
-        "RankingResultProductionPrefab:RankingResultRoot RankingPromotionDemotionPrefab:RankingPromotionDemotionRoot HelpCardSelectBGPrefab:HelpCardSelectRoot " +
-        "GachaListWindowPrefab:GachaListRoot BoxGachaListWindowPrefab:BoxGachaListRoot RankingMenuRootPrefab:HomeRankingMenu " +
-        "PassportStatusPrefab:PassportStatusWindowRoot PassportDetailWindowPrefab:PassportDetailWindowRoot PlayerTitleSelectPrefab:PlayerTitleSelectMenu " +
-        "ViolationReportWindowPrefab:ViolationReportWindow RankingRewardPurefab:RankingRewardMenuRoot ItemBoxMenuPrefab:ItemBoxRoot " +
-        "PresentListMenuPrefab:PresentListMenuRoot ShopBoxExtensionWindowPrefab:ShopBoxExtensionWindowRoot CardPrefab:BuildingListButtonRoot " +
-        "BuildingListPrefab:BuildingListButtonRoot cardIconPrefab:BuildingListButtonRoot BuildingIconPrefab:BuildingIconBase CardDetailPrefab:CardDetailBase PresentIconPrefab:MailPresentIcon ItemIconPrefab:RankingRewardListItemIcon")
+        "AnotherMenuPrefab:EtcMenuAnotherRoot AvatarGetInfoPrefab:AvatarGetInfo AvatarSelectMenuPrefab:AvatarSelectMenuRoot " +
+        "AvatarWindowPrefab:AvatarWindow BalloonImageManagerPrefab:BattleMenuBalloonImageManager " +
+        "BoxGachaListWindowPrefab:BoxGachaListRoot BuildingListPrefab:BuildingListButtonRoot " +
+        "ButtonPrefab:BattleMenuSingleQuestButton CardDetailPrefab:CardDetailBase CardListWindowPrefab:CardListRoot " +
+        "CardPrefab:BuildingListButtonRoot ChallengeTopicPrefab:BattleMenuChallengeTopic ChatPrefab:ChatRoot " +
+        "CombinerBGPrefab:BuildingCombinerBG CombinerListPrefab:BuildingCombinerList CoroTicketAvatarPrefab:ShopContentImageList " +
+        "CoroTicketDecoPrefab:ShopContentImageList CoroTicketDicePrefab:ShopContentImageList " +
+        "CoroTicketFacilityPrefab:ShopContentImageList CoroTicketMenuPrefab:ShopTicketProductMenuRoot " +
+        "DiamondBalancePrefab:DiamondBalance DiamondGetEffectPrefab:BattleMedalEffect DiamondMenuPrefab:ShopProductMenuRoot " +
+        "DiceSelectMenuPrefab:DiceSelectMenuRoot EditCommentPrefab:EditCommentMenu EmergencyWindowPrefab:EmergencyWindowMenu " +
+        "EventContentMenuPrefab:ShopProductMenuRoot FooterMenuPrefab:HomeMenuRoot FriendMenuPrefeb:FriendMenuRoot " +
+        "FriendSearchMenuPrefab:FriendSearchMenuRoot FriendSubPrefab:BattleMenuFriendSubMenu GachaListWindowPrefab:GachaListRoot " +
+        "GachaMenuPrefab:GachaMenuRoot GoldGetEffectPrefab:BattleMedalEffect GoldMenuPrefab:GoldMenuRoot " +
+        "HeaderMenuPrefab:HeaderMenuRoot HeartMenuPrefab:ShopProductMenuRoot HelpCardSelectBGPrefab:HelpCardSelectRoot " +
+        "HelperSelectPrefab:BattleMenuHelperSelect InOtherTownMenuPrefab:InOtherTownMenuRoot InputCodePrefab:InputCodeMenu " +
+        "InputNamePrefab:InputNameMenu ItemBoxMenuPrefab:ItemBoxRoot ItemDetaileWindowPrefab:ItemDetaileWiondow " +
+        "ItemIconPrefab:RankingRewardListItemIcon ListBalloonPrefab:ListBalloon LoadingDataPrefab:LoadingDataMenu " +
+        "LogoPrefab:TitleLogo MachiEditPrefab:MachiEditMenu MailContentsPrefab:MailContents MailMenuPrefab:MailMenuRoot " +
+        "MailPresentPrefab:MailPresent MapDetailePrefab:BattleMenuMapDetail MemberManagementMenuPrefab:MemberManagementMenu " +
+        "MissionInfoPrefab:MissionInfoRoot MissionMenuPrefab:MissionMenuRoot OverMaxCardNumMenuPrefab:OverMaxCardNumMenu " +
+        "PassportDetailWindowPrefab:PassportDetailWindowRoot PassportMenuPrefab:ShopProductPassportMenuRoot " +
+        "PassportStatusPrefab:PassportStatusWindowRoot PictureBookDetaileWindowPrefab:PictureBookDetailWindowMenu " +
+        "PictureBookMenuPrefab:PictureBookMainMenu PlayerProfilePrefab:PlayerProfileMenuRoot PlayerStatusPrefab:PlayerStatusRoot " +
+        "PlayerTitleDetailWindowPrefab:PlayerTitleDetailWindowMenu PlayerTitleSelectPrefab:PlayerTitleSelectMenu " +
+        "PresentIconPrefab:MailPresentIcon PresentListMenuPrefab:PresentListMenuRoot " +
+        "PreventableButtonBGPrefab:PreventableButtonBGMenu QuestInfoDetailPrefub:BattleMenuQuestInfoDetail " +
+        "QuestInfoPrefab:BattleMenuQuestInfo QuestMapMenuPrefab:BattleMenuQuestMapMenu RankingMenuRootPrefab:HomeRankingMenu " +
+        "RankingPromotionDemotionPrefab:RankingPromotionDemotionRoot RankingResultPrefab:RankingResultMenuRoot " +
+        "RankingResultProductionPrefab:RankingResultRoot ReplayPrefab:ReplayListButton " +
+        "ResumeProgressDispPrefab:ResumeProgressDisp RewardInfoPrefab:BattleMenuRewardInfo RewardItemPrefab:MissionListReward " +
+        "SelectMatchingPrefab:BattleMenuSelectMatching SeperatorPrefab:ListSeperator ShopBGPrefab:ShopMenuBG " +
+        "ShopBoxExtensionWindowPrefab:ShopBoxExtensionWindowRoot SortWindowPrefab:SortWindow StampPrefab:LogInBonusMenuStamp " +
+        "TalkMessageWindowPrefab:TalkMessageWindowRoot TeamBoardCreatePrefab:TeamBoardCreateMenuRoot " +
+        "TeamBoardDetailPrefab:TeamBoardDetailRoot TeamBoardTopMenuPrefab:TeamBoardListMenuRoot " +
+        "TeamBuildingListWindowPrefab:TeamBuildingListWindow TeamCardWindowPrefab:TeamBuildingWindow " +
+        "TeamCreateMenuPrefab:TeamCreateMenuRoot TeamDonationWindowPrefab:TeamDonationWindow TeamEmblemPrefab:TeamEmblem " +
+        "TeamEmblemSelectPrefab:TeamEmblemSelectMenu TeamHomeRootPrefab:TeamHomeRoot TeamListPrefab:TeamListRoot " +
+        "TeamMemberListPrefab:TeamMemberListRoot TeamProfileWindowPrefab:TeamProfileWindowRoot " +
+        "TeamSettingMenuPrefab:TeamSettingMenuRoot TermsOfServicePrefab:TermsOfServiceRoot " +
+        "TicketGetEffectPrefab:BattleMedalEffect TopMenuMemberPrefab:TeamMainMenuRoot TopMenuPrefab:ShopMenuRoot " +
+        "TopPrefab:BattleMenuTop TownClockPrefab:TownClockMenu TownCommentPlatePrefeb:TownCommentPlate " +
+        "TownImangeListPrefab:ShopContentImageList TownMenuPrefab:ShopTownMenuRoot " +
+        "TutorialPresentCardUIPrefab:TutorialPresentCardUI TypeIconBGControlPrefab:CardCategoryBGControl " +
+        "ViolationReportWindowPrefab:ViolationReportWindow WebViewMenuPrefab:WebViewMenu " +
+        "buildingIconPrefab:BuildingListButtonRoot logInBonusMenuItemPrefab:LogInBonusMenuItem " +
+        "RankingRewardPurefab:RankingRewardMenuRoot SubMenuPrefab:HomeSubMenuRoot BuildingIconPrefab:BuildingIconBase " +
+        "cardIconPrefab:BuildingListButtonRoot BuildingCombinerPrefab:BuildingCombinerUI " +
+        "MultiBattleResumePrefab:MultiBattleResumeMenu CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
+        "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
     /// <summary>The game's component types by name, those of the UI namespace first.</summary>
@@ -37,10 +71,28 @@ public static partial class EngineContent
         .GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
 
     static readonly HashSet<GameObject> laidMenuPrefabs = new HashSet<GameObject>();
+    static readonly HashSet<Component> laidMenuObjects = new HashSet<Component>();
+
+    /// <summary>The menu UI prefabs that a scene's screens load (UIManager's Get...MenuUi()) beyond those
+    /// EngineContent lays.</summary>
+    static readonly Dictionary<string, string[]> MenuScenePrefabs = new Dictionary<string, string[]>
+    {
+        { "Home", new[] { "ShopMenuUi", "EtcMenuUi", "TeamMenuUi", "BuildingCombiner", "MultiBattleResume" } },
+        { "BattleMenu", new[] { "BattleMenuUi" } },
+        { "Common", new[] { "ImageFontValueMaterials" } },
+    };
 
     static partial void LayMenuContent()
     {
         string scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+        foreach (string key in new[] { "Common", scene })
+        {
+            if (!MenuScenePrefabs.TryGetValue(key, out string[] names)) continue;
+            GameObject prefab = Resources.Load<GameObject>(key + "SceneAssets");
+            SceneAssets assets = prefab.GetComponents<SceneAssets>().FirstOrDefault() ?? prefab.AddComponent<SceneAssets>();
+            assets.UiPrefabs = assets.UiPrefabs.Concat(names.Where(name => assets.UiPrefabs.All(d => d.Prefab.name != name))
+                .Select(name => new PrefabData { Prefab = UiPrefab(name) })).ToArray();
+        }
         foreach (string assets in new[] { "CommonSceneAssets", scene + "SceneAssets" })
         {
             GameObject prefab = Resources.Load<GameObject>(assets);
@@ -48,7 +100,8 @@ public static partial class EngineContent
             foreach (PrefabData data in prefab.GetComponent<SceneAssets>().UiPrefabs)
             {
                 if (!laidMenuPrefabs.Add(data.Prefab)) continue;
-                if (menuTypes.TryGetValue(data.Prefab.name, out Type root)) data.Prefab.GetComponent(root);
+                if (menuTypes.TryGetValue(data.Prefab.name, out Type root) || MenuPrefabRoots.TryGetValue(data.Prefab.name + "Prefab", out string rootName) && menuTypes.TryGetValue(rootName, out root))
+                    data.Prefab.GetComponent(root);
                 foreach (MonoBehaviour c in data.Prefab.GetComponentsInChildren<MonoBehaviour>(true)) LayMenuObjects(c, 0);
             }
         }
@@ -58,7 +111,7 @@ public static partial class EngineContent
     /// the objects of its other fields where the placeholder left none, and each list's layout.</summary>
     static void LayMenuObjects(Component c, int depth)
     {
-        if (depth > 8) return;
+        if (depth > 8 || !laidMenuObjects.Add(c)) return;
         if (c is UI.BasicListBase list) LayList(list);
         switch (c)
         {
@@ -69,6 +122,39 @@ public static partial class EngineContent
         case UI.RankingRewardListButtonRoot reward:
             // A place for each of the six reward icons.
             reward.ItemIconPos = Enumerable.Range(0, 6).Select(i => Child(reward.gameObject, "ItemIconPos" + i)).ToArray();
+            break;
+        case UI.HomeSubMenuListButton item:
+            item.ButtonRoot.ButtonID = UI.EButtonID.Home_SubMenuItem;
+            break;
+        case UI.HeaderMenuRoot header:
+            header.BackButton.ButtonID = UI.EButtonID.Common_Back;
+            header.HomeButton.ButtonID = UI.EButtonID.Common_Home;
+            break;
+        case UI.HomeMenuRoot footer:
+            // The footer's tabs (a bottom button a BottomButtonType), its ranking, back and mission buttons,
+            // and the home's battle and town buttons.
+            UI.EButtonID[] tabs = { UI.EButtonID.HomeTab_Menu, UI.EButtonID.HomeTab_Card, UI.EButtonID.HomeTab_Team,
+                UI.EButtonID.HomeTab_Shop, UI.EButtonID.Machi_Gacha, UI.EButtonID.Machi_Deck_Edit };
+            for (int i = 0; i < footer.BottomButtonList.Length && i < tabs.Length; i++) MenuButton(footer.BottomButtonList[i].gameObject, tabs[i]);
+            footer.RankingButton.ButtonID = UI.EButtonID.HomeTab_Ranking;
+            MenuButton(footer.SubMenuBackButtonRoot, UI.EButtonID.Home_SubMenuBackButton);
+            MenuButton(footer.MissionBadge.gameObject, UI.EButtonID.Home_Mission);
+            MenuButton(Child(footer.gameObject, "Battle"), UI.EButtonID.Machi_Battle);
+            MenuButton(Child(footer.gameObject, "Town"), UI.EButtonID.Machi_Town);
+            break;
+        case UI.PlayerStatusRoot status:
+            // The player's icon, dice and profile buttons.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Home_Avatar, UI.EButtonID.Home_Dice, UI.EButtonID.Home_Profile })
+                MenuButton(status.gameObject, id);
+            break;
+        case UI.TeamSettingMenuRoot setting:
+            // An item a SettingItem.
+            typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setting,
+                Enum.GetNames(typeof(UI.TeamSettingMenuRoot.SettingItem)).Select(name => Child(setting.gameObject, name)).ToArray());
+            break;
+        case UI.ImageFontValueMaterials materials:
+            // A material a font colour (none set: the labels keep theirs).
+            materials.Materials = new Material[Enum.GetNames(typeof(UI.EFontValueColor)).Length];
             break;
         case UI.ChatWindow window:
             // The window's lists are under its root, closed until the chat window opens.
@@ -101,7 +187,7 @@ public static partial class EngineContent
                     value = (UnityEngine.Object)f.GetValue(c);
                 }
                 if (value is Component field) LayMenuObjects(field, depth + 1);
-                else if (MenuPrefabRoots.TryGetValue(f.Name, out string root))
+                else if (MenuPrefabRoots.TryGetValue(t.Name + "." + f.Name, out string root) || MenuPrefabRoots.TryGetValue(f.Name, out root))
                 {
                     // A prefab of its own, not a child: instantiating the window does not make it.
                     ((GameObject)value).transform.SetParent(null, false);
@@ -109,6 +195,11 @@ public static partial class EngineContent
                 }
             }
         }
+    }
+
+    static void MenuButton(GameObject obj, UI.EButtonID id)
+    {
+        Child(obj, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
     }
 
     /// <summary>A list's layout: one column (one row sideways), its container, and a row prefab carrying
