@@ -127,7 +127,6 @@ public static partial class EngineContent
             item.ButtonRoot.ButtonID = UI.EButtonID.Home_SubMenuItem;
             break;
         case UI.HeaderMenuRoot header:
-            header.BackButton.ButtonID = UI.EButtonID.Common_Back;
             header.HomeButton.ButtonID = UI.EButtonID.Common_Home;
             break;
         case UI.HomeMenuRoot footer:
@@ -186,6 +185,9 @@ public static partial class EngineContent
                     f.SetValue(c, ft == typeof(GameObject) ? (object)child : child.AddComponent(ft));
                     value = (UnityEngine.Object)f.GetValue(c);
                 }
+                // A window's back button goes back, as the header's does.
+                if (f.Name == "BackButton" && value is UI.ButtonBase back) back.ButtonID = UI.EButtonID.Common_Back;
+                else if (f.Name == "BackButton" && value is GameObject backRoot) MenuButton(backRoot, UI.EButtonID.Common_Back);
                 if (value is Component field) LayMenuObjects(field, depth + 1);
                 else if (MenuPrefabRoots.TryGetValue(t.Name + "." + f.Name, out string root) || MenuPrefabRoots.TryGetValue(f.Name, out root))
                 {
