@@ -285,7 +285,8 @@ namespace UnityEngine
         {
             for (Type t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly) f.SetValue(to, f.GetValue(from));
+                    // A copy has events of its own: the listeners added at run time stay with the original.
+                    if (!f.IsInitOnly) f.SetValue(to, f.GetValue(from) is Events.UnityEventBase e ? Activator.CreateInstance(e.GetType(), true) : f.GetValue(from));
         }
 
         static void Remap(Component c, Dictionary<Object, Object> map)
