@@ -1,8 +1,106 @@
+using System.Collections.Generic;
+using System.Linq;
+using Machikoro;
+using Machikoro.Model;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-public class MenuTests
+public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
+    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
+
+    public void Dispose()
+    {
+        SceneManager.sceneLoaded -= layContent;
+        PlayerLoop.Reset();
+    }
+
+    /// <summary>Taps the button of that ID, as the Player's --press does, and runs frames until the top menu
+    /// screen is a T that has faded in.</summary>
+    static T Open<T>(UI.EButtonID id) where T : UiSceneView
+    {
+        return Open<T>(Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable));
+    }
+
+    static T Open<T>(UI.ButtonBase button, int frames = 600) where T : UiSceneView
+    {
+        Assert.NotNull(button);
+        button.onReleased.Invoke();
+        Assert.True(PlayerLoop.RunUntil(() => UiSceneManager.Instance.TopSceneView is T, frames), UiSceneManager.Instance.TopSceneView.GetType().Name);
+        var view = (T)UiSceneManager.Instance.TopSceneView;
+        PlayerLoop.RunUntil(() => false, 100); // the screen fades in with its content
+        return view;
+    }
+
+    [Fact]
+    public void HomeMenusOpenTheirScreensOnThePlayersData()
+    {
+        // The program started and logged in as StartTests' title login does: Start, OK on the first login's
+        // pop-up (the download), Start again, and Home.
+        AssetBundles.AssetBundleManager.CleanCache();
+        PlayerLoop.Reset();
+        SceneManager.sceneLoaded += layContent;
+        SceneManager.LoadScene(AppScene.SplashScreen);
+        for (int frame = 0; frame < 20000 && !(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView); frame++)
+        {
+            PlayerLoop.Frame();
+            if (frame % 300 == 299)
+            {
+                var top = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;
+                UI.EButtonID id = top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start;
+                Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable)?.onReleased.Invoke();
+            }
+        }
+        Assert.IsType<UiScene.HomeMenuMainView>(UiSceneManager.Instance.TopSceneView);
+        PlayerLoop.RunUntil(() => false, 300); // the home's menus are made, a window a frame
+        var vm = MachikoroClient.ViewModel;
+
+        // The card menu's combiner lists the battle cards the server gave the player.
+        Open<UiScene.HomeMenuMainView>(UI.EButtonID.HomeTab_Card);
+        PlayerLoop.RunUntil(() => false, 100); // the sub-menu opens
+        UI.HomeSubMenuRoot cardMenu = UIManager.Instance.GetHomeMenuUi().FooterMenuRoot.GetSubMenu(UI.HomeMenuRoot.SubMenuType.Card);
+        Open<UiScene.UiSceneCombinerListView>(cardMenu.GetComponentsInChildren<UI.HomeSubMenuListButton>()
+            .First(item => item.ItemId == (int)UiScene.CardMenuItemType.Combine).ButtonRoot);
+        List<CardViewModel> shown = UIManager.Instance.GetCommonMenuUi().CardListWindow.BuyList.GetCardsInOrder();
+        Assert.Equal(vm.ServerModel.player_cards.Select(c => c.id).OrderBy(id => id), shown.Select(c => c.UniqueId).OrderBy(id => id));
+        Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Back);
+
+        // The player's dice: the default dice, in unlimited stock.
+        var dice = UiSceneManager.Instance.GetViewModel<UiScene.DiceSelectMenuMainViewModel>((int)UiSceneId.DiceSelectMenuMain);
+        Open<UiScene.DiceSelectMenuMainView>(UI.EButtonID.Home_Dice);
+        Assert.Equal(0, dice.DiceList.Single().diceId);
+        Assert.True(dice.DiceList[0].infStock);
+        Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Back);
+
+        // The deck editor opens on the player's current deck.
+        Open<UiScene.UiSceneDeckEdit>(UI.EButtonID.Machi_Deck_Edit);
+        Assert.Equal(vm.CurrentDeckIndex, UiSceneManager.Instance.GetViewModel<UiScene.UiSceneDeckEditViewModel>((int)UiSceneId.DeckEdit).DeckIndex);
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
+    }
+
+    [Fact]
+    public void DeckRulesSumCostsAndFindDuplicateCharactersAndTheBannedMagicCard()
+    {
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        // Thief (magic, the banned character 4, cost 3), two Charmers (magic, character 7, cost 2), Cheer (boost, character 7, cost 1).
+        var cards = new[] { new CardModel { id = 1, card_id = 302 }, new CardModel { id = 2, card_id = 303 },
+            new CardModel { id = 3, card_id = 303 }, new CardModel { id = 4, card_id = 401 } };
+        var vm = new MachikoroViewModel { ServerModel = new MachikoroModel { player_cards = cards } };
+        var deck = new DeckViewModel { Cards = new List<CardModel> { cards[1], cards[3] } };
+
+        Assert.Equal(2 + 1, vm.GetDeckCost(deck));
+        // A second magic card of a character the deck holds is a duplicate; another character's is not.
+        Assert.True(vm.CheckCharaCardDuplicate(deck, vm.GetCard(3)));
+        Assert.False(vm.CheckCharaCardDuplicate(deck, vm.GetCard(1)));
+        // A boost card is checked against the deck's boost cards only.
+        Assert.True(vm.CheckSupportCardDuplicate(deck, vm.GetCard(4)));
+        Assert.False(vm.CheckSupportCardDuplicate(new DeckViewModel { Cards = new List<CardModel> { cards[1] } }, vm.GetCard(4)));
+        Assert.True(vm.CheckBanMagicCard(vm.GetCard(1)));
+        Assert.False(vm.CheckBanMagicCard(vm.GetCard(2)));
+    }
+
     static T Make<T>() where T : Component
     {
         return new GameObject(typeof(T).Name).AddComponent<T>();

@@ -61,7 +61,7 @@ public static partial class EngineContent
         "buildingIconPrefab:BuildingListButtonRoot logInBonusMenuItemPrefab:LogInBonusMenuItem " +
         "RankingRewardPurefab:RankingRewardMenuRoot SubMenuPrefab:HomeSubMenuRoot BuildingIconPrefab:BuildingIconBase " +
         "cardIconPrefab:BuildingListButtonRoot BuildingCombinerPrefab:BuildingCombinerUI " +
-        "MultiBattleResumePrefab:MultiBattleResumeMenu CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
+        "MultiBattleResumePrefab:MultiBattleResumeMenu StartButtonPrefab:PressStart CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
         "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
@@ -189,11 +189,12 @@ public static partial class EngineContent
                 if (f.Name == "BackButton" && value is UI.ButtonBase back) back.ButtonID = UI.EButtonID.Common_Back;
                 else if (f.Name == "BackButton" && value is GameObject backRoot) MenuButton(backRoot, UI.EButtonID.Common_Back);
                 if (value is Component field) LayMenuObjects(field, depth + 1);
-                else if (MenuPrefabRoots.TryGetValue(t.Name + "." + f.Name, out string root) || MenuPrefabRoots.TryGetValue(f.Name, out root))
+                else if (f.Name.EndsWith("Prefab") || MenuPrefabRoots.ContainsKey(f.Name))
                 {
                     // A prefab of its own, not a child: instantiating the window does not make it.
                     ((GameObject)value).transform.SetParent(null, false);
-                    LayMenuObjects(((GameObject)value).GetComponent(menuTypes[root]), depth + 1);
+                    if (MenuPrefabRoots.TryGetValue(t.Name + "." + f.Name, out string root) || MenuPrefabRoots.TryGetValue(f.Name, out root))
+                        LayMenuObjects(((GameObject)value).GetComponent(menuTypes[root]), depth + 1);
                 }
             }
         }
