@@ -61,7 +61,7 @@ public static partial class EngineContent
         "buildingIconPrefab:BuildingListButtonRoot logInBonusMenuItemPrefab:LogInBonusMenuItem " +
         "RankingRewardPurefab:RankingRewardMenuRoot SubMenuPrefab:HomeSubMenuRoot BuildingIconPrefab:BuildingIconBase " +
         "cardIconPrefab:BuildingListButtonRoot BuildingCombinerPrefab:BuildingCombinerUI " +
-        "MultiBattleResumePrefab:MultiBattleResumeMenu StartButtonPrefab:PressStart CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
+        "MultiBattleResumePrefab:MultiBattleResumeMenu StartButtonPrefab:PressStart HelperCardIconPrefab:BuildingListButtonRoot CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
         "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
@@ -154,6 +154,11 @@ public static partial class EngineContent
         case UI.ImageFontValueMaterials materials:
             // A material a font colour (none set: the labels keep theirs).
             materials.Materials = new Material[Enum.GetNames(typeof(UI.EFontValueColor)).Length];
+            break;
+        case UI.BattleMenuQuestMapDifficultyButton difficulty:
+            // A sprite and a colour a quest difficulty.
+            difficulty.ImageList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum];
+            difficulty.TextColorList = new Color[difficulty.ImageList.Length];
             break;
         case UI.ChatWindow window:
             // The window's lists are under its root, closed until the chat window opens.
