@@ -180,7 +180,7 @@ public class GameState
         {
             Id = NextId(),
             DId = dId,
-            SId = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)),
+            SId = RandomNumberGenerator.GetInt32(100000000, int.MaxValue).ToString(), // the search id players give, a number
             Platform = platform,
             Gold = catalog.StarterGold,
             Diamond = catalog.StarterDiamond,
@@ -248,6 +248,7 @@ public class GameState
         ["player_cards"] = new JsonArray(p.Cards.Select(c => (JsonNode)Card(c)).ToArray()),
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
+        ["my_team"] = new JsonObject { ["team"] = null }, // the player's team: none (teams are not served)
         // The card book: every card kind the player has owned is won.
         ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };
@@ -321,7 +322,7 @@ public class GameState
     {
         ["id"] = g.Id, ["sort_key"] = g.Id, ["title"] = "", ["description"] = "",
         ["price"] = new JsonObject { ["type"] = g.PriceType, ["id"] = 0, ["num"] = g.Price },
-        ["gacha_type"] = g.PriceType.ToLowerInvariant(), ["draw_pattern"] = "random", ["stock_cycle"] = "None",
+        ["gacha_type"] = g.PriceType, ["draw_pattern"] = "SingleOnly", ["stock_cycle"] = "None",
     }).ToArray());
 
     /// <summary>Pays the price, draws count cards from the gacha's list; the cards are owned afterwards.</summary>
