@@ -39,7 +39,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         // The program started and logged in as StartTests' title login does: Start, OK on the first login's
         // pop-up (the download), Start again, and Home.
         AssetBundles.AssetBundleManager.CleanCache();
-        PlayerLoop.Reset();
+        TestData.NewProgram();
         SceneManager.sceneLoaded += layContent;
         SceneManager.LoadScene(AppScene.SplashScreen);
         for (int frame = 0; frame < 20000 && !(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView); frame++)

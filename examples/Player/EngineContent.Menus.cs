@@ -77,7 +77,7 @@ public static partial class EngineContent
     /// EngineContent lays.</summary>
     static readonly Dictionary<string, string[]> MenuScenePrefabs = new Dictionary<string, string[]>
     {
-        { "Home", new[] { "ShopMenuUi", "EtcMenuUi", "TeamMenuUi", "BuildingCombiner", "MultiBattleResume" } },
+        { "Home", new[] { "EtcMenuUi", "TeamMenuUi", "BuildingCombiner", "MultiBattleResume" } },
         { "BattleMenu", new[] { "BattleMenuUi" } },
         { "Common", new[] { "ImageFontValueMaterials" } },
     };
@@ -93,6 +93,14 @@ public static partial class EngineContent
             assets.UiPrefabs = assets.UiPrefabs.Concat(names.Where(name => assets.UiPrefabs.All(d => d.Prefab.name != name))
                 .Select(name => new PrefabData { Prefab = UiPrefab(name) })).ToArray();
         }
+        // The system UI's windows (pop-ups, connecting screen ...) are prefabs of their own, not its children.
+        UI.SystemUi systemUi = UnityEngine.Object.FindObjectOfType<Engine>().ManagerPrefabs.SelectMany(p => p.GetComponents<UIManager>())
+            .First().SystemUiPrefab.GetComponents<UI.SystemUi>().First();
+        foreach (FieldInfo f in typeof(UI.SystemUi).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.EndsWith("Prefab")))
+            ((GameObject)f.GetValue(systemUi))?.transform.SetParent(null, false);
+        // A pop-up's buttons are in its window: hidden with it.
+        foreach (UI.PopUpRoot popUp in new[] { systemUi.PopUpWindowPrefab, systemUi.ErrorPopUpWindowPrefab }.SelectMany(p => p.GetComponents<UI.PopUpRoot>()))
+            foreach (UI.PopuUpButtonGroup group in popUp.ButtonGroupList) group.transform.SetParent(popUp.WindowRoot.transform, false);
         foreach (string assets in new[] { "CommonSceneAssets", scene + "SceneAssets" })
         {
             GameObject prefab = Resources.Load<GameObject>(assets);
@@ -130,16 +138,16 @@ public static partial class EngineContent
             header.HomeButton.ButtonID = UI.EButtonID.Common_Home;
             break;
         case UI.HomeMenuRoot footer:
-            // The footer's tabs (a bottom button a BottomButtonType), its ranking, back and mission buttons,
-            // and the home's battle and town buttons.
+            // The footer's tabs (a bottom button a BottomButtonType; the town's content lays the gacha's), its
+            // ranking, back and mission buttons, and the home's battle button.
             UI.EButtonID[] tabs = { UI.EButtonID.HomeTab_Menu, UI.EButtonID.HomeTab_Card, UI.EButtonID.HomeTab_Team,
-                UI.EButtonID.HomeTab_Shop, UI.EButtonID.Machi_Gacha, UI.EButtonID.Machi_Deck_Edit };
-            for (int i = 0; i < footer.BottomButtonList.Length && i < tabs.Length; i++) MenuButton(footer.BottomButtonList[i].gameObject, tabs[i]);
+                UI.EButtonID.HomeTab_Shop, UI.EButtonID.None, UI.EButtonID.Machi_Deck_Edit };
+            for (int i = 0; i < footer.BottomButtonList.Length && i < tabs.Length; i++)
+                if (tabs[i] != UI.EButtonID.None) MenuButton(footer.BottomButtonList[i].gameObject, tabs[i]);
             footer.RankingButton.ButtonID = UI.EButtonID.HomeTab_Ranking;
             MenuButton(footer.SubMenuBackButtonRoot, UI.EButtonID.Home_SubMenuBackButton);
             MenuButton(footer.MissionBadge.gameObject, UI.EButtonID.Home_Mission);
-            MenuButton(Child(footer.gameObject, "Battle"), UI.EButtonID.Machi_Battle);
-            MenuButton(Child(footer.gameObject, "Town"), UI.EButtonID.Machi_Town);
+            MenuButton(footer.gameObject, UI.EButtonID.Machi_Battle);
             break;
         case UI.PlayerStatusRoot status:
             // The player's icon, dice and profile buttons.
