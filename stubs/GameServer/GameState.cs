@@ -75,6 +75,8 @@ public class ShopProduct
     public string Group { get; set; } = "Gold";
     public ItemAmount Cost { get; set; }
     public ItemAmount[] Product { get; set; } = new ItemAmount[0];
+    // The product's icon in the shop's list (the client lists only products whose icon it loads).
+    public string AssetName { get; set; } = "shop_icon";
 }
 
 public class MissionData
@@ -231,6 +233,8 @@ public class GameState
         ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
         ["safe_name"] = p.Name, ["safe_comment"] = p.Comment,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level,
+        // No team and no friendship.
+        ["team"] = new JsonObject { ["id"] = 0, ["ranking"] = new JsonObject() }, ["friendship"] = new JsonObject { ["point"] = 0 },
     };
 
     public JsonObject Card(CardData c) => new JsonObject
@@ -265,7 +269,9 @@ public class GameState
         ["id"] = d.Id,
         ["name"] = d.Name,
         ["map_base"] = d.MapBase,
-        ["cards"] = new JsonArray(d.Cards.Select(c => (JsonNode)new JsonObject { ["id"] = c.Id, ["x"] = c.X, ["y"] = c.Y }).ToArray()),
+        // Each card's kind, with which another player's town is built.
+        ["cards"] = new JsonArray(d.Cards.Select(c => (JsonNode)new JsonObject { ["id"] = c.Id, ["x"] = c.X, ["y"] = c.Y,
+            ["card_id"] = saved.Players.First(p => p.Decks.Contains(d)).Cards.FirstOrDefault(o => o.Id == c.Id)?.CardId ?? 0 }).ToArray()),
         ["tiles"] = JsonSerializer.SerializeToNode(d.Tiles),
     };
 
@@ -370,7 +376,7 @@ public class GameState
 
     public JsonArray ShopList(string group) => new JsonArray(catalog.Shop.Where(x => group == null || x.Group == group).Select(x => (JsonNode)new JsonObject
     {
-        ["id"] = x.Id, ["name"] = "", ["description"] = "", ["shop_group"] = x.Group, ["stock_cycle"] = "None",
+        ["id"] = x.Id, ["name"] = "", ["description"] = "", ["shop_group"] = x.Group, ["stock_cycle"] = "None", ["asset_name"] = x.AssetName,
         ["cost"] = Amount(x.Cost).ToJsonString(),
         ["product"] = new JsonArray(x.Product.Select(a => (JsonNode)Amount(a)).ToArray()).ToJsonString(),
     }).ToArray());

@@ -235,10 +235,9 @@ namespace UnityEngine
             foreach (Transform child in transform.Children.ToArray()) child.gameObject.DestroyHierarchy();
             bool active = activeInHierarchy;
             foreach (Component c in Components.ToArray()) PlayerLoop.Removed(c, active);
-            // Destroyed before it leaves its parent: an object under an inactive parent does not wake on the way out.
-            destroyed = true;
             transform.SetParent(null, true);
             foreach (Component c in Components) c.destroyed = true;
+            destroyed = true;
             Live.Remove(this);
         }
 
@@ -286,8 +285,8 @@ namespace UnityEngine
         {
             for (Type t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    // A copy has events of its own: the listeners added at run time stay with the original.
-                    if (!f.IsInitOnly) f.SetValue(to, f.GetValue(from) is Events.UnityEventBase e ? Activator.CreateInstance(e.GetType(), true) : f.GetValue(from));
+                    // A clone's events are its own: the listeners added at run time are not copied.
+                    if (!f.IsInitOnly && !(f.GetValue(from) is Events.UnityEventBase)) f.SetValue(to, f.GetValue(from));
         }
 
         static void Remap(Component c, Dictionary<Object, Object> map)
