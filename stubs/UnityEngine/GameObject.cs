@@ -235,9 +235,10 @@ namespace UnityEngine
             foreach (Transform child in transform.Children.ToArray()) child.gameObject.DestroyHierarchy();
             bool active = activeInHierarchy;
             foreach (Component c in Components.ToArray()) PlayerLoop.Removed(c, active);
+            // Destroyed before it leaves its parent: an object under an inactive parent does not wake on the way out.
+            destroyed = true;
             transform.SetParent(null, true);
             foreach (Component c in Components) c.destroyed = true;
-            destroyed = true;
             Live.Remove(this);
         }
 
