@@ -137,8 +137,8 @@ public static partial class EngineContent
             home.TownClockPrefab.GetComponent<UI.TownClockMenu>().TimeSlotTexture = new Sprite[2];
             // The footer menu: a root a sub-menu kind, a badged button a bottom button.
             var footer = home.FooterMenuPrefab.GetComponent<UI.HomeMenuRoot>();
-            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Skip(1).Select(kind => Child(footer.gameObject, kind)).ToArray();
-            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Skip(1)
+            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Where(kind => kind != "None").Select(kind => Child(footer.gameObject, kind)).ToArray();
+            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Where(kind => kind != "None")
                 .Select(kind => Child(footer.gameObject, kind).AddComponent<UI.HomeButtonBadge>()).ToArray();
             break;
         case "TitleMenuUi":
