@@ -65,10 +65,10 @@ public static partial class EngineContent
             UnityEngine.Object.DontDestroyOnLoad(eventSystem);
         }
         LayBattleContent();
-        LayMenuContent();
         LayTownContent();
         LayOnlineContent();
         LaySdkContent();
+        LayMenuContent();
     }
 
     // The content of each part's screens, laid in that part's file (EngineContent.<part>.cs).
