@@ -6,7 +6,7 @@ using Machikoro;
 namespace WebApi
 {
     /// <summary>
-    /// タイトルからのログイン: バージョン確認 -> アセットバンドル確認 -> (初回なら) プレイヤー作成 -> トークン -> ログイン
+    /// タイトルからのログイン: バージョン確認 -> アセットバンドル確認 -> (初回なら) プレイヤー作成 -> トークン -> ログイン -> チュートリアル進行 (タイトルが入るシーンを決める)
     /// </summary>
     public class LoginApiTask : AppWebApiTask
     {
@@ -39,6 +39,7 @@ namespace WebApi
                     return new Token();
                 },
                 () => new Login(AgreesTos ? vm.VersionModel.contract_hash : null),
+                () => new TutorialStatus(),
             });
             while (steps.MoveNext())
             {

@@ -59,6 +59,8 @@ public class PlayerData
     // The client's progress text per mission: "rate,num,btm,idx,tmp,dbg,new"; done is tmp - btm.
     public Dictionary<int, string> MissionProgress { get; set; } = new Dictionary<int, string>();
     public HashSet<int> ClearedMissions { get; set; } = new HashSet<int>();
+    // The tutorial step the player has reached (the client's GameProgress value; 3010 is past the tutorial).
+    public int Tutorial { get; set; } = GameState.TutorialSteps[^1];
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -110,6 +112,8 @@ public class Catalog
     public int WinExp { get; set; } = 20;
     public int LoseExp { get; set; } = 5;
     public int ExpPerLevel { get; set; } = 100;
+    // The tutorial step a new player starts at: past the tutorial; 200 (the player made) starts it at the prologue.
+    public int TutorialStart { get; set; } = GameState.TutorialSteps[^1];
 }
 
 public class SavedState
@@ -186,6 +190,7 @@ public class GameState
             Diamond = catalog.StarterDiamond,
             // A new player agrees to the terms in force when the account is made.
             AgreedContract = catalog.ContractHash,
+            Tutorial = catalog.TutorialStart,
         };
         foreach (int cardId in catalog.StarterCards) p.Cards.Add(new CardData { Id = NextId(), CardId = cardId });
         // Deck 0 is the home (town) deck, deck 1 the first battle deck; both hold the starter cards.
@@ -492,5 +497,22 @@ public class GameState
         p.ClearedMissions.Add(missionId);
         Give(p, mission.Reward);
         return new JsonObject { ["mission_list"] = MissionList(p), ["unlocked_mission_ids"] = new JsonArray() };
+    }
+
+    //------------------------------------------------------------------ tutorial
+
+    // The tutorial's steps in order (the client's GameProgress values).
+    public static readonly int[] TutorialSteps = { 0, 100, 200, 500, 600, 605, 650, 655, 700, 705, 750, 755, 1000, 1005, 1010,
+        1200, 1205, 1400, 1405, 2000, 2010, 2020, 2030, 2033, 2035, 2040, 2050, 2060, 3000, 3010 };
+
+    public JsonObject TutorialStatus(PlayerData p) => new JsonObject { ["status"] = p.Tutorial, ["player"] = Status(p) };
+
+    /// <summary>The client posts the step it leaves; the player moves on to the step after it (never back).</summary>
+    public JsonObject TutorialNextStep(PlayerData p, int posted)
+    {
+        int i = Array.IndexOf(TutorialSteps, posted);
+        if (i < 0 || i + 1 == TutorialSteps.Length) throw new ApiError("TUTORIAL_0001", "no tutorial step after " + posted);
+        p.Tutorial = Math.Max(p.Tutorial, TutorialSteps[i + 1]);
+        return TutorialStatus(p);
     }
 }

@@ -238,6 +238,10 @@ public class Api
             return new JsonObject { ["token"] = ChatEndpoints.IssueToken(Me(req).Id), ["expires_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 24 * 3600 };
         case "login/bonuses/list":
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
+        case "tutorial/status":
+            return state.TutorialStatus(Me(req));
+        case "tutorial/next/step":
+            return state.TutorialNextStep(Me(req), (int)req.Long("status", -1));
         }
         throw new ApiError("ROUTE_ERROR", "no API at " + string.Join("/", req.Path));
     }
