@@ -69,6 +69,7 @@ public static partial class EngineContent
         LayTownContent();
         LayOnlineContent();
         LaySdkContent();
+        LayTutorialContent();
     }
 
     // The content of each part's screens, laid in that part's file (EngineContent.<part>.cs).
@@ -76,6 +77,7 @@ public static partial class EngineContent
     static partial void LayTownContent();
     static partial void LayOnlineContent();
     static partial void LaySdkContent();
+    static partial void LayTutorialContent();
 
     /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
     /// blank placeholders under the scene root.</summary>

@@ -71,6 +71,8 @@ static class Program
     /// onReleased, where the game counts a click.</summary>
     static bool Press(string name)
     {
+        // "--press Tap" taps the screen (a talk window's next page).
+        if (name == "Tap") { Input.Tap(Vector2.zero); return true; }
         int eq = name.IndexOf('=');
         if (eq > 0)
         {

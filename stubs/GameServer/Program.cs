@@ -151,7 +151,7 @@ public class Api
         case "player":
             return state.FullModel(Me(req));
         case "player/rename":
-            Me(req).Name = req.Str("name") ?? throw new ApiError("PLAYER_0002", "no name");
+            Me(req).Name = req.Str("new_name") ?? throw new ApiError("PLAYER_0002", "no name");
             return new JsonObject { ["player"] = state.Status(Me(req)) };
         case "player/comment":
             Me(req).Comment = req.Str("comment") ?? "";

@@ -1,0 +1,35 @@
+// The tutorial part's engine content that is not shipped: the prologue scene's menu prefab (the avatar choice with a
+// button a first avatar and the decide button, the name input with its field, its text and its button).
+using System.Linq;
+using UnityEngine;
+
+public static partial class EngineContent
+{
+    static partial void LayTutorialContent()
+    {
+        GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
+        if (assets.GetComponents<SceneAssets>().Length > 0) return;
+        assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };
+    }
+
+    static GameObject PrologueMenuUiPrefab()
+    {
+        GameObject prefab = GameObject.CreatePlaceholder("PrologueMenuUi");
+        var menu = prefab.AddComponent<UI.PrologueMenuUi>();
+        // The avatar choice and the name input are prefabs of their own, not children of the menu's prefab.
+        menu.AvatarSelectMenuPrefab.transform.SetParent(null, false);
+        menu.InputNamePrefab.transform.SetParent(null, false);
+        var avatars = menu.AvatarSelectMenuPrefab.AddComponent<UI.AvatarSelectMenuRoot>();
+        avatars.AvatarRootList = Machikoro.GameConfig.CardId.FirstSelectAvatarList.Select((id, i) =>
+        {
+            GameObject button = Child(avatars.gameObject, "Avatar" + i);
+            button.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.AvatarListButtonId;
+            return button.AddComponent<UI.AvatarButtonRoot>();
+        }).ToArray();
+        Child(avatars.DecideButtonRoot, "Decide").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Window_Ok;
+        var input = menu.InputNamePrefab.AddComponent<InputNameMenu>();
+        input.InputField.textComponent = Child(input.InputField.gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+        Child(input.gameObject, "Rename").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.InputNameRename;
+        return prefab;
+    }
+}
