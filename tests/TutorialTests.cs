@@ -1,0 +1,90 @@
+using System.IO;
+using System.Text.Json.Nodes;
+using Machikoro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposable
+{
+    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
+    private readonly LinkServerFixture server;
+    private string savedDId, savedSId;
+
+    public TutorialTests(LinkServerFixture server)
+    {
+        this.server = server;
+        SetTutorialStart((int)GameProgress.NewPlayerDone); // new players start the tutorial
+    }
+
+    [Fact]
+    public void TutorialStepPostedIsThePlayersProgressAtTheNextLogin()
+    {
+        // A new player's title login ends with the tutorial status: the player made (200) enters the prologue.
+        LogInAsTitleDoes(newPlayer: true, untilScene: "Prologue");
+        Assert.Equal(GameProgress.NewPlayerDone, MachikoroClient.ViewModel.GameProgress);
+
+        // The prologue's step, as PrologueScene posts it.
+        var step = new WebApi.TutorialNextStep(GameProgress.PlayerMakingDone);
+        UiScene.AppUiSceneView.ExecWebApi(step);
+        for (int frame = 0; frame < 3000 && !step.IsSucceeded; frame++) PlayerLoop.Frame();
+        Assert.True(step.IsSucceeded);
+
+        // The server (its state file) and the program start again: the login brings the progress back, and the
+        // tutorial's first battle is next.
+        server.Restart();
+        LogInAsTitleDoes(newPlayer: false, untilScene: null);
+        Assert.Equal(GameProgress.PlayerMakingDone, MachikoroClient.ViewModel.GameProgress);
+        Assert.Equal(TutorialProgress.Tutorial001, EngineSingleton<TutorialManager>.Instance.CurrentProgress);
+        Assert.Equal("Battle", EngineSingleton<TutorialManager>.Instance.GetEntryScene());
+    }
+
+    /// <summary>Starts the program and taps as a player does (Start, OK on the first login's download pop-up) until the
+    /// title's login succeeds and, if named, that scene loads.</summary>
+    private void LogInAsTitleDoes(bool newPlayer, string untilScene)
+    {
+        TestData.NewProgram();
+        SceneManager.sceneLoaded += layContent;
+        SceneManager.LoadScene(AppScene.SplashScreen);
+        UiSceneView top = null;
+        WebApi.LoginApiTask login = null;
+        for (int frame = 0, since = 0; frame < 20000; frame++) {
+            PlayerLoop.Frame();
+            if (login != null && login.IsSucceeded && (untilScene == null || SceneManager.GetActiveScene().name == untilScene)) break;
+            UiSceneView now = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;
+            if (now != top) { top = now; since = frame; }
+            if (top is UiScene.TitleMenuMainView) login = UiSceneView.GetViewModel<UiScene.TitleMenuMainViewModel>((int)UiSceneId.TitleMenuMain).LoginWebApiTask;
+            if (newPlayer && top is UiScene.TitleMenuMainView) {
+                savedDId = savedDId ?? MachikoroClient.ViewModel.d_id ?? "";
+                savedSId = savedSId ?? MachikoroClient.ViewModel.s_id ?? "";
+                EngineSingleton<MachikoroClient>.Instance.SaveAuthInfo(null, null);
+                newPlayer = false;
+            }
+            if (frame - since == 100) {
+                var id = top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start;
+                foreach (UI.ButtonBase b in Object.FindObjectsOfType<UI.ButtonBase>())
+                    if (b.ButtonID == id && b.interactable) { b.onReleased.Invoke(); break; }
+            }
+        }
+        SceneManager.sceneLoaded -= layContent;
+        if (untilScene != null) Assert.Equal(untilScene, SceneManager.GetActiveScene().name);
+    }
+
+    private void SetTutorialStart(int progress)
+    {
+        string path = Path.Combine(server.DataDir, "catalog.json");
+        JsonNode catalog = JsonNode.Parse(File.ReadAllText(path));
+        catalog["TutorialStart"] = progress;
+        File.WriteAllText(path, catalog.ToJsonString());
+        server.Restart();
+    }
+
+    // The run's other tests go on with the player they had, and new players past the tutorial.
+    public void Dispose()
+    {
+        if (savedDId != null) EngineSingleton<MachikoroClient>.Instance.SaveAuthInfo(savedDId, savedSId);
+        PlayerLoop.Reset();
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
+        SetTutorialStart((int)GameProgress.TutorialCompleted);
+    }
+}
