@@ -56,6 +56,9 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         HomeScene home = null;
         Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView && (home = Engine.SceneBase as HomeScene) != null
             && home.TownEditor != null && home.TownEditor.GetTownBase() != null && home.TownEditor.GetBuildingCount() > 0));
+        // Home past the tutorial opens the information (a web view) first: its close button.
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.InformationView) && Press(UI.EButtonID.Common_Window_Close));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView));
         return home;
     }
 

@@ -1,5 +1,6 @@
 // The tutorial part's engine content that is not shipped: the prologue scene's menu prefab (the avatar choice with a
-// button a first avatar and the decide button, the name input with its field, its text and its button).
+// button a first avatar and the decide button, the name input with its field, its text and its button), and the close
+// button of the information web view that Home past the tutorial opens.
 using System.Linq;
 using UnityEngine;
 
@@ -7,6 +8,13 @@ public static partial class EngineContent
 {
     static partial void LayTutorialContent()
     {
+        // Home past the tutorial opens the information (a web view, a prefab of its own) once: its close button.
+        var system = Object.FindObjectOfType<Engine>().ManagerPrefabs.First(p => p.name == "UIManager").GetComponent<UIManager>().SystemUiPrefab.GetComponent<UI.SystemUi>();
+        if (system.WebViewMenuPrefab.GetComponentsInChildren<UI.ButtonBase>(true).Length == 0)
+        {
+            system.WebViewMenuPrefab.transform.SetParent(null, false);
+            Child(system.WebViewMenuPrefab, "Close").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Window_Close;
+        }
         GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
         if (assets.GetComponents<SceneAssets>().Length > 0) return;
         assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };

@@ -31,8 +31,9 @@ namespace WebApi
                 steps.Add(() => new FriendsAll());
             }
             steps.Add(() => new Quests());
-            // ホームの準備でミッション数を数えるので、ホームに入る前に取る
+            // ホームの準備でミッション数を、ホームの入り口でカウンターの更新を見るので、ホームに入る前に取る
             steps.Add(() => new Missions());
+            steps.Add(() => new MissionsMissionCounters());
             steps.Add(() => new Ranking());
             if (AfterLogin)
             {

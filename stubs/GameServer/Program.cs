@@ -146,6 +146,8 @@ public class Api
             p.LoginCount++;
             var body = state.FullModel(p);
             body["date_in_game"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
+            // What the player was given while away: no cheers, no helper rewards.
+            body["after_login_status"] = new JsonObject { ["cheer_count"] = 0, ["cheer_diamond"] = 0, ["help_count"] = 0, ["help_gold"] = 0 };
             return body;
         }
         case "player":
