@@ -54,6 +54,9 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         }
         Assert.IsType<UiScene.HomeMenuMainView>(UiSceneManager.Instance.TopSceneView);
         PlayerLoop.RunUntil(() => false, 300); // the home's menus are made, a window a frame
+        // Home past the tutorial opens its information page first: closed, as a player does.
+        Assert.True(PlayerLoop.RunUntil(() => UiSceneManager.Instance.TopSceneView is UiScene.InformationView, 600));
+        Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Window_Close);
         var vm = MachikoroClient.ViewModel;
 
         // The card menu's combiner lists the battle cards the server gave the player.

@@ -147,12 +147,14 @@ public class Api
             p.LoginCount++;
             var body = state.FullModel(p);
             body["date_in_game"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
+            // What the player was given while away: no cheers, no helper rewards.
+            body["after_login_status"] = new JsonObject { ["cheer_count"] = 0, ["cheer_diamond"] = 0, ["help_count"] = 0, ["help_gold"] = 0 };
             return body;
         }
         case "player":
             return state.FullModel(Me(req));
         case "player/rename":
-            Me(req).Name = req.Str("name") ?? throw new ApiError("PLAYER_0002", "no name");
+            Me(req).Name = req.Str("new_name") ?? throw new ApiError("PLAYER_0002", "no name");
             return new JsonObject { ["player"] = state.Status(Me(req)) };
         case "player/comment":
             Me(req).Comment = req.Str("comment") ?? "";
@@ -243,6 +245,10 @@ public class Api
             return LinkEndpoints.RestoreAccount(state, req.Str("link_auth_token"));
         case "login/bonuses/list":
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
+        case "tutorial/status":
+            return state.TutorialStatus(Me(req));
+        case "tutorial/next/step":
+            return state.TutorialNextStep(Me(req), (int)req.Long("status", -1));
         }
         throw new ApiError("ROUTE_ERROR", "no API at " + string.Join("/", req.Path));
     }
