@@ -65,10 +65,11 @@ public static partial class EngineContent
             UnityEngine.Object.DontDestroyOnLoad(eventSystem);
         }
         LayBattleContent();
-        LayMenuContent();
         LayTownContent();
         LayOnlineContent();
         LaySdkContent();
+        LayTutorialContent();
+        LayMenuContent();
     }
 
     // The content of each part's screens, laid in that part's file (EngineContent.<part>.cs).
@@ -76,6 +77,7 @@ public static partial class EngineContent
     static partial void LayTownContent();
     static partial void LayOnlineContent();
     static partial void LaySdkContent();
+    static partial void LayTutorialContent();
 
     /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
     /// blank placeholders under the scene root.</summary>
@@ -137,8 +139,8 @@ public static partial class EngineContent
             home.TownClockPrefab.GetComponent<UI.TownClockMenu>().TimeSlotTexture = new Sprite[2];
             // The footer menu: a root a sub-menu kind, a badged button a bottom button.
             var footer = home.FooterMenuPrefab.GetComponent<UI.HomeMenuRoot>();
-            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Skip(1).Select(kind => Child(footer.gameObject, kind)).ToArray();
-            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Skip(1)
+            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Where(kind => kind != "None").Select(kind => Child(footer.gameObject, kind)).ToArray();
+            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Where(kind => kind != "None")
                 .Select(kind => Child(footer.gameObject, kind).AddComponent<UI.HomeButtonBadge>()).ToArray();
             break;
         case "TitleMenuUi":

@@ -81,6 +81,8 @@ static class Program
             if (target != null) Input.Tap(Camera.main.WorldToScreenPoint(target.position));
             return target != null;
         }
+        // "--press Tap" taps the screen (a talk window's next page).
+        if (name == "Tap") { Input.Tap(Vector2.zero); return true; }
         int eq = name.IndexOf('=');
         if (eq > 0)
         {

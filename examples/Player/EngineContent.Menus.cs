@@ -1,0 +1,235 @@
+// The menus' engine content that is not shipped: the menu prefabs that the scenes' UI prefabs
+// (GlobalMenuUi, CommonMenuUi, HomeMenuUi ...) instantiate, laid with the root component the code takes
+// from each, the objects their windows hold however deep, and each list's layout: one column (or row),
+// a row prefab carrying the row components the list reads, and its container.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class EngineContent
+{
+    /// <summary>The root component that the code takes from each menu prefab, by the prefab field's name
+    /// (owner.field where two owners differ), as the code instantiates it: obj.GetComponentInChildren&lt;T&gt;(),
+    /// Create&lt;T&gt;(prefab).</summary>
+    static readonly Dictionary<string, string> MenuPrefabRoots = (
+        "AnotherMenuPrefab:EtcMenuAnotherRoot AvatarGetInfoPrefab:AvatarGetInfo AvatarSelectMenuPrefab:AvatarSelectMenuRoot " +
+        "AvatarWindowPrefab:AvatarWindow BalloonImageManagerPrefab:BattleMenuBalloonImageManager " +
+        "BoxGachaListWindowPrefab:BoxGachaListRoot BuildingListPrefab:BuildingListButtonRoot " +
+        "ButtonPrefab:BattleMenuSingleQuestButton CardDetailPrefab:CardDetailBase CardListWindowPrefab:CardListRoot " +
+        "CardPrefab:BuildingListButtonRoot ChallengeTopicPrefab:BattleMenuChallengeTopic ChatPrefab:ChatRoot " +
+        "CombinerBGPrefab:BuildingCombinerBG CombinerListPrefab:BuildingCombinerList CoroTicketAvatarPrefab:ShopContentImageList " +
+        "CoroTicketDecoPrefab:ShopContentImageList CoroTicketDicePrefab:ShopContentImageList " +
+        "CoroTicketFacilityPrefab:ShopContentImageList CoroTicketMenuPrefab:ShopTicketProductMenuRoot " +
+        "DiamondBalancePrefab:DiamondBalance DiamondGetEffectPrefab:BattleMedalEffect DiamondMenuPrefab:ShopProductMenuRoot " +
+        "DiceSelectMenuPrefab:DiceSelectMenuRoot EditCommentPrefab:EditCommentMenu EmergencyWindowPrefab:EmergencyWindowMenu " +
+        "EventContentMenuPrefab:ShopProductMenuRoot FooterMenuPrefab:HomeMenuRoot FriendMenuPrefeb:FriendMenuRoot " +
+        "FriendSearchMenuPrefab:FriendSearchMenuRoot FriendSubPrefab:BattleMenuFriendSubMenu GachaListWindowPrefab:GachaListRoot " +
+        "GachaMenuPrefab:GachaMenuRoot GoldGetEffectPrefab:BattleMedalEffect GoldMenuPrefab:GoldMenuRoot " +
+        "HeaderMenuPrefab:HeaderMenuRoot HeartMenuPrefab:ShopProductMenuRoot HelpCardSelectBGPrefab:HelpCardSelectRoot " +
+        "HelperSelectPrefab:BattleMenuHelperSelect InOtherTownMenuPrefab:InOtherTownMenuRoot InputCodePrefab:InputCodeMenu " +
+        "InputNamePrefab:InputNameMenu ItemBoxMenuPrefab:ItemBoxRoot ItemDetaileWindowPrefab:ItemDetaileWiondow " +
+        "ItemIconPrefab:RankingRewardListItemIcon ListBalloonPrefab:ListBalloon LoadingDataPrefab:LoadingDataMenu " +
+        "LogoPrefab:TitleLogo MachiEditPrefab:MachiEditMenu MailContentsPrefab:MailContents MailMenuPrefab:MailMenuRoot " +
+        "MailPresentPrefab:MailPresent MapDetailePrefab:BattleMenuMapDetail MemberManagementMenuPrefab:MemberManagementMenu " +
+        "MissionInfoPrefab:MissionInfoRoot MissionMenuPrefab:MissionMenuRoot OverMaxCardNumMenuPrefab:OverMaxCardNumMenu " +
+        "PassportDetailWindowPrefab:PassportDetailWindowRoot PassportMenuPrefab:ShopProductPassportMenuRoot " +
+        "PassportStatusPrefab:PassportStatusWindowRoot PictureBookDetaileWindowPrefab:PictureBookDetailWindowMenu " +
+        "PictureBookMenuPrefab:PictureBookMainMenu PlayerProfilePrefab:PlayerProfileMenuRoot PlayerStatusPrefab:PlayerStatusRoot " +
+        "PlayerTitleDetailWindowPrefab:PlayerTitleDetailWindowMenu PlayerTitleSelectPrefab:PlayerTitleSelectMenu " +
+        "PresentIconPrefab:MailPresentIcon PresentListMenuPrefab:PresentListMenuRoot " +
+        "PreventableButtonBGPrefab:PreventableButtonBGMenu QuestInfoDetailPrefub:BattleMenuQuestInfoDetail " +
+        "QuestInfoPrefab:BattleMenuQuestInfo QuestMapMenuPrefab:BattleMenuQuestMapMenu RankingMenuRootPrefab:HomeRankingMenu " +
+        "RankingPromotionDemotionPrefab:RankingPromotionDemotionRoot RankingResultPrefab:RankingResultMenuRoot " +
+        "RankingResultProductionPrefab:RankingResultRoot ReplayPrefab:ReplayListButton " +
+        "ResumeProgressDispPrefab:ResumeProgressDisp RewardInfoPrefab:BattleMenuRewardInfo RewardItemPrefab:MissionListReward " +
+        "SelectMatchingPrefab:BattleMenuSelectMatching SeperatorPrefab:ListSeperator ShopBGPrefab:ShopMenuBG " +
+        "ShopBoxExtensionWindowPrefab:ShopBoxExtensionWindowRoot SortWindowPrefab:SortWindow StampPrefab:LogInBonusMenuStamp " +
+        "TalkMessageWindowPrefab:TalkMessageWindowRoot TeamBoardCreatePrefab:TeamBoardCreateMenuRoot " +
+        "TeamBoardDetailPrefab:TeamBoardDetailRoot TeamBoardTopMenuPrefab:TeamBoardListMenuRoot " +
+        "TeamBuildingListWindowPrefab:TeamBuildingListWindow TeamCardWindowPrefab:TeamBuildingWindow " +
+        "TeamCreateMenuPrefab:TeamCreateMenuRoot TeamDonationWindowPrefab:TeamDonationWindow TeamEmblemPrefab:TeamEmblem " +
+        "TeamEmblemSelectPrefab:TeamEmblemSelectMenu TeamHomeRootPrefab:TeamHomeRoot TeamListPrefab:TeamListRoot " +
+        "TeamMemberListPrefab:TeamMemberListRoot TeamProfileWindowPrefab:TeamProfileWindowRoot " +
+        "TeamSettingMenuPrefab:TeamSettingMenuRoot TermsOfServicePrefab:TermsOfServiceRoot " +
+        "TicketGetEffectPrefab:BattleMedalEffect TopMenuMemberPrefab:TeamMainMenuRoot TopMenuPrefab:ShopMenuRoot " +
+        "TopPrefab:BattleMenuTop TownClockPrefab:TownClockMenu TownCommentPlatePrefeb:TownCommentPlate " +
+        "TownImangeListPrefab:ShopContentImageList TownMenuPrefab:ShopTownMenuRoot " +
+        "TutorialPresentCardUIPrefab:TutorialPresentCardUI TypeIconBGControlPrefab:CardCategoryBGControl " +
+        "ViolationReportWindowPrefab:ViolationReportWindow WebViewMenuPrefab:WebViewMenu " +
+        "buildingIconPrefab:BuildingListButtonRoot logInBonusMenuItemPrefab:LogInBonusMenuItem " +
+        "RankingRewardPurefab:RankingRewardMenuRoot SubMenuPrefab:HomeSubMenuRoot BuildingIconPrefab:BuildingIconBase " +
+        "cardIconPrefab:BuildingListButtonRoot BuildingCombinerPrefab:BuildingCombinerUI " +
+        "MultiBattleResumePrefab:MultiBattleResumeMenu StartButtonPrefab:PressStart HelperCardIconPrefab:BuildingListButtonRoot CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
+        "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot")
+        .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
+
+    /// <summary>The game's component types by name, those of the UI namespace first.</summary>
+    static readonly Dictionary<string, Type> menuTypes = typeof(UI.BasicListBase).Assembly.GetTypes()
+        .Where(t => typeof(Component).IsAssignableFrom(t)).OrderBy(t => t.Namespace == "UI" ? 0 : 1)
+        .GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+
+    static readonly HashSet<GameObject> laidMenuPrefabs = new HashSet<GameObject>();
+    static readonly HashSet<Component> laidMenuObjects = new HashSet<Component>();
+
+    /// <summary>The menu UI prefabs that a scene's screens load (UIManager's Get...MenuUi()) beyond those
+    /// EngineContent lays.</summary>
+    static readonly Dictionary<string, string[]> MenuScenePrefabs = new Dictionary<string, string[]>
+    {
+        { "Home", new[] { "EtcMenuUi", "TeamMenuUi", "BuildingCombiner", "MultiBattleResume" } },
+        { "BattleMenu", new[] { "BattleMenuUi" } },
+        { "Common", new[] { "ImageFontValueMaterials" } },
+    };
+
+    static partial void LayMenuContent()
+    {
+        string scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+        foreach (string key in new[] { "Common", scene })
+        {
+            if (!MenuScenePrefabs.TryGetValue(key, out string[] names)) continue;
+            GameObject prefab = Resources.Load<GameObject>(key + "SceneAssets");
+            SceneAssets assets = prefab.GetComponents<SceneAssets>().FirstOrDefault() ?? prefab.AddComponent<SceneAssets>();
+            assets.UiPrefabs = assets.UiPrefabs.Concat(names.Where(name => assets.UiPrefabs.All(d => d.Prefab.name != name))
+                .Select(name => new PrefabData { Prefab = UiPrefab(name) })).ToArray();
+        }
+        // The system UI's windows (pop-ups, connecting screen ...) are prefabs of their own, not its children.
+        UI.SystemUi systemUi = UnityEngine.Object.FindObjectOfType<Engine>().ManagerPrefabs.SelectMany(p => p.GetComponents<UIManager>())
+            .First().SystemUiPrefab.GetComponents<UI.SystemUi>().First();
+        foreach (FieldInfo f in typeof(UI.SystemUi).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.EndsWith("Prefab")))
+            ((GameObject)f.GetValue(systemUi))?.transform.SetParent(null, false);
+        // A pop-up's buttons are in its window: hidden with it.
+        foreach (UI.PopUpRoot popUp in new[] { systemUi.PopUpWindowPrefab, systemUi.ErrorPopUpWindowPrefab }.SelectMany(p => p.GetComponents<UI.PopUpRoot>()))
+            foreach (UI.PopuUpButtonGroup group in popUp.ButtonGroupList) group.transform.SetParent(popUp.WindowRoot.transform, false);
+        foreach (string assets in new[] { "CommonSceneAssets", scene + "SceneAssets" })
+        {
+            GameObject prefab = Resources.Load<GameObject>(assets);
+            if (prefab == null || prefab.GetComponents<SceneAssets>().Length == 0) continue;
+            foreach (PrefabData data in prefab.GetComponent<SceneAssets>().UiPrefabs)
+            {
+                if (!laidMenuPrefabs.Add(data.Prefab)) continue;
+                if (menuTypes.TryGetValue(data.Prefab.name, out Type root) || MenuPrefabRoots.TryGetValue(data.Prefab.name + "Prefab", out string rootName) && menuTypes.TryGetValue(rootName, out root))
+                    data.Prefab.GetComponent(root);
+                foreach (MonoBehaviour c in data.Prefab.GetComponentsInChildren<MonoBehaviour>(true)) LayMenuObjects(c, 0);
+            }
+        }
+    }
+
+    /// <summary>Lays what the component holds: the menu prefabs it instantiates with their root component,
+    /// the objects of its other fields where the placeholder left none, and each list's layout.</summary>
+    static void LayMenuObjects(Component c, int depth)
+    {
+        if (depth > 8 || !laidMenuObjects.Add(c)) return;
+        if (c is UI.BasicListBase list) LayList(list);
+        switch (c)
+        {
+        case UI.ImageFontValueDigit digit:
+            // A digit's image shows the sprite whose name picks the digit font.
+            digit.GetComponentInChildren<UnityEngine.UI.Image>(true).overrideSprite = (Sprite)Activator.CreateInstance(typeof(Sprite), true);
+            break;
+        case UI.RankingRewardListButtonRoot reward:
+            // A place for each of the six reward icons.
+            reward.ItemIconPos = Enumerable.Range(0, 6).Select(i => Child(reward.gameObject, "ItemIconPos" + i)).ToArray();
+            break;
+        case UI.HomeSubMenuListButton item:
+            item.ButtonRoot.ButtonID = UI.EButtonID.Home_SubMenuItem;
+            break;
+        case UI.HeaderMenuRoot header:
+            header.HomeButton.ButtonID = UI.EButtonID.Common_Home;
+            break;
+        case UI.HomeMenuRoot footer:
+            // The footer's tabs (a bottom button a BottomButtonType; the town's content lays the gacha's), its
+            // ranking, back and mission buttons, and the home's battle button.
+            UI.EButtonID[] tabs = { UI.EButtonID.HomeTab_Menu, UI.EButtonID.HomeTab_Card, UI.EButtonID.HomeTab_Team,
+                UI.EButtonID.HomeTab_Shop, UI.EButtonID.None, UI.EButtonID.Machi_Deck_Edit };
+            for (int i = 0; i < footer.BottomButtonList.Length && i < tabs.Length; i++)
+                if (tabs[i] != UI.EButtonID.None) MenuButton(footer.BottomButtonList[i].gameObject, tabs[i]);
+            footer.RankingButton.ButtonID = UI.EButtonID.HomeTab_Ranking;
+            MenuButton(footer.SubMenuBackButtonRoot, UI.EButtonID.Home_SubMenuBackButton);
+            MenuButton(footer.MissionBadge.gameObject, UI.EButtonID.Home_Mission);
+            MenuButton(footer.gameObject, UI.EButtonID.Machi_Battle);
+            break;
+        case UI.PlayerStatusRoot status:
+            // The player's icon, dice and profile buttons.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Home_Avatar, UI.EButtonID.Home_Dice, UI.EButtonID.Home_Profile })
+                MenuButton(status.gameObject, id);
+            break;
+        case UI.TeamSettingMenuRoot setting:
+            // An item a SettingItem.
+            typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setting,
+                Enum.GetNames(typeof(UI.TeamSettingMenuRoot.SettingItem)).Select(name => Child(setting.gameObject, name)).ToArray());
+            break;
+        case UI.ImageFontValueMaterials materials:
+            // A material a font colour (none set: the labels keep theirs).
+            materials.Materials = new Material[Enum.GetNames(typeof(UI.EFontValueColor)).Length];
+            break;
+        case UI.BattleMenuQuestMapDifficultyButton difficulty:
+            // A sprite and a colour a quest difficulty.
+            difficulty.ImageList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum];
+            difficulty.TextColorList = new Color[difficulty.ImageList.Length];
+            break;
+        case UI.ChatWindow window:
+            // The window's lists are under its root, closed until the chat window opens.
+            var root = (GameObject)typeof(UI.ChatWindow).GetField("Root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+            root.SetActive(false);
+            foreach (string name in new[] { "ChannelList", "ConversationList" })
+                ((Component)typeof(UI.ChatWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).transform.SetParent(root.transform, false);
+            break;
+        }
+        for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                Type ft = f.FieldType;
+                if (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+                if (ft != typeof(GameObject) && (!typeof(MonoBehaviour).IsAssignableFrom(ft) || ft.IsAbstract)) continue;
+                var value = f.GetValue(c) as UnityEngine.Object;
+                // A field of a type that the object or its parents carry refers to them (a row's button to its row).
+                Component parent = ft.Assembly != c.GetType().Assembly || c.transform.parent == null ? null : c.transform.parent.gameObject.GetComponentInParent(ft);
+                if (parent != null && (!(value is Component own) || own.gameObject.transform.parent == c.transform))
+                {
+                    if (value is Component made) UnityEngine.Object.DestroyImmediate(made.gameObject);
+                    f.SetValue(c, parent);
+                    continue;
+                }
+                if (value == null)
+                {
+                    GameObject child = Child(c.gameObject, f.Name);
+                    f.SetValue(c, ft == typeof(GameObject) ? (object)child : child.AddComponent(ft));
+                    value = (UnityEngine.Object)f.GetValue(c);
+                }
+                // A window's back button goes back, as the header's does.
+                if (f.Name == "BackButton" && value is UI.ButtonBase back) back.ButtonID = UI.EButtonID.Common_Back;
+                else if (f.Name == "BackButton" && value is GameObject backRoot) MenuButton(backRoot, UI.EButtonID.Common_Back);
+                if (value is Component field) LayMenuObjects(field, depth + 1);
+                else if (f.Name.EndsWith("Prefab") || MenuPrefabRoots.ContainsKey(f.Name))
+                {
+                    // A prefab of its own, not a child: instantiating the window does not make it.
+                    ((GameObject)value).transform.SetParent(null, false);
+                    if (MenuPrefabRoots.TryGetValue(t.Name + "." + f.Name, out string root) || MenuPrefabRoots.TryGetValue(f.Name, out root))
+                        LayMenuObjects(((GameObject)value).GetComponent(menuTypes[root]), depth + 1);
+                }
+            }
+        }
+    }
+
+    static void MenuButton(GameObject obj, UI.EButtonID id)
+    {
+        Child(obj, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+    }
+
+    /// <summary>A list's layout: one column (one row sideways), its container, and a row prefab carrying
+    /// the row components the list keeps (its arrays of them), each on a child of the row.</summary>
+    static void LayList(UI.BasicListBase list)
+    {
+        if (list.ColumNum <= 0) list.ColumNum = 1;
+        if (list.RowNum <= 0) list.RowNum = 1;
+        if (list.ListContainer == null) list.ListContainer = Child(list.gameObject, "ListContainer");
+        if (list.ObjectPrefab != null && list.ObjectPrefab.transform.childCount > 0) return;
+        list.ObjectPrefab = GameObject.CreatePlaceholder(list.GetType().Name + "Row");
+        for (Type t = list.GetType(); t != typeof(UI.BasicList) && t != typeof(UI.BasicListBase); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                if (f.FieldType.IsArray && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType.GetElementType()))
+                    LayMenuObjects(Child(list.ObjectPrefab, f.FieldType.GetElementType().Name).AddComponent(f.FieldType.GetElementType()), 1);
+    }
+}
