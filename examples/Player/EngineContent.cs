@@ -214,15 +214,6 @@ public static partial class EngineContent
         return prefab;
     }
 
-    //------------------------------------------------------------------ the battle scene's content
-
-    /// <summary>The prefabs that the battle scene's code asks for by name: the scene prefabs (stage, lights,
-    /// card planes, and one a BattlePrefabs name) and the UI prefabs (windows, effects, buttons).</summary>
-    static readonly string[] BattleScenePrefabs = { "BattleStage", "BattleLights", "CardBasePlane", "BattleCardEffect", "StageDiceValue" };
-    static readonly string[] BattleUiPrefabs = { "BattleEnemyWindow", "BattleResult", "Miracle", "BattleInfoWindow", "BattleCombo",
-        "BattlePlayerSelect", "BattleDiceGauge", "BattleNumTurn", "BattleStartTitle", "BattleAutoPlay", "BattleMyTurnButton",
-        "CharacterCardUse", "BattleStatusEffectRoot", "BattleOrderPosition", "BattleRentalFriendCardCutIn", "BattleDiceRollNavigate" };
-
     /// <summary>A child of the prefab for each seat, carrying T.</summary>
     static T[] Seats<T>(GameObject prefab) where T : Component
     {
@@ -234,71 +225,6 @@ public static partial class EngineContent
             seats[i] = seat.AddComponent<T>();
         }
         return seats;
-    }
-
-    static readonly string[] BattleSceneAssignedFields = { "autoPlayWindow", "battleDiceValue", "battleInfoWindow", "battleLight",
-        "battleLog", "battleRerollDice", "battleResult", "battleStage", "comboEffect", "diceGauge", "diceRollNavigate", "enemyInfo",
-        "magicCardScene", "miracleEffect", "orderWindow", "playerSelectWindow", "rentalCardCutIn", "startTitle", "statusEffect",
-        "turnButtons", "turnIncomeEffect", "turnIncomeMedalEffect", "turnPlayerList" };
-
-    /// <summary>What the battle scene reads beyond blank placeholders: the building window's card pop-up
-    /// (common to the scenes past the title), and the battle's scene assets prefab.</summary>
-    static void LayBattleContent()
-    {
-        SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
-        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "BuildingDetailWindow"))
-        {
-            if (data.Prefab.GetComponentsInChildren<UI.CardDetailPopup>(true).Length > 0) continue;
-            GameObject popup = GameObject.CreatePlaceholder("CardDetailPopup");
-            popup.transform.SetParent(data.Prefab.transform, false);
-            popup.AddComponent<UI.CardDetailPopup>();
-        }
-        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != AppScene.Battle) return;
-        // The battle scene holds none of the objects its code takes from the prefabs it instantiates.
-        BattleScene scene = UnityEngine.Object.FindObjectOfType<BattleScene>();
-        foreach (string name in BattleSceneAssignedFields)
-        {
-            FieldInfo f = typeof(BattleScene).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f.GetValue(scene) is Component c && c != null) { UnityEngine.Object.Destroy(c.gameObject); f.SetValue(scene, null); }
-        }
-        // The scene's camera controller, with its camera for each dice value's area.
-        var camera = new GameObject("BattleCamera").AddComponent<BattleCameraController>();
-        camera.transform.SetParent(scene.transform, false);
-        for (int i = 0; i < camera.DiceAreaCamera.Length; i++) camera.DiceAreaCamera[i] = new BattleCameraController.CameraParams();
-        GameObject prefab = Resources.Load<GameObject>("BattleSceneAssets");
-        if (prefab.GetComponents<SceneAssets>().Length > 0) return;
-        var assets = prefab.AddComponent<SceneAssets>();
-        assets.ScenePrefabs = BattleScenePrefabs.Concat(Enum.GetNames(typeof(BattlePrefabs)))
-            .Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
-        assets.UiPrefabs = BattleUiPrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
-        foreach (string name in new[] { "BattleStartCanvas", "BattleWinCanvas", "BattleLoseCanvas" })
-        {
-            GameObject anim = GameObject.CreatePlaceholder("Anim");
-            anim.transform.SetParent(assets.ScenePrefabs.First(d => d.Prefab.name == name).Prefab.transform, false);
-            anim.AddComponent<LoopAnimController>();
-        }
-        // The enemy window and the target selection: a panel and a button a seat.
-        var enemyRoot = assets.UiPrefabs[0].Prefab.AddComponent<UI.BattleEnemyInfoRoot>();
-        enemyRoot.EnemyList = Seats<UI.BattleEnemyInfo>(assets.UiPrefabs[0].Prefab);
-        // Its card draws: a hand a seat, and a spot (a place in the window) for each place a card is drawn from or to.
-        enemyRoot.DrawCards.PlayerCards = Seats<UI.CardHandManager>(enemyRoot.DrawCards.gameObject);
-        enemyRoot.DrawCards.PosParams = Enum.GetNames(typeof(UI.CardDrawManager.EDrawCardPos)).Skip(1)
-            .Select(name => new UI.CardDrawManager.SStateParams { rootPos = Child(enemyRoot.DrawCards.gameObject, name), scale = 1f }).ToArray();
-        assets.UiPrefabs[5].Prefab.AddComponent<UI.BattlePlayerSelect>().ButtonList = Seats<UI.PlayerSelectButton>(assets.UiPrefabs[5].Prefab);
-        // The lights: one setting a map time.
-        assets.ScenePrefabs[1].Prefab.AddComponent<Machikoro.BattleLights>().LightSettings =
-            new Machikoro.BattleLights.SLightSettings[Enum.GetNames(typeof(Machikoro.MapTime)).Length];
-        // The stages (full, half and one-row boards): a card place for each dice value of each row.
-        foreach (string stage in new[] { "battle_stage", "battle_stage_half", "battle_stage_half_1" })
-        {
-            GameObject board = Resources.Load<GameObject>(stage);
-            for (int i = board.GetComponentsInChildren<BattleStageCard>(true).Length; i < 12 * Machikoro.Battle.Constant.MaxStageRowCount; i++)
-            {
-                GameObject place = GameObject.CreatePlaceholder("card" + i);
-                place.transform.SetParent(board.transform, false);
-                place.AddComponent<BattleStageCard>();
-            }
-        }
     }
 }
 

@@ -109,6 +109,8 @@ namespace UnityEngine
 
         void FillPlaceholderFields(Component c)
         {
+            // A placeholder's image shows a blank sprite, as its art is not shipped.
+            if (c is UI.Image image) image.sprite = (Sprite)Activator.CreateInstance(typeof(Sprite), true);
             if (placeholderDepth >= 3) return;
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {

@@ -112,7 +112,8 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Path.Combine(RootPath, path);
-            if (!Directory.Exists(dir)) return new T[0];
+            // A sprite sheet that is not shipped holds one blank sprite, as Load gives.
+            if (!Directory.Exists(dir)) return typeof(T) == typeof(Sprite) ? new[] { Load<T>(path) } : new T[0];
             return Directory.GetFiles(dir).Select(f => Path.Combine(path, Path.GetFileNameWithoutExtension(f)))
                 .Distinct().Select(p => Load<T>(p)).Where(a => a != null).ToArray();
         }

@@ -1,0 +1,215 @@
+// The engine content of the battle's screens that is not shipped: the battle menu's and the Battle
+// scene's prefabs, as placeholders with what their code reads laid where it has to be.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class EngineContent
+{
+    //------------------------------------------------------------------ the battle scene's content
+
+    /// <summary>The prefabs that the battle scene's code asks for by name: the scene prefabs (stage, lights,
+    /// card planes, and one a BattlePrefabs name) and the UI prefabs (windows, effects, buttons).</summary>
+    static readonly string[] BattleScenePrefabs = { "BattleStage", "BattleLights", "CardBasePlane", "BattleCardEffect", "StageDiceValue" };
+    static readonly string[] BattleUiPrefabs = { "BattleEnemyWindow", "BattleResult", "Miracle", "BattleInfoWindow", "BattleCombo",
+        "BattlePlayerSelect", "BattleDiceGauge", "BattleNumTurn", "BattleStartTitle", "BattleAutoPlay", "BattleMyTurnButton",
+        "CharacterCardUse", "BattleStatusEffectRoot", "BattleOrderPosition", "BattleRentalFriendCardCutIn", "BattleDiceRollNavigate" };
+
+    static readonly string[] BattleSceneAssignedFields = { "autoPlayWindow", "battleDiceValue", "battleInfoWindow", "battleLight",
+        "battleLog", "battleRerollDice", "battleResult", "battleStage", "comboEffect", "diceGauge", "diceRollNavigate", "enemyInfo",
+        "magicCardScene", "miracleEffect", "orderWindow", "playerSelectWindow", "rentalCardCutIn", "startTitle", "statusEffect",
+        "turnButtons", "turnIncomeEffect", "turnIncomeMedalEffect", "turnPlayerList" };
+
+    /// <summary>What the battle scene reads beyond blank placeholders: the building window's card pop-up
+    /// (common to the scenes past the title), and the battle's scene assets prefab.</summary>
+    static void LayBattleContent()
+    {
+        SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
+        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "BuildingDetailWindow"))
+        {
+            if (data.Prefab.GetComponentsInChildren<UI.CardDetailPopup>(true).Length > 0) continue;
+            GameObject popup = GameObject.CreatePlaceholder("CardDetailPopup");
+            popup.transform.SetParent(data.Prefab.transform, false);
+            popup.AddComponent<UI.CardDetailPopup>();
+        }
+        if (!common.UiPrefabs.Any(d => d.Prefab.name == "ImageFontValueTextures"))
+            common.UiPrefabs = common.UiPrefabs.Concat(ImageFontPrefabs()).ToArray();
+        // The common sprite sets the cards show: rarity frames (three alignments) and category icons, a
+        // sprite each value.
+        foreach (string set in new[] { "RarityIconsRight", "RarityIconsCenter", "RarityIconsLeft", "CategoryIcons" })
+        {
+            SpriteSet sprites = Resources.Load<GameObject>(set).GetComponent<SpriteSet>();
+            if (sprites.Sprites.Length == 0)
+                sprites.Sprites = BlankSprites(Enum.GetValues(typeof(Machikoro.CardCategory)).Cast<int>().Max() + 1);
+        }
+        string sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+        if (sceneName == AppScene.Home) LayHomeBattleButton();
+        if (sceneName == AppScene.BattleMenu) LayBattleMenuContent();
+        if (sceneName != AppScene.Battle) return;
+        // The battle scene holds none of the objects its code takes from the prefabs it instantiates.
+        BattleScene scene = UnityEngine.Object.FindObjectOfType<BattleScene>();
+        foreach (string name in BattleSceneAssignedFields)
+        {
+            FieldInfo f = typeof(BattleScene).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f.GetValue(scene) is Component c && c != null) { UnityEngine.Object.Destroy(c.gameObject); f.SetValue(scene, null); }
+        }
+        // The scene's camera controller, with its camera for each dice value's area.
+        var camera = new GameObject("BattleCamera").AddComponent<BattleCameraController>();
+        camera.transform.SetParent(scene.transform, false);
+        for (int i = 0; i < camera.DiceAreaCamera.Length; i++) camera.DiceAreaCamera[i] = new BattleCameraController.CameraParams();
+        GameObject prefab = Resources.Load<GameObject>("BattleSceneAssets");
+        if (prefab.GetComponents<SceneAssets>().Length > 0) return;
+        var assets = prefab.AddComponent<SceneAssets>();
+        assets.ScenePrefabs = BattleScenePrefabs.Concat(Enum.GetNames(typeof(BattlePrefabs)))
+            .Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+        assets.UiPrefabs = BattleUiPrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+        foreach (string name in new[] { "BattleStartCanvas", "BattleWinCanvas", "BattleLoseCanvas" })
+        {
+            GameObject anim = GameObject.CreatePlaceholder("Anim");
+            anim.transform.SetParent(assets.ScenePrefabs.First(d => d.Prefab.name == name).Prefab.transform, false);
+            anim.AddComponent<LoopAnimController>();
+            anim.AddComponent<LoopAnimatorController>();
+        }
+        // The enemy window and the target selection: a panel and a button a seat.
+        var enemyRoot = assets.UiPrefabs[0].Prefab.AddComponent<UI.BattleEnemyInfoRoot>();
+        enemyRoot.EnemyList = Seats<UI.BattleEnemyInfo>(assets.UiPrefabs[0].Prefab);
+        enemyRoot.ChangeCoins = Seats<UI.ChangeCoinList>(assets.UiPrefabs[0].Prefab);
+        // A seat's panel: a placement badge a place, a deck picture a count of cards (none, few, many).
+        foreach (UI.BattleEnemyInfo seat in enemyRoot.EnemyList)
+        {
+            seat.PlacementTextures = BlankSprites((int)Machikoro.Battle.Constant.MaxPlayers + 1);
+            seat.DeckSprites = BlankSprites(3);
+        }
+        // The battle log: a speech bubble a seat.
+        GameObject log = assets.ScenePrefabs.First(d => d.Prefab.name == BattlePrefabs.KludgyBattleLogCanvas.ToString()).Prefab;
+        log.AddComponent<KludgyBattleLog>().BattlePlayerLogs = Seats<KludgyBattlePlayerLog>(log);
+        foreach (KludgyBattlePlayerLog bubble in log.GetComponent<KludgyBattleLog>().BattlePlayerLogs)
+            bubble.LoopAnimController.gameObject.AddComponent<LoopAnimatorController>();
+        // Its card draws: a hand a seat, and a spot (a place in the window) for each place a card is drawn from or to.
+        enemyRoot.DrawCards.PlayerCards = Seats<UI.CardHandManager>(enemyRoot.DrawCards.gameObject);
+        // The drawn and held cards are made from one card prefab.
+        GameObject card = BattleCardPrefab();
+        enemyRoot.DrawCards.BattleCardPrefab = card;
+        foreach (UI.CardHandManager hand in enemyRoot.DrawCards.PlayerCards.Append(enemyRoot.LandMarkCards).Concat(enemyRoot.EnemyList.Select(e => e.CardManager)))
+            hand.BattleCardPrefab = card;
+        enemyRoot.DrawCards.PosParams = Enum.GetNames(typeof(UI.CardDrawManager.EDrawCardPos)).Skip(1)
+            .Select(name => new UI.CardDrawManager.SStateParams { rootPos = Child(enemyRoot.DrawCards.gameObject, name), scale = 1f }).ToArray();
+        assets.UiPrefabs[5].Prefab.AddComponent<UI.BattlePlayerSelect>().ButtonList = Seats<UI.PlayerSelectButton>(assets.UiPrefabs[5].Prefab);
+        // A card's base plane: a plane of each rarity and width a player colour (blocks of eight), the
+        // landmark's unbuilt and built planes of each width, and a colour plane of each width of five kinds.
+        var plane = assets.ScenePrefabs[2].Prefab.AddComponent<CardBasePlane>();
+        plane.ColorPrefabs = Placeholders("ColorPlane", 8 * (int)Machikoro.Battle.Constant.MaxPlayers);
+        plane.LandMarkPrefabs = Placeholders("LandmarkPlane", 4);
+        plane.CardColorPrefabs = Placeholders("CardColorPlane", 10);
+        // The enemy window's draws are laid out from its view spot.
+        enemyRoot.DrawCards.ViewParam = new UI.CardDrawManager.SStateParams { rootPos = Child(enemyRoot.DrawCards.gameObject, "View"), scale = 1f };
+        LayDiceGauge(assets.UiPrefabs.First(d => d.Prefab.name == "BattleDiceGauge").Prefab);
+        // The lights: one setting a map time.
+        assets.ScenePrefabs[1].Prefab.AddComponent<Machikoro.BattleLights>().LightSettings =
+            new Machikoro.BattleLights.SLightSettings[Enum.GetNames(typeof(Machikoro.MapTime)).Length];
+        // The stages (full, half and one-row boards): a card place for each dice value of each row.
+        foreach (string stage in new[] { "battle_stage", "battle_stage_half", "battle_stage_half_1" })
+        {
+            GameObject board = Resources.Load<GameObject>(stage);
+            for (int i = board.GetComponentsInChildren<BattleStageCard>(true).Length; i < 12 * Machikoro.Battle.Constant.MaxStageRowCount; i++)
+            {
+                GameObject place = GameObject.CreatePlaceholder("card" + i);
+                place.transform.SetParent(board.transform, false);
+                place.AddComponent<BattleStageCard>();
+            }
+        }
+    }
+
+    /// <summary>Home's battle button, on the town clock (whose buttons the town registers).</summary>
+    static void LayHomeBattleButton()
+    {
+        GameObject home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs
+            .Select(d => d.Prefab).First(p => p.name == "HomeMenuUi");
+        GameObject clock = home.GetComponent<UI.HomeMenuUi>().TownClockPrefab;
+        if (clock.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Machi_Battle)) return;
+        Child(clock, "BattleButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Battle;
+    }
+
+    /// <summary>The battle menu's scene assets prefab: its menu UI prefab.</summary>
+    static void LayBattleMenuContent()
+    {
+        GameObject prefab = Resources.Load<GameObject>("BattleMenuSceneAssets");
+        if (prefab.GetComponents<SceneAssets>().Length > 0) return;
+        var assets = prefab.AddComponent<SceneAssets>();
+        assets.UiPrefabs = new[] { "BattleMenuUi" }.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
+    }
+
+    /// <summary>The image font's singletons (common UI prefabs): its digit sprites (0 to 9, plus, minus),
+    /// blank as the digits' images are, and a blank material a font colour.</summary>
+    static IEnumerable<PrefabData> ImageFontPrefabs()
+    {
+        GameObject textures = GameObject.CreatePlaceholder("ImageFontValueTextures");
+        textures.AddComponent<UI.ImageFontValueTextures>().SpriteLists = new[] { new UI.ImageFontValueTextures.SpriteList {
+            Sprites = BlankSprites(12) } };
+        GameObject materials = GameObject.CreatePlaceholder("ImageFontValueMaterials");
+        materials.AddComponent<UI.ImageFontValueMaterials>().Materials = Enum.GetNames(typeof(UI.EFontValueColor))
+            .Select(color => Resources.Load<Material>("ImageFont" + color)).ToArray();
+        return new[] { new PrefabData { Prefab = textures }, new PrefabData { Prefab = materials } };
+    }
+
+    /// <summary>The battle card: a card's detail with a background a rarity, its art blank.</summary>
+    static GameObject BattleCardPrefab()
+    {
+        GameObject card = GameObject.CreatePlaceholder("BattleCard");
+        var detail = card.AddComponent<UI.BattleCard>().CardDetailPrefab.AddComponent<UI.CardDetailBase>();
+        detail.BGRarity.RaritySprites = BlankSprites(Enum.GetNames(typeof(Machikoro.CardRarity)).Length);
+        return card;
+    }
+
+    static Sprite[] BlankSprites(int count)
+    {
+        return Enumerable.Range(0, count).Select(i => (Sprite)Activator.CreateInstance(typeof(Sprite), true)).ToArray();
+    }
+
+    static GameObject[] Placeholders(string name, int count)
+    {
+        return Enumerable.Range(0, count).Select(i => GameObject.CreatePlaceholder(name + i)).ToArray();
+    }
+
+    /// <summary>The dice gauge: the player's gauges (six and twelve columns) and one a seat for the others'
+    /// incomes, each with a tab a dice value; its icons, and a blank material a player colour.</summary>
+    static void LayDiceGauge(GameObject prefab)
+    {
+        var gauge = prefab.AddComponent<UI.BattleDiceGauge>();
+        gauge.DiceGauges = new[] { Child(prefab, "Gauge6").AddComponent<UI.DiceGaugeComponent>(), Child(prefab, "Gauge12").AddComponent<UI.DiceGaugeComponent>() };
+        gauge.OtherGauges = Seats<UI.DiceGaugeComponent>(prefab);
+        foreach (UI.DiceGaugeComponent g in gauge.DiceGauges.Concat(gauge.OtherGauges))
+        {
+            g.ParentDiceGauge = gauge;
+            g.TabList = Enumerable.Range(1, 12).Select(i => Child(g.gameObject, "Tab" + i).AddComponent<UI.DiceGaugeTab>()).ToArray();
+            foreach (UI.DiceGaugeTab tab in g.TabList) tab.ParentDiceGauge = gauge;
+        }
+        gauge.SpriteList = BlankSprites(Enum.GetNames(typeof(UI.BattleDiceGauge.Sprites)).Length);
+        gauge.MaterialList = Enum.GetValues(typeof(Machikoro.Battle.EPlayerColor)).Cast<int>().Where(c => c >= 0)
+            .Select(c => Resources.Load<Material>("DiceGaugeColor" + c)).ToArray();
+    }
+}
+
+/// <summary>The animator controller of a looping animation (content that is not shipped): states "None" and
+/// "Loop" on the base layer; the Play bool leads None to Loop and back.</summary>
+class LoopAnimatorController : MonoBehaviour
+{
+    static readonly int Play = Animator.StringToHash("Play");
+    Animator animator;
+
+    void Awake()
+    {
+        animator = GetComponent<Animator>();
+        animator.Play(LoopAnimController.DefaultNotPlayingNameHash);
+    }
+
+    void Update()
+    {
+        AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+        int next = animator.GetBool(Play) ? LoopAnimController.DefaultLoopNameHash : LoopAnimController.DefaultNotPlayingNameHash;
+        // Both states loop, so they are played again at the end of each clip.
+        if (state.fullPathHash != next || state.normalizedTime >= 1f) animator.Play(next);
+    }
+}
