@@ -12,7 +12,8 @@ public static partial class EngineContent
 
     /// <summary>The prefabs that the battle scene's code asks for by name: the scene prefabs (stage, lights,
     /// card planes, and one a BattlePrefabs name) and the UI prefabs (windows, effects, buttons).</summary>
-    static readonly string[] BattleScenePrefabs = { "BattleStage", "BattleLights", "CardBasePlane", "BattleCardEffect", "StageDiceValue" };
+    static readonly string[] BattleScenePrefabs = { "BattleStage", "BattleLights", "CardBasePlane", "BattleCardEffect", "StageDiceValue",
+        "BattleCrowdAvatarPrefab", "BattleAvatar" };
     static readonly string[] BattleUiPrefabs = { "BattleEnemyWindow", "BattleResult", "Miracle", "BattleInfoWindow", "BattleCombo",
         "BattlePlayerSelect", "BattleDiceGauge", "BattleNumTurn", "BattleStartTitle", "BattleAutoPlay", "BattleMyTurnButton",
         "CharacterCardUse", "BattleStatusEffectRoot", "BattleOrderPosition", "BattleRentalFriendCardCutIn", "BattleDiceRollNavigate" };
@@ -34,6 +35,8 @@ public static partial class EngineContent
             popup.transform.SetParent(data.Prefab.transform, false);
             popup.AddComponent<UI.CardDetailPopup>();
         }
+        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "BattleCard" && d.Prefab.GetComponents<UI.BattleCard>().Length == 0))
+            BattleCardPrefab(data.Prefab);
         if (!common.UiPrefabs.Any(d => d.Prefab.name == "ImageFontValueTextures"))
             common.UiPrefabs = common.UiPrefabs.Concat(ImageFontPrefabs()).ToArray();
         // The common sprite sets the cards show: rarity frames (three alignments) and category icons, a
@@ -48,6 +51,8 @@ public static partial class EngineContent
         if (sceneName == AppScene.Home) LayHomeBattleButton();
         if (sceneName == AppScene.BattleMenu) LayBattleMenuContent();
         if (sceneName != AppScene.Battle) return;
+        // The avatar manager's avatar prefab, among the scene's prefabs.
+        if (string.IsNullOrEmpty(AvatarManager.Instance.AvatarPrefabName)) AvatarManager.Instance.AvatarPrefabName = "BattleAvatar";
         // The battle scene holds none of the objects its code takes from the prefabs it instantiates.
         BattleScene scene = UnityEngine.Object.FindObjectOfType<BattleScene>();
         foreach (string name in BattleSceneAssignedFields)
@@ -55,10 +60,6 @@ public static partial class EngineContent
             FieldInfo f = typeof(BattleScene).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (f.GetValue(scene) is Component c && c != null) { UnityEngine.Object.Destroy(c.gameObject); f.SetValue(scene, null); }
         }
-        // The scene's camera controller, with its camera for each dice value's area.
-        var camera = new GameObject("BattleCamera").AddComponent<BattleCameraController>();
-        camera.transform.SetParent(scene.transform, false);
-        for (int i = 0; i < camera.DiceAreaCamera.Length; i++) camera.DiceAreaCamera[i] = new BattleCameraController.CameraParams();
         GameObject prefab = Resources.Load<GameObject>("BattleSceneAssets");
         if (prefab.GetComponents<SceneAssets>().Length > 0) return;
         var assets = prefab.AddComponent<SceneAssets>();
@@ -79,7 +80,7 @@ public static partial class EngineContent
         // A seat's panel: a placement badge a place, a deck picture a count of cards (none, few, many).
         foreach (UI.BattleEnemyInfo seat in enemyRoot.EnemyList)
         {
-            seat.PlacementTextures = BlankSprites((int)Machikoro.Battle.Constant.MaxPlayers + 1);
+            seat.PlacementTextures = BlankSprites(2 * (int)Machikoro.Battle.Constant.MaxPlayers);
             seat.DeckSprites = BlankSprites(3);
         }
         // The battle log: a speech bubble a seat.
@@ -90,7 +91,7 @@ public static partial class EngineContent
         // Its card draws: a hand a seat, and a spot (a place in the window) for each place a card is drawn from or to.
         enemyRoot.DrawCards.PlayerCards = Seats<UI.CardHandManager>(enemyRoot.DrawCards.gameObject);
         // The drawn and held cards are made from one card prefab.
-        GameObject card = BattleCardPrefab();
+        GameObject card = BattleCardPrefab(GameObject.CreatePlaceholder("BattleCard"));
         enemyRoot.DrawCards.BattleCardPrefab = card;
         foreach (UI.CardHandManager hand in enemyRoot.DrawCards.PlayerCards.Append(enemyRoot.LandMarkCards).Concat(enemyRoot.EnemyList.Select(e => e.CardManager)))
             hand.BattleCardPrefab = card;
@@ -105,7 +106,38 @@ public static partial class EngineContent
         plane.CardColorPrefabs = Placeholders("CardColorPlane", 10);
         // The enemy window's draws are laid out from its view spot.
         enemyRoot.DrawCards.ViewParam = new UI.CardDrawManager.SStateParams { rootPos = Child(enemyRoot.DrawCards.gameObject, "View"), scale = 1f };
+        // The rolled dice's value: a place a seat, a die face (one die; two dice) with an image a pip, its loop.
+        GameObject rolled = assets.ScenePrefabs.First(d => d.Prefab.name == BattlePrefabs.BattleRollDiceValue.ToString()).Prefab;
+        var diceValue = rolled.AddComponent<BattleDiceValue>();
+        diceValue.Positions = Seats<Transform>(rolled).Select(t => t.gameObject).ToArray();
+        diceValue.DiceValueSetters = Enumerable.Range(0, 3).Select(i => Child(rolled, "Dice" + i).AddComponent<BattleDiceValueSetter>()).ToArray();
+        foreach (BattleDiceValueSetter die in diceValue.DiceValueSetters)
+            die.Images = Enumerable.Range(0, 8).Select(i => Child(die.gameObject, "Pip" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
+        diceValue.LoopAnimController.gameObject.AddComponent<LoopAnimatorController>();
+        // A building's build effect (one and two wide): a smoke material a player colour, an effect a rarity.
+        foreach (BattlePrefabs effect in new[] { BattlePrefabs.EffOneBuilding, BattlePrefabs.EffTwoBuilding })
+        {
+            var build = assets.ScenePrefabs.First(d => d.Prefab.name == effect.ToString()).Prefab.AddComponent<BuildEffect>();
+            build.SmokeMaterials = Enumerable.Range(0, (int)Machikoro.Battle.Constant.MaxPlayers).Select(i => Resources.Load<Material>("Smoke" + i)).ToArray();
+            build.RarityList = Placeholders("Rarity", 4);
+        }
+        // The turn order list: a place a seat; a player's info with a badge a placement, a built landmark's icon.
+        GameObject turns = assets.UiPrefabs.First(d => d.Prefab.name == "BattleNumTurn").Prefab;
+        var turnList = turns.AddComponent<UI.BattleTurnPlayerList>();
+        turnList.PlayerInfoNulls = Seats<Transform>(turns).Select(t => t.gameObject).ToArray();
+        var turnInfo = turnList.PlayerInfoPrefab.AddComponent<UI.BattleTurnPlayerInfo>();
+        turnInfo.PlacementTextures = BlankSprites(2 * (int)Machikoro.Battle.Constant.MaxPlayers);
+        turnInfo.LandMarks = Enumerable.Range(0, 8).Select(i => Child(turnInfo.gameObject, "Landmark" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
+        // The crowd: an avatar.
+        assets.ScenePrefabs.First(d => d.Prefab.name == "BattleCrowdAvatarPrefab").Prefab.AddComponent<BattleCrowdAvatar>();
+        // The stage overlay's card info: an income a seat.
+        var overlay = assets.ScenePrefabs.First(d => d.Prefab.name == BattlePrefabs.BattleStageOverlayCanvas.ToString()).Prefab.AddComponent<BattleStageOverlay>();
+        var item = (GameObject)typeof(BattleStageOverlay).GetField("ItemPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(overlay);
+        item.AddComponent<BattleStageCardInfo>().IncomeList = Seats<BattleStageCardInfoIncome>(item);
         LayDiceGauge(assets.UiPrefabs.First(d => d.Prefab.name == "BattleDiceGauge").Prefab);
+        // The stage's camera controller, with its camera for each dice value's area.
+        var camera = Child(assets.ScenePrefabs[0].Prefab, "BattleCamera").AddComponent<BattleCameraController>();
+        for (int i = 0; i < camera.DiceAreaCamera.Length; i++) camera.DiceAreaCamera[i] = new BattleCameraController.CameraParams();
         // The lights: one setting a map time.
         assets.ScenePrefabs[1].Prefab.AddComponent<Machikoro.BattleLights>().LightSettings =
             new Machikoro.BattleLights.SLightSettings[Enum.GetNames(typeof(Machikoro.MapTime)).Length];
@@ -155,9 +187,8 @@ public static partial class EngineContent
     }
 
     /// <summary>The battle card: a card's detail with a background a rarity, its art blank.</summary>
-    static GameObject BattleCardPrefab()
+    static GameObject BattleCardPrefab(GameObject card)
     {
-        GameObject card = GameObject.CreatePlaceholder("BattleCard");
         var detail = card.AddComponent<UI.BattleCard>().CardDetailPrefab.AddComponent<UI.CardDetailBase>();
         detail.BGRarity.RaritySprites = BlankSprites(Enum.GetNames(typeof(Machikoro.CardRarity)).Length);
         return card;
