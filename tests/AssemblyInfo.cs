@@ -15,4 +15,12 @@ static class TestData
         string dir = Path.Combine(Path.GetTempPath(), "player-data-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
     }
+
+    /// <summary>A program started again in this process starts as a new process does: with no objects left and
+    /// the program's process-wide setup flag clear.</summary>
+    internal static void NewProgram()
+    {
+        UnityEngine.PlayerLoop.Reset();
+        typeof(AppInitializer).GetProperty(nameof(AppInitializer.HasResourceManagerDependedSetup)).SetValue(null, false);
+    }
 }

@@ -10,7 +10,7 @@ public class StartTests : IClassFixture<LinkServerFixture>, System.IDisposable
 
     static void StartProgram()
     {
-        PlayerLoop.Reset(); // the program starts with no objects left by other tests
+        TestData.NewProgram(); // the program starts with no objects left by other tests
         SceneManager.sceneLoaded += layContent;
         SceneManager.LoadScene(AppScene.SplashScreen);
     }

@@ -1,5 +1,5 @@
-// The engine content of the battle's screens that is not shipped: the battle menu's and the Battle
-// scene's prefabs, as placeholders with what their code reads laid where it has to be.
+// The engine content of the Battle scene that is not shipped: its scene and UI prefabs, as placeholders
+// with what its code reads laid where it has to be.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,21 +35,12 @@ public static partial class EngineContent
             popup.transform.SetParent(data.Prefab.transform, false);
             popup.AddComponent<UI.CardDetailPopup>();
         }
-        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "BattleCard" && d.Prefab.GetComponents<UI.BattleCard>().Length == 0))
-            BattleCardPrefab(data.Prefab);
-        if (!common.UiPrefabs.Any(d => d.Prefab.name == "ImageFontValueTextures"))
-            common.UiPrefabs = common.UiPrefabs.Concat(ImageFontPrefabs()).ToArray();
-        // The common sprite sets the cards show: rarity frames (three alignments) and category icons, a
-        // sprite each value.
-        foreach (string set in new[] { "RarityIconsRight", "RarityIconsCenter", "RarityIconsLeft", "CategoryIcons" })
-        {
-            SpriteSet sprites = Resources.Load<GameObject>(set).GetComponent<SpriteSet>();
-            if (sprites.Sprites.Length == 0)
-                sprites.Sprites = BlankSprites(Enum.GetValues(typeof(Machikoro.CardCategory)).Cast<int>().Max() + 1);
-        }
+        // The digits of the image font that no content lays show a placeholder's blank sprite: a blank font
+        // of that sprite's name (the town's content makes the font).
+        if (UI.ImageFontValueTextures.IsInstanced && UI.ImageFontValueTextures.Instance.SpriteLists.All(l => l.Sprites[0].name != ""))
+            UI.ImageFontValueTextures.Instance.SpriteLists = UI.ImageFontValueTextures.Instance.SpriteLists
+                .Append(new UI.ImageFontValueTextures.SpriteList { Sprites = BlankSprites(12) }).ToArray();
         string sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-        if (sceneName == AppScene.Home) LayHomeBattleButton();
-        if (sceneName == AppScene.BattleMenu) LayBattleMenuContent();
         if (sceneName != AppScene.Battle) return;
         // The avatar manager's avatar prefab, among the scene's prefabs.
         if (string.IsNullOrEmpty(AvatarManager.Instance.AvatarPrefabName)) AvatarManager.Instance.AvatarPrefabName = "BattleAvatar";
@@ -91,7 +82,8 @@ public static partial class EngineContent
         // Its card draws: a hand a seat, and a spot (a place in the window) for each place a card is drawn from or to.
         enemyRoot.DrawCards.PlayerCards = Seats<UI.CardHandManager>(enemyRoot.DrawCards.gameObject);
         // The drawn and held cards are made from one card prefab.
-        GameObject card = BattleCardPrefab(GameObject.CreatePlaceholder("BattleCard"));
+        GameObject card = GameObject.CreatePlaceholder("BattleCard");
+        LayBattleCard(card);
         enemyRoot.DrawCards.BattleCardPrefab = card;
         foreach (UI.CardHandManager hand in enemyRoot.DrawCards.PlayerCards.Append(enemyRoot.LandMarkCards).Concat(enemyRoot.EnemyList.Select(e => e.CardManager)))
             hand.BattleCardPrefab = card;
@@ -152,46 +144,6 @@ public static partial class EngineContent
                 place.AddComponent<BattleStageCard>();
             }
         }
-    }
-
-    /// <summary>Home's battle button, on the town clock (whose buttons the town registers).</summary>
-    static void LayHomeBattleButton()
-    {
-        GameObject home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs
-            .Select(d => d.Prefab).First(p => p.name == "HomeMenuUi");
-        GameObject clock = home.GetComponent<UI.HomeMenuUi>().TownClockPrefab;
-        if (clock.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Machi_Battle)) return;
-        Child(clock, "BattleButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Battle;
-    }
-
-    /// <summary>The battle menu's scene assets prefab: its menu UI prefab.</summary>
-    static void LayBattleMenuContent()
-    {
-        GameObject prefab = Resources.Load<GameObject>("BattleMenuSceneAssets");
-        if (prefab.GetComponents<SceneAssets>().Length > 0) return;
-        var assets = prefab.AddComponent<SceneAssets>();
-        assets.UiPrefabs = new[] { "BattleMenuUi" }.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
-    }
-
-    /// <summary>The image font's singletons (common UI prefabs): its digit sprites (0 to 9, plus, minus),
-    /// blank as the digits' images are, and a blank material a font colour.</summary>
-    static IEnumerable<PrefabData> ImageFontPrefabs()
-    {
-        GameObject textures = GameObject.CreatePlaceholder("ImageFontValueTextures");
-        textures.AddComponent<UI.ImageFontValueTextures>().SpriteLists = new[] { new UI.ImageFontValueTextures.SpriteList {
-            Sprites = BlankSprites(12) } };
-        GameObject materials = GameObject.CreatePlaceholder("ImageFontValueMaterials");
-        materials.AddComponent<UI.ImageFontValueMaterials>().Materials = Enum.GetNames(typeof(UI.EFontValueColor))
-            .Select(color => Resources.Load<Material>("ImageFont" + color)).ToArray();
-        return new[] { new PrefabData { Prefab = textures }, new PrefabData { Prefab = materials } };
-    }
-
-    /// <summary>The battle card: a card's detail with a background a rarity, its art blank.</summary>
-    static GameObject BattleCardPrefab(GameObject card)
-    {
-        var detail = card.AddComponent<UI.BattleCard>().CardDetailPrefab.AddComponent<UI.CardDetailBase>();
-        detail.BGRarity.RaritySprites = BlankSprites(Enum.GetNames(typeof(Machikoro.CardRarity)).Length);
-        return card;
     }
 
     static Sprite[] BlankSprites(int count)

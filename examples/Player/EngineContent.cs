@@ -65,10 +65,10 @@ public static partial class EngineContent
             UnityEngine.Object.DontDestroyOnLoad(eventSystem);
         }
         LayBattleContent();
-        LayMenuContent();
         LayTownContent();
         LayOnlineContent();
         LaySdkContent();
+        LayMenuContent();
     }
 
     // The content of each part's screens, laid in that part's file (EngineContent.<part>.cs).
@@ -108,6 +108,8 @@ public static partial class EngineContent
             GameObject editor = GameObject.CreatePlaceholder("TownEditor");
             // The town, with one (disabled) effect a kind of weather.
             GameObject town = editor.AddComponent<TownEditor>().TownPrefab;
+            // The ground that the editor's taps hit: the grid's cells of 2.5 around the origin.
+            editor.AddComponent<BoxCollider>().size = new Vector3(TownEditor.GridWidthNum * 2.5f, 0.1f, TownEditor.GridHeightNum * 2.5f);
             town.GetComponent<TownBase>().enviromentEffectList = Enum.GetNames(typeof(TownBase.EEnvironment)).Skip(1)
                 .Select(effect => new TownBase.SEnviromentEffect()).ToArray();
             GameObject camera = GameObject.CreatePlaceholder("TownCamera");
@@ -135,13 +137,15 @@ public static partial class EngineContent
             home.TownClockPrefab.GetComponent<UI.TownClockMenu>().TimeSlotTexture = new Sprite[2];
             // The footer menu: a root a sub-menu kind, a badged button a bottom button.
             var footer = home.FooterMenuPrefab.GetComponent<UI.HomeMenuRoot>();
-            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Skip(1).Select(kind => Child(footer.gameObject, kind)).ToArray();
-            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Skip(1)
+            footer.SubMenuRoot = Enum.GetNames(typeof(UI.HomeMenuRoot.SubMenuType)).Where(kind => kind != "None").Select(kind => Child(footer.gameObject, kind)).ToArray();
+            footer.BottomButtonList = Enum.GetNames(typeof(UI.HomeMenuRoot.BottomButtonType)).Where(kind => kind != "None")
                 .Select(kind => Child(footer.gameObject, kind).AddComponent<UI.HomeButtonBadge>()).ToArray();
             break;
         case "TitleMenuUi":
             // The title's start button.
             prefab.AddComponent<UI.TitleMenuUi>().StartButtonPrefab.GetComponent<PressStart>().Button.ButtonID = UI.EButtonID.Title_Start;
+            // The terms of service screen's agree button.
+            Child(prefab.GetComponent<UI.TitleMenuUi>().TermsOfServicePrefab, "Agree").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.TermsOfService_Agree;
             break;
         }
         return prefab;
@@ -180,7 +184,7 @@ public static partial class EngineContent
         // sprite a button colour.
         popUp.ButtonGroupList = Enumerable.Range(1, 4).Select(count =>
         {
-            var group = Child(prefab, "ButtonGroup" + count).AddComponent<UI.PopuUpButtonGroup>();
+            var group = Child(popUp.WindowRoot, "ButtonGroup" + count).AddComponent<UI.PopuUpButtonGroup>();
             group.ButtonList = Enumerable.Range(0, count)
                 .Select(i => Child(group.gameObject, "Button" + i).AddComponent<UI.PopuUpButton>()).ToArray();
             return group;

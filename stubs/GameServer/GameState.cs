@@ -75,6 +75,8 @@ public class ShopProduct
     public string Group { get; set; } = "Gold";
     public ItemAmount Cost { get; set; }
     public ItemAmount[] Product { get; set; } = new ItemAmount[0];
+    // The product's icon in the shop's list (the client lists only products whose icon it loads).
+    public string AssetName { get; set; } = "shop_icon";
 }
 
 public class MissionData
@@ -180,7 +182,7 @@ public class GameState
         {
             Id = NextId(),
             DId = dId,
-            SId = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)),
+            SId = RandomNumberGenerator.GetInt32(100000000, int.MaxValue).ToString(), // the search id players give, a number
             Platform = platform,
             Gold = catalog.StarterGold,
             Diamond = catalog.StarterDiamond,
@@ -231,6 +233,8 @@ public class GameState
         ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
         ["safe_name"] = p.Name, ["safe_comment"] = p.Comment,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level,
+        // No team and no friendship.
+        ["team"] = new JsonObject { ["id"] = 0, ["ranking"] = new JsonObject() }, ["friendship"] = new JsonObject { ["point"] = 0 },
     };
 
     public JsonObject Card(CardData c) => new JsonObject
@@ -248,6 +252,7 @@ public class GameState
         ["player_cards"] = new JsonArray(p.Cards.Select(c => (JsonNode)Card(c)).ToArray()),
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
+        ["my_team"] = new JsonObject { ["team"] = null }, // the player's team: none (teams are not served)
         // The card book: every card kind the player has owned is won.
         ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };
@@ -264,7 +269,9 @@ public class GameState
         ["id"] = d.Id,
         ["name"] = d.Name,
         ["map_base"] = d.MapBase,
-        ["cards"] = new JsonArray(d.Cards.Select(c => (JsonNode)new JsonObject { ["id"] = c.Id, ["x"] = c.X, ["y"] = c.Y }).ToArray()),
+        // Each card's kind, with which another player's town is built.
+        ["cards"] = new JsonArray(d.Cards.Select(c => (JsonNode)new JsonObject { ["id"] = c.Id, ["x"] = c.X, ["y"] = c.Y,
+            ["card_id"] = saved.Players.First(p => p.Decks.Contains(d)).Cards.FirstOrDefault(o => o.Id == c.Id)?.CardId ?? 0 }).ToArray()),
         ["tiles"] = JsonSerializer.SerializeToNode(d.Tiles),
     };
 
@@ -321,7 +328,7 @@ public class GameState
     {
         ["id"] = g.Id, ["sort_key"] = g.Id, ["title"] = "", ["description"] = "",
         ["price"] = new JsonObject { ["type"] = g.PriceType, ["id"] = 0, ["num"] = g.Price },
-        ["gacha_type"] = g.PriceType.ToLowerInvariant(), ["draw_pattern"] = "random", ["stock_cycle"] = "None",
+        ["gacha_type"] = g.PriceType, ["draw_pattern"] = "SingleOnly", ["stock_cycle"] = "None",
     }).ToArray());
 
     /// <summary>Pays the price, draws count cards from the gacha's list; the cards are owned afterwards.</summary>
@@ -369,7 +376,7 @@ public class GameState
 
     public JsonArray ShopList(string group) => new JsonArray(catalog.Shop.Where(x => group == null || x.Group == group).Select(x => (JsonNode)new JsonObject
     {
-        ["id"] = x.Id, ["name"] = "", ["description"] = "", ["shop_group"] = x.Group, ["stock_cycle"] = "None",
+        ["id"] = x.Id, ["name"] = "", ["description"] = "", ["shop_group"] = x.Group, ["stock_cycle"] = "None", ["asset_name"] = x.AssetName,
         ["cost"] = Amount(x.Cost).ToJsonString(),
         ["product"] = new JsonArray(x.Product.Select(a => (JsonNode)Amount(a)).ToArray()).ToJsonString(),
     }).ToArray());

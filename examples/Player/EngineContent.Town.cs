@@ -1,0 +1,116 @@
+// The engine content of the town and gacha screens that is not shipped (prefab content): the home menu's
+// town buttons and the shop menu's gacha screen.
+using System.Linq;
+using UnityEngine;
+
+public static partial class EngineContent
+{
+    static partial void LayTownContent()
+    {
+        // The cards' rarity frames (a sprite a rarity, in each view) and category icons (a sprite a category),
+        // as the gacha's result cards show them.
+        int rarities = System.Enum.GetNames(typeof(Machikoro.RarityImageType)).Length;
+        foreach (var set in new[] { ("RarityIconsRight", rarities), ("RarityIconsCenter", rarities), ("RarityIconsLeft", rarities),
+            ("CategoryIcons", System.Enum.GetNames(typeof(Machikoro.CardCategory)).Length) })
+        {
+            GameObject sprites = Resources.Load<GameObject>(set.Item1);
+            if (sprites.GetComponents<SpriteSet>().Length == 0) sprites.AddComponent<SpriteSet>().Sprites = new Sprite[set.Item2];
+        }
+        // The image font of the cards' dice values: digits 0 to 9, plus and minus.
+        if (!UI.ImageFontValueTextures.IsInstanced)
+        {
+            var font = new GameObject("ImageFontValueTextures").AddComponent<UI.ImageFontValueTextures>();
+            font.SpriteLists = new[] { new UI.ImageFontValueTextures.SpriteList {
+                Sprites = Enumerable.Range(0, 12).Select(i => Resources.Load<Sprite>("font_digit_" + i)).ToArray() } };
+            Object.DontDestroyOnLoad(font.gameObject);
+        }
+        // The header's back button (the town edit's way back).
+        SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
+        GameObject header = common.UiPrefabs.First(d => d.Prefab.name == "GlobalMenuUi").Prefab.GetComponent<UI.GlobalMenuUi>().HeaderMenuPrefab;
+        if (header.GetComponents<UI.HeaderMenuRoot>().Length == 0) header.AddComponent<UI.HeaderMenuRoot>().BackButton.ButtonID = UI.EButtonID.Common_Back;
+        // The card shown over the town (a building picked in the town edit).
+        GameObject card = common.UiPrefabs.First(d => d.Prefab.name == "BattleCard").Prefab;
+        if (card.GetComponents<UI.BattleCard>().Length == 0) LayBattleCard(card);
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Gacha") LayGachaSceneAssets();
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Home") return;
+        SceneAssets home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>();
+        if (home.UiPrefabs.Any(d => d.Prefab.name == "ShopMenuUi")) return;
+        GameObject menu = home.UiPrefabs.First(d => d.Prefab.name == "HomeMenuUi").Prefab;
+        // The town's gacha button on the footer's gacha button, the town edit button on the footer.
+        GameObject footer = menu.GetComponent<UI.HomeMenuUi>().FooterMenuPrefab;
+        Child(footer.transform.Find("Gacha").gameObject, "Machi_Gacha").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Gacha;
+        Child(footer, "Machi_Town").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Town;
+        // The town editor's building cursor: an arrow a direction (top, left, right, bottom).
+        TownEditor editor = home.ScenePrefabs.First(d => d.Prefab.name == "TownEditor").Prefab.GetComponent<TownEditor>();
+        var cursor = editor.CursorPrefab.AddComponent<TownEditorBuildingCursor>();
+        cursor.Cursors = new[] { UI.EButtonID.CreateTown_CursorTop, UI.EButtonID.CreateTown_CursorLeft, UI.EButtonID.CreateTown_CursorRight,
+            UI.EButtonID.CreateTown_CursorBottom }.Select(id =>
+        {
+            GameObject arrow = Child(cursor.CursorRoot, id.ToString());
+            arrow.AddComponent<UI.ButtonBase>().ButtonID = id;
+            return arrow;
+        }).ToArray();
+        // The shop menu and the team menu (hidden while another player's town is shown).
+        home.UiPrefabs = home.UiPrefabs.Concat(new[] { ShopMenuUiPrefab(), GameObject.CreatePlaceholder("TeamMenuUi") }
+            .Select(p => new PrefabData { Prefab = p })).ToArray();
+        // The gacha of the server stand-in's catalog: its draw button.
+        var material = Resources.Load<GameObject>("GachaResource_20001").GetComponent<UI.GachaMenuMaterialData>();
+        material.GachaButtonPrefab.GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Gacha_Button;
+    }
+
+    /// <summary>The shop menu: its gacha screen, and its top menu (no list of products) with the diamond shop's button.</summary>
+    static GameObject ShopMenuUiPrefab()
+    {
+        GameObject prefab = GameObject.CreatePlaceholder("ShopMenuUi");
+        var shop = prefab.AddComponent<UI.ShopMenuUi>();
+        // The gacha list: one gacha a row.
+        UI.GachaShopGachaList list = shop.GachaMenuPrefab.AddComponent<UI.GachaMenuRoot>().GachaList;
+        list.ColumNum = list.RowNum = 1;
+        var top = GameObject.CreatePlaceholder("ShopTopMenu").AddComponent<UI.ShopMenuRoot>();
+        top.List = null;
+        Child(top.gameObject, "Diamond").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_Diamond;
+        shop.TopMenuPrefab = top.gameObject;
+        return prefab;
+    }
+
+    /// <summary>The gacha scene's prefabs: the camera, the bingo machine with a die a card of a ten-draw,
+    /// the dice and their particles a rarity, the result list (a card place a slot, the back button) and
+    /// the rarity banner (a mark a rarity).</summary>
+    static void LayGachaSceneAssets()
+    {
+        GameObject prefab = Resources.Load<GameObject>("GachaSceneAssets");
+        if (prefab.GetComponents<SceneAssets>().Length > 0) return;
+        var assets = prefab.AddComponent<SceneAssets>();
+        GameObject camera = GameObject.CreatePlaceholder("GachaCam");
+        camera.AddComponent<Animator>();
+        camera.AddComponent<GachaCameraAnimatorManager>();
+        GameObject bingo = GameObject.CreatePlaceholder("GachaBingoSystem");
+        bingo.AddComponent<GachaBingoMachine>().DiceList = Enumerable.Range(0, 10)
+            .Select(i => Child(bingo, "Dice" + i).AddComponent<GachaDice>()).ToArray();
+        assets.ScenePrefabs = new[] { camera, bingo }.Concat(new[] { "DiceGacha001B", "DiceGacha002A", "DiceGacha003S",
+            "ParticleDiceGachaB", "ParticleDiceGachaA", "ParticleDiceGachaS" }.Select(GameObject.CreatePlaceholder))
+            .Select(p => new PrefabData { Prefab = p }).ToArray();
+        GameObject results = GameObject.CreatePlaceholder("GachaResultPos");
+        var root = results.AddComponent<UI.GachaResultRoot>();
+        root.GachaPosList = Enumerable.Range(0, 11).Select(i => Child(results, "Pos" + i)).ToArray();
+        root.GachaPrefab = GameObject.CreatePlaceholder("GachaCard");
+        LayBattleCard(root.GachaPrefab);
+        root.CloseButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
+        root.CloseButton.name = "GachaResultClose";
+        GameObject rarity = GameObject.CreatePlaceholder("GachaRarerity");
+        rarity.AddComponent<GachaRarity>().Rarity = System.Enum.GetNames(typeof(Machikoro.CardRarity)).Skip(1)
+            .Select(name => Child(rarity, name)).ToArray();
+        assets.UiPrefabs = new[] { results, rarity }.Select(p => new PrefabData { Prefab = p }).ToArray();
+    }
+
+    /// <summary>A card (a building's card): its detail view with a background a rarity and its dice values
+    /// in the image font.</summary>
+    static void LayBattleCard(GameObject card)
+    {
+        GameObject detail = card.AddComponent<UI.BattleCard>().CardDetailPrefab = GameObject.CreatePlaceholder("CardDetail");
+        var cardDetail = detail.AddComponent<UI.CardDetailBase>();
+        cardDetail.BGRarity.RaritySprites = new Sprite[System.Enum.GetNames(typeof(Machikoro.CardRarity)).Length - 1];
+        foreach (UI.ImageFontValueDigit digit in new[] { cardDetail.DiceSingleValue, cardDetail.DiceWideLeftValue, cardDetail.DiceWideRightValue })
+            digit.gameObject.AddComponent<UnityEngine.UI.Image>().overrideSprite = UI.ImageFontValueTextures.Instance.SpriteLists[0].Sprites[0];
+    }
+}
