@@ -1,6 +1,3 @@
-// Waits in pending/ until the battle scene's engine content is laid as far as its turns: it gets the scene
-// through login, the battle start and the scene's loading to its first turn (Entry), where the placeholder
-// widgets stop it (card pop-ups, font digits; see the runbattle report).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,16 +34,23 @@ public class BattleSceneTests : IClassFixture<LinkServerFixture>
     [Fact]
     public void AQuestBattleAgainstAiPlaysInTheBattleSceneToItsPostedResult()
     {
+        PlayerLoop.Reset();
         SceneManager.sceneLoaded += (scene, mode) => EngineContent.Lay();
         EngineContent.Lay();
         Assert.True(Frames(() => Engine.HasSetup, 100));
         bool ready = false;
         new GameObject("runner").AddComponent<Runner>().StartCoroutine(SetupMasterData(() => ready = true));
         Assert.True(Frames(() => ready, 3000));
+        var firstLogin = new LoginApiTask(true);
+        WebApiManager.StartTask(firstLogin);
+        Assert.True(Frames(() => firstLogin.IsFinished, 3000));
+        RunTask(new AssetBundleDownloadManifestTask());
+        RunTask(new AssetBundleDownloadAllTask());
 
         MachikoroViewModel vm = MachikoroClient.ViewModel;
         RunTask(new LoginApiTask(true));
         RunTask(new VariousInfoUpdateApiTask(true));
+        RunTask(new MissionListApiTask()); // as Home does
         const int questId = 1001001;
         vm.SetNextQuestId(questId);
         vm.UpdateBattlePlayerSettings(0, 0, new List<int>(), null);
@@ -56,7 +60,12 @@ public class BattleSceneTests : IClassFixture<LinkServerFixture>
         BattleScene battleScene = null;
         Assert.True(Frames(() => (battleScene = UnityEngine.Object.FindObjectOfType<BattleScene>()) != null && battleScene.Battle != null, 3000));
         battleScene.StartAutoPlay();
-        Assert.True(Frames(() => vm.LastQuestResult != null, 100000));
+        // The player's turns are played by the auto-play; at the end the player taps to go on, as the game asks.
+        int frame = 0;
+        Assert.True(Frames(() => {
+            if (++frame % 30 == 0 && battleScene.GetCurrentState() >= BattleScene.State.OnPlayerWin) Input.Tap(Vector2.zero);
+            return vm.LastQuestResult != null;
+        }, 80000));
 
         Assert.True(battleScene.Battle.IsEnd);
         Assert.Equal(questId, vm.LastQuestResult.QuestId);
