@@ -34,6 +34,7 @@ public static partial class EngineContent
         menu.List.ObjectPrefab = item;
         menu.List.RowNum = 1;
         menu.List.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 100f);
+        laidMenuObjects.Add(menu.List); // its row is the product item above, not the menus' content's
         common.DiamondMenuPrefab = menu.gameObject;
     }
 

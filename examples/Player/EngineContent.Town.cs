@@ -67,7 +67,8 @@ public static partial class EngineContent
         UI.GachaShopGachaList list = shop.GachaMenuPrefab.AddComponent<UI.GachaMenuRoot>().GachaList;
         list.ColumNum = list.RowNum = 1;
         var top = GameObject.CreatePlaceholder("ShopTopMenu").AddComponent<UI.ShopMenuRoot>();
-        top.List = null;
+        Object.DestroyImmediate(top.List.gameObject);
+        laidMenuObjects.Add(top); // laid here: the menus' content gives it no list again
         Child(top.gameObject, "Diamond").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_Diamond;
         shop.TopMenuPrefab = top.gameObject;
         return prefab;

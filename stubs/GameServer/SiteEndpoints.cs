@@ -1,11 +1,13 @@
-// Stand-in for the game's web site (the pages its web views open): the inquiry page, which the
-// client fetches with a form POST of the player's and device's details and shows as HTML.
+// Stand-in for the game's web site (the pages its web views open): the information page that Home
+// opens first (GET), and the inquiry page, which the client fetches with a form POST of the player's
+// and device's details and shows as HTML.
 using System.Net;
 
 public static class SiteEndpoints
 {
     public static void Map(WebApplication app)
     {
+        app.MapGet("/info", () => Results.Content("<html><body><h1>Information</h1></body></html>", "text/html; charset=utf-8"));
         app.MapPost("/inquiry", async (HttpRequest request) => {
             var form = await request.ReadFormAsync();
             string From(string key) => WebUtility.HtmlEncode(form[key].ToString());
