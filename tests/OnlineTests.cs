@@ -88,6 +88,33 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
     }
 
     [Fact]
+    public void AFriendSearchesTheRoomByItsPasscodeFromTheBattleMenuAndJoinsIt()
+    {
+        // A friend on another device has made a room; this Player, started and logged in, enters the passcode.
+        UnityEngine.PlayerLoop.Reset();
+        AppInitializer.Initialize();
+        var host = Connect("roomholder", 501);
+        string passcode = new Random().Next(1000, 10000).ToString();
+        Assert.True(host.CreateRoom(true, passcode, 0, 1001001, 2));
+        Run(() => host.IsJoinedRoom, host);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new ChatTests.LoginSteps()).Error);
+
+        ChatTests.RunTask(new WebApi.SearchFriendRoomTask(passcode, 0));
+        var found = Assert.Single(PhotonRoom.Instance.SearchRoomResult);
+        Assert.Equal(host.CurrentRoom.Name, found.RoomName);
+        Assert.Equal("roomholder", found.MasterName);
+
+        ChatTests.RunTask(new WebApi.JoinFriendRoomTask(passcode, 0, found.RoomName));
+        var guest = PhotonManager.Instance.Client;
+        Run(() => { UnityEngine.PlayerLoop.Frame(); return guest.IsJoinedRoom && host.CurrentRoom.PlayerCount == 2; }, host);
+        Assert.Equal(passcode, guest.RoomPasscode);
+
+        guest.Disconnect();
+        host.Disconnect();
+        UnityEngine.PlayerLoop.Reset();
+    }
+
+    [Fact]
     public void JoinRandomMatchesOnlyRoomsWhoseSqlKeyIsInRangeAndPropertiesEqual()
     {
         var host = Connect("ranked", 201);
