@@ -10,6 +10,7 @@ public static partial class EngineContent
 {
     static partial void LayOnlineContent()
     {
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) LayFriendMatchContent();
         SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
         GameObject global = common.UiPrefabs.Select(d => d.Prefab).First(p => p.name == "GlobalMenuUi");
         var menu = global.GetComponents<UI.GlobalMenuUi>().FirstOrDefault() ?? global.AddComponent<UI.GlobalMenuUi>();
@@ -65,10 +66,10 @@ public static partial class EngineContent
         return prefab;
     }
 
-    /// <summary>A vertical list of one column whose rows are copies of the row prefab.</summary>
+    /// <summary>A list of one column (one row, a side list) whose rows are copies of the row prefab.</summary>
     static void ChatRowList(UI.BasicListBase list, GameObject row)
     {
-        list.ColumNum = 1;
+        list.ColumNum = list.RowNum = 1;
         list.ObjectPrefab = row;
         if (list.ListContainer == null) list.ListContainer = Child(list.gameObject, "ListContainer");
     }
@@ -79,5 +80,64 @@ public static partial class EngineContent
         FieldInfo f = component.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
         if (value != null) f.SetValue(component, value);
         return f.GetValue(component);
+    }
+
+    /// <summary>The battle menu's screens on the way to a friend room, from the top's buttons to the room.</summary>
+    static void LayFriendMatchContent()
+    {
+        // The battle menu's UI prefab is laid by the battle's content.
+        GameObject prefab = Resources.Load<GameObject>("BattleMenuSceneAssets").GetComponents<SceneAssets>()
+            .SelectMany(a => a.UiPrefabs).Select(d => d.Prefab).FirstOrDefault(p => p.name == "BattleMenuUi");
+        if (prefab == null) return;
+        var menu = prefab.GetComponents<UI.BattleMenuUi>().FirstOrDefault() ?? prefab.AddComponent<UI.BattleMenuUi>();
+        var bg = menu.BGPrefab.GetComponents<UI.BattleMenuBG>().FirstOrDefault() ?? menu.BGPrefab.AddComponent<UI.BattleMenuBG>();
+        if (bg.BGList != null && bg.BGList.Length > 0) return;
+        bg.BGList = bg.ColorOverList = new[] { BlankSprite(), BlankSprite() };
+        // The top's friend battle (make a room) and enter-a-room buttons.
+        foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuFriendBattle, UI.EButtonID.BattleMenuConvergeFriend })
+            Child(menu.TopPrefab, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+        // The passcode input: a key a digit, the search (join) and create (invite) buttons.
+        GameObject input = menu.RoomPasscodeInputPrefab;
+        var passcode = input.GetComponents<UI.BattleMenuRoomPasscodeInput>().FirstOrDefault() ?? input.AddComponent<UI.BattleMenuRoomPasscodeInput>();
+        for (UI.EButtonID id = UI.EButtonID.BattleMenuKeyNum0; id <= UI.EButtonID.BattleMenuKeyNum9; id++)
+            Child(input, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+        passcode.SearchRoomButton.ButtonID = UI.EButtonID.BattleMenuJoinRoom;
+        passcode.CreateRoomButton.ButtonID = UI.EButtonID.BattleMenuRoomInvite;
+        // The friend battle's quest groups: a row a group, a button on the row.
+        GameObject groups = menu.QuestGroupSelectPrefab;
+        var groupSelect = groups.GetComponents<UI.BattleMenuQuestGroupSelect>().FirstOrDefault() ?? groups.AddComponent<UI.BattleMenuQuestGroupSelect>();
+        GameObject groupRow = GameObject.CreatePlaceholder("TopQuestButton");
+        groupRow.AddComponent<UI.BattleMenuTopQuestButton>();
+        groupRow.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
+        ChatRowList(groupSelect.FriendBattleList, groupRow);
+        // The group's quests: a button on each of the three places (before, current, after).
+        var quests = (menu.QuestPrefab.GetComponents<UI.BattleMenuQuest>().FirstOrDefault() ?? menu.QuestPrefab.AddComponent<UI.BattleMenuQuest>()).QuestList;
+        quests.QuestRoot = Enumerable.Range(0, 3).Select(i => Child(quests.gameObject, "Quest" + i)).ToArray();
+        for (int i = 0; i < 3; i++) quests.QuestRoot[i].AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuQuest0 + i;
+        var questButton = quests.QuestPrefab.AddComponent<UI.BattleMenuQuestButton>();
+        // The button's title background, a sprite and an outline colour a difficulty (deeper than placeholders are filled).
+        var titleBG = questButton.TitleBG = Child(quests.QuestPrefab, "TitleBG").AddComponent<UI.BattleMenuQuestMapTitleBG>();
+        titleBG.BGSpriteList = new[] { BlankSprite(), BlankSprite(), BlankSprite() };
+        titleBG.OutlineColorList = new[] { Color.white, Color.white, Color.white };
+        // The room's entries: a layout a room kind (alone, two on two, two, three, four players), an image a seat.
+        var entries = (menu.QuestInfoPrefab.GetComponents<UI.BattleMenuQuestInfo>().FirstOrDefault() ?? menu.QuestInfoPrefab.AddComponent<UI.BattleMenuQuestInfo>()).opponentInfo;
+        entries.EntryPlayerInfoList = Enum.GetNames(typeof(UI.BattleMenuQuestInfoEntryCharactorInfo.EntryPlayerListType)).Select(name =>
+        {
+            var layout = Child(entries.gameObject, name).AddComponent<UI.BattleMenuQuestEntryPlayerInfoBase>();
+            layout.PlayerImageList = Enumerable.Range(0, UI.BattleMenuQuestInfo.MaxPlayers).Select(i => Child(layout.gameObject, "Player" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
+            return layout;
+        }).ToArray();
+        // The rooms found: a row a room, a button on the row.
+        GameObject rooms = menu.ConvergeFriendPerfab;
+        var roomMenu = rooms.GetComponents<UI.BattleMenuFriendBattleRoomMenu>().FirstOrDefault() ?? rooms.AddComponent<UI.BattleMenuFriendBattleRoomMenu>();
+        GameObject roomRow = GameObject.CreatePlaceholder("FriendBattleRoomListButton");
+        roomRow.AddComponent<UI.BattleMenuFriendBattleRoomListButton>();
+        roomRow.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuConvergeFriendIcon;
+        ChatRowList(roomMenu.List, roomRow);
+    }
+
+    static Sprite BlankSprite()
+    {
+        return (Sprite)Activator.CreateInstance(typeof(Sprite), true);
     }
 }

@@ -38,6 +38,8 @@ namespace WebApi
             if (AfterLogin)
             {
                 steps.Add(() => new Checker(0));
+                // バトルメニューの吹き出しが開催中のイベント効果を見る
+                steps.Add(() => new ScheduleBuffEffect());
                 // チャットはログイン後に一度だけ認証して開く
                 steps.Add(() => new FirebaseToken());
                 steps.Add(() => new CoFirebaseWait());

@@ -192,6 +192,9 @@ public class Api
             return new JsonObject { ["quest_list"] = state.Quests(Me(req)) };
         case "ranking":
             return state.Ranking(Me(req));
+        case "schedule/buff/effect":
+            // No buff event is scheduled.
+            return new JsonObject { ["buff_effects"] = new JsonArray() };
         case "items":
             return new JsonObject { ["player_items"] = state.Items(Me(req)) };
         case "cards/new/flg/off":
