@@ -127,12 +127,16 @@ public static partial class EngineContent
             layout.PlayerImageList = Enumerable.Range(0, UI.BattleMenuQuestInfo.MaxPlayers).Select(i => Child(layout.gameObject, "Player" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
             return layout;
         }).ToArray();
-        // The rooms found: a row a room, a button on the row.
+        // The matching room: a player's panel a seat.
+        GameObject matching = menu.QuestMatchingRoomPrefab;
+        (matching.GetComponents<UI.BattleMenuQuestMatching>().FirstOrDefault() ?? matching.AddComponent<UI.BattleMenuQuestMatching>()).playerList =
+            Seats<UI.BattleMenuMatchingPlayerInfo>(matching);
+        // The rooms found: a row a room, a button on the row's content.
         GameObject rooms = menu.ConvergeFriendPerfab;
         var roomMenu = rooms.GetComponents<UI.BattleMenuFriendBattleRoomMenu>().FirstOrDefault() ?? rooms.AddComponent<UI.BattleMenuFriendBattleRoomMenu>();
         GameObject roomRow = GameObject.CreatePlaceholder("FriendBattleRoomListButton");
-        roomRow.AddComponent<UI.BattleMenuFriendBattleRoomListButton>();
-        roomRow.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuConvergeFriendIcon;
+        roomRow.AddComponent<UI.BattleMenuFriendBattleRoomListButtonRoot>().ButtonScript.gameObject.AddComponent<UI.ButtonBase>().ButtonID =
+            UI.EButtonID.BattleMenuConvergeFriendIcon;
         ChatRowList(roomMenu.List, roomRow);
     }
 
