@@ -1,7 +1,8 @@
 // Stand-in for the Photon cloud's master and game servers: holds lobbies and rooms for the Photon client
 // stand-in (stubs/Plugins/Photon). Rooms: create, join, join random by expected properties and SQL lobby
 // filter, leave, room and player properties (with compare-and-set), and events raised to the others,
-// fetched by polling. Values stay in the client's typed JSON form ([tag, payload]).
+// fetched by polling; a client silent past the disconnect timeout leaves its room.
+// Values stay in the client's typed JSON form ([tag, payload]).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,8 @@ public static class RoomEndpoints
     const int JoinFailedFoundActiveJoiner = 32750;
     const int OperationInvalid = -2;
     const int MaxKeptEvents = 2000;
+    // A client that sends nothing for this long has lost its connection: it leaves its room.
+    static readonly TimeSpan DisconnectTimeout = TimeSpan.FromSeconds(10);
 
     class Actor
     {
@@ -27,6 +30,7 @@ public static class RoomEndpoints
         public string Nick;
         public JsonObject Props = new JsonObject();
         public bool Inactive;
+        public DateTime LastSeen = DateTime.UtcNow;
     }
 
     class RoomEvent
@@ -82,10 +86,19 @@ public static class RoomEndpoints
             var body = (await JsonNode.ParseAsync(request.Body)) as JsonObject ?? new JsonObject();
             JsonObject answer;
             lock (sync) {
+                DropSilentActors();
                 answer = handler(body);
             }
             return Results.Text(answer.ToJsonString(), "application/json");
         });
+    }
+
+    static void DropSilentActors()
+    {
+        foreach (var room in rooms.Values.ToList()) {
+            room.Actors.RemoveAll(a => !a.Inactive && DateTime.UtcNow - a.LastSeen > DisconnectTimeout);
+            if (!room.Active.Any()) rooms.Remove(room.Name);
+        }
     }
 
     static JsonObject Error(int code, string message)
@@ -195,6 +208,7 @@ public static class RoomEndpoints
             room.Actors.Add(actor);
         }
         actor.Inactive = false;
+        actor.LastSeen = DateTime.UtcNow;
         actor.Nick = (string)user?["nick"] ?? string.Empty;
         Merge(actor.Props, user?["props"] as JsonObject);
         var answer = Snapshot(room);
@@ -301,9 +315,11 @@ public static class RoomEndpoints
             return Error(GameDoesNotExist, "no room " + body["room"]);
         }
         int nr = (int)(body["actor"] ?? 0);
-        if (!room.Actors.Any(a => a.Nr == nr && !a.Inactive)) {
+        var actor = room.Actors.FirstOrDefault(a => a.Nr == nr && !a.Inactive);
+        if (actor == null) {
             return Error(OperationInvalid, "actor " + nr + " is not in room " + room.Name);
         }
+        actor.LastSeen = DateTime.UtcNow;
         return null;
     }
 
