@@ -192,9 +192,9 @@ public class BattleMenuScene : SceneBase
 		}
 
 		var questGroupData = ResourceManager.QuestDatabase.TryGetQuestGroup(questGroupId);
-		// TryGetQuestGroup returns an entry with Id 0 rather than null when no group is found, so
-		// it is normalised to null.
-		if (questGroupData.Id == 0)
+		// TryGetQuestGroup returns null when no group is found (Home clears the group id to 0); an
+		// entry with Id 0 is normalised to null too.
+		if (questGroupData != null && questGroupData.Id == 0)
 		{
 			questGroupData = null;
 		}

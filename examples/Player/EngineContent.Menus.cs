@@ -62,7 +62,10 @@ public static partial class EngineContent
         "RankingRewardPurefab:RankingRewardMenuRoot SubMenuPrefab:HomeSubMenuRoot BuildingIconPrefab:BuildingIconBase " +
         "cardIconPrefab:BuildingListButtonRoot BuildingCombinerPrefab:BuildingCombinerUI " +
         "MultiBattleResumePrefab:MultiBattleResumeMenu StartButtonPrefab:PressStart HelperCardIconPrefab:BuildingListButtonRoot CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
-        "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot")
+        "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot " +
+        "QuestGroupSelectPrefab:BattleMenuQuestGroupSelect BattleMenuUi.QuestPrefab:BattleMenuQuest QuestSoloPrefab:BattleMenuQuestSelectForSingle " +
+        "RoomPasscodeInputPrefab:BattleMenuRoomPasscodeInput ConvergeFriendPerfab:BattleMenuFriendBattleRoomMenu BGPrefab:BattleMenuBG " +
+        "QuestMatchingRoomPrefab:BattleMenuQuestMatching")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
     /// <summary>The game's component types by name, those of the UI namespace first.</summary>
@@ -167,6 +170,17 @@ public static partial class EngineContent
             // A sprite and a colour a quest difficulty.
             difficulty.ImageList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum];
             difficulty.TextColorList = new Color[difficulty.ImageList.Length];
+            break;
+        case UI.BattleMenuTop top:
+            // A button a way to play: ranking, quest, event, friend battle, a friend's room.
+            top.RankingButton.ButtonID = UI.EButtonID.BattleMenuRankingBattle;
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuQuest, UI.EButtonID.BattleMenuEvent, UI.EButtonID.BattleMenuFriendBattle, UI.EButtonID.BattleMenuConvergeFriend })
+                MenuButton(top.gameObject, id);
+            break;
+        case UI.BattleMenuBG bg:
+            // A sprite a background type (normal, ranking).
+            bg.BGList = new Sprite[2];
+            bg.ColorOverList = new Sprite[2];
             break;
         case UI.ChatWindow window:
             // The window's lists are under its root, closed until the chat window opens.

@@ -31,6 +31,8 @@ namespace WebApi
                 steps.Add(() => new FriendsAll());
             }
             steps.Add(() => new Quests());
+            // バトルメニューがバフ効果を見る
+            steps.Add(() => new ScheduleBuffEffect());
             // ホームの準備でミッション数を、ホームの入り口でカウンターの更新を見るので、ホームに入る前に取る
             steps.Add(() => new Missions());
             steps.Add(() => new MissionsMissionCounters());

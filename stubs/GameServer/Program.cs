@@ -247,6 +247,9 @@ public class Api
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
         case "tutorial/status":
             return state.TutorialStatus(Me(req));
+        case "schedule/buff/effect":
+            // No buff is running: the battle menu shows its plain costs and rewards.
+            return new JsonObject { ["buff_effects"] = new JsonArray() };
         case "tutorial/next/step":
             return state.TutorialNextStep(Me(req), (int)req.Long("status", -1));
         }
