@@ -65,7 +65,7 @@ public static partial class EngineContent
         "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot " +
         "QuestGroupSelectPrefab:BattleMenuQuestGroupSelect BattleMenuUi.QuestPrefab:BattleMenuQuest QuestSoloPrefab:BattleMenuQuestSelectForSingle " +
         "RoomPasscodeInputPrefab:BattleMenuRoomPasscodeInput ConvergeFriendPerfab:BattleMenuFriendBattleRoomMenu BGPrefab:BattleMenuBG " +
-        "QuestMatchingRoomPrefab:BattleMenuQuestMatching")
+        "QuestMatchingRoomPrefab:BattleMenuQuestMatching MapIconPrefab:BattleMenuQuestMapButton QuestPrefab:BattleMenuQuestSelectForSingleDetaile")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
     /// <summary>The game's component types by name, those of the UI namespace first.</summary>
@@ -177,10 +177,35 @@ public static partial class EngineContent
             foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuQuest, UI.EButtonID.BattleMenuEvent, UI.EButtonID.BattleMenuFriendBattle, UI.EButtonID.BattleMenuConvergeFriend })
                 MenuButton(top.gameObject, id);
             break;
+        case UI.BattleMenuQuestMapPointManager map:
+            // The map's first section: eleven points with their names, a lock icon a section boundary.
+            Func<string, int, GameObject[]> points = (name, n) => Enumerable.Range(0, n).Select(i => Child(map.gameObject, name + i)).ToArray();
+            map.MapPointRoot = points("MapPoint", 11);
+            map.MapNameRoot = points("MapName", 11);
+            map.MapNameText = map.MapNameRoot.Select(o => o.AddComponent<UnityEngine.UI.Text>()).ToArray();
+            map.MapLockIcon = points("MapLockIcon", 5).Select(o => o.AddComponent<UI.BattleMenuQuestMapLockIcon>()).ToArray();
+            map.MapBGList = points("MapBG", 1);
+            break;
+        case UI.BattleMenuQuestMapButton icon:
+            icon.BaseRect = (RectTransform)icon.transform; // its size: shown while on the map's view
+            break;
+        case UI.BattleMenuSingleQuestButton quest:
+            // A root a number of opponents (one, two, three, two on two, three on one).
+            quest.CharacterRoot = Enumerable.Range(0, 5).Select(i => Child(quest.gameObject, "CharacterRoot" + i)).ToArray();
+            break;
+        case UI.BattleMenuQuestMapButtonLevel level:
+            level.Button.ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
+            level.SpriteList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum]; // a sprite a difficulty
+            break;
         case UI.BattleMenuBG bg:
             // A sprite a background type (normal, ranking).
             bg.BGList = new Sprite[2];
             bg.ColorOverList = new Sprite[2];
+            break;
+        case UI.BattleMenuQuestMapTitleBG titleBG:
+            // A sprite and an outline colour a quest difficulty.
+            titleBG.BGSpriteList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum];
+            titleBG.OutlineColorList = new Color[titleBG.BGSpriteList.Length];
             break;
         case UI.ChatWindow window:
             // The window's lists are under its root, closed until the chat window opens.
