@@ -202,6 +202,13 @@ public static partial class EngineContent
             bg.BGList = new Sprite[2];
             bg.ColorOverList = new Sprite[2];
             break;
+        case UI.BattleMenuQuestSelectForSingleDetaile detail:
+            // The quest's start (to its info) and its rewards.
+            (detail.DecideButton = Child(detail.gameObject, "DecideButton").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.BattleMenuBattleStart;
+            break;
+        case UI.BattleMenuQuestButton questButton:
+            (questButton.RewardButton = Child(questButton.gameObject, "RewardButton").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.BattleMenuQuestDetail;
+            break;
         case UI.BattleMenuQuestMapTitleBG titleBG:
             // A sprite and an outline colour a quest difficulty.
             titleBG.BGSpriteList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum];
