@@ -65,7 +65,8 @@ public static partial class EngineContent
         "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot " +
         "QuestGroupSelectPrefab:BattleMenuQuestGroupSelect BattleMenuUi.QuestPrefab:BattleMenuQuest QuestSoloPrefab:BattleMenuQuestSelectForSingle " +
         "RoomPasscodeInputPrefab:BattleMenuRoomPasscodeInput ConvergeFriendPerfab:BattleMenuFriendBattleRoomMenu BGPrefab:BattleMenuBG " +
-        "QuestMatchingRoomPrefab:BattleMenuQuestMatching MapIconPrefab:BattleMenuQuestMapButton QuestPrefab:BattleMenuQuestSelectForSingleDetaile")
+        "QuestMatchingRoomPrefab:BattleMenuQuestMatching MapIconPrefab:BattleMenuQuestMapButton QuestPrefab:BattleMenuQuestSelectForSingleDetaile " +
+        "OptionMenuPrefab:OptionMenuRoot GrantCodeMenuPrefab:GrantCodeMenu")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
     /// <summary>The game's component types by name, those of the UI namespace first.</summary>
@@ -188,6 +189,19 @@ public static partial class EngineContent
             break;
         case UI.BattleMenuQuestMapButton icon:
             icon.BaseRect = (RectTransform)icon.transform; // its size: shown while on the map's view
+            break;
+        case UI.OptionListButtonRoot option:
+            // A row's bar, its off and on buttons and its three-way buttons.
+            option.TypeBar = Child(option.gameObject, "TypeBar");
+            option.TypeBar.AddComponent<UI.OptionListBar>();
+            option.TypeYesNo = Child(option.gameObject, "TypeYesNo");
+            option.TypeChangeButton = Child(option.gameObject, "TypeChangeButton");
+            foreach (GameObject group in new[] { option.TypeYesNo, option.TypeYesNo, option.TypeChangeButton, option.TypeChangeButton, option.TypeChangeButton })
+                LayMenuObjects(Child(group, "OptionButton").AddComponent<UI.OptionListButton>(), depth + 1);
+            break;
+        case UI.MissionMenuRoot missions:
+            // A badge a mission tab (main, daily, limited).
+            missions.Badge = Enum.GetNames(typeof(UiScene.MissionTabType)).Select(name => Child(missions.gameObject, name + "Badge").AddComponent<UI.HomeButtonBadge>()).ToArray();
             break;
         case UI.BattleMenuSingleQuestButton quest:
             // A root a number of opponents (one, two, three, two on two, three on one).
