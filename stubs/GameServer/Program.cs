@@ -247,6 +247,9 @@ public class Api
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
         case "tutorial/status":
             return state.TutorialStatus(Me(req));
+        case "team":
+            // The player is in no team: no team is suggested, requested or inviting.
+            return new JsonObject { ["suggested_teams"] = new JsonArray(), ["requesting_teams"] = new JsonArray(), ["accepted_teams"] = new JsonArray() };
         case "schedule/buff/effect":
             // No buff is running: the battle menu shows its plain costs and rewards.
             return new JsonObject { ["buff_effects"] = new JsonArray() };
