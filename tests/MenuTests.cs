@@ -76,6 +76,16 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.True(dice.DiceList[0].infStock);
         Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Back);
 
+        // The mission list shows the player's active missions from the server, each under its tab; back, Home
+        // looks at the mission counters again.
+        var missions = UiSceneManager.Instance.GetViewModel<UiScene.MissionListViewModel>((int)UiSceneId.MissionMenuMain);
+        Open<UiScene.MissionListView>(UI.EButtonID.Home_Mission);
+        IEnumerable<int> listed = new[] { UiScene.MissionTabType.Main, UiScene.MissionTabType.Daily, UiScene.MissionTabType.HasLimite }
+            .SelectMany(tab => missions.GetList(tab)).Select(m => m.missionId);
+        Assert.NotEmpty(listed);
+        Assert.Equal(vm.Missions.Where(m => m.IsActive).Select(m => m.Id).OrderBy(id => id), listed.OrderBy(id => id));
+        Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Back);
+
         // The deck editor opens on the player's current deck.
         Open<UiScene.UiSceneDeckEdit>(UI.EButtonID.Machi_Deck_Edit);
         Assert.Equal(vm.CurrentDeckIndex, UiSceneManager.Instance.GetViewModel<UiScene.UiSceneDeckEditViewModel>((int)UiSceneId.DeckEdit).DeckIndex);

@@ -199,6 +199,13 @@ public static partial class EngineContent
             foreach (GameObject group in new[] { option.TypeYesNo, option.TypeYesNo, option.TypeChangeButton, option.TypeChangeButton, option.TypeChangeButton })
                 LayMenuObjects(Child(group, "OptionButton").AddComponent<UI.OptionListButton>(), depth + 1);
             break;
+        case UI.MissionListButton mission:
+            // A look for a mission and a passport mission; places for three rewards.
+            mission.BGImageList = mission.RewardImageList = new Sprite[2];
+            mission.AvatarColorList = mission.InfoColorList = mission.TimeTextColorList = mission.ProcressTextColorList = new Color[2];
+            mission.RewardList = Enumerable.Range(0, 3).Select(i => Child(mission.gameObject, "Reward" + i)).Select(o =>
+                { o.SetActive(false); var reward = o.AddComponent<UI.MissionListReward>(); LayMenuObjects(reward, depth + 1); o.SetActive(true); return reward; }).ToArray();
+            break;
         case UI.MissionMenuRoot missions:
             // A badge a mission tab (main, daily, limited).
             missions.Badge = Enum.GetNames(typeof(UiScene.MissionTabType)).Select(name => Child(missions.gameObject, name + "Badge").AddComponent<UI.HomeButtonBadge>()).ToArray();
