@@ -62,7 +62,11 @@ public static partial class EngineContent
         "RankingRewardPurefab:RankingRewardMenuRoot SubMenuPrefab:HomeSubMenuRoot BuildingIconPrefab:BuildingIconBase " +
         "cardIconPrefab:BuildingListButtonRoot BuildingCombinerPrefab:BuildingCombinerUI " +
         "MultiBattleResumePrefab:MultiBattleResumeMenu StartButtonPrefab:PressStart HelperCardIconPrefab:BuildingListButtonRoot CommonMenuUi.TitleMenuPrefab:TitleMenuRoot " +
-        "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot")
+        "TitleMenuUi.TitleMenuPrefab:TitleMenu GlobalMenuUi.ChatStampPrefab:ChatStampRoot " +
+        "QuestGroupSelectPrefab:BattleMenuQuestGroupSelect BattleMenuUi.QuestPrefab:BattleMenuQuest QuestSoloPrefab:BattleMenuQuestSelectForSingle " +
+        "RoomPasscodeInputPrefab:BattleMenuRoomPasscodeInput ConvergeFriendPerfab:BattleMenuFriendBattleRoomMenu BGPrefab:BattleMenuBG " +
+        "QuestMatchingRoomPrefab:BattleMenuQuestMatching MapIconPrefab:BattleMenuQuestMapButton QuestPrefab:BattleMenuQuestSelectForSingleDetaile " +
+        "OptionMenuPrefab:OptionMenuRoot GrantCodeMenuPrefab:GrantCodeMenu")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
     /// <summary>The game's component types by name, those of the UI namespace first.</summary>
@@ -167,6 +171,69 @@ public static partial class EngineContent
             // A sprite and a colour a quest difficulty.
             difficulty.ImageList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum];
             difficulty.TextColorList = new Color[difficulty.ImageList.Length];
+            break;
+        case UI.BattleMenuTop top:
+            // A button a way to play: ranking, quest, event, friend battle, a friend's room.
+            top.RankingButton.ButtonID = UI.EButtonID.BattleMenuRankingBattle;
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuQuest, UI.EButtonID.BattleMenuEvent, UI.EButtonID.BattleMenuFriendBattle, UI.EButtonID.BattleMenuConvergeFriend })
+                MenuButton(top.gameObject, id);
+            break;
+        case UI.BattleMenuQuestMapPointManager map:
+            // The map's first section: eleven points with their names, a lock icon a section boundary.
+            Func<string, int, GameObject[]> points = (name, n) => Enumerable.Range(0, n).Select(i => Child(map.gameObject, name + i)).ToArray();
+            map.MapPointRoot = points("MapPoint", 11);
+            map.MapNameRoot = points("MapName", 11);
+            map.MapNameText = map.MapNameRoot.Select(o => o.AddComponent<UnityEngine.UI.Text>()).ToArray();
+            map.MapLockIcon = points("MapLockIcon", 5).Select(o => o.AddComponent<UI.BattleMenuQuestMapLockIcon>()).ToArray();
+            map.MapBGList = points("MapBG", 1);
+            break;
+        case UI.BattleMenuQuestMapButton icon:
+            icon.BaseRect = (RectTransform)icon.transform; // its size: shown while on the map's view
+            break;
+        case UI.OptionListButtonRoot option:
+            // A row's bar, its off and on buttons and its three-way buttons.
+            option.TypeBar = Child(option.gameObject, "TypeBar");
+            option.TypeBar.AddComponent<UI.OptionListBar>();
+            option.TypeYesNo = Child(option.gameObject, "TypeYesNo");
+            option.TypeChangeButton = Child(option.gameObject, "TypeChangeButton");
+            foreach (GameObject group in new[] { option.TypeYesNo, option.TypeYesNo, option.TypeChangeButton, option.TypeChangeButton, option.TypeChangeButton })
+                LayMenuObjects(Child(group, "OptionButton").AddComponent<UI.OptionListButton>(), depth + 1);
+            break;
+        case UI.MissionListButton mission:
+            // A look for a mission and a passport mission; places for three rewards.
+            mission.BGImageList = mission.RewardImageList = new Sprite[2];
+            mission.AvatarColorList = mission.InfoColorList = mission.TimeTextColorList = mission.ProcressTextColorList = new Color[2];
+            mission.RewardList = Enumerable.Range(0, 3).Select(i => Child(mission.gameObject, "Reward" + i)).Select(o =>
+                { o.SetActive(false); var reward = o.AddComponent<UI.MissionListReward>(); LayMenuObjects(reward, depth + 1); o.SetActive(true); return reward; }).ToArray();
+            break;
+        case UI.MissionMenuRoot missions:
+            // A badge a mission tab (main, daily, limited).
+            missions.Badge = Enum.GetNames(typeof(UiScene.MissionTabType)).Select(name => Child(missions.gameObject, name + "Badge").AddComponent<UI.HomeButtonBadge>()).ToArray();
+            break;
+        case UI.BattleMenuSingleQuestButton quest:
+            // A root a number of opponents (one, two, three, two on two, three on one).
+            quest.CharacterRoot = Enumerable.Range(0, 5).Select(i => Child(quest.gameObject, "CharacterRoot" + i)).ToArray();
+            break;
+        case UI.BattleMenuQuestMapButtonLevel level:
+            level.Button.ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
+            level.SpriteList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum]; // a sprite a difficulty
+            break;
+        case UI.BattleMenuBG bg:
+            // A sprite a background type (normal, ranking).
+            bg.BGList = new Sprite[2];
+            bg.ColorOverList = new Sprite[2];
+            break;
+        case UI.BattleMenuQuestSelectForSingleDetaile detail:
+            // The quest's start (to its info) and its rewards.
+            (detail.DecideButton = Child(detail.gameObject, "DecideButton").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.BattleMenuBattleStart;
+            break;
+        case UI.BattleMenuQuestButton questButton:
+            (questButton.RewardButton = Child(questButton.gameObject, "RewardButton").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.BattleMenuQuestDetail;
+            break;
+        case UI.BattleMenuQuestMapTitleBG titleBG:
+            // A sprite and an outline colour a quest difficulty.
+            titleBG.BGSpriteList = new Sprite[Machikoro.MachikoroClient.GameConfig.QuestDifficultyNum];
+            titleBG.OutlineColorList = new Color[titleBG.BGSpriteList.Length];
             break;
         case UI.ChatWindow window:
             // The window's lists are under its root, closed until the chat window opens.

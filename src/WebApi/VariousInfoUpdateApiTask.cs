@@ -31,6 +31,8 @@ namespace WebApi
                 steps.Add(() => new FriendsAll());
             }
             steps.Add(() => new Quests());
+            // バトルメニューがバフ効果を見る
+            steps.Add(() => new ScheduleBuffEffect());
             // ホームの準備でミッション数を、ホームの入り口でカウンターの更新を見るので、ホームに入る前に取る
             steps.Add(() => new Missions());
             steps.Add(() => new MissionsMissionCounters());
@@ -38,8 +40,6 @@ namespace WebApi
             if (AfterLogin)
             {
                 steps.Add(() => new Checker(0));
-                // バトルメニューの吹き出しが開催中のイベント効果を見る
-                steps.Add(() => new ScheduleBuffEffect());
                 // チャットはログイン後に一度だけ認証して開く
                 steps.Add(() => new FirebaseToken());
                 steps.Add(() => new CoFirebaseWait());

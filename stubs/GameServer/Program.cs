@@ -195,9 +195,6 @@ public class Api
             return new JsonObject { ["quest_list"] = state.Quests(Me(req)) };
         case "ranking":
             return state.Ranking(Me(req));
-        case "schedule/buff/effect":
-            // No buff event is scheduled.
-            return new JsonObject { ["buff_effects"] = new JsonArray() };
         case "items":
             return new JsonObject { ["player_items"] = state.Items(Me(req)) };
         case "cards/new/flg/off":
@@ -253,6 +250,12 @@ public class Api
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
         case "tutorial/status":
             return state.TutorialStatus(Me(req));
+        case "team":
+            // The player is in no team: no team is suggested, requested or inviting.
+            return new JsonObject { ["suggested_teams"] = new JsonArray(), ["requesting_teams"] = new JsonArray(), ["accepted_teams"] = new JsonArray() };
+        case "schedule/buff/effect":
+            // No buff is running: the battle menu shows its plain costs and rewards.
+            return new JsonObject { ["buff_effects"] = new JsonArray() };
         case "tutorial/next/step":
             return state.TutorialNextStep(Me(req), (int)req.Long("status", -1));
         }
