@@ -23,4 +23,37 @@ static class TestData
         UnityEngine.PlayerLoop.Reset();
         typeof(AppInitializer).GetProperty(nameof(AppInitializer.HasResourceManagerDependedSetup)).SetValue(null, false);
     }
+
+    static readonly UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> layContent =
+        (scene, mode) => EngineContent.Lay();
+
+    /// <summary>Starts the program as the Player does: a new program, the engine content laid as each scene loads, the first scene.</summary>
+    internal static void StartProgram()
+    {
+        NewProgram();
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= layContent;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += layContent;
+        UnityEngine.SceneManagement.SceneManager.LoadScene(AppScene.SplashScreen);
+    }
+
+    /// <summary>Ends the program: its scenes and objects are not left to the next test.</summary>
+    internal static void EndProgram()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= layContent;
+        UnityEngine.PlayerLoop.Reset();
+    }
+
+    /// <summary>The active game button of that ID that the game registered (the last made), as the Player's --press finds it.</summary>
+    internal static UI.ButtonBase Button(UI.EButtonID id)
+    {
+        return System.Linq.Enumerable.LastOrDefault(UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>(), b => b.ButtonID == id && b.interactable);
+    }
+
+    /// <summary>Taps that button, as the Player's --press does.</summary>
+    internal static bool Press(UI.EButtonID id)
+    {
+        UI.ButtonBase button = Button(id);
+        if (button != null) button.onReleased.Invoke();
+        return button != null;
+    }
 }

@@ -8,19 +8,17 @@ using Xunit;
 
 public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
-    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
 
     public void Dispose()
     {
-        SceneManager.sceneLoaded -= layContent;
-        PlayerLoop.Reset();
+        TestData.EndProgram();
     }
 
     /// <summary>Taps the button of that ID, as the Player's --press does, and runs frames until the top menu
     /// screen is a T that has faded in.</summary>
     static T Open<T>(UI.EButtonID id) where T : UiSceneView
     {
-        return Open<T>(Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable));
+        return Open<T>(TestData.Button(id));
     }
 
     static T Open<T>(UI.ButtonBase button, int frames = 600) where T : UiSceneView
@@ -39,9 +37,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         // The program started and logged in as StartTests' title login does: Start, OK on the first login's
         // pop-up (the download), Start again, and Home.
         AssetBundles.AssetBundleManager.CleanCache();
-        TestData.NewProgram();
-        SceneManager.sceneLoaded += layContent;
-        SceneManager.LoadScene(AppScene.SplashScreen);
+        TestData.StartProgram();
         for (int frame = 0; frame < 20000 && !(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView); frame++)
         {
             PlayerLoop.Frame();
@@ -49,7 +45,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
             {
                 var top = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;
                 UI.EButtonID id = top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start;
-                Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable)?.onReleased.Invoke();
+                TestData.Press(id);
             }
         }
         Assert.IsType<UiScene.HomeMenuMainView>(UiSceneManager.Instance.TopSceneView);

@@ -6,26 +6,17 @@ using Xunit;
 
 public class StartTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
-    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
-
-    static void StartProgram()
-    {
-        TestData.NewProgram(); // the program starts with no objects left by other tests
-        SceneManager.sceneLoaded += layContent;
-        SceneManager.LoadScene(AppScene.SplashScreen);
-    }
 
     // The program ends with the test: its scenes and objects are not left to the next test.
     public void Dispose()
     {
-        SceneManager.sceneLoaded -= layContent;
-        PlayerLoop.Reset();
+        TestData.EndProgram();
     }
 
     [Fact]
     public void FirstSceneReachesTitleWithItsMenuScreen()
     {
-        StartProgram();
+        TestData.StartProgram(); // the program starts with no objects left by other tests
 
         var scenes = new List<string>();
         for (int frame = 0; frame < 3000; frame++)
@@ -46,7 +37,7 @@ public class StartTests : IClassFixture<LinkServerFixture>, System.IDisposable
         // As a player does: Start; the first login finds no bundles saved (OK on the error pop-up goes to the
         // download, then back to the title); Start again logs in and goes Home.
         AssetBundles.AssetBundleManager.CleanCache(); // a first start: no bundles saved by an earlier test
-        StartProgram();
+        TestData.StartProgram(); // the program starts with no objects left by other tests
         var scenes = new List<string>();
         UiSceneView shown = null;
         int shownSince = 0;
@@ -57,20 +48,13 @@ public class StartTests : IClassFixture<LinkServerFixture>, System.IDisposable
             if (scenes.LastOrDefault() != name) scenes.Add(name);
             UiSceneView top = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;
             if (top != shown) { shown = top; shownSince = frame; }
-            if (frame - shownSince == 100) Press(top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start);
+            if (frame - shownSince == 100) TestData.Press(top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start);
         }
 
         Assert.Equal(new[] { AppScene.SplashScreen, AppScene.Title, AppScene.Download, AppScene.Title, AppScene.Home }, scenes);
         Assert.IsType<UiScene.HomeMenuMainView>(UiSceneManager.Instance.TopSceneView);
         Assert.NotNull(Machikoro.MachikoroClient.ViewModel.Missions);
         AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
-    }
-
-    /// <summary>Taps the active game button of that ID, as the Player's --press does.</summary>
-    static void Press(UI.EButtonID id)
-    {
-        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable);
-        if (button != null) button.onReleased.Invoke();
     }
 
     [Fact]

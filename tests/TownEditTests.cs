@@ -12,12 +12,9 @@ using Xunit;
 
 public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
-    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
-
     public void Dispose()
     {
-        SceneManager.sceneLoaded -= layContent;
-        PlayerLoop.Reset();
+        TestData.EndProgram();
     }
 
     static bool Frames(System.Func<bool> done, int max = 4000)
@@ -34,18 +31,14 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     static bool Press(UI.EButtonID id)
     {
         Frames(() => false, 100); // the screen settles first
-        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().LastOrDefault(b => b.ButtonID == id && b.interactable);
-        button?.onReleased.Invoke();
-        return button != null;
+        return TestData.Press(id);
     }
 
     /// <summary>Goes Home as a first start does (Start, OK on the pop-up: the download, Start) and waits for the town.</summary>
     static HomeScene GoHome()
     {
         AssetBundles.AssetBundleManager.CleanCache();
-        TestData.NewProgram();
-        SceneManager.sceneLoaded += layContent;
-        SceneManager.LoadScene(AppScene.SplashScreen);
+        TestData.StartProgram();
         Assert.True(Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.TitleMenuMainView));
         Assert.True(Press(UI.EButtonID.Title_Start));
         Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.SystemWebApiErrorView));

@@ -7,7 +7,6 @@ using Xunit;
 
 public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
-    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
     private readonly LinkServerFixture server;
     private string savedDId, savedSId;
 
@@ -43,9 +42,7 @@ public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     /// title's login succeeds and, if named, that scene loads.</summary>
     private void LogInAsTitleDoes(bool newPlayer, string untilScene)
     {
-        TestData.NewProgram();
-        SceneManager.sceneLoaded += layContent;
-        SceneManager.LoadScene(AppScene.SplashScreen);
+        TestData.StartProgram();
         UiSceneView top = null;
         WebApi.LoginApiTask login = null;
         for (int frame = 0, since = 0; frame < 20000; frame++) {
@@ -66,7 +63,6 @@ public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposabl
                     if (b.ButtonID == id && b.interactable) { b.onReleased.Invoke(); break; }
             }
         }
-        SceneManager.sceneLoaded -= layContent;
         if (untilScene != null) Assert.Equal(untilScene, SceneManager.GetActiveScene().name);
     }
 

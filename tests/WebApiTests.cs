@@ -8,7 +8,6 @@ using Xunit;
 
 public class WebApiTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
-    static readonly UnityEngine.Events.UnityAction<Scene, LoadSceneMode> layContent = (scene, mode) => EngineContent.Lay();
     private readonly LinkServerFixture server;
 
     public WebApiTests(LinkServerFixture server)
@@ -95,9 +94,7 @@ public class WebApiTests : IClassFixture<LinkServerFixture>, System.IDisposable
     /// shown (less the connecting screen).</summary>
     private List<string> StartUntilLoggedIn()
     {
-        TestData.NewProgram();
-        SceneManager.sceneLoaded += layContent;
-        SceneManager.LoadScene(AppScene.SplashScreen);
+        TestData.StartProgram();
         var shown = new List<string>();
         UiSceneView top = null;
         for (int frame = 0, since = 0; frame < 20000 && !(top is UiScene.TitleMenuMainView && TitleLogin() != null && TitleLogin().IsSucceeded); frame++) {
@@ -109,17 +106,10 @@ public class WebApiTests : IClassFixture<LinkServerFixture>, System.IDisposable
             }
             if (now != top) { top = now; since = frame; }
             if (frame - since == 100)
-                Press(top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : top is UiScene.TermsOfServiceView ? UI.EButtonID.TermsOfService_Agree : UI.EButtonID.Title_Start);
+                TestData.Press(top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : top is UiScene.TermsOfServiceView ? UI.EButtonID.TermsOfService_Agree : UI.EButtonID.Title_Start);
         }
-        SceneManager.sceneLoaded -= layContent;
         Assert.True(TitleLogin().IsSucceeded);
         return shown;
-    }
-
-    private static void Press(UI.EButtonID id)
-    {
-        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().FirstOrDefault(b => b.ButtonID == id && b.interactable);
-        if (button != null) button.onReleased.Invoke();
     }
 
     // The program ends with the test; the next test starts with no bundles saved.
