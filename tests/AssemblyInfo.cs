@@ -56,4 +56,14 @@ static class TestData
         if (button != null) button.onReleased.Invoke();
         return button != null;
     }
+
+    /// <summary>Runs frames while the server stand-in answers in real time (up to 10 s), until done.</summary>
+    internal static bool Frames(System.Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++) {
+            UnityEngine.PlayerLoop.Frame();
+            System.Threading.Thread.Sleep(10);
+        }
+        return done();
+    }
 }

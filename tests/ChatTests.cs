@@ -33,18 +33,10 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
     internal static T RunTask<T>(T task) where T : WebApiTask
     {
         WebApiManager.StartTask(task);
-        Assert.True(Frames(() => task.IsFinished));
+        Assert.True(TestData.Frames(() => task.IsFinished));
         return task;
     }
 
-    private static bool Frames(Func<bool> done)
-    {
-        for (int i = 0; i < 1000 && !done(); i++) {
-            PlayerLoop.Frame();
-            Thread.Sleep(10);
-        }
-        return done();
-    }
 
     /// <summary>Another player on another device: made, logged in, given its chat token by the web API.</summary>
     private static (ulong id, string chatToken) OtherPlayer()
@@ -94,7 +86,7 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
         AppWebApi.UpdatePlayerModel(me);
 
         // The message shows as the window's last line, with its sender.
-        Assert.True(Frames(() => texts().Contains(body)));
+        Assert.True(TestData.Frames(() => texts().Contains(body)));
         Assert.Contains("neighbour", texts());
     }
 }

@@ -16,19 +16,10 @@ public class SdkTests : IClassFixture<LinkServerFixture>
     {
         bool done = false;
         new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(api.PostProcessRoutine(), () => done = true));
-        Assert.True(Frames(() => done));
+        Assert.True(TestData.Frames(() => done));
         return api;
     }
 
-    /// <summary>Runs frames while the Link server answers in real time (up to 10 s).</summary>
-    private static bool Frames(Func<bool> done)
-    {
-        for (int i = 0; i < 1000 && !done(); i++) {
-            PlayerLoop.Frame();
-            Thread.Sleep(10);
-        }
-        return done();
-    }
 
     private static IEnumerator Wrap(IEnumerator routine, Action onEnd)
     {
@@ -45,7 +36,7 @@ public class SdkTests : IClassFixture<LinkServerFixture>
         string token = LinkManager.LinkAuthToken;
         Assert.False(string.IsNullOrEmpty(token));
         LinkAuth.ConnectLinkAuthTokenWithProvider();
-        Assert.True(Frames(() => PlayerPrefs.GetString("LinkTakeoverCode", "") != ""));
+        Assert.True(TestData.Frames(() => PlayerPrefs.GetString("LinkTakeoverCode", "") != ""));
         string code = PlayerPrefs.GetString("LinkTakeoverCode", "");
 
         // Second device: no token of its own; the restore dialog is given the code.
@@ -65,7 +56,7 @@ public class SdkTests : IClassFixture<LinkServerFixture>
     private static T RunTask<T>(T task) where T : WebApiTask
     {
         WebApiManager.StartTask(task);
-        Assert.True(Frames(() => task.IsFinished));
+        Assert.True(TestData.Frames(() => task.IsFinished));
         return task;
     }
 
