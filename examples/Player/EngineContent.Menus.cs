@@ -242,6 +242,37 @@ public static partial class EngineContent
             foreach (string name in new[] { "ChannelList", "ConversationList" })
                 ((Component)typeof(UI.ChatWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).transform.SetParent(root.transform, false);
             break;
+        // The team, profile, etc and battle sub-screens' buttons (a field's button its id) and lists.
+        case UI.TeamMainMenuRoot teamTop:
+            MenuButton(teamTop.gameObject, UI.EButtonID.Team_Create);
+            MenuButton(teamTop.gameObject, UI.EButtonID.Team_Search);
+            MenuIds(teamTop, "invitedTeamButton", UI.EButtonID.Team_Invite);
+            break;
+        case UI.TeamCreateMenuRoot teamCreate:
+            MenuIds(teamCreate, "buttonDecide", UI.EButtonID.Team_Create_Decide, "buttonRecruiting", UI.EButtonID.Team_Create_Member);
+            MenuArray(teamCreate, "styleButtons", Enum.GetNames(typeof(Machikoro.TeamStyle)).Where(n => n != "none").ToArray(), UI.EButtonID.Team_Create_Style);
+            MenuButton(teamCreate.gameObject, UI.EButtonID.Team_Change_Emblem);
+            break;
+        case UI.TeamHomeRoot teamHome:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Team_Home_Setting, UI.EButtonID.Team_Home_Note, UI.EButtonID.Team_Home_Member,
+                UI.EButtonID.Team_Home_Donation, UI.EButtonID.Team_Home_Building, UI.EButtonID.Team_Change_Emblem })
+                MenuButton(teamHome.gameObject, id);
+            break;
+        case UI.TeamBoardListMenuRoot boardList:
+            MenuIds(boardList, "BoardCreateButton", UI.EButtonID.Team_BoardList_Create);
+            MenuArray(boardList, "BoardItemList", new[] { "Board0", "Board1", "Board2" });
+            break;
+        case UI.TeamBoardItemRoot board:
+            MenuIds(board, "DeleteButtonObj", UI.EButtonID.Team_BoardList_Delete, "NameEditbuttonObj", UI.EButtonID.Team_BoardList_Edit,
+                "ViewButtonObj", UI.EButtonID.Team_BoardList_View);
+            MenuTexts(board, "BoardNameObj", "MessageNumTextObj", "UpdateTimeTextObj");
+            break;
+        case UI.TeamBoardCreateMenuRoot boardCreate:
+            MenuIds(boardCreate, "buttonDecide", UI.EButtonID.Team_BoardCreate_Decide);
+            break;
+        case UI.TeamBoardDetailRoot boardDetail:
+            MenuIds(boardDetail, "sendButton", UI.EButtonID.Team_BoardDetail_Send);
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {
@@ -283,6 +314,42 @@ public static partial class EngineContent
     static void MenuButton(GameObject obj, UI.EButtonID id)
     {
         Child(obj, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+    }
+
+    /// <summary>Gives the buttons of the component's fields (name, id, name, id ...) their ids.</summary>
+    static void MenuIds(Component c, params object[] fieldIds)
+    {
+        for (int i = 0; i + 1 < fieldIds.Length; i += 2)
+        {
+            FieldInfo f = c.GetType().GetField((string)fieldIds[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            GameObject obj = f.GetValue(c) as GameObject ?? ((Component)f.GetValue(c)).gameObject;
+            (obj.GetComponent<UI.ButtonBase>() ?? obj.AddComponent<UI.ButtonBase>()).ButtonID = (UI.EButtonID)fieldIds[i + 1];
+        }
+    }
+
+    /// <summary>Gives the objects of the component's fields a text.</summary>
+    static void MenuTexts(Component c, params string[] fields)
+    {
+        foreach (string field in fields)
+            ((GameObject)c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c)).AddComponent<UnityEngine.UI.Text>();
+    }
+
+    /// <summary>Fills the component's array field with one child a name, carrying the array's element type
+    /// (a button given the id).</summary>
+    static void MenuArray(Component c, string field, string[] names, UI.EButtonID id = UI.EButtonID.None)
+    {
+        FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        Type element = f.FieldType.GetElementType();
+        Array items = Array.CreateInstance(element, names.Length);
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject child = Child(c.gameObject, names[i]);
+            object item = element == typeof(GameObject) ? child : (object)child.AddComponent(element);
+            if (item is UI.ButtonBase button) button.ButtonID = id;
+            else if (item is Component component) LayMenuObjects(component, 1);
+            items.SetValue(item, i);
+        }
+        f.SetValue(c, items);
     }
 
     /// <summary>A list's layout: one column (one row sideways), its container, and a row prefab carrying

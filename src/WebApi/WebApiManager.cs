@@ -297,6 +297,12 @@ namespace WebApi
                 // 通信が成功したなら、通信してきたデータを処理させる。
                 result = webApi.OnReceived(errorCode, wwwText, wwwError, clientVersion);
             }
+            // A received call's follow-up (a team made is fetched again ...) runs before it is finished.
+            IEnumerator postProcess = result ? webApi.PostProcessRoutine() : null;
+            if (postProcess != null)
+            {
+                yield return StartCoroutine(postProcess);
+            }
 
             webApi.OnFinished();
 

@@ -122,6 +122,7 @@ public class SavedState
 {
     public ulong NextId { get; set; } = 1;
     public List<PlayerData> Players { get; set; } = new List<PlayerData>();
+    public List<TeamData> Teams { get; set; } = new List<TeamData>();
 }
 
 public class GameState
@@ -160,6 +161,8 @@ public class GameState
     }
 
     private ulong NextId() => saved.NextId++;
+    public ulong NewTeamId() => NextId();
+    public List<TeamData> Teams => saved.Teams;
 
     //------------------------------------------------------------------ players and sessions
 

@@ -119,6 +119,8 @@ public class Api
         // A shop list of one shop names the shop (its group) after the path.
         if (req.Path.Length == 3 && req.Path[0] == "shop" && req.Path[1] == "list")
             return new JsonObject { ["shop_items"] = state.ShopList(req.Path[2]) };
+        // The teams (Teams.cs), the profile's and the etc menu's edits.
+        if (path.StartsWith("team") && Teams.Dispatch(state, Me(req), req, path) is JsonNode teamAnswer) return teamAnswer;
         switch (path)
         {
         case "version/check":
@@ -250,9 +252,6 @@ public class Api
             return new JsonObject { ["login_bonuses"] = new JsonArray() };
         case "tutorial/status":
             return state.TutorialStatus(Me(req));
-        case "team":
-            // The player is in no team: no team is suggested, requested or inviting.
-            return new JsonObject { ["suggested_teams"] = new JsonArray(), ["requesting_teams"] = new JsonArray(), ["accepted_teams"] = new JsonArray() };
         case "schedule/buff/effect":
             // No buff is running: the battle menu shows its plain costs and rewards.
             return new JsonObject { ["buff_effects"] = new JsonArray() };
