@@ -273,6 +273,27 @@ public static partial class EngineContent
         case UI.TeamBoardDetailRoot boardDetail:
             MenuIds(boardDetail, "sendButton", UI.EButtonID.Team_BoardDetail_Send);
             break;
+        case UI.TeamDonationWindow donation:
+            // A button an amount, the button on the row the view reads its amount from.
+            MenuArray(donation, "Buttons", new[] { "Donate1000", "Donate5000", "Donate10000", "Donate50000" });
+            break;
+        case UI.TeamDonationButton donate:
+            (donate.Button = donate.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Team_Donation;
+            break;
+        case UI.TeamBuildingList buildings:
+            // A row a team card: its icon on its button.
+            GameObject cardIcon = Child(buildings.ObjectPrefab, "Team_Building_Icon");
+            cardIcon.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Team_Building_Icon;
+            LayMenuObjects(cardIcon.AddComponent<UI.TeamBuildingIcon>(), depth + 1);
+            break;
+        case UI.TeamBuildingWindow teamCard:
+            teamCard.ConfirmButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            MenuButton(teamCard.gameObject, UI.EButtonID.Common_Window_Close);
+            LayMenuObjects(teamCard.BattleCardPrefab.GetComponents<UI.BattleCard>().FirstOrDefault() ?? teamCard.BattleCardPrefab.AddComponent<UI.BattleCard>(), depth + 1);
+            break;
+        case UI.DetailRarityBG rarity:
+            rarity.RaritySprites = new Sprite[5]; // a sprite a rarity (1 to 4) and the landmarks'
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {

@@ -43,6 +43,8 @@ public static class Teams
     public const int MemberMax = 30;
     // Gold a team point costs (the client's GameConfig.team_point_gold_rate).
     public const int PointGoldRate = 100;
+    // Team points a team card costs to build (its first level's in the client's SOTeamCards).
+    public const int CardCreatePoint = 10;
 
     public static TeamData Of(GameState state, PlayerData p) => state.Teams.FirstOrDefault(t => t.Members.ContainsKey(p.Id));
 
@@ -194,7 +196,7 @@ public static class Teams
         {
             var t = Mine(state, me);
             Lead(t, me);
-            int card = int.Parse(p[^1]), point = (int)req.Long("team_point");
+            int card = int.Parse(p[^1]), point = p[2] == "create" ? CardCreatePoint : (int)req.Long("team_point");
             if (point < 0 || point > t.Point) throw new ApiError("TEAM_0010", "not enough team points");
             t.Point -= point;
             t.Cards[card] = t.Cards.GetValueOrDefault(card) + point;
