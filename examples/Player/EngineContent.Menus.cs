@@ -66,6 +66,7 @@ public static partial class EngineContent
         "QuestGroupSelectPrefab:BattleMenuQuestGroupSelect BattleMenuUi.QuestPrefab:BattleMenuQuest QuestSoloPrefab:BattleMenuQuestSelectForSingle " +
         "RoomPasscodeInputPrefab:BattleMenuRoomPasscodeInput ConvergeFriendPerfab:BattleMenuFriendBattleRoomMenu BGPrefab:BattleMenuBG " +
         "QuestMatchingRoomPrefab:BattleMenuQuestMatching MapIconPrefab:BattleMenuQuestMapButton QuestPrefab:BattleMenuQuestSelectForSingleDetaile " +
+        "PopUpInputWindowSinglePrefab:PopUpInputRoot PopUpInputWindowMultiPrefab:PopUpInputRoot " +
         "OptionMenuPrefab:OptionMenuRoot GrantCodeMenuPrefab:GrantCodeMenu")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
@@ -162,6 +163,7 @@ public static partial class EngineContent
             // An item a SettingItem.
             typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setting,
                 Enum.GetNames(typeof(UI.TeamSettingMenuRoot.SettingItem)).Select(name => Child(setting.gameObject, name)).ToArray());
+            TeamSettingButtons(setting);
             break;
         case UI.ImageFontValueMaterials materials:
             // A material a font colour (none set: the labels keep theirs).
@@ -291,6 +293,17 @@ public static partial class EngineContent
             MenuButton(teamCard.gameObject, UI.EButtonID.Common_Window_Close);
             LayMenuObjects(teamCard.BattleCardPrefab.GetComponents<UI.BattleCard>().FirstOrDefault() ?? teamCard.BattleCardPrefab.AddComponent<UI.BattleCard>(), depth + 1);
             break;
+        case UI.PopUpInputRoot input:
+            MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Ok);
+            MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Cancel);
+            break;
+        case UI.TeamEmblemSelectMenu emblems:
+            MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
+            break;
+        case UI.TeamEmblemListButton emblem:
+            // The row's own button: the view reads the emblem from the button pressed.
+            (emblem.Button = emblem.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Team_Change_Emblem;
+            break;
         case UI.DetailRarityBG rarity:
             rarity.RaritySprites = new Sprite[5]; // a sprite a rarity (1 to 4) and the landmarks'
             break;
@@ -335,6 +348,15 @@ public static partial class EngineContent
     static void MenuButton(GameObject obj, UI.EButtonID id)
     {
         Child(obj, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+    }
+
+    /// <summary>A button on each team setting item (name, emblem, recruiting, style, comment, leave).</summary>
+    static void TeamSettingButtons(UI.TeamSettingMenuRoot setting)
+    {
+        var items = (GameObject[])typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(setting);
+        UI.EButtonID[] ids = { UI.EButtonID.Team_Setting_Name, UI.EButtonID.Team_Change_Emblem, UI.EButtonID.Team_Setting_Recruit,
+            UI.EButtonID.Team_Setting_Style, UI.EButtonID.Team_Setting_Comment, UI.EButtonID.Team_Setting_Leave };
+        for (int i = 0; i < ids.Length; i++) MenuButton(items[i], ids[i]);
     }
 
     /// <summary>Gives the buttons of the component's fields (name, id, name, id ...) their ids.</summary>
