@@ -297,6 +297,23 @@ public static partial class EngineContent
             MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Ok);
             MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Cancel);
             break;
+        case UI.TeamListItemRoot teamRow:
+            MenuButton(teamRow.GetItem().gameObject, UI.EButtonID.Team_List_Item); // the view reads the team from the row item above the button
+            break;
+        case UI.TeamProfileWindowRoot teamProfile:
+            MenuIds(teamProfile, "RequestButton", UI.EButtonID.Team_Profile_Request_Join, "WithdrawButton", UI.EButtonID.Team_Profile_Withdraw_Request,
+                "PermitButton", UI.EButtonID.Team_Profile_Permit_Invite, "RejectButton", UI.EButtonID.Team_Profile_Reject_Invite);
+            break;
+        case UI.TeamMemberListItemRoot memberRow:
+            MenuButton(memberRow.GetItem().gameObject, UI.EButtonID.Team_MemberList_Item);
+            break;
+        case UI.TeamMemberListRoot members:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Team_MemberList_Member, UI.EButtonID.Team_MemberList_Requested, UI.EButtonID.Team_MemberList_Invited })
+                MenuButton(members.gameObject, id);
+            break;
+        case UI.ListBalloon balloon:
+            ListBalloonButtons(balloon);
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;
@@ -348,6 +365,26 @@ public static partial class EngineContent
     static void MenuButton(GameObject obj, UI.EButtonID id)
     {
         Child(obj, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+    }
+
+    /// <summary>A list balloon's six buttons (List_Balloon_1 .. 6), each with its root and text.</summary>
+    static void ListBalloonButtons(UI.ListBalloon balloon)
+    {
+        FieldInfo buttons = typeof(UI.ListBalloon).GetField("Buttons", BindingFlags.Instance | BindingFlags.NonPublic);
+        Type type = buttons.FieldType.GetElementType();
+        Array items = Array.CreateInstance(type, 6);
+        for (int i = 0; i < items.Length; i++)
+        {
+            object item = Activator.CreateInstance(type, true);
+            GameObject root = Child(balloon.gameObject, "Balloon" + (i + 1));
+            type.GetField("RootObject").SetValue(item, root);
+            type.GetField("Text").SetValue(item, root.AddComponent<UnityEngine.UI.Text>());
+            var button = Child(root, "List_Balloon_" + (i + 1)).AddComponent<UI.ButtonBase>();
+            button.ButtonID = (UI.EButtonID)Enum.Parse(typeof(UI.EButtonID), "List_Balloon_" + (i + 1));
+            type.GetField("Button").SetValue(item, button);
+            items.SetValue(item, i);
+        }
+        buttons.SetValue(balloon, items);
     }
 
     /// <summary>A button on each team setting item (name, emblem, recruiting, style, comment, leave).</summary>
