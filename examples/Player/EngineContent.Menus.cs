@@ -314,6 +314,12 @@ public static partial class EngineContent
         case UI.ListBalloon balloon:
             ListBalloonButtons(balloon);
             break;
+        case UI.MemberManagementMenu management:
+            // The sub-leader (or member) button, then the leader and kick buttons.
+            MenuArray(management, "ButtonList", new[] { "Member_ChangeSubLeader", "Member_ChangeLeader", "Member_Kick" });
+            management.ButtonList[1].ButtonID = UI.EButtonID.Member_ChangeLeader;
+            management.ButtonList[2].ButtonID = UI.EButtonID.Member_Kick;
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;
