@@ -320,6 +320,31 @@ public static partial class EngineContent
             management.ButtonList[1].ButtonID = UI.EButtonID.Member_ChangeLeader;
             management.ButtonList[2].ButtonID = UI.EButtonID.Member_Kick;
             break;
+        case UI.PlayerProfileMenu profile:
+            // The own profile's edit buttons: name, comment, title (the fourth, the avatar's, is its button).
+            profile.ChangeButton = new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle, UI.EButtonID.None }
+                .Select(id => Child(profile.gameObject, "Change" + id)).ToArray();
+            for (int i = 0; i < 3; i++) MenuButton(profile.ChangeButton[i], new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle }[i]);
+            break;
+        case UI.EtcMenuAnotherRoot another:
+            MenuButton(another.gameObject, UI.EButtonID.Option_InputCode); // the present code's entry
+            break;
+        case UI.EditCommentMenu comment:
+            MenuButton(comment.gameObject, UI.EButtonID.Common_Window_Ok);
+            MenuButton(comment.gameObject, UI.EButtonID.Common_Window_No);
+            comment.InputField.name = "CommentField";
+            break;
+        case InputNameMenu nameInput when nameInput.GetComponentsInChildren<UI.ButtonBase>(true).All(b => b.ButtonID != UI.EButtonID.InputNameRename):
+            MenuButton(nameInput.gameObject, UI.EButtonID.InputNameRename);
+            nameInput.InputField.textComponent = Child(nameInput.InputField.gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+            break;
+        case ViolationReportWindow report:
+            report.ReportButton.ButtonID = UI.EButtonID.Common_Window_Yes;
+            MenuButton(report.gameObject, UI.EButtonID.Common_Window_No);
+            break;
+        case UI.InputCodeMenu code:
+            code.OKButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;

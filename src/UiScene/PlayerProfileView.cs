@@ -40,6 +40,12 @@ namespace UiScene
 					viewModel.IsFriend, viewModel.CanViewPlayerIndex, hasSubMenu, viewModel.ProfileType, false);
 				profileMenu.SetSubMenu(viewModel.SubMenuButtonList);
 				profileMenu.StartOpenAnimation();
+				// The header's back (and home) button leaves the profile.
+				GlobalMenuUi globalMenu = UIManager.Instance.GetGlobalMenuUi();
+				if (globalMenu != null)
+				{
+					globalMenu.HeaderMenuRoot.ShowMenu(false);
+				}
 				return false;
 			}
 			if (profileMenu.IsPlayingOpeningAnimation())
@@ -122,6 +128,15 @@ namespace UiScene
 			case EButtonID.ProfileTabReplay:
 				ChangeTab(PlayerProfileMenuRoot.TabType.Replay);
 				return true;
+			case EButtonID.InputNameRename:
+				GetViewModel<EtcMenuChangeNameViewModel>((int)UiSceneId.EtcMenuChangeName).Setup();
+				return OpenEdit(UiSceneId.EtcMenuChangeName);
+			case EButtonID.ChangeComment:
+				GetViewModel<EditCommentMenuViewModel>((int)UiSceneId.EditComment).Setup();
+				return OpenEdit(UiSceneId.EditComment);
+			case EButtonID.ChangePlayerTitle:
+				GetViewModel<PlayerTitleSelectMenuViewModel>((int)UiSceneId.PlayerTitleSelectMenu).Setup(ESortSet.PlayerTitle_Default);
+				return OpenEdit(UiSceneId.PlayerTitleSelectMenu);
 			case EButtonID.ProfileSubButton:
 				{
 					PlayerProfileSubMenuButton button = buttonPressed.GetComponentInParent<PlayerProfileSubMenuButton>();
@@ -142,6 +157,16 @@ namespace UiScene
 		public void BattleEnd()
 		{
 			OnBack();
+		}
+
+		/// <summary>
+		/// Opens an edit of the player's own profile (name, comment, title) over the profile.
+		/// </summary>
+		private bool OpenEdit(UiSceneId sceneId)
+		{
+			AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
+			EngineSingleton<UiSceneManager>.Instance.CreateScene((int)sceneId, SceneId);
+			return true;
 		}
 
 		private void ChangeTab(PlayerProfileMenuRoot.TabType tabType)

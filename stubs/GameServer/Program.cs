@@ -159,7 +159,7 @@ public class Api
             Me(req).Name = req.Str("new_name") ?? throw new ApiError("PLAYER_0002", "no name");
             return new JsonObject { ["player"] = state.Status(Me(req)) };
         case "player/comment":
-            Me(req).Comment = req.Str("comment") ?? "";
+            Me(req).Comment = req.Str("new_comment") ?? "";
             return new JsonObject { ["player"] = state.Status(Me(req)) };
         case "player/avatar":
             Me(req).AvatarId = (int)req.Long("avatar_id", Me(req).AvatarId);
