@@ -340,6 +340,10 @@ public static partial class EngineContent
             break;
         case ViolationReportWindow report:
             report.ReportButton.ButtonID = UI.EButtonID.Common_Window_Yes;
+            report.InputField.name = "ReportField";
+            report.InputField.gameObject.AddComponent<EndEditOnChange>();
+            report.ReportButton.gameObject.AddComponent<UnderPopUp>();
+
             MenuButton(report.gameObject, UI.EButtonID.Common_Window_No);
             break;
         case UI.InputCodeMenu code:
@@ -476,5 +480,30 @@ public static partial class EngineContent
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 if (f.FieldType.IsArray && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType.GetElementType()))
                     LayMenuObjects(Child(list.ObjectPrefab, f.FieldType.GetElementType().Name).AddComponent(f.FieldType.GetElementType()), 1);
+    }
+}
+
+/// <summary>Ends a report window's text edit on each change of its field (the stand-in's field has no end of edit).</summary>
+class EndEditOnChange : MonoBehaviour
+{
+    void Start()
+    {
+        GetComponent<UnityEngine.UI.InputField>().onValueChanged.AddListener(text => GetComponentInParent<ViolationReportWindow>().EndEditText());
+    }
+}
+
+/// <summary>A window's button under an open pop-up takes no tap (the pop-up's canvas covers it), so that a
+/// press of the pop-up's Yes reaches the pop-up.</summary>
+class UnderPopUp : MonoBehaviour
+{
+    bool covered, was;
+
+    void Update()
+    {
+        var button = GetComponent<UI.ButtonBase>();
+        bool popUp = UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal);
+        if (popUp && !covered) { was = button.interactable; button.interactable = false; }
+        else if (!popUp && covered) button.interactable = was;
+        covered = popUp;
     }
 }

@@ -123,6 +123,7 @@ public class SavedState
     public ulong NextId { get; set; } = 1;
     public List<PlayerData> Players { get; set; } = new List<PlayerData>();
     public List<TeamData> Teams { get; set; } = new List<TeamData>();
+    public List<ReportData> Reports { get; set; } = new List<ReportData>();
 }
 
 public class GameState
@@ -163,6 +164,7 @@ public class GameState
     private ulong NextId() => saved.NextId++;
     public ulong NewTeamId() => NextId();
     public List<TeamData> Teams => saved.Teams;
+    public List<ReportData> Reports => saved.Reports;
 
     //------------------------------------------------------------------ players and sessions
 

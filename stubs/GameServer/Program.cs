@@ -121,6 +121,7 @@ public class Api
             return new JsonObject { ["shop_items"] = state.ShopList(req.Path[2]) };
         // The teams (Teams.cs), the profile's and the etc menu's edits.
         if (path.StartsWith("team") && Teams.Dispatch(state, Me(req), req, path) is JsonNode teamAnswer) return teamAnswer;
+        if (path == "player/#/report") return Reports.Report(state, Me(req), ulong.Parse(req.Path[1]), req.Str("message"));
         switch (path)
         {
         case "version/check":
