@@ -103,7 +103,9 @@ namespace WebApi
         {
             this.webApi = webApi;
 
-            IEnumerator coroutine = ExecWebApi(webApi);
+            // A client-only call (Co*, Dummy) does its work on the client, as a task's step does.
+            var appApi = webApi as AppWebApi;
+            IEnumerator coroutine = appApi != null && AppWebApi.IsClientOnly(webApi.ApiId) ? appApi.ExecClientOnly() : ExecWebApi(webApi);
             return StartCoroutine(coroutine);
         }
 

@@ -8,6 +8,9 @@ public static class SiteEndpoints
     public static void Map(WebApplication app)
     {
         app.MapGet("/info", () => Results.Content("<html><body><h1>Information</h1></body></html>", "text/html; charset=utf-8"));
+        // The etc menu's pages: the privacy policy, the credits and the copyright.
+        foreach (string page in new[] { "policy", "credit", "copyright" })
+            app.MapGet("/" + page, () => Results.Content("<html><body><h1>" + page + "</h1></body></html>", "text/html; charset=utf-8"));
         app.MapPost("/inquiry", async (HttpRequest request) => {
             var form = await request.ReadFormAsync();
             string From(string key) => WebUtility.HtmlEncode(form[key].ToString());
