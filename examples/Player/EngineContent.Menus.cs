@@ -349,6 +349,14 @@ public static partial class EngineContent
         case UI.InputCodeMenu code:
             code.OKButton.ButtonID = UI.EButtonID.Common_Window_Ok;
             break;
+        case UI.MissionListButtonRoot missionRow:
+            MenuButton(missionRow.ButtonScript.gameObject, UI.EButtonID.Mission_ListButtonId); // the view reads the row above the button
+            break;
+        case UI.MissionInfoRoot missionInfo:
+            // A look for a mission and a passport mission; places for three rewards.
+            missionInfo.BGImageList = missionInfo.TitleImageList = new Sprite[2];
+            MenuArray(missionInfo, "RewardList", new[] { "Reward0", "Reward1", "Reward2" });
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;
