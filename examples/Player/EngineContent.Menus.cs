@@ -357,6 +357,14 @@ public static partial class EngineContent
             missionInfo.BGImageList = missionInfo.TitleImageList = new Sprite[2];
             MenuArray(missionInfo, "RewardList", new[] { "Reward0", "Reward1", "Reward2" });
             break;
+        case UI.BattleMenuRewardInfo rewards:
+            // The gold and first-drop titles, a row a rank (four players), places for three drops and two first drops.
+            MenuArray(rewards, "RewardTitle", new[] { "GoldTitle", "FirstItemTitle" });
+            MenuArray(rewards, "RankList", new[] { "Rank1", "Rank2", "Rank3", "Rank4" });
+            MenuArray(rewards, "DropRootList", new[] { "Drop0", "Drop1", "Drop2" });
+            MenuArray(rewards, "FirstDropRewardRoot", new[] { "FirstDrop0", "FirstDrop1" });
+            MenuButton(rewards.gameObject, UI.EButtonID.Common_Back); // the window's own close
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;
