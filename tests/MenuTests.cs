@@ -183,4 +183,45 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         // A sort of another group filters nothing out.
         Assert.Equal(Machikoro.TeamStyle.none, UiScene.TeamListViewModel.GetFilterStyle(ESortSet.TeamMember_Level));
     }
+
+    /// <summary>Runs a web API call as a screen does and waits for its end.</summary>
+    static bool Call(WebApi.WebApiBase api)
+    {
+        WebApi.WebApiManager.Start(api);
+        Assert.True(TestData.Frames(() => api.IsFinished));
+        return api.IsSucceeded;
+    }
+
+    [Fact]
+    public void TeamMadeIsAskedToJoinByASecondPlayerAndItsLeaderAcceptsThem()
+    {
+        // The program logged in and at Home, as the Player's presses take it there.
+        TestData.StartProgram();
+        for (int frame = 0; frame < 20000 && !(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView); frame++)
+        {
+            PlayerLoop.Frame();
+            if (frame % 300 == 299)
+                TestData.Press(UiSceneManager.Instance.TopSceneView is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start);
+        }
+        var vm = MachikoroClient.ViewModel;
+        // The team made is fetched again after it is made: the player leads it.
+        Assert.True(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Alpha", comment = "", style = TeamStyle.easy })));
+        Assert.Equal("Alpha", vm.MyTeam.Name);
+        Assert.Equal(TeamMemberStatus.Leader, vm.MyTeam.MyMemberStatus);
+        // A second player asks to join it; the leader sees the request and accepts it.
+        var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { CookieContainer = new System.Net.CookieContainer() })
+            { BaseAddress = new System.Uri(System.Environment.GetEnvironmentVariable("GAMESERVER_URL") + "api/") };
+        System.Func<string, string, System.Text.Json.JsonElement> post = (path, body) => System.Text.Json.JsonDocument.Parse(http.PostAsync(path,
+            new System.Net.Http.StringContent(body)).Result.Content.ReadAsStringAsync().Result).RootElement.GetProperty("body");
+        string sid = post("player/new", "{\"d_id\":\"second\"}").GetProperty("s_id").GetString();
+        http.GetAsync("token?d_id=second&s_id=" + sid).Wait();
+        post("team/" + vm.MyTeamId + "/request", "{}");
+        Assert.True(Call(new WebApi.Team()));
+        PlayerListItemViewModel second = vm.MyTeam.RequestedPlayers.Single();
+        Assert.True(Call(new WebApi.TeamTeamIdAccept(vm.MyTeamId, second.Id)));
+        Assert.Empty(vm.MyTeam.RequestedPlayers);
+        Assert.Equal(new[] { TeamMemberStatus.Leader, TeamMemberStatus.Member }, vm.MyTeam.Members.Select(m => m.TeamMemberStatus).OrderByDescending(m => m));
+        // A player in a team makes no other.
+        Assert.False(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Beta", comment = "", style = TeamStyle.easy })));
+    }
 }
