@@ -52,6 +52,9 @@ public class TownGoldTests : IClassFixture<LinkServerFixture>
 
         // The building's coins were last collected ten minutes ago; one coin a minute.
         MachikoroClient.GetTownGoldOfBuilding(building, 1f);
+        // The building's first record is saved on the device: a later start counts from it.
+        Assert.True(MachikoroClient.Instance.Load());
+        Assert.Contains(building, vm.LocalTownIncomeModel.BuildingIds);
         vm.LocalTownIncomeModel.CollectedTimes[vm.LocalTownIncomeModel.BuildingIds.IndexOf(building)] -= 600;
         int expected = MachikoroClient.GetTownGoldOfBuilding(building, vm.GetMyTownGoldMultiplier());
         Assert.Equal(10, expected);

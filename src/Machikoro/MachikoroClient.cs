@@ -513,6 +513,7 @@ namespace Machikoro
 			long now = ServerUnixTime;
 			TownIncome.BuildingIds.Add(uniqueId);
 			TownIncome.CollectedTimes.Add(now);
+			Instance.SaveTownIncomeModel();
 			return now;
 		}
 
