@@ -9,10 +9,12 @@ public static partial class EngineContent
     static partial void LayTownContent()
     {
         // The cards' rarity frames (a sprite a rarity, in each view) and category icons (a sprite a category),
-        // as the gacha's result cards show them.
+        // as the gacha's result cards show them, and the leagues' icons.
         int rarities = System.Enum.GetNames(typeof(Machikoro.RarityImageType)).Length;
         foreach (var set in new[] { ("RarityIconsRight", rarities), ("RarityIconsCenter", rarities), ("RarityIconsLeft", rarities),
-            ("CategoryIcons", System.Enum.GetNames(typeof(Machikoro.CardCategory)).Length) })
+            ("CategoryIcons", System.Enum.GetNames(typeof(Machikoro.CardCategory)).Length),
+            // The ranking leagues' icons (a sprite a league), in the lists and in the ranking result.
+            ("RankingLeagueIcons", 8), ("RankingLeagueIconsResult", 8), ("RankingLeagueIconsLong", 8) })
         {
             GameObject sprites = Resources.Load<GameObject>(set.Item1);
             if (sprites.GetComponents<SpriteSet>().Length == 0) sprites.AddComponent<SpriteSet>().Sprites = new Sprite[set.Item2];
@@ -35,6 +37,7 @@ public static partial class EngineContent
         LayProfileMenu(common.UiPrefabs.First(d => d.Prefab.name == "GlobalMenuUi").Prefab.GetComponent<UI.GlobalMenuUi>());
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Gacha") LayGachaSceneAssets();
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Home") return;
+        LayHomeEntryContent();
         SceneAssets home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>();
         if (home.UiPrefabs.Any(d => d.Prefab.name == "ShopMenuUi")) return;
         GameObject menu = home.UiPrefabs.First(d => d.Prefab.name == "HomeMenuUi").Prefab;
@@ -59,6 +62,39 @@ public static partial class EngineContent
         // The gacha of the server stand-in's catalog: its draw button.
         var material = Resources.Load<GameObject>("GachaResource_20001").GetComponent<UI.GachaMenuMaterialData>();
         material.GachaButtonPrefab.GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Gacha_Button;
+    }
+
+    /// <summary>Home's entry screens: the login bonus's card (ten day slots with a stamp each, a reward a slot with its
+    /// day's digits, its OK and page buttons), the ranking result and the league's promotion.</summary>
+    static void LayHomeEntryContent()
+    {
+        GameObject bonus = Resources.Load<GameObject>("LoginBonus_0001");
+        if (bonus.GetComponents<UI.LogInBonusMenu>().Length > 0) return;
+        var menu = bonus.AddComponent<UI.LogInBonusMenu>();
+        menu.PosMarker = Enumerable.Range(0, 10).Select(i => Child(bonus, "Day" + i)).ToArray();
+        menu.StampMaker = Enumerable.Range(0, 10).Select(i => Child(bonus, "Stamp" + i)).ToArray();
+        var item = menu.logInBonusMenuItemPrefab.AddComponent<UI.LogInBonusMenuItem>();
+        item.DayNumString = new[] { Child(item.gameObject, "OneDigit"), Child(item.gameObject, "TwoDigits") };
+        item.NumImage = new Sprite[11];
+        // A card reward's button (the card's detail).
+        var card = item.BuildingListPrefab.AddComponent<UI.BuildingListButtonRoot>();
+        card.ButtonScript.Button = Child(card.ButtonScript.gameObject, "Card").AddComponent<UI.ButtonBase>();
+        card.ButtonScript.Button.ButtonID = UI.EButtonID.Building_Type;
+        card.BuildingIconPrefab.AddComponent<UI.BuildingIconBase>();
+        menu.OkButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Login_Bonus_Close;
+        menu.NextButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Login_Bonus_NextCard;
+        // The ranking result's OK button, and its production: a place a group of ranks, a title a ranking type, the
+        // digits of the rank, and its close button.
+        var home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs.First(d => d.Prefab.name == "HomeMenuUi").Prefab.GetComponent<UI.HomeMenuUi>();
+        home.RankingResultPrefab.GetComponent<UI.RankingResultMenuRoot>().OkButton.ButtonID = UI.EButtonID.Ranking_Result_OK;
+        var production = home.RankingResultProductionPrefab.GetComponent<UI.RankingResultRoot>();
+        production.RankingRoot = Enumerable.Range(0, 5).Select(i => Child(production.gameObject, "Place" + i)).ToArray();
+        production.RankingTitleRoot = new[] { Child(production.gameObject, "Individual"), Child(production.gameObject, "Team") };
+        production.NumImage = new Sprite[10];
+        production.RankingNumSpriteTwoCulumn = new[] { "Ones", "Tens" }.Select(n => Child(production.gameObject, n).AddComponent<UnityEngine.UI.Image>()).ToArray();
+        Child(production.gameObject, "RankingResultClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.RankingResult_Close;
+        // The league promotion's or demotion's close button.
+        Child(home.RankingPromotionDemotionPrefab, "RankingPromotionClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.RankingPromotion_Close;
     }
 
     /// <summary>The friend search (its field tells the menu of each change, its search and ID buttons), the friend

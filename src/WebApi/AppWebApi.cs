@@ -300,6 +300,8 @@ namespace WebApi
             if (body.having_flags != null) vm.UpdatePlayerFlagList();
             if (body.quest_list != null) vm.UpdateQuestStatusList();
             if (body.card_book_list != null) vm.UpdateCardBookList();
+            if (body.login_bonuses != null) vm.SetupLoginBonusViewModel();
+            if (body.player != null) vm.PlayerInfo.Refresh();
             if (body.decks != null)
             {
                 for (int i = 0; i < body.decks.Length; ++i)

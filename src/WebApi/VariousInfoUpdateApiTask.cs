@@ -40,6 +40,8 @@ namespace WebApi
             if (AfterLogin)
             {
                 steps.Add(() => new Checker(0));
+                // ホームの入り口のレビュー誘導の文言
+                steps.Add(() => new DeliveryMaster());
                 // チャットはログイン後に一度だけ認証して開く
                 steps.Add(() => new FirebaseToken());
                 steps.Add(() => new CoFirebaseWait());

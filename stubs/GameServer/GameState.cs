@@ -61,6 +61,22 @@ public class PlayerData
     public HashSet<int> ClearedMissions { get; set; } = new HashSet<int>();
     // The tutorial step the player has reached (the client's GameProgress value; 3010 is past the tutorial).
     public int Tutorial { get; set; } = GameState.TutorialSteps[^1];
+    // Home's entry data: each login bonus's rewards got and the (UTC) day of the last; the battles of other players
+    // that picked this player as helper since its last login; its ranking: the period of its last request, its exp
+    // when that period began for it (the period's points are what it gained since), its league, and the result of
+    // the last period it played in (shown once, at a login).
+    public Dictionary<int, int> LoginBonusCounts { get; set; } = new Dictionary<int, int>();
+    public Dictionary<int, string> LoginBonusDays { get; set; } = new Dictionary<int, string>();
+    public int HelpCount { get; set; }
+    public int HelpGold { get; set; }
+    public ulong RankingId { get; set; }
+    public int RankingExpStart { get; set; }
+    public string League { get; set; } = "None";
+    public ulong ResultRankingId { get; set; }
+    public ulong ShownResultId { get; set; }
+    public int ResultRank { get; set; }
+    public int ResultPoint { get; set; }
+    public string ResultLeague { get; set; }
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -116,6 +132,33 @@ public class Catalog
     public int ExpPerLevel { get; set; } = 100;
     // The tutorial step a new player starts at: past the tutorial; 200 (the player made) starts it at the prologue.
     public int TutorialStart { get; set; } = GameState.TutorialSteps[^1];
+    // Home's entry data: the login bonuses (none by default), the gold a helper gets a battle, and the rankings:
+    // periods of RankingDays from RankingStart, the leagues D to SSS reached by a period's points (LeaguePoints).
+    public List<LoginBonusData> LoginBonuses { get; set; } = new List<LoginBonusData>();
+    public int HelpGold { get; set; } = 10;
+    public DateTime RankingStart { get; set; } = new DateTime(2026, 1, 5, 0, 0, 0, DateTimeKind.Utc);
+    public int RankingDays { get; set; } = 7;
+    public int[] LeaguePoints { get; set; } = { 1, 20, 50, 100, 200, 400, 800 };
+    // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above).
+    public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" } };
+}
+
+/// <summary>A login bonus: its rewards, a day each (given once a day, from the first again after the last).</summary>
+public class LoginBonusData
+{
+    public int Id { get; set; }
+    public string Type { get; set; } = "normal";
+    public int PageSize { get; set; } = 7;
+    public ItemAmount[] Rewards { get; set; } = new ItemAmount[0];
+}
+
+public class ReviewPointData
+{
+    public int Id { get; set; }
+    public string Point { get; set; }
+    public string Text { get; set; } = "Enjoying the game? Please rate it in the store.";
+    public string OkText { get; set; } = "Rate it";
+    public string CancelText { get; set; } = "Later";
 }
 
 public class SavedState
@@ -505,6 +548,130 @@ public class GameState
         p.ClearedMissions.Add(missionId);
         Give(p, mission.Reward);
         return new JsonObject { ["mission_list"] = MissionList(p), ["unlocked_mission_ids"] = new JsonArray() };
+    }
+
+    //------------------------------------------------------------------ Home's entry: login bonus, helpers, ranking result
+
+    static readonly string[] Leagues = { "None", "D", "C", "B", "A", "S", "SS", "SSS" };
+
+    /// <summary>What every request of a player brings: its ranking period moves on (closing the last one it
+    /// played in), and a battle started with another player as helper counts for that helper.</summary>
+    public void EntryRequest(PlayerData p, string path, long helperId)
+    {
+        ulong now = RankingIdAt(DateTime.UtcNow);
+        if (p.RankingId != now)
+        {
+            int points = p.Exp - p.RankingExpStart;
+            if (p.RankingId != 0 && points > 0)
+            {
+                p.ResultRankingId = p.RankingId;
+                p.ResultPoint = points;
+                p.ResultLeague = p.League == "None" ? "D" : p.League;
+                p.ResultRank = 1 + saved.Players.Count(q => q != p && PointsIn(q, p.RankingId) > points);
+                p.League = Leagues[Math.Max(1, catalog.LeaguePoints.Count(min => points >= min))];
+            }
+            p.RankingId = now;
+            p.RankingExpStart = p.Exp;
+        }
+        var helper = path == "battle/com/start" ? saved.Players.FirstOrDefault(q => q.Id == (ulong)helperId && q != p) : null;
+        if (helper != null)
+        {
+            helper.HelpCount++;
+            helper.HelpGold += catalog.HelpGold;
+        }
+    }
+
+    int PointsIn(PlayerData q, ulong rankingId) =>
+        q.RankingId == rankingId ? q.Exp - q.RankingExpStart : q.ResultRankingId == rankingId ? q.ResultPoint : 0;
+
+    ulong RankingIdAt(DateTime time) => (ulong)Math.Max(0, (int)((time - catalog.RankingStart).TotalDays / catalog.RankingDays)) + 1;
+
+    JsonObject RankingPeriod(ulong id) => new JsonObject
+    {
+        ["ranking_id"] = id,
+        ["start_at"] = catalog.RankingStart.AddDays((id - 1) * (double)catalog.RankingDays).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"),
+        ["end_at"] = catalog.RankingStart.AddDays(id * (double)catalog.RankingDays).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"),
+    };
+
+    /// <summary>A login: each login bonus gives its next day's reward once a (UTC) day; the gold of the battles the
+    /// player helped in is paid; the reply tells both, and the player's league.</summary>
+    public void LoginEntry(PlayerData p, JsonObject body)
+    {
+        body["login_bonuses"] = LoginBonuses(p, true);
+        body["after_login_status"] = new JsonObject { ["cheer_count"] = 0, ["cheer_diamond"] = 0, ["help_count"] = p.HelpCount, ["help_gold"] = p.HelpGold };
+        p.Gold += p.HelpGold;
+        p.HelpCount = p.HelpGold = 0;
+        var player = Status(p);
+        player["ranking"] = new JsonObject { ["league"] = p.League, ["group"] = 0, ["rank"] = 0, ["point"] = p.Exp - p.RankingExpStart };
+        body["player"] = player;
+    }
+
+    public JsonArray LoginBonuses(PlayerData p, bool login)
+    {
+        string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+        var list = new JsonArray();
+        foreach (var bonus in catalog.LoginBonuses.Where(b => b.Rewards.Length > 0))
+        {
+            bool got = login && p.LoginBonusDays.GetValueOrDefault(bonus.Id) != today;
+            if (got)
+            {
+                p.LoginBonusDays[bonus.Id] = today;
+                p.LoginBonusCounts[bonus.Id] = p.LoginBonusCounts.GetValueOrDefault(bonus.Id) + 1;
+                Give(p, bonus.Rewards[(p.LoginBonusCounts[bonus.Id] - 1) % bonus.Rewards.Length]);
+            }
+            // The day within the bonus's rewards, and the page of rewards it falls on and the page after it.
+            int day = (Math.Max(1, p.LoginBonusCounts.GetValueOrDefault(bonus.Id)) - 1) % bonus.Rewards.Length;
+            JsonArray Page(int first) => new JsonArray(bonus.Rewards.Skip(first).Take(bonus.PageSize).Select(r => (JsonNode)new JsonArray(Amount(r))).ToArray());
+            int page = day / bonus.PageSize * bonus.PageSize;
+            list.Add(new JsonObject
+            {
+                ["id"] = bonus.Id, ["type"] = bonus.Type, ["end_at"] = null, ["is_get"] = got, ["page_size"] = bonus.PageSize,
+                ["rewards_count"] = day + 1, ["current"] = Page(page),
+                ["next"] = page + bonus.PageSize < bonus.Rewards.Length ? Page(page + bonus.PageSize) : null,
+            });
+        }
+        return list;
+    }
+
+    /// <summary>The data the server delivers beside the master data: the review prompts (no dynamic settings).</summary>
+    public JsonObject DeliveryMaster() => new JsonObject
+    {
+        ["ReviewPoints"] = new JsonArray(catalog.ReviewPoints.Select(r => (JsonNode)new JsonObject { ["id"] = r.Id, ["label"] = r.Point,
+            ["text"] = r.Text, ["ok_text"] = r.OkText, ["cancel_text"] = r.CancelText, ["point"] = r.Point, ["enebled"] = true }).ToArray()),
+    };
+
+    /// <summary>The checker: the result of the last period the player played in, told once.</summary>
+    public JsonObject Checker(PlayerData p)
+    {
+        bool update = p.ResultRankingId != 0 && p.ResultRankingId != p.ShownResultId;
+        if (update) p.ShownResultId = p.ResultRankingId;
+        return new JsonObject
+        {
+            ["present_list"] = new JsonArray(),
+            ["ranking"] = new JsonObject { ["ranking_id"] = p.RankingId, ["new_id"] = p.RankingId, ["old_id"] = p.ResultRankingId, ["need_update"] = update },
+        };
+    }
+
+    /// <summary>The rankings: the current period's (the player's league and points in it) and the last one the
+    /// player played in, with the league it moved to.</summary>
+    public JsonObject Rankings(PlayerData p)
+    {
+        var body = Ranking(p);
+        var current = body["current_ranking"].AsObject();
+        foreach (var kv in RankingPeriod(p.RankingId)) current[kv.Key] = kv.Value?.DeepClone();
+        current["my_player"]["ranking"]["league"] = p.League;
+        current["my_player"]["ranking"]["point"] = p.Exp - p.RankingExpStart;
+        if (p.ResultRankingId == 0) return body;
+        var last = RankingPeriod(p.ResultRankingId);
+        var me = current["my_player"].DeepClone().AsObject();
+        me["ranking"] = new JsonObject { ["league"] = p.ResultLeague, ["group"] = 0, ["rank"] = p.ResultRank, ["point"] = p.ResultPoint };
+        last["my_player"] = me;
+        last["rankers"] = new JsonObject { ["solo"] = new JsonArray(), ["team"] = new JsonArray() };
+        body["last_ranking"] = last;
+        int moved = Array.IndexOf(Leagues, p.League) - Array.IndexOf(Leagues, p.ResultLeague);
+        body["league_motion"] = new JsonObject { ["solo"] = new JsonObject { ["last"] = p.ResultLeague, ["next"] = p.League,
+            ["motion"] = moved > 0 ? "promotion" : moved < 0 ? "demotion" : "" } };
+        return body;
     }
 
     //------------------------------------------------------------------ tutorial

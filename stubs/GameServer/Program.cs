@@ -116,6 +116,8 @@ public class Api
     private JsonNode Dispatch(Request req, HttpContext ctx)
     {
         string path = string.Join("/", req.Path.Select(p => long.TryParse(p, out _) ? "#" : p));
+        // Home's entry data: the ranking period each request of a player falls in, the helper a battle picks.
+        if (req.Player != null) state.EntryRequest(req.Player, path, req.Long("helper_id"));
         // A shop list of one shop names the shop (its group) after the path.
         if (req.Path.Length == 3 && req.Path[0] == "shop" && req.Path[1] == "list")
             return new JsonObject { ["shop_items"] = state.ShopList(req.Path[2]) };
@@ -147,8 +149,7 @@ public class Api
             p.LoginCount++;
             var body = state.FullModel(p);
             body["date_in_game"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
-            // What the player was given while away: no cheers, no helper rewards.
-            body["after_login_status"] = new JsonObject { ["cheer_count"] = 0, ["cheer_diamond"] = 0, ["help_count"] = 0, ["help_gold"] = 0 };
+            state.LoginEntry(p, body);
             return body;
         }
         case "player":
@@ -168,7 +169,7 @@ public class Api
             // The search id a player gives (the profile's "ID"), as the friend search sends it.
             return new JsonObject { ["player"] = state.Profile(state.PlayerBySearchId(req.Path[3])) };
         case "checker":
-            return new JsonObject { ["present_list"] = new JsonArray(), ["ranking"] = new JsonObject { ["need_update"] = false } };
+            return state.Checker(Me(req));
         case "decks":
             return state.DeckHeader(Me(req));
         case "decks/all":
@@ -194,7 +195,7 @@ public class Api
         case "quests":
             return new JsonObject { ["quest_list"] = state.Quests(Me(req)) };
         case "ranking":
-            return state.Ranking(Me(req));
+            return state.Rankings(Me(req));
         case "items":
             return new JsonObject { ["player_items"] = state.Items(Me(req)) };
         case "cards/new/flg/off":
@@ -247,7 +248,9 @@ public class Api
         case "aiming/link/restore":
             return LinkEndpoints.RestoreAccount(state, req.Str("link_auth_token"));
         case "login/bonuses/list":
-            return new JsonObject { ["login_bonuses"] = new JsonArray() };
+            return new JsonObject { ["login_bonuses"] = state.LoginBonuses(Me(req), false) };
+        case "delivery/master":
+            return state.DeliveryMaster();
         case "tutorial/status":
             return state.TutorialStatus(Me(req));
         case "team":

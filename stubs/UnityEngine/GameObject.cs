@@ -72,7 +72,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform) || type == typeof(RectTransform)) return transformComponent;
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = NewComponent(type);
             c.Attach(this);
             Components.Add(c);
             FillSerializedDefaults(c);
@@ -82,6 +82,19 @@ namespace UnityEngine
                     if (need != null && GetComponent(need) == null) AddComponent(need);
             if (!isAsset && activeInHierarchy) PlayerLoop.Added(c);
             return c;
+        }
+
+        /// <summary>As the engine loads a component, a constructor with arguments is not called (the nearest base
+        /// class's plain one is).</summary>
+        static Component NewComponent(Type type)
+        {
+            Func<Type, ConstructorInfo> plain = t => t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (plain(type) != null) return (Component)Activator.CreateInstance(type, true);
+            object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            Type made = type.BaseType;
+            while (plain(made) == null) made = made.BaseType;
+            plain(made).Invoke(c, null);
+            return (Component)c;
         }
 
         static IEnumerable<FieldInfo> SerializedFields(Component c)
@@ -273,7 +286,7 @@ namespace UnityEngine
             foreach (Component c in source.Components)
             {
                 if (c is Transform) continue;
-                var cc = (Component)Activator.CreateInstance(c.GetType(), true);
+                var cc = NewComponent(c.GetType());
                 CopyFields(c, cc);
                 cc.Attach(copy);
                 copy.Components.Add(cc);
