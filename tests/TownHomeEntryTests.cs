@@ -1,0 +1,69 @@
+using System.IO;
+using System.Text.Json.Nodes;
+using Machikoro;
+using UnityEngine;
+using WebApi;
+using Xunit;
+
+/// <summary>Home's entry data from the server stand-in: a login bonus of its catalog, at the title's logins.</summary>
+public class TownHomeEntryTests : IClassFixture<LinkServerFixture>, System.IDisposable
+{
+    private readonly LinkServerFixture server;
+
+    public TownHomeEntryTests(LinkServerFixture server)
+    {
+        this.server = server;
+        SetLoginBonuses(new JsonArray(JsonNode.Parse("{\"Id\":1,\"Rewards\":[{\"Type\":\"Gold\",\"Num\":100},{\"Type\":\"Gold\",\"Num\":200}]}")));
+    }
+
+    static void Run(WebApiTask task)
+    {
+        WebApiManager.StartTask(task);
+        Assert.True(TestData.Frames(() => task.IsFinished));
+    }
+
+    [Fact]
+    public void ALoginBonusIsGivenAndPlayedOnceADay()
+    {
+        // Started as the program starts; the first login sends the title to the download of the bundles.
+        AppInitializer.Initialize();
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        Run(new LoginApiTask(true));
+        Run(new AssetBundleDownloadManifestTask());
+        Run(new AssetBundleDownloadAllTask());
+        Run(new LoginApiTask(true));
+        var vm = MachikoroClient.ViewModel;
+
+        // The day's bonus is Home's to play: its card shows the first day's 100 gold, given.
+        Assert.Equal(1, vm.GetFirstPlayableLoginBonusId());
+        var menu = new UiScene.LogInBonusMenuViewModel();
+        menu.Setup(1, true, true);
+        Assert.Equal(0, menu.RewardIndex);
+        Assert.Equal(100, menu.BonusItemList[menu.RewardIndex].ItemNum);
+        Assert.Equal(-1, vm.GetFirstPlayableLoginBonusId());
+
+        // Another login the same day gives nothing and plays nothing.
+        int gold = vm.ServerModel.player.gold;
+        Run(new LoginApiTask(true));
+        Assert.Equal(-1, vm.GetFirstPlayableLoginBonusId());
+        Assert.Equal(gold, vm.ServerModel.player.gold);
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
+    }
+
+    private void SetLoginBonuses(JsonArray bonuses)
+    {
+        string path = Path.Combine(server.DataDir, "catalog.json");
+        JsonNode catalog = JsonNode.Parse(File.ReadAllText(path));
+        catalog["LoginBonuses"] = bonuses;
+        File.WriteAllText(path, catalog.ToJsonString());
+        server.Restart();
+    }
+
+    // The run's other tests log in with no login bonus.
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+        SetLoginBonuses(new JsonArray());
+    }
+}
