@@ -14,6 +14,7 @@ namespace UiScene
 	{
 		private BattleMenuQuestInfoViewModel viewModel;
 		private BattleMenuUi battleMenu;
+		private bool isStartingComBattle;
 
 		protected override bool Init(bool isFirstFrame)
 		{
@@ -51,6 +52,16 @@ namespace UiScene
 		protected override void Tick(bool isFirstFrame)
 		{
 			base.Tick(isFirstFrame);
+			if (IsTopScene && isStartingComBattle)
+			{
+				// Back from the start request: a solo quest's battle is ready on the server.
+				isStartingComBattle = false;
+				WebApi.WebApiTask task = WebApi.WebApiManager.WebApiTask;
+				if (task != null && task.IsSucceeded)
+				{
+					ChangeLevel("Battle");
+				}
+			}
 			if (!IsTopScene || !viewModel.Room.IsInRoom)
 			{
 				return;
@@ -94,6 +105,15 @@ namespace UiScene
 			if (buttonPressed == battleMenu.QuestInfo.ReadyButton)
 			{
 				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
+				if (viewModel.Room.RoomMode == RoomMode.Offline)
+				{
+					// A solo quest is played against the computer: no room to match in.
+					DiceSelectMenuMainViewModel dice = GetViewModel<DiceSelectMenuMainViewModel>((int)UiSceneId.DiceSelectMenuMain);
+					MachikoroClient.ViewModel.UpdateBattlePlayerSettings(viewModel.DeckIndex, dice.SelectDiceId, new List<int>(), viewModel.Helper);
+					MachikoroClient.ViewModel.SetNextQuestId(viewModel.Room.QuestId);
+					isStartingComBattle = ExecWebApiTask(new WebApi.BattleComStartTask(viewModel.Room.QuestId, 1, 0, viewModel.Helper));
+					return true;
+				}
 				int sceneId = (int)UiSceneId.BattleMenuQuestMatchingRoom;
 				GetViewModel<BattleMenuQuestMatchingViewModel>(sceneId).Setup(SceneId, viewModel.Room.QuestId, viewModel.DeckIndex, new List<int>(), viewModel.Helper);
 				ChangeNextScene(sceneId, false);
