@@ -242,6 +242,16 @@ public static partial class EngineContent
             foreach (string name in new[] { "ChannelList", "ConversationList" })
                 ((Component)typeof(UI.ChatWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).transform.SetParent(root.transform, false);
             break;
+        case UI.ShopMenuUi shop:
+            // The shop's top menu: a button a shop beside the diamonds'.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Shop_Gold, UI.EButtonID.Shop_Heart, UI.EButtonID.Shop_Stamina, UI.EButtonID.Shop_Passport,
+                UI.EButtonID.Shop_AddTown, UI.EButtonID.Shop_EventContent, UI.EButtonID.Shop_Extension })
+                MenuButton(shop.TopMenuPrefab, id);
+            break;
+        case UI.ShopMenuRootBase products when !(products is UI.ShopMenuRoot):
+            // A shop's window of products closes with its back button.
+            MenuButton(products.gameObject, UI.EButtonID.Common_Back);
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {

@@ -108,6 +108,14 @@ public class Catalog
     {
         new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
         new ShopProduct { Id = 2, Group = "Gold", Cost = new ItemAmount { Type = "Diamond", Num = 10 }, Product = new[] { new ItemAmount { Type = "Gold", Num = 1000 }, new ItemAmount { Type = "Gold", Num = 100 } } },
+        // The other shops of the shop's top menu: hearts and stamina for diamonds (a base and a bonus), a town for gold, the card box, the passport and an event set in the store, a ticket's card.
+        new ShopProduct { Id = 3, Group = "Heart", Cost = new ItemAmount { Type = "Diamond", Num = 5 }, Product = new[] { new ItemAmount { Type = "Heart", Num = 5 }, new ItemAmount { Type = "Heart", Num = 1 } } },
+        new ShopProduct { Id = 4, Group = "Stamina", Cost = new ItemAmount { Type = "Diamond", Num = 5 }, Product = new[] { new ItemAmount { Type = "Stamina", Num = 10 }, new ItemAmount { Type = "Stamina", Num = 2 } } },
+        new ShopProduct { Id = 5, Group = "TownBase", Cost = new ItemAmount { Type = "Gold", Num = 3000 }, Product = new[] { new ItemAmount { Type = "Item", Id = 0, Num = 1 } } },
+        new ShopProduct { Id = 6, Group = "CardBoxSize", Cost = new ItemAmount { Type = "Diamond", Num = 10 }, Product = new[] { new ItemAmount { Type = "CardBoxSize", Num = 10 } } },
+        new ShopProduct { Id = 7, Group = "Passport", Cost = new ItemAmount { Type = "Money", Num = 480 }, Product = new[] { new ItemAmount { Type = "Passport", Num = 30 } } },
+        new ShopProduct { Id = 8, Group = "ItemSet", Cost = new ItemAmount { Type = "Money", Num = 240 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 20 }, new ItemAmount { Type = "Gold", Num = 1000 } } },
+        new ShopProduct { Id = 9, Group = "TicketCard", Cost = new ItemAmount { Type = "Ticket", Num = 1 }, Product = new[] { new ItemAmount { Type = "Card", Id = 101, Num = 1 } } },
     };
     public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Goal = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
     public int WinGold { get; set; } = 100;
