@@ -252,6 +252,38 @@ public static partial class EngineContent
             // A shop's window of products closes with its back button.
             MenuButton(products.gameObject, UI.EButtonID.Common_Back);
             break;
+        case UI.ItemBoxRoot itemBox:
+            MenuButton(itemBox.gameObject, UI.EButtonID.Common_Back);
+            break;
+        case UI.ItemBoxListIcon itemIcon:
+            // An item's row opens its detail; its use button (shown for a usable item) uses one.
+            itemIcon.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ItemBoxItemList;
+            (itemIcon.UseButton = Child(itemIcon.gameObject, "UseButton")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ItemBoxItemUse;
+            break;
+        case UI.MailTagList tags:
+            // A tab a list: the administration's presents, the mail, the friends' presents.
+            (tags.TagPresent = Child(tags.gameObject, "TagPresent").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Present;
+            (tags.TagReception = Child(tags.gameObject, "TagReception").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Reception;
+            (tags.TagFriend = Child(tags.gameObject, "TagFriend").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Frend;
+            break;
+        case UI.MailListButton mailRow:
+            mailRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Mail_ListButtonId;
+            break;
+        case UI.MailMenuRoot mailMenu:
+            // Its bottom buttons: all presents received (all mail deleted), those without cards.
+            (mailMenu.BottomButtonRoot = Child(mailMenu.gameObject, "BottomButtonRoot")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Mail_Bundle;
+            (mailMenu.WithoutBuildingButton = Child(mailMenu.gameObject, "WithoutBuildingButton").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_WithoutCard;
+            break;
+        case UI.MailPresent present:
+            // A present's window: receive it, or not.
+            MenuButton(present.gameObject, UI.EButtonID.Common_Window_Yes);
+            MenuButton(present.gameObject, UI.EButtonID.Common_Window_No);
+            break;
+        case UI.MailContents _:
+        case UI.PresentListMenuRoot _:
+            // A read mail's and the received presents' windows close with OK.
+            MenuButton(c.gameObject, UI.EButtonID.Common_Window_Ok);
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {

@@ -61,6 +61,9 @@ public class PlayerData
     public HashSet<int> ClearedMissions { get; set; } = new HashSet<int>();
     // The tutorial step the player has reached (the client's GameProgress value; 3010 is past the tutorial).
     public int Tutorial { get; set; } = GameState.TutorialSteps[^1];
+    // The catalog's presents the player has received and its mail the player has read.
+    public HashSet<ulong> ReceivedPresents { get; set; } = new HashSet<ulong>();
+    public HashSet<ulong> ReadMail { get; set; } = new HashSet<ulong>();
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -108,14 +111,17 @@ public class Catalog
     {
         new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
         new ShopProduct { Id = 2, Group = "Gold", Cost = new ItemAmount { Type = "Diamond", Num = 10 }, Product = new[] { new ItemAmount { Type = "Gold", Num = 1000 }, new ItemAmount { Type = "Gold", Num = 100 } } },
-        // The other shops of the shop's top menu: hearts and stamina for diamonds (a base and a bonus), a town for gold, the card box, the passport and an event set in the store, a ticket's card.
+        // The other shops of the shop's top menu: hearts and stamina for diamonds (a base and a bonus), a town for gold, the card box, the passport and an event set in the store, a ticket's card, character, decoration and dice.
         new ShopProduct { Id = 3, Group = "Heart", Cost = new ItemAmount { Type = "Diamond", Num = 5 }, Product = new[] { new ItemAmount { Type = "Heart", Num = 5 }, new ItemAmount { Type = "Heart", Num = 1 } } },
         new ShopProduct { Id = 4, Group = "Stamina", Cost = new ItemAmount { Type = "Diamond", Num = 5 }, Product = new[] { new ItemAmount { Type = "Stamina", Num = 10 }, new ItemAmount { Type = "Stamina", Num = 2 } } },
-        new ShopProduct { Id = 5, Group = "TownBase", Cost = new ItemAmount { Type = "Gold", Num = 3000 }, Product = new[] { new ItemAmount { Type = "Item", Id = 0, Num = 1 } } },
+        new ShopProduct { Id = 5, Group = "TownBase", Cost = new ItemAmount { Type = "Gold", Num = 3000 }, Product = new[] { new ItemAmount { Type = "Item", Id = 2, Num = 1 } } },
         new ShopProduct { Id = 6, Group = "CardBoxSize", Cost = new ItemAmount { Type = "Diamond", Num = 10 }, Product = new[] { new ItemAmount { Type = "CardBoxSize", Num = 10 } } },
         new ShopProduct { Id = 7, Group = "Passport", Cost = new ItemAmount { Type = "Money", Num = 480 }, Product = new[] { new ItemAmount { Type = "Passport", Num = 30 } } },
         new ShopProduct { Id = 8, Group = "ItemSet", Cost = new ItemAmount { Type = "Money", Num = 240 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 20 }, new ItemAmount { Type = "Gold", Num = 1000 } } },
         new ShopProduct { Id = 9, Group = "TicketCard", Cost = new ItemAmount { Type = "Ticket", Num = 1 }, Product = new[] { new ItemAmount { Type = "Card", Id = 101, Num = 1 } } },
+        new ShopProduct { Id = 10, Group = "TicketChara", Cost = new ItemAmount { Type = "Ticket", Num = 3 }, Product = new[] { new ItemAmount { Type = "Card", Id = 302, Num = 1 } } },
+        new ShopProduct { Id = 11, Group = "TicketDeco", Cost = new ItemAmount { Type = "Ticket", Num = 1 }, Product = new[] { new ItemAmount { Type = "Flag", Id = 1, Num = 1 } } },
+        new ShopProduct { Id = 12, Group = "TicketDice", Cost = new ItemAmount { Type = "Ticket", Num = 2 }, Product = new[] { new ItemAmount { Type = "Item", Id = 0, Num = 1 } } },
     };
     public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Goal = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
     public int WinGold { get; set; } = 100;
@@ -124,6 +130,28 @@ public class Catalog
     public int ExpPerLevel { get; set; } = 100;
     // The tutorial step a new player starts at: past the tutorial; 200 (the player made) starts it at the prologue.
     public int TutorialStart { get; set; } = GameState.TutorialSteps[^1];
+    // The administration's presents and mail, in each player's box until received (read).
+    public List<PresentData> Presents { get; set; } = new List<PresentData>
+    {
+        new PresentData { Id = 1, Title = "Welcome", Item = new ItemAmount { Type = "Gold", Num = 500 } },
+        new PresentData { Id = 2, Title = "Hearts", Item = new ItemAmount { Type = "Item", Id = 1, Num = 2 } },
+    };
+    public List<MailData> Mail { get; set; } = new List<MailData> { new MailData { Id = 1, Title = "Welcome", Message = "Welcome to the town." } };
+}
+
+public class PresentData
+{
+    public ulong Id { get; set; }
+    public string Title { get; set; } = "";
+    public string Sender { get; set; } = "";
+    public ItemAmount Item { get; set; }
+}
+
+public class MailData
+{
+    public ulong Id { get; set; }
+    public string Title { get; set; } = "";
+    public string Message { get; set; } = "";
 }
 
 public class SavedState
@@ -435,6 +463,40 @@ public class GameState
         Pay(p, product.Cost);
         foreach (var a in product.Product) Give(p, a);
         return FullModel(p);
+    }
+
+    private static IEnumerable<ulong> Ids(string csv) => (csv ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(ulong.Parse);
+
+    private static string SendAt => DateTimeOffset.UtcNow.Date.ToString("yyyy-MM-dd'T'HH:mm:sszzz");
+
+    /// <summary>The presents the player has not received yet (the administration's: avatar 0).</summary>
+    public JsonArray PresentList(PlayerData p) => new JsonArray(catalog.Presents.Where(x => !p.ReceivedPresents.Contains(x.Id)).Select(x => (JsonNode)new JsonObject
+    {
+        ["id"] = x.Id, ["title"] = x.Title, ["send_at"] = SendAt, ["sender"] = x.Sender, ["avatar_id"] = 0, ["item"] = Amount(x.Item).ToJsonString(),
+    }).ToArray());
+
+    /// <summary>Gives the player each present of the list not received yet; counts those given.</summary>
+    public JsonObject PresentOpen(PlayerData p, string boxIds)
+    {
+        int count = 0;
+        foreach (var present in Ids(boxIds).Select(id => catalog.Presents.FirstOrDefault(x => x.Id == id)).Where(x => x != null && p.ReceivedPresents.Add(x.Id)))
+        {
+            Give(p, present.Item);
+            count++;
+        }
+        var body = FullModel(p);
+        body["success_count"] = count;
+        body["present_list"] = PresentList(p);
+        return body;
+    }
+
+    public JsonArray MailList(PlayerData p, string readIds = null)
+    {
+        foreach (ulong id in Ids(readIds)) if (catalog.Mail.Any(m => m.Id == id)) p.ReadMail.Add(id);
+        return new JsonArray(catalog.Mail.Select(m => (JsonNode)new JsonObject
+        {
+            ["id"] = m.Id, ["title"] = m.Title, ["message"] = m.Message, ["send_at"] = SendAt, ["receive_flg"] = p.ReadMail.Contains(m.Id),
+        }).ToArray());
     }
 
     public JsonObject UseItem(PlayerData p, int itemId)

@@ -233,9 +233,13 @@ public class Api
         case "battle/com/result":
             return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
         case "present/list":
-            return new JsonObject { ["present_list"] = new JsonArray() };
+            return new JsonObject { ["present_list"] = state.PresentList(Me(req)) };
+        case "present/open":
+            return state.PresentOpen(Me(req), req.Str("box_ids"));
         case "mail/list":
-            return new JsonObject { ["mail_list"] = new JsonArray() };
+            return new JsonObject { ["mail_list"] = state.MailList(Me(req)) };
+        case "mail/open":
+            return new JsonObject { ["mail_list"] = state.MailList(Me(req), req.Str("box_ids")) };
         case "friends":
         case "friends/all":
             // The client sorts the players by their friendship's status (friends, requesting, requested).
