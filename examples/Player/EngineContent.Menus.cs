@@ -249,8 +249,19 @@ public static partial class EngineContent
                 MenuButton(shop.TopMenuPrefab, id);
             break;
         case UI.ShopMenuRootBase products when !(products is UI.ShopMenuRoot):
-            // A shop's window of products closes with its back button.
+            // A shop's window of products closes with its back button; its agreement shows the law's notices (money,
+            // the shop's); the passport's window shows the passport's detail.
             MenuButton(products.gameObject, UI.EButtonID.Common_Back);
+            if (products.Agreement == null) products.Agreement = Child(products.gameObject, "Agreement");
+            MenuButton(products.Agreement, UI.EButtonID.Shop_AgreementMoney);
+            MenuButton(products.Agreement, UI.EButtonID.Shop_AgreementShop);
+            if (products is UI.ShopProductPassportMenuRoot) MenuButton(products.gameObject, UI.EButtonID.Shop_PassportDetail);
+            break;
+        case UI.ShopProductListButtonBase productRow when productRow.GetComponents<UI.ButtonBase>().Length == 0:
+            productRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_ContentItem;
+            break;
+        case UI.PassportDetailWindowRoot passportDetail:
+            MenuButton(passportDetail.gameObject, UI.EButtonID.Common_Back);
             break;
         case UI.ItemBoxRoot itemBox:
             MenuButton(itemBox.gameObject, UI.EButtonID.Common_Back);
