@@ -258,10 +258,33 @@ public static partial class EngineContent
             if (products is UI.ShopProductPassportMenuRoot) MenuButton(products.gameObject, UI.EButtonID.Shop_PassportDetail);
             break;
         case UI.ShopProductListButtonBase productRow when productRow.GetComponents<UI.ButtonBase>().Length == 0:
+            // A product's row buys it; its info button shows what it gives.
             productRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_ContentItem;
+            MenuButton(productRow.gameObject, UI.EButtonID.Shop_ItemInfo);
+            break;
+        case UI.ShopTicketProductTagList ticketTabs:
+            // A tab a ticket shop: avatars, facilities, decorations, dice.
+            (ticketTabs.TagAvatar = Child(ticketTabs.gameObject, "TagAvatar").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Avatar;
+            (ticketTabs.TagFacility = Child(ticketTabs.gameObject, "TagFacility").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Facility;
+            (ticketTabs.TagDecoration = Child(ticketTabs.gameObject, "TagDecoration").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Decoration;
+            (ticketTabs.TagDice = Child(ticketTabs.gameObject, "TagDice").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Dice;
+            break;
+        case UI.ShopBoxExtensionWindowRoot boxExtension:
+            // The card box's extension: buy it, or not.
+            MenuButton(boxExtension.gameObject, UI.EButtonID.Common_Window_Ok);
+            MenuButton(boxExtension.gameObject, UI.EButtonID.Common_Window_Cancel);
             break;
         case UI.PassportDetailWindowRoot passportDetail:
             MenuButton(passportDetail.gameObject, UI.EButtonID.Common_Back);
+            break;
+        case UI.GachaMenuRoot gachaMenu:
+            // The gacha's lineup (its rates) and the box gacha's contents.
+            MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_Detail);
+            MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_BoxGachaDetail);
+            break;
+        case UI.GachaListRoot _:
+        case UI.BoxGachaListRoot _:
+            MenuButton(c.gameObject, UI.EButtonID.Common_Window_Close);
             break;
         case UI.ItemBoxRoot itemBox:
             MenuButton(itemBox.gameObject, UI.EButtonID.Common_Back);
