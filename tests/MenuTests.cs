@@ -183,4 +183,68 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         // A sort of another group filters nothing out.
         Assert.Equal(Machikoro.TeamStyle.none, UiScene.TeamListViewModel.GetFilterStyle(ESortSet.TeamMember_Level));
     }
+
+    /// <summary>Logs in through the web API as the title does (the first login sends it to the bundles' download).</summary>
+    static MachikoroViewModel LogIn()
+    {
+        AppInitializer.Initialize();
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        foreach (WebApi.WebApiTask task in new WebApi.WebApiTask[] { new WebApi.LoginApiTask(true), new WebApi.AssetBundleDownloadManifestTask(),
+            new WebApi.AssetBundleDownloadAllTask(), new WebApi.LoginApiTask(true) })
+        {
+            WebApi.WebApiManager.StartTask(task);
+            Assert.True(TestData.Frames(() => task.IsFinished));
+        }
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
+        return MachikoroClient.ViewModel;
+    }
+
+    static T Call<T>(T api) where T : WebApi.WebApiBase
+    {
+        WebApi.WebApiManager.Start(api);
+        Assert.True(TestData.Frames(() => api.IsFinished));
+        return api;
+    }
+
+    [Fact]
+    public void PresentsReceivedGoIntoTheItemBoxOnlyOnce()
+    {
+        MachikoroViewModel vm = LogIn();
+        Assert.Equal(WebApiErrorCode.OK, Call(new WebApi.PresentList()).Error);
+        List<ulong> ids = vm.AdminPresentList.Select(p => p.Id).ToList();
+        int gold = vm.ServerModel.player.gold;
+
+        WebApi.PresentOpen open = Call(new WebApi.PresentOpen(ids));
+        Assert.Equal(ids.Count, open.SuccessCount);
+        Assert.Empty(vm.AdminPresentList);
+        Assert.Equal(gold + 500, vm.ServerModel.player.gold);
+        // The two heart restores are in the item box's heart list, usable.
+        var box = new UiScene.ItemBoxViewModel();
+        box.Setup(UiScene.ItemBoxViewModel.ShowItemCategory.Heart);
+        Assert.Equal(2, box.ItemList.Single(item => item.ItemType == MiscItemType.HeartRestore).ItemNum);
+        Assert.True(box.ItemList.Single().CanUseItem);
+
+        // Received presents are not given again.
+        open = Call(new WebApi.PresentOpen(ids));
+        Assert.Equal(0, open.SuccessCount);
+        Assert.Equal(ids.Count, open.FilterCount);
+        Assert.Equal(gold + 500, vm.ServerModel.player.gold);
+    }
+
+    [Fact]
+    public void AGoldPriceThePlayerCannotPayIsRefusedAndGivesNothing()
+    {
+        MachikoroViewModel vm = LogIn();
+        Assert.Equal(WebApiErrorCode.OK, Call(new WebApi.ShopList(ShopType.TownBase)).Error);
+        ShopProductViewModel town = vm.GetShopProducts(ShopType.TownBase).Single();
+        Assert.Equal(ItemType.Gold, town.Price.Type);
+        int gold = vm.ServerModel.player.gold;
+        Assert.True(gold < town.Price.Num);
+
+        Assert.Equal(WebApiErrorCode.SHOP_0003, Call(new WebApi.ShopBuy(town.ProductId)).Error);
+        Assert.Equal(WebApiErrorCode.OK, Call(new WebApi.Player()).Error);
+        Assert.Equal(gold, vm.ServerModel.player.gold);
+        Assert.DoesNotContain(vm.GetMiscItem(MiscItemType.Town), item => item.Num > 0);
+    }
 }
