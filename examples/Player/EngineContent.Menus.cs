@@ -242,6 +242,82 @@ public static partial class EngineContent
             foreach (string name in new[] { "ChannelList", "ConversationList" })
                 ((Component)typeof(UI.ChatWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).transform.SetParent(root.transform, false);
             break;
+        case UI.ShopMenuUi shop:
+            // The shop's top menu: a button a shop beside the diamonds'.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Shop_Gold, UI.EButtonID.Shop_Heart, UI.EButtonID.Shop_Stamina, UI.EButtonID.Shop_Passport,
+                UI.EButtonID.Shop_AddTown, UI.EButtonID.Shop_EventContent, UI.EButtonID.Shop_Extension })
+                MenuButton(shop.TopMenuPrefab, id);
+            break;
+        case UI.ShopMenuRootBase products when !(products is UI.ShopMenuRoot):
+            // A shop's window of products closes with its back button; its agreement shows the law's notices (money,
+            // the shop's); the passport's window shows the passport's detail.
+            MenuButton(products.gameObject, UI.EButtonID.Common_Back);
+            if (products.Agreement == null) products.Agreement = Child(products.gameObject, "Agreement");
+            MenuButton(products.Agreement, UI.EButtonID.Shop_AgreementMoney);
+            MenuButton(products.Agreement, UI.EButtonID.Shop_AgreementShop);
+            if (products is UI.ShopProductPassportMenuRoot) MenuButton(products.gameObject, UI.EButtonID.Shop_PassportDetail);
+            break;
+        case UI.ShopProductListButtonBase productRow when productRow.GetComponents<UI.ButtonBase>().Length == 0:
+            // A product's row buys it; its info button shows what it gives.
+            productRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_ContentItem;
+            MenuButton(productRow.gameObject, UI.EButtonID.Shop_ItemInfo);
+            break;
+        case UI.ShopTicketProductTagList ticketTabs:
+            // A tab a ticket shop: avatars, facilities, decorations, dice.
+            (ticketTabs.TagAvatar = Child(ticketTabs.gameObject, "TagAvatar").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Avatar;
+            (ticketTabs.TagFacility = Child(ticketTabs.gameObject, "TagFacility").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Facility;
+            (ticketTabs.TagDecoration = Child(ticketTabs.gameObject, "TagDecoration").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Decoration;
+            (ticketTabs.TagDice = Child(ticketTabs.gameObject, "TagDice").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Dice;
+            break;
+        case UI.ShopBoxExtensionWindowRoot boxExtension:
+            // The card box's extension: buy it, or not.
+            MenuButton(boxExtension.gameObject, UI.EButtonID.Common_Window_Ok);
+            MenuButton(boxExtension.gameObject, UI.EButtonID.Common_Window_Cancel);
+            break;
+        case UI.PassportDetailWindowRoot passportDetail:
+            MenuButton(passportDetail.gameObject, UI.EButtonID.Common_Back);
+            break;
+        case UI.GachaMenuRoot gachaMenu:
+            // The gacha's lineup (its rates) and the box gacha's contents.
+            MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_Detail);
+            MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_BoxGachaDetail);
+            break;
+        case UI.GachaListRoot _:
+        case UI.BoxGachaListRoot _:
+            MenuButton(c.gameObject, UI.EButtonID.Common_Window_Close);
+            break;
+        case UI.ItemBoxRoot itemBox:
+            MenuButton(itemBox.gameObject, UI.EButtonID.Common_Back);
+            break;
+        case UI.ItemBoxListIcon itemIcon:
+            // An item's row opens its detail; its use button (shown for a usable item) uses one.
+            itemIcon.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ItemBoxItemList;
+            (itemIcon.UseButton = Child(itemIcon.gameObject, "UseButton")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ItemBoxItemUse;
+            break;
+        case UI.MailTagList tags:
+            // A tab a list: the administration's presents, the mail, the friends' presents.
+            (tags.TagPresent = Child(tags.gameObject, "TagPresent").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Present;
+            (tags.TagReception = Child(tags.gameObject, "TagReception").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Reception;
+            (tags.TagFriend = Child(tags.gameObject, "TagFriend").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Frend;
+            break;
+        case UI.MailListButton mailRow:
+            mailRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Mail_ListButtonId;
+            break;
+        case UI.MailMenuRoot mailMenu:
+            // Its bottom buttons: all presents received (all mail deleted), those without cards.
+            (mailMenu.BottomButtonRoot = Child(mailMenu.gameObject, "BottomButtonRoot")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Mail_Bundle;
+            (mailMenu.WithoutBuildingButton = Child(mailMenu.gameObject, "WithoutBuildingButton").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_WithoutCard;
+            break;
+        case UI.MailPresent present:
+            // A present's window: receive it, or not.
+            MenuButton(present.gameObject, UI.EButtonID.Common_Window_Yes);
+            MenuButton(present.gameObject, UI.EButtonID.Common_Window_No);
+            break;
+        case UI.MailContents _:
+        case UI.PresentListMenuRoot _:
+            // A read mail's and the received presents' windows close with OK.
+            MenuButton(c.gameObject, UI.EButtonID.Common_Window_Ok);
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {
