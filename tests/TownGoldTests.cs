@@ -55,7 +55,7 @@ public class TownGoldTests : IClassFixture<LinkServerFixture>
         // The building's first record is saved on the device: a later start counts from it.
         Assert.True(MachikoroClient.Instance.Load());
         Assert.Contains(building, vm.LocalTownIncomeModel.BuildingIds);
-        vm.LocalTownIncomeModel.CollectedTimes[vm.LocalTownIncomeModel.BuildingIds.IndexOf(building)] -= 600;
+        vm.LocalTownIncomeModel.CollectedTimes[vm.LocalTownIncomeModel.BuildingIds.IndexOf(building)] = MachikoroClient.ServerUnixTime - 600;
         int expected = MachikoroClient.GetTownGoldOfBuilding(building, vm.GetMyTownGoldMultiplier());
         Assert.Equal(10, expected);
         MachikoroClient.LocalCollectTownGold(building);
