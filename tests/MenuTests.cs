@@ -184,28 +184,76 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(Machikoro.TeamStyle.none, UiScene.TeamListViewModel.GetFilterStyle(ESortSet.TeamMember_Level));
     }
 
-    /// <summary>Runs a web API call as a screen does and waits for its end.</summary>
-    static bool Call(WebApi.WebApiBase api)
+    /// <summary>Logs in through the web API as the title does (the first login sends it to the bundles' download).</summary>
+    static MachikoroViewModel LogIn()
+    {
+        AppInitializer.Initialize();
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        foreach (WebApi.WebApiTask task in new WebApi.WebApiTask[] { new WebApi.LoginApiTask(true), new WebApi.AssetBundleDownloadManifestTask(),
+            new WebApi.AssetBundleDownloadAllTask(), new WebApi.LoginApiTask(true) })
+        {
+            WebApi.WebApiManager.StartTask(task);
+            Assert.True(TestData.Frames(() => task.IsFinished));
+        }
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
+        return MachikoroClient.ViewModel;
+    }
+
+    static T Call<T>(T api) where T : WebApi.WebApiBase
     {
         WebApi.WebApiManager.Start(api);
         Assert.True(TestData.Frames(() => api.IsFinished));
-        return api.IsSucceeded;
+        return api;
+    }
+
+    [Fact]
+    public void PresentsReceivedGoIntoTheItemBoxOnlyOnce()
+    {
+        MachikoroViewModel vm = LogIn();
+        Assert.Equal(WebApiErrorCode.OK, Call(new WebApi.PresentList()).Error);
+        List<ulong> ids = vm.AdminPresentList.Select(p => p.Id).ToList();
+        int gold = vm.ServerModel.player.gold;
+
+        WebApi.PresentOpen open = Call(new WebApi.PresentOpen(ids));
+        Assert.Equal(ids.Count, open.SuccessCount);
+        Assert.Empty(vm.AdminPresentList);
+        Assert.Equal(gold + 500, vm.ServerModel.player.gold);
+        // The two heart restores are in the item box's heart list, usable.
+        var box = new UiScene.ItemBoxViewModel();
+        box.Setup(UiScene.ItemBoxViewModel.ShowItemCategory.Heart);
+        Assert.Equal(2, box.ItemList.Single(item => item.ItemType == MiscItemType.HeartRestore).ItemNum);
+        Assert.True(box.ItemList.Single().CanUseItem);
+
+        // Received presents are not given again.
+        open = Call(new WebApi.PresentOpen(ids));
+        Assert.Equal(0, open.SuccessCount);
+        Assert.Equal(ids.Count, open.FilterCount);
+        Assert.Equal(gold + 500, vm.ServerModel.player.gold);
+    }
+
+    [Fact]
+    public void AGoldPriceThePlayerCannotPayIsRefusedAndGivesNothing()
+    {
+        MachikoroViewModel vm = LogIn();
+        Assert.Equal(WebApiErrorCode.OK, Call(new WebApi.ShopList(ShopType.TownBase)).Error);
+        ShopProductViewModel town = vm.GetShopProducts(ShopType.TownBase).Single();
+        Assert.Equal(ItemType.Gold, town.Price.Type);
+        int gold = vm.ServerModel.player.gold;
+        Assert.True(gold < town.Price.Num);
+
+        Assert.Equal(WebApiErrorCode.SHOP_0003, Call(new WebApi.ShopBuy(town.ProductId)).Error);
+        Assert.Equal(WebApiErrorCode.OK, Call(new WebApi.Player()).Error);
+        Assert.Equal(gold, vm.ServerModel.player.gold);
+        Assert.DoesNotContain(vm.GetMiscItem(MiscItemType.Town), item => item.Num > 0);
     }
 
     [Fact]
     public void TeamMadeIsAskedToJoinByASecondPlayerAndItsLeaderAcceptsThem()
     {
-        // The program logged in and at Home, as the Player's presses take it there.
-        TestData.StartProgram();
-        for (int frame = 0; frame < 20000 && !(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView); frame++)
-        {
-            PlayerLoop.Frame();
-            if (frame % 300 == 299)
-                TestData.Press(UiSceneManager.Instance.TopSceneView is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start);
-        }
-        var vm = MachikoroClient.ViewModel;
+        MachikoroViewModel vm = LogIn();
         // The team made is fetched again after it is made: the player leads it.
-        Assert.True(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Alpha", comment = "", style = TeamStyle.easy })));
+        Assert.True(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Alpha", comment = "", style = TeamStyle.easy })).IsSucceeded);
         Assert.Equal("Alpha", vm.MyTeam.Name);
         Assert.Equal(TeamMemberStatus.Leader, vm.MyTeam.MyMemberStatus);
         // A second player asks to join it; the leader sees the request and accepts it.
@@ -216,12 +264,12 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         string sid = post("player/new", "{\"d_id\":\"second\"}").GetProperty("s_id").GetString();
         http.GetAsync("token?d_id=second&s_id=" + sid).Wait();
         post("team/" + vm.MyTeamId + "/request", "{}");
-        Assert.True(Call(new WebApi.Team()));
+        Assert.True(Call(new WebApi.Team()).IsSucceeded);
         PlayerListItemViewModel second = vm.MyTeam.RequestedPlayers.Single();
-        Assert.True(Call(new WebApi.TeamTeamIdAccept(vm.MyTeamId, second.Id)));
+        Assert.True(Call(new WebApi.TeamTeamIdAccept(vm.MyTeamId, second.Id)).IsSucceeded);
         Assert.Empty(vm.MyTeam.RequestedPlayers);
         Assert.Equal(new[] { TeamMemberStatus.Leader, TeamMemberStatus.Member }, vm.MyTeam.Members.Select(m => m.TeamMemberStatus).OrderByDescending(m => m));
         // A player in a team makes no other.
-        Assert.False(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Beta", comment = "", style = TeamStyle.easy })));
+        Assert.False(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Beta", comment = "", style = TeamStyle.easy })).IsSucceeded);
     }
 }
