@@ -441,6 +441,9 @@ public static partial class EngineContent
             MenuArray(rewards, "FirstDropRewardRoot", new[] { "FirstDrop0", "FirstDrop1" });
             MenuButton(rewards.gameObject, UI.EButtonID.Common_Back); // the window's own close
             break;
+        case UI.BattleMenuPlayerInfo playerInfo:
+            playerInfo.HelperChangeButton.ButtonID = UI.EButtonID.BattleMenuHelperSelect;
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;

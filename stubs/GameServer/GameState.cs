@@ -244,6 +244,7 @@ public class GameState
     public ulong NewTeamId() => NextId();
     public List<TeamData> Teams => saved.Teams;
     public List<ReportData> Reports => saved.Reports;
+    public IEnumerable<PlayerData> AllPlayers => saved.Players;
 
     //------------------------------------------------------------------ players and sessions
 

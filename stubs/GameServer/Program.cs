@@ -124,6 +124,7 @@ public class Api
         // The teams (Teams.cs), the profile's and the etc menu's edits.
         if (path.StartsWith("team") && Teams.Dispatch(state, Me(req), req, path) is JsonNode teamAnswer) return teamAnswer;
         if (path == "player/#/report") return Reports.Report(state, Me(req), ulong.Parse(req.Path[1]), req.Str("message"));
+        if (path == "battle/helper/list") return Helpers.List(state, Me(req));
         switch (path)
         {
         case "version/check":
