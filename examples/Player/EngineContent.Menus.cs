@@ -416,10 +416,33 @@ public static partial class EngineContent
             break;
         case ViolationReportWindow report:
             report.ReportButton.ButtonID = UI.EButtonID.Common_Window_Yes;
+            report.InputField.name = "ReportField";
+            report.InputField.gameObject.AddComponent<EndEditOnChange>();
+            report.ReportButton.gameObject.AddComponent<UnderPopUp>();
+
             MenuButton(report.gameObject, UI.EButtonID.Common_Window_No);
             break;
         case UI.InputCodeMenu code:
             code.OKButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            break;
+        case UI.MissionListButtonRoot missionRow:
+            MenuButton(missionRow.ButtonScript.gameObject, UI.EButtonID.Mission_ListButtonId); // the view reads the row above the button
+            break;
+        case UI.MissionInfoRoot missionInfo:
+            // A look for a mission and a passport mission; places for three rewards.
+            missionInfo.BGImageList = missionInfo.TitleImageList = new Sprite[2];
+            MenuArray(missionInfo, "RewardList", new[] { "Reward0", "Reward1", "Reward2" });
+            break;
+        case UI.BattleMenuRewardInfo rewards:
+            // The gold and first-drop titles, a row a rank (four players), places for three drops and two first drops.
+            MenuArray(rewards, "RewardTitle", new[] { "GoldTitle", "FirstItemTitle" });
+            MenuArray(rewards, "RankList", new[] { "Rank1", "Rank2", "Rank3", "Rank4" });
+            MenuArray(rewards, "DropRootList", new[] { "Drop0", "Drop1", "Drop2" });
+            MenuArray(rewards, "FirstDropRewardRoot", new[] { "FirstDrop0", "FirstDrop1" });
+            MenuButton(rewards.gameObject, UI.EButtonID.Common_Back); // the window's own close
+            break;
+        case UI.BattleMenuPlayerInfo playerInfo:
+            playerInfo.HelperChangeButton.ButtonID = UI.EButtonID.BattleMenuHelperSelect;
             break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
@@ -552,5 +575,30 @@ public static partial class EngineContent
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 if (f.FieldType.IsArray && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType.GetElementType()))
                     LayMenuObjects(Child(list.ObjectPrefab, f.FieldType.GetElementType().Name).AddComponent(f.FieldType.GetElementType()), 1);
+    }
+}
+
+/// <summary>Ends a report window's text edit on each change of its field (the stand-in's field has no end of edit).</summary>
+class EndEditOnChange : MonoBehaviour
+{
+    void Start()
+    {
+        GetComponent<UnityEngine.UI.InputField>().onValueChanged.AddListener(text => GetComponentInParent<ViolationReportWindow>().EndEditText());
+    }
+}
+
+/// <summary>A window's button under an open pop-up takes no tap (the pop-up's canvas covers it), so that a
+/// press of the pop-up's Yes reaches the pop-up.</summary>
+class UnderPopUp : MonoBehaviour
+{
+    bool covered, was;
+
+    void Update()
+    {
+        var button = GetComponent<UI.ButtonBase>();
+        bool popUp = UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal);
+        if (popUp && !covered) { was = button.interactable; button.interactable = false; }
+        else if (!popUp && covered) button.interactable = was;
+        covered = popUp;
     }
 }

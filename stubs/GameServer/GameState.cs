@@ -202,6 +202,7 @@ public class SavedState
     public ulong NextId { get; set; } = 1;
     public List<PlayerData> Players { get; set; } = new List<PlayerData>();
     public List<TeamData> Teams { get; set; } = new List<TeamData>();
+    public List<ReportData> Reports { get; set; } = new List<ReportData>();
 }
 
 public class GameState
@@ -242,6 +243,8 @@ public class GameState
     private ulong NextId() => saved.NextId++;
     public ulong NewTeamId() => NextId();
     public List<TeamData> Teams => saved.Teams;
+    public List<ReportData> Reports => saved.Reports;
+    public IEnumerable<PlayerData> AllPlayers => saved.Players;
 
     //------------------------------------------------------------------ players and sessions
 
