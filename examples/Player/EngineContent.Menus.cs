@@ -282,6 +282,13 @@ public static partial class EngineContent
             MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_Detail);
             MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_BoxGachaDetail);
             break;
+        case UI.EtcMenuAnotherRoot another:
+            // The "another" list hangs from the screen's top (its rows off the screen are hidden): its six rows shown.
+            another.List.transform.localPosition = new Vector3(0f, 300f, 0f);
+            break;
+        case UI.DiamondBalance balance:
+            MenuButton(balance.gameObject, UI.EButtonID.Common_Back);
+            break;
         case UI.GachaListRoot _:
         case UI.BoxGachaListRoot _:
             MenuButton(c.gameObject, UI.EButtonID.Common_Window_Close);
