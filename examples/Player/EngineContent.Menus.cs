@@ -321,9 +321,12 @@ public static partial class EngineContent
             MenuButton(present.gameObject, UI.EButtonID.Common_Window_No);
             break;
         case UI.MailContents _:
-        case UI.PresentListMenuRoot _:
             // A read mail's and the received presents' windows close with OK.
             MenuButton(c.gameObject, UI.EButtonID.Common_Window_Ok);
+            break;
+        case UI.PresentListMenuRoot presentList:
+            if (presentList.WindowRoot == null) presentList.WindowRoot = Child(presentList.gameObject, "WindowRoot");
+            MenuButton(presentList.WindowRoot, UI.EButtonID.Common_Window_Ok);
             break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
