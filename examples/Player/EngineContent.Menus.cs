@@ -66,6 +66,7 @@ public static partial class EngineContent
         "QuestGroupSelectPrefab:BattleMenuQuestGroupSelect BattleMenuUi.QuestPrefab:BattleMenuQuest QuestSoloPrefab:BattleMenuQuestSelectForSingle " +
         "RoomPasscodeInputPrefab:BattleMenuRoomPasscodeInput ConvergeFriendPerfab:BattleMenuFriendBattleRoomMenu BGPrefab:BattleMenuBG " +
         "QuestMatchingRoomPrefab:BattleMenuQuestMatching MapIconPrefab:BattleMenuQuestMapButton QuestPrefab:BattleMenuQuestSelectForSingleDetaile " +
+        "PopUpInputWindowSinglePrefab:PopUpInputRoot PopUpInputWindowMultiPrefab:PopUpInputRoot " +
         "OptionMenuPrefab:OptionMenuRoot GrantCodeMenuPrefab:GrantCodeMenu")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
@@ -162,6 +163,7 @@ public static partial class EngineContent
             // An item a SettingItem.
             typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setting,
                 Enum.GetNames(typeof(UI.TeamSettingMenuRoot.SettingItem)).Select(name => Child(setting.gameObject, name)).ToArray());
+            TeamSettingButtons(setting);
             break;
         case UI.ImageFontValueMaterials materials:
             // A material a font colour (none set: the labels keep theirs).
@@ -285,6 +287,7 @@ public static partial class EngineContent
         case UI.EtcMenuAnotherRoot another:
             // The "another" list hangs from the screen's top (its rows off the screen are hidden): its six rows shown.
             another.List.transform.localPosition = new Vector3(0f, 300f, 0f);
+            MenuButton(another.gameObject, UI.EButtonID.Option_InputCode); // the present code's entry
             break;
         case UI.DiamondBalance balance:
             MenuButton(balance.gameObject, UI.EButtonID.Common_Back);
@@ -328,6 +331,114 @@ public static partial class EngineContent
             if (presentList.WindowRoot == null) presentList.WindowRoot = Child(presentList.gameObject, "WindowRoot");
             MenuButton(presentList.WindowRoot, UI.EButtonID.Common_Window_Ok);
             break;
+        // The team, profile, etc and battle sub-screens' buttons (a field's button its id) and lists.
+        case UI.TeamMainMenuRoot teamTop:
+            MenuButton(teamTop.gameObject, UI.EButtonID.Team_Create);
+            MenuButton(teamTop.gameObject, UI.EButtonID.Team_Search);
+            MenuIds(teamTop, "invitedTeamButton", UI.EButtonID.Team_Invite);
+            break;
+        case UI.TeamCreateMenuRoot teamCreate:
+            MenuIds(teamCreate, "buttonDecide", UI.EButtonID.Team_Create_Decide, "buttonRecruiting", UI.EButtonID.Team_Create_Member);
+            MenuArray(teamCreate, "styleButtons", Enum.GetNames(typeof(Machikoro.TeamStyle)).Where(n => n != "none").ToArray(), UI.EButtonID.Team_Create_Style);
+            MenuButton(teamCreate.gameObject, UI.EButtonID.Team_Change_Emblem);
+            break;
+        case UI.TeamHomeRoot teamHome:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Team_Home_Setting, UI.EButtonID.Team_Home_Note, UI.EButtonID.Team_Home_Member,
+                UI.EButtonID.Team_Home_Donation, UI.EButtonID.Team_Home_Building, UI.EButtonID.Team_Change_Emblem })
+                MenuButton(teamHome.gameObject, id);
+            break;
+        case UI.TeamBoardListMenuRoot boardList:
+            MenuIds(boardList, "BoardCreateButton", UI.EButtonID.Team_BoardList_Create);
+            MenuArray(boardList, "BoardItemList", new[] { "Board0", "Board1", "Board2" });
+            break;
+        case UI.TeamBoardItemRoot board:
+            MenuIds(board, "DeleteButtonObj", UI.EButtonID.Team_BoardList_Delete, "NameEditbuttonObj", UI.EButtonID.Team_BoardList_Edit,
+                "ViewButtonObj", UI.EButtonID.Team_BoardList_View);
+            MenuTexts(board, "BoardNameObj", "MessageNumTextObj", "UpdateTimeTextObj");
+            break;
+        case UI.TeamBoardCreateMenuRoot boardCreate:
+            MenuIds(boardCreate, "buttonDecide", UI.EButtonID.Team_BoardCreate_Decide);
+            break;
+        case UI.TeamBoardDetailRoot boardDetail:
+            MenuIds(boardDetail, "sendButton", UI.EButtonID.Team_BoardDetail_Send);
+            break;
+        case UI.TeamDonationWindow donation:
+            // A button an amount, the button on the row the view reads its amount from.
+            MenuArray(donation, "Buttons", new[] { "Donate1000", "Donate5000", "Donate10000", "Donate50000" });
+            break;
+        case UI.TeamDonationButton donate:
+            (donate.Button = donate.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Team_Donation;
+            break;
+        case UI.TeamBuildingList buildings:
+            // A row a team card: its icon on its button.
+            GameObject cardIcon = Child(buildings.ObjectPrefab, "Team_Building_Icon");
+            cardIcon.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Team_Building_Icon;
+            LayMenuObjects(cardIcon.AddComponent<UI.TeamBuildingIcon>(), depth + 1);
+            break;
+        case UI.TeamBuildingWindow teamCard:
+            teamCard.ConfirmButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            MenuButton(teamCard.gameObject, UI.EButtonID.Common_Window_Close);
+            LayMenuObjects(teamCard.BattleCardPrefab.GetComponents<UI.BattleCard>().FirstOrDefault() ?? teamCard.BattleCardPrefab.AddComponent<UI.BattleCard>(), depth + 1);
+            break;
+        case UI.PopUpInputRoot input:
+            MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Ok);
+            MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Cancel);
+            break;
+        case UI.TeamListItemRoot teamRow:
+            MenuButton(teamRow.GetItem().gameObject, UI.EButtonID.Team_List_Item); // the view reads the team from the row item above the button
+            break;
+        case UI.TeamProfileWindowRoot teamProfile:
+            MenuIds(teamProfile, "RequestButton", UI.EButtonID.Team_Profile_Request_Join, "WithdrawButton", UI.EButtonID.Team_Profile_Withdraw_Request,
+                "PermitButton", UI.EButtonID.Team_Profile_Permit_Invite, "RejectButton", UI.EButtonID.Team_Profile_Reject_Invite);
+            break;
+        case UI.TeamMemberListItemRoot memberRow:
+            MenuButton(memberRow.GetItem().gameObject, UI.EButtonID.Team_MemberList_Item);
+            break;
+        case UI.TeamMemberListRoot members:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Team_MemberList_Member, UI.EButtonID.Team_MemberList_Requested, UI.EButtonID.Team_MemberList_Invited })
+                MenuButton(members.gameObject, id);
+            break;
+        case UI.ListBalloon balloon:
+            ListBalloonButtons(balloon);
+            break;
+        case UI.MemberManagementMenu management:
+            // The sub-leader (or member) button, then the leader and kick buttons.
+            MenuArray(management, "ButtonList", new[] { "Member_ChangeSubLeader", "Member_ChangeLeader", "Member_Kick" });
+            management.ButtonList[1].ButtonID = UI.EButtonID.Member_ChangeLeader;
+            management.ButtonList[2].ButtonID = UI.EButtonID.Member_Kick;
+            break;
+        case UI.PlayerProfileMenu profile:
+            // The own profile's edit buttons: name, comment, title (the fourth, the avatar's, is its button).
+            profile.ChangeButton = new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle, UI.EButtonID.None }
+                .Select(id => Child(profile.gameObject, "Change" + id)).ToArray();
+            for (int i = 0; i < 3; i++) MenuButton(profile.ChangeButton[i], new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle }[i]);
+            break;
+        case UI.EditCommentMenu comment:
+            MenuButton(comment.gameObject, UI.EButtonID.Common_Window_Ok);
+            MenuButton(comment.gameObject, UI.EButtonID.Common_Window_No);
+            comment.InputField.name = "CommentField";
+            break;
+        case InputNameMenu nameInput when nameInput.GetComponentsInChildren<UI.ButtonBase>(true).All(b => b.ButtonID != UI.EButtonID.InputNameRename):
+            MenuButton(nameInput.gameObject, UI.EButtonID.InputNameRename);
+            nameInput.InputField.textComponent = Child(nameInput.InputField.gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+            break;
+        case ViolationReportWindow report:
+            report.ReportButton.ButtonID = UI.EButtonID.Common_Window_Yes;
+            MenuButton(report.gameObject, UI.EButtonID.Common_Window_No);
+            break;
+        case UI.InputCodeMenu code:
+            code.OKButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            break;
+        case UI.TeamEmblemSelectMenu emblems:
+            MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
+            break;
+        case UI.TeamEmblemListButton emblem:
+            // The row's own button: the view reads the emblem from the button pressed.
+            (emblem.Button = emblem.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Team_Change_Emblem;
+            break;
+        case UI.DetailRarityBG rarity:
+            rarity.RaritySprites = new Sprite[5]; // a sprite a rarity (1 to 4) and the landmarks'
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {
@@ -369,6 +480,71 @@ public static partial class EngineContent
     static void MenuButton(GameObject obj, UI.EButtonID id)
     {
         Child(obj, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+    }
+
+    /// <summary>A list balloon's six buttons (List_Balloon_1 .. 6), each with its root and text.</summary>
+    static void ListBalloonButtons(UI.ListBalloon balloon)
+    {
+        FieldInfo buttons = typeof(UI.ListBalloon).GetField("Buttons", BindingFlags.Instance | BindingFlags.NonPublic);
+        Type type = buttons.FieldType.GetElementType();
+        Array items = Array.CreateInstance(type, 6);
+        for (int i = 0; i < items.Length; i++)
+        {
+            object item = Activator.CreateInstance(type, true);
+            GameObject root = Child(balloon.gameObject, "Balloon" + (i + 1));
+            type.GetField("RootObject").SetValue(item, root);
+            type.GetField("Text").SetValue(item, root.AddComponent<UnityEngine.UI.Text>());
+            var button = Child(root, "List_Balloon_" + (i + 1)).AddComponent<UI.ButtonBase>();
+            button.ButtonID = (UI.EButtonID)Enum.Parse(typeof(UI.EButtonID), "List_Balloon_" + (i + 1));
+            type.GetField("Button").SetValue(item, button);
+            items.SetValue(item, i);
+        }
+        buttons.SetValue(balloon, items);
+    }
+
+    /// <summary>A button on each team setting item (name, emblem, recruiting, style, comment, leave).</summary>
+    static void TeamSettingButtons(UI.TeamSettingMenuRoot setting)
+    {
+        var items = (GameObject[])typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(setting);
+        UI.EButtonID[] ids = { UI.EButtonID.Team_Setting_Name, UI.EButtonID.Team_Change_Emblem, UI.EButtonID.Team_Setting_Recruit,
+            UI.EButtonID.Team_Setting_Style, UI.EButtonID.Team_Setting_Comment, UI.EButtonID.Team_Setting_Leave };
+        for (int i = 0; i < ids.Length; i++) MenuButton(items[i], ids[i]);
+    }
+
+    /// <summary>Gives the buttons of the component's fields (name, id, name, id ...) their ids.</summary>
+    static void MenuIds(Component c, params object[] fieldIds)
+    {
+        for (int i = 0; i + 1 < fieldIds.Length; i += 2)
+        {
+            FieldInfo f = c.GetType().GetField((string)fieldIds[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            GameObject obj = f.GetValue(c) as GameObject ?? ((Component)f.GetValue(c)).gameObject;
+            (obj.GetComponent<UI.ButtonBase>() ?? obj.AddComponent<UI.ButtonBase>()).ButtonID = (UI.EButtonID)fieldIds[i + 1];
+        }
+    }
+
+    /// <summary>Gives the objects of the component's fields a text.</summary>
+    static void MenuTexts(Component c, params string[] fields)
+    {
+        foreach (string field in fields)
+            ((GameObject)c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c)).AddComponent<UnityEngine.UI.Text>();
+    }
+
+    /// <summary>Fills the component's array field with one child a name, carrying the array's element type
+    /// (a button given the id).</summary>
+    static void MenuArray(Component c, string field, string[] names, UI.EButtonID id = UI.EButtonID.None)
+    {
+        FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        Type element = f.FieldType.GetElementType();
+        Array items = Array.CreateInstance(element, names.Length);
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject child = Child(c.gameObject, names[i]);
+            object item = element == typeof(GameObject) ? child : (object)child.AddComponent(element);
+            if (item is UI.ButtonBase button) button.ButtonID = id;
+            else if (item is Component component) LayMenuObjects(component, 1);
+            items.SetValue(item, i);
+        }
+        f.SetValue(c, items);
     }
 
     /// <summary>A list's layout: one column (one row sideways), its container, and a row prefab carrying

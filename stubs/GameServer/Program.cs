@@ -121,6 +121,8 @@ public class Api
         // A shop list of one shop names the shop (its group) after the path.
         if (req.Path.Length == 3 && req.Path[0] == "shop" && req.Path[1] == "list")
             return new JsonObject { ["shop_items"] = state.ShopList(req.Path[2]) };
+        // The teams (Teams.cs), the profile's and the etc menu's edits.
+        if (path.StartsWith("team") && Teams.Dispatch(state, Me(req), req, path) is JsonNode teamAnswer) return teamAnswer;
         switch (path)
         {
         case "version/check":
@@ -158,7 +160,7 @@ public class Api
             Me(req).Name = req.Str("new_name") ?? throw new ApiError("PLAYER_0002", "no name");
             return new JsonObject { ["player"] = state.Status(Me(req)) };
         case "player/comment":
-            Me(req).Comment = req.Str("comment") ?? "";
+            Me(req).Comment = req.Str("new_comment") ?? "";
             return new JsonObject { ["player"] = state.Status(Me(req)) };
         case "player/avatar":
             Me(req).AvatarId = (int)req.Long("avatar_id", Me(req).AvatarId);
@@ -257,9 +259,6 @@ public class Api
             return state.DeliveryMaster();
         case "tutorial/status":
             return state.TutorialStatus(Me(req));
-        case "team":
-            // The player is in no team: no team is suggested, requested or inviting.
-            return new JsonObject { ["suggested_teams"] = new JsonArray(), ["requesting_teams"] = new JsonArray(), ["accepted_teams"] = new JsonArray() };
         case "schedule/buff/effect":
             // No buff is running: the battle menu shows its plain costs and rewards.
             return new JsonObject { ["buff_effects"] = new JsonArray() };
