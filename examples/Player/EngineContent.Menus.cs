@@ -284,6 +284,14 @@ public static partial class EngineContent
             MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_Detail);
             MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_BoxGachaDetail);
             break;
+        case UI.EtcMenuAnotherRoot another:
+            // The "another" list hangs from the screen's top (its rows off the screen are hidden): its six rows shown.
+            another.List.transform.localPosition = new Vector3(0f, 300f, 0f);
+            MenuButton(another.gameObject, UI.EButtonID.Option_InputCode); // the present code's entry
+            break;
+        case UI.DiamondBalance balance:
+            MenuButton(balance.gameObject, UI.EButtonID.Common_Back);
+            break;
         case UI.GachaListRoot _:
         case UI.BoxGachaListRoot _:
             MenuButton(c.gameObject, UI.EButtonID.Common_Window_Close);
@@ -316,9 +324,12 @@ public static partial class EngineContent
             MenuButton(present.gameObject, UI.EButtonID.Common_Window_No);
             break;
         case UI.MailContents _:
-        case UI.PresentListMenuRoot _:
             // A read mail's and the received presents' windows close with OK.
             MenuButton(c.gameObject, UI.EButtonID.Common_Window_Ok);
+            break;
+        case UI.PresentListMenuRoot presentList:
+            if (presentList.WindowRoot == null) presentList.WindowRoot = Child(presentList.gameObject, "WindowRoot");
+            MenuButton(presentList.WindowRoot, UI.EButtonID.Common_Window_Ok);
             break;
         // The team, profile, etc and battle sub-screens' buttons (a field's button its id) and lists.
         case UI.TeamMainMenuRoot teamTop:
@@ -401,9 +412,6 @@ public static partial class EngineContent
             profile.ChangeButton = new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle, UI.EButtonID.None }
                 .Select(id => Child(profile.gameObject, "Change" + id)).ToArray();
             for (int i = 0; i < 3; i++) MenuButton(profile.ChangeButton[i], new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle }[i]);
-            break;
-        case UI.EtcMenuAnotherRoot another:
-            MenuButton(another.gameObject, UI.EButtonID.Option_InputCode); // the present code's entry
             break;
         case UI.EditCommentMenu comment:
             MenuButton(comment.gameObject, UI.EButtonID.Common_Window_Ok);
