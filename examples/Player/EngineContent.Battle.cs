@@ -37,7 +37,7 @@ public static partial class EngineContent
         }
         // The digits of the image font that no content lays show a placeholder's blank sprite: a blank font
         // of that sprite's name (the town's content makes the font).
-        if (UI.ImageFontValueTextures.IsInstanced && UI.ImageFontValueTextures.Instance.SpriteLists.All(l => l.Sprites[0].name != ""))
+        if (UnityEngine.Object.FindObjectOfType<UI.ImageFontValueTextures>() != null && UI.ImageFontValueTextures.Instance.SpriteLists.All(l => l.Sprites[0].name != ""))
             UI.ImageFontValueTextures.Instance.SpriteLists = UI.ImageFontValueTextures.Instance.SpriteLists
                 .Append(new UI.ImageFontValueTextures.SpriteList { Sprites = BlankSprites(12) }).ToArray();
         string sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

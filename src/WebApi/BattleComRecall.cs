@@ -49,7 +49,7 @@ namespace WebApi {
 			if (errorCode == WebApiErrorCode.BATTLE_0025) {
 				// リプレイ情報無し.
 				MachikoroModel model = MachikoroClient.ViewModel.ServerModel;
-				model.recall_multi_battle = null;
+				model.recall_com_battle = null;
 				EngineSingleton<BattleResumeDataManager>.Instance.ClearAllSaveData();
 				return WebApiErrorCode.OK;
 			}

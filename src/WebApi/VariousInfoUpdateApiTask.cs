@@ -43,6 +43,9 @@ namespace WebApi
                 // チャットはログイン後に一度だけ認証して開く
                 steps.Add(() => new FirebaseToken());
                 steps.Add(() => new CoFirebaseWait());
+                // タイトルが中断したバトルの再開を尋ねる
+                steps.Add(() => new BattleComRecall());
+                steps.Add(() => new BattleMultiRecall());
             }
             return RunSteps(steps);
         }

@@ -55,6 +55,8 @@ public class PlayerData
     public Dictionary<int, int> Items { get; set; } = new Dictionary<int, int>();
     public Dictionary<int, int> QuestClears { get; set; } = new Dictionary<int, int>();
     public Dictionary<ulong, int> OpenBattles { get; set; } = new Dictionary<ulong, int>();
+    // The settings (the client's JSON text) each open battle was started with, for its recall.
+    public Dictionary<ulong, string> BattleSettings { get; set; } = new Dictionary<ulong, string>();
     public Dictionary<string, long> Counters { get; set; } = new Dictionary<string, long>();
     // The client's progress text per mission: "rate,num,btm,idx,tmp,dbg,new"; done is tmp - btm.
     public Dictionary<int, string> MissionProgress { get; set; } = new Dictionary<int, string>();
@@ -505,6 +507,32 @@ public class GameState
         p.ClearedMissions.Add(missionId);
         Give(p, mission.Reward);
         return new JsonObject { ["mission_list"] = MissionList(p), ["unlocked_mission_ids"] = new JsonArray() };
+    }
+
+    //------------------------------------------------------------------ interrupted battles
+
+    public JsonObject BattleComStart(PlayerData p, int questId, string settings)
+    {
+        JsonObject answer = BattleStart(p, questId);
+        p.BattleSettings[(ulong)answer["battle"]["id"]] = string.IsNullOrEmpty(settings) ? "{}" : settings;
+        return answer;
+    }
+
+    /// <summary>The last battle (online or not) the player started and did not close, with its settings; BATTLE_0025 when none.</summary>
+    public JsonObject BattleRecall(PlayerData p, bool online)
+    {
+        foreach (ulong closed in p.BattleSettings.Keys.Where(id => !p.OpenBattles.ContainsKey(id)).ToList()) p.BattleSettings.Remove(closed);
+        var open = p.BattleSettings.Where(kv => (JsonNode.Parse(kv.Value)?["IsOnlineMode"]?.GetValue<bool>() ?? false) == online).OrderBy(kv => kv.Key).LastOrDefault();
+        if (open.Value == null) throw new ApiError("BATTLE_0025", "no battle to resume");
+        return new JsonObject { ["battle"] = new JsonObject { ["id"] = open.Key, ["settings"] = open.Value }, ["detail_json"] = new JsonArray() };
+    }
+
+    /// <summary>A battle given up: it is closed with no reward.</summary>
+    public JsonObject BattleFail(PlayerData p, ulong battleId)
+    {
+        p.OpenBattles.Remove(battleId);
+        p.BattleSettings.Remove(battleId);
+        return new JsonObject { ["player"] = Status(p) };
     }
 
     //------------------------------------------------------------------ tutorial

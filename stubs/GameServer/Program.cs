@@ -229,9 +229,16 @@ public class Api
         case "items/#/use":
             return state.UseItem(Me(req), int.Parse(req.Path[1]));
         case "battle/com/start":
-            return state.BattleStart(Me(req), (int)req.Long("quest_id"));
+            return state.BattleComStart(Me(req), (int)req.Long("quest_id"), req.Str("settings"));
         case "battle/com/result":
             return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
+        // An interrupted battle: the one the player started and never closed, to resume or to give up.
+        case "battle/com/recall":
+        case "battle/multi/recall":
+            return state.BattleRecall(Me(req), req.Path[1] == "multi");
+        case "battle/com/fail/result":
+        case "battle/multi/fail/result":
+            return state.BattleFail(Me(req), (ulong)req.Long("battle_id"));
         case "present/list":
             return new JsonObject { ["present_list"] = new JsonArray() };
         case "mail/list":
