@@ -84,6 +84,8 @@ public static partial class EngineContent
         // The drawn and held cards are made from one card prefab.
         GameObject card = GameObject.CreatePlaceholder("BattleCard");
         LayBattleCard(card);
+        // A card bought shows its buyer's colour: a colour a seat, then the two teams'.
+        card.GetComponent<UI.BattleCard>().AvatarColors = new[] { Color.red, Color.blue, Color.green, Color.yellow, Color.red, Color.blue };
         enemyRoot.DrawCards.BattleCardPrefab = card;
         foreach (UI.CardHandManager hand in enemyRoot.DrawCards.PlayerCards.Append(enemyRoot.LandMarkCards).Concat(enemyRoot.EnemyList.Select(e => e.CardManager)))
             hand.BattleCardPrefab = card;

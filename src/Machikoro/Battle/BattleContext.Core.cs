@@ -50,11 +50,11 @@ namespace Machikoro.Battle
 				if (!ps.IsNpc) { ClientCount = Math.Max(ClientCount, ps.ClientIndex + 1); }
 			}
 
-			// A resume or a replay starts from a new model with the same seed and applies the saved
-			// commands again, which brings every seat back to the same place.
-			bool initializeModel = true;
-			Model = new BattleModel(PlayerCount, settings.MapWidth, Constant.MaxStageRowCount);
-			Model.StartPlayerIndex = settings.StartPlayerIndex;
+			// A replay starts from a new model with the same seed and applies the saved commands again,
+			// which brings every seat back to the same place. A resume takes the model saved at the
+			// start of the interrupted turn, and the saved commands as its history.
+			bool initializeModel = !IsResumeMode;
+			Model = initializeModel ? new BattleModel(PlayerCount, settings.MapWidth, Constant.MaxStageRowCount) { StartPlayerIndex = settings.StartPlayerIndex } : resume.Model;
 
 			// Battle card ids index Cards; 0 stays the invalid id.
 			Cards = new List<BattleCardViewModel> { null };
@@ -123,7 +123,7 @@ namespace Machikoro.Battle
 
 			if (IsResumeMode && resume.Commands != null)
 			{
-				foreach (var command in resume.Commands) { PushCommand(command); }
+				CommandHistory.AddRange(resume.Commands);
 			}
 			if (IsReplayMode && replay.Commands != null)
 			{
@@ -409,6 +409,8 @@ namespace Machikoro.Battle
 					break;
 				case BattleState.DecideStartPlayer:
 					for (int i = 0; i < PlayerCount; i++) { if (!IsNpc(i) && !Players[i].HasDecidedFirstPlayer) { return; } }
+					// A resumed battle goes on with the turn its model was saved at.
+					if (IsResumeMode) { State = BattleState.StartPlayerTurn; break; }
 					PushMessage(DecideStartPlayerEnd.Create(this));
 					PlaceInitialCards();
 					PushMessage(StartGame.Create(this));

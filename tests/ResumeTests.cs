@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using Machikoro;
+using Machikoro.Battle;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using WebApi;
+using Xunit;
+
+// An interrupted solo battle as the program joins it: a quest battle started on the server stand-in plays some
+// turns and the program stops; started again over the same data, the title's login recalls the battle, asks, and
+// Yes loads the Battle scene from the saved model and commands, at the saved turn.
+public class ResumeTests : IClassFixture<LinkServerFixture>, System.IDisposable
+{
+    public void Dispose()
+    {
+        TestData.EndProgram();
+    }
+
+    private static void RunTask(WebApiTask task)
+    {
+        WebApiManager.StartTask(task);
+        Assert.True(TestData.Frames(() => task.IsFinished));
+        Assert.True(task.Error == WebApiErrorCode.OK, task.GetType().Name + ": " + task.Error);
+    }
+
+    private static BattleScene Battle()
+    {
+        BattleScene scene = Object.FindObjectOfType<BattleScene>();
+        return scene != null && scene.Battle != null ? scene : null;
+    }
+
+    [Fact]
+    public void AnInterruptedQuestBattleResumesFromTheTitleAtItsSavedTurn()
+    {
+        TestData.StartProgram();
+        Assert.True(TestData.Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneId == (int)UiSceneId.TitleMenuMain));
+        var login = new LoginApiTask(false);
+        WebApiManager.StartTask(login);
+        Assert.True(TestData.Frames(() => login.IsFinished));
+        if (login.Error != WebApiErrorCode.OK) {
+            RunTask(new AssetBundleDownloadManifestTask());
+            RunTask(new AssetBundleDownloadAllTask());
+            RunTask(new LoginApiTask(false));
+        }
+        RunTask(new VariousInfoUpdateApiTask(true));
+        MachikoroViewModel vm = MachikoroClient.ViewModel;
+        Assert.Null(vm.RecallComBattle);
+        vm.SetNextQuestId(1001001);
+        vm.UpdateBattlePlayerSettings(0, 0, new List<int>(), null);
+        RunTask(new BattleComStartTask(vm.NextQuestId, 1, 0, null));
+        ulong battleId = MachikoroClient.BattleParams.BattleId;
+        SceneManager.LoadScene(AppScene.Battle);
+        BattleScene scene = null;
+        Assert.True(TestData.Frames(() => (scene = Battle()) != null));
+        scene.StartAutoPlay();
+        for (int i = 0; i < 5000 && !(scene.Battle.Round == 2 && scene.GetCurrentState() == BattleScene.State.OnRollDice); i++) PlayerLoop.Frame();
+        BattleResume saved = BattleResumeDataManager.Instance.LoadBattleResume();
+        Assert.Equal(2, saved.Model.Round);
+
+        // The program stops mid-battle and starts again over the same data: Start, then Yes to the resume.
+        TestData.StartProgram();
+        for (int i = 0; i < 300; i++) PlayerLoop.Frame(); // the title's logo and menu, as the Player's Title_Start@300
+        Assert.True(TestData.Press(UI.EButtonID.Title_Start));
+        Assert.True(TestData.Frames(() => MachikoroClient.ViewModel.RecallComBattle != null && UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal)));
+        Assert.Equal(battleId, MachikoroClient.ViewModel.RecallComBattle.battle.id);
+        for (int i = 0; i < 100; i++) PlayerLoop.Frame(); // the pop-up opens
+        Assert.True(TestData.Press(UI.EButtonID.Common_Window_Yes));
+        Assert.True(TestData.Frames(() => (scene = Battle()) != null && scene.GetCurrentState() == BattleScene.State.OnStartPlayerTurn));
+        Assert.True(scene.Battle.IsResumeMode);
+        Assert.Equal(battleId, scene.BattleId);
+        Assert.Equal(saved.Model.Round, scene.Battle.Round);
+        Assert.Equal(saved.Model.PlayerOrderIndex, scene.Battle.PlayerOrderIndex);
+        Assert.Equal(saved.Model.Players[scene.Battle.CurrentPlayerIndex].Coin, scene.Battle.Players[scene.Battle.CurrentPlayerIndex].Coin);
+    }
+}
