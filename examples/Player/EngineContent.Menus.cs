@@ -83,6 +83,7 @@ public static partial class EngineContent
     {
         { "Home", new[] { "EtcMenuUi", "TeamMenuUi", "BuildingCombiner", "MultiBattleResume" } },
         { "BattleMenu", new[] { "BattleMenuUi" } },
+        { "MultiBattleResume", new[] { "MultiBattleResume" } },
         { "Common", new[] { "ImageFontValueMaterials" } },
     };
 
