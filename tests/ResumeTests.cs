@@ -14,6 +14,7 @@ public class ResumeTests : IClassFixture<LinkServerFixture>, System.IDisposable
     public void Dispose()
     {
         TestData.EndProgram();
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
     }
 
     private static void RunTask(WebApiTask task)
