@@ -10,7 +10,8 @@ public static partial class EngineContent
 {
     static partial void LayOnlineContent()
     {
-        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) LayFriendMatchContent();
+        // The battle menu's UI prefab is the menus' content: laid first, the friend room's content over it.
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) { LayMenuContent(); LayFriendMatchContent(); }
         SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
         GameObject global = common.UiPrefabs.Select(d => d.Prefab).First(p => p.name == "GlobalMenuUi");
         var menu = global.GetComponents<UI.GlobalMenuUi>().FirstOrDefault() ?? global.AddComponent<UI.GlobalMenuUi>();
@@ -85,17 +86,13 @@ public static partial class EngineContent
     /// <summary>The battle menu's screens on the way to a friend room, from the top's buttons to the room.</summary>
     static void LayFriendMatchContent()
     {
-        // The battle menu's UI prefab is laid by the battle's content.
         GameObject prefab = Resources.Load<GameObject>("BattleMenuSceneAssets").GetComponents<SceneAssets>()
             .SelectMany(a => a.UiPrefabs).Select(d => d.Prefab).FirstOrDefault(p => p.name == "BattleMenuUi");
         if (prefab == null) return;
         var menu = prefab.GetComponents<UI.BattleMenuUi>().FirstOrDefault() ?? prefab.AddComponent<UI.BattleMenuUi>();
         var bg = menu.BGPrefab.GetComponents<UI.BattleMenuBG>().FirstOrDefault() ?? menu.BGPrefab.AddComponent<UI.BattleMenuBG>();
-        if (bg.BGList != null && bg.BGList.Length > 0) return;
+        if (bg.BGList[0] != null) return;
         bg.BGList = bg.ColorOverList = new[] { BlankSprite(), BlankSprite() };
-        // The top's friend battle (make a room) and enter-a-room buttons.
-        foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuFriendBattle, UI.EButtonID.BattleMenuConvergeFriend })
-            Child(menu.TopPrefab, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
         // The passcode input: a key a digit, the search (join) and create (invite) buttons.
         GameObject input = menu.RoomPasscodeInputPrefab;
         var passcode = input.GetComponents<UI.BattleMenuRoomPasscodeInput>().FirstOrDefault() ?? input.AddComponent<UI.BattleMenuRoomPasscodeInput>();
