@@ -247,8 +247,8 @@ public class PhotonClient : LoadBalancingClient {
     public BattlePlayerSettings[] RoomPlayerSettings {
         get {
             string json = GetRoomStrProperty(PhotonClient.RoomProperty.PlayerSettings);
-            // Only null is skipped here; the empty placeholder written by CreateRoom reaches
-            // DecryptString, so this getter must not be read before the first real write.
+            // The empty placeholder written by CreateRoom decrypts to empty text, which reads as
+            // null: no settings until the master writes them.
             if (json == null) {
                 return null;
             }

@@ -602,7 +602,7 @@ namespace Machikoro
 			{
 				return null;
 			}
-			BattleSettings settings = new BattleSettings();
+			BattleSettings settings = WebApi.BattleComStartTask.CreateBattleSettings(photon.RoomQuestId, null);
 			settings.RandomSeed = (ulong)(uint)photon.RoomRandomSeed;
 			settings.RoomName = photon.CurrentRoom.Name;
 			settings.AppId = photon.AppId;

@@ -135,6 +135,7 @@ namespace UiScene
 			WaitingRandomPartnerMatching,
 			WaitingRankingBattle,
 			WaitingReunionDoublesPartner,
+			WaitingFriendBattle,
 			OnlineBattle,
 		}
 
@@ -204,6 +205,7 @@ namespace UiScene
 							{
 								globalMenuUi.HeaderMenuRoot.ShowMenu(true);
 							}
+							state = viewModel.Room.RoomMode == RoomMode.Friend ? State.WaitingFriendBattle : State.None;
 							break;
 						}
 					case RoomMode.RankingBattle:
@@ -261,6 +263,10 @@ namespace UiScene
 				case State.WaitingReunionDoublesPartner:
 					state = State.None;
 					OnReunionDoublesPartner();
+					break;
+				case State.WaitingFriendBattle:
+					WebApi.WebApiTask task = viewModel.Room.ApiTaskStartFriendBattle(viewModel.DeckIndex, viewModel.DiceId, viewModel.BattleItems, viewModel.Helper);
+					if (task != null && ExecWebApiTask(task)) state = State.WaitingRankingBattle;
 					break;
 			}
 		}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Machikoro;
 using Machikoro.Battle;
 
@@ -112,6 +113,32 @@ namespace UiScene
 				return RoomMode.RaidMatching;
 			}
 			return RoomMode.Offline;
+		}
+
+		/// <summary>
+		/// Friend room, once ready: this player's settings (deck, dice, items, helper) go up as its
+		/// player property, which tells the room it is ready. The master waits (null) until the room
+		/// is full and every player in it ready, then seats them and posts the battle's settings; the
+		/// task syncs them (a guest waits for the master's) and starts the battle on the server.
+		/// </summary>
+		public WebApi.WebApiTask ApiTaskStartFriendBattle(int deckIndex, int diceId, List<int> items, PlayerListItemViewModel helper)
+		{
+			PhotonClient photon = EngineSingleton<PhotonManager>.Instance.Client;
+			PhotonRoom room = EngineSingleton<PhotonRoom>.Instance;
+			if (!photon.IsReady)
+			{
+				room.UpdatePlayerSettingProperty(photon, deckIndex, diceId, items, helper);
+			}
+			if (photon.LocalPlayer.IsMasterClient)
+			{
+				if (photon.CurrentRoom.PlayerCount < photon.CurrentRoom.MaxPlayers || !photon.CurrentRoom.Players.Values.All(photon.IsPlayerReady))
+				{
+					return null;
+				}
+				room.ChangePasscodeForFriendBattleStart(photon);
+				room.DetermineBattlePlayers(photon, DummyNpcIdList);
+			}
+			return new WebApi.BattleMultiStartTask(diceId, items, helper != null ? helper.Id : 0);
 		}
 
 		/// <summary>

@@ -464,6 +464,24 @@ public class GameState
         return model;
     }
 
+    // The online battle of each room: the players of a room, each starting it with the room's name, share one battle.
+    private readonly Dictionary<string, ulong> roomBattles = new Dictionary<string, ulong>();
+
+    /// <summary>Opens the room's battle for the player; the members' details come back, the players' (not the NPCs') by their ids.</summary>
+    public JsonObject BattleMultiStart(PlayerData p, string roomId, int questId, string detailJson)
+    {
+        if (!catalog.Quests.Contains(questId)) throw new ApiError("BATTLE_0001", "no such quest");
+        if (!roomBattles.TryGetValue(roomId ?? "", out ulong id)) roomBattles[roomId ?? ""] = id = NextId();
+        p.OpenBattles[id] = questId;
+        var details = JsonNode.Parse(detailJson ?? "[]").AsArray().Where(d => ulong.TryParse((string)d["player_id"], out _)).Select(d =>
+        {
+            var detail = d.DeepClone().AsObject();
+            detail["player_id"] = ulong.Parse((string)d["player_id"]);
+            return (JsonNode)detail;
+        });
+        return new JsonObject { ["battle"] = new JsonObject { ["id"] = id, ["quest_id"] = questId }, ["detail_json"] = new JsonArray(details.ToArray()) };
+    }
+
     public JsonArray MissionList(PlayerData p) => new JsonArray(catalog.Missions.Select(m => (JsonNode)new JsonObject
     {
         ["mission_id"] = m.Id, ["progress"] = p.MissionProgress.GetValueOrDefault(m.Id),

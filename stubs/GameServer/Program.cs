@@ -232,6 +232,10 @@ public class Api
             return state.BattleStart(Me(req), (int)req.Long("quest_id"));
         case "battle/com/result":
             return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
+        case "battle/multi/start":
+            return state.BattleMultiStart(Me(req), req.Str("room_id"), (int)req.Long("quest_id"), req.Str("detail_json"));
+        case "battle/multi/result":
+            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
         case "present/list":
             return new JsonObject { ["present_list"] = new JsonArray() };
         case "mail/list":

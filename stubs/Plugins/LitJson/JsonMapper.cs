@@ -53,6 +53,8 @@ namespace LitJson
         private static JsonData Parse(string json)
         {
             if (json == null) throw new ArgumentNullException("json");
+            // Blank text holds no value: the library's reader ends at once and reads null.
+            if (json.Trim().Length == 0) return null;
             var bytes = Encoding.UTF8.GetBytes(json);
             var reader = new System.Text.Json.Utf8JsonReader(bytes, new System.Text.Json.JsonReaderOptions
             {
