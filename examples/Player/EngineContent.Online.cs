@@ -12,6 +12,7 @@ public static partial class EngineContent
     {
         // The battle menu's UI prefab is the menus' content: laid first, the friend room's content over it.
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) { LayMenuContent(); LayFriendMatchContent(); }
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.Battle) LayOnlineBattleContent();
         SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
         GameObject global = common.UiPrefabs.Select(d => d.Prefab).First(p => p.name == "GlobalMenuUi");
         var menu = global.GetComponents<UI.GlobalMenuUi>().FirstOrDefault() ?? global.AddComponent<UI.GlobalMenuUi>();
@@ -135,6 +136,25 @@ public static partial class EngineContent
         roomRow.AddComponent<UI.BattleMenuFriendBattleRoomListButtonRoot>().ButtonScript.gameObject.AddComponent<UI.ButtonBase>().ButtonID =
             UI.EButtonID.BattleMenuConvergeFriendIcon;
         ChatRowList(roomMenu.List, roomRow);
+    }
+
+    /// <summary>The online battle's content: the auto-play button among the players' panels of its window (the battle
+    /// scene takes their buttons), and the turn order's boxes that the room's players pick.</summary>
+    static void LayOnlineBattleContent()
+    {
+        GameObject[] prefabs = Resources.Load<GameObject>("BattleSceneAssets").GetComponent<SceneAssets>().UiPrefabs.Select(d => d.Prefab).ToArray();
+        GameObject window = prefabs.First(p => p.name == "BattleEnemyWindow");
+        if (window.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Battle_Start_Auto_Play)) return;
+        Child(window, "AutoPlayButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Start_Auto_Play;
+        // A place a box in each layout (two, three, four players); a box's sprite a design, its material a player colour.
+        var order = prefabs.First(p => p.name == "BattleOrderPosition").GetComponentInChildren<UI.BattleOrderRoot>(true);
+        Func<int, GameObject[]> places = n => Enumerable.Range(0, n).Select(i => Child(order.gameObject, "Place" + n + "_" + i)).ToArray();
+        order.TwoPlayerRoots = places(2);
+        order.ThreePlayerRoots = places(3);
+        order.FourPlayerRoots = places(4);
+        var box = order.OrderCardPrefab.GetComponentInChildren<UI.BattleOrderCard>(true);
+        box.BoxTopSprites = box.BoxBottomSprites = Enumerable.Range(0, 4).Select(i => BlankSprite()).ToArray();
+        box.BGMaterials = new Material[Enum.GetNames(typeof(Machikoro.Battle.EPlayerColor)).Length];
     }
 
     static Sprite BlankSprite()

@@ -120,6 +120,8 @@ namespace Machikoro.Battle
 
 			State = BattleState.WaitingClientReady;
 			IsReady = true;
+			// Online, the client hands the room's commands (those come before this battle too) to it.
+			if (photonClient != null) { photonClient.SetBattleContext(this); }
 
 			if (IsResumeMode && resume.Commands != null)
 			{
