@@ -115,6 +115,57 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
     }
 
     [Fact]
+    public void BothPlayersReadyInAFriendRoomStartOneBattleWhoseCommandsCrossTheRoom()
+    {
+        // Started and logged in, this Player makes a friend room from the battle menu and gets ready in it.
+        const int friendQuestId = 5001001;
+        UnityEngine.PlayerLoop.Reset();
+        AppInitializer.Initialize();
+        var resources = ResourceManager.Instance;
+        resources.StartCoroutine(resources.CoSetupMasterData());
+        Assert.True(UnityEngine.PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new ChatTests.LoginSteps()).Error);
+        ChatTests.RunTask(new WebApi.VariousInfoUpdateApiTask(true));
+        string passcode = new Random().Next(1000, 10000).ToString();
+        ChatTests.RunTask(new WebApi.MakeFriendRoomTask(friendQuestId, passcode, 0, false));
+        var host = PhotonManager.Instance.Client;
+        var room = new UiScene.BattleRoomViewModel();
+        room.Setup(friendQuestId, UiSceneId.BattleMenuQuestInfo);
+        var items = new System.Collections.Generic.List<int>();
+        Assert.Null(room.ApiTaskStartFriendBattle(0, 0, items, null));
+
+        // The friend joins from another device: the battle waits until it is ready too.
+        var guest = Connect("friend", 900000302);
+        Assert.True(guest.JoinRoom(passcode, 0, friendQuestId, 2));
+        Run(() => { UnityEngine.PlayerLoop.Frame(); return guest.IsJoinedRoom && host.CurrentRoom.PlayerCount == 2; }, guest);
+        Assert.Null(room.ApiTaskStartFriendBattle(0, 0, items, null));
+        var settings = LitJson.JsonMapper.ToObject<BattlePlayerSettings>(host.PlayerSettings);
+        settings.PlayerId = 900000302;
+        settings.PhotonId = guest.PhotonId;
+        guest.PlayerSettings = LitJson.JsonMapper.ToJson(settings);
+        WebApi.WebApiTask task = null;
+        Run(() => { UnityEngine.PlayerLoop.Frame(); return (task = task ?? room.ApiTaskStartFriendBattle(0, 0, items, null)) != null; }, guest);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(task).Error);
+        BattleSettings battleSettings = Machikoro.MachikoroClient.ViewModel.CurrentMultiBattle.battle_settings;
+        Assert.Equal(new ulong[] { host.PlayerId, 900000302 }, Array.ConvertAll(battleSettings.PlayerSettings, p => p.PlayerId));
+        Run(() => guest.PlayerIndex == 1 && guest.RoomPlayerSettings != null, host, guest);
+
+        // The battle's commands cross the room: the master's own comes back to it, the friend's reaches it.
+        var battle = new BattleContext();
+        battle.Setup(battleSettings, null, ResourceManager.GetAIDatabase(battleSettings.Version), ResourceManager.GetBattleCardDatabase(battleSettings.Version),
+            ResourceManager.GetBattleDiceDatabase(battleSettings.Version), ResourceManager.GetBattleItemDatabase(battleSettings.Version),
+            ResourceManager.GetBattleChallengeDatabase(battleSettings.Version), host.ClientIndex, null, host, null, null);
+        battle.CommandClientReady();
+        guest.EventBattleCommand(Machikoro.Battle.Command.ClientReady.Create(guest.ClientIndex, guest.PlayerIndex));
+        Run(() => { host.Service(); battle.HandleCommand(); return battle.State == BattleState.DecideStartPlayer; }, guest);
+        Assert.Equal(2, battle.CommandHistory.Count);
+
+        guest.Disconnect();
+        host.Disconnect();
+        UnityEngine.PlayerLoop.Reset();
+    }
+
+    [Fact]
     public void JoinRandomMatchesOnlyRoomsWhoseSqlKeyIsInRangeAndPropertiesEqual()
     {
         var host = Connect("ranked", 201);
