@@ -144,10 +144,11 @@ public static partial class EngineContent
     {
         GameObject[] prefabs = Resources.Load<GameObject>("BattleSceneAssets").GetComponent<SceneAssets>().UiPrefabs.Select(d => d.Prefab).ToArray();
         GameObject window = prefabs.First(p => p.name == "BattleEnemyWindow");
-        if (window.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Battle_Start_Auto_Play)) return;
-        Child(window, "AutoPlayButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Start_Auto_Play;
+        if (window.GetComponentsInChildren<UI.ButtonBase>(true).All(b => b.ButtonID != UI.EButtonID.Battle_Start_Auto_Play))
+            Child(window, "AutoPlayButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Start_Auto_Play;
         // A place a box in each layout (two, three, four players); a box's sprite a design, its material a player colour.
         var order = prefabs.First(p => p.name == "BattleOrderPosition").GetComponentInChildren<UI.BattleOrderRoot>(true);
+        if (order.TwoPlayerRoots != null && order.TwoPlayerRoots.Length > 0) return;
         Func<int, GameObject[]> places = n => Enumerable.Range(0, n).Select(i => Child(order.gameObject, "Place" + n + "_" + i)).ToArray();
         order.TwoPlayerRoots = places(2);
         order.ThreePlayerRoots = places(3);
