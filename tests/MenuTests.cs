@@ -40,7 +40,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         TestData.StartProgram();
         for (int frame = 0; frame < 20000 && !(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView); frame++)
         {
-            PlayerLoop.Frame();
+            PlayerLoop.Frame(); System.Threading.Thread.Sleep(1); // the server answers in real time
             if (frame % 300 == 299)
             {
                 var top = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;

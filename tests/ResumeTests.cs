@@ -72,5 +72,11 @@ public class ResumeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(saved.Model.Round, scene.Battle.Round);
         Assert.Equal(saved.Model.PlayerOrderIndex, scene.Battle.PlayerOrderIndex);
         Assert.Equal(saved.Model.Players[scene.Battle.CurrentPlayerIndex].Coin, scene.Battle.Players[scene.Battle.CurrentPlayerIndex].Coin);
+
+        // Given up as the title's No does: the next test's login finds no battle to resume.
+        var giveUp = new BattleComFailResult(battleId);
+        WebApiManager.Start(giveUp);
+        Assert.True(TestData.Frames(() => giveUp.IsFinished));
+        BattleResumeDataManager.Instance.ClearAllSaveData();
     }
 }

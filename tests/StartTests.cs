@@ -43,7 +43,7 @@ public class StartTests : IClassFixture<LinkServerFixture>, System.IDisposable
         int shownSince = 0;
         for (int frame = 0; frame < 20000 && !(shown is UiScene.HomeMenuMainView); frame++)
         {
-            PlayerLoop.Frame();
+            PlayerLoop.Frame(); System.Threading.Thread.Sleep(1); // the server answers in real time
             string name = SceneManager.GetActiveScene().name;
             if (scenes.LastOrDefault() != name) scenes.Add(name);
             UiSceneView top = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;

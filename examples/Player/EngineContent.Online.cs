@@ -10,7 +10,9 @@ public static partial class EngineContent
 {
     static partial void LayOnlineContent()
     {
-        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) LayFriendMatchContent();
+        // The battle menu's UI prefab is the menus' content: laid first, the friend room's content over it.
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) { LayMenuContent(); LayFriendMatchContent(); }
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.Battle) LayOnlineBattleContent();
         SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
         GameObject global = common.UiPrefabs.Select(d => d.Prefab).First(p => p.name == "GlobalMenuUi");
         var menu = global.GetComponents<UI.GlobalMenuUi>().FirstOrDefault() ?? global.AddComponent<UI.GlobalMenuUi>();
@@ -85,17 +87,13 @@ public static partial class EngineContent
     /// <summary>The battle menu's screens on the way to a friend room, from the top's buttons to the room.</summary>
     static void LayFriendMatchContent()
     {
-        // The battle menu's UI prefab is laid by the battle's content.
         GameObject prefab = Resources.Load<GameObject>("BattleMenuSceneAssets").GetComponents<SceneAssets>()
             .SelectMany(a => a.UiPrefabs).Select(d => d.Prefab).FirstOrDefault(p => p.name == "BattleMenuUi");
         if (prefab == null) return;
         var menu = prefab.GetComponents<UI.BattleMenuUi>().FirstOrDefault() ?? prefab.AddComponent<UI.BattleMenuUi>();
         var bg = menu.BGPrefab.GetComponents<UI.BattleMenuBG>().FirstOrDefault() ?? menu.BGPrefab.AddComponent<UI.BattleMenuBG>();
-        if (bg.BGList != null && bg.BGList.Length > 0) return;
+        if (bg.BGList[0] != null) return;
         bg.BGList = bg.ColorOverList = new[] { BlankSprite(), BlankSprite() };
-        // The top's friend battle (make a room) and enter-a-room buttons.
-        foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuFriendBattle, UI.EButtonID.BattleMenuConvergeFriend })
-            Child(menu.TopPrefab, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
         // The passcode input: a key a digit, the search (join) and create (invite) buttons.
         GameObject input = menu.RoomPasscodeInputPrefab;
         var passcode = input.GetComponents<UI.BattleMenuRoomPasscodeInput>().FirstOrDefault() ?? input.AddComponent<UI.BattleMenuRoomPasscodeInput>();
@@ -138,6 +136,26 @@ public static partial class EngineContent
         roomRow.AddComponent<UI.BattleMenuFriendBattleRoomListButtonRoot>().ButtonScript.gameObject.AddComponent<UI.ButtonBase>().ButtonID =
             UI.EButtonID.BattleMenuConvergeFriendIcon;
         ChatRowList(roomMenu.List, roomRow);
+    }
+
+    /// <summary>The online battle's content: the auto-play button among the players' panels of its window (the battle
+    /// scene takes their buttons), and the turn order's boxes that the room's players pick.</summary>
+    static void LayOnlineBattleContent()
+    {
+        GameObject[] prefabs = Resources.Load<GameObject>("BattleSceneAssets").GetComponent<SceneAssets>().UiPrefabs.Select(d => d.Prefab).ToArray();
+        GameObject window = prefabs.First(p => p.name == "BattleEnemyWindow");
+        if (window.GetComponentsInChildren<UI.ButtonBase>(true).All(b => b.ButtonID != UI.EButtonID.Battle_Start_Auto_Play))
+            Child(window, "AutoPlayButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Start_Auto_Play;
+        // A place a box in each layout (two, three, four players); a box's sprite a design, its material a player colour.
+        var order = prefabs.First(p => p.name == "BattleOrderPosition").GetComponentInChildren<UI.BattleOrderRoot>(true);
+        if (order.TwoPlayerRoots != null && order.TwoPlayerRoots.Length > 0) return;
+        Func<int, GameObject[]> places = n => Enumerable.Range(0, n).Select(i => Child(order.gameObject, "Place" + n + "_" + i)).ToArray();
+        order.TwoPlayerRoots = places(2);
+        order.ThreePlayerRoots = places(3);
+        order.FourPlayerRoots = places(4);
+        var box = order.OrderCardPrefab.GetComponentInChildren<UI.BattleOrderCard>(true);
+        box.BoxTopSprites = box.BoxBottomSprites = Enumerable.Range(0, 4).Select(i => BlankSprite()).ToArray();
+        box.BGMaterials = new Material[Enum.GetNames(typeof(Machikoro.Battle.EPlayerColor)).Length];
     }
 
     static Sprite BlankSprite()

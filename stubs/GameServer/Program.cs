@@ -244,6 +244,10 @@ public class Api
         case "battle/com/fail/result":
         case "battle/multi/fail/result":
             return state.BattleFail(Me(req), (ulong)req.Long("battle_id"));
+        case "battle/multi/start":
+            return state.BattleMultiStart(Me(req), req.Str("room_id"), (int)req.Long("quest_id"), req.Str("detail_json"), req.Str("settings"));
+        case "battle/multi/result":
+            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
         case "present/list":
             return new JsonObject { ["present_list"] = state.PresentList(Me(req)) };
         case "present/open":
