@@ -15,6 +15,16 @@ public static partial class EngineContent
             system.WebViewMenuPrefab.transform.SetParent(null, false);
             Child(system.WebViewMenuPrefab, "Close").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Window_Close;
         }
+        // The card pop-up's rarity backgrounds, which the tutorial battles' guide shows (one a rarity, the landmark's fourth).
+        SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
+        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "BuildingDetailWindow"))
+            foreach (UI.CardDetailPopup popup in data.Prefab.GetComponentsInChildren<UI.CardDetailPopup>(true))
+            {
+                UI.DetailRarityBG rarity = popup.CardDetailPrefab.GetComponent<UI.CardDetailBase>()?.BGRarity;
+                if (rarity != null && rarity.RaritySprites.Length == 0) rarity.RaritySprites = BlankSprites(5);
+                // Its close button (the back button's id: a tap beside the card closes it).
+                if (popup.CloseButtonBG != null) popup.CloseButtonBG.ButtonID = UI.EButtonID.Common_Back;
+            }
         GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
         if (assets.GetComponents<SceneAssets>().Length > 0) return;
         assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };

@@ -113,6 +113,8 @@ namespace Machikoro.Battle
 					column += Math.Max(1, GetBattleCard(id).Battle.Width);
 				}
 			}
+			// A tutorial battle takes its scripted settings (placements, hand, dice) from the seats made.
+			if (tutorialController != null) { tutorialController.SetBattleContext(this, settings); tutorialController.PostSetup(); }
 			LandmarkEffect.Refresh();
 			RefreshCombo();
 			PlayerTurnState = new PlayerTurnState(this);
@@ -501,6 +503,9 @@ namespace Machikoro.Battle
 		{
 			int dice0 = RandomDiceValue();
 			int dice1 = diceNum >= 2 ? RandomDiceValue() : 0;
+			// A tutorial's scripted roll: the total it asks for.
+			int requested = TutorialController != null ? TutorialController.RequestedDice : 0;
+			if (requested > 0) { dice0 = diceNum >= 2 ? Math.Min(6, requested - 1) : requested; dice1 = diceNum >= 2 ? requested - dice0 : 0; }
 			// A forced even or odd total is met by turning the last die to its neighbour face.
 			var force = Players[playerIndex].MagicEffectForceDiceValueState;
 			if (force != MagicEffectForceDiceValueState.None && ((dice0 + dice1) % 2 == 0) != (force == MagicEffectForceDiceValueState.Even))
