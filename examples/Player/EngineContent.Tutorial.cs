@@ -25,6 +25,27 @@ public static partial class EngineContent
                 // Its close button (the back button's id: a tap beside the card closes it).
                 if (popup.CloseButtonBG != null) popup.CloseButtonBG.ButtonID = UI.EButtonID.Common_Back;
             }
+        // The dice gauge's button (a tap rolls), which the first tutorial battle's guide points at.
+        SceneAssets battle = Resources.Load<GameObject>("BattleSceneAssets").GetComponents<SceneAssets>().FirstOrDefault();
+        GameObject gauge = battle == null ? null : battle.UiPrefabs.First(d => d.Prefab.name == "BattleDiceGauge").Prefab;
+        if (gauge != null && gauge.GetComponentsInChildren<UI.ButtonBase>(true).Length == 0)
+        {
+            Child(gauge, "DiceButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Dice_Gauge;
+            // The turn's buttons: end the turn, and a placement's confirm and cancel.
+            var turn = battle.UiPrefabs.First(d => d.Prefab.name == "BattleMyTurnButton").Prefab.AddComponent<UI.BattleTurnButtons>();
+            turn.EndTurnButton.ButtonID = UI.EButtonID.Battle_EndTurn;
+            Child(turn.ConfirmBtns, "Confirm").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Confirm;
+            Child(turn.CancelButton, "Cancel").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Cancel;
+            // A card's button takes the card's name (its bid), so that a press picks the card the guide asks for.
+            battle.UiPrefabs[0].Prefab.GetComponent<UI.BattleEnemyInfoRoot>().DrawCards.BattleCardPrefab.AddComponent<BattleCardButtonName>();
+        }
+        // The boards' card places each at a place of their own (a grid before the camera), so that a tap picks one.
+        foreach (string stage in new[] { "battle_stage", "battle_stage_half", "battle_stage_half_1" })
+        {
+            BattleStageCard[] places = Resources.Load<GameObject>(stage).GetComponentsInChildren<BattleStageCard>(true);
+            if (places.All(p => p.transform.localPosition == Vector3.zero))
+                for (int i = 0; i < places.Length; i++) places[i].transform.localPosition = new Vector3(i % 12 * 10 - 55, i / 12 * 10 - 20, 100);
+        }
         GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
         if (assets.GetComponents<SceneAssets>().Length > 0) return;
         assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };
@@ -49,5 +70,17 @@ public static partial class EngineContent
         input.InputField.textComponent = Child(input.InputField.gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
         Child(input.gameObject, "Rename").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.InputNameRename;
         return prefab;
+    }
+}
+
+/// <summary>Names a battle card's button (in a hand or the landmark row) after the card it shows (its bid, "model_wheat_field" ...), so that a press can
+/// name it.</summary>
+class BattleCardButtonName : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        UI.BattleCard card = GetComponent<UI.BattleCard>();
+        // The draw's flying copies are left unnamed: the hand and the landmark row hold the cards a press picks.
+        if (card.Card != null && card.Card.Card != null && GetComponentInParent<UI.CardDrawManager>() == null) card.CardButton.name = card.Card.Card.Bid;
     }
 }

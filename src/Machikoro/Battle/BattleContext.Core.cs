@@ -875,7 +875,8 @@ namespace Machikoro.Battle
 					return true;
 				}
 			}
-			if (GetAliveTeamCount() <= 1)
+			// The last team standing wins; a one-player battle (a tutorial's) ends only by its landmarks.
+			if (PlayerCount > 1 && GetAliveTeamCount() <= 1)
 			{
 				EndBattle(GetLeadingPlayerIndex());
 				return true;
