@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Machikoro;
 using UnityEngine;
@@ -36,6 +37,10 @@ public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         Assert.Equal(GameProgress.PlayerMakingDone, MachikoroClient.ViewModel.GameProgress);
         Assert.Equal(TutorialProgress.Tutorial001, EngineSingleton<TutorialManager>.Instance.CurrentProgress);
         Assert.Equal("Battle", EngineSingleton<TutorialManager>.Instance.GetEntryScene());
+        // Its quest plays the scripted first battle: one player, with the model cards the script places and draws.
+        Machikoro.Battle.BattleSettings battle = WebApi.BattleComStartTask.CreateBattleSettings(EngineSingleton<TutorialManager>.Instance.GetQuestId(), null);
+        Assert.Equal(1, battle.TutorialId);
+        Assert.Equal(new[] { 1104, 1105, 1101, 1102 }, battle.PlayerSettings.Single().Cards.Select(c => c.Id));
     }
 
     /// <summary>Starts the program and taps as a player does (Start, OK on the first login's download pop-up) until the
