@@ -481,7 +481,9 @@ namespace UI
             }
             else if (!LockConfirm)
             {
+                // The pick is shown in view, where the landmark row's pick is read.
                 confirmedCardId = card.Card.Card.UniqueId;
+                ChangeState(EHandState.View, LockViewState, false);
             }
             return true;
         }

@@ -152,11 +152,12 @@ namespace UiScene
 		}
 
 		/// <summary>
-		/// The battle this profile was opened from has ended: the profile closes as by the back button.
+		/// The battle this profile was opened from has ended: the profile, if open, closes as by the back button.
 		/// </summary>
 		public void BattleEnd()
 		{
-			OnBack();
+			// Only a profile open on the screen stack is closed (the battle scene asks at every end).
+			if (UiSceneManager.Instance.IsSceneStacked((int)UiSceneId.PlayerProfile)) OnBack();
 		}
 
 		/// <summary>
