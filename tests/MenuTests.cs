@@ -247,4 +247,29 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(gold, vm.ServerModel.player.gold);
         Assert.DoesNotContain(vm.GetMiscItem(MiscItemType.Town), item => item.Num > 0);
     }
+
+    [Fact]
+    public void TeamMadeIsAskedToJoinByASecondPlayerAndItsLeaderAcceptsThem()
+    {
+        MachikoroViewModel vm = LogIn();
+        // The team made is fetched again after it is made: the player leads it.
+        Assert.True(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Alpha", comment = "", style = TeamStyle.easy })).IsSucceeded);
+        Assert.Equal("Alpha", vm.MyTeam.Name);
+        Assert.Equal(TeamMemberStatus.Leader, vm.MyTeam.MyMemberStatus);
+        // A second player asks to join it; the leader sees the request and accepts it.
+        var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { CookieContainer = new System.Net.CookieContainer() })
+            { BaseAddress = new System.Uri(System.Environment.GetEnvironmentVariable("GAMESERVER_URL") + "api/") };
+        System.Func<string, string, System.Text.Json.JsonElement> post = (path, body) => System.Text.Json.JsonDocument.Parse(http.PostAsync(path,
+            new System.Net.Http.StringContent(body)).Result.Content.ReadAsStringAsync().Result).RootElement.GetProperty("body");
+        string sid = post("player/new", "{\"d_id\":\"second\"}").GetProperty("s_id").GetString();
+        http.GetAsync("token?d_id=second&s_id=" + sid).Wait();
+        post("team/" + vm.MyTeamId + "/request", "{}");
+        Assert.True(Call(new WebApi.Team()).IsSucceeded);
+        PlayerListItemViewModel second = vm.MyTeam.RequestedPlayers.Single();
+        Assert.True(Call(new WebApi.TeamTeamIdAccept(vm.MyTeamId, second.Id)).IsSucceeded);
+        Assert.Empty(vm.MyTeam.RequestedPlayers);
+        Assert.Equal(new[] { TeamMemberStatus.Leader, TeamMemberStatus.Member }, vm.MyTeam.Members.Select(m => m.TeamMemberStatus).OrderByDescending(m => m));
+        // A player in a team makes no other.
+        Assert.False(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Beta", comment = "", style = TeamStyle.easy })).IsSucceeded);
+    }
 }

@@ -84,6 +84,7 @@ public static partial class EngineContent
     {
         { "Home", new[] { "EtcMenuUi", "TeamMenuUi", "BuildingCombiner", "MultiBattleResume" } },
         { "BattleMenu", new[] { "BattleMenuUi" } },
+        { "MultiBattleResume", new[] { "MultiBattleResume" } },
         { "Common", new[] { "ImageFontValueMaterials" } },
     };
 
@@ -284,6 +285,14 @@ public static partial class EngineContent
             MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_Detail);
             MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_BoxGachaDetail);
             break;
+        case UI.EtcMenuAnotherRoot another:
+            // The "another" list hangs from the screen's top (its rows off the screen are hidden): its six rows shown.
+            another.List.transform.localPosition = new Vector3(0f, 300f, 0f);
+            MenuButton(another.gameObject, UI.EButtonID.Option_InputCode); // the present code's entry
+            break;
+        case UI.DiamondBalance balance:
+            MenuButton(balance.gameObject, UI.EButtonID.Common_Back);
+            break;
         case UI.GachaListRoot _:
         case UI.BoxGachaListRoot _:
             MenuButton(c.gameObject, UI.EButtonID.Common_Window_Close);
@@ -316,9 +325,12 @@ public static partial class EngineContent
             MenuButton(present.gameObject, UI.EButtonID.Common_Window_No);
             break;
         case UI.MailContents _:
-        case UI.PresentListMenuRoot _:
             // A read mail's and the received presents' windows close with OK.
             MenuButton(c.gameObject, UI.EButtonID.Common_Window_Ok);
+            break;
+        case UI.PresentListMenuRoot presentList:
+            if (presentList.WindowRoot == null) presentList.WindowRoot = Child(presentList.gameObject, "WindowRoot");
+            MenuButton(presentList.WindowRoot, UI.EButtonID.Common_Window_Ok);
             break;
         // The team, profile, etc and battle sub-screens' buttons (a field's button its id) and lists.
         case UI.TeamMainMenuRoot teamTop:
@@ -402,9 +414,6 @@ public static partial class EngineContent
                 .Select(id => Child(profile.gameObject, "Change" + id)).ToArray();
             for (int i = 0; i < 3; i++) MenuButton(profile.ChangeButton[i], new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle }[i]);
             break;
-        case UI.EtcMenuAnotherRoot another:
-            MenuButton(another.gameObject, UI.EButtonID.Option_InputCode); // the present code's entry
-            break;
         case UI.EditCommentMenu comment:
             MenuButton(comment.gameObject, UI.EButtonID.Common_Window_Ok);
             MenuButton(comment.gameObject, UI.EButtonID.Common_Window_No);
@@ -416,10 +425,33 @@ public static partial class EngineContent
             break;
         case ViolationReportWindow report:
             report.ReportButton.ButtonID = UI.EButtonID.Common_Window_Yes;
+            report.InputField.name = "ReportField";
+            report.InputField.gameObject.AddComponent<EndEditOnChange>();
+            report.ReportButton.gameObject.AddComponent<UnderPopUp>();
+
             MenuButton(report.gameObject, UI.EButtonID.Common_Window_No);
             break;
         case UI.InputCodeMenu code:
             code.OKButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            break;
+        case UI.MissionListButtonRoot missionRow:
+            MenuButton(missionRow.ButtonScript.gameObject, UI.EButtonID.Mission_ListButtonId); // the view reads the row above the button
+            break;
+        case UI.MissionInfoRoot missionInfo:
+            // A look for a mission and a passport mission; places for three rewards.
+            missionInfo.BGImageList = missionInfo.TitleImageList = new Sprite[2];
+            MenuArray(missionInfo, "RewardList", new[] { "Reward0", "Reward1", "Reward2" });
+            break;
+        case UI.BattleMenuRewardInfo rewards:
+            // The gold and first-drop titles, a row a rank (four players), places for three drops and two first drops.
+            MenuArray(rewards, "RewardTitle", new[] { "GoldTitle", "FirstItemTitle" });
+            MenuArray(rewards, "RankList", new[] { "Rank1", "Rank2", "Rank3", "Rank4" });
+            MenuArray(rewards, "DropRootList", new[] { "Drop0", "Drop1", "Drop2" });
+            MenuArray(rewards, "FirstDropRewardRoot", new[] { "FirstDrop0", "FirstDrop1" });
+            MenuButton(rewards.gameObject, UI.EButtonID.Common_Back); // the window's own close
+            break;
+        case UI.BattleMenuPlayerInfo playerInfo:
+            playerInfo.HelperChangeButton.ButtonID = UI.EButtonID.BattleMenuHelperSelect;
             break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
@@ -552,5 +584,30 @@ public static partial class EngineContent
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 if (f.FieldType.IsArray && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType.GetElementType()))
                     LayMenuObjects(Child(list.ObjectPrefab, f.FieldType.GetElementType().Name).AddComponent(f.FieldType.GetElementType()), 1);
+    }
+}
+
+/// <summary>Ends a report window's text edit on each change of its field (the stand-in's field has no end of edit).</summary>
+class EndEditOnChange : MonoBehaviour
+{
+    void Start()
+    {
+        GetComponent<UnityEngine.UI.InputField>().onValueChanged.AddListener(text => GetComponentInParent<ViolationReportWindow>().EndEditText());
+    }
+}
+
+/// <summary>A window's button under an open pop-up takes no tap (the pop-up's canvas covers it), so that a
+/// press of the pop-up's Yes reaches the pop-up.</summary>
+class UnderPopUp : MonoBehaviour
+{
+    bool covered, was;
+
+    void Update()
+    {
+        var button = GetComponent<UI.ButtonBase>();
+        bool popUp = UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal);
+        if (popUp && !covered) { was = button.interactable; button.interactable = false; }
+        else if (!popUp && covered) button.interactable = was;
+        covered = popUp;
     }
 }
