@@ -21,7 +21,7 @@ public static partial class EngineContent
     static readonly string[] BattleSceneAssignedFields = { "autoPlayWindow", "battleDiceValue", "battleInfoWindow", "battleLight",
         "battleLog", "battleRerollDice", "battleResult", "battleStage", "comboEffect", "diceGauge", "diceRollNavigate", "enemyInfo",
         "magicCardScene", "miracleEffect", "orderWindow", "playerSelectWindow", "rentalCardCutIn", "startTitle", "statusEffect",
-        "turnButtons", "turnIncomeEffect", "turnIncomeMedalEffect", "turnPlayerList" };
+        "turnButtons", "turnIncomeEffect", "turnIncomeMedalEffect", "turnPlayerList", "chatList" };
 
     /// <summary>What the battle scene reads beyond blank placeholders: the building window's card pop-up
     /// (common to the scenes past the title), and the battle's scene assets prefab.</summary>
@@ -49,7 +49,7 @@ public static partial class EngineContent
         foreach (string name in BattleSceneAssignedFields)
         {
             FieldInfo f = typeof(BattleScene).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f.GetValue(scene) is Component c && c != null) { UnityEngine.Object.Destroy(c.gameObject); f.SetValue(scene, null); }
+            if (f.GetValue(scene) is Component c && c != null) { UnityEngine.Object.DestroyImmediate(c.gameObject); f.SetValue(scene, null); }
         }
         GameObject prefab = Resources.Load<GameObject>("BattleSceneAssets");
         if (prefab.GetComponents<SceneAssets>().Length > 0) return;
@@ -59,20 +59,26 @@ public static partial class EngineContent
         assets.UiPrefabs = BattleUiPrefabs.Select(name => new PrefabData { Prefab = GameObject.CreatePlaceholder(name) }).ToArray();
         foreach (string name in new[] { "BattleStartCanvas", "BattleWinCanvas", "BattleLoseCanvas" })
         {
-            GameObject anim = GameObject.CreatePlaceholder("Anim");
+            GameObject anim = GameObject.CreatePlaceholder(name == "BattleStartCanvas" ? "Anim" : "GameEndAnim");
             anim.transform.SetParent(assets.ScenePrefabs.First(d => d.Prefab.name == name).Prefab.transform, false);
             anim.AddComponent<LoopAnimController>();
             anim.AddComponent<LoopAnimatorController>();
+            // The game end's win or lose animation is shown when the game ends.
+            if (name != "BattleStartCanvas") anim.SetActive(false);
         }
         // The enemy window and the target selection: a panel and a button a seat.
         var enemyRoot = assets.UiPrefabs[0].Prefab.AddComponent<UI.BattleEnemyInfoRoot>();
         enemyRoot.EnemyList = Seats<UI.BattleEnemyInfo>(assets.UiPrefabs[0].Prefab);
         enemyRoot.ChangeCoins = Seats<UI.ChangeCoinList>(assets.UiPrefabs[0].Prefab);
+        // The player's own panel's button that hands the player's turns to the auto-play.
+        Child(assets.UiPrefabs[0].Prefab, "AutoPlayButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Start_Auto_Play;
         // A seat's panel: a placement badge a place, a deck picture a count of cards (none, few, many).
         foreach (UI.BattleEnemyInfo seat in enemyRoot.EnemyList)
         {
             seat.PlacementTextures = BlankSprites(2 * (int)Machikoro.Battle.Constant.MaxPlayers);
             seat.DeckSprites = BlankSprites(3);
+            // Its chat balloon shows a stamp in a stamp list's button.
+            (seat.ChatBallon.ChatStampPrefab = GameObject.CreatePlaceholder("ChatStampListButton")).AddComponent<UI.ChatStampListButtonRoot>();
         }
         // The battle log: a speech bubble a seat.
         GameObject log = assets.ScenePrefabs.First(d => d.Prefab.name == BattlePrefabs.KludgyBattleLogCanvas.ToString()).Prefab;
@@ -86,9 +92,15 @@ public static partial class EngineContent
         LayBattleCard(card);
         enemyRoot.DrawCards.BattleCardPrefab = card;
         foreach (UI.CardHandManager hand in enemyRoot.DrawCards.PlayerCards.Append(enemyRoot.LandMarkCards).Concat(enemyRoot.EnemyList.Select(e => e.CardManager)))
+        {
             hand.BattleCardPrefab = card;
+            // A hand's card shown large when a board card is touched has the card's detail too.
+            if (hand.MapDetailCard != null) hand.MapDetailCard.CardDetailPrefab = card.GetComponent<UI.BattleCard>().CardDetailPrefab;
+        }
         enemyRoot.DrawCards.PosParams = Enum.GetNames(typeof(UI.CardDrawManager.EDrawCardPos)).Skip(1)
             .Select(name => new UI.CardDrawManager.SStateParams { rootPos = Child(enemyRoot.DrawCards.gameObject, name), scale = 1f }).ToArray();
+        // The result screen: its bottom menu, with the next button, is shown with a page of the result.
+        assets.UiPrefabs[1].Prefab.AddComponent<UI.BattleResult>().BottomMenu.gameObject.SetActive(false);
         assets.UiPrefabs[5].Prefab.AddComponent<UI.BattlePlayerSelect>().ButtonList = Seats<UI.PlayerSelectButton>(assets.UiPrefabs[5].Prefab);
         // A card's base plane: a plane of each rarity and width a player colour (blocks of eight), the
         // landmark's unbuilt and built planes of each width, and a colour plane of each width of five kinds.

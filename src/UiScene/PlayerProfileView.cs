@@ -137,11 +137,14 @@ namespace UiScene
 		}
 
 		/// <summary>
-		/// The battle this profile was opened from has ended: the profile closes as by the back button.
+		/// The battle this profile was opened from has ended: the profile, if open, closes as by the back button.
 		/// </summary>
 		public void BattleEnd()
 		{
-			OnBack();
+			if (EngineSingleton<UiSceneManager>.Instance.IsSceneStacked((int)UiSceneId.PlayerProfile))
+			{
+				OnBack();
+			}
 		}
 
 		private void ChangeTab(PlayerProfileMenuRoot.TabType tabType)

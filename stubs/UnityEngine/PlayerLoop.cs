@@ -32,6 +32,10 @@ namespace UnityEngine
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
+        // As the engine does, Start is looked for only on behaviours not yet started, and Update and LateUpdate
+        // are called only on behaviours whose class has one.
+        static readonly HashSet<Behaviour> unstarted = new HashSet<Behaviour>();
+        static readonly Dictionary<Type, bool> ticked = new Dictionary<Type, bool>();
 
         /// <summary>Seconds a frame advances the game clock; the engine's default frame is 1/30 s here.</summary>
         public static float FrameTime = 1f / 30f;
@@ -43,16 +47,17 @@ namespace UnityEngine
             // Behaviours made by a Start are started too before the frame's first Update.
             for (int pass = 0; pass < 100; pass++)
             {
-                Behaviour[] pending = Running().Where(b => states.TryGetValue(b, out State s) && !s.started).ToArray();
+                Behaviour[] pending = unstarted.Where(b => IsRunning(b) && states.TryGetValue(b, out State s) && !s.started).ToArray();
                 if (pending.Length == 0) break;
                 foreach (Behaviour b in pending)
                     if (IsRunning(b) && states.TryGetValue(b, out State s) && !s.started)
                     {
                         s.started = true;
+                        unstarted.Remove(b);
                         if (Call(b, "Start", null) is IEnumerator e && b is MonoBehaviour mb) StartCoroutine(mb, e);
                     }
             }
-            Behaviour[] live = Running().ToArray();
+            Behaviour[] live = states.Keys.OfType<Behaviour>().Where(b => Ticked(b.GetType()) && IsRunning(b)).ToArray();
             foreach (Behaviour b in live) if (IsRunning(b)) Call(b, "Update", null);
             RunInvocations();
             StepRoutines(false);
@@ -94,6 +99,7 @@ namespace UnityEngine
             var s = new State();
             states[c] = s;
             if (!(c is Behaviour b)) return;
+            unstarted.Add(b);
             s.awoken = true;
             Call(c, "Awake", null);
             if (!Object.IsNull(c) && b.enabled && b.gameObject.activeInHierarchy) { s.enabled = true; Call(c, "OnEnable", null); }
@@ -105,6 +111,7 @@ namespace UnityEngine
             if (s.enabled) { s.enabled = false; Call(c, "OnDisable", null); }
             if (s.awoken) Call(c, "OnDestroy", null);
             states.Remove(c);
+            if (c is Behaviour b) unstarted.Remove(b);
             if (c is MonoBehaviour mb) StopAllCoroutines(mb);
         }
 
@@ -146,15 +153,7 @@ namespace UnityEngine
         /// <summary>Calls a message method by name, public or not, taking the value if it has one parameter.</summary>
         internal static object Call(object target, string methodName, object value)
         {
-            Type type = target.GetType();
-            MethodInfo m;
-            if (!methodCache.TryGetValue((type, methodName), out m))
-            {
-                for (Type t = type; t != null && m == null; t = t.BaseType)
-                    m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
-                methodCache[(type, methodName)] = m;
-            }
+            MethodInfo m = Method(target.GetType(), methodName);
             if (m == null) return null;
             try
             {
@@ -165,6 +164,25 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
                 return null;
             }
+        }
+
+        static MethodInfo Method(Type type, string methodName)
+        {
+            MethodInfo m;
+            if (!methodCache.TryGetValue((type, methodName), out m))
+            {
+                for (Type t = type; t != null && m == null; t = t.BaseType)
+                    m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
+                methodCache[(type, methodName)] = m;
+            }
+            return m;
+        }
+        static bool Ticked(Type type)
+        {
+            bool has;
+            if (!ticked.TryGetValue(type, out has)) ticked[type] = has = Method(type, "Update") != null || Method(type, "LateUpdate") != null;
+            return has;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
@@ -277,7 +295,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in GameObject.Live.ToArray()) g.DestroyHierarchy();
-            routines.Clear(); invocations.Clear(); pendingDestroy.Clear(); states.Clear();
+            routines.Clear(); invocations.Clear(); pendingDestroy.Clear(); states.Clear(); unstarted.Clear();
             SceneManager.ResetScenes();
         }
     }

@@ -1,0 +1,78 @@
+using System;
+using Machikoro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// A solo quest from the battle menu as the Player plays it: the quest room's start asks the server for a battle
+// against the computer and loads the Battle scene, which plays it to its end with the player's turns on auto-play
+// and the NPC's by its AI; the result is posted and shown, and the result's next button goes back to the battle menu.
+public class BattleSceneTests : IClassFixture<LinkServerFixture>, IDisposable
+{
+    public void Dispose()
+    {
+        TestData.EndProgram();
+    }
+
+    static UiSceneView Top { get { return UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null; } }
+
+    /// <summary>Taps the button, as the Player's --press does, runs frames until the top screen is a T, and taps the
+    /// screen as many times as its first-visit help asks.</summary>
+    static void Open<T>(UI.ButtonBase button, int helpPages = 0) where T : UiSceneView
+    {
+        Assert.NotNull(button);
+        button.onReleased.Invoke();
+        Assert.True(TestData.Frames(() => Top is T), Top == null ? "no screen" : Top.GetType().Name);
+        for (int page = 0; page <= helpPages; page++)
+        {
+            PlayerLoop.RunUntil(() => false, 100);
+            if (page < helpPages) Input.Tap(Vector2.zero);
+        }
+    }
+
+    [Fact]
+    public void ASoloQuestFromItsRoomPlaysToItsPostedResultAndBackToTheBattleMenu()
+    {
+        AssetBundles.AssetBundleManager.CleanCache();
+        TestData.StartProgram();
+        // Home, logged in as the Player does: Start, OK on the first login's pop-up (the download), Start again.
+        for (int frame = 0; frame < 20000 && !(Top is UiScene.InformationView); frame++)
+        {
+            PlayerLoop.Frame();
+            if (frame % 300 == 299) TestData.Press(Top is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start);
+        }
+        Assert.True(TestData.Frames(() => TestData.Button(UI.EButtonID.Common_Window_Close) != null));
+        Open<UiScene.HomeMenuMainView>(TestData.Button(UI.EButtonID.Common_Window_Close));
+        Open<UiScene.BattleMenuMainView>(TestData.Button(UI.EButtonID.Machi_Battle));
+        Open<UiScene.BattleMenuQuestGroupMapSelectView>(TestData.Button(UI.EButtonID.BattleMenuQuest), 2);
+        Open<UiScene.BattleMenuQuestSelectForSingleView>(TestData.Button(UI.EButtonID.BattleMenuQuestModeSelectIcon), 2);
+        Open<UiScene.BattleMenuQuestInfoView>(TestData.Button(UI.EButtonID.BattleMenuBattleStart));
+        int questId = UiSceneManager.Instance.GetViewModel<UiScene.BattleMenuQuestInfoViewModel>((int)UiSceneId.BattleMenuQuestInfo).Room.QuestId;
+        Assert.Equal(UiScene.RoomMode.Offline, UiScene.BattleRoomViewModel.GetRoomMode(ResourceManager.QuestDatabase.GetQuest(questId)));
+
+        // The room's start: the battle against the computer, started on the server, in the Battle scene.
+        UIManager.Instance.GetBattleMenuUi().QuestInfo.ReadyButton.onReleased.Invoke();
+        BattleScene scene = null;
+        Assert.True(TestData.Frames(() => (scene = UnityEngine.Object.FindObjectOfType<BattleScene>()) != null && TestData.Button(UI.EButtonID.Battle_Start_Auto_Play) != null));
+        Assert.True(TestData.Press(UI.EButtonID.Battle_Start_Auto_Play));
+
+        // Auto-play and the AI play to the game's end, which waits for a tap; the result is posted, then shown
+        // until its next button.
+        MachikoroViewModel vm = MachikoroClient.ViewModel;
+        UI.BattleResult result = null;
+        int frames = 0;
+        Assert.True(PlayerLoop.RunUntil(() =>
+        {
+            if (++frames % 30 != 0) return false;
+            if (scene.GetCurrentState() == BattleScene.State.OnPlayerWin) Input.Tap(Vector2.zero);
+            return (result = UnityEngine.Object.FindObjectOfType<UI.BattleResult>()) != null && result.BottomMenu.ButtonNext.isActiveAndEnabled && result.BottomMenu.ButtonNext.interactable;
+        }, 40000), scene.GetCurrentState().ToString());
+        Assert.True(scene.Battle.IsEnd);
+        Assert.Equal(questId, vm.LastQuestResult.QuestId);
+        Assert.Equal(scene.Battle.WinnerPlayerIndex == 0, vm.LastQuestResult.IsSucceeded);
+        Assert.Same(vm.LastQuestResult, result.QuestResult);
+
+        result.BottomMenu.ButtonNext.onReleased.Invoke();
+        Assert.True(TestData.Frames(() => SceneManager.GetActiveScene().name == AppScene.BattleMenu && Top != null));
+    }
+}
