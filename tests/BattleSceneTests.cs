@@ -55,6 +55,9 @@ public class BattleSceneTests : IClassFixture<LinkServerFixture>, IDisposable
         BattleScene scene = null;
         Assert.True(TestData.Frames(() => (scene = UnityEngine.Object.FindObjectOfType<BattleScene>()) != null && TestData.Button(UI.EButtonID.Battle_Start_Auto_Play) != null));
         Assert.True(TestData.Press(UI.EButtonID.Battle_Start_Auto_Play));
+        // Played at the fastest speed the battle scene's replays play at (the game's own pace, some 20 s a turn,
+        // would take 6,000 to 15,000 frames); the game's end sets the speed back.
+        Time.timeScale = scene.LocalConfig.ReplayTimeScale[scene.LocalConfig.ReplayTimeScale.Length - 1];
 
         // Auto-play and the AI play to the game's end, which waits for a tap; the result is posted, then shown
         // until its next button.

@@ -36,6 +36,7 @@ namespace UnityEngine
         // are called only on behaviours whose class has one.
         static readonly HashSet<Behaviour> unstarted = new HashSet<Behaviour>();
         static readonly Dictionary<Type, bool> ticked = new Dictionary<Type, bool>();
+        static bool startsDue;
 
         /// <summary>Seconds a frame advances the game clock; the engine's default frame is 1/30 s here.</summary>
         public static float FrameTime = 1f / 30f;
@@ -45,8 +46,9 @@ namespace UnityEngine
         {
             Time.Advance(FrameTime);
             // Behaviours made by a Start are started too before the frame's first Update.
-            for (int pass = 0; pass < 100; pass++)
+            for (int pass = 0; pass < 100 && startsDue; pass++)
             {
+                startsDue = false;
                 Behaviour[] pending = unstarted.Where(b => IsRunning(b) && states.TryGetValue(b, out State s) && !s.started).ToArray();
                 if (pending.Length == 0) break;
                 foreach (Behaviour b in pending)
@@ -100,6 +102,7 @@ namespace UnityEngine
             states[c] = s;
             if (!(c is Behaviour b)) return;
             unstarted.Add(b);
+            startsDue = true;
             s.awoken = true;
             Call(c, "Awake", null);
             if (!Object.IsNull(c) && b.enabled && b.gameObject.activeInHierarchy) { s.enabled = true; Call(c, "OnEnable", null); }
@@ -118,13 +121,14 @@ namespace UnityEngine
         internal static void EnabledChanged(Behaviour b, bool value)
         {
             if (!states.TryGetValue(b, out State s)) { if (value) Added(b); return; }
-            if (value && !s.enabled) { s.enabled = true; Call(b, "OnEnable", null); }
+            if (value && !s.enabled) { s.enabled = true; startsDue = true; Call(b, "OnEnable", null); }
             else if (!value && s.enabled) { s.enabled = false; Call(b, "OnDisable", null); }
         }
 
         internal static void ActiveChanged(GameObject go, bool active)
         {
             if (go.isAsset) return;
+            startsDue |= active;
             var objects = new List<GameObject>();
             Collect(go, objects);
             foreach (GameObject g in objects)
