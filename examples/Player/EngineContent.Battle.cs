@@ -99,6 +99,9 @@ public static partial class EngineContent
         }
         enemyRoot.DrawCards.PosParams = Enum.GetNames(typeof(UI.CardDrawManager.EDrawCardPos)).Skip(1)
             .Select(name => new UI.CardDrawManager.SStateParams { rootPos = Child(enemyRoot.DrawCards.gameObject, name), scale = 1f }).ToArray();
+        // The card cut-in: its animator plays a seat's cut-in on that seat's trigger, then idles.
+        assets.UiPrefabs.First(d => d.Prefab.name == "CharacterCardUse").Prefab.AddComponent<UI.BattleMagicCardScene>()
+            .Animator.gameObject.AddComponent<CardCutInAnimatorController>();
         // The result screen: its bottom menu, with the next button, is shown with a page of the result.
         assets.UiPrefabs[1].Prefab.AddComponent<UI.BattleResult>().BottomMenu.gameObject.SetActive(false);
         assets.UiPrefabs[5].Prefab.AddComponent<UI.BattlePlayerSelect>().ButtonList = Seats<UI.PlayerSelectButton>(assets.UiPrefabs[5].Prefab);
@@ -206,5 +209,33 @@ class LoopAnimatorController : MonoBehaviour
         int next = animator.GetBool(Play) ? LoopAnimController.DefaultLoopNameHash : LoopAnimController.DefaultNotPlayingNameHash;
         // Both states loop, so they are played again at the end of each clip.
         if (state.fullPathHash != next || state.normalizedTime >= 1f) animator.Play(next);
+    }
+}
+
+/// <summary>The animator controller of the card cut-in (content that is not shipped): the idle state, and a state a
+/// seat named after its trigger, which the trigger plays and which goes back to idle at its clip's end.</summary>
+class CardCutInAnimatorController : MonoBehaviour
+{
+    static readonly int Idle = Animator.StringToHash("Base Layer.CharacterCardIdle");
+    Animator animator;
+
+    void Awake()
+    {
+        animator = GetComponent<Animator>();
+        animator.Play(Idle);
+    }
+
+    void Update()
+    {
+        foreach (string trigger in GetComponentInParent<UI.BattleMagicCardScene>().AnimTriggerNames)
+        {
+            if (!animator.GetBool(trigger)) continue;
+            animator.SetBool(trigger, false);
+            animator.Play("Base Layer." + trigger);
+            return;
+        }
+        AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+        // Enabled again, the animator starts from its default state, idle.
+        if (state.fullPathHash == 0 || (state.fullPathHash != Idle && state.normalizedTime >= 1f)) animator.Play(Idle);
     }
 }
