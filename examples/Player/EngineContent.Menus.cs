@@ -66,6 +66,7 @@ public static partial class EngineContent
         "QuestGroupSelectPrefab:BattleMenuQuestGroupSelect BattleMenuUi.QuestPrefab:BattleMenuQuest QuestSoloPrefab:BattleMenuQuestSelectForSingle " +
         "RoomPasscodeInputPrefab:BattleMenuRoomPasscodeInput ConvergeFriendPerfab:BattleMenuFriendBattleRoomMenu BGPrefab:BattleMenuBG " +
         "QuestMatchingRoomPrefab:BattleMenuQuestMatching MapIconPrefab:BattleMenuQuestMapButton QuestPrefab:BattleMenuQuestSelectForSingleDetaile " +
+        "PopUpInputWindowSinglePrefab:PopUpInputRoot PopUpInputWindowMultiPrefab:PopUpInputRoot " +
         "OptionMenuPrefab:OptionMenuRoot GrantCodeMenuPrefab:GrantCodeMenu")
         .Split(' ').Select(p => p.Split(':')).ToDictionary(p => p[0], p => p[1]);
 
@@ -162,6 +163,7 @@ public static partial class EngineContent
             // An item a SettingItem.
             typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setting,
                 Enum.GetNames(typeof(UI.TeamSettingMenuRoot.SettingItem)).Select(name => Child(setting.gameObject, name)).ToArray());
+            TeamSettingButtons(setting);
             break;
         case UI.ImageFontValueMaterials materials:
             // A material a font colour (none set: the labels keep theirs).
@@ -242,6 +244,193 @@ public static partial class EngineContent
             foreach (string name in new[] { "ChannelList", "ConversationList" })
                 ((Component)typeof(UI.ChatWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).transform.SetParent(root.transform, false);
             break;
+        case UI.ShopMenuUi shop:
+            // The shop's top menu: a button a shop beside the diamonds'.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Shop_Gold, UI.EButtonID.Shop_Heart, UI.EButtonID.Shop_Stamina, UI.EButtonID.Shop_Passport,
+                UI.EButtonID.Shop_AddTown, UI.EButtonID.Shop_EventContent, UI.EButtonID.Shop_Extension })
+                MenuButton(shop.TopMenuPrefab, id);
+            break;
+        case UI.ShopMenuRootBase products when !(products is UI.ShopMenuRoot):
+            // A shop's window of products closes with its back button; its agreement shows the law's notices (money,
+            // the shop's); the passport's window shows the passport's detail.
+            MenuButton(products.gameObject, UI.EButtonID.Common_Back);
+            if (products.Agreement == null) products.Agreement = Child(products.gameObject, "Agreement");
+            MenuButton(products.Agreement, UI.EButtonID.Shop_AgreementMoney);
+            MenuButton(products.Agreement, UI.EButtonID.Shop_AgreementShop);
+            if (products is UI.ShopProductPassportMenuRoot) MenuButton(products.gameObject, UI.EButtonID.Shop_PassportDetail);
+            break;
+        case UI.ShopProductListButtonBase productRow when productRow.GetComponents<UI.ButtonBase>().Length == 0:
+            // A product's row buys it; its info button shows what it gives.
+            productRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Shop_ContentItem;
+            MenuButton(productRow.gameObject, UI.EButtonID.Shop_ItemInfo);
+            break;
+        case UI.ShopTicketProductTagList ticketTabs:
+            // A tab a ticket shop: avatars, facilities, decorations, dice.
+            (ticketTabs.TagAvatar = Child(ticketTabs.gameObject, "TagAvatar").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Avatar;
+            (ticketTabs.TagFacility = Child(ticketTabs.gameObject, "TagFacility").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Facility;
+            (ticketTabs.TagDecoration = Child(ticketTabs.gameObject, "TagDecoration").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Decoration;
+            (ticketTabs.TagDice = Child(ticketTabs.gameObject, "TagDice").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Shop_Tab_Dice;
+            break;
+        case UI.ShopBoxExtensionWindowRoot boxExtension:
+            // The card box's extension: buy it, or not.
+            MenuButton(boxExtension.gameObject, UI.EButtonID.Common_Window_Ok);
+            MenuButton(boxExtension.gameObject, UI.EButtonID.Common_Window_Cancel);
+            break;
+        case UI.PassportDetailWindowRoot passportDetail:
+            MenuButton(passportDetail.gameObject, UI.EButtonID.Common_Back);
+            break;
+        case UI.GachaMenuRoot gachaMenu:
+            // The gacha's lineup (its rates) and the box gacha's contents.
+            MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_Detail);
+            MenuButton(gachaMenu.gameObject, UI.EButtonID.Shop_Gacha_BoxGachaDetail);
+            break;
+        case UI.GachaListRoot _:
+        case UI.BoxGachaListRoot _:
+            MenuButton(c.gameObject, UI.EButtonID.Common_Window_Close);
+            break;
+        case UI.ItemBoxRoot itemBox:
+            MenuButton(itemBox.gameObject, UI.EButtonID.Common_Back);
+            break;
+        case UI.ItemBoxListIcon itemIcon:
+            // An item's row opens its detail; its use button (shown for a usable item) uses one.
+            itemIcon.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ItemBoxItemList;
+            (itemIcon.UseButton = Child(itemIcon.gameObject, "UseButton")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ItemBoxItemUse;
+            break;
+        case UI.MailTagList tags:
+            // A tab a list: the administration's presents, the mail, the friends' presents.
+            (tags.TagPresent = Child(tags.gameObject, "TagPresent").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Present;
+            (tags.TagReception = Child(tags.gameObject, "TagReception").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Reception;
+            (tags.TagFriend = Child(tags.gameObject, "TagFriend").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_Tab_Frend;
+            break;
+        case UI.MailListButton mailRow:
+            mailRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Mail_ListButtonId;
+            break;
+        case UI.MailMenuRoot mailMenu:
+            // Its bottom buttons: all presents received (all mail deleted), those without cards.
+            (mailMenu.BottomButtonRoot = Child(mailMenu.gameObject, "BottomButtonRoot")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Mail_Bundle;
+            (mailMenu.WithoutBuildingButton = Child(mailMenu.gameObject, "WithoutBuildingButton").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mail_WithoutCard;
+            break;
+        case UI.MailPresent present:
+            // A present's window: receive it, or not.
+            MenuButton(present.gameObject, UI.EButtonID.Common_Window_Yes);
+            MenuButton(present.gameObject, UI.EButtonID.Common_Window_No);
+            break;
+        case UI.MailContents _:
+        case UI.PresentListMenuRoot _:
+            // A read mail's and the received presents' windows close with OK.
+            MenuButton(c.gameObject, UI.EButtonID.Common_Window_Ok);
+            break;
+        // The team, profile, etc and battle sub-screens' buttons (a field's button its id) and lists.
+        case UI.TeamMainMenuRoot teamTop:
+            MenuButton(teamTop.gameObject, UI.EButtonID.Team_Create);
+            MenuButton(teamTop.gameObject, UI.EButtonID.Team_Search);
+            MenuIds(teamTop, "invitedTeamButton", UI.EButtonID.Team_Invite);
+            break;
+        case UI.TeamCreateMenuRoot teamCreate:
+            MenuIds(teamCreate, "buttonDecide", UI.EButtonID.Team_Create_Decide, "buttonRecruiting", UI.EButtonID.Team_Create_Member);
+            MenuArray(teamCreate, "styleButtons", Enum.GetNames(typeof(Machikoro.TeamStyle)).Where(n => n != "none").ToArray(), UI.EButtonID.Team_Create_Style);
+            MenuButton(teamCreate.gameObject, UI.EButtonID.Team_Change_Emblem);
+            break;
+        case UI.TeamHomeRoot teamHome:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Team_Home_Setting, UI.EButtonID.Team_Home_Note, UI.EButtonID.Team_Home_Member,
+                UI.EButtonID.Team_Home_Donation, UI.EButtonID.Team_Home_Building, UI.EButtonID.Team_Change_Emblem })
+                MenuButton(teamHome.gameObject, id);
+            break;
+        case UI.TeamBoardListMenuRoot boardList:
+            MenuIds(boardList, "BoardCreateButton", UI.EButtonID.Team_BoardList_Create);
+            MenuArray(boardList, "BoardItemList", new[] { "Board0", "Board1", "Board2" });
+            break;
+        case UI.TeamBoardItemRoot board:
+            MenuIds(board, "DeleteButtonObj", UI.EButtonID.Team_BoardList_Delete, "NameEditbuttonObj", UI.EButtonID.Team_BoardList_Edit,
+                "ViewButtonObj", UI.EButtonID.Team_BoardList_View);
+            MenuTexts(board, "BoardNameObj", "MessageNumTextObj", "UpdateTimeTextObj");
+            break;
+        case UI.TeamBoardCreateMenuRoot boardCreate:
+            MenuIds(boardCreate, "buttonDecide", UI.EButtonID.Team_BoardCreate_Decide);
+            break;
+        case UI.TeamBoardDetailRoot boardDetail:
+            MenuIds(boardDetail, "sendButton", UI.EButtonID.Team_BoardDetail_Send);
+            break;
+        case UI.TeamDonationWindow donation:
+            // A button an amount, the button on the row the view reads its amount from.
+            MenuArray(donation, "Buttons", new[] { "Donate1000", "Donate5000", "Donate10000", "Donate50000" });
+            break;
+        case UI.TeamDonationButton donate:
+            (donate.Button = donate.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Team_Donation;
+            break;
+        case UI.TeamBuildingList buildings:
+            // A row a team card: its icon on its button.
+            GameObject cardIcon = Child(buildings.ObjectPrefab, "Team_Building_Icon");
+            cardIcon.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Team_Building_Icon;
+            LayMenuObjects(cardIcon.AddComponent<UI.TeamBuildingIcon>(), depth + 1);
+            break;
+        case UI.TeamBuildingWindow teamCard:
+            teamCard.ConfirmButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            MenuButton(teamCard.gameObject, UI.EButtonID.Common_Window_Close);
+            LayMenuObjects(teamCard.BattleCardPrefab.GetComponents<UI.BattleCard>().FirstOrDefault() ?? teamCard.BattleCardPrefab.AddComponent<UI.BattleCard>(), depth + 1);
+            break;
+        case UI.PopUpInputRoot input:
+            MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Ok);
+            MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Cancel);
+            break;
+        case UI.TeamListItemRoot teamRow:
+            MenuButton(teamRow.GetItem().gameObject, UI.EButtonID.Team_List_Item); // the view reads the team from the row item above the button
+            break;
+        case UI.TeamProfileWindowRoot teamProfile:
+            MenuIds(teamProfile, "RequestButton", UI.EButtonID.Team_Profile_Request_Join, "WithdrawButton", UI.EButtonID.Team_Profile_Withdraw_Request,
+                "PermitButton", UI.EButtonID.Team_Profile_Permit_Invite, "RejectButton", UI.EButtonID.Team_Profile_Reject_Invite);
+            break;
+        case UI.TeamMemberListItemRoot memberRow:
+            MenuButton(memberRow.GetItem().gameObject, UI.EButtonID.Team_MemberList_Item);
+            break;
+        case UI.TeamMemberListRoot members:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Team_MemberList_Member, UI.EButtonID.Team_MemberList_Requested, UI.EButtonID.Team_MemberList_Invited })
+                MenuButton(members.gameObject, id);
+            break;
+        case UI.ListBalloon balloon:
+            ListBalloonButtons(balloon);
+            break;
+        case UI.MemberManagementMenu management:
+            // The sub-leader (or member) button, then the leader and kick buttons.
+            MenuArray(management, "ButtonList", new[] { "Member_ChangeSubLeader", "Member_ChangeLeader", "Member_Kick" });
+            management.ButtonList[1].ButtonID = UI.EButtonID.Member_ChangeLeader;
+            management.ButtonList[2].ButtonID = UI.EButtonID.Member_Kick;
+            break;
+        case UI.PlayerProfileMenu profile:
+            // The own profile's edit buttons: name, comment, title (the fourth, the avatar's, is its button).
+            profile.ChangeButton = new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle, UI.EButtonID.None }
+                .Select(id => Child(profile.gameObject, "Change" + id)).ToArray();
+            for (int i = 0; i < 3; i++) MenuButton(profile.ChangeButton[i], new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle }[i]);
+            break;
+        case UI.EtcMenuAnotherRoot another:
+            MenuButton(another.gameObject, UI.EButtonID.Option_InputCode); // the present code's entry
+            break;
+        case UI.EditCommentMenu comment:
+            MenuButton(comment.gameObject, UI.EButtonID.Common_Window_Ok);
+            MenuButton(comment.gameObject, UI.EButtonID.Common_Window_No);
+            comment.InputField.name = "CommentField";
+            break;
+        case InputNameMenu nameInput when nameInput.GetComponentsInChildren<UI.ButtonBase>(true).All(b => b.ButtonID != UI.EButtonID.InputNameRename):
+            MenuButton(nameInput.gameObject, UI.EButtonID.InputNameRename);
+            nameInput.InputField.textComponent = Child(nameInput.InputField.gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+            break;
+        case ViolationReportWindow report:
+            report.ReportButton.ButtonID = UI.EButtonID.Common_Window_Yes;
+            MenuButton(report.gameObject, UI.EButtonID.Common_Window_No);
+            break;
+        case UI.InputCodeMenu code:
+            code.OKButton.ButtonID = UI.EButtonID.Common_Window_Ok;
+            break;
+        case UI.TeamEmblemSelectMenu emblems:
+            MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
+            break;
+        case UI.TeamEmblemListButton emblem:
+            // The row's own button: the view reads the emblem from the button pressed.
+            (emblem.Button = emblem.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Team_Change_Emblem;
+            break;
+        case UI.DetailRarityBG rarity:
+            rarity.RaritySprites = new Sprite[5]; // a sprite a rarity (1 to 4) and the landmarks'
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {
@@ -283,6 +472,71 @@ public static partial class EngineContent
     static void MenuButton(GameObject obj, UI.EButtonID id)
     {
         Child(obj, id.ToString()).AddComponent<UI.ButtonBase>().ButtonID = id;
+    }
+
+    /// <summary>A list balloon's six buttons (List_Balloon_1 .. 6), each with its root and text.</summary>
+    static void ListBalloonButtons(UI.ListBalloon balloon)
+    {
+        FieldInfo buttons = typeof(UI.ListBalloon).GetField("Buttons", BindingFlags.Instance | BindingFlags.NonPublic);
+        Type type = buttons.FieldType.GetElementType();
+        Array items = Array.CreateInstance(type, 6);
+        for (int i = 0; i < items.Length; i++)
+        {
+            object item = Activator.CreateInstance(type, true);
+            GameObject root = Child(balloon.gameObject, "Balloon" + (i + 1));
+            type.GetField("RootObject").SetValue(item, root);
+            type.GetField("Text").SetValue(item, root.AddComponent<UnityEngine.UI.Text>());
+            var button = Child(root, "List_Balloon_" + (i + 1)).AddComponent<UI.ButtonBase>();
+            button.ButtonID = (UI.EButtonID)Enum.Parse(typeof(UI.EButtonID), "List_Balloon_" + (i + 1));
+            type.GetField("Button").SetValue(item, button);
+            items.SetValue(item, i);
+        }
+        buttons.SetValue(balloon, items);
+    }
+
+    /// <summary>A button on each team setting item (name, emblem, recruiting, style, comment, leave).</summary>
+    static void TeamSettingButtons(UI.TeamSettingMenuRoot setting)
+    {
+        var items = (GameObject[])typeof(UI.TeamSettingMenuRoot).GetField("settingItemArray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(setting);
+        UI.EButtonID[] ids = { UI.EButtonID.Team_Setting_Name, UI.EButtonID.Team_Change_Emblem, UI.EButtonID.Team_Setting_Recruit,
+            UI.EButtonID.Team_Setting_Style, UI.EButtonID.Team_Setting_Comment, UI.EButtonID.Team_Setting_Leave };
+        for (int i = 0; i < ids.Length; i++) MenuButton(items[i], ids[i]);
+    }
+
+    /// <summary>Gives the buttons of the component's fields (name, id, name, id ...) their ids.</summary>
+    static void MenuIds(Component c, params object[] fieldIds)
+    {
+        for (int i = 0; i + 1 < fieldIds.Length; i += 2)
+        {
+            FieldInfo f = c.GetType().GetField((string)fieldIds[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            GameObject obj = f.GetValue(c) as GameObject ?? ((Component)f.GetValue(c)).gameObject;
+            (obj.GetComponent<UI.ButtonBase>() ?? obj.AddComponent<UI.ButtonBase>()).ButtonID = (UI.EButtonID)fieldIds[i + 1];
+        }
+    }
+
+    /// <summary>Gives the objects of the component's fields a text.</summary>
+    static void MenuTexts(Component c, params string[] fields)
+    {
+        foreach (string field in fields)
+            ((GameObject)c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c)).AddComponent<UnityEngine.UI.Text>();
+    }
+
+    /// <summary>Fills the component's array field with one child a name, carrying the array's element type
+    /// (a button given the id).</summary>
+    static void MenuArray(Component c, string field, string[] names, UI.EButtonID id = UI.EButtonID.None)
+    {
+        FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        Type element = f.FieldType.GetElementType();
+        Array items = Array.CreateInstance(element, names.Length);
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject child = Child(c.gameObject, names[i]);
+            object item = element == typeof(GameObject) ? child : (object)child.AddComponent(element);
+            if (item is UI.ButtonBase button) button.ButtonID = id;
+            else if (item is Component component) LayMenuObjects(component, 1);
+            items.SetValue(item, i);
+        }
+        f.SetValue(c, items);
     }
 
     /// <summary>A list's layout: one column (one row sideways), its container, and a row prefab carrying
