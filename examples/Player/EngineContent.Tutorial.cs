@@ -39,7 +39,7 @@ public static partial class EngineContent
             // A card's button takes the card's name (its bid), so that a press picks the card the guide asks for.
             battle.UiPrefabs[0].Prefab.GetComponent<UI.BattleEnemyInfoRoot>().DrawCards.BattleCardPrefab.AddComponent<BattleCardButtonName>();
             // The result's next button, which the guide points at (by the next button's id) at the battle's end.
-            battle.UiPrefabs.First(d => d.Prefab.name == "BattleResult").Prefab.AddComponent<UI.BattleResult>().BottomMenu.ButtonNext.ButtonID = UI.EButtonID.Common_Next;
+            battle.UiPrefabs.First(d => d.Prefab.name == "BattleResult").Prefab.GetComponent<UI.BattleResult>().BottomMenu.ButtonNext.ButtonID = UI.EButtonID.Common_Next;
         }
         // The boards' card places each at a place of their own (a grid before the camera), so that a tap picks one.
         foreach (string stage in new[] { "battle_stage", "battle_stage_half", "battle_stage_half_1" })
