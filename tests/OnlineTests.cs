@@ -59,16 +59,22 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
         host.Disconnect();
     }
 
-    [Fact]
-    public void AFriendRoomMadeFromTheBattleMenuIsJoinedByAnotherPlayerWithItsPasscode()
+    /// <summary>The program started and logged in (the version check names the room server).</summary>
+    private static void LogIn()
     {
-        // Started and logged in (the version check names the room server), as the battle menu's friend match is.
         UnityEngine.PlayerLoop.Reset();
         AppInitializer.Initialize();
         var resources = ResourceManager.Instance;
         resources.StartCoroutine(resources.CoSetupMasterData());
         Assert.True(UnityEngine.PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
         Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new ChatTests.LoginSteps()).Error);
+    }
+
+    [Fact]
+    public void AFriendRoomMadeFromTheBattleMenuIsJoinedByAnotherPlayerWithItsPasscode()
+    {
+        // Started and logged in (the version check names the room server), as the battle menu's friend match is.
+        LogIn();
         string passcode = new Random().Next(1000, 10000).ToString();
 
         var make = ChatTests.RunTask(new WebApi.MakeFriendRoomTask(1001001, passcode, 0, false));
@@ -119,12 +125,7 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
     {
         // Started and logged in, this Player makes a friend room from the battle menu and gets ready in it.
         const int friendQuestId = 5001001;
-        UnityEngine.PlayerLoop.Reset();
-        AppInitializer.Initialize();
-        var resources = ResourceManager.Instance;
-        resources.StartCoroutine(resources.CoSetupMasterData());
-        Assert.True(UnityEngine.PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
-        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new ChatTests.LoginSteps()).Error);
+        LogIn();
         ChatTests.RunTask(new WebApi.VariousInfoUpdateApiTask(true));
         string passcode = new Random().Next(1000, 10000).ToString();
         ChatTests.RunTask(new WebApi.MakeFriendRoomTask(friendQuestId, passcode, 0, false));

@@ -71,6 +71,16 @@ public class LinkServerFixture : IDisposable
         Start();
     }
 
+    /// <summary>Sets one entry of the server's catalog and restarts the server, which reads it as it starts.</summary>
+    public void SetCatalog(string key, System.Text.Json.Nodes.JsonNode value)
+    {
+        string path = Path.Combine(dataDir, "catalog.json");
+        var catalog = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path));
+        catalog[key] = value;
+        File.WriteAllText(path, catalog.ToJsonString());
+        Restart();
+    }
+
     private static bool Answers()
     {
         try {

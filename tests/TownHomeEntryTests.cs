@@ -1,4 +1,3 @@
-using System.IO;
 using System.Text.Json.Nodes;
 using Machikoro;
 using UnityEngine;
@@ -13,7 +12,7 @@ public class TownHomeEntryTests : IClassFixture<LinkServerFixture>, System.IDisp
     public TownHomeEntryTests(LinkServerFixture server)
     {
         this.server = server;
-        SetLoginBonuses(new JsonArray(JsonNode.Parse("{\"Id\":1,\"Rewards\":[{\"Type\":\"Gold\",\"Num\":100},{\"Type\":\"Gold\",\"Num\":200}]}")));
+        server.SetCatalog("LoginBonuses", new JsonArray(JsonNode.Parse("{\"Id\":1,\"Rewards\":[{\"Type\":\"Gold\",\"Num\":100},{\"Type\":\"Gold\",\"Num\":200}]}")));
     }
 
     static void Run(WebApiTask task)
@@ -51,19 +50,11 @@ public class TownHomeEntryTests : IClassFixture<LinkServerFixture>, System.IDisp
         AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
-    private void SetLoginBonuses(JsonArray bonuses)
-    {
-        string path = Path.Combine(server.DataDir, "catalog.json");
-        JsonNode catalog = JsonNode.Parse(File.ReadAllText(path));
-        catalog["LoginBonuses"] = bonuses;
-        File.WriteAllText(path, catalog.ToJsonString());
-        server.Restart();
-    }
 
     // The run's other tests log in with no login bonus.
     public void Dispose()
     {
         PlayerLoop.Reset();
-        SetLoginBonuses(new JsonArray());
+        server.SetCatalog("LoginBonuses", new JsonArray());
     }
 }

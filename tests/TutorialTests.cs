@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Machikoro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,7 +12,7 @@ public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     public TutorialTests(LinkServerFixture server)
     {
         this.server = server;
-        SetTutorialStart((int)GameProgress.NewPlayerDone); // new players start the tutorial
+        server.SetCatalog("TutorialStart", (int)GameProgress.NewPlayerDone); // new players start the tutorial
     }
 
     [Fact]
@@ -71,14 +69,6 @@ public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         if (untilScene != null) Assert.Equal(untilScene, SceneManager.GetActiveScene().name);
     }
 
-    private void SetTutorialStart(int progress)
-    {
-        string path = Path.Combine(server.DataDir, "catalog.json");
-        JsonNode catalog = JsonNode.Parse(File.ReadAllText(path));
-        catalog["TutorialStart"] = progress;
-        File.WriteAllText(path, catalog.ToJsonString());
-        server.Restart();
-    }
 
     // The run's other tests go on with the player they had, and new players past the tutorial.
     public void Dispose()
@@ -86,6 +76,6 @@ public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         if (savedDId != null) EngineSingleton<MachikoroClient>.Instance.SaveAuthInfo(savedDId, savedSId);
         PlayerLoop.Reset();
         AssetBundles.AssetBundleManager.ResetAssetBundles(true);
-        SetTutorialStart((int)GameProgress.TutorialCompleted);
+        server.SetCatalog("TutorialStart", (int)GameProgress.TutorialCompleted);
     }
 }
