@@ -1,0 +1,48 @@
+// The engine content of Home's card and avatar screens that is not shipped (prefab content): the picture book's
+// list (its rows, a card's button) and detail button; the card icons of the friend list's rows.
+using System.Linq;
+using UnityEngine;
+
+public static partial class EngineContent
+{
+    static partial void LayHomeContent()
+    {
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Home") return;
+        UI.EtcMenuUi etc = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs
+            .First(d => d.Prefab.name == "EtcMenuUi").Prefab.GetComponent<UI.EtcMenuUi>();
+        // The character book's detail button (the selected character's detail window).
+        var book = etc.PictureBookMenuPrefab.GetComponent<UI.PictureBookMainMenu>();
+        if (book.DetaileButtonRoot.transform.childCount == 0) MenuButton(book.DetaileButtonRoot, UI.EButtonID.Book_Avatar_Detaile);
+        // The book's list shows eight rows (the three characters at once).
+        ((RectTransform)book.list.transform).sizeDelta = new Vector2(100f, 800f);
+        // A card's button in the book's rows picks the card.
+        UI.PictureBookListItem item = book.list.ObjectPrefab.GetComponentInChildren<UI.PictureBookListItem>(true);
+        LayCardButton(item.buildingIconPrefab.GetComponent<UI.BuildingListButtonRoot>(), UI.EButtonID.Building_Type);
+        // The friend list's rows: a friend's helper card.
+        UI.HomeMenuUi home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs
+            .First(d => d.Prefab.name == "HomeMenuUi").Prefab.GetComponent<UI.HomeMenuUi>();
+        var friends = (UI.BasicListBase)ChatField(home.FriendMenuPrefeb.GetComponent<UI.FriendMenuRoot>(), "friendList");
+        LayCardIcon((GameObject)ChatField(friends.ObjectPrefab.GetComponentInChildren<UI.FriendListItem>(true), "cardIconPrefab"), UI.EButtonID.None);
+    }
+
+    /// <summary>A card icon (a list's card: BuildingListButtonRoot) laid however deep its placeholder is: its parts,
+    /// its button, and the building icon it makes.</summary>
+    static void LayCardIcon(GameObject icon, UI.EButtonID id)
+    {
+        if (icon.GetComponents<UI.BuildingListButtonRoot>().Length > 0) return;
+        var card = icon.AddComponent<UI.BuildingListButtonRoot>();
+        if (card.ButtonScript == null) card.ButtonScript = Child(icon, "ButtonScript").AddComponent<UI.BuildingListButton>();
+        LayMenuObjects(card, 0);
+        LayCardButton(card, id);
+    }
+
+    /// <summary>A card icon's button (BuildingListButtonRoot): the button is on the object of its BuildingListButton,
+    /// which the screens read from the button pressed.</summary>
+    static void LayCardButton(UI.BuildingListButtonRoot card, UI.EButtonID id)
+    {
+        UI.BuildingListButton script = card.ButtonScript;
+        if (script.Button != null && script.Button.gameObject != script.gameObject) Object.DestroyImmediate(script.Button.gameObject);
+        script.Button = script.GetComponents<UI.ButtonBase>().FirstOrDefault() ?? script.gameObject.AddComponent<UI.ButtonBase>();
+        script.Button.ButtonID = id;
+    }
+}
