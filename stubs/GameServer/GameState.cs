@@ -71,6 +71,9 @@ public class PlayerData
     public Dictionary<int, string> LoginBonusDays { get; set; } = new Dictionary<int, string>();
     public int HelpCount { get; set; }
     public int HelpGold { get; set; }
+    // The cheers the player's friends sent it since its last login, and the diamonds they give it there.
+    public int CheerCount { get; set; }
+    public int CheerDiamond { get; set; }
     public ulong RankingId { get; set; }
     public int RankingExpStart { get; set; }
     public string League { get; set; } = "None";
@@ -724,6 +727,11 @@ public class GameState
         body["after_login_status"] = new JsonObject { ["cheer_count"] = 0, ["cheer_diamond"] = 0, ["help_count"] = p.HelpCount, ["help_gold"] = p.HelpGold };
         p.Gold += p.HelpGold;
         p.HelpCount = p.HelpGold = 0;
+        // The friends' cheers since the last login: told, and their diamonds paid.
+        body["after_login_status"]["cheer_count"] = p.CheerCount;
+        body["after_login_status"]["cheer_diamond"] = p.CheerDiamond;
+        p.Diamond += p.CheerDiamond;
+        p.CheerCount = p.CheerDiamond = 0;
         var player = Status(p);
         player["ranking"] = new JsonObject { ["league"] = p.League, ["group"] = 0, ["rank"] = 0, ["point"] = p.Exp - p.RankingExpStart };
         body["player"] = player;
