@@ -7,6 +7,11 @@ public static partial class EngineContent
 {
     static partial void LayHomeContent()
     {
+        // The mission info's shortcut button (to where the mission is done).
+        UI.GlobalMenuUi global = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>().UiPrefabs
+            .First(d => d.Prefab.name == "GlobalMenuUi").Prefab.GetComponent<UI.GlobalMenuUi>();
+        GameObject shortcut = global.MissionInfoPrefab.GetComponent<UI.MissionInfoRoot>().ShortcutButton;
+        if (shortcut.transform.childCount == 0) MenuButton(shortcut, UI.EButtonID.Mission_Shortcut);
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Home") return;
         UI.EtcMenuUi etc = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs
             .First(d => d.Prefab.name == "EtcMenuUi").Prefab.GetComponent<UI.EtcMenuUi>();
@@ -23,6 +28,20 @@ public static partial class EngineContent
             .First(d => d.Prefab.name == "HomeMenuUi").Prefab.GetComponent<UI.HomeMenuUi>();
         var friends = (UI.BasicListBase)ChatField(home.FriendMenuPrefeb.GetComponent<UI.FriendMenuRoot>(), "friendList");
         LayCardIcon((GameObject)ChatField(friends.ObjectPrefab.GetComponentInChildren<UI.FriendListItem>(true), "cardIconPrefab"), UI.EButtonID.None);
+        // The ranking rewards: the tabs of the players' and the teams' rewards, and a set of league tabs a highest
+        // league shown (S, SS, SSS), each from league D up.
+        var rewards = home.RankingRewardPurefab.GetComponent<UI.RankingRewardMenuRoot>();
+        if (rewards.PlayerRankTabControl.Length > 0) return;
+        rewards.RewardListTypeControl.TagList = new[] { UI.EButtonID.RewardList_Player, UI.EButtonID.RewardList_Team }
+            .Select(id => { var tag = Child(rewards.RewardListTypeControl.gameObject, id.ToString()).AddComponent<UI.ButtonBase>(); tag.ButtonID = id; return tag; }).ToArray();
+        UI.EButtonID[] leagues = { UI.EButtonID.RewardList_LeagueD, UI.EButtonID.RewardList_LeagueC, UI.EButtonID.RewardList_LeagueB,
+            UI.EButtonID.RewardList_LeagueA, UI.EButtonID.RewardList_LeagueS, UI.EButtonID.RewardList_LeagueSS, UI.EButtonID.RewardList_LeagueSSS };
+        rewards.PlayerRankTabControl = new[] { "S", "SS", "SSS" }.Select((top, i) =>
+        {
+            var tabs = Child(rewards.gameObject, "LeagueTabsTo" + top).AddComponent<UI.ButtonTagControl>();
+            tabs.TagList = leagues.Take(5 + i).Select(id => { var tag = Child(tabs.gameObject, id.ToString()).AddComponent<UI.ButtonBase>(); tag.ButtonID = id; return tag; }).ToArray();
+            return tabs;
+        }).ToArray();
     }
 
     /// <summary>A card icon (a list's card: BuildingListButtonRoot) laid however deep its placeholder is: its parts,
