@@ -7,6 +7,14 @@ public static partial class EngineContent
 {
     static partial void LayHomeContent()
     {
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleMenu")
+        {
+            // The helper select's rows: a helper's card.
+            UI.BattleMenuUi battleMenu = Resources.Load<GameObject>("BattleMenuSceneAssets").GetComponent<SceneAssets>().UiPrefabs
+                .First(d => d.Prefab.name == "BattleMenuUi").Prefab.GetComponent<UI.BattleMenuUi>();
+            var helpers = (UI.BasicListBase)ChatField(battleMenu.HelperSelectPrefab.GetComponent<UI.BattleMenuHelperSelect>(), "helperList");
+            LayCardIcon((GameObject)ChatField(helpers.ObjectPrefab.GetComponentInChildren<UI.BattleMenuHelperSelectListItem>(true), "cardIconPrefab"), UI.EButtonID.None);
+        }
         // The mission info's shortcut button (to where the mission is done).
         UI.GlobalMenuUi global = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>().UiPrefabs
             .First(d => d.Prefab.name == "GlobalMenuUi").Prefab.GetComponent<UI.GlobalMenuUi>();
@@ -45,12 +53,18 @@ public static partial class EngineContent
     }
 
     /// <summary>A card icon (a list's card: BuildingListButtonRoot) laid however deep its placeholder is: its parts,
-    /// its button, and the building icon it makes.</summary>
+    /// its button, and the building icon it makes (a prefab of its own, with the image's transform it moves).</summary>
     static void LayCardIcon(GameObject icon, UI.EButtonID id)
     {
-        if (icon.GetComponents<UI.BuildingListButtonRoot>().Length > 0) return;
-        var card = icon.AddComponent<UI.BuildingListButtonRoot>();
+        var card = icon.GetComponents<UI.BuildingListButtonRoot>().FirstOrDefault() ?? icon.AddComponent<UI.BuildingListButtonRoot>();
         if (card.ButtonScript == null) card.ButtonScript = Child(icon, "ButtonScript").AddComponent<UI.BuildingListButton>();
+        UI.BuildingIconBase building = card.BuildingIconPrefab == null ? null : card.BuildingIconPrefab.GetComponents<UI.BuildingIconBase>().FirstOrDefault();
+        if (building == null || building.ImageTransform == null)
+        {
+            if (card.BuildingIconPrefab != null && card.BuildingIconPrefab.transform.parent == icon.transform) Object.DestroyImmediate(card.BuildingIconPrefab);
+            card.BuildingIconPrefab = GameObject.CreatePlaceholder("BuildingIconPrefab");
+            LayMenuObjects(card.BuildingIconPrefab.AddComponent<UI.BuildingIconBase>(), 1);
+        }
         LayMenuObjects(card, 0);
         LayCardButton(card, id);
     }
