@@ -1,0 +1,85 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Machikoro;
+using UnityEngine;
+using WebApi;
+using Xunit;
+
+/// <summary>Home's entry and card screens from the server stand-in's data: the friends' cheers told at a login, the
+/// character book's won characters, a mission's shortcut to the ranking's rewards.</summary>
+public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
+{
+    private readonly LinkServerFixture server;
+
+    public HomeTests(LinkServerFixture server)
+    {
+        this.server = server;
+    }
+
+    static void Run(WebApiTask task)
+    {
+        WebApiManager.StartTask(task);
+        Assert.True(TestData.Frames(() => task.IsFinished));
+    }
+
+    [Fact]
+    public void CheersAreToldAndPaidOnceAndTheBooksCharacterIsWon()
+    {
+        AppInitializer.Initialize();
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        Run(new LoginApiTask(true));
+        Run(new AssetBundleDownloadManifestTask());
+        Run(new AssetBundleDownloadAllTask());
+        Run(new LoginApiTask(true));
+        var vm = MachikoroClient.ViewModel;
+        int diamonds = vm.PlayerInfo.Diamond;
+
+        // While the server is stopped, its player gets the thief (a character) and two friends' cheers of a diamond
+        // each; the catalog lists the mission of ranking points.
+        server.Dispose();
+        string statePath = Path.Combine(server.DataDir, "state.json");
+        var state = JsonNode.Parse(File.ReadAllText(statePath));
+        JsonNode player = state["Players"].AsArray().First(p => (ulong)p["Id"] == vm.PlayerInfo.PlayerId);
+        player["Cards"].AsArray().Add(new JsonObject { ["Id"] = (ulong)state["NextId"], ["CardId"] = 302 });
+        state["NextId"] = (ulong)state["NextId"] + 1;
+        player["CheerCount"] = 2;
+        player["CheerDiamond"] = 2;
+        File.WriteAllText(statePath, state.ToJsonString());
+        string catalogPath = Path.Combine(server.DataDir, "catalog.json");
+        var catalog = JsonNode.Parse(File.ReadAllText(catalogPath));
+        catalog["Missions"].AsArray().Add(JsonNode.Parse("{\"Id\":2,\"Goal\":100,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}"));
+        File.WriteAllText(catalogPath, catalog.ToJsonString());
+        server.Restart();
+
+        // The next login tells the cheers (Home's count screen) and pays their diamonds; the one after tells none.
+        Run(new LoginApiTask(true));
+        var cheers = new UiScene.NumOfWareAskedToCheerViewModel();
+        cheers.Setup();
+        Assert.Equal(2, cheers.Count);
+        Assert.Equal(2, cheers.RewardItem.ItemNum);
+        Assert.Equal(diamonds + 2, vm.PlayerInfo.Diamond);
+
+        // The character book shows the thief won, the other characters not.
+        var book = new UiScene.PictureBookMenuMainViewModel();
+        book.Setup(EEtcPictureBookItem.Chara);
+        Assert.Equal(new[] { 302 }, book.BookListTable.avatarList.Where(item => item.open).Select(item => item.id));
+
+        // The mission of ranking points leads to the ranking's rewards.
+        Run(new MissionListApiTask());
+        Assert.Equal(ShortcutType.HomeRankingReward, vm.Missions.Single(m => m.Id == 2).ShortcutType);
+
+        Run(new LoginApiTask(true));
+        Assert.False(vm.PlayerInfo.NeedsToShowHelperCount);
+        Assert.Equal(diamonds + 2, vm.PlayerInfo.Diamond);
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
+    }
+
+    // The run's other tests have the catalog's one mission.
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+        server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":1,\"Goal\":1,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}]"));
+    }
+}
