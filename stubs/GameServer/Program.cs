@@ -30,6 +30,20 @@ public static class Program
         var state = GameState.Load(dataDir);
         var app = builder.Build();
         var api = new Api(state);
+        // Maintenance: while the data folder holds maintenance.txt, every web API request is answered with
+        // the maintenance status (WebApiErrorCode.SystemServerMaintenance, number 0) and the file's text.
+        string maintenance = Path.Combine(dataDir, "maintenance.txt");
+        app.Use(async (ctx, next) =>
+        {
+            if (!ctx.Request.Path.StartsWithSegments("/api") || !File.Exists(maintenance)) { await next(); return; }
+            ctx.Response.ContentType = "application/json; charset=utf-8";
+            await ctx.Response.WriteAsync(new JsonObject
+            {
+                ["status"] = "SystemServerMaintenance_0000",
+                ["time"] = DateTimeOffset.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:sszzz"),
+                ["message"] = File.ReadAllText(maintenance).Trim(),
+            }.ToJsonString());
+        });
         app.Map("/api/{**path}", api.Handle);
         RoomEndpoints.Map(app);
         ChatEndpoints.Map(app);
