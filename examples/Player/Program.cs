@@ -57,6 +57,7 @@ static class Program
                 Console.WriteLine("press: " + presses.Dequeue().Key);
             }
         }
+        Application.Quit();
         return 0;
     }
 
