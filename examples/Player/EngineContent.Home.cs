@@ -1,5 +1,6 @@
-// The engine content of Home's card and avatar screens that is not shipped (prefab content): the picture book's
-// list (its rows, a card's button) and detail button; the card icons of the friend list's rows.
+// The engine content of Home's card, ranking and mission screens that is not shipped (prefab content): the picture
+// book's list (its rows, a card's button) and detail button, the mission info's shortcut button, the ranking rewards'
+// tabs, and the card icons of the friend list's and the battle menu's helper select's rows.
 using System.Linq;
 using UnityEngine;
 
