@@ -463,6 +463,17 @@ public static partial class EngineContent
         case UI.DetailRarityBG rarity:
             rarity.RaritySprites = new Sprite[5]; // a sprite a rarity (1 to 4) and the landmarks'
             break;
+        case UI.MailPresentBaseIcon presentIcon:
+            // A present's icon opens its detail (a title's, an item's).
+            (presentIcon.gameObject.GetComponent<UI.ButtonBase>() ?? presentIcon.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Mission_ItemIcon;
+            break;
+        case UI.PlayerTitleListButton titleRow:
+            // A title's row selects it (the view reads the row from the button).
+            titleRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.PlayerTitleSelectListButton;
+            break;
+        case UI.PlayerTitleDetailWindowMenu titleDetail:
+            MenuButton(titleDetail.gameObject, UI.EButtonID.Common_Back); // the window's own close
+            break;
         }
         for (Type t = c.GetType(); t != null && t.Assembly == typeof(UI.BasicListBase).Assembly; t = t.BaseType)
         {

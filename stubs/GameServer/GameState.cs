@@ -82,6 +82,10 @@ public class PlayerData
     // The catalog's presents the player has received and its mail the player has read.
     public HashSet<ulong> ReceivedPresents { get; set; } = new HashSet<ulong>();
     public HashSet<ulong> ReadMail { get; set; } = new HashSet<ulong>();
+    // The card box's size (the card box extensions bought raise it), the player titles won (flag ids) and the one shown.
+    public int CardMax { get; set; } = 200;
+    public HashSet<int> Titles { get; set; } = new HashSet<int>();
+    public int TitleId { get; set; }
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -162,6 +166,7 @@ public class Catalog
     {
         new PresentData { Id = 1, Title = "Welcome", Item = new ItemAmount { Type = "Gold", Num = 500 } },
         new PresentData { Id = 2, Title = "Hearts", Item = new ItemAmount { Type = "Item", Id = 1, Num = 2 } },
+        new PresentData { Id = 3, Title = "Title", Item = new ItemAmount { Type = "Flag", Id = 1000001, Num = 1 } },
     };
     public List<MailData> Mail { get; set; } = new List<MailData> { new MailData { Id = 1, Title = "Welcome", Message = "Welcome to the town." } };
 }
@@ -314,7 +319,7 @@ public class GameState
     public JsonObject Status(PlayerData p) => new JsonObject
     {
         ["id"] = p.Id, ["s_id"] = p.SId, ["name"] = p.Name, ["comment"] = p.Comment,
-        ["safe_name"] = p.Name, ["safe_comment"] = p.Comment, ["card_max"] = 200,
+        ["safe_name"] = p.Name, ["safe_comment"] = p.Comment, ["card_max"] = p.CardMax, ["title_id"] = p.TitleId,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level, ["exp"] = p.Exp, ["gold"] = p.Gold,
         ["diamond_free"] = p.Diamond, ["diamond_ios"] = 0, ["diamond_android"] = 0,
         ["heart"] = 5, ["heart_max"] = 5, ["stamina"] = 10, ["stamina_max"] = 10, ["friend_max"] = 30,
@@ -347,6 +352,7 @@ public class GameState
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
         ["my_team"] = new JsonObject { ["team"] = null }, // the player's team: none (teams are not served)
+        ["having_flags"] = new JsonObject { ["player_title"] = new JsonArray(p.Titles.Select(id => (JsonNode)id).ToArray()), ["town_bg"] = new JsonArray() },
         // The card book: every card kind the player has owned is won.
         ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };
@@ -504,6 +510,8 @@ public class GameState
         case "Gold": p.Gold += a.Num; break;
         case "Diamond": case "DiamondCharge": p.Diamond += a.Num; break;
         case "Exp": AddExp(p, a.Num); break;
+        case "CardBoxSize": p.CardMax += a.Num; break;
+        case "Flag": p.Titles.Add(a.Id); break;
         default: p.Items[a.Id] = p.Items.GetValueOrDefault(a.Id) + a.Num; break;
         }
     }
@@ -812,5 +820,22 @@ public class GameState
         if (i < 0 || i + 1 == TutorialSteps.Length) throw new ApiError("TUTORIAL_0001", "no tutorial step after " + posted);
         p.Tutorial = Math.Max(p.Tutorial, TutorialSteps[i + 1]);
         return TutorialStatus(p);
+    }
+
+    //------------------------------------------------------------------ card box, player titles
+
+    /// <summary>The card box's extension: the shop's first card box product, paid and given (the box grows).</summary>
+    public JsonObject ShopBoxBuy(PlayerData p)
+    {
+        var product = catalog.Shop.FirstOrDefault(x => x.Group == "CardBoxSize") ?? throw new ApiError("SHOP_0001", "no card box extension");
+        return ShopBuy(p, product.Id);
+    }
+
+    /// <summary>The title the player shows: one of its titles (a flag id), or 0 for none.</summary>
+    public JsonObject SetTitle(PlayerData p, int flagId)
+    {
+        if (flagId != 0 && !p.Titles.Contains(flagId)) throw new ApiError("FLAG_0001", "not the player's title");
+        p.TitleId = flagId;
+        return FullModel(p);
     }
 }

@@ -275,6 +275,11 @@ public class Api
         case "schedule/buff/effect":
             // No buff is running: the battle menu shows its plain costs and rewards.
             return new JsonObject { ["buff_effects"] = new JsonArray() };
+        // The card box's extension and the player's title.
+        case "shop/box/buy":
+            return state.ShopBoxBuy(Me(req));
+        case "player/title/#":
+            return state.SetTitle(Me(req), int.Parse(req.Path[2]));
         case "tutorial/next/step":
             return state.TutorialNextStep(Me(req), (int)req.Long("status", -1));
         }
