@@ -185,7 +185,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
     }
 
     /// <summary>Logs in through the web API as the title does (the first login sends it to the bundles' download).</summary>
-    static MachikoroViewModel LogIn()
+    internal static MachikoroViewModel LogIn()
     {
         AppInitializer.Initialize();
         ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
@@ -200,7 +200,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         return MachikoroClient.ViewModel;
     }
 
-    static T Call<T>(T api) where T : WebApi.WebApiBase
+    internal static T Call<T>(T api) where T : WebApi.WebApiBase
     {
         WebApi.WebApiManager.Start(api);
         Assert.True(TestData.Frames(() => api.IsFinished));

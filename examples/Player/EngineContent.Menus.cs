@@ -294,7 +294,6 @@ public static partial class EngineContent
             MenuButton(balance.gameObject, UI.EButtonID.Common_Back);
             break;
         case UI.GachaListRoot _:
-        case UI.BoxGachaListRoot _:
             MenuButton(c.gameObject, UI.EButtonID.Common_Window_Close);
             break;
         case UI.ItemBoxRoot itemBox:
@@ -462,6 +461,11 @@ public static partial class EngineContent
             break;
         case UI.DetailRarityBG rarity:
             rarity.RaritySprites = new Sprite[5]; // a sprite a rarity (1 to 4) and the landmarks'
+            break;
+        case UI.BoxGachaListRoot boxGacha:
+            // The box gacha's lineup: its close and its reset.
+            MenuButton(boxGacha.gameObject, UI.EButtonID.Common_Window_Close);
+            MenuButton(boxGacha.gameObject, UI.EButtonID.Shop_Gacha_BoxGachaReset);
             break;
         case UI.MailPresentBaseIcon presentIcon:
             // A present's icon opens its detail (a title's, an item's).

@@ -82,7 +82,7 @@ public class PlayerData
     // The catalog's presents the player has received and its mail the player has read.
     public HashSet<ulong> ReceivedPresents { get; set; } = new HashSet<ulong>();
     public HashSet<ulong> ReadMail { get; set; } = new HashSet<ulong>();
-    // The card box's size (the card box extensions bought raise it), the player titles won (flag ids) and the one shown.
+    // The card box's size (the card box extensions bought raise it), the player titles won (flag ids) and the one shown (its id).
     public int CardMax { get; set; } = 200;
     public HashSet<int> Titles { get; set; } = new HashSet<int>();
     public int TitleId { get; set; }
@@ -831,11 +831,12 @@ public class GameState
         return ShopBuy(p, product.Id);
     }
 
-    /// <summary>The title the player shows: one of its titles (a flag id), or 0 for none.</summary>
+    /// <summary>The title the player shows: one of its titles (the client sends its flag id), or 0 for none. The
+    /// player's status tells the title's own id (the flag id less its type).</summary>
     public JsonObject SetTitle(PlayerData p, int flagId)
     {
         if (flagId != 0 && !p.Titles.Contains(flagId)) throw new ApiError("FLAG_0001", "not the player's title");
-        p.TitleId = flagId;
+        p.TitleId = flagId % 1000000;
         return FullModel(p);
     }
 }
