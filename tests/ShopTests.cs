@@ -22,13 +22,13 @@ public class ShopTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new ShopList(ShopType.None)).Error);
         levelUp.Setup();
         Assert.True(levelUp.CanExtendBox);
-        Assert.Equal((200, 210, 10), (levelUp.CurrentBoxSize, levelUp.NextBoxSize, levelUp.Price.Num));
-        int diamonds = vm.PlayerInfo.Diamond;
+        int size = vm.MaxCardCount, diamonds = vm.PlayerInfo.Diamond;
+        Assert.Equal((size, size + 10, 10), (levelUp.CurrentBoxSize, levelUp.NextBoxSize, levelUp.Price.Num));
 
         Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new ShopBoxBuy()).Error);
         levelUp.UpdateBoxData();
-        Assert.Equal((210, 220), (levelUp.CurrentBoxSize, levelUp.NextBoxSize));
-        Assert.Equal((210, diamonds - 10), (vm.MaxCardCount, vm.PlayerInfo.Diamond));
+        Assert.Equal((size + 10, size + 20), (levelUp.CurrentBoxSize, levelUp.NextBoxSize));
+        Assert.Equal((size + 10, diamonds - 10), (vm.MaxCardCount, vm.PlayerInfo.Diamond));
         Assert.False(vm.IsCardOverflow);
     }
 
@@ -36,12 +36,12 @@ public class ShopTests : IClassFixture<LinkServerFixture>, System.IDisposable
     public void ATitleReceivedIsListedForSelectionAndOnlyTitlesWonAreShown()
     {
         MachikoroViewModel vm = MenuTests.LogIn();
-        var select = new UiScene.PlayerTitleSelectMenuViewModel();
-        select.Setup(ESortSet.PlayerTitle_Default);
-        Assert.Empty(select.TitleList);
-        // The administration's presents include a title.
+        // The administration's presents include a title: received (the other presents are left to MenuTests' player,
+        // the same account; a title it received first is the player's already).
         Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new PresentList()).Error);
-        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new PresentOpen(vm.AdminPresentList.Select(p => p.Id).ToList())).Error);
+        var title = vm.AdminPresentList.Where(p => p.Item.Type == ItemType.Flag).Select(p => p.Id).ToList();
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new PresentOpen(title)).Error);
+        var select = new UiScene.PlayerTitleSelectMenuViewModel();
         select.Setup(ESortSet.PlayerTitle_Default);
         Assert.Equal(("Novice Mayor", false), (select.TitleList.Single().TitleName, select.TitleList[0].IsSelect));
 
