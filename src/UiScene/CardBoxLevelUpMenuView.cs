@@ -231,7 +231,7 @@ namespace UiScene
 
 		private void ExecAdmonition()
 		{
-			if (EngineSingleton<UIManager>.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal))
+			if (EngineSingleton<UIManager>.Instance.IsShowingPopUpWindow(PopUpWindowType.Error))
 			{
 				return;
 			}
