@@ -1,0 +1,55 @@
+using System.Linq;
+using Machikoro;
+using WebApi;
+using Xunit;
+
+/// <summary>The shop's card box and the player's titles, through the web API on the server stand-in.</summary>
+public class ShopTests : IClassFixture<LinkServerFixture>, System.IDisposable
+{
+    public void Dispose()
+    {
+        TestData.EndProgram();
+    }
+
+    [Fact]
+    public void TheCardBoxExtensionIsPricedFromTheShopAndRaisesTheBox()
+    {
+        MachikoroViewModel vm = MenuTests.LogIn();
+        var levelUp = new UiScene.CardBoxLevelUpMenuViewModel();
+        // Before the shop's list is loaded there is no product: the box cannot be extended.
+        levelUp.Setup();
+        Assert.False(levelUp.CanExtendBox);
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new ShopList(ShopType.None)).Error);
+        levelUp.Setup();
+        Assert.True(levelUp.CanExtendBox);
+        int size = vm.MaxCardCount, diamonds = vm.PlayerInfo.Diamond;
+        Assert.Equal((size, size + 10, 10), (levelUp.CurrentBoxSize, levelUp.NextBoxSize, levelUp.Price.Num));
+
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new ShopBoxBuy()).Error);
+        levelUp.UpdateBoxData();
+        Assert.Equal((size + 10, size + 20), (levelUp.CurrentBoxSize, levelUp.NextBoxSize));
+        Assert.Equal((size + 10, diamonds - 10), (vm.MaxCardCount, vm.PlayerInfo.Diamond));
+        Assert.False(vm.IsCardOverflow);
+    }
+
+    [Fact]
+    public void ATitleReceivedIsListedForSelectionAndOnlyTitlesWonAreShown()
+    {
+        MachikoroViewModel vm = MenuTests.LogIn();
+        // The administration's presents include a title: received (the other presents are left to MenuTests' player,
+        // the same account; a title it received first is the player's already).
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new PresentList()).Error);
+        var title = vm.AdminPresentList.Where(p => p.Item.Type == ItemType.Flag).Select(p => p.Id).ToList();
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new PresentOpen(title)).Error);
+        var select = new UiScene.PlayerTitleSelectMenuViewModel();
+        select.Setup(ESortSet.PlayerTitle_Default);
+        Assert.Equal(("Novice Mayor", false), (select.TitleList.Single().TitleName, select.TitleList[0].IsSelect));
+
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new PlayerTitle(1)).Error);
+        select.Setup(ESortSet.PlayerTitle_Default);
+        Assert.Equal((1, true), (vm.PlayerInfo.PlayerTitleId, select.TitleList.Single().IsSelect));
+        // A title the player has not won is refused; the one shown stays.
+        Assert.NotEqual(WebApiErrorCode.OK, MenuTests.Call(new PlayerTitle(2)).Error);
+        Assert.Equal(1, vm.PlayerInfo.PlayerTitleId);
+    }
+}
