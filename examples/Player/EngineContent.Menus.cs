@@ -453,6 +453,22 @@ public static partial class EngineContent
         case UI.BattleMenuPlayerInfo playerInfo:
             playerInfo.HelperChangeButton.ButtonID = UI.EButtonID.BattleMenuHelperSelect;
             break;
+        case UI.BuildingIconBase icon when icon.ImageTransform == null:
+            icon.ImageTransform = (RectTransform)Child(icon.gameObject, "ImageTransform").transform; // the card image's place and size
+            break;
+        case UI.BattleMenuHelperSelectListItem helper:
+            ((UI.ButtonBase)ChatField(helper, "decideButton", Child(helper.gameObject, "Decide").AddComponent<UI.ButtonBase>())).ButtonID = UI.EButtonID.BattleMenuHelperSelectDecide;
+            break;
+        case UI.BattleMenuSelectMatching matching:
+            // The ways to find a partner: at random, by a passcode, in the team.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuRandomMatching, UI.EButtonID.BattleMenuPasswordMatching })
+                MenuButton(matching.gameObject, id);
+            (matching.TeamMatchingButton = Child(matching.gameObject, "TeamMatching").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.BattleMenuTeamMatching;
+            break;
+        case UI.BattleMenuFriendSubMenu friendSub:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuRoomInvite, UI.EButtonID.BattleMenuFriendRoomJoin })
+                MenuButton(friendSub.gameObject, id);
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;

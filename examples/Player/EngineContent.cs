@@ -70,6 +70,7 @@ public static partial class EngineContent
         LaySdkContent();
         LayTutorialContent();
         LayMenuContent();
+        LayBattleMenuContent();
     }
 
     // The content of each part's screens, laid in that part's file (EngineContent.<part>.cs).
@@ -78,6 +79,7 @@ public static partial class EngineContent
     static partial void LayOnlineContent();
     static partial void LaySdkContent();
     static partial void LayTutorialContent();
+    static partial void LayBattleMenuContent();
 
     /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
     /// blank placeholders under the scene root.</summary>

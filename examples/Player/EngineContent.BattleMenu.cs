@@ -1,0 +1,31 @@
+// The battle menu's engine content that is not shipped, beyond the friend room's (EngineContent.Online.cs): the
+// quest groups' rows (ranking, friend) with their detail buttons, the quest buttons' texts, the map detail's quest,
+// the matching choice's buttons, the friend sub-menu's buttons, and the helper select's rows.
+using System.Linq;
+using UnityEngine;
+
+public static partial class EngineContent
+{
+    static partial void LayBattleMenuContent()
+    {
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != AppScene.BattleMenu) return;
+        GameObject prefab = Resources.Load<GameObject>("BattleMenuSceneAssets").GetComponents<SceneAssets>()
+            .SelectMany(a => a.UiPrefabs).Select(d => d.Prefab).FirstOrDefault(p => p.name == "BattleMenuUi");
+        if (prefab == null) return;
+        var menu = prefab.GetComponent<UI.BattleMenuUi>();
+        var groups = menu.QuestGroupSelectPrefab.GetComponent<UI.BattleMenuQuestGroupSelect>();
+        if (groups.RankingBattleList.ObjectPrefab != null && groups.RankingBattleList.ObjectPrefab.GetComponents<UI.BattleMenuTopQuestButton>().Length > 0) return;
+        // The ranking battles' rows as the friend battles' (a button on the row); on each row its detail button (the map detail).
+        GameObject rankingRow = GameObject.CreatePlaceholder("TopQuestButton");
+        rankingRow.AddComponent<UI.BattleMenuTopQuestButton>();
+        rankingRow.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
+        ChatRowList(groups.RankingBattleList, rankingRow);
+        foreach (GameObject row in new[] { rankingRow, groups.FriendBattleList.ObjectPrefab })
+            MenuButton(row, UI.EButtonID.BattleMenuQuestDetail);
+        // A quest button's texts and marks (the friend quests' and the map detail's quest), deeper than placeholders are filled.
+        LayMenuObjects(menu.QuestPrefab.GetComponent<UI.BattleMenuQuest>().QuestList.QuestPrefab.GetComponent<UI.BattleMenuQuestButton>(), 1);
+        var detail = menu.MapDetailePrefab.GetComponent<UI.BattleMenuMapDetail>();
+        LayMenuObjects(detail.QuestPrefab.GetComponent<UI.BattleMenuQuestButton>(), 1);
+        MenuButton(detail.gameObject, UI.EButtonID.Common_Back);
+    }
+}
