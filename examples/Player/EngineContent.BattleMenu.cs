@@ -19,7 +19,9 @@ public static partial class EngineContent
         GameObject rankingRow = GameObject.CreatePlaceholder("TopQuestButton");
         rankingRow.AddComponent<UI.BattleMenuTopQuestButton>();
         rankingRow.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
+        rankingRow.AddComponent<RankingGroupName>();
         ChatRowList(groups.RankingBattleList, rankingRow);
+        groups.RankingBattleList.RowNum = 2; // two ranking battles a page (one, doubles)
         foreach (GameObject row in new[] { rankingRow, groups.FriendBattleList.ObjectPrefab })
             MenuButton(row, UI.EButtonID.BattleMenuQuestDetail);
         // A quest button's texts and marks (the friend quests' and the map detail's quest), deeper than placeholders are filled.
@@ -27,5 +29,16 @@ public static partial class EngineContent
         var detail = menu.MapDetailePrefab.GetComponent<UI.BattleMenuMapDetail>();
         LayMenuObjects(detail.QuestPrefab.GetComponent<UI.BattleMenuQuestButton>(), 1);
         MenuButton(detail.gameObject, UI.EButtonID.Common_Back);
+    }
+}
+
+/// <summary>Names a ranking battle's row after its quest group's label ("ranking_group_1" ...), so that a press can name it.</summary>
+class RankingGroupName : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        var ids = Machikoro.MachikoroClient.ViewModel.GetQuestGroupIdListInCategory(Machikoro.QuestCategory.Ranking);
+        int index = GetComponent<UI.BattleMenuTopQuestButton>().QuestId;
+        if (ids != null && index >= 0 && index < ids.Count) name = ResourceManager.QuestDatabase.GetQuestGroup(ids[index]).Label;
     }
 }

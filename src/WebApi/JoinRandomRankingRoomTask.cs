@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using Machikoro;
 
@@ -29,6 +31,19 @@ namespace WebApi {
 		public PlayerListItemViewModel Helper { get; private set; }
 		public ulong PartnerId { get; private set; }
 		public int[] NpcIdList { get; private set; }
+
+		/// <summary>
+		/// Once the room's seats are filled (by players, or NPCs when the matching times out), its battle is
+		/// started on the server as a friend room's is: the matching screen reads it.
+		/// </summary>
+		public override IEnumerator TaskCoroutine() {
+			MachikoroViewModel vm = MachikoroClient.ViewModel;
+			return RunSteps(new Func<WebApiBase>[] {
+				() => CreateApi(vm.PhotonAppId, vm.PhotonRegion),
+				() => new CoSyncPlayerSettings(),
+				() => new BattleMultiStart(EngineSingleton<PhotonManager>.Instance.Client, DiceId, Items, Helper != null ? Helper.Id : 0),
+			});
+		}
 
 		// ------------------------------ protected methods
 		protected override AppWebApi CreateApi(string appId, string region) {
