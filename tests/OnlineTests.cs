@@ -60,7 +60,7 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
     }
 
     /// <summary>The program started and logged in (the version check names the room server).</summary>
-    private static void LogIn()
+    internal static void LogIn()
     {
         UnityEngine.PlayerLoop.Reset();
         AppInitializer.Initialize();
