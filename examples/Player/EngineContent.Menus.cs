@@ -465,6 +465,15 @@ public static partial class EngineContent
                 MenuButton(matching.gameObject, id);
             (matching.TeamMatchingButton = Child(matching.gameObject, "TeamMatching").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.BattleMenuTeamMatching;
             break;
+        case UI.BattleMenuHelperSelect helperSelect:
+            MenuButton(helperSelect.gameObject, UI.EButtonID.BattleMenuHelperSelectSort);
+            break;
+        case UI.SortWindow sort when sort.SortButtonList.Length == 0:
+            // A button a way to sort (as many as the longest group has), and the window's back.
+            MenuArray(sort, "SortButtonList", Enumerable.Range(0, UI.SortWindow.sortGroups.Max(g => g.Length)).Select(i => "Sort" + i).ToArray());
+            foreach (SortButton button in sort.SortButtonList) button.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Sort_Select;
+            MenuButton(sort.gameObject, UI.EButtonID.Common_Back);
+            break;
         case UI.BattleMenuFriendSubMenu friendSub:
             foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuRoomInvite, UI.EButtonID.BattleMenuFriendRoomJoin })
                 MenuButton(friendSub.gameObject, id);
