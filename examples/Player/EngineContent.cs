@@ -71,6 +71,7 @@ public static partial class EngineContent
         LayTutorialContent();
         LayMenuContent();
         LayBattleMenuContent();
+        LayHomeContent();
     }
 
     // The content of each part's screens, laid in that part's file (EngineContent.<part>.cs).
@@ -80,6 +81,7 @@ public static partial class EngineContent
     static partial void LaySdkContent();
     static partial void LayTutorialContent();
     static partial void LayBattleMenuContent();
+    static partial void LayHomeContent();
 
     /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
     /// blank placeholders under the scene root.</summary>
