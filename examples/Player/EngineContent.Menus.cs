@@ -384,6 +384,13 @@ public static partial class EngineContent
         case UI.PopUpInputRoot input:
             MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Ok);
             MenuButton(input.WindowRoot, UI.EButtonID.Common_Window_Cancel);
+            input.TextInput.transform.SetParent(input.WindowRoot.transform, false); // its field is in its window, shut till shown
+            input.WindowRoot.SetActive(false);
+            break;
+        case UI.FriendMenuRoot friendMenu:
+            // The list's tabs: friends, those asked, those asking.
+            MenuIds(friendMenu, "friendButton", UI.EButtonID.Friend_Friend, "requestingButton", UI.EButtonID.Friend_Requesting,
+                "requestedButton", UI.EButtonID.Friend_Requested);
             break;
         case UI.TeamListItemRoot teamRow:
             MenuButton(teamRow.GetItem().gameObject, UI.EButtonID.Team_List_Item); // the view reads the team from the row item above the button

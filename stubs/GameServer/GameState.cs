@@ -82,6 +82,8 @@ public class PlayerData
     // The catalog's presents the player has received and its mail the player has read.
     public HashSet<ulong> ReceivedPresents { get; set; } = new HashSet<ulong>();
     public HashSet<ulong> ReadMail { get; set; } = new HashSet<ulong>();
+    // The player's friendships by the other player: friends, requesting (asked by this player) or requested.
+    public Dictionary<ulong, string> Friendships { get; set; } = new Dictionary<ulong, string>();
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
