@@ -257,13 +257,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal("Alpha", vm.MyTeam.Name);
         Assert.Equal(TeamMemberStatus.Leader, vm.MyTeam.MyMemberStatus);
         // A second player asks to join it; the leader sees the request and accepts it.
-        var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { CookieContainer = new System.Net.CookieContainer() })
-            { BaseAddress = new System.Uri(System.Environment.GetEnvironmentVariable("GAMESERVER_URL") + "api/") };
-        System.Func<string, string, System.Text.Json.JsonElement> post = (path, body) => System.Text.Json.JsonDocument.Parse(http.PostAsync(path,
-            new System.Net.Http.StringContent(body)).Result.Content.ReadAsStringAsync().Result).RootElement.GetProperty("body");
-        string sid = post("player/new", "{\"d_id\":\"second\"}").GetProperty("s_id").GetString();
-        http.GetAsync("token?d_id=second&s_id=" + sid).Wait();
-        post("team/" + vm.MyTeamId + "/request", "{}");
+        SecondPlayer("second", out _)("team/" + vm.MyTeamId + "/request", "{}");
         Assert.True(Call(new WebApi.Team()).IsSucceeded);
         PlayerListItemViewModel second = vm.MyTeam.RequestedPlayers.Single();
         Assert.True(Call(new WebApi.TeamTeamIdAccept(vm.MyTeamId, second.Id)).IsSucceeded);
@@ -271,5 +265,40 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(new[] { TeamMemberStatus.Leader, TeamMemberStatus.Member }, vm.MyTeam.Members.Select(m => m.TeamMemberStatus).OrderByDescending(m => m));
         // A player in a team makes no other.
         Assert.False(Call(new WebApi.TeamCreate(new WebApi.TeamCreate.Param { name = "Beta", comment = "", style = TeamStyle.easy })).IsSucceeded);
+    }
+
+    /// <summary>A second player made and logged in over the web API beside the client's; its posts answer their body.</summary>
+    static System.Func<string, string, System.Text.Json.JsonElement> SecondPlayer(string dId, out ulong id)
+    {
+        var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { CookieContainer = new System.Net.CookieContainer() })
+            { BaseAddress = new System.Uri(System.Environment.GetEnvironmentVariable("GAMESERVER_URL") + "api/") };
+        System.Func<string, string, System.Text.Json.JsonElement> post = (path, body) => System.Text.Json.JsonDocument.Parse(http.PostAsync(path,
+            new System.Net.Http.StringContent(body)).Result.Content.ReadAsStringAsync().Result).RootElement.GetProperty("body");
+        string sid = post("player/new", "{\"d_id\":\"" + dId + "\"}").GetProperty("s_id").GetString();
+        http.GetAsync("token?d_id=" + dId + "&s_id=" + sid).Wait();
+        id = post("player", "{}").GetProperty("player").GetProperty("id").GetUInt64();
+        return post;
+    }
+
+    [Fact]
+    public void AFriendRequestAskedBackMakesFriendsAndARejectionEndsIt()
+    {
+        MachikoroViewModel vm = LogIn();
+        var second = SecondPlayer("friend", out ulong id);
+        // Asked: on the asker's requesting list, and on the other's requested list.
+        Assert.True(Call(new WebApi.FriendsAll()).IsSucceeded); // the lists, as the updates after a login fetch them
+        Assert.True(Call(new WebApi.FriendsRequest(id)).IsSucceeded);
+        Assert.Equal(id, vm.FriendRequestingList.Single().Id);
+        Assert.Equal(vm.PlayerInfo.PlayerId, second("friends/requested", "{}").GetProperty("friends")[0].GetProperty("id").GetUInt64());
+        // Asked back: friends on both sides, as the client's list of all sorts them.
+        second("friends/request", "{\"target_id\":" + vm.PlayerInfo.PlayerId + "}");
+        Assert.True(Call(new WebApi.FriendsAll()).IsSucceeded);
+        Assert.Equal(id, vm.FriendList.Single().Id);
+        Assert.Empty(vm.FriendRequestingList);
+        // Ended: neither is on a list.
+        Assert.True(Call(new WebApi.FriendsReject(id)).IsSucceeded);
+        Assert.True(Call(new WebApi.FriendsAll()).IsSucceeded);
+        Assert.Empty(vm.FriendList);
+        Assert.Equal(0, second("friends/all", "{}").GetProperty("friends").GetArrayLength());
     }
 }
