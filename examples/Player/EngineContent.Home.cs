@@ -57,6 +57,7 @@ public static partial class EngineContent
     /// its button, and the building icon it makes (a prefab of its own, with the image's transform it moves).</summary>
     static void LayCardIcon(GameObject icon, UI.EButtonID id)
     {
+        icon.transform.SetParent(null, false); // a prefab of its own, not a child of the row that makes it (whose objects its button would take)
         var card = icon.GetComponents<UI.BuildingListButtonRoot>().FirstOrDefault() ?? icon.AddComponent<UI.BuildingListButtonRoot>();
         if (card.ButtonScript == null) card.ButtonScript = Child(icon, "ButtonScript").AddComponent<UI.BuildingListButton>();
         UI.BuildingIconBase building = card.BuildingIconPrefab == null ? null : card.BuildingIconPrefab.GetComponents<UI.BuildingIconBase>().FirstOrDefault();
