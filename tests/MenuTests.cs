@@ -55,14 +55,14 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Window_Close);
         var vm = MachikoroClient.ViewModel;
 
-        // The card menu's combiner lists the battle cards the server gave the player.
+        // The card menu's combiner lists the battle cards the server gave the player (its characters under their own tab).
         Open<UiScene.HomeMenuMainView>(UI.EButtonID.HomeTab_Card);
         PlayerLoop.RunUntil(() => false, 100); // the sub-menu opens
         UI.HomeSubMenuRoot cardMenu = UIManager.Instance.GetHomeMenuUi().FooterMenuRoot.GetSubMenu(UI.HomeMenuRoot.SubMenuType.Card);
         Open<UiScene.UiSceneCombinerListView>(cardMenu.GetComponentsInChildren<UI.HomeSubMenuListButton>()
             .First(item => item.ItemId == (int)UiScene.CardMenuItemType.Combine).ButtonRoot);
         List<CardViewModel> shown = UIManager.Instance.GetCommonMenuUi().CardListWindow.BuyList.GetCardsInOrder();
-        Assert.Equal(vm.ServerModel.player_cards.Select(c => c.id).OrderBy(id => id), shown.Select(c => c.UniqueId).OrderBy(id => id));
+        Assert.Equal(vm.ServerModel.player_cards.Select(c => vm.GetCard(c.id)).Where(c => c.CharaID == 0).Select(c => c.UniqueId).OrderBy(id => id), shown.Select(c => c.UniqueId).OrderBy(id => id));
         Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Back);
 
         // The player's dice: the default dice, in unlimited stock.
@@ -185,7 +185,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
     }
 
     /// <summary>Logs in through the web API as the title does (the first login sends it to the bundles' download).</summary>
-    static MachikoroViewModel LogIn()
+    internal static MachikoroViewModel LogIn()
     {
         AppInitializer.Initialize();
         ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
@@ -200,7 +200,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         return MachikoroClient.ViewModel;
     }
 
-    static T Call<T>(T api) where T : WebApi.WebApiBase
+    internal static T Call<T>(T api) where T : WebApi.WebApiBase
     {
         WebApi.WebApiManager.Start(api);
         Assert.True(TestData.Frames(() => api.IsFinished));
