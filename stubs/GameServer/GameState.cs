@@ -85,6 +85,8 @@ public class PlayerData
     // The catalog's presents the player has received and its mail the player has read.
     public HashSet<ulong> ReceivedPresents { get; set; } = new HashSet<ulong>();
     public HashSet<ulong> ReadMail { get; set; } = new HashSet<ulong>();
+    // The player's friendships by the other player: friends, requesting (asked by this player) or requested.
+    public Dictionary<ulong, string> Friendships { get; set; } = new Dictionary<ulong, string>();
     // The card box's size (the card box extensions bought raise it), the player titles won (flag ids) and the one shown (its id).
     public int CardMax { get; set; } = 200;
     public HashSet<int> Titles { get; set; } = new HashSet<int>();

@@ -139,6 +139,7 @@ public class Api
         if (path.StartsWith("team") && Teams.Dispatch(state, Me(req), req, path) is JsonNode teamAnswer) return teamAnswer;
         if (path == "player/#/report") return Reports.Report(state, Me(req), ulong.Parse(req.Path[1]), req.Str("message"));
         if (path == "battle/helper/list") return Helpers.List(state, Me(req));
+        if (path.StartsWith("friends") && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
         switch (path)
         {
         case "version/check":
@@ -270,10 +271,6 @@ public class Api
             return new JsonObject { ["mail_list"] = state.MailList(Me(req)) };
         case "mail/open":
             return new JsonObject { ["mail_list"] = state.MailList(Me(req), req.Str("box_ids")) };
-        case "friends":
-        case "friends/all":
-            // The client sorts the players by their friendship's status (friends, requesting, requested).
-            return new JsonObject { ["friends"] = new JsonArray() };
         case "firebase/token":
             return new JsonObject { ["token"] = ChatEndpoints.IssueToken(Me(req).Id), ["expires_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 24 * 3600 };
         case "aiming/link/save":
