@@ -176,7 +176,7 @@ public class GachaBingoMachine : EngineInitializeBehaviour
 			buildingModel = InstantiatePrefab(CharaObject, BuildingRoot);		
 			var image = ResourceManager.GetMagicCardDetailImage(card.Bid);
 			if(image != null) {
-				var meshRanderer = buildingModel.GetComponentInChildren<MeshRenderer>();
+				var meshRanderer = buildingModel.GetComponentInChildren<MeshRenderer>(true);
 				meshRanderer.materials[0].SetTexture("_MainTex", image.texture);
 			}	
 		}

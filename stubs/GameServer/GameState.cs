@@ -89,6 +89,8 @@ public class PlayerData
     public int CardMax { get; set; } = 200;
     public HashSet<int> Titles { get; set; } = new HashSet<int>();
     public int TitleId { get; set; }
+    // The player's tickets (the ticket shop's price), given as rewards.
+    public int Ticket { get; set; }
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -327,6 +329,7 @@ public class GameState
         ["diamond_free"] = p.Diamond, ["diamond_ios"] = 0, ["diamond_android"] = 0,
         ["heart"] = 5, ["heart_max"] = 5, ["stamina"] = 10, ["stamina_max"] = 10, ["friend_max"] = 30,
         ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
+        ["koro_ticket"] = p.Ticket,
     };
 
     public JsonObject Profile(PlayerData p) => new JsonObject
@@ -465,13 +468,14 @@ public class GameState
     /// <summary>The town gold the client collected: its hash is md5("playerId:gold:count:ticket") in lower-case hex.</summary>
     public JsonObject TownGetGold(PlayerData p, int gold, int count, string ticket, string hash)
     {
-        string source = string.Join(":", p.Id, gold, count, ticket);
-        string expected = Convert.ToHexString(MD5.HashData(System.Text.Encoding.UTF8.GetBytes(source))).ToLowerInvariant();
-        if (hash != expected) throw new ApiError("TOWN_0001", "the town gold hash does not match");
+        if (hash != Hash(p.Id, gold, count, ticket)) throw new ApiError("TOWN_0001", "the town gold hash does not match");
         if (gold < 0 || count < 0) throw new ApiError("TOWN_0002", "no negative town gold");
         p.Gold += gold;
         return new JsonObject { ["player"] = Status(p) };
     }
+
+    /// <summary>The client's tamper check of a request: md5 of its parts joined by ':' in lower-case hex.</summary>
+    static string Hash(params object[] parts) => Convert.ToHexString(MD5.HashData(System.Text.Encoding.UTF8.GetBytes(string.Join(":", parts)))).ToLowerInvariant();
 
     //------------------------------------------------------------------ shop, items, battles, missions
 
@@ -501,6 +505,10 @@ public class GameState
             if (p.Items.GetValueOrDefault(cost.Id) < cost.Num) throw new ApiError("SHOP_0003", "not enough items");
             p.Items[cost.Id] -= cost.Num;
             break;
+        case "Ticket":
+            if (p.Ticket < cost.Num) throw new ApiError("SHOP_0003", "not enough tickets");
+            p.Ticket -= cost.Num;
+            break;
         default:
             throw new ApiError("SHOP_0002", "bought in the store only");
         }
@@ -515,6 +523,8 @@ public class GameState
         case "Exp": AddExp(p, a.Num); break;
         case "CardBoxSize": p.CardMax += a.Num; break;
         case "Flag": p.Titles.Add(a.Id); break;
+        case "Ticket": p.Ticket += a.Num; break;
+        case "Card": for (int i = 0; i < a.Num; i++) p.Cards.Add(new CardData { Id = NextId(), CardId = a.Id }); break;
         default: p.Items[a.Id] = p.Items.GetValueOrDefault(a.Id) + a.Num; break;
         }
     }
@@ -648,14 +658,21 @@ public class GameState
         return f.Length >= 7 ? int.Parse(f[4]) - int.Parse(f[2]) : 0;
     }
 
-    public JsonObject ClearMission(PlayerData p, int missionId)
+    /// <summary>Clears a mission the client reached: the client counts its progress and sends the clear before it,
+    /// checked by md5("playerId:missionId"). Gives the reward; answers it and the number of missions cleared.</summary>
+    public JsonObject ClearMission(PlayerData p, int missionId, string hash)
     {
         var mission = catalog.Missions.FirstOrDefault(m => m.Id == missionId) ?? throw new ApiError("MISSION_0001", "no such mission");
         if (p.ClearedMissions.Contains(missionId)) throw new ApiError("MISSION_0002", "already cleared");
-        if (Done(p.MissionProgress.GetValueOrDefault(missionId)) < mission.Goal) throw new ApiError("MISSION_0003", "not reached yet");
+        if (hash != Hash(p.Id, missionId)) throw new ApiError("MISSION_0003", "the mission hash does not match");
         p.ClearedMissions.Add(missionId);
         Give(p, mission.Reward);
-        return new JsonObject { ["mission_list"] = MissionList(p), ["unlocked_mission_ids"] = new JsonArray() };
+        return new JsonObject
+        {
+            ["mission_list"] = MissionList(p), ["unlocked_mission_ids"] = new JsonArray(),
+            ["current_mission"] = new JsonObject { ["mission_id"] = missionId, ["rewards"] = new JsonArray(Amount(mission.Reward)) },
+            ["mission_clear_count"] = new JsonObject { ["TOTAL"] = p.ClearedMissions.Count },
+        };
     }
 
     //------------------------------------------------------------------ interrupted battles

@@ -240,7 +240,7 @@ public class Api
             state.SetProgress(Me(req), req.Str("progress"));
             return new JsonObject { ["mission_list"] = state.MissionList(Me(req)) };
         case "missions/#/clear":
-            return state.ClearMission(Me(req), int.Parse(req.Path[1]));
+            return state.ClearMission(Me(req), int.Parse(req.Path[1]), req.Str("check_hash"));
         case "shop/list":
             return new JsonObject { ["shop_items"] = state.ShopList(null) };
         case "shop/buy/#":
