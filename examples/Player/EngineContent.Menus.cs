@@ -452,6 +452,31 @@ public static partial class EngineContent
         case UI.BattleMenuPlayerInfo playerInfo:
             playerInfo.HelperChangeButton.ButtonID = UI.EButtonID.BattleMenuHelperSelect;
             break;
+        case UI.BuildingIconBase icon when icon.ImageTransform == null:
+            icon.ImageTransform = (RectTransform)Child(icon.gameObject, "ImageTransform").transform; // the card image's place and size
+            break;
+        case UI.BattleMenuHelperSelectListItem helper:
+            ((UI.ButtonBase)ChatField(helper, "decideButton", Child(helper.gameObject, "Decide").AddComponent<UI.ButtonBase>())).ButtonID = UI.EButtonID.BattleMenuHelperSelectDecide;
+            break;
+        case UI.BattleMenuSelectMatching matching:
+            // The ways to find a partner: at random, by a passcode, in the team.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuRandomMatching, UI.EButtonID.BattleMenuPasswordMatching })
+                MenuButton(matching.gameObject, id);
+            (matching.TeamMatchingButton = Child(matching.gameObject, "TeamMatching").AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.BattleMenuTeamMatching;
+            break;
+        case UI.BattleMenuHelperSelect helperSelect:
+            MenuButton(helperSelect.gameObject, UI.EButtonID.BattleMenuHelperSelectSort);
+            break;
+        case UI.SortWindow sort when sort.SortButtonList.Length == 0:
+            // A button a way to sort (as many as the longest group has), and the window's back.
+            MenuArray(sort, "SortButtonList", Enumerable.Range(0, UI.SortWindow.sortGroups.Max(g => g.Length)).Select(i => "Sort" + i).ToArray());
+            foreach (SortButton button in sort.SortButtonList) button.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Sort_Select;
+            MenuButton(sort.gameObject, UI.EButtonID.Common_Back);
+            break;
+        case UI.BattleMenuFriendSubMenu friendSub:
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.BattleMenuRoomInvite, UI.EButtonID.BattleMenuFriendRoomJoin })
+                MenuButton(friendSub.gameObject, id);
+            break;
         case UI.TeamEmblemSelectMenu emblems:
             MenuButton(emblems.gameObject, UI.EButtonID.Common_Back); // the header is hidden: the window's own back
             break;

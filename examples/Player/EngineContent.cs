@@ -70,6 +70,7 @@ public static partial class EngineContent
         LaySdkContent();
         LayTutorialContent();
         LayMenuContent();
+        LayBattleMenuContent();
         LayHomeContent();
     }
 
@@ -79,6 +80,7 @@ public static partial class EngineContent
     static partial void LayOnlineContent();
     static partial void LaySdkContent();
     static partial void LayTutorialContent();
+    static partial void LayBattleMenuContent();
     static partial void LayHomeContent();
 
     /// <summary>The objects of the scene that its scene component holds (the splash's setup camera ...), as
