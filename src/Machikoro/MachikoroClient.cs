@@ -604,6 +604,15 @@ namespace Machikoro
 				return null;
 			}
 			BattleSettings settings = WebApi.BattleComStartTask.CreateBattleSettings(photon.RoomQuestId, null);
+			// 空席はマスターが選んだ NPC (RoomNpcList) が座る.
+			QuestData quest = ResourceManager.QuestDatabase.GetQuest(photon.RoomQuestId);
+			for (int i = 0; i < players.Length; ++i)
+			{
+				if (players[i] == null)
+				{
+					players[i] = WebApi.BattleComStartTask.CreateNpcSeat(quest, ResourceManager.QuestDatabase, Array.Find(quest.NpcList, n => n.Id == photon.RoomNpcList[i]), i);
+				}
+			}
 			settings.RandomSeed = (ulong)(uint)photon.RoomRandomSeed;
 			settings.RoomName = photon.CurrentRoom.Name;
 			settings.AppId = photon.AppId;

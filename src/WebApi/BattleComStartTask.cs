@@ -139,7 +139,7 @@ namespace WebApi
             return player;
         }
 
-        static BattlePlayerSettings CreateNpcSeat(QuestData quest, QuestDatabase questDB, QuestNpcData npcData, int index)
+        public static BattlePlayerSettings CreateNpcSeat(QuestData quest, QuestDatabase questDB, QuestNpcData npcData, int index)
         {
             QuestNpc npc = questDB.GetQuestNpc(npcData.Id);
             var seat = new BattlePlayerSettings();
