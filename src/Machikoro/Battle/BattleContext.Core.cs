@@ -212,7 +212,8 @@ namespace Machikoro.Battle
 		void SendCommand(BattleCommand command)
 		{
 			if (IsReplaying) { return; }
-			if (IsOnlineMode && PhotonClient != null) { PhotonClient.EventBattleCommand(command); }
+			// An NPC seat's commands are made by each client for itself: the room takes a client's commands only for its own seat.
+			if (IsOnlineMode && PhotonClient != null && !IsNpc(command.PlayerIndex)) { PhotonClient.EventBattleCommand(command); }
 			else { PushCommand(command); }
 		}
 
@@ -398,7 +399,7 @@ namespace Machikoro.Battle
 
 		/// <summary>
 		/// Moves the battle on until it has to wait for a seat's command. Seats played by the AI are
-		/// given their Auto command here by the master client, so every client applies the same one.
+		/// given their Auto command here, an NPC's by each client, another's by the master client.
 		/// </summary>
 		public void UpdateState()
 		{
@@ -432,7 +433,7 @@ namespace Machikoro.Battle
 				case BattleState.RollDiceWaiting:
 				case BattleState.TurnCardWaiting:
 				case BattleState.DiscardWaiting:
-					if (CommandQueue.Count == 0 && IsMasterClient && IsPlayerControlledByAi(CurrentPlayerIndex) && !IsReplaying)
+					if (CommandQueue.Count == 0 && (IsMasterClient || IsNpc(CurrentPlayerIndex)) && IsPlayerControlledByAi(CurrentPlayerIndex) && !IsReplaying)
 					{
 						if (State == BattleState.RollDiceWaiting) { CommandAutoRollDice(CurrentPlayerIndex); }
 						else if (State == BattleState.TurnCardWaiting) { CommandAutoActivateTurnCard(CurrentPlayerIndex); }
