@@ -301,6 +301,7 @@ namespace WebApi
             if (body.quest_list != null) vm.UpdateQuestStatusList();
             if (body.card_book_list != null) vm.UpdateCardBookList();
             if (body.login_bonuses != null) vm.SetupLoginBonusViewModel();
+            if (body.my_team != null) vm.UpdateTeamDatas();
             if (body.player != null) vm.PlayerInfo.Refresh();
             if (body.decks != null)
             {

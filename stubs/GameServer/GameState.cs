@@ -359,7 +359,7 @@ public class GameState
         ["player_cards"] = new JsonArray(p.Cards.Select(c => (JsonNode)Card(c)).ToArray()),
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
-        ["my_team"] = new JsonObject { ["team"] = null }, // the player's team: none (teams are not served)
+        ["my_team"] = GameServer.Teams.Info(this, p), // the player's team with its members, as the team routes answer it
         ["having_flags"] = new JsonObject { ["player_title"] = new JsonArray(p.Titles.Select(id => (JsonNode)id).ToArray()), ["town_bg"] = new JsonArray() },
         // The card book: every card kind the player has owned is won.
         ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
