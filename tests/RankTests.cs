@@ -11,10 +11,13 @@ public class RankTests : IClassFixture<LinkServerFixture>
         const int rankingQuestId = 7002001;
         OnlineTests.LogIn();
         ChatTests.RunTask(new WebApi.VariousInfoUpdateApiTask(true));
-        ResourceManager.GameDatabase.GameConfig.MatchingTimeOutSeconds = 0;
+        var config = ResourceManager.GameDatabase.GameConfig;
+        int wait = config.MatchingTimeOutSeconds;
+        config.MatchingTimeOutSeconds = 0;
         var task = new WebApi.JoinRandomRankingRoomTask(rankingQuestId, 0, 0, new List<int>(), null, 0, new[] { 1 });
         WebApi.WebApiManager.StartTask(task);
         Assert.True(TestData.Frames(() => task.IsFinished));
+        config.MatchingTimeOutSeconds = wait;
         Assert.Equal(WebApiErrorCode.OK, task.Error);
         var battle = Machikoro.MachikoroClient.ViewModel.CurrentMultiBattle;
         var npc = battle.battle_settings.PlayerSettings[1];
