@@ -17,22 +17,16 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         this.server = server;
     }
 
-    static void Run(WebApiTask task)
-    {
-        WebApiManager.StartTask(task);
-        Assert.True(TestData.Frames(() => task.IsFinished));
-    }
-
     [Fact]
     public void CheersAreToldAndPaidOnceAndTheBooksCharacterIsWon()
     {
         AppInitializer.Initialize();
         ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
         Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
-        Run(new LoginApiTask(true));
-        Run(new AssetBundleDownloadManifestTask());
-        Run(new AssetBundleDownloadAllTask());
-        Run(new LoginApiTask(true));
+        ChatTests.RunTask(new LoginApiTask(true));
+        ChatTests.RunTask(new AssetBundleDownloadManifestTask());
+        ChatTests.RunTask(new AssetBundleDownloadAllTask());
+        ChatTests.RunTask(new LoginApiTask(true));
         var vm = MachikoroClient.ViewModel;
         int diamonds = vm.PlayerInfo.Diamond;
 
@@ -54,7 +48,7 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         server.Restart();
 
         // The next login tells the cheers (Home's count screen) and pays their diamonds; the one after tells none.
-        Run(new LoginApiTask(true));
+        ChatTests.RunTask(new LoginApiTask(true));
         var cheers = new UiScene.NumOfWareAskedToCheerViewModel();
         cheers.Setup();
         Assert.Equal(2, cheers.Count);
@@ -67,10 +61,10 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(new[] { 302 }, book.BookListTable.avatarList.Where(item => item.open).Select(item => item.id));
 
         // The mission of ranking points leads to the ranking's rewards.
-        Run(new MissionListApiTask());
+        ChatTests.RunTask(new MissionListApiTask());
         Assert.Equal(ShortcutType.HomeRankingReward, vm.Missions.Single(m => m.Id == 2).ShortcutType);
 
-        Run(new LoginApiTask(true));
+        ChatTests.RunTask(new LoginApiTask(true));
         Assert.False(vm.PlayerInfo.NeedsToShowHelperCount);
         Assert.Equal(diamonds + 2, vm.PlayerInfo.Diamond);
         AssetBundles.AssetBundleManager.ResetAssetBundles(true);

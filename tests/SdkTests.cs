@@ -53,23 +53,16 @@ public class SdkTests : IClassFixture<LinkServerFixture>
     }
 
     /// <summary>Runs a task on the web API manager until it ends.</summary>
-    private static T RunTask<T>(T task) where T : WebApiTask
-    {
-        WebApiManager.StartTask(task);
-        Assert.True(TestData.Frames(() => task.IsFinished));
-        return task;
-    }
-
     [Fact]
     public void BundlesNotYetSavedSendTheLoginToTheDownloadThatMarksThemCurrent()
     {
         AppInitializer.Initialize();
-        Assert.Equal(WebApiErrorCode.SystemAssetBundleExpired, RunTask(new LoginApiTask(false)).Error);
+        Assert.Equal(WebApiErrorCode.SystemAssetBundleExpired, ChatTests.RunTask(new LoginApiTask(false)).Error);
         Assert.True(MachikoroClient.ViewModel.IsAssetBundleExpired);
 
         AssetBundles.AssetBundleManager.ResetAssetBundles(true);
-        Assert.Equal(WebApiErrorCode.OK, RunTask(new AssetBundleDownloadManifestTask()).Error);
-        Assert.Equal(WebApiErrorCode.OK, RunTask(new AssetBundleDownloadAllTask()).Error);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new AssetBundleDownloadManifestTask()).Error);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new AssetBundleDownloadAllTask()).Error);
         Assert.True(AssetBundles.AssetBundleManager.IsDownloadCompleted());
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "bundles", "common")));
 
