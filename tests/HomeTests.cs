@@ -43,7 +43,7 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         File.WriteAllText(statePath, state.ToJsonString());
         string catalogPath = Path.Combine(server.DataDir, "catalog.json");
         var catalog = JsonNode.Parse(File.ReadAllText(catalogPath));
-        catalog["Missions"].AsArray().Add(JsonNode.Parse("{\"Id\":2,\"Goal\":100,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}"));
+        catalog["Missions"].AsArray().Add(JsonNode.Parse("{\"Id\":2,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}"));
         File.WriteAllText(catalogPath, catalog.ToJsonString());
         server.Restart();
 
@@ -74,6 +74,6 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
     public void Dispose()
     {
         PlayerLoop.Reset();
-        server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":1,\"Goal\":1,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}]"));
+        server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":1,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}]"));
     }
 }

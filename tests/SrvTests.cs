@@ -18,13 +18,13 @@ public class SrvTests : IClassFixture<LinkServerFixture>, System.IDisposable
     public void Dispose()
     {
         TestData.EndProgram();
-        server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":1,\"Goal\":1,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}]"));
+        server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":1,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}]"));
     }
 
     [Fact]
     public void AMissionReachedIsClearedBeforeItsProgressAndItsTicketsBuyACharacterOnce()
     {
-        server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":3,\"Goal\":1,\"Reward\":{\"Type\":\"Ticket\",\"Num\":3}}]"));
+        server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":3,\"Reward\":{\"Type\":\"Ticket\",\"Num\":3}}]"));
         MachikoroViewModel vm = MenuTests.LogIn();
         var list = new MissionListApiTask();
         WebApiManager.StartTask(list);

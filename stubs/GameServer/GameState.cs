@@ -116,7 +116,6 @@ public class ShopProduct
 public class MissionData
 {
     public int Id { get; set; }
-    public int Goal { get; set; } = 1;
     public ItemAmount Reward { get; set; }
 }
 
@@ -152,7 +151,7 @@ public class Catalog
         new ShopProduct { Id = 11, Group = "TicketDeco", Cost = new ItemAmount { Type = "Ticket", Num = 1 }, Product = new[] { new ItemAmount { Type = "Flag", Id = 1, Num = 1 } } },
         new ShopProduct { Id = 12, Group = "TicketDice", Cost = new ItemAmount { Type = "Ticket", Num = 2 }, Product = new[] { new ItemAmount { Type = "Item", Id = 0, Num = 1 } } },
     };
-    public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Goal = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
+    public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
     public int WinGold { get; set; } = 100;
     public int WinExp { get; set; } = 20;
     public int LoseExp { get; set; } = 5;
