@@ -57,6 +57,7 @@ public class SdkTests : IClassFixture<LinkServerFixture>
     public void BundlesNotYetSavedSendTheLoginToTheDownloadThatMarksThemCurrent()
     {
         AppInitializer.Initialize();
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // bundles an earlier test saved
         Assert.Equal(WebApiErrorCode.SystemAssetBundleExpired, ChatTests.RunTask(new LoginApiTask(false)).Error);
         Assert.True(MachikoroClient.ViewModel.IsAssetBundleExpired);
 
