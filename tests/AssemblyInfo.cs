@@ -36,11 +36,13 @@ static class TestData
         UnityEngine.SceneManagement.SceneManager.LoadScene(AppScene.SplashScreen);
     }
 
-    /// <summary>Ends the program: its scenes and objects are not left to the next test.</summary>
+    /// <summary>Ends the program: its scenes, objects and saved bundles are not left to the next test, which starts
+    /// as a first start does.</summary>
     internal static void EndProgram()
     {
         UnityEngine.SceneManagement.SceneManager.sceneLoaded -= layContent;
         UnityEngine.PlayerLoop.Reset();
+        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
     /// <summary>The active game button of that ID that the game registered (the last made), as the Player's --press finds it.</summary>

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Machikoro;
-using UnityEngine;
 using WebApi;
 using Xunit;
 
@@ -20,14 +19,7 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
     [Fact]
     public void CheersAreToldAndPaidOnceAndTheBooksCharacterIsWon()
     {
-        AppInitializer.Initialize();
-        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
-        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
-        ChatTests.RunTask(new LoginApiTask(true));
-        ChatTests.RunTask(new AssetBundleDownloadManifestTask());
-        ChatTests.RunTask(new AssetBundleDownloadAllTask());
-        ChatTests.RunTask(new LoginApiTask(true));
-        var vm = MachikoroClient.ViewModel;
+        MachikoroViewModel vm = MenuTests.LogIn();
         int diamonds = vm.PlayerInfo.Diamond;
 
         // While the server is stopped, its player gets the thief (a character) and two friends' cheers of a diamond
@@ -67,13 +59,12 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         ChatTests.RunTask(new LoginApiTask(true));
         Assert.False(vm.PlayerInfo.NeedsToShowHelperCount);
         Assert.Equal(diamonds + 2, vm.PlayerInfo.Diamond);
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
     // The run's other tests have the catalog's one mission.
     public void Dispose()
     {
-        PlayerLoop.Reset();
+        TestData.EndProgram();
         server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":1,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}]"));
     }
 }

@@ -85,7 +85,6 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         // The deck editor opens on the player's current deck.
         Open<UiScene.UiSceneDeckEdit>(UI.EButtonID.Machi_Deck_Edit);
         Assert.Equal(vm.CurrentDeckIndex, UiSceneManager.Instance.GetViewModel<UiScene.UiSceneDeckEditViewModel>((int)UiSceneId.DeckEdit).DeckIndex);
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
     [Fact]
@@ -193,10 +192,8 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         foreach (WebApi.WebApiTask task in new WebApi.WebApiTask[] { new WebApi.LoginApiTask(true), new WebApi.AssetBundleDownloadManifestTask(),
             new WebApi.AssetBundleDownloadAllTask(), new WebApi.LoginApiTask(true) })
         {
-            WebApi.WebApiManager.StartTask(task);
-            Assert.True(TestData.Frames(() => task.IsFinished));
+            ChatTests.RunTask(task);
         }
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
         return MachikoroClient.ViewModel;
     }
 

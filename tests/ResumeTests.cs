@@ -14,14 +14,11 @@ public class ResumeTests : IClassFixture<LinkServerFixture>, System.IDisposable
     public void Dispose()
     {
         TestData.EndProgram();
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
     }
 
     private static void RunTask(WebApiTask task)
     {
-        WebApiManager.StartTask(task);
-        Assert.True(TestData.Frames(() => task.IsFinished));
-        Assert.True(task.Error == WebApiErrorCode.OK, task.GetType().Name + ": " + task.Error);
+        Assert.True(ChatTests.RunTask(task).Error == WebApiErrorCode.OK, task.GetType().Name + ": " + task.Error);
     }
 
     private static BattleScene Battle()

@@ -26,18 +26,13 @@ public class SrvTests : IClassFixture<LinkServerFixture>, System.IDisposable
     {
         server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":3,\"Reward\":{\"Type\":\"Ticket\",\"Num\":3}}]"));
         MachikoroViewModel vm = MenuTests.LogIn();
-        var list = new MissionListApiTask();
-        WebApiManager.StartTask(list);
-        Assert.True(TestData.Frames(() => list.IsFinished));
+        ChatTests.RunTask(new MissionListApiTask());
         // The ranking's rewards opened once (as their screen counts it) reach the mission on the client alone;
         // Home sends its clear before any progress.
         vm.UpdateMissionViewModel(MissionType.OpenRankingRewardCount, -1, 1);
         vm.UpdateMissions();
         Assert.Equal(new[] { 3 }, vm.ClearedMissions);
-        var clear = new MissionClearApiTask(3);
-        WebApiManager.StartTask(clear);
-        Assert.True(TestData.Frames(() => clear.IsFinished));
-        Assert.False(clear.IsFailed);
+        Assert.False(ChatTests.RunTask(new MissionClearApiTask(3)).IsFailed);
         Assert.Equal(3, vm.PlayerInfo.Ticket);
         Assert.Equal(WebApiErrorCode.MISSION_0002, MenuTests.Call(new MissionsMissionIdClear(3)).Error);
 

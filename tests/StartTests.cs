@@ -54,7 +54,6 @@ public class StartTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(new[] { AppScene.SplashScreen, AppScene.Title, AppScene.Download, AppScene.Title, AppScene.Home }, scenes);
         Assert.IsType<UiScene.HomeMenuMainView>(UiSceneManager.Instance.TopSceneView);
         Assert.NotNull(Machikoro.MachikoroClient.ViewModel.Missions);
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
     }
 
     [Fact]

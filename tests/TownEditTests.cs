@@ -55,7 +55,8 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         return home;
     }
 
-    static void Run(WebApi.WebApiBase api)
+    /// <summary>Runs a client API on the web API manager until it ends, answered OK.</summary>
+    internal static void Run(WebApi.WebApiBase api)
     {
         WebApi.WebApiManager.Start(api);
         Assert.True(Frames(() => api.IsFinished));
@@ -92,7 +93,6 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         WebApi.WebApiManager.StartTask(login);
         Assert.True(Frames(() => login.IsFinished));
         Assert.Equal(row + 1, MachikoroClient.ViewModel.GetTownDeck().Cards.First(c => c.id == moved).y);
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true); // the next test starts with no bundles saved
     }
 
     [Fact]
@@ -118,7 +118,6 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         List<int> kinds = MachikoroClient.ViewModel.GetFriendDeck().Cards.Select(c => c.card_id).ToList();
         Assert.Equal(kinds, Enumerable.Range(0, home.TownEditor.GetBuildingCount()).Select(i => home.TownEditor.GetBuildingInfo(i).Id));
         Assert.Equal(new ulong[] { 0, 0 }, Enumerable.Range(0, home.TownEditor.GetBuildingCount()).Select(i => home.TownEditor.GetBuildingInfo(i).UniqueId));
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
     static DeckViewModel TownDeck(params CardModel[] cards)

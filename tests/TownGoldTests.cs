@@ -1,35 +1,13 @@
-using System;
-using System.Threading;
 using Machikoro;
-using UnityEngine;
 using WebApi;
 using Xunit;
 
 /// <summary>Town gold and a gacha draw against the server stand-in, after the title's login.</summary>
 public class TownGoldTests : IClassFixture<LinkServerFixture>
 {
-    static bool Frames(Func<bool> done)
-    {
-        for (int i = 0; i < 1000 && !done(); i++)
-        {
-            PlayerLoop.Frame();
-            Thread.Sleep(10);
-        }
-        return done();
-    }
-
     static void Run(WebApiTask task)
     {
-        WebApiManager.StartTask(task);
-        Assert.True(Frames(() => task.IsFinished));
-        Assert.Equal(WebApiErrorCode.OK, task.Error);
-    }
-
-    static void Run(WebApiBase api)
-    {
-        WebApiManager.Start(api);
-        Assert.True(Frames(() => api.IsFinished));
-        Assert.Equal(WebApiErrorCode.OK, api.Error);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(task).Error);
     }
 
     [Fact]
@@ -37,16 +15,7 @@ public class TownGoldTests : IClassFixture<LinkServerFixture>
     {
         // Started as the program starts: master data loaded; the first login sends the title to the
         // download of the bundles, then the title logs in again.
-        AppInitializer.Initialize();
-        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
-        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
-        var firstLogin = new LoginApiTask(true);
-        WebApiManager.StartTask(firstLogin);
-        Assert.True(Frames(() => firstLogin.IsFinished));
-        Run(new AssetBundleDownloadManifestTask());
-        Run(new AssetBundleDownloadAllTask());
-        Run(new LoginApiTask(true));
-        var vm = MachikoroClient.ViewModel;
+        MachikoroViewModel vm = MenuTests.LogIn();
         int gold = vm.ServerModel.player.gold;
         ulong building = vm.GetCardByIndex(0).UniqueId;
 
@@ -65,7 +34,7 @@ public class TownGoldTests : IClassFixture<LinkServerFixture>
         Assert.True(MachikoroClient.HasGoldCollectReserve());
 
         int count = MachikoroClient.GetTownGoldCollectCount();
-        Run(new TownGetGold(MachikoroClient.GetCollectedTownGold(), count));
+        TownEditTests.Run(new TownGetGold(MachikoroClient.GetCollectedTownGold(), count));
         Assert.Equal(gold + expected, vm.ServerModel.player.gold);
         Assert.False(MachikoroClient.HasGoldCollectReserve());
 

@@ -1,6 +1,5 @@
 using System.Text.Json.Nodes;
 using Machikoro;
-using UnityEngine;
 using WebApi;
 using Xunit;
 
@@ -15,24 +14,11 @@ public class TownHomeEntryTests : IClassFixture<LinkServerFixture>, System.IDisp
         server.SetCatalog("LoginBonuses", new JsonArray(JsonNode.Parse("{\"Id\":1,\"Rewards\":[{\"Type\":\"Gold\",\"Num\":100},{\"Type\":\"Gold\",\"Num\":200}]}")));
     }
 
-    static void Run(WebApiTask task)
-    {
-        WebApiManager.StartTask(task);
-        Assert.True(TestData.Frames(() => task.IsFinished));
-    }
-
     [Fact]
     public void ALoginBonusIsGivenAndPlayedOnceADay()
     {
         // Started as the program starts; the first login sends the title to the download of the bundles.
-        AppInitializer.Initialize();
-        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
-        Assert.True(PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
-        Run(new LoginApiTask(true));
-        Run(new AssetBundleDownloadManifestTask());
-        Run(new AssetBundleDownloadAllTask());
-        Run(new LoginApiTask(true));
-        var vm = MachikoroClient.ViewModel;
+        MachikoroViewModel vm = MenuTests.LogIn();
 
         // The day's bonus is Home's to play: its card shows the first day's 100 gold, given.
         Assert.Equal(1, vm.GetFirstPlayableLoginBonusId());
@@ -44,17 +30,16 @@ public class TownHomeEntryTests : IClassFixture<LinkServerFixture>, System.IDisp
 
         // Another login the same day gives nothing and plays nothing.
         int gold = vm.ServerModel.player.gold;
-        Run(new LoginApiTask(true));
+        ChatTests.RunTask(new LoginApiTask(true));
         Assert.Equal(-1, vm.GetFirstPlayableLoginBonusId());
         Assert.Equal(gold, vm.ServerModel.player.gold);
-        AssetBundles.AssetBundleManager.ResetAssetBundles(true);
     }
 
 
     // The run's other tests log in with no login bonus.
     public void Dispose()
     {
-        PlayerLoop.Reset();
+        TestData.EndProgram();
         server.SetCatalog("LoginBonuses", new JsonArray());
     }
 }
