@@ -4,7 +4,9 @@
 // loads "SplashScreen" and runs frames, printing each scene that loads and each menu screen that opens.
 // Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press taps the active game button of that ButtonID or name;
 // "--press FIELD=TEXT" types TEXT into the active input field of that name; "--tap NAME[@FRAME]" touches the screen
-// over the active object of that name or path, e.g. card_0/building, a town building). It prints each line the chat window shows.
+// over the active object of that name or path, e.g. card_0/building, a town building; "--hold NAME[@FRAME]" touches it for a
+// second; "--key KEY[@FRAME]" presses a key, e.g. Escape, the back key). It prints each line the chat window shows, and
+// stops when the game quits.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,10 +22,11 @@ static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--frames" && i + 1 < args.Length) frames = int.Parse(args[++i]);
-            else if ((args[i] == "--press" || args[i] == "--tap") && i + 1 < args.Length)
+            else if ((args[i] == "--press" || args[i] == "--tap" || args[i] == "--hold" || args[i] == "--key") && i + 1 < args.Length)
             {
                 string[] p = args[++i].Split('@');
-                presses.Enqueue(new KeyValuePair<string, int>((args[i - 1] == "--tap" ? "tap:" : "") + p[0], p.Length > 1 ? int.Parse(p[1]) : 0));
+                string kind = args[i - 1] == "--press" ? "" : args[i - 1].Substring(2) + ":";
+                presses.Enqueue(new KeyValuePair<string, int>(kind + p[0], p.Length > 1 ? int.Parse(p[1]) : 0));
             }
         }
         string resources = Environment.GetEnvironmentVariable("RESOURCES_PATH");
@@ -38,7 +41,7 @@ static class Program
 
         string lastScreen = null;
         var chatLines = new HashSet<string>();
-        for (int frame = 0; frame < frames; frame++)
+        for (int frame = 0; frame < frames && !Application.isQuitting; frame++)
         {
             PlayerLoop.Frame();
             string screen = CurrentScreen();
@@ -57,7 +60,8 @@ static class Program
                 Console.WriteLine("press: " + presses.Dequeue().Key);
             }
         }
-        Application.Quit();
+        if (Application.isQuitting) Console.WriteLine("quit");
+        else Application.Quit();
         return 0;
     }
 
@@ -69,18 +73,29 @@ static class Program
         return view != null ? view.GetType().Name : null;
     }
 
-    /// <summary>Taps the active, interactable game button whose ButtonID or object has that name: it fires
-    /// onReleased, where the game counts a click. The last made is the instance the game registered (a
-    /// placeholder's nested prefab copy comes before it).</summary>
+    /// <summary>Taps the active, interactable game button whose ButtonID or object has that name as a finger
+    /// does: pointer down (onPressed) and up (a select button selected, then onReleased, where the game counts
+    /// a click). The last made is the instance the game registered (a placeholder's nested prefab copy comes before it).</summary>
     static bool Press(string name)
     {
-        if (name.StartsWith("tap:"))
+        if (name.StartsWith("key:"))
         {
-            string[] path = name.Substring(4).Split(new[] { '/' }, 2);
+            Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), name.Substring(4)));
+            return true;
+        }
+        if (name.StartsWith("tap:") || name.StartsWith("hold:"))
+        {
+            string[] path = name.Substring(name.IndexOf(':') + 1).Split(new[] { '/' }, 2);
             GameObject found = GameObject.Find(path[0]);
             Transform target = found == null ? null : path.Length > 1 ? found.transform.Find(path[1]) : found.transform;
-            if (target != null) Input.Tap(Camera.main.WorldToScreenPoint(target.position));
-            return target != null;
+            if (target == null || Camera.main == null) return false;
+            Vector2 point = Camera.main.WorldToScreenPoint(target.position);
+            if (name.StartsWith("tap:")) { Input.Tap(point); return true; }
+            int frames = (int)(1f / PlayerLoop.FrameTime);
+            Input.QueueTouch(1, 0, point, TouchPhase.Began);
+            for (int f = 2; f <= frames; f++) Input.QueueTouch(f, 0, point, TouchPhase.Stationary);
+            Input.QueueTouch(frames + 1, 0, point, TouchPhase.Ended);
+            return true;
         }
         // "--press Tap" taps the screen (a talk window's next page).
         if (name == "Tap") { Input.Tap(Vector2.zero); return true; }
@@ -95,7 +110,9 @@ static class Program
         UI.ButtonBase button = UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
             .LastOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
         if (button == null) return false;
-        button.onReleased.Invoke();
+        var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        button.OnPointerDown(pointer);
+        button.OnPointerUp(pointer);
         return true;
     }
 }
