@@ -1,6 +1,6 @@
 // The engine content of the SDK part's screens that is not shipped: Home's footer tabs and sub-menus
 // (the menu and shop lists), the etc menu's "another" list (takeover, inquiry), the shop's top menu and
-// the diamond shop's products, the title's takeover restore button. A list's buttons are named after the item they show, so that a press can name them.
+// the diamond shop's products, the title's takeover restore button and its cache clear button. A list's buttons are named after the item they show, so that a press can name them.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -51,6 +51,7 @@ public static partial class EngineContent
         var menu = Child(prefab, "Menu").AddComponent<TitleMenu>();
         menu.InputCodeButton = Child(prefab, "InputCodeButton").AddComponent<UI.ButtonBase>();
         menu.InputCodeButton.ButtonID = UI.EButtonID.Title_InputCode;
+        Child(menu.gameObject, "ClearCashButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Title_ClearCash;
         title.TitleMenuPrefab = prefab;
     }
 
