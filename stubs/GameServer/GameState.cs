@@ -130,6 +130,8 @@ public class GachaData
 public class Catalog
 {
     public string ContractHash { get; set; } = "terms-1";
+    // The lowest app version the server takes: an older client's version check is answered that its app is out of date.
+    public string MinAppVersion { get; set; } = "1.0.0";
     public int[] StarterCards { get; set; } = { 101, 103 };
     public int StarterGold { get; set; } = 1000;
     public int StarterDiamond { get; set; } = 50;
@@ -261,7 +263,8 @@ public class GameState
 
     //------------------------------------------------------------------ players and sessions
 
-    public JsonObject Version(string baseUrl) => new JsonObject
+    public JsonObject Version(string baseUrl, string appVersion) => !System.Version.TryParse(appVersion, out var v) || v < System.Version.Parse(catalog.MinAppVersion)
+        ? throw new ApiError("SystemAppVersionExpired_0000", "the app is out of date") : new JsonObject
     {
         ["ver"] = "1",
         ["assets"] = "local",

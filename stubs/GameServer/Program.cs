@@ -143,7 +143,7 @@ public class Api
         switch (path)
         {
         case "version/check":
-            return state.Version(req.BaseUrl);
+            return state.Version(req.BaseUrl, req.Str("ver"));
         case "player/new":
         {
             var p = state.NewPlayer(req.Str("d_id"), req.Str("platform"));
