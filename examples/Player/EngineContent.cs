@@ -150,8 +150,9 @@ public static partial class EngineContent
         case "TitleMenuUi":
             // The title's start button.
             prefab.AddComponent<UI.TitleMenuUi>().StartButtonPrefab.GetComponent<PressStart>().Button.ButtonID = UI.EButtonID.Title_Start;
-            // The terms of service screen's agree button.
+            // The terms of service screen's agree and decline buttons.
             Child(prefab.GetComponent<UI.TitleMenuUi>().TermsOfServicePrefab, "Agree").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.TermsOfService_Agree;
+            Child(prefab.GetComponent<UI.TitleMenuUi>().TermsOfServicePrefab, "DisAgree").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.TermsOfService_DisAgree;
             break;
         }
         return prefab;
