@@ -151,11 +151,11 @@ public partial class AnalysisManager : EngineSingleton<AnalysisManager>
     }
     /// <summary>
     /// Starts a send only when the current slot holds data and busy points at that same slot, so at
-    /// most one coroutine runs per filled slot.
+    /// most one coroutine runs per filled slot; events wait until the version check gives the API host.
     /// </summary>
     void Update()
     {
-        if(request[idx] != null && busy == idx)
+        if(request[idx] != null && busy == idx && !string.IsNullOrEmpty(MachikoroClient.ViewModel.HostAp))
         {
             StartCoroutine(ExecKpiProgress());
         }

@@ -1,6 +1,6 @@
 // The engine content of the first scene that is not shipped (scenes and prefabs are engine data): the
-// Engine object with its manager prefabs (transitions, audio, input, UI), the tagged cameras, the transition canvas, an event
-// system, and the transitions' animator controller.
+// Engine object with its manager prefabs (transitions, audio, input, UI, analytics), the tagged cameras, the transition canvas, an event
+// system, the analytics' session object, and the transitions' animator controller.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +37,7 @@ public static partial class EngineContent
             uiManager.SystemUiPrefab = SystemUiPrefab();
             foreach (FieldInfo f in typeof(UIManager).GetFields().Where(f => f.FieldType == typeof(string) && f.Name.EndsWith("Prefab")))
                 f.SetValue(uiManager, f.Name.Substring(0, f.Name.Length - "Prefab".Length));
-            engine.ManagerPrefabs = new[] { TransitionManagerPrefab(), ManagerPrefab<AudioManager>(), ManagerPrefab<InputManager>(), ui };
+            engine.ManagerPrefabs = new[] { TransitionManagerPrefab(), ManagerPrefab<AudioManager>(), ManagerPrefab<InputManager>(), ui, ManagerPrefab<AnalysisManager>() };
             UnityEngine.Object.DontDestroyOnLoad(engine.gameObject);
         }
         if (GameObject.FindGameObjectWithTag(Tag.MainCamera) == null)
@@ -63,6 +63,7 @@ public static partial class EngineContent
             UnityEngine.Object.DontDestroyOnLoad(canvas);
             var eventSystem = new GameObject("EventSystem", typeof(EventSystem));
             UnityEngine.Object.DontDestroyOnLoad(eventSystem);
+            new GameObject("FOXAnalytics", typeof(FOXAnalytics)); // the analytics' session, kept over the scenes
         }
         LayBattleContent();
         LayTownContent();

@@ -218,6 +218,7 @@ public class SavedState
     public List<PlayerData> Players { get; set; } = new List<PlayerData>();
     public List<TeamData> Teams { get; set; } = new List<TeamData>();
     public List<ReportData> Reports { get; set; } = new List<ReportData>();
+    public List<KpiData> Kpi { get; set; } = new List<KpiData>();
 }
 
 public class GameState
@@ -259,6 +260,7 @@ public class GameState
     public ulong NewTeamId() => NextId();
     public List<TeamData> Teams => saved.Teams;
     public List<ReportData> Reports => saved.Reports;
+    public List<KpiData> Kpi => saved.Kpi;
     public IEnumerable<PlayerData> AllPlayers => saved.Players;
 
     //------------------------------------------------------------------ players and sessions

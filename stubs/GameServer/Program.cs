@@ -139,6 +139,7 @@ public class Api
         if (path.StartsWith("team") && Teams.Dispatch(state, Me(req), req, path) is JsonNode teamAnswer) return teamAnswer;
         if (path == "player/#/report") return Reports.Report(state, Me(req), ulong.Parse(req.Path[1]), req.Str("message"));
         if (path == "battle/helper/list") return Helpers.List(state, Me(req));
+        if (path == "kpi/progress") return Kpi.Progress(state, req.Player, req.Str("progress_code"));
         if (path.StartsWith("friends") && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
         switch (path)
         {
