@@ -8,6 +8,7 @@ public static partial class EngineContent
 {
     static partial void LayHomeContent()
     {
+        LayCardContent();
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleMenu")
         {
             // The helper select's rows: a helper's card.

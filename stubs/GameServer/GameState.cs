@@ -93,6 +93,13 @@ public class PlayerData
     public int TitleId { get; set; }
     // The player's tickets (the ticket shop's price), given as rewards.
     public int Ticket { get; set; }
+    // Hearts and stamina: spent by the quests that cost them, restored by items and the shop (above the max too).
+    public int Heart { get; set; } = 5;
+    public int HeartMax { get; set; } = 5;
+    public int Stamina { get; set; } = 10;
+    public int StaminaMax { get; set; } = 10;
+    // The card lent to other players' battles (0: the first card), which growth and sale leave alone.
+    public ulong HelperCard { get; set; }
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -125,6 +132,9 @@ public class GachaData
     public string PriceType { get; set; } = "Gold";
     public int Price { get; set; }
     public int[] Cards { get; set; } = new int[0];
+    // The draws offered: one (SingleOnly), or also DrawMax at once (SingleOrMax ...).
+    public string DrawPattern { get; set; } = "SingleOrMax";
+    public int DrawMax { get; set; } = 10;
 }
 
 public class Catalog
@@ -328,9 +338,10 @@ public class GameState
         ["safe_name"] = p.Name, ["safe_comment"] = p.Comment, ["card_max"] = p.CardMax, ["title_id"] = p.TitleId,
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level, ["exp"] = p.Exp, ["gold"] = p.Gold,
         ["diamond_free"] = p.Diamond, ["diamond_ios"] = 0, ["diamond_android"] = 0,
-        ["heart"] = 5, ["heart_max"] = 5, ["stamina"] = 10, ["stamina_max"] = 10, ["friend_max"] = 30,
+        ["heart"] = p.Heart, ["heart_max"] = p.HeartMax, ["stamina"] = p.Stamina, ["stamina_max"] = p.StaminaMax, ["friend_max"] = 30,
         ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
         ["koro_ticket"] = p.Ticket,
+        ["helper_card"] = (p.Cards.FirstOrDefault(c => c.Id == p.HelperCard) ?? p.Cards.FirstOrDefault()) is CardData helper ? Card(helper) : null,
     };
 
     public JsonObject Profile(PlayerData p) => new JsonObject
@@ -435,7 +446,7 @@ public class GameState
     {
         ["id"] = g.Id, ["sort_key"] = g.Id, ["title"] = "", ["description"] = "",
         ["price"] = new JsonObject { ["type"] = g.PriceType, ["id"] = 0, ["num"] = g.Price },
-        ["gacha_type"] = g.PriceType, ["draw_pattern"] = "SingleOnly", ["stock_cycle"] = "None",
+        ["gacha_type"] = g.PriceType, ["draw_pattern"] = g.DrawPattern, ["draw_max"] = g.DrawMax, ["stock_cycle"] = "None",
     }).ToArray());
 
     /// <summary>Pays the price, draws count cards from the gacha's list; the cards are owned afterwards.</summary>
@@ -490,7 +501,7 @@ public class GameState
     }).ToArray());
 
     /// <summary>Takes a price from the player; a price in money is paid to the store, never here.</summary>
-    private void Pay(PlayerData p, ItemAmount cost)
+    public void Pay(PlayerData p, ItemAmount cost)
     {
         switch (cost.Type)
         {
@@ -525,6 +536,8 @@ public class GameState
         case "CardBoxSize": p.CardMax += a.Num; break;
         case "Flag": p.Titles.Add(a.Id); break;
         case "Ticket": p.Ticket += a.Num; break;
+        case "Heart": p.Heart += a.Num; break;
+        case "Stamina": p.Stamina += a.Num; break;
         case "Card": for (int i = 0; i < a.Num; i++) p.Cards.Add(new CardData { Id = NextId(), CardId = a.Id }); break;
         default: p.Items[a.Id] = p.Items.GetValueOrDefault(a.Id) + a.Num; break;
         }
@@ -576,6 +589,7 @@ public class GameState
     {
         if (p.Items.GetValueOrDefault(itemId) <= 0) throw new ApiError("ITEM_0001", "no such item left");
         p.Items[itemId]--;
+        GameServer.Cards.Restore(p, itemId);
         return new JsonObject { ["item"] = new JsonObject { ["id"] = itemId, ["quantity"] = p.Items[itemId] }, ["player"] = Status(p) };
     }
 
@@ -588,6 +602,7 @@ public class GameState
     public JsonObject BattleStart(PlayerData p, int questId)
     {
         if (!catalog.Quests.Contains(questId)) throw new ApiError("BATTLE_0001", "no such quest");
+        GameServer.Cards.SpendQuestCost(this, p, questId);
         ulong id = NextId();
         p.OpenBattles[id] = questId;
         return new JsonObject { ["battle"] = new JsonObject { ["id"] = id, ["quest_id"] = questId } };
@@ -614,6 +629,7 @@ public class GameState
     public JsonObject BattleMultiStart(PlayerData p, string roomId, int questId, string detailJson, string settings)
     {
         if (!catalog.Quests.Contains(questId)) throw new ApiError("BATTLE_0001", "no such quest");
+        GameServer.Cards.SpendQuestCost(this, p, questId);
         if (!roomBattles.TryGetValue(roomId ?? "", out ulong id)) roomBattles[roomId ?? ""] = id = NextId();
         p.OpenBattles[id] = questId;
         p.BattleSettings[id] = string.IsNullOrEmpty(settings) ? "{}" : settings;
