@@ -294,6 +294,7 @@ namespace WebApi
             {
                 model.decks = ResizeDecks(model.decks, body.deck_header.deck_list);
             }
+            if (body.player_cards != null) vm.ResetCachedCardViewModels();
             if (body.player_items != null) vm.UpdateMiscItemList();
             if (body.present_list != null) vm.UpdatePresentList();
             if (body.mail_list != null) vm.UpdateMailList();

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using Machikoro;
+using WebApi;
+using Xunit;
+
+public class CardGrowthTests : IClassFixture<LinkServerFixture>, System.IDisposable
+{
+    public void Dispose()
+    {
+        TestData.EndProgram();
+    }
+
+    /// <summary>Cards drawn at once are a card's materials (its level from the master data's exp table), a
+    /// protected card is refused for sale, and two sold pay their prices.</summary>
+    [Fact]
+    public void CardsGrowOnTheServer()
+    {
+        MachikoroViewModel vm = MenuTests.LogIn();
+        GachaGachaIdBuy draw = MenuTests.Call(new GachaGachaIdBuy(20001, 4));
+        Assert.Equal(WebApiErrorCode.OK, draw.Error);
+        List<ulong> drawn = draw.response.product_player_cards.Select(c => c.id).ToList();
+        Assert.Equal(4, drawn.Count);
+        ulong baseId = Enumerable.Range(0, vm.CardCount).Select(vm.GetCardByIndex).First(c => c.Id == 103).UniqueId;
+
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new CardsBuildup(baseId, drawn.Take(2).ToList())).Error);
+        Assert.Equal(3, vm.GetCard(baseId).Level);
+        Assert.Null(vm.GetCard(drawn[0]));
+
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new CardsCardIdProtectOn(drawn[2])).Error);
+        Assert.True(vm.GetCard(drawn[2]).IsFavorite);
+        Assert.Equal(WebApiErrorCode.InvalidCards, MenuTests.Call(new CardsSell(drawn.Skip(2).ToList())).Error);
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new CardsCardIdProtectOff(drawn[2])).Error);
+        int gold = vm.PlayerInfo.Gold, price = vm.GetCard(drawn[2]).SellPrice + vm.GetCard(drawn[3]).SellPrice;
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new CardsSell(drawn.Skip(2).ToList())).Error);
+        Assert.Equal(gold + price, vm.PlayerInfo.Gold);
+        Assert.Null(vm.GetCard(drawn[3]));
+    }
+
+    /// <summary>The first quest costs a heart, spent as its battle starts; the heart item and the shop's hearts restore them.</summary>
+    [Fact]
+    public void HeartsAreSpentAndRestored()
+    {
+        MachikoroViewModel vm = MenuTests.LogIn();
+        ChatTests.RunTask(new VariousInfoUpdateApiTask(true)); // the decks a battle is set up from
+        int hearts = vm.ServerModel.player.heart;
+        vm.SetNextQuestId(1001001);
+        vm.UpdateBattlePlayerSettings(0, 0, new List<int>(), null);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new BattleComStartTask(vm.NextQuestId, 1, 0, null)).Error);
+        MenuTests.Call(new BattleComFailResult(MachikoroClient.BattleParams.BattleId));
+        MenuTests.Call(new WebApi.Player(WebApi.Player.Flags.All, true));
+        Assert.Equal(hearts - 1, vm.ServerModel.player.heart);
+
+        MenuTests.Call(new PresentList()); // the presents hold two heart items
+        if (vm.AdminPresentList.Count > 0) MenuTests.Call(new PresentOpen(vm.AdminPresentList.Select(p => p.Id).ToList()));
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new ItemsItemIdUseApiTask(1)).Error);
+        Assert.Equal(hearts, vm.ServerModel.player.heart);
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new ShopBuy(3)).Error);
+        Assert.Equal(hearts + 6, vm.ServerModel.player.heart);
+    }
+}
