@@ -141,6 +141,7 @@ public class Api
         if (path == "battle/helper/list") return Helpers.List(state, Me(req));
         if (path == "kpi/progress") return Kpi.Progress(state, req.Player, req.Str("progress_code"));
         if (path.StartsWith("friends") && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
+        if (path.StartsWith("cards/") && Cards.Dispatch(state, Me(req), req, path) is JsonNode cardAnswer) return cardAnswer;
         switch (path)
         {
         case "version/check":
