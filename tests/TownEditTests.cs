@@ -17,7 +17,7 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         TestData.EndProgram();
     }
 
-    static bool Frames(System.Func<bool> done, int max = 4000)
+    internal static bool Frames(System.Func<bool> done, int max = 4000)
     {
         for (int i = 0; i < max && !done(); i++)
         {
@@ -28,14 +28,14 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     }
 
     /// <summary>Taps the active game button of that ID, as the Player's --press does.</summary>
-    static bool Press(UI.EButtonID id)
+    internal static bool Press(UI.EButtonID id)
     {
         Frames(() => false, 100); // the screen settles first
         return TestData.Press(id);
     }
 
     /// <summary>Goes Home as a first start does (Start, OK on the pop-up: the download, Start) and waits for the town.</summary>
-    static HomeScene GoHome()
+    internal static HomeScene GoHome()
     {
         AssetBundles.AssetBundleManager.CleanCache();
         TestData.StartProgram();

@@ -46,6 +46,7 @@ public static partial class EngineContent
         Child(footer.transform.Find("Gacha").gameObject, "Machi_Gacha").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Gacha;
         Child(footer, "Machi_Town").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Machi_Town;
         LayFriendSearch(menu.GetComponent<UI.HomeMenuUi>());
+        LayTownEditMenu(menu.GetComponent<UI.HomeMenuUi>().MachiEditPrefab.GetComponent<UI.MachiEditMenu>());
         // The town editor's building cursor: an arrow a direction (top, left, right, bottom).
         TownEditor editor = home.ScenePrefabs.First(d => d.Prefab.name == "TownEditor").Prefab.GetComponent<TownEditor>();
         var cursor = editor.CursorPrefab.AddComponent<TownEditorBuildingCursor>();
@@ -62,6 +63,33 @@ public static partial class EngineContent
         // The gacha of the server stand-in's catalog: its draw button.
         var material = Resources.Load<GameObject>("GachaResource_20001").GetComponent<UI.GachaMenuMaterialData>();
         material.GachaButtonPrefab.GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Gacha_Button;
+    }
+
+    /// <summary>The town edit menu: a button a mode (road, building, remove, preview and its end, reset, background,
+    /// the buildings' show and hide), the road list (a road a row, one selected in its group, each row named
+    /// Road_Type_...) and the background list (a background a row).</summary>
+    static void LayTownEditMenu(UI.MachiEditMenu edit)
+    {
+        foreach (var (button, id) in new[] { (edit.RoadButton, UI.EButtonID.CreateTown_Road), (edit.BuildingButton, UI.EButtonID.CreateTown_Building),
+            (edit.RemoveButton, UI.EButtonID.CreateTown_Remove), (edit.PreviewButton, UI.EButtonID.CreateTown_Preview),
+            (edit.PreviewEndButton, UI.EButtonID.CreateTown_PreviewEnd), (edit.ResetButton, UI.EButtonID.CreateTown_Reset),
+            (edit.TownBGButton, UI.EButtonID.CreateTown_SelectBG), (edit.ShowBuildingButton, UI.EButtonID.CreateTown_ShowBuilding),
+            (edit.HideBuildingButton, UI.EButtonID.CreateTown_HideBuilding) })
+            button.AddComponent<UI.ButtonBase>().ButtonID = id;
+        UI.RoadList roads = edit.RoadList.roadList;
+        roads.gameObject.AddComponent<UI.SelectButtonGroup>();
+        roads.ObjectPrefab = GameObject.CreatePlaceholder("RoadListRow");
+        GameObject road = Child(roads.ObjectPrefab, "RoadListButton");
+        road.AddComponent<UI.RoadListButton>();
+        road.AddComponent<RoadButtonName>();
+        var select = road.AddComponent<UI.ButtonBase>();
+        select.ButtonID = UI.EButtonID.CreateTown_Road;
+        select.ButtonType = UI.EButtonType.Button_Type_Select_Keep;
+        UI.TownBGList bgs = edit.TownBGList.GetComponentInChildren<UI.TownBGList>(true);
+        bgs.ObjectPrefab = GameObject.CreatePlaceholder("TownBGListRow");
+        GameObject bg = Child(bgs.ObjectPrefab, "TownBGButton");
+        bg.AddComponent<UI.TownBGButton>();
+        bg.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Select_TownBG;
     }
 
     /// <summary>Home's entry screens: the login bonus's card (ten day slots with a stamp each, a reward a slot with its
@@ -200,6 +228,15 @@ class SearchFieldListener : MonoBehaviour
     void Awake()
     {
         GetComponent<UnityEngine.UI.InputField>().onValueChanged.AddListener(GetComponentInParent<UI.FriendSearchMenuRoot>().OnInputFieldTextChange);
+    }
+}
+
+/// <summary>Names a road list's button after its road ("Road_Type_Gravel" ...), so that a press can name it.</summary>
+class RoadButtonName : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        name = "Road_" + GetComponent<UI.RoadListButton>().RoadType;
     }
 }
 

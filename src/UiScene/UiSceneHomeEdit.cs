@@ -20,6 +20,10 @@ namespace UiScene
 		private UiSceneHomeEditViewModel viewModel;
 		private MachiEditMenu editMenu;
 		private State state;
+		private Machikoro.ERoadType roadType = Machikoro.ERoadType.Type_Road;
+		// Cards whose buildings were removed: taken out of the town deck when it is saved.
+		private readonly System.Collections.Generic.List<ulong> removedCards = new System.Collections.Generic.List<ulong>();
+		private bool removeShown;
 
 		protected override bool Init(bool isFirstFrame)
 		{
@@ -48,9 +52,128 @@ namespace UiScene
 				GlobalMenuUi globalMenu = UIManager.Instance.GetGlobalMenuUi();
 				globalMenu.HeaderMenuRoot.ShowMenu(false);
 				globalMenu.PlayerStatus.SetVisiblePlayerIcon(false);
+				removedCards.Clear();
+				removeShown = false;
+				editMenu.ShowRemoveButton(false);
 				state = State.Edit;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The remove button shows while a building is picked.
+		/// </summary>
+		protected override void Tick(bool isFirstFrame)
+		{
+			base.Tick(isFirstFrame);
+			TownEditor editor = viewModel == null ? null : viewModel.TownEditor;
+			if (state == State.Edit && editor != null && editor.IsBuildingSelected() != removeShown)
+			{
+				removeShown = !removeShown;
+				editMenu.ShowRemoveButton(removeShown);
+			}
+		}
+
+		/// <summary>
+		/// The edit menu's buttons: road, building, remove, preview, reset, background and the buildings' show and hide.
+		/// </summary>
+		public override bool OnButtonClicked(ButtonBase buttonPressed)
+		{
+			if (base.OnButtonClicked(buttonPressed))
+			{
+				return true;
+			}
+			TownEditor editor = viewModel.TownEditor;
+			if (editor == null || state != State.Edit)
+			{
+				return false;
+			}
+			switch (buttonPressed.ButtonID)
+			{
+			case EButtonID.CreateTown_Road:
+			{
+				// The menu's road button, or a road of its list.
+				RoadListButton road = buttonPressed.GetComponentInParent<RoadListButton>();
+				if (road != null && road.RoadType != Machikoro.ERoadType.Type_None)
+				{
+					roadType = road.RoadType;
+				}
+				editor.StartCreateRoadMode(roadType);
+				editMenu.StartRoadMode(editor.MapType);
+				editMenu.SetSelectedRoad(roadType);
+				return true;
+			}
+			case EButtonID.CreateTown_Building:
+				editor.StartMoveBuildingMode();
+				editMenu.StartNormalMode();
+				return true;
+			case EButtonID.CreateTown_Remove:
+				if (editor.IsBuildingSelected())
+				{
+					removedCards.Add(editor.GetBuildingInfo(editor.currentSelectBuildingID).UniqueId);
+					editor.DeleteBuilding(editor.currentSelectBuildingID);
+					editor.IsTownDirty = true;
+				}
+				return true;
+			case EButtonID.CreateTown_Preview:
+				editor.StartNoneMode(false, TownNpcActorManager.SceneType.TopScene, TownEditor.ViewMode.Preview);
+				if (viewModel.TownCamera != null)
+				{
+					viewModel.TownCamera.StartNormalMode();
+				}
+				editMenu.StartPreviewMode();
+				editMenu.SetTownName(MachikoroClient.ViewModel.GetMyTownName());
+				return true;
+			case EButtonID.CreateTown_PreviewEnd:
+				editor.StartMoveBuildingMode();
+				if (viewModel.TownCamera != null)
+				{
+					viewModel.TownCamera.StartEditMode();
+				}
+				editMenu.StartNormalMode();
+				return true;
+			case EButtonID.CreateTown_Reset:
+				if (editor.IsRoadMode())
+				{
+					// Road mode's reset clears the roads.
+					editor.ResetGridDataAll();
+					editor.IsTownDirty = true;
+					return true;
+				}
+				// Otherwise the town goes back to its saved deck.
+				MachikoroClient.ViewModel.SetTownData(MachikoroClient.ViewModel.GetTownDeck(), false);
+				editor.ResetTown(MachikoroClient.ViewModel.CurrentTownData);
+				editor.StartMoveBuildingMode();
+				removedCards.Clear();
+				editor.IsTownDirty = false;
+				return true;
+			case EButtonID.CreateTown_SelectBG:
+				editor.EndMoveBuildingMode();
+				editMenu.StartTownBGMode(editor.MapType);
+				return true;
+			case EButtonID.Select_TownBG:
+			{
+				TownBGButton bg = buttonPressed.GetComponentInParent<TownBGButton>();
+				if (bg != null && bg.MapType != editor.MapType)
+				{
+					TownCreation.TownData town = editor.ConvertCurrentTownToTownData();
+					town.MapType = bg.MapType;
+					editor.ResetTown(town);
+					editor.StartMoveBuildingMode();
+					editor.IsTownDirty = true;
+				}
+				return true;
+			}
+			case EButtonID.CreateTown_ShowBuilding:
+			case EButtonID.CreateTown_HideBuilding:
+			{
+				bool show = buttonPressed.ButtonID == EButtonID.CreateTown_ShowBuilding;
+				editor.SetBuildingsVisible(show);
+				editMenu.SetBuildingShowing(show);
+				return true;
+			}
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -109,6 +232,9 @@ namespace UiScene
 			TownCreation.TownData town = editor.ConvertCurrentTownToTownData();
 			town.SaveToDeck();
 			DeckViewModel deck = client.GetDeck(deckIndex);
+			deck.Cards.RemoveAll(card => removedCards.Contains(card.id));
+			town.BuildingList.RemoveAll(card => removedCards.Contains(card.id));
+			removedCards.Clear();
 			var api = new WebApi.DecksDeckIdPost(client.GetDeckId(deckIndex), MachikoroViewModel.CreateDeckModel(deck));
 			editor.IsTownDirty = false;
 			return ExecWebApi(api);
