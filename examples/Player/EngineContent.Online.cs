@@ -50,6 +50,9 @@ public static partial class EngineContent
         {
             var tab = Child(tabs.gameObject, name).AddComponent<UI.ChatChannelGroupButton>();
             tab.ButtonID = UI.EButtonID.New_Chat_Channel_Group;
+            // A tab stays selected (its group's lists shown) until another is pressed.
+            tab.ButtonType = UI.EButtonType.Button_Type_Select_Keep;
+            tab.gameObject.AddComponent<Animator>();
             ChatField(tab, "Group", (UI.ChatRoot.ChannelGroupKind)i);
             return tab;
         }).ToArray());
@@ -58,6 +61,7 @@ public static partial class EngineContent
         GameObject channelRow = GameObject.CreatePlaceholder("ChatChannelItem");
         var item = channelRow.AddComponent<UI.ChatChannelItemRoot>().GetItem();
         item.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.New_Chat_Channel_Item;
+        item.gameObject.AddComponent<ChatChannelName>();
         ChatRowList((UI.BasicListBase)ChatField(window, "ChannelList"), channelRow);
         // The conversation list: a row a line, holding a message row and a day's separator row, one shown at a time.
         GameObject conversationRow = GameObject.CreatePlaceholder("ChatConversationItem");
@@ -161,5 +165,16 @@ public static partial class EngineContent
     static Sprite BlankSprite()
     {
         return (Sprite)Activator.CreateInstance(typeof(Sprite), true);
+    }
+}
+
+/// <summary>Names a chat channel row's button after its channel's type ("Channel_Team", "Channel_OneToOne" ...), so that
+/// a press can name it.</summary>
+class ChatChannelName : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        UI.ChatChannelItem.DispData data = GetComponent<UI.ChatChannelItem>().GetDispData();
+        if (data != null) name = "Channel_" + data.Channeltype;
     }
 }
