@@ -77,6 +77,13 @@ public static partial class EngineContent
         {
             seat.PlacementTextures = BlankSprites(2 * (int)Machikoro.Battle.Constant.MaxPlayers);
             seat.DeckSprites = BlankSprites(3);
+            // Its coins: a digit a place (three places), each an image of the image font.
+            seat.MoneyLabel.DigitList = Enumerable.Range(0, 3).Select(i =>
+            {
+                GameObject digit = Child(seat.MoneyLabel.gameObject, "Digit" + i);
+                digit.AddComponent<UnityEngine.UI.Image>().overrideSprite = BlankSprites(1)[0];
+                return digit.AddComponent<UI.ImageFontValueDigit>();
+            }).ToArray();
             // Its chat balloon shows a stamp in a stamp list's button.
             (seat.ChatBallon.ChatStampPrefab = GameObject.CreatePlaceholder("ChatStampListButton")).AddComponent<UI.ChatStampListButtonRoot>();
         }
@@ -189,6 +196,20 @@ public static partial class EngineContent
         gauge.SpriteList = BlankSprites(Enum.GetNames(typeof(UI.BattleDiceGauge.Sprites)).Length);
         gauge.MaterialList = Enum.GetValues(typeof(Machikoro.Battle.EPlayerColor)).Cast<int>().Where(c => c >= 0)
             .Select(c => Resources.Load<Material>("DiceGaugeColor" + c)).ToArray();
+        prefab.AddComponent<DiceButtonShown>();
+    }
+}
+
+/// <summary>The gauge's in and out animations (content that is not shipped) show its dice button only while the
+/// gauge is shown for the player's own roll.</summary>
+class DiceButtonShown : MonoBehaviour
+{
+    void Update()
+    {
+        var gauge = GetComponent<UI.BattleDiceGauge>();
+        bool shown = gauge.IsVisible && gauge.ToggleObjects.All(o => o == null || o.activeSelf);
+        foreach (UI.ButtonBase button in GetComponentsInChildren<UI.ButtonBase>(true))
+            if (button.ButtonID == UI.EButtonID.Battle_Dice_Gauge && button.gameObject.activeSelf != shown) button.gameObject.SetActive(shown);
     }
 }
 

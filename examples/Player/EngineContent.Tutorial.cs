@@ -34,6 +34,7 @@ public static partial class EngineContent
             // The turn's buttons: end the turn, and a placement's confirm and cancel.
             var turn = battle.UiPrefabs.First(d => d.Prefab.name == "BattleMyTurnButton").Prefab.AddComponent<UI.BattleTurnButtons>();
             turn.EndTurnButton.ButtonID = UI.EButtonID.Battle_EndTurn;
+            turn.ChangeCardsButton.ButtonID = UI.EButtonID.Battle_SwitchCards;
             Child(turn.ConfirmBtns, "Confirm").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Confirm;
             Child(turn.CancelButton, "Cancel").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Cancel;
             // A card's button takes the card's name (its bid), so that a press picks the card the guide asks for.

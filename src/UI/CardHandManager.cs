@@ -66,7 +66,7 @@ namespace UI
         public bool ShowConfirmOnTouch { get; set; }
         public bool LockConfirm { get; set; }
         public bool MagicShowForEffect { get; set; }
-        public bool IsViewing { get { return state == EHandState.View; } }
+        public bool IsViewing { get { return state != EHandState.Rest; } }
         public int CardCount { get { return cards.Count; } }
         public List<BattleCard> DiscardList { get { return discardList; } }
         public bool IsDiscarding { get { return discardNum > 0; } }
@@ -208,7 +208,7 @@ namespace UI
         }
 
         /// <summary>
-        /// Brings the hand in step with the player's cards: cards no longer held are removed,
+        /// Brings the hand in step with the player's drawn cards: cards no longer held are removed,
         /// new ones added.
         /// </summary>
         public void UpdateCards(PlayerViewModel player, bool forPurchase)
@@ -219,7 +219,7 @@ namespace UI
                 return;
             }
 
-            List<ulong> held = player.Cards;
+            List<ulong> held = player.DrawnCards;
             for (int i = cards.Count - 1; i >= 0; --i)
             {
                 ulong id = cards[i].Card.Card.UniqueId;

@@ -89,6 +89,7 @@ namespace Machikoro.Battle
 					pm.HelperCard = PlayerCardHelperCardIdList[i];
 					pm.AiId = ps.AiId;
 					pm.Coin = 0;
+					pm.FixedPlacement = -1;
 					if (ps.BattleItemIds != null) { pm.BattleItems = new List<int>(ps.BattleItemIds); }
 				}
 			}
@@ -248,7 +249,6 @@ namespace Machikoro.Battle
 			if (!IsValidBattleCardId(id) || Stage.PlacePlayerCard(playerIndex, id, location) < 0) { return; }
 			Players[playerIndex].CardsInTalon.Remove(id);
 			Players[playerIndex].DrawnCards.Remove(id);
-			Players[playerIndex].FixedPlacement++;
 			RefreshDiceSimulation(false);
 		}
 
@@ -462,7 +462,6 @@ namespace Machikoro.Battle
 					player.InitialSetupCount++;
 					if (!loc.IsValid || Stage.PlacePlayerCard(i, id, loc) < 0) { continue; }
 					player.CardsInTalon.Remove(id);
-					player.FixedPlacement++;
 					PushMessage(PlaceInitialCard.Create(this, i, id, loc));
 				}
 			}
@@ -694,7 +693,6 @@ namespace Machikoro.Battle
 					player.Coin = player.Coin - price;
 					Stage.PlacePlayerCard(playerIndex, battleCardId, loc);
 					player.RemoveDrawnCard(battleCardId, false);
-					player.FixedPlacement++;
 					PushMessage(ActivateTurnCard.Create(this, playerIndex, battleCardId, 0, loc, paid1, price1, paid2, price2));
 				}
 			}
@@ -868,6 +866,8 @@ namespace Machikoro.Battle
 				if (Players[i].IsBankrupt && !bankruptNotified.Contains(i))
 				{
 					bankruptNotified.Add(i);
+					// A bankrupt player's rank is fixed behind those still in the game.
+					Players[i].FixedPlacement = GetAlivePlayerCount();
 					PushMessage(PlayerBankrupt.Create(this, i));
 					for (int j = 0; j < PlayerCount; j++) { Players[j].RemoveBankruptedPlayerMagicEffect(i); }
 				}
@@ -1037,8 +1037,8 @@ namespace Machikoro.Battle
 				case ChallengeType.OverwriteFacility: return player.FacilityOverwriteCount >= Math.Max(p0, 1);
 				case ChallengeType.UnderCardCountInDeck: return player.GetDeckCardCount() <= p0;
 				case ChallengeType.OverCardCountInDeck: return player.GetDeckCardCount() >= p0;
-				case ChallengeType.OverBuiltCount: return player.FixedPlacement >= p0;
-				case ChallengeType.UnderBuiltCount: return player.FixedPlacement <= p0;
+				case ChallengeType.OverBuiltCount: return Stage.GetPlayerCardCount(me) >= p0;
+				case ChallengeType.UnderBuiltCount: return Stage.GetPlayerCardCount(me) <= p0;
 				case ChallengeType.OverOwnCoin: return player.MaximumOwnCoin >= p0;
 				case ChallengeType.EmptyOwnCoin: return player.Coin == 0;
 				case ChallengeType.GivenZeroDigitOfOwnCoin: return player.Coin % 10 == 0;

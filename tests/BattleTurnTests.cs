@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.Linq;
+using Machikoro;
+using Machikoro.Battle;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using WebApi;
+using Xunit;
+
+// The player's own turns in a solo quest battle, as a finger plays them: the dice gauge's button rolls, a drawn card
+// of the hand is picked, a place of the board tapped and the build confirmed.
+public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposable
+{
+    public void Dispose()
+    {
+        TestData.EndProgram();
+    }
+
+    /// <summary>Logs in and starts the first quest's battle against the computer on the server, in the Battle scene.</summary>
+    internal static BattleScene StartQuestBattle(int moreCards)
+    {
+        TestData.StartProgram();
+        Assert.True(TestData.Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneId == (int)UiSceneId.TitleMenuMain));
+        var login = ChatTests.RunTask(new LoginApiTask(false));
+        if (login.Error != WebApiErrorCode.OK) {
+            ChatTests.RunTask(new AssetBundleDownloadManifestTask());
+            ChatTests.RunTask(new AssetBundleDownloadAllTask());
+            ChatTests.RunTask(new LoginApiTask(false));
+        }
+        ChatTests.RunTask(new VariousInfoUpdateApiTask(true));
+        MachikoroViewModel vm = MachikoroClient.ViewModel;
+        vm.SetNextQuestId(1001001);
+        vm.UpdateBattlePlayerSettings(0, 0, new List<int>(), null);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new BattleComStartTask(vm.NextQuestId, 1, 0, null)).Error);
+        // More cards in the deck than the two a new player has, so that the hand draws a few.
+        for (int i = 0; i < moreCards; i++) MachikoroClient.BattleParams.BattleSettings.PlayerSettings[0].Cards.Add(new BattleCardInfo { Id = 101, Lv = 1 });
+        SceneManager.LoadScene(AppScene.Battle);
+        BattleScene scene = null;
+        Assert.True(TestData.Frames(() => (scene = Object.FindObjectOfType<BattleScene>()) != null && scene.Battle != null));
+        return scene;
+    }
+
+    /// <summary>A finger's down and up on the active button, as the Player's --press.</summary>
+    static bool Tap(UI.ButtonBase button)
+    {
+        if (button == null || !button.isActiveAndEnabled) return false;
+        var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        button.OnPointerDown(pointer);
+        button.OnPointerUp(pointer);
+        return true;
+    }
+
+    [Fact]
+    public void ThePlayerRollsByTheGaugeAndBuildsTwoCardsOfItsHand()
+    {
+        BattleScene scene = StartQuestBattle(3);
+        BattleContext battle = scene.Battle;
+        int me = battle.LocalPlayerIndex;
+        int rolls = 0, built = 0, placed = -1, rolling = -1;
+        for (int frame = 0; frame < 20000 && built < 2; frame++) {
+            PlayerLoop.Frame();
+            // The gauge's tap rolls long before the roll's time runs out (20 s).
+            bool roll = battle.CurrentPlayerIndex == me && scene.GetCurrentState() == BattleScene.State.OnRollDice;
+            if (roll && rolling < 0) rolling = frame;
+            if (!roll && rolling >= 0) { Assert.InRange(frame - rolling, 1, 400); rolls++; rolling = -1; }
+            if (frame % 20 != 0 || battle.CurrentPlayerIndex != me) continue;
+            if (placed < 0 && roll) placed = battle.Stage.GetPlayerCardCount(me);
+            if (roll) Tap(TestData.Button(UI.EButtonID.Battle_Dice_Gauge));
+            if (scene.GetCurrentState() != BattleScene.State.OnTurnCard) continue;
+            // A drawn card it can pay for is picked from the hand, a place lit for it tapped on the board, the build confirmed.
+            PlayerViewModel player = battle.Players[me];
+            UI.BattleCard pick = Object.FindObjectsOfType<UI.BattleCard>().FirstOrDefault(c => c.GetComponentInParent<UI.CardHandManager>() != null && c.GetComponentInParent<UI.CardDrawManager>() == null
+                && c.Card != null && player.DrawnCards.Contains(c.Card.Card.UniqueId) && c.Card.Card.BattlePrice <= player.Coin);
+            System.Console.WriteLine(frame + " turn coin " + player.Coin + " drawn " + string.Join(",", player.DrawnCards) + " talon " + player.CardsInTalon.Count + " pick " + (pick != null) + " hands " + string.Join(";", Object.FindObjectsOfType<UI.BattleCard>().Select(c => (c.GetComponentInParent<UI.CardHandManager>() == null ? "-" : c.GetComponentInParent<UI.CardHandManager>().name) + ":" + (c.Card == null ? "null" : c.Card.Card.UniqueId + "/" + c.Card.Card.BattlePrice))) + " confirmed " + (scene.enemyInfo.GetConfirmedCard() != null) + " lit " + Object.FindObjectsOfType<BattleStageCard>().Count(c => c.TouchEffectActive) + " confirm " + (TestData.Button(UI.EButtonID.Battle_Confirm) != null));
+            if (pick == null) continue;
+            BattleStageCard place = Object.FindObjectsOfType<BattleStageCard>().FirstOrDefault(c => c.TouchEffectActive);
+            // The landmark row is shown when a landmark can be built: the switch button shows the hand.
+            if (scene.enemyInfo.ShowingLandmarks) Tap(TestData.Button(UI.EButtonID.Battle_SwitchCards));
+            else if (scene.enemyInfo.GetConfirmedCard() == null) Tap(pick.CardButton);
+            else if (Tap(TestData.Button(UI.EButtonID.Battle_Confirm))) {
+                int coin = player.Coin, price = scene.enemyInfo.GetConfirmedCard().BattlePrice;
+                ulong id = scene.enemyInfo.GetConfirmedCard().UniqueId;
+                Assert.True(TestData.Frames(() => battle.Stage.GetPlacementInfo(id) != null));
+                Assert.Equal(me, battle.Stage.GetPlacementInfo(id).PlayerIndex);
+                Assert.Equal(coin - price, player.Coin);
+                Assert.DoesNotContain(id, player.DrawnCards);
+                // The board shows the card at its place, the player's panel its coins.
+                Assert.True(TestData.Frames(() => scene.battleStage.GetBattleStageCard(battle.Stage.GetLocation(id)).BattleCardId == id));
+                UI.BattleEnemyInfo panel = scene.enemyInfo.EnemyList.Single(e => e.PlayerData == player);
+                Assert.True(TestData.Frames(() => panel.MoneyLabel.GetValue() == player.Coin));
+                built++;
+            }
+            else if (place != null) Input.Tap(Camera.main.WorldToScreenPoint(place.transform.position));
+        }
+        Assert.Equal(2, built);
+        Assert.Equal(placed + 2, battle.Stage.GetPlayerCardCount(me));
+        Assert.True(rolls >= 2);
+    }
+}
