@@ -57,6 +57,8 @@ public static partial class EngineContent
             arrow.AddComponent<UI.ButtonBase>().ButtonID = id;
             return arrow;
         }).ToArray();
+        // The sign of a team town's building not built yet.
+        home.ScenePrefabs = home.ScenePrefabs.Append(new PrefabData { Prefab = GameObject.CreatePlaceholder("construction_sign") }).ToArray();
         // The shop menu and the team menu (hidden while another player's town is shown).
         home.UiPrefabs = home.UiPrefabs.Concat(new[] { ShopMenuUiPrefab(), GameObject.CreatePlaceholder("TeamMenuUi") }
             .Select(p => new PrefabData { Prefab = p })).ToArray();

@@ -211,7 +211,7 @@ namespace UiScene
                 var text = ResourceManager.CommonTextTable.GetFormatText("TeamCardCreateResult", cardName, lv);
                 var info = new UI.PopUpInfo(UI.EPopUpLayout.Button1, text);
                 ui.ShowPopUpWindow(info, true, false);
-                this.UpdateTown();
+                UpdateTown();
             }
             else
             {
@@ -241,7 +241,7 @@ namespace UiScene
                     if (val < 0) { val = 0; }
                     int lv = Machikoro.MachikoroClient.ViewModel.MyTeam.Level;
                     text = ResourceManager.CommonTextTable.GetFormatText("TeamCardUpgradeLvup", cardName, val, lv);
-                    this.UpdateTown();
+                    UpdateTown();
                 }
                 else
                 {
@@ -255,7 +255,7 @@ namespace UiScene
             this.state = EState.Result;
         }
 
-        private void UpdateTown()
+        internal static void UpdateTown()
         {
             // Assumes the current engine scene is a HomeScene; any other scene makes the cast null
             // and the next line throws.

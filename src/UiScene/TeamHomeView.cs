@@ -26,6 +26,9 @@ namespace UiScene
 			{
 				// The team's town replaces the home footer while the team menus are open.
 				UIManager.Instance.GetHomeMenuUi().FooterMenuRoot.HideMenu();
+				// The team's town stands in place of the player's (HideTeamTown brings it back), and its clock is hidden.
+				TeamCardStatusView.UpdateTown();
+				UIManager.Instance.GetHomeMenuUi().TownClockRoot.HideMenu();
 
 				homeRoot.Setup(MachikoroClient.ViewModel.MyTeam);
 				homeRoot.ShowMenu();
