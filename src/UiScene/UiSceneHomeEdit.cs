@@ -110,7 +110,9 @@ namespace UiScene
 			case EButtonID.CreateTown_Remove:
 				if (editor.IsBuildingSelected())
 				{
-					removedCards.Add(editor.GetBuildingInfo(editor.currentSelectBuildingID).UniqueId);
+					ulong removed = editor.GetBuildingInfo(editor.currentSelectBuildingID).UniqueId;
+					removedCards.Add(removed);
+					MachikoroClient.ViewModel.CurrentTownData.BuildingList.RemoveAll(card => card.id == removed);
 					editor.DeleteBuilding(editor.currentSelectBuildingID);
 					editor.IsTownDirty = true;
 				}
@@ -233,7 +235,6 @@ namespace UiScene
 			town.SaveToDeck();
 			DeckViewModel deck = client.GetDeck(deckIndex);
 			deck.Cards.RemoveAll(card => removedCards.Contains(card.id));
-			town.BuildingList.RemoveAll(card => removedCards.Contains(card.id));
 			removedCards.Clear();
 			var api = new WebApi.DecksDeckIdPost(client.GetDeckId(deckIndex), MachikoroViewModel.CreateDeckModel(deck));
 			editor.IsTownDirty = false;
