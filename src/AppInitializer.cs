@@ -25,6 +25,9 @@ public static class AppInitializer {
 		if (!EngineSingleton<MachikoroClient>.Instance.Load()) {
 			// 復旧できるセーブデータの場合
 		}
+		AudioManager.MusicVolume = MachikoroClient.GameOption.MusicVolume;
+		AudioManager.SoundVolume = MachikoroClient.GameOption.SoundVolume;
+		AudioManager.VoiceVolume = MachikoroClient.GameOption.VoiceVolume;
 
 		// シーン可視化遅延問題対策
 		EngineSingleton<UiSceneManager>.Instance.HomeLevel = AppScene.Home;

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using Machikoro;
 using UnityEngine;
 using Xunit;
@@ -46,6 +48,43 @@ public class TitleOptionTests : IClassFixture<LinkServerFixture>, System.IDispos
         } finally {
             Application.logMessageReceived -= onLog;
             server.SetCatalog("MinAppVersion", "1.0.0");
+        }
+    }
+
+    /// <summary>Taps the active game button of that name (a list row, a quality switch), as the Player's --press does.</summary>
+    private static bool PressNamed(string name)
+    {
+        for (int i = 0; i < 100; i++) PlayerLoop.Frame(); // the screen settles first
+        UI.ButtonBase button = Object.FindObjectsOfType<UI.ButtonBase>().LastOrDefault(b => b.name == name && b.interactable);
+        if (button != null) button.onReleased.Invoke();
+        return button != null;
+    }
+
+    // The option screen's switches and volume bar are saved as the screen closes, and the next start applies them.
+    [Fact]
+    public void OptionsSavedOnLeavingTheScreenAreAppliedAtTheNextStart()
+    {
+        try {
+            TownEditTests.GoHome();
+            Assert.True(TestData.Press(UI.EButtonID.HomeTab_Menu));
+            Assert.True(PressNamed("Option"));
+            Assert.True(TestData.Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.EtcMenuOptionView));
+            for (int i = 0; i < 100; i++) PlayerLoop.Frame();
+            UI.OptionListButtonRoot bgm = Object.FindObjectsOfType<UI.OptionListButtonRoot>().Single(row => row.GetDataIndex() == EOptionItem.BGM);
+            bgm.GetComponentInChildren<UnityEngine.UI.Slider>().value = 0.25f;
+            Assert.True(TestData.Press(UI.EButtonID.Option_Off)); // the push notices off
+            Assert.True(PressNamed("Quality1"));
+            for (int i = 0; i < 100; i++) PlayerLoop.Frame();
+            Assert.True(TestData.Press(UI.EButtonID.Common_Back));
+            Assert.True(TestData.Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView));
+
+            TestData.StartProgram(); // a second start, its bundles kept
+            Assert.True(TestData.Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneId == (int)UiSceneId.TitleMenuMain));
+            Assert.Equal(0.25f, AudioManager.MusicVolume);
+            Assert.False(MachikoroClient.GameOption.IsNotificationEnabled);
+            Assert.Equal(1, MachikoroClient.GameOption.QualityId);
+        } finally {
+            File.Delete(Path.Combine(Application.persistentDataPath, "option.json"));
         }
     }
 }

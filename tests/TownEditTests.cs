@@ -35,7 +35,7 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     }
 
     /// <summary>Goes Home as a first start does (Start, OK on the pop-up: the download, Start) and waits for the town.</summary>
-    static HomeScene GoHome()
+    internal static HomeScene GoHome()
     {
         AssetBundles.AssetBundleManager.CleanCache();
         TestData.StartProgram();

@@ -194,13 +194,24 @@ public static partial class EngineContent
             icon.BaseRect = (RectTransform)icon.transform; // its size: shown while on the map's view
             break;
         case UI.OptionListButtonRoot option:
-            // A row's bar, its off and on buttons and its three-way buttons.
+            // A row's bar with its slider, its off and on buttons and its three-way buttons (the quality ids 1 to 3,
+            // named Quality1 .. Quality3).
             option.TypeBar = Child(option.gameObject, "TypeBar");
-            option.TypeBar.AddComponent<UI.OptionListBar>();
+            Child(option.TypeBar, "Slider").AddComponent<UnityEngine.UI.Slider>();
+            LayMenuObjects(option.TypeBar.AddComponent<UI.OptionListBar>(), depth + 1);
             option.TypeYesNo = Child(option.gameObject, "TypeYesNo");
             option.TypeChangeButton = Child(option.gameObject, "TypeChangeButton");
-            foreach (GameObject group in new[] { option.TypeYesNo, option.TypeYesNo, option.TypeChangeButton, option.TypeChangeButton, option.TypeChangeButton })
-                LayMenuObjects(Child(group, "OptionButton").AddComponent<UI.OptionListButton>(), depth + 1);
+            UI.EButtonID[] switches = { UI.EButtonID.Option_Off, UI.EButtonID.Option_On, UI.EButtonID.Option_Switch, UI.EButtonID.Option_Switch, UI.EButtonID.Option_Switch };
+            for (int i = 0; i < switches.Length; i++)
+            {
+                var optionButton = Child(i < 2 ? option.TypeYesNo : option.TypeChangeButton, "OptionButton").AddComponent<UI.OptionListButton>();
+                LayMenuObjects(optionButton, depth + 1);
+                optionButton.Button.ButtonID = switches[i];
+                if (i >= 2) optionButton.Button.name = "Quality" + (optionButton.ButtonId = i - 1);
+            }
+            break;
+        case UI.OptionList optionList:
+            optionList.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 1000f); // its five rows shown, the quality's last
             break;
         case UI.MissionListButton mission:
             // A look for a mission and a passport mission; places for three rewards.

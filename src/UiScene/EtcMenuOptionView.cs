@@ -73,7 +73,7 @@ namespace UiScene
             if (isFirstFrame)
             {
                 ApplyVolumes();
-                EngineSingleton<MachikoroClient>.Instance.SaveSaveModel();
+                EngineSingleton<MachikoroClient>.Instance.SaveGameOption();
 
                 ETCMenu.OptionMenuRoot.StartClostAnimation();
 

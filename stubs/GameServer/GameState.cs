@@ -169,6 +169,13 @@ public class Catalog
     public int[] LeaguePoints { get; set; } = { 1, 20, 50, 100, 200, 400, 800 };
     // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above).
     public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" } };
+    // The picture qualities the option screen offers (its quality row: ids 1 to 3), each an engine quality level and its effects.
+    public List<QualityData> Qualities { get; set; } = new List<QualityData>
+    {
+        new QualityData { Index = 1, Level = "Low_NoShadow", Particles = false },
+        new QualityData { Index = 2, Level = "Medium_Shadow", Shadows = true },
+        new QualityData { Index = 3, Level = "High_Shadow", Shadows = true, TiltShift = true, Overlay = true, BattleSpotlight = true },
+    };
     // The administration's presents and mail, in each player's box until received (read).
     public List<PresentData> Presents { get; set; } = new List<PresentData>
     {
@@ -186,6 +193,17 @@ public class LoginBonusData
     public string Type { get; set; } = "normal";
     public int PageSize { get; set; } = 7;
     public ItemAmount[] Rewards { get; set; } = new ItemAmount[0];
+}
+
+public class QualityData
+{
+    public int Index { get; set; }
+    public string Level { get; set; }
+    public bool TiltShift { get; set; }
+    public bool Overlay { get; set; }
+    public bool BattleSpotlight { get; set; }
+    public bool Shadows { get; set; }
+    public bool Particles { get; set; } = true;
 }
 
 public class ReviewPointData
@@ -795,11 +813,13 @@ public class GameState
         return list;
     }
 
-    /// <summary>The data the server delivers beside the master data: the review prompts (no dynamic settings).</summary>
+    /// <summary>The data the server delivers beside the master data: the review prompts and the picture qualities (no dynamic settings).</summary>
     public JsonObject DeliveryMaster() => new JsonObject
     {
         ["ReviewPoints"] = new JsonArray(catalog.ReviewPoints.Select(r => (JsonNode)new JsonObject { ["id"] = r.Id, ["label"] = r.Point,
             ["text"] = r.Text, ["ok_text"] = r.OkText, ["cancel_text"] = r.CancelText, ["point"] = r.Point, ["enebled"] = true }).ToArray()),
+        ["QualityInfo"] = new JsonArray(catalog.Qualities.Select(q => (JsonNode)new JsonObject { ["index"] = q.Index, ["qualityLevel"] = q.Level,
+            ["tiltshift"] = q.TiltShift, ["overlay"] = q.Overlay, ["battleSpotlight"] = q.BattleSpotlight, ["shadows"] = q.Shadows, ["particles"] = q.Particles }).ToArray()),
     };
 
     /// <summary>The checker: the result of the last period the player played in, told once.</summary>
