@@ -265,7 +265,7 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
     }
 
     /// <summary>A second player made and logged in over the web API beside the client's; its posts answer their body.</summary>
-    static System.Func<string, string, System.Text.Json.JsonElement> SecondPlayer(string dId, out ulong id)
+    internal static System.Func<string, string, System.Text.Json.JsonElement> SecondPlayer(string dId, out ulong id)
     {
         var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { CookieContainer = new System.Net.CookieContainer() })
             { BaseAddress = new System.Uri(System.Environment.GetEnvironmentVariable("GAMESERVER_URL") + "api/") };

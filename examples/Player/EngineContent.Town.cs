@@ -113,7 +113,11 @@ public static partial class EngineContent
         Child(menu.InOtherTownMenuPrefab, "InOtherTownBack").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
         var friends = menu.FriendMenuPrefeb.AddComponent<UI.FriendMenuRoot>();
         GameObject row = GameObject.CreatePlaceholder("FriendListItem");
-        row.AddComponent<UI.FriendListItemRoot>().GetItem().gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Friend_List_Item;
+        UI.FriendListItem item = row.AddComponent<UI.FriendListItemRoot>().GetItem();
+        item.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Friend_List_Item;
+        // A friend's cheer button on its row, and the mute list's release of all.
+        ((UI.ButtonBase)ChatField(ChatField(item, "assistButton"), "button")).ButtonID = UI.EButtonID.Friend_Assist;
+        Child((GameObject)ChatField(friends, "topMuteObject"), "MuteAllRelease").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Friend_Mute_All_Release;
         ChatRowList((UI.BasicListBase)ChatField(friends, "friendList"), row);
     }
 

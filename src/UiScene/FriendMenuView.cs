@@ -162,8 +162,7 @@ namespace UiScene
 				return true;
 			case EButtonID.Friend_List_Item:
 				{
-					FriendListItem item = buttonPressed.GetComponentInParent<FriendListItem>();
-					PlayerListItemViewModel data = item == null ? null : item.GetDispData();
+					PlayerListItemViewModel data = RowData(buttonPressed);
 					if (data == null)
 					{
 						return false;
@@ -172,8 +171,33 @@ namespace UiScene
 					OpenProfile(data.Id);
 				}
 				return true;
+			case EButtonID.Friend_Assist:
+				{
+					// The row's cheer button cheers its friend; the list shows the cheer when the answer comes.
+					PlayerListItemViewModel data = RowData(buttonPressed);
+					if (data == null)
+					{
+						return false;
+					}
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
+					ExecListApi(new WebApi.FriendsCheer(data.Id));
+				}
+				return true;
+			case EButtonID.Friend_Mute_All_Release:
+				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
+				ExecListApi(new WebApi.MutesRemoveAll());
+				return true;
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// The player of the row whose button was pressed.
+		/// </summary>
+		private static PlayerListItemViewModel RowData(ButtonBase button)
+		{
+			FriendListItem item = button.GetComponentInParent<FriendListItem>();
+			return item == null ? null : item.GetDispData();
 		}
 
 		private void ChangeList(ListState listState)
@@ -208,6 +232,14 @@ namespace UiScene
 				api = new WebApi.Mutes();
 				break;
 			}
+			ExecListApi(api);
+		}
+
+		/// <summary>
+		/// Sends a request whose answer changes the list shown; Tick shows the list when it comes.
+		/// </summary>
+		private void ExecListApi(WebApi.WebApiBase api)
+		{
 			friendMenu.SetAllButtonInterracterble(false);
 			if (api != null && ExecWebApi(api))
 			{

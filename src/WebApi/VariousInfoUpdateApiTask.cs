@@ -29,6 +29,8 @@ namespace WebApi
                 steps.Add(() => new DecksAll());
                 // ホームのフレンドのバッジが申請数を数える
                 steps.Add(() => new FriendsAll());
+                // プロフィールのミュート状態と応援の結果がミュートリストを見る
+                steps.Add(() => new Mutes());
             }
             steps.Add(() => new Quests());
             // バトルメニューがバフ効果を見る

@@ -87,6 +87,9 @@ public class PlayerData
     public HashSet<ulong> ReadMail { get; set; } = new HashSet<ulong>();
     // The player's friendships by the other player: friends, requesting (asked by this player) or requested.
     public Dictionary<ulong, string> Friendships { get; set; } = new Dictionary<ulong, string>();
+    // The players this player muted, and the (UTC) day it last cheered each friend it cheered.
+    public HashSet<ulong> Mutes { get; set; } = new HashSet<ulong>();
+    public Dictionary<ulong, string> CheerDays { get; set; } = new Dictionary<ulong, string>();
     // The card box's size (the card box extensions bought raise it), the player titles won (flag ids) and the one shown (its id).
     public int CardMax { get; set; } = 200;
     public HashSet<int> Titles { get; set; } = new HashSet<int>();
@@ -174,6 +177,11 @@ public class Catalog
         new PresentData { Id = 2, Title = "Hearts", Item = new ItemAmount { Type = "Item", Id = 1, Num = 2 } },
         new PresentData { Id = 3, Title = "Title", Item = new ItemAmount { Type = "Flag", Id = 1000001, Num = 1 } },
     };
+    // A friend's cheer: the diamonds the cheering player gets at once and the cheered one at its next login, each
+    // for the first cheers of a (UTC) day that it sends (CheerSentMax) or gets (CheerReceivedMax).
+    public int CheerDiamond { get; set; } = 1;
+    public int CheerSentMax { get; set; } = 10;
+    public int CheerReceivedMax { get; set; } = 10;
     public List<MailData> Mail { get; set; } = new List<MailData> { new MailData { Id = 1, Title = "Welcome", Message = "Welcome to the town." } };
 }
 
@@ -227,6 +235,7 @@ public class GameState
     private readonly Dictionary<string, PlayerData> tokens = new Dictionary<string, PlayerData>();
 
     public string ContractHash => catalog.ContractHash;
+    public Catalog Catalog => catalog;
 
     private GameState(string dir, Catalog catalog, SavedState saved)
     {
@@ -308,7 +317,8 @@ public class GameState
 
     public PlayerData FindPlayer(string dId, string sId) => saved.Players.FirstOrDefault(p => p.DId == dId && p.SId == sId);
 
-    public PlayerData PlayerBySearchId(string sid) => saved.Players.FirstOrDefault(p => p.SId == sid) ?? throw new ApiError("PLAYER_0004", "no such player");
+    // An unknown search id is not a sync error: the client shows its message and stays on the search.
+    public PlayerData PlayerBySearchId(string sid) => saved.Players.FirstOrDefault(p => p.SId == sid) ?? throw new ApiError("PLAYER_0001", "no such player");
     public PlayerData PlayerById(ulong id) => saved.Players.FirstOrDefault(p => p.Id == id) ?? throw new ApiError("PLAYER_0004", "no such player");
 
     public string NewToken(PlayerData p)
@@ -329,7 +339,7 @@ public class GameState
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level, ["exp"] = p.Exp, ["gold"] = p.Gold,
         ["diamond_free"] = p.Diamond, ["diamond_ios"] = 0, ["diamond_android"] = 0,
         ["heart"] = 5, ["heart_max"] = 5, ["stamina"] = 10, ["stamina_max"] = 10, ["friend_max"] = 30,
-        ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
+        ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = GameServer.Friends.SentToday(p) },
         ["koro_ticket"] = p.Ticket,
     };
 

@@ -139,7 +139,7 @@ public class Api
         if (path.StartsWith("team") && Teams.Dispatch(state, Me(req), req, path) is JsonNode teamAnswer) return teamAnswer;
         if (path == "player/#/report") return Reports.Report(state, Me(req), ulong.Parse(req.Path[1]), req.Str("message"));
         if (path == "battle/helper/list") return Helpers.List(state, Me(req));
-        if (path.StartsWith("friends") && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
+        if ((path.StartsWith("friends") || path.StartsWith("mutes") || path.StartsWith("player/search/name")) && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
         switch (path)
         {
         case "version/check":
