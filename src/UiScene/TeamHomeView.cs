@@ -74,32 +74,34 @@ namespace UiScene
 				return true;
 			}
 
+			// The team screens replace the home and go back by opening their own target (PrevSceneId) anew; the
+			// emblem select, which has none, stands over it.
 			TeamViewModel team = MachikoroClient.ViewModel.MyTeam;
 			switch (buttonPressed.ButtonID)
 			{
 			case EButtonID.Team_Home_Member:
 				Decide();
-				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamMemberList, SceneId);
+				ChangeNextScene((int)UiSceneId.TeamMemberList, false);
 				return true;
 			case EButtonID.Team_Home_Setting:
 				Decide();
 				GetViewModel<TeamSettingMenuViewModel>((int)UiSceneId.TeamMenuTeamSetting).Setup();
-				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamMenuTeamSetting, SceneId);
+				ChangeNextScene((int)UiSceneId.TeamMenuTeamSetting, false);
 				return true;
 			case EButtonID.Team_Home_Note:
 				Decide();
 				GetViewModel<TeamBoardTopMenuViewModel>((int)UiSceneId.TeamMenuBoardTop).Setup();
-				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamMenuBoardTop, SceneId);
+				ChangeNextScene((int)UiSceneId.TeamMenuBoardTop, false);
 				return true;
 			case EButtonID.Team_Home_Donation:
 				Decide();
 				GetViewModel<TeamDonationViewModel>((int)UiSceneId.TeamDonation).Setup(UiSceneId.TeamHome);
-				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamDonation, SceneId);
+				ChangeNextScene((int)UiSceneId.TeamDonation, false);
 				return true;
 			case EButtonID.Team_Home_Building:
 				Decide();
 				GetViewModel<TeamBuildingListViewModel>((int)UiSceneId.TeamBuildingList).Setup(UiSceneId.TeamHome, null, team.TeamCardList, true);
-				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.TeamBuildingList, SceneId);
+				ChangeNextScene((int)UiSceneId.TeamBuildingList, false);
 				return true;
 			case EButtonID.Team_Change_Emblem:
 				Decide();
