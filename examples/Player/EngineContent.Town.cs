@@ -68,8 +68,28 @@ public static partial class EngineContent
     /// day's digits, its OK and page buttons), the ranking result and the league's promotion.</summary>
     static void LayHomeEntryContent()
     {
+        // Each login bonus has a card of its own: those of the bonuses 1 and 2.
         GameObject bonus = Resources.Load<GameObject>("LoginBonus_0001");
         if (bonus.GetComponents<UI.LogInBonusMenu>().Length > 0) return;
+        LayLoginBonusCard(bonus);
+        LayLoginBonusCard(Resources.Load<GameObject>("LoginBonus_0002"));
+        // The ranking result's OK button, and its production: a place a group of ranks, a title a ranking type, the
+        // digits of the rank, and its close button.
+        var home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs.First(d => d.Prefab.name == "HomeMenuUi").Prefab.GetComponent<UI.HomeMenuUi>();
+        home.RankingResultPrefab.GetComponent<UI.RankingResultMenuRoot>().OkButton.ButtonID = UI.EButtonID.Ranking_Result_OK;
+        var production = home.RankingResultProductionPrefab.GetComponent<UI.RankingResultRoot>();
+        production.RankingRoot = Enumerable.Range(0, 5).Select(i => Child(production.gameObject, "Place" + i)).ToArray();
+        production.RankingTitleRoot = new[] { Child(production.gameObject, "Individual"), Child(production.gameObject, "Team") };
+        production.NumImage = new Sprite[10];
+        production.RankingNumSpriteTwoCulumn = new[] { "Ones", "Tens" }.Select(n => Child(production.gameObject, n).AddComponent<UnityEngine.UI.Image>()).ToArray();
+        Child(production.gameObject, "RankingResultClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.RankingResult_Close;
+        // The league promotion's or demotion's close button.
+        Child(home.RankingPromotionDemotionPrefab, "RankingPromotionClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.RankingPromotion_Close;
+    }
+
+    /// <summary>A login bonus's card.</summary>
+    static void LayLoginBonusCard(GameObject bonus)
+    {
         var menu = bonus.AddComponent<UI.LogInBonusMenu>();
         menu.PosMarker = Enumerable.Range(0, 10).Select(i => Child(bonus, "Day" + i)).ToArray();
         menu.StampMaker = Enumerable.Range(0, 10).Select(i => Child(bonus, "Stamp" + i)).ToArray();
@@ -83,18 +103,6 @@ public static partial class EngineContent
         card.BuildingIconPrefab.AddComponent<UI.BuildingIconBase>();
         menu.OkButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Login_Bonus_Close;
         menu.NextButton.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Login_Bonus_NextCard;
-        // The ranking result's OK button, and its production: a place a group of ranks, a title a ranking type, the
-        // digits of the rank, and its close button.
-        var home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs.First(d => d.Prefab.name == "HomeMenuUi").Prefab.GetComponent<UI.HomeMenuUi>();
-        home.RankingResultPrefab.GetComponent<UI.RankingResultMenuRoot>().OkButton.ButtonID = UI.EButtonID.Ranking_Result_OK;
-        var production = home.RankingResultProductionPrefab.GetComponent<UI.RankingResultRoot>();
-        production.RankingRoot = Enumerable.Range(0, 5).Select(i => Child(production.gameObject, "Place" + i)).ToArray();
-        production.RankingTitleRoot = new[] { Child(production.gameObject, "Individual"), Child(production.gameObject, "Team") };
-        production.NumImage = new Sprite[10];
-        production.RankingNumSpriteTwoCulumn = new[] { "Ones", "Tens" }.Select(n => Child(production.gameObject, n).AddComponent<UnityEngine.UI.Image>()).ToArray();
-        Child(production.gameObject, "RankingResultClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.RankingResult_Close;
-        // The league promotion's or demotion's close button.
-        Child(home.RankingPromotionDemotionPrefab, "RankingPromotionClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.RankingPromotion_Close;
     }
 
     /// <summary>The friend search (its field tells the menu of each change, its search and ID buttons), the friend

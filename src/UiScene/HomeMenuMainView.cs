@@ -221,16 +221,12 @@ namespace UiScene
 				GetViewModel<HelpMenuViewModel>((int)UiSceneId.HelpMenu).Setup();
 				return Open(UiSceneId.HelpMenu);
 			case SubMenuItemType.LoginBonus:
-				{
-					int loginBonusId = MachikoroClient.ViewModel.GetFirstPlayableLoginBonusId();
-					if (loginBonusId < 0)
-					{
-						return false;
-					}
-					// Opened from the menu: not the first show of the day, no pull down check.
-					GetViewModel<LogInBonusMenuViewModel>((int)UiSceneId.LoginBonusMenu).Setup(loginBonusId, false, false);
-					return Open(UiSceneId.LoginBonusMenu);
-				}
+				// Every login bonus of the player, one card after another over the home (the day's own show has
+				// taken them off the play list).
+				Decide();
+				GetViewModel<LogInBonusDetailViewModel>((int)UiSceneId.LoginBonusDetail).Setup();
+				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.LoginBonusDetail, SceneId);
+				return true;
 			case SubMenuItemType.AnotherMenu:
 				GetViewModel<EtcMenuAnotherViewModel>((int)UiSceneId.EtcMenuAnother).Setup();
 				return Open(UiSceneId.EtcMenuAnother);
