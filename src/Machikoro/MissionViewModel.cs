@@ -96,6 +96,13 @@ namespace Machikoro
             IsActive = (data.start_at == 0 || data.start_at <= time) && (data.end_at == 0 || time < data.end_at);
             IsLocked = !IsUnlocked();
 
+            // A mission of a state counts what the player has now; one of events keeps what UpdateMissionViewModel added.
+            int? state = StateCount();
+            if (state.HasValue && IsActive && !IsCleared)
+            {
+                _tmp = state.Value;
+            }
+
             int done = Math.Max(0, _tmp - _btm);
             ProgressRate = (_num > 0) ? Mathf.Clamp01((float)done / _num) : 0.0f;
             ProgressText = Math.Min(done, _num) + "/" + _num;
@@ -104,6 +111,62 @@ namespace Machikoro
             {
                 IsUpdated = MachikoroClient.ViewModel.GetMissionProgressString(this) != sentProgress;
             }
+        }
+
+        /// <summary>
+        /// The count of a mission type that is a state of the player (its level, its ranking points, the stats' totals);
+        /// null for a type counted by its events, and for the stats' counts before the stats come.
+        /// </summary>
+        private int? StateCount()
+        {
+            MachikoroViewModel viewModel = MachikoroClient.ViewModel;
+            StatsViewModel stats = viewModel.Stats;
+            switch (MissionType)
+            {
+            case MissionType.PlayerLevel: return viewModel.PlayerInfo.Level;
+            case MissionType.FriendCount: return viewModel.FriendList == null ? (int?)null : viewModel.FriendCount;
+            case MissionType.MissionClearCount: return viewModel.ClearedMissionCount == null ? (int?)null : viewModel.ClearedMissionCount[(int)MissionGroup.Total];
+            }
+            if (stats == null)
+            {
+                return null;
+            }
+            switch (MissionType)
+            {
+            case MissionType.RankingPoint: return stats.GetCurrentRankingPoint();
+            case MissionType.BestRankingPoint: return stats.GetMaxRankingPoint();
+            case MissionType.ReplayCount: return stats.ReplayCount;
+            case MissionType.FavoriteSetCount: return stats.FavoriteSetCount;
+            case MissionType.ExpandBoxCount: return stats.ExpandBoxCount;
+            case MissionType.AwakenTryCount: return stats.AwakenTryCount;
+            case MissionType.AwakenCount: return stats.AwakenCount;
+            case MissionType.EvolveCount: return stats.EvolveCount;
+            case MissionType.CombineCount: return stats.CombineCount;
+            case MissionType.CombineExp: return stats.CombineExp;
+            case MissionType.SellCount: return stats.SellCount;
+            case MissionType.LoginDays: return stats.LoginDays;
+            case MissionType.GoldGachaCount: return stats.GoldGachaCount;
+            case MissionType.DiamondGachaCount: return stats.DiamondGachaCount;
+            case MissionType.ExchangeTicketCount: return stats.ExchangeTicketCount;
+            case MissionType.BattlePlayCountWithoutAuto: return stats.BattlePlayCountWithoutAuto;
+            case MissionType.ReplacedCardCount: return stats.ReplacedCardCount;
+            case MissionType.PlacedCardCount: return stats.GetPlacedCardCount;
+            case MissionType.FreeBattlePlayCount: return stats.FreeBattlePlayCount;
+            case MissionType.RankingBattleBankruptCount: return stats.RankingBattleBankruptCount;
+            case MissionType.RankingBattleMaxWinStreakCount: return stats.RankingBattleMaxWinStreakCount;
+            case MissionType.RankingBattle11PlayCount: return stats.RankingBattle11PlayCount;
+            case MissionType.RankingBattle22PlayCount: return stats.RankingBattle22PlayCount;
+            case MissionType.RankingBattle4PlayCount: return stats.RankingBattle4PlayCount;
+            case MissionType.RankingBattlePlayCount: return stats.RankingBattlePlayCount;
+            case MissionType.RankingBattle11VictoryCount: return stats.RankingBattle11VictoryCount;
+            case MissionType.RankingBattle22VictoryCount: return stats.RankingBattle22VictoryCount;
+            case MissionType.RankingBattle4VictoryCount: return stats.RankingBattle4VictoryCount;
+            case MissionType.RankingBattleVictoryCount: return stats.RankingBattleVictoryCount;
+            case MissionType.RankingBattle22TeamWinCount: return stats.RankingBattle22TeamWinCount;
+            case MissionType.TeamEnrolledDays: return stats.TeamEnrolledDays;
+            case MissionType.IsJoiningTeam: return stats.IsJoinedTeam ? 1 : 0;
+            }
+            return null;
         }
 
         private bool IsUnlocked()
