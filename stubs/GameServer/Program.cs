@@ -140,7 +140,7 @@ public class Api
         if (path == "player/#/report") return Reports.Report(state, Me(req), ulong.Parse(req.Path[1]), req.Str("message"));
         if (path == "battle/helper/list") return Helpers.List(state, Me(req));
         if (path == "kpi/progress") return Kpi.Progress(state, req.Player, req.Str("progress_code"));
-        if (path.StartsWith("friends") && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
+        if ((path.StartsWith("friends") || path.StartsWith("mutes") || path.StartsWith("player/search/name")) && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
         if (path.StartsWith("cards/") && Cards.Dispatch(state, Me(req), req, path) is JsonNode cardAnswer) return cardAnswer;
         switch (path)
         {
