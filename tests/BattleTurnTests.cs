@@ -95,5 +95,6 @@ public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposa
         Assert.Equal(2, built);
         Assert.Equal(placed + 2, battle.Stage.GetPlayerCardCount(me));
         Assert.True(rolls >= 2);
+        MenuTests.Call(new BattleComFailResult(MachikoroClient.BattleParams.BattleId)); // given up: the next login finds none to resume
     }
 }
