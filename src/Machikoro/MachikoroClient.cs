@@ -192,6 +192,14 @@ namespace Machikoro
 			}
 		}
 
+		/// <summary>
+		/// ハート・スタミナの回復を毎フレーム数える (PlayerInfoViewModel.Update が 1 秒ごとに反映).
+		/// </summary>
+		void Update()
+		{
+			viewModel.PlayerInfo.Update();
+		}
+
 		public void RefreshTownNps()
 		{
 			viewModel.UpdateMyNpcAvatar();
