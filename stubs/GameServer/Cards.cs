@@ -33,6 +33,9 @@ public static class Cards
         return null;
     }
 
+    /// <summary>The card lent to other players' battles: the one set, else the first.</summary>
+    public static CardData Helper(PlayerData me) => me.Cards.FirstOrDefault(c => c.Id == me.HelperCard) ?? me.Cards.FirstOrDefault();
+
     static CardData Owned(PlayerData me, string id) =>
         me.Cards.FirstOrDefault(c => c.Id == ulong.Parse(id)) ?? throw new ApiError("GeneralError_0007", "not the player's card");
 
@@ -41,8 +44,7 @@ public static class Cards
     {
         var ids = (req.Str(key) ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(ulong.Parse).ToList();
         var cards = ids.Distinct().Select(id => me.Cards.FirstOrDefault(c => c.Id == id)).ToList();
-        ulong helper = (me.Cards.FirstOrDefault(c => c.Id == me.HelperCard) ?? me.Cards.FirstOrDefault())?.Id ?? 0;
-        if (ids.Count == 0 || cards.Count != ids.Count || cards.Any(c => c == null || c.Protected || c.Id == helper || me.Decks.Any(d => d.Cards.Any(x => x.Id == c.Id))))
+        if (ids.Count == 0 || cards.Count != ids.Count || cards.Any(c => c == null || c.Protected || c == Helper(me) || me.Decks.Any(d => d.Cards.Any(x => x.Id == c.Id))))
             throw new ApiError("GeneralError_0007", "a card is not the player's, is protected, the helper or in a deck");
         return cards;
     }

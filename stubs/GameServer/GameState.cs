@@ -341,7 +341,7 @@ public class GameState
         ["heart"] = p.Heart, ["heart_max"] = p.HeartMax, ["stamina"] = p.Stamina, ["stamina_max"] = p.StaminaMax, ["friend_max"] = 30,
         ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
         ["koro_ticket"] = p.Ticket,
-        ["helper_card"] = (p.Cards.FirstOrDefault(c => c.Id == p.HelperCard) ?? p.Cards.FirstOrDefault()) is CardData helper ? Card(helper) : null,
+        ["helper_card"] = GameServer.Cards.Helper(p) is CardData helper ? Card(helper) : null,
     };
 
     public JsonObject Profile(PlayerData p) => new JsonObject
