@@ -13,6 +13,16 @@ public static partial class EngineContent
         // The battle menu's UI prefab is the menus' content: laid first, the friend room's content over it.
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) { LayMenuContent(); LayFriendMatchContent(); }
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.Battle) LayOnlineBattleContent();
+        // The system UI's emergency window (an announcement) and Home's global chat line print the text they show.
+        UI.EmergencyWindowMenu emergency = UIManager.IsInstanced && UIManager.Instance.GetSystemUi() != null ? UIManager.Instance.GetSystemUi().EmergencyWindowRoot : null;
+        if (emergency != null && emergency.GetComponent<ShownTextLog>() == null) emergency.gameObject.AddComponent<ShownTextLog>();
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Home")
+        {
+            UI.HomeMenuUi home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs
+                .First(d => d.Prefab.name == "HomeMenuUi").Prefab.GetComponent<UI.HomeMenuUi>();
+            UI.HomeGlobalChat ticker = home.FooterMenuPrefab.GetComponentInChildren<UI.HomeMenuRoot>(true)?.GlobalChat;
+            if (ticker != null && ticker.GetComponent<ShownTextLog>() == null) ticker.gameObject.AddComponent<ShownTextLog>();
+        }
         SceneAssets common = Resources.Load<GameObject>("CommonSceneAssets").GetComponent<SceneAssets>();
         GameObject global = common.UiPrefabs.Select(d => d.Prefab).First(p => p.name == "GlobalMenuUi");
         var menu = global.GetComponents<UI.GlobalMenuUi>().FirstOrDefault() ?? global.AddComponent<UI.GlobalMenuUi>();
@@ -176,5 +186,25 @@ class ChatChannelName : MonoBehaviour
     {
         UI.ChatChannelItem.DispData data = GetComponent<UI.ChatChannelItem>().GetDispData();
         if (data != null) name = "Channel_" + data.Channeltype;
+    }
+}
+
+/// <summary>Prints the text that the emergency window (an announcement, "announcement: ...") or Home's global chat line
+/// ("home chat: ...") shows, each time it changes, as the Player prints chat lines.</summary>
+class ShownTextLog : MonoBehaviour
+{
+    string announcement, chat;
+
+    void LateUpdate()
+    {
+        Print("announcement: ", GetComponent<UI.EmergencyWindowMenu>()?.MessageText, ref announcement);
+        Print("home chat: ", GetComponent<UI.HomeGlobalChat>()?.ChatText, ref chat);
+    }
+
+    static void Print(string prefix, UnityEngine.UI.Text text, ref string shown)
+    {
+        if (text == null || string.IsNullOrEmpty(text.text) || text.text == shown) return;
+        shown = text.text;
+        Console.WriteLine(prefix + shown);
     }
 }

@@ -319,5 +319,16 @@ namespace UiScene
 		{
 			AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
 		}
+
+		// The global chat's and the promotions' messages show in the footer's chat line.
+		protected override void UpdateViewChat(string chat)
+		{
+			homeMenu.FooterMenuRoot.StartChat(chat);
+		}
+
+		protected override bool IsViewingChat()
+		{
+			return homeMenu.FooterMenuRoot.IsViewingChat();
+		}
 	}
 }

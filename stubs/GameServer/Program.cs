@@ -47,6 +47,7 @@ public static class Program
         app.Map("/api/{**path}", api.Handle);
         RoomEndpoints.Map(app);
         ChatEndpoints.Map(app);
+        Announcements.Start(dataDir);
         LinkEndpoints.Map(app);
         SiteEndpoints.Map(app);
         AssetEndpoints.Map(app, dataDir);

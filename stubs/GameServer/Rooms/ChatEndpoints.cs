@@ -168,8 +168,18 @@ public static class ChatEndpoints
         { "Global", "global" }, { "0", "global" },
         { "Team", "team" }, { "1", "team" },
         { "OneToOne", "one_to_one" }, { "2", "one_to_one" },
-        { "Promotion", "promotion" }, { "3", "promotion" },
+        // the promotion channel is the global room 0 (the global channels are 1 to 10), where the clients listen
+        { "Promotion", "global" }, { "3", "global" },
     };
+
+    /// <summary>A message task that the server itself posts (an announcement), moved as a player's is.</summary>
+    public static void Enqueue(JsonObject task)
+    {
+        lock (sync) {
+            Write(QueuePath + "/" + NewKey(), task);
+            RunQueue();
+        }
+    }
 
     /// <summary>The queue worker: each task becomes a message of its channel, stamped with the server
     /// time; a one-to-one message also counts up the receiver's notice of the sender.</summary>
