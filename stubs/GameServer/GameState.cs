@@ -165,6 +165,14 @@ public class Catalog
     public DateTime RankingStart { get; set; } = new DateTime(2026, 1, 5, 0, 0, 0, DateTimeKind.Utc);
     public int RankingDays { get; set; } = 7;
     public int[] LeaguePoints { get; set; } = { 1, 20, 50, 100, 200, 400, 800 };
+    // The reward a player gets when a period it played in closes, by the league it played in (the client's SORanking).
+    public Dictionary<string, ItemAmount> RankingRewards { get; set; } = new Dictionary<string, ItemAmount>
+    {
+        ["D"] = new ItemAmount { Type = "Gold", Num = 100 }, ["C"] = new ItemAmount { Type = "Gold", Num = 200 },
+        ["B"] = new ItemAmount { Type = "Gold", Num = 300 }, ["A"] = new ItemAmount { Type = "Gold", Num = 500 },
+        ["S"] = new ItemAmount { Type = "Gold", Num = 1000 }, ["SS"] = new ItemAmount { Type = "Gold", Num = 2000 },
+        ["SSS"] = new ItemAmount { Type = "Gold", Num = 3000 },
+    };
     // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above).
     public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" } };
     // The administration's presents and mail, in each player's box until received (read).
@@ -218,7 +226,7 @@ public class SavedState
     public List<ReportData> Reports { get; set; } = new List<ReportData>();
 }
 
-public class GameState
+public partial class GameState
 {
     private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { WriteIndented = true };
     private readonly string dir;
@@ -413,23 +421,6 @@ public class GameState
         ["try_count"] = 0, ["try_count_today"] = 0, ["try_max"] = 0,
         ["challenge_status"] = "", ["playable"] = true,
     }).ToArray());
-
-    public JsonObject Ranking(PlayerData p)
-    {
-        var ordered = saved.Players.OrderByDescending(x => x.Level).ThenByDescending(x => x.Exp).ToList();
-        JsonObject Entry(PlayerData x) => new JsonObject
-        {
-            ["id"] = x.Id, ["name"] = x.Name, ["avatar_id"] = x.AvatarId, ["level"] = x.Level,
-            ["ranking"] = new JsonObject { ["league"] = "None", ["group"] = 0, ["rank"] = ordered.IndexOf(x) + 1, ["point"] = x.Exp },
-            ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = 0 },
-        };
-        var current = new JsonObject
-        {
-            ["my_player"] = Entry(p),
-            ["rankers"] = new JsonObject { ["solo"] = new JsonArray(ordered.Take(100).Select(x => (JsonNode)Entry(x)).ToArray()), ["team"] = new JsonArray() },
-        };
-        return new JsonObject { ["current_ranking"] = current };
-    }
 
     public JsonArray GachaList() => new JsonArray(catalog.Gachas.Select(g => (JsonNode)new JsonObject
     {
@@ -721,6 +712,7 @@ public class GameState
                 p.ResultLeague = p.League == "None" ? "D" : p.League;
                 p.ResultRank = 1 + saved.Players.Count(q => q != p && PointsIn(q, p.RankingId) > points);
                 p.League = Leagues[Math.Max(1, catalog.LeaguePoints.Count(min => points >= min))];
+                if (catalog.RankingRewards.TryGetValue(p.ResultLeague, out var reward)) Give(p, reward);
             }
             p.RankingId = now;
             p.RankingExpStart = p.Exp;
@@ -807,28 +799,6 @@ public class GameState
             ["present_list"] = new JsonArray(),
             ["ranking"] = new JsonObject { ["ranking_id"] = p.RankingId, ["new_id"] = p.RankingId, ["old_id"] = p.ResultRankingId, ["need_update"] = update },
         };
-    }
-
-    /// <summary>The rankings: the current period's (the player's league and points in it) and the last one the
-    /// player played in, with the league it moved to.</summary>
-    public JsonObject Rankings(PlayerData p)
-    {
-        var body = Ranking(p);
-        var current = body["current_ranking"].AsObject();
-        foreach (var kv in RankingPeriod(p.RankingId)) current[kv.Key] = kv.Value?.DeepClone();
-        current["my_player"]["ranking"]["league"] = p.League;
-        current["my_player"]["ranking"]["point"] = p.Exp - p.RankingExpStart;
-        if (p.ResultRankingId == 0) return body;
-        var last = RankingPeriod(p.ResultRankingId);
-        var me = current["my_player"].DeepClone().AsObject();
-        me["ranking"] = new JsonObject { ["league"] = p.ResultLeague, ["group"] = 0, ["rank"] = p.ResultRank, ["point"] = p.ResultPoint };
-        last["my_player"] = me;
-        last["rankers"] = new JsonObject { ["solo"] = new JsonArray(), ["team"] = new JsonArray() };
-        body["last_ranking"] = last;
-        int moved = Array.IndexOf(Leagues, p.League) - Array.IndexOf(Leagues, p.ResultLeague);
-        body["league_motion"] = new JsonObject { ["solo"] = new JsonObject { ["last"] = p.ResultLeague, ["next"] = p.League,
-            ["motion"] = moved > 0 ? "promotion" : moved < 0 ? "demotion" : "" } };
-        return body;
     }
 
     //------------------------------------------------------------------ tutorial

@@ -252,7 +252,7 @@ public static class Teams
     static JsonObject Flags() => new JsonObject { ["team_emblem_1"] = new JsonArray(), ["team_emblem_2"] = new JsonArray(), ["team_emblem_3"] = new JsonArray() };
 
     /// <summary>A team as the viewer sees it (membership_of: the viewer's relation to it).</summary>
-    static JsonObject Team(GameState state, TeamData t, PlayerData viewer)
+    public static JsonObject Team(GameState state, TeamData t, PlayerData viewer)
     {
         string status = t.Members.TryGetValue(viewer.Id, out string role) ? role
             : t.Requesting.Contains(viewer.Id) ? "requesting" : t.Invited.Contains(viewer.Id) ? "accepted" : "nothing";
