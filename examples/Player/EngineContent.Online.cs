@@ -13,6 +13,7 @@ public static partial class EngineContent
         // The battle menu's UI prefab is the menus' content: laid first, the friend room's content over it.
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.BattleMenu) { LayMenuContent(); LayFriendMatchContent(); }
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == AppScene.Battle) LayOnlineBattleContent();
+        LayRankingContent();
         // The system UI's emergency window (an announcement) and Home's global chat line print the text they show.
         UI.EmergencyWindowMenu emergency = UIManager.IsInstanced && UIManager.Instance.GetSystemUi() != null ? UIManager.Instance.GetSystemUi().EmergencyWindowRoot : null;
         if (emergency != null && emergency.GetComponent<ShownTextLog>() == null) emergency.gameObject.AddComponent<ShownTextLog>();
@@ -60,11 +61,8 @@ public static partial class EngineContent
         {
             var tab = Child(tabs.gameObject, name).AddComponent<UI.ChatChannelGroupButton>();
             tab.ButtonID = UI.EButtonID.New_Chat_Channel_Group;
-            // A tab stays selected (its group's lists shown) until another is pressed.
-            tab.ButtonType = UI.EButtonType.Button_Type_Select_Keep;
-            tab.gameObject.AddComponent<Animator>();
             ChatField(tab, "Group", (UI.ChatRoot.ChannelGroupKind)i);
-            return tab;
+            return SelectTab(tab);
         }).ToArray());
         ChatField(window, "GroupBadges", groups.Select(name => Child(root, name + "Badge")).ToArray());
         // The channel list: a row a channel, a button on its item.

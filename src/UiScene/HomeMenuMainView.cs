@@ -120,6 +120,21 @@ namespace UiScene
 
 			switch (buttonPressed.ButtonID)
 			{
+			// The ranking tab's list tabs, its view tabs (this period, the last) and its rewards.
+			case EButtonID.Ranking_Tab:
+				homeMenu.RankingMenuRoot.ChangeRanking(((RankingTag)buttonPressed).GetMyTag());
+				return true;
+			case EButtonID.Ranking_ViewType_Ranking:
+				homeMenu.RankingMenuRoot.ChangeViewType(RankingMenuRoot.EViewType.CurrentRanking);
+				return true;
+			case EButtonID.Ranking_ViewType_OldRanking:
+				homeMenu.RankingMenuRoot.ChangeViewType(RankingMenuRoot.EViewType.OldRanking);
+				return true;
+			case EButtonID.Home_Reward:
+				Decide();
+				GetViewModel<UiSceneRankingRewardViewModel>((int)UiSceneId.RankingReward).Setup();
+				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.RankingReward, SceneId);
+				return true;
 			case EButtonID.Home_SubMenuItem:
 				{
 					HomeSubMenuListButtonRoot root = buttonPressed.GetComponentInParent<HomeSubMenuListButtonRoot>();
