@@ -133,6 +133,13 @@ using System.Collections.Generic;
 				}
 				break;
 			case Mode.ChangeScene:
+				// A gacha of a type is looked up in the gacha list, which only the gacha screen fetches: fetched first.
+				if ( reqSceneId == UiSceneId.ShopMenuGacha && CurrentType != ShortcutType.Gacha && MachikoroClient.ViewModel.GachaProducts == null )
+				{
+					WebApi.WebApiManager.Start( new WebApi.GachaList() );
+					currentMode = Mode.WaitWebApi;
+					break;
+				}
 				ChangeUiScene(  reqSceneId, CurrentType, fromSceneName );
 				// Set only by the battle shortcut, so the scene name change happens after
 				// HomeMenuMain has been rebuilt.
@@ -318,6 +325,15 @@ using System.Collections.Generic;
 					StartReqOpenUiSceneProfile ();
 					return;
 				}
+			}
+			if ( sceneId == UiSceneId.ShopMenuGacha )
+			{
+				if ( !WebApi.WebApiManager.WebApi.IsFinished )
+				{
+					return;
+				}
+				currentMode = WebApi.WebApiManager.WebApi.IsSucceeded ? Mode.ChangeScene : Mode.None;
+				return;
 			}
 			// Reached when the API failed or for any other type, ending the shortcut without
 			// opening a scene.

@@ -1,6 +1,6 @@
-// The engine content of Home's ranking tab that is not shipped (prefab content): the tab's animator, its list's
-// tabs (the players' and the teams'), the view tabs (this period's and the last one's), its reward button, and a
-// print of each row the list shows ("ranking: name league point").
+// The engine content of Home's ranking tab and banner that is not shipped (prefab content): the tab's animator, its
+// list's tabs (the players' and the teams'), the view tabs (this period's and the last one's), its reward button, a
+// print of each row the list shows ("ranking LIST: name league point"), and the banner's button.
 using System.Linq;
 using UnityEngine;
 
@@ -11,6 +11,9 @@ public static partial class EngineContent
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Home") return;
         UI.HomeMenuUi home = Resources.Load<GameObject>("HomeSceneAssets").GetComponent<SceneAssets>().UiPrefabs
             .First(d => d.Prefab.name == "HomeMenuUi").Prefab.GetComponent<UI.HomeMenuUi>();
+        // The banner: a button on it (its press follows the banner's shortcut).
+        UI.HomeMenuBannerRoot banner = home.FooterMenuPrefab.GetComponentInChildren<UI.HomeMenuRoot>(true).EventBannerControl.Banner;
+        (banner.GetComponent<UI.ButtonBase>() ?? banner.gameObject.AddComponent<UI.ButtonBase>()).ButtonID = UI.EButtonID.Home_EventBanner;
         UI.HomeRankingMenu menu = home.RankingMenuRootPrefab.GetComponentInChildren<UI.HomeRankingMenu>(true);
         UI.RankingMenuRoot root = menu.RankingRoot;
         if (root.rankingTagList.TagList != null && root.rankingTagList.TagList.Length > 0) return;

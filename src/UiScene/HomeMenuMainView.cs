@@ -35,6 +35,7 @@ namespace UiScene
 				ResetSubMenus();
 
 				homeMenu.FooterMenuRoot.ShowMenu();
+				homeMenu.FooterMenuRoot.SetupBanner(viewModel.BannerDataList);
 				homeMenu.FooterMenuRoot.SetEnableRanking(viewModel.IsRankingBattleUnlocked);
 				homeMenu.FooterMenuRoot.SetMissionCount(viewModel.GetSpecialDataCount());
 				homeMenu.FooterMenuRoot.SetButtonBadgeCount(HomeMenuRoot.BottomButtonType.Menu, MachikoroClient.ViewModel.TotalMailCount);
@@ -333,6 +334,13 @@ namespace UiScene
 		private static void Decide()
 		{
 			AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
+		}
+
+		// A shortcut closes every screen before it opens its own; Home, the last on the stack, ends too.
+		public override bool OnEnd()
+		{
+			End();
+			return true;
 		}
 
 		// The global chat's and the promotions' messages show in the footer's chat line.

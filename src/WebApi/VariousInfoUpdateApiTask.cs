@@ -42,6 +42,8 @@ namespace WebApi
                 steps.Add(() => new Checker(0));
                 // ホームの入り口のレビュー誘導の文言
                 steps.Add(() => new DeliveryMaster());
+                // ホームのお知らせバナー
+                steps.Add(() => new Banners());
                 // チャットはログイン後に一度だけ認証して開く
                 steps.Add(() => new FirebaseToken());
                 steps.Add(() => new CoFirebaseWait());

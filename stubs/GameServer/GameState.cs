@@ -173,6 +173,9 @@ public class Catalog
         ["S"] = new ItemAmount { Type = "Gold", Num = 1000 }, ["SS"] = new ItemAmount { Type = "Gold", Num = 2000 },
         ["SSS"] = new ItemAmount { Type = "Gold", Num = 3000 },
     };
+    // Home's banners: the gold gacha's, through the year.
+    public List<BannerData> Banners { get; set; } = new List<BannerData> { new BannerData { Id = 1, Priority = 1,
+        StartAt = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc), EndAt = new DateTime(2028, 1, 1, 0, 0, 0, DateTimeKind.Utc), Action = "GachaGold" } };
     // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above).
     public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" } };
     // The administration's presents and mail, in each player's box until received (read).

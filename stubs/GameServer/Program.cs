@@ -47,6 +47,7 @@ public static class Program
         app.Map("/api/{**path}", api.Handle);
         RoomEndpoints.Map(app);
         ChatEndpoints.Map(app);
+        BannerEndpoints.Map(app, state);
         Announcements.Start(dataDir);
         LinkEndpoints.Map(app);
         SiteEndpoints.Map(app);
@@ -216,6 +217,8 @@ public class Api
             return new JsonObject { ["quest_list"] = state.Quests(Me(req)) };
         case "ranking":
             return state.Rankings(Me(req));
+        case "banners":
+            return state.BannerList(req.BaseUrl);
         case "items":
             return new JsonObject { ["player_items"] = state.Items(Me(req)) };
         case "cards/new/flg/off":
