@@ -35,6 +35,7 @@ namespace UiScene
 				ResetSubMenus();
 
 				homeMenu.FooterMenuRoot.ShowMenu();
+				homeMenu.FooterMenuRoot.SetupBanner(viewModel.BannerDataList);
 				homeMenu.FooterMenuRoot.SetEnableRanking(viewModel.IsRankingBattleUnlocked);
 				homeMenu.FooterMenuRoot.SetMissionCount(viewModel.GetSpecialDataCount());
 				homeMenu.FooterMenuRoot.SetButtonBadgeCount(HomeMenuRoot.BottomButtonType.Menu, MachikoroClient.ViewModel.TotalMailCount);
@@ -120,6 +121,21 @@ namespace UiScene
 
 			switch (buttonPressed.ButtonID)
 			{
+			// The ranking tab's list tabs, its view tabs (this period, the last) and its rewards.
+			case EButtonID.Ranking_Tab:
+				homeMenu.RankingMenuRoot.ChangeRanking(((RankingTag)buttonPressed).GetMyTag());
+				return true;
+			case EButtonID.Ranking_ViewType_Ranking:
+				homeMenu.RankingMenuRoot.ChangeViewType(RankingMenuRoot.EViewType.CurrentRanking);
+				return true;
+			case EButtonID.Ranking_ViewType_OldRanking:
+				homeMenu.RankingMenuRoot.ChangeViewType(RankingMenuRoot.EViewType.OldRanking);
+				return true;
+			case EButtonID.Home_Reward:
+				Decide();
+				GetViewModel<UiSceneRankingRewardViewModel>((int)UiSceneId.RankingReward).Setup();
+				EngineSingleton<UiSceneManager>.Instance.CreateScene((int)UiSceneId.RankingReward, SceneId);
+				return true;
 			case EButtonID.Home_SubMenuItem:
 				{
 					HomeSubMenuListButtonRoot root = buttonPressed.GetComponentInParent<HomeSubMenuListButtonRoot>();
@@ -314,6 +330,24 @@ namespace UiScene
 		private static void Decide()
 		{
 			AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
+		}
+
+		// A shortcut closes every screen before it opens its own; Home, the last on the stack, ends too.
+		public override bool OnEnd()
+		{
+			End();
+			return true;
+		}
+
+		// The global chat's and the promotions' messages show in the footer's chat line.
+		protected override void UpdateViewChat(string chat)
+		{
+			homeMenu.FooterMenuRoot.StartChat(chat);
+		}
+
+		protected override bool IsViewingChat()
+		{
+			return homeMenu.FooterMenuRoot.IsViewingChat();
 		}
 	}
 }
