@@ -291,6 +291,8 @@ public partial class BattleScene : SceneBase
 						BattleResumeDataManager manager = EngineSingleton<BattleResumeDataManager>.Instance;
 						if (Battle.SavesResumeCommands == true)
 						{
+							// A new battle starts its own save; a resumed one keeps the one it was loaded from.
+							if (!Battle.IsResumeMode) { manager.Setup(); }
 							this.BattleResumeDataManager = manager;
 						}
 					}

@@ -30,26 +30,8 @@ public class ResumeTests : IClassFixture<LinkServerFixture>, System.IDisposable
     [Fact]
     public void AnInterruptedQuestBattleResumesFromTheTitleAtItsSavedTurn()
     {
-        TestData.StartProgram();
-        Assert.True(TestData.Frames(() => UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneId == (int)UiSceneId.TitleMenuMain));
-        var login = new LoginApiTask(false);
-        WebApiManager.StartTask(login);
-        Assert.True(TestData.Frames(() => login.IsFinished));
-        if (login.Error != WebApiErrorCode.OK) {
-            RunTask(new AssetBundleDownloadManifestTask());
-            RunTask(new AssetBundleDownloadAllTask());
-            RunTask(new LoginApiTask(false));
-        }
-        RunTask(new VariousInfoUpdateApiTask(true));
-        MachikoroViewModel vm = MachikoroClient.ViewModel;
-        Assert.Null(vm.RecallComBattle);
-        vm.SetNextQuestId(1001001);
-        vm.UpdateBattlePlayerSettings(0, 0, new List<int>(), null);
-        RunTask(new BattleComStartTask(vm.NextQuestId, 1, 0, null));
+        BattleScene scene = BattleTurnTests.StartQuestBattle(0);
         ulong battleId = MachikoroClient.BattleParams.BattleId;
-        SceneManager.LoadScene(AppScene.Battle);
-        BattleScene scene = null;
-        Assert.True(TestData.Frames(() => (scene = Battle()) != null));
         scene.StartAutoPlay();
         for (int i = 0; i < 5000 && !(scene.Battle.Round == 2 && scene.GetCurrentState() == BattleScene.State.OnRollDice); i++) PlayerLoop.Frame();
         BattleResume saved = BattleResumeDataManager.Instance.LoadBattleResume();
