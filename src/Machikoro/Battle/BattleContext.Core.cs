@@ -488,6 +488,12 @@ namespace Machikoro.Battle
 			for (int i = 0; i < PlayerCount; i++) { Players[i].NoticeTurnStart(cur); }
 			PushMessage(StartPlayerTurn.Create(this, cur, isRollingAgain, player.AdditionalTurnBattleCardId));
 			if (OnPlayerTurnStart != null) { OnPlayerTurnStart(); }
+			// Online, the room keeps the model of this turn's start and the commands so far for a player who rejoins.
+			if (IsOnlineMode && PhotonClient != null && IsMasterClient && !IsReplaying)
+			{
+				PhotonClient.RoomBattleModel = Model;
+				PhotonClient.RoomBattleCommandHistry = BattleCommand.CompressCommandArray(CommandHistory);
+			}
 
 			if (!isRollingAgain)
 			{
