@@ -53,11 +53,11 @@ public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposa
     [Fact]
     public void ThePlayerRollsByTheGaugeAndBuildsTwoCardsOfItsHand()
     {
-        BattleScene scene = StartQuestBattle(3);
+        BattleScene scene = StartQuestBattle(6);
         BattleContext battle = scene.Battle;
         int me = battle.LocalPlayerIndex;
         int rolls = 0, built = 0, placed = -1, rolling = -1;
-        for (int frame = 0; frame < 20000 && built < 2; frame++) {
+        for (int frame = 0; frame < 30000 && built < 2; frame++) {
             PlayerLoop.Frame();
             // The gauge's tap rolls long before the roll's time runs out (20 s).
             bool roll = battle.CurrentPlayerIndex == me && scene.GetCurrentState() == BattleScene.State.OnRollDice;

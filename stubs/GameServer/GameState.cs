@@ -152,9 +152,6 @@ public class Catalog
         new ShopProduct { Id = 12, Group = "TicketDice", Cost = new ItemAmount { Type = "Ticket", Num = 2 }, Product = new[] { new ItemAmount { Type = "Item", Id = 0, Num = 1 } } },
     };
     public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
-    public int WinGold { get; set; } = 100;
-    public int WinExp { get; set; } = 20;
-    public int LoseExp { get; set; } = 5;
     public int ExpPerLevel { get; set; } = 100;
     // The tutorial step a new player starts at: past the tutorial; 200 (the player made) starts it at the prologue.
     public int TutorialStart { get; set; } = GameState.TutorialSteps[^1];
@@ -593,14 +590,18 @@ public class GameState
         return new JsonObject { ["battle"] = new JsonObject { ["id"] = id, ["quest_id"] = questId } };
     }
 
-    /// <summary>Closes an open battle of the player: a win (rank 1) gives coins and clears the quest, every end gives exp.</summary>
-    public JsonObject BattleResult(PlayerData p, ulong battleId, int rank)
+    /// <summary>Closes an open battle of the player with the quest's reward for a win (rank 1) or a loss; a win clears the
+    /// quest. A result with a check (a battle against the computer) is taken only when it matches.</summary>
+    public JsonObject BattleResult(PlayerData p, ulong battleId, int rank, string replay, string check)
     {
-        if (!p.OpenBattles.Remove(battleId, out int questId)) throw new ApiError("BATTLE_0002", "no such battle in progress");
+        if (!p.OpenBattles.ContainsKey(battleId)) throw new ApiError("BATTLE_0002", "no such battle in progress");
+        if (check != null && !QuestRewards.Checks(battleId, rank, replay, check)) throw new ApiError("BATTLE_0003", "the battle result does not match its check");
+        p.OpenBattles.Remove(battleId, out int questId);
         bool won = rank == 1;
-        int gold = won ? catalog.WinGold : 0, exp = won ? catalog.WinExp : catalog.LoseExp;
+        var (gold, exp, items) = QuestRewards.For(questId, won, won && !p.QuestClears.ContainsKey(questId));
         p.Gold += gold;
         AddExp(p, exp);
+        foreach (ItemAmount item in items) Give(p, item);
         if (won) p.QuestClears[questId] = p.QuestClears.GetValueOrDefault(questId) + 1;
         var model = FullModel(p);
         model["battle"] = new JsonObject { ["battle_id"] = battleId, ["rank"] = rank, ["gold"] = gold, ["exp"] = exp, ["cards"] = new JsonArray() };

@@ -251,7 +251,7 @@ public class Api
         case "battle/com/start":
             return state.BattleComStart(Me(req), (int)req.Long("quest_id"), req.Str("settings"));
         case "battle/com/result":
-            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
+            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), req.Str("battle_check") ?? "");
         // An interrupted battle: the one the player started and never closed, to resume or to give up.
         case "battle/com/recall":
         case "battle/multi/recall":
@@ -262,7 +262,7 @@ public class Api
         case "battle/multi/start":
             return state.BattleMultiStart(Me(req), req.Str("room_id"), (int)req.Long("quest_id"), req.Str("detail_json"), req.Str("settings"));
         case "battle/multi/result":
-            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"));
+            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), null);
         case "present/list":
             return new JsonObject { ["present_list"] = state.PresentList(Me(req)) };
         case "present/open":
