@@ -54,6 +54,8 @@ public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposa
     public void ThePlayerRollsByTheGaugeAndBuildsTwoCardsOfItsHand()
     {
         BattleScene scene = StartQuestBattle(6);
+        // At the game's own pace (a battle played fast before may have left its speed up).
+        Time.timeScale = 1f;
         BattleContext battle = scene.Battle;
         int me = battle.LocalPlayerIndex;
         int rolls = 0, built = 0, placed = -1, rolling = -1;
@@ -63,7 +65,7 @@ public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposa
             bool roll = battle.CurrentPlayerIndex == me && scene.GetCurrentState() == BattleScene.State.OnRollDice;
             if (roll && rolling < 0) rolling = frame;
             if (!roll && rolling >= 0) { Assert.InRange(frame - rolling, 1, 400); rolls++; rolling = -1; }
-            if (frame % 20 != 0 || battle.CurrentPlayerIndex != me) continue;
+            if (frame % 10 != 0 || battle.CurrentPlayerIndex != me) continue;
             if (placed < 0 && roll) placed = battle.Stage.GetPlayerCardCount(me);
             if (roll) Tap(TestData.Button(UI.EButtonID.Battle_Dice_Gauge));
             if (scene.GetCurrentState() != BattleScene.State.OnTurnCard) continue;

@@ -101,6 +101,8 @@ namespace Machikoro.Battle
 			{
 				Players[i] = new PlayerViewModel(this, i, PlayerCardSupportCardIdList[i], initializeModel);
 				Players[i].IsReady = IsNpc(i);
+				// A battle rejoined online: the other clients' seats are already playing it.
+				if (IsResumeMode && IsOnlineMode && !IsNpc(i) && settings.PlayerSettings[i].ClientIndex != clientIndex) { Players[i].IsReady = Players[i].HasDecidedFirstPlayer = true; }
 				if (initializeModel) { Players[i].Coin = settings.PlayerSettings[i].InitialIncome + Players[i].SupportEffectForInitialIncome; }
 			}
 			if (initializeModel)
@@ -128,7 +130,12 @@ namespace Machikoro.Battle
 
 			if (IsResumeMode && resume.Commands != null)
 			{
-				CommandHistory.AddRange(resume.Commands);
+				// Online, the commands of the turn the room's model starts are applied again once that turn starts.
+				foreach (var command in resume.Commands)
+				{
+					if (IsOnlineMode && IsCurrentTurnCommand(command)) { resumeTurnCommands.Add(command); }
+					else { CommandHistory.Add(command); }
+				}
 			}
 			if (IsReplayMode && replay.Commands != null)
 			{
@@ -213,6 +220,8 @@ namespace Machikoro.Battle
 		void SendCommand(BattleCommand command)
 		{
 			if (IsReplaying) { return; }
+			// While another player rejoins, the commands wait until it is back in the battle.
+			if (resumeWaitingPlayer >= 0) { heldCommands.Add(command); return; }
 			// An NPC seat's commands are made by each client for itself: the room takes a client's commands only for its own seat.
 			if (IsOnlineMode && PhotonClient != null && !IsNpc(command.PlayerIndex)) { PhotonClient.EventBattleCommand(command); }
 			else { PushCommand(command); }
@@ -252,6 +261,17 @@ namespace Machikoro.Battle
 			RefreshDiceSimulation(false);
 		}
 
+		// Online, the room keeps the model of the current turn's start and the commands so far, for a player who rejoins.
+		void KeepRoomBattle(bool model)
+		{
+			if (!IsOnlineMode || PhotonClient == null || IsReplaying) { return; }
+			if (model) { PhotonClient.RoomBattleModel = Model; }
+			PhotonClient.RoomBattleCommandHistry = BattleCommand.CompressCommandArray(CommandHistory);
+		}
+		int resumeWaitingPlayer = -1;
+		List<BattleCommand> heldCommands = new List<BattleCommand>();
+		List<BattleCommand> resumeTurnCommands = new List<BattleCommand>();
+
 		public void CheckCommandSaveData()
 		{
 			if (SavesResumeCommands) { BattleResumeDataManager.Instance.SaveBattleCommands(this); }
@@ -283,6 +303,22 @@ namespace Machikoro.Battle
 				if (command.Type == PlayerStateCommandType.Ready && IsValidPlayerIndex(command.PlayerIndex))
 				{
 					Players[command.PlayerIndex].IsReady = true;
+					if (command.PlayerIndex == resumeWaitingPlayer)
+					{
+						// The player who rejoined is back: the battle goes on, with the commands held meanwhile.
+						resumeWaitingPlayer = -1;
+						PushMessage(EndPlayerResumeWaiting.Create(this));
+						foreach (var held in heldCommands) { SendCommand(held); }
+						heldCommands.Clear();
+					}
+				}
+				else if (command.Type == PlayerStateCommandType.StartResume && IsOnlineMode && IsValidPlayerIndex(command.PlayerIndex) && Players[command.PlayerIndex].ClientIndex != ClientIndex)
+				{
+					// Another player rejoins from the room's model and commands: the battle waits for it, with the room's commands complete.
+					resumeWaitingPlayer = command.PlayerIndex;
+					Players[command.PlayerIndex].IsReady = false;
+					KeepRoomBattle(false);
+					PushMessage(StartPlayerResumeWaiting.Create(this));
 				}
 				else if (command.Type == PlayerStateCommandType.GameEnd)
 				{
@@ -296,13 +332,14 @@ namespace Machikoro.Battle
 		public void HandleCommand()
 		{
 			// A command is applied only once the scene has shown what the last one caused.
-			while (CommandQueue.Count > 0 && MessageQueue.Count == 0 && !IsEnd)
+			while (CommandQueue.Count > 0 && MessageQueue.Count == 0 && !IsEnd && resumeWaitingPlayer < 0)
 			{
 				BattleCommand command = CommandQueue.Dequeue();
 				if (ApplyCommand(command))
 				{
 					CommandHistory.Add(command);
 					TurnCommandHistory.Add(command);
+					if (IsMasterClient) { KeepRoomBattle(false); }
 				}
 				UpdateState();
 			}
@@ -403,7 +440,7 @@ namespace Machikoro.Battle
 		/// </summary>
 		public void UpdateState()
 		{
-			if (!IsReady || IsEnd) { return; }
+			if (!IsReady || IsEnd || resumeWaitingPlayer >= 0) { return; }
 			switch (State)
 			{
 				case BattleState.WaitingClientReady:
@@ -415,7 +452,13 @@ namespace Machikoro.Battle
 				case BattleState.DecideStartPlayer:
 					for (int i = 0; i < PlayerCount; i++) { if (!IsNpc(i) && !Players[i].HasDecidedFirstPlayer) { return; } }
 					// A resumed battle goes on with the turn its model was saved at.
-					if (IsResumeMode) { State = BattleState.StartPlayerTurn; break; }
+					if (IsResumeMode)
+					{
+						State = BattleState.StartPlayerTurn;
+						foreach (var command in resumeTurnCommands) { PushCommand(command); }
+						resumeTurnCommands.Clear();
+						break;
+					}
 					PushMessage(DecideStartPlayerEnd.Create(this));
 					PlaceInitialCards();
 					PushMessage(StartGame.Create(this));
@@ -488,12 +531,7 @@ namespace Machikoro.Battle
 			for (int i = 0; i < PlayerCount; i++) { Players[i].NoticeTurnStart(cur); }
 			PushMessage(StartPlayerTurn.Create(this, cur, isRollingAgain, player.AdditionalTurnBattleCardId));
 			if (OnPlayerTurnStart != null) { OnPlayerTurnStart(); }
-			// Online, the room keeps the model of this turn's start and the commands so far for a player who rejoins.
-			if (IsOnlineMode && PhotonClient != null && IsMasterClient && !IsReplaying)
-			{
-				PhotonClient.RoomBattleModel = Model;
-				PhotonClient.RoomBattleCommandHistry = BattleCommand.CompressCommandArray(CommandHistory);
-			}
+			if (IsMasterClient) { KeepRoomBattle(true); }
 
 			if (!isRollingAgain)
 			{
