@@ -53,8 +53,6 @@ public class LinkServerFixture : IDisposable
 
     public LinkServerFixture()
     {
-        // Each test class plays as a new player: its saved account (the Link token) is forgotten.
-        UnityEngine.PlayerPrefs.DeleteAll();
         Start();
     }
 

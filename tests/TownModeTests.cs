@@ -16,6 +16,9 @@ public class TownModeTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         HomeScene home = TownEditTests.GoHome();
         TownEditor editor = home.TownEditor;
         TownBase town = editor.GetTownBase();
+        MachikoroViewModel vm = MachikoroClient.ViewModel;
+        ulong deckId = vm.GetDeckId(vm.GetTownDeckIndex());
+        string saved = LitJson.JsonMapper.ToJson(MachikoroViewModel.CreateDeckModel(vm.GetTownDeck()));
         Assert.True(TownEditTests.Press(UI.EButtonID.Machi_Town));
         Assert.True(TownEditTests.Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.UiSceneHomeEdit));
 
@@ -47,6 +50,8 @@ public class TownModeTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         Assert.Equal(count - 1, deck.Cards.Count);
         Assert.DoesNotContain(deck.Cards, c => c.id == removed);
         Assert.Equal(1, Roads((x, y) => (ERoadType)deck.Tiles[y][x].RoadType));
+        // The town as it was, for the tests that log in as this player after this one.
+        TownEditTests.Run(new WebApi.DecksDeckIdPost(deckId, LitJson.JsonMapper.ToObject<Machikoro.Model.DeckModel>(saved)));
     }
 
     static int Roads(System.Func<int, int, ERoadType> tile)
