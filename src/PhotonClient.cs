@@ -932,9 +932,9 @@ public class PhotonClient : LoadBalancingClient {
         var customRoomProperties = new ExitGames.Client.Photon.Hashtable();
         customRoomProperties[C7] = "doubles";
         // Matches a room where either team's leader id and key pair equals the search pair,
-        // meaning C1/C2 or C3/C4.
+        // meaning C1/C2 or C3/C4, whatever its size (team A's room has two seats when its partner comes).
         string filterSql = string.Format(ReunionPartnerSqlFormat, searchPartnerId, searchKey);
-        return OpJoinRandomRoom(customRoomProperties, 4, MatchmakingMode.FillRoom, SqlLobby, filterSql);
+        return OpJoinRandomRoom(customRoomProperties, 0, MatchmakingMode.FillRoom, SqlLobby, filterSql);
     }
 
     //---------------------------------------------------

@@ -404,7 +404,8 @@ public class PhotonRoom : EngineSingleton<PhotonRoom>
 			
 				var sqlFilterMax = sqlKey + sqlFilterMargin;
 			
-				yield return StartCoroutine(CoJoinRandomRoom(photon, passcode, teamId, questId, maxPlayers, sqlFilterMin, sqlFilterMax));
+				// A pair's room waits with one seat more, for the other pair's leader.
+				yield return StartCoroutine(CoJoinRandomRoom(photon, passcode, teamId, questId, isDoubles ? maxPlayers + 1 : maxPlayers, sqlFilterMin, sqlFilterMax));
 			}
 		}
 		

@@ -115,7 +115,10 @@ namespace UiScene
 					return true;
 				}
 				int sceneId = (int)UiSceneId.BattleMenuQuestMatchingRoom;
-				GetViewModel<BattleMenuQuestMatchingViewModel>(sceneId).Setup(SceneId, viewModel.Room.QuestId, viewModel.DeckIndex, new List<int>(), viewModel.Helper);
+				// A partner room's master leads the pair, unless its leader has left to search (it is the partner).
+				PhotonClient photon = EngineSingleton<PhotonManager>.Instance.Client;
+				bool isDoublesHost = photon.LocalPlayer.IsMasterClient && photon.RoomSearchPartnerId == 0;
+				GetViewModel<BattleMenuQuestMatchingViewModel>(sceneId).Setup(SceneId, viewModel.Room.QuestId, viewModel.DeckIndex, new List<int>(), viewModel.Helper, isDoublesHost);
 				ChangeNextScene(sceneId, false);
 				return true;
 			}

@@ -94,8 +94,9 @@ namespace UiScene
 		}
 
 		/// <summary>
-		/// The room a quest category opens: ranking and raid quests match strangers, friend quests
-		/// open a friend room, the rest are played offline.
+		/// The room a quest category opens: ranking and raid quests match strangers (a two-on-two
+		/// ranking quest as a pair from its partner room), friend quests open a friend room, the
+		/// rest are played offline.
 		/// </summary>
 		public static RoomMode GetRoomMode(QuestData quest)
 		{
@@ -106,7 +107,7 @@ namespace UiScene
 			switch (quest.QuestCategory)
 			{
 			case QuestCategory.Ranking:
-				return RoomMode.RankingBattle;
+				return quest.BattleMode == BattleMode.TwoOnTwo ? RoomMode.PartnerMatching : RoomMode.RankingBattle;
 			case QuestCategory.Friend:
 				return RoomMode.Friend;
 			case QuestCategory.Raid:
@@ -176,6 +177,11 @@ namespace UiScene
 				if (index >= 0 && index < Players.Length)
 				{
 					Players[index] = seat;
+				}
+				if (partnerId == 0 && RoomMode == RoomMode.PartnerMatching && player.IsMasterClient == false && photon.LocalPlayer.IsMasterClient)
+				{
+					// The partner room's host takes the other player as its partner.
+					photon.PartnerId = partnerId = seat.Id;
 				}
 				if (partnerId != 0 && seat.Id == partnerId)
 				{

@@ -6,11 +6,13 @@ using Machikoro;
 namespace WebApi {
 	/// <summary>
 	/// ランキング戦のルームにランダムで参加する(見つからなければ作ってマッチングを待つ)。
-	/// レベルによる絞り込みはしない
+	/// レベルによる絞り込みはしない。ダブルス(パートナーあり)のルームはSQLロビーにあるので、全員同じキーで探す
 	/// </summary>
 	public class JoinRandomRankingRoomTask : PhotonRoomTask {
 		private const int NoFilterLevel = 0;
 		private const int NoFilterMargin = -1;
+		private const int DoublesFilterLevel = 1;
+		private const int DoublesFilterMargin = 0;
 
 		// ------------------------------ construction
 		public JoinRandomRankingRoomTask(int questId, int deckIndex, int diceId, List<int> items, PlayerListItemViewModel helper, ulong partnerId, int[] npcIdList) {
@@ -37,16 +39,14 @@ namespace WebApi {
 		/// started on the server as a friend room's is: the matching screen reads it.
 		/// </summary>
 		public override IEnumerator TaskCoroutine() {
-			MachikoroViewModel vm = MachikoroClient.ViewModel;
-			return RunSteps(new Func<WebApiBase>[] {
-				() => CreateApi(vm.PhotonAppId, vm.PhotonRegion),
-				() => new CoSyncPlayerSettings(),
-				() => new BattleMultiStart(EngineSingleton<PhotonManager>.Instance.Client, DiceId, Items, Helper != null ? Helper.Id : 0),
-			});
+			return RunAndStartBattle(() => new BattleMultiStart(EngineSingleton<PhotonManager>.Instance.Client, DiceId, Items, Helper != null ? Helper.Id : 0));
 		}
 
 		// ------------------------------ protected methods
 		protected override AppWebApi CreateApi(string appId, string region) {
+			if (PartnerId != 0) {
+				return new CoJoinRandomRankingRoom(appId, region, QuestId, DeckIndex, DiceId, Items, Helper, NpcIdList, DoublesFilterLevel, DoublesFilterMargin);
+			}
 			return new CoJoinRandomRankingRoom(appId, region, QuestId, DeckIndex, DiceId, Items, Helper, NpcIdList, NoFilterLevel, NoFilterMargin);
 		}
 	}

@@ -14,5 +14,18 @@ namespace WebApi {
 			MachikoroViewModel vm = MachikoroClient.ViewModel;
 			return RunSteps(new Func<WebApiBase>[] { () => CreateApi(vm.PhotonAppId, vm.PhotonRegion) });
 		}
+
+		/// <summary>
+		/// The room call, then (once the room's master has seated its players) the battle's settings
+		/// synced and the battle started on the server.
+		/// </summary>
+		protected IEnumerator RunAndStartBattle(Func<WebApiBase> battleStart) {
+			MachikoroViewModel vm = MachikoroClient.ViewModel;
+			return RunSteps(new Func<WebApiBase>[] {
+				() => CreateApi(vm.PhotonAppId, vm.PhotonRegion),
+				() => new CoSyncPlayerSettings(),
+				battleStart,
+			});
+		}
 	}
 }

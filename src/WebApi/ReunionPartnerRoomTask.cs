@@ -1,9 +1,12 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using Machikoro;
 
 namespace WebApi {
 	/// <summary>
-	/// 再会ラリー: パートナーのルームキーでパートナーと同じルームに入る
+	/// 再会ラリー: パートナーのルームキーでパートナーと同じルームに入る。
+	/// 席が決まったらランキング戦と同じくバトルの設定を同期してサーバーでバトルを始める
 	/// </summary>
 	public class ReunionPartnerRoomTask : PhotonRoomTask {
 		// ------------------------------ construction
@@ -25,6 +28,10 @@ namespace WebApi {
 		public PlayerListItemViewModel Helper { get; private set; }
 		public ulong PartnerId { get; private set; }
 		public ulong RoomKey { get; private set; }
+
+		public override IEnumerator TaskCoroutine() {
+			return RunAndStartBattle(() => new BattleMultiStart(EngineSingleton<PhotonManager>.Instance.Client, DiceId, Items, Helper != null ? Helper.Id : 0));
+		}
 
 		// ------------------------------ protected methods
 		protected override AppWebApi CreateApi(string appId, string region) {

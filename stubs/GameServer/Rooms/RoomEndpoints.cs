@@ -253,6 +253,7 @@ public static class RoomEndpoints
         Merge(room.Props, body["props"] as JsonObject);
         if (body["open"] != null) room.Open = (bool)body["open"];
         if (body["visible"] != null) room.Visible = (bool)body["visible"];
+        if (body["max"] != null) room.Max = (int)body["max"];
         return Snapshot(room);
     }
 

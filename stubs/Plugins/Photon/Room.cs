@@ -85,7 +85,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
         public override string ToString() { return "Room: '" + Name + "' " + PlayerCount + "/" + maxPlayers; }
     }
 
-    /// <summary>The room the client is in. Setting IsOpen, IsVisible or properties goes to the server.</summary>
+    /// <summary>The room the client is in. Setting IsOpen, IsVisible, MaxPlayers or properties goes to the server.</summary>
     public class Room : RoomInfo
     {
         private readonly LoadBalancingClient client;
@@ -117,6 +117,17 @@ namespace ExitGames.Client.Photon.LoadBalancing
                 if (isVisible != value) {
                     isVisible = value;
                     client.SendRoomState(new JsonObject { ["visible"] = value });
+                }
+            }
+        }
+
+        public override byte MaxPlayers
+        {
+            get { return maxPlayers; }
+            set {
+                if (maxPlayers != value) {
+                    maxPlayers = value;
+                    client.SendRoomState(new JsonObject { ["max"] = (int)value });
                 }
             }
         }
