@@ -1,6 +1,6 @@
 // The battle menu's engine content that is not shipped, beyond the friend room's (EngineContent.Online.cs): the
 // quest groups' rows (ranking, friend) with their detail buttons, the quest buttons' texts, the map detail's quest,
-// the matching choice's buttons, the friend sub-menu's buttons, and the helper select's rows.
+// the matching choice's buttons, the friend sub-menu's buttons, the helper select's rows, and the event and raid groups' rows.
 using System.Linq;
 using UnityEngine;
 
@@ -19,9 +19,18 @@ public static partial class EngineContent
         GameObject rankingRow = GameObject.CreatePlaceholder("TopQuestButton");
         rankingRow.AddComponent<UI.BattleMenuTopQuestButton>();
         rankingRow.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
-        rankingRow.AddComponent<RankingGroupName>();
+        rankingRow.AddComponent<QuestGroupName>();
         ChatRowList(groups.RankingBattleList, rankingRow);
         groups.RankingBattleList.RowNum = 2; // two ranking battles a page (one, doubles)
+        // The event and raid groups' rows (the event button's list), named the same way.
+        GameObject eventRow = Object.Instantiate(rankingRow);
+        ChatRowList(groups.QuestBattleList, eventRow);
+        groups.QuestBattleList.RowNum = 2;
+        // The event or raid quest's detail (the quest select for one): its quest button's title background, as the friend quests'.
+        var soloTitle = menu.QuestSoloPrefab.GetComponent<UI.BattleMenuQuestSelectForSingle>().QuestPrefab
+            .GetComponent<UI.BattleMenuQuestSelectForSingleDetaile>().QuestDetaile.TitleBG;
+        soloTitle.BGSpriteList = new[] { BlankSprite(), BlankSprite(), BlankSprite() };
+        soloTitle.OutlineColorList = new[] { Color.white, Color.white, Color.white };
         foreach (GameObject row in new[] { rankingRow, groups.FriendBattleList.ObjectPrefab })
             MenuButton(row, UI.EButtonID.BattleMenuQuestDetail);
         // A quest button's texts and marks (the friend quests' and the map detail's quest), deeper than placeholders are filled.
@@ -32,13 +41,15 @@ public static partial class EngineContent
     }
 }
 
-/// <summary>Names a ranking battle's row after its quest group's label ("ranking_group_1" ...), so that a press can name it.</summary>
-class RankingGroupName : MonoBehaviour
+/// <summary>Names a ranking, event or raid battle's row after its quest group's label ("ranking_group_1", "raid_group_1" ...),
+/// so that a press can name it: a ranking row holds its place in the ranking groups, an event or raid row its group id.</summary>
+class QuestGroupName : MonoBehaviour
 {
     void LateUpdate()
     {
         var ids = Machikoro.MachikoroClient.ViewModel.GetQuestGroupIdListInCategory(Machikoro.QuestCategory.Ranking);
         int index = GetComponent<UI.BattleMenuTopQuestButton>().QuestId;
-        if (ids != null && index >= 0 && index < ids.Count) name = ResourceManager.QuestDatabase.GetQuestGroup(ids[index]).Label;
+        if (index >= (int)Machikoro.QuestGroup.Quest) name = ResourceManager.QuestDatabase.GetQuestGroup(index).Label;
+        else if (ids != null && index >= 0 && index < ids.Count) name = ResourceManager.QuestDatabase.GetQuestGroup(ids[index]).Label;
     }
 }

@@ -189,8 +189,8 @@ namespace UiScene
 				}
 				viewModel.IsEnableBack = false;
 
-				// Offline goes straight back; Friend and raid rooms only show the header; ranking
-				// and doubles start their web requests here.
+				// Offline goes straight back; Friend and raid rooms show the header and start once
+				// all are ready; ranking and doubles start their web requests here.
 				switch (viewModel.Room.RoomMode)
 				{
 					case RoomMode.Offline:
@@ -205,7 +205,7 @@ namespace UiScene
 							{
 								globalMenuUi.HeaderMenuRoot.ShowMenu(true);
 							}
-							state = viewModel.Room.RoomMode == RoomMode.Friend ? State.WaitingFriendBattle : State.None;
+							state = State.WaitingFriendBattle;
 							break;
 						}
 					case RoomMode.RankingBattle:

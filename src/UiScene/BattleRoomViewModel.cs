@@ -40,7 +40,27 @@ namespace UiScene
 		/// </summary>
 		public Player PartnerSlave { get; private set; }
 
-		public int PlayerCount { get { return QuestData != null ? QuestData.PlayerCount : 0; } }
+		/// <summary>
+		/// A raid's seats are its players' and the boss's.
+		/// </summary>
+		public int PlayerCount
+		{
+			get
+			{
+				if (QuestData == null)
+				{
+					return 0;
+				}
+				switch (QuestData.BattleMode)
+				{
+				case BattleMode.TwoPlayersRaid:
+					return 3;
+				case BattleMode.ThreePlayersRaid:
+					return 4;
+				}
+				return QuestData.PlayerCount;
+			}
+		}
 
 		public bool IsInRoom
 		{
@@ -117,10 +137,11 @@ namespace UiScene
 		}
 
 		/// <summary>
-		/// Friend room, once ready: this player's settings (deck, dice, items, helper) go up as its
-		/// player property, which tells the room it is ready. The master waits (null) until the room
-		/// is full and every player in it ready, then seats them and posts the battle's settings; the
-		/// task syncs them (a guest waits for the master's) and starts the battle on the server.
+		/// Friend or raid room, once ready: this player's settings (deck, dice, items, helper) go up as
+		/// its player property, which tells the room it is ready. The master waits (null) until the
+		/// room is full and every player in it ready, then seats them (a raid's boss in the last seat)
+		/// and posts the battle's settings; the task syncs them (a guest waits for the master's) and
+		/// starts the battle on the server (a raid's through BattleRaidStart, which spends its ticket).
 		/// </summary>
 		public WebApi.WebApiTask ApiTaskStartFriendBattle(int deckIndex, int diceId, List<int> items, PlayerListItemViewModel helper)
 		{
@@ -136,10 +157,17 @@ namespace UiScene
 				{
 					return null;
 				}
-				room.ChangePasscodeForFriendBattleStart(photon);
+				if (RoomMode == RoomMode.RaidMatching)
+				{
+					room.ChangePasscodeForRaidBattleStart(photon);
+				}
+				else
+				{
+					room.ChangePasscodeForFriendBattleStart(photon);
+				}
 				room.DetermineBattlePlayers(photon, DummyNpcIdList);
 			}
-			return new WebApi.BattleMultiStartTask(diceId, items, helper != null ? helper.Id : 0);
+			return new WebApi.BattleMultiStartTask(diceId, items, helper != null ? helper.Id : 0, RoomMode == RoomMode.RaidMatching);
 		}
 
 		/// <summary>

@@ -133,7 +133,10 @@ public class Catalog
     public int[] StarterCards { get; set; } = { 101, 103 };
     public int StarterGold { get; set; } = 1000;
     public int StarterDiamond { get; set; } = 50;
-    public int[] Quests { get; set; } = { 1001001, 5001001, 1001, 1002, 1003, 1004, 7001001, 7002001 };
+    public int[] Quests { get; set; } = { 1001001, 5001001, 1001, 1002, 1003, 1004, 7001001, 7002001, 4001001, 10001001 };
+    // The raid quests, each with the item (its ticket) every player spends to start it, and the items a new player has.
+    public Dictionary<int, int> RaidTickets { get; set; } = new Dictionary<int, int> { [10001001] = 3 };
+    public Dictionary<int, int> StarterItems { get; set; } = new Dictionary<int, int> { [3] = 1 };
     public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 101, 102, 103, 104, 105, 106 } } };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
@@ -293,6 +296,7 @@ public class GameState
             Tutorial = catalog.TutorialStart,
         };
         foreach (int cardId in catalog.StarterCards) p.Cards.Add(new CardData { Id = NextId(), CardId = cardId });
+        foreach (var item in catalog.StarterItems) p.Items[item.Key] = item.Value;
         // Deck 0 is the home (town) deck, deck 1 the first battle deck; both hold the starter cards.
         foreach (string name in new[] { "Home", "Deck 1" })
         {
@@ -610,10 +614,15 @@ public class GameState
     // The online battle of each room: the players of a room, each starting it with the room's name, share one battle.
     private readonly Dictionary<string, ulong> roomBattles = new Dictionary<string, ulong>();
 
-    /// <summary>Opens the room's battle for the player; the members' details come back, the players' (not the NPCs') by their ids.</summary>
+    /// <summary>Opens the room's battle for the player (a raid's spends its ticket); the members' details come back, the players' (not the NPCs') by their ids.</summary>
     public JsonObject BattleMultiStart(PlayerData p, string roomId, int questId, string detailJson, string settings)
     {
         if (!catalog.Quests.Contains(questId)) throw new ApiError("BATTLE_0001", "no such quest");
+        if (catalog.RaidTickets.TryGetValue(questId, out int ticket))
+        {
+            if (p.Items.GetValueOrDefault(ticket) <= 0) throw new ApiError("BATTLE_0003", "no raid ticket left");
+            p.Items[ticket]--;
+        }
         if (!roomBattles.TryGetValue(roomId ?? "", out ulong id)) roomBattles[roomId ?? ""] = id = NextId();
         p.OpenBattles[id] = questId;
         p.BattleSettings[id] = string.IsNullOrEmpty(settings) ? "{}" : settings;
