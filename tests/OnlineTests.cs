@@ -8,7 +8,7 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
 {
     private const int QuestId = 3;
 
-    private static PhotonClient Connect(string name, ulong userId)
+    internal static PhotonClient Connect(string name, ulong userId)
     {
         // Started and logged in: master data loaded, the login reply's player names the room's master.
         var resources = ResourceManager.Instance;
@@ -22,7 +22,7 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
         return client;
     }
 
-    private static void Run(Func<bool> done, params PhotonClient[] clients)
+    internal static void Run(Func<bool> done, params PhotonClient[] clients)
     {
         for (int i = 0; i < 400 && !done(); i++) {
             foreach (var c in clients) c.Service();

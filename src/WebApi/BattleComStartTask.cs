@@ -108,7 +108,8 @@ namespace WebApi
             }
             npcs = npcs ?? new QuestNpcData[0];
 
-            int playerNum = Math.Min(quest.PlayerCount, npcs.Length + 1);
+            // A raid has no fixed count (-1): its player and its boss.
+            int playerNum = quest.PlayerCount < 0 ? npcs.Length + 1 : Math.Min(quest.PlayerCount, npcs.Length + 1);
             var players = new BattlePlayerSettings[playerNum];
             players[0] = CreatePlayerSeat(quest, questDB);
             for (int i = 1; i < playerNum; ++i)
