@@ -26,11 +26,14 @@ public static partial class EngineContent
         GameObject eventRow = Object.Instantiate(rankingRow);
         ChatRowList(groups.QuestBattleList, eventRow);
         groups.QuestBattleList.RowNum = 2;
-        // The event or raid quest's detail (the quest select for one): its quest button's title background, as the friend quests'.
-        var soloTitle = menu.QuestSoloPrefab.GetComponent<UI.BattleMenuQuestSelectForSingle>().QuestPrefab
-            .GetComponent<UI.BattleMenuQuestSelectForSingleDetaile>().QuestDetaile.TitleBG;
-        soloTitle.BGSpriteList = new[] { BlankSprite(), BlankSprite(), BlankSprite() };
-        soloTitle.OutlineColorList = new[] { Color.white, Color.white, Color.white };
+        // The event or raid quest's detail (the quest select for one): its quest button's title shows no art by difficulty;
+        // a raid's two buttons make a room (Common_Window_Ok, the leader's) or join one (BattleMenuBattleStart).
+        var soloDetail = menu.QuestSoloPrefab.GetComponent<UI.BattleMenuQuestSelectForSingle>().QuestPrefab.GetComponent<UI.BattleMenuQuestSelectForSingleDetaile>();
+        MenuButton(soloDetail.RaidButtonRoot, UI.EButtonID.Common_Window_Ok);
+        MenuButton(soloDetail.RaidButtonRoot, UI.EButtonID.BattleMenuBattleStart);
+        var soloTitle = soloDetail.QuestDetaile.TitleBG;
+        soloTitle.BGSpriteList = null;
+        soloTitle.OutlineColorList = null;
         foreach (GameObject row in new[] { rankingRow, groups.FriendBattleList.ObjectPrefab })
             MenuButton(row, UI.EButtonID.BattleMenuQuestDetail);
         // A quest button's texts and marks (the friend quests' and the map detail's quest), deeper than placeholders are filled.
