@@ -5,6 +5,62 @@ using Xunit;
 public class DoublesRaidTests : IClassFixture<LinkServerFixture>
 {
     [Fact]
+    public void APairsLeaderTakesItsPartnerToARankingRoomThatTheOtherPairsLeaderFinds()
+    {
+        // Started and logged in, this Player opens a partner room for the doubles at random; a partner joins it.
+        const int doublesQuestId = 7001001;
+        OnlineTests.LogIn();
+        ChatTests.RunTask(new WebApi.VariousInfoUpdateApiTask(true));
+        ChatTests.RunTask(new WebApi.JoinPartnerRoomTask(doublesQuestId, 0));
+        var host = PhotonManager.Instance.Client;
+        ulong hostId = Machikoro.MachikoroClient.ViewModel.PlayerInfo.PlayerId;
+        // Another device's client: connecting names its player in the shared view model, which goes back to this Player's.
+        PhotonClient Device(string name, ulong id)
+        {
+            var client = OnlineTests.Connect(name, id);
+            WebApi.AppWebApi.UpdatePlayerModel(new Machikoro.Model.PlayerStatus { id = hostId, safe_name = "host" });
+            return client;
+        }
+        var partner = Device("partner", 900000501);
+        Assert.True(partner.JoinRoom("invalid", 0, doublesQuestId, 2));
+        OnlineTests.Run(() => partner.IsJoinedRoom, partner);
+        partner.PlayerId = 900000501;
+        OnlineTests.Run(() => { host.Service(); return host.CurrentRoom.PlayerCount == 2 && host.GetPlayerId(host.CurrentRoom.Players[partner.PhotonId]) == 900000501; }, partner);
+
+        // The quest room matches as a pair: its master leads, with the other player as its partner.
+        var room = new UiScene.BattleRoomViewModel();
+        room.Setup(doublesQuestId, UiSceneId.BattleMenuQuestInfo);
+        Assert.Equal(UiScene.RoomMode.PartnerMatching, room.RoomMode);
+        room.Update();
+        Assert.Equal(900000501UL, room.PartnerSlave.Id);
+
+        // The leader leaves for a ranking room; the partner follows it by the leader's id and key and gets ready.
+        var task = new WebApi.JoinRandomRankingRoomTask(doublesQuestId, 0, 0, new List<int>(), null, room.PartnerSlave.Id, room.DummyNpcIdList);
+        WebApi.WebApiManager.StartTask(task);
+        OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); return partner.RoomSearchKey != 0 && host.IsJoinedRoom && host.RoomTeamAKey != 0; }, partner);
+        ulong leaderId = partner.RoomSearchPartnerId, key = partner.RoomSearchKey;
+        partner.Disconnect();
+        partner = Device("partner", 900000501);
+        OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); if (partner.IsJoinedLobby) partner.ReunionPartnerRoom(leaderId, key); return partner.IsJoinedRoom; }, partner);
+        partner.PartnerId = leaderId;
+        var settings = LitJson.JsonMapper.ToObject<BattlePlayerSettings>(host.PlayerSettings);
+        settings.PlayerId = 900000501;
+        settings.PhotonId = partner.PhotonId;
+        partner.PlayerSettings = LitJson.JsonMapper.ToJson(settings);
+
+        // The pair met, the room keeps a seat for the other pair's leader, who finds it in the SQL lobby.
+        var rival = Device("rival", 900000502);
+        OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); partner.Service(); return host.CurrentRoom.MaxPlayers == 3; }, rival);
+        OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); partner.Service(); if (rival.IsJoinedLobby) rival.JoinRoom(PhotonRoom.DoublesPasscode, 0, doublesQuestId, 3, 1, 1); return rival.IsJoinedRoom; }, rival);
+        Assert.False(task.IsFinished, task.Error.ToString());
+
+        rival.Disconnect();
+        partner.Disconnect();
+        host.Disconnect();
+        UnityEngine.PlayerLoop.Reset();
+    }
+
+    [Fact]
     public void TwoPlayersReadyInARaidRoomStartItsBattleWithTheBossAndSpendTheirTickets()
     {
         // Started and logged in (a new player has one raid ticket), this Player makes a raid room and gets ready in it.
