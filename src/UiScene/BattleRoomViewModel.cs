@@ -40,7 +40,27 @@ namespace UiScene
 		/// </summary>
 		public Player PartnerSlave { get; private set; }
 
-		public int PlayerCount { get { return QuestData != null ? QuestData.PlayerCount : 0; } }
+		/// <summary>
+		/// A raid's seats are its players' and the boss's.
+		/// </summary>
+		public int PlayerCount
+		{
+			get
+			{
+				if (QuestData == null)
+				{
+					return 0;
+				}
+				switch (QuestData.BattleMode)
+				{
+				case BattleMode.TwoPlayersRaid:
+					return 3;
+				case BattleMode.ThreePlayersRaid:
+					return 4;
+				}
+				return QuestData.PlayerCount;
+			}
+		}
 
 		public bool IsInRoom
 		{
@@ -94,8 +114,9 @@ namespace UiScene
 		}
 
 		/// <summary>
-		/// The room a quest category opens: ranking and raid quests match strangers, friend quests
-		/// open a friend room, the rest are played offline.
+		/// The room a quest category opens: ranking and raid quests match strangers (a two-on-two
+		/// ranking quest as a pair from its partner room), friend quests open a friend room, the
+		/// rest are played offline.
 		/// </summary>
 		public static RoomMode GetRoomMode(QuestData quest)
 		{
@@ -106,7 +127,7 @@ namespace UiScene
 			switch (quest.QuestCategory)
 			{
 			case QuestCategory.Ranking:
-				return RoomMode.RankingBattle;
+				return quest.BattleMode == BattleMode.TwoOnTwo ? RoomMode.PartnerMatching : RoomMode.RankingBattle;
 			case QuestCategory.Friend:
 				return RoomMode.Friend;
 			case QuestCategory.Raid:
@@ -116,10 +137,11 @@ namespace UiScene
 		}
 
 		/// <summary>
-		/// Friend room, once ready: this player's settings (deck, dice, items, helper) go up as its
-		/// player property, which tells the room it is ready. The master waits (null) until the room
-		/// is full and every player in it ready, then seats them and posts the battle's settings; the
-		/// task syncs them (a guest waits for the master's) and starts the battle on the server.
+		/// Friend or raid room, once ready: this player's settings (deck, dice, items, helper) go up as
+		/// its player property, which tells the room it is ready. The master waits (null) until the
+		/// room is full and every player in it ready, then seats them (a raid's boss in the last seat)
+		/// and posts the battle's settings; the task syncs them (a guest waits for the master's) and
+		/// starts the battle on the server (a raid's through BattleRaidStart, which spends its ticket).
 		/// </summary>
 		public WebApi.WebApiTask ApiTaskStartFriendBattle(int deckIndex, int diceId, List<int> items, PlayerListItemViewModel helper)
 		{
@@ -135,10 +157,17 @@ namespace UiScene
 				{
 					return null;
 				}
-				room.ChangePasscodeForFriendBattleStart(photon);
+				if (RoomMode == RoomMode.RaidMatching)
+				{
+					room.ChangePasscodeForRaidBattleStart(photon);
+				}
+				else
+				{
+					room.ChangePasscodeForFriendBattleStart(photon);
+				}
 				room.DetermineBattlePlayers(photon, DummyNpcIdList);
 			}
-			return new WebApi.BattleMultiStartTask(diceId, items, helper != null ? helper.Id : 0);
+			return new WebApi.BattleMultiStartTask(diceId, items, helper != null ? helper.Id : 0, RoomMode == RoomMode.RaidMatching);
 		}
 
 		/// <summary>
@@ -176,6 +205,11 @@ namespace UiScene
 				if (index >= 0 && index < Players.Length)
 				{
 					Players[index] = seat;
+				}
+				if (partnerId == 0 && RoomMode == RoomMode.PartnerMatching && player.IsMasterClient == false && photon.LocalPlayer.IsMasterClient)
+				{
+					// The partner room's host takes the other player as its partner.
+					photon.PartnerId = partnerId = seat.Id;
 				}
 				if (partnerId != 0 && seat.Id == partnerId)
 				{
