@@ -73,7 +73,6 @@ public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposa
             PlayerViewModel player = battle.Players[me];
             UI.BattleCard pick = Object.FindObjectsOfType<UI.BattleCard>().FirstOrDefault(c => c.GetComponentInParent<UI.CardHandManager>() != null && c.GetComponentInParent<UI.CardDrawManager>() == null
                 && c.Card != null && player.DrawnCards.Contains(c.Card.Card.UniqueId) && c.Card.Card.BattlePrice <= player.Coin);
-            System.Console.WriteLine(frame + " turn coin " + player.Coin + " drawn " + string.Join(",", player.DrawnCards) + " talon " + player.CardsInTalon.Count + " pick " + (pick != null) + " hands " + string.Join(";", Object.FindObjectsOfType<UI.BattleCard>().Select(c => (c.GetComponentInParent<UI.CardHandManager>() == null ? "-" : c.GetComponentInParent<UI.CardHandManager>().name) + ":" + (c.Card == null ? "null" : c.Card.Card.UniqueId + "/" + c.Card.Card.BattlePrice))) + " confirmed " + (scene.enemyInfo.GetConfirmedCard() != null) + " lit " + Object.FindObjectsOfType<BattleStageCard>().Count(c => c.TouchEffectActive) + " confirm " + (TestData.Button(UI.EButtonID.Battle_Confirm) != null));
             if (pick == null) continue;
             BattleStageCard place = Object.FindObjectsOfType<BattleStageCard>().FirstOrDefault(c => c.TouchEffectActive);
             // The landmark row is shown when a landmark can be built: the switch button shows the hand.

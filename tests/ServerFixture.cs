@@ -53,6 +53,11 @@ public class LinkServerFixture : IDisposable
 
     public LinkServerFixture()
     {
+        // Each test class plays as a new player on a new device: what the class before saved is forgotten.
+        string saves = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+        if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        Directory.CreateDirectory(saves);
+        UnityEngine.PlayerPrefs.DeleteAll();
         Start();
     }
 
