@@ -17,7 +17,7 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         TestData.EndProgram();
     }
 
-    static bool Frames(System.Func<bool> done, int max = 4000)
+    internal static bool Frames(System.Func<bool> done, int max = 4000)
     {
         for (int i = 0; i < max && !done(); i++)
         {
@@ -35,7 +35,7 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     }
 
     /// <summary>Goes Home as a first start does (Start, OK on the pop-up: the download, Start) and waits for the town.</summary>
-    static HomeScene GoHome()
+    internal static HomeScene GoHome()
     {
         AssetBundles.AssetBundleManager.CleanCache();
         TestData.StartProgram();

@@ -6,8 +6,11 @@ using UnityEngine;
 
 public static partial class EngineContent
 {
+    static partial void LayDeckEditContent();
+
     static partial void LayTutorialContent()
     {
+        LayDeckEditContent();
         // Home past the tutorial opens the information (a web view, a prefab of its own) once: its close button.
         var system = Object.FindObjectOfType<Engine>().ManagerPrefabs.First(p => p.name == "UIManager").GetComponent<UIManager>().SystemUiPrefab.GetComponent<UI.SystemUi>();
         if (system.WebViewMenuPrefab.GetComponentsInChildren<UI.ButtonBase>(true).Length == 0)

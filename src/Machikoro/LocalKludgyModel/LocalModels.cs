@@ -27,7 +27,7 @@ namespace Machikoro.LocalKludgyModel
 		public int HelpFlags3;
 		public ulong AnalysisFlags;
 		public int LocalTeamMemberStatus;
-		public int LastBattleDeckId;
+		public int LastBattleDeckId = MachikoroViewModel.MinBattleDeckIndex;
 		public long LoginAt;
 		public int LoginDays;
 		public List<ulong> ConfirmedFriendIds = new List<ulong>();
