@@ -133,7 +133,7 @@ public class Catalog
     public int[] StarterCards { get; set; } = { 101, 103 };
     public int StarterGold { get; set; } = 1000;
     public int StarterDiamond { get; set; } = 50;
-    public int[] Quests { get; set; } = { 1001001, 5001001, 1001, 1002, 1003, 1004, 7001001, 7002001 };
+    public int[] Quests { get; set; } = { 1001001, 5001001, 1001, 1002, 1003, 1004, 7001001, 7002001, 1001002, 1001003, 1001004, 1001005, 1001006, 1001007 };
     public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 101, 102, 103, 104, 105, 106 } } };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
