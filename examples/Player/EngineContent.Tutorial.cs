@@ -51,6 +51,10 @@ public static partial class EngineContent
             if (places.All(p => p.transform.localPosition == Vector3.zero))
                 for (int i = 0; i < places.Length; i++) places[i].transform.localPosition = new Vector3(i % 12 * 10 - 55, i / 12 * 10 - 20, 100);
         }
+        // The tutorial's gachas (products 1 and 2): their draw button, which the guide points at.
+        foreach (int gacha in new[] { 1, 2 })
+            Resources.Load<GameObject>("GachaResource_" + gacha).GetComponent<UI.GachaMenuMaterialData>().GachaButtonPrefab
+                .GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Single_Gacha;
         GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
         if (assets.GetComponents<SceneAssets>().Length > 0) return;
         assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };

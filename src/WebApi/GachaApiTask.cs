@@ -6,7 +6,7 @@ using Machikoro;
 namespace WebApi
 {
     /// <summary>
-    /// ガチャを引き、在庫と次に引ける時間が変わるのでガチャ一覧を取り直す
+    /// ガチャを引き、在庫と次に引ける時間が変わるのでガチャ一覧を取り直す (チュートリアルのガチャはチュートリアルの次の段階で引く)
     /// </summary>
     public class GachaApiTask : AppWebApiTask
     {
@@ -23,6 +23,12 @@ namespace WebApi
 
         public override IEnumerator TaskCoroutine()
         {
+            // The tutorial's gacha draws through the tutorial's step, which moves the tutorial on.
+            GameProgress tutorialStep = TutorialManager.Instance.CurrentProgress.GetGachaTutorialGameProgress();
+            if (TutorialManager.Instance.IsPlaying && tutorialStep != GameProgress.None)
+            {
+                return RunSteps(new Func<WebApiBase>[] { () => new TutorialNextGacha(GachaId, tutorialStep) });
+            }
             return RunSteps(new Func<WebApiBase>[] {
                 () => new GachaGachaIdBuy(GachaId, Count),
                 () => new GachaList(),

@@ -135,6 +135,9 @@ public class Catalog
     public int StarterDiamond { get; set; } = 50;
     public int[] Quests { get; set; } = { 1001001, 5001001, 1001, 1002, 1003, 1004, 7001001, 7002001, 1001002, 1001003, 1001004, 1001005, 1001006, 1001007 };
     public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 101, 102, 103, 104, 105, 106 } } };
+    // The tutorial's gachas (the client's tutorial products 1 and 2): the first gacha's buildings, the character gacha's characters.
+    public List<GachaData> TutorialGachas { get; set; } = new List<GachaData> { new GachaData { Id = 1, Price = 0, Cards = new[] { 102, 104, 105, 106 } },
+        new GachaData { Id = 2, Price = 0, Cards = new[] { 301, 302, 303 } } };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
         new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
@@ -255,6 +258,8 @@ public class GameState
 
     private ulong NextId() => saved.NextId++;
     public ulong NewTeamId() => NextId();
+    public ulong NewCardId() => NextId();
+    public List<GachaData> TutorialGachas => catalog.TutorialGachas;
     public List<TeamData> Teams => saved.Teams;
     public List<ReportData> Reports => saved.Reports;
     public IEnumerable<PlayerData> AllPlayers => saved.Players;

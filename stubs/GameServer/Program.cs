@@ -140,6 +140,7 @@ public class Api
         if (path == "player/#/report") return Reports.Report(state, Me(req), ulong.Parse(req.Path[1]), req.Str("message"));
         if (path == "battle/helper/list") return Helpers.List(state, Me(req));
         if (path.StartsWith("friends") && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
+        if (path.StartsWith("tutorial/next/") && Tutorial.Dispatch(state, Me(req), req, path) is JsonNode tutorialAnswer) return tutorialAnswer;
         switch (path)
         {
         case "version/check":
