@@ -55,6 +55,8 @@ public static partial class EngineContent
         foreach (int gacha in new[] { 1, 2 })
             Resources.Load<GameObject>("GachaResource_" + gacha).GetComponent<UI.GachaMenuMaterialData>().GachaButtonPrefab
                 .GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Single_Gacha;
+        // The quest list's decide button as the battle menu's guide names it (beside the one the menus lay).
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleMenu") new GameObject("QuestButtons").AddComponent<QuestDecideButton>();
         GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
         if (assets.GetComponents<SceneAssets>().Length > 0) return;
         assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };
@@ -91,5 +93,23 @@ class BattleCardButtonName : MonoBehaviour
         UI.BattleCard card = GetComponent<UI.BattleCard>();
         // The draw's flying copies are left unnamed: the hand and the landmark row hold the cards a press picks.
         if (card.Card != null && card.Card.Card != null && GetComponentInParent<UI.CardDrawManager>() == null) card.CardButton.name = card.Card.Card.Bid;
+    }
+}
+
+/// <summary>Gives the quest list's detail a decide button of the id the tutorial's guide points at (Common_Window_Ok, which the
+/// quest list takes as its decide), registered with the scene.</summary>
+class QuestDecideButton : MonoBehaviour
+{
+    void Update()
+    {
+        foreach (UI.BattleMenuQuestSelectForSingleDetaile detail in Object.FindObjectsOfType<UI.BattleMenuQuestSelectForSingleDetaile>())
+        {
+            if (detail.DecideButton == null || detail.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Common_Window_Ok)) continue;
+            var decide = new GameObject("QuestDecide");
+            decide.transform.SetParent(detail.DecideButton.transform, false);
+            var button = decide.AddComponent<UI.ButtonBase>();
+            button.ButtonID = UI.EButtonID.Common_Window_Ok;
+            Engine.SceneBase.RegisterButton(button);
+        }
     }
 }
