@@ -6,8 +6,11 @@ using UnityEngine;
 
 public static partial class EngineContent
 {
+    static partial void LayDeckEditContent();
+
     static partial void LayTutorialContent()
     {
+        LayDeckEditContent();
         // Home past the tutorial opens the information (a web view, a prefab of its own) once: its close button.
         var system = Object.FindObjectOfType<Engine>().ManagerPrefabs.First(p => p.name == "UIManager").GetComponent<UIManager>().SystemUiPrefab.GetComponent<UI.SystemUi>();
         if (system.WebViewMenuPrefab.GetComponentsInChildren<UI.ButtonBase>(true).Length == 0)
@@ -49,6 +52,12 @@ public static partial class EngineContent
             if (places.All(p => p.transform.localPosition == Vector3.zero))
                 for (int i = 0; i < places.Length; i++) places[i].transform.localPosition = new Vector3(i % 12 * 10 - 55, i / 12 * 10 - 20, 100);
         }
+        // The tutorial's gachas (products 1 and 2): their draw button, which the guide points at.
+        foreach (int gacha in new[] { 1, 2 })
+            Resources.Load<GameObject>("GachaResource_" + gacha).GetComponent<UI.GachaMenuMaterialData>().GachaButtonPrefab
+                .GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Single_Gacha;
+        // The quest list's decide button as the battle menu's guide names it (beside the one the menus lay).
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleMenu") new GameObject("QuestButtons").AddComponent<QuestDecideButton>();
         GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
         if (assets.GetComponents<SceneAssets>().Length > 0) return;
         assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };
@@ -85,5 +94,23 @@ class BattleCardButtonName : MonoBehaviour
         UI.BattleCard card = GetComponent<UI.BattleCard>();
         // The draw's flying copies are left unnamed: the hand and the landmark row hold the cards a press picks.
         if (card.Card != null && card.Card.Card != null && GetComponentInParent<UI.CardDrawManager>() == null) card.CardButton.name = card.Card.Card.Bid;
+    }
+}
+
+/// <summary>Gives the quest list's detail a decide button of the id the tutorial's guide points at (Common_Window_Ok, which the
+/// quest list takes as its decide), registered with the scene.</summary>
+class QuestDecideButton : MonoBehaviour
+{
+    void Update()
+    {
+        foreach (UI.BattleMenuQuestSelectForSingleDetaile detail in Object.FindObjectsOfType<UI.BattleMenuQuestSelectForSingleDetaile>())
+        {
+            if (detail.DecideButton == null || detail.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Common_Window_Ok)) continue;
+            var decide = new GameObject("QuestDecide");
+            decide.transform.SetParent(detail.DecideButton.transform, false);
+            var button = decide.AddComponent<UI.ButtonBase>();
+            button.ButtonID = UI.EButtonID.Common_Window_Ok;
+            Engine.SceneBase.RegisterButton(button);
+        }
     }
 }

@@ -148,11 +148,14 @@ public class Catalog
     public int[] StarterCards { get; set; } = { 101, 103 };
     public int StarterGold { get; set; } = 1000;
     public int StarterDiamond { get; set; } = 50;
-    public int[] Quests { get; set; } = { 1001001, 5001001, 1001, 1002, 1003, 1004, 7001001, 7002001, 4001001, 10001001 };
+    public int[] Quests { get; set; } = { 1001001, 5001001, 1001, 1002, 1003, 1004, 7001001, 7002001, 4001001, 10001001, 1001002, 1001003, 1001004, 1001005, 1001006, 1001007 };
     // The raid quests, each with the item (its ticket) every player spends to start it, and the items a new player has.
     public Dictionary<int, int> RaidTickets { get; set; } = new Dictionary<int, int> { [10001001] = 3 };
     public Dictionary<int, int> StarterItems { get; set; } = new Dictionary<int, int> { [3] = 1 };
     public List<GachaData> Gachas { get; set; } = new List<GachaData> { new GachaData { Id = 20001, Price = 100, Cards = new[] { 101, 102, 103, 104, 105, 106 } } };
+    // The tutorial's gachas (the client's tutorial products 1 and 2): the first gacha's buildings, the character gacha's characters.
+    public List<GachaData> TutorialGachas { get; set; } = new List<GachaData> { new GachaData { Id = 1, Price = 0, Cards = new[] { 102, 104, 105, 106 } },
+        new GachaData { Id = 2, Price = 0, Cards = new[] { 301, 302, 303 } } };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
         new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
@@ -306,6 +309,8 @@ public partial class GameState
 
     private ulong NextId() => saved.NextId++;
     public ulong NewTeamId() => NextId();
+    public ulong NewCardId() => NextId();
+    public List<GachaData> TutorialGachas => catalog.TutorialGachas;
     public List<TeamData> Teams => saved.Teams;
     public List<ReportData> Reports => saved.Reports;
     public List<KpiData> Kpi => saved.Kpi;
