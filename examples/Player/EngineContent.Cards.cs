@@ -53,6 +53,6 @@ class CardName : MonoBehaviour
     {
         UI.BuildingListButton button = GetComponent<UI.BuildingListButtonRoot>().ButtonScript;
         Machikoro.CardViewModel card = button.GetCard();
-        if (card != null) button.Button.name = "card_" + card.Id;
+        if (card != null && !(UiSceneManager.Instance.TopSceneView is UiScene.UiSceneDeckEdit)) button.Button.name = "card_" + card.Id; // the deck editor names them by card (CardRowName)
     }
 }

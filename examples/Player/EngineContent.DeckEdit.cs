@@ -64,19 +64,16 @@ public static partial class EngineContent
         {
             UI.CommonMenuUi common = UIManager.Instance.GetCommonMenuUi();
             UI.CardListRoot window = common == null ? null : common.CardListWindow;
-            if (window == null || window.BuyList.MaxIconsCreated > 0) return;
+            if (window == null || window.TabGroup.ButtonList.Length > 0) return;
             UI.BuildingListButtonRoot row = window.BuyList.ObjectPrefab.GetComponentInChildren<UI.BuildingListButtonRoot>(true);
-            if (row.GetComponents<CardRowName>().Length == 0)
-            {
-                LayCardButton(row, UI.EButtonID.Building_Type);
-                row.gameObject.AddComponent<CardRowName>();
-            }
-            window.BuyList.MaxIconsCreated = 12;
+            // The card growth content may have laid the rows already (their buttons named by card id there).
+            if (row.GetComponents<CardName>().Length == 0) LayCardButton(row, UI.EButtonID.Building_Type);
+            row.gameObject.AddComponent<CardRowName>();
+            if (window.BuyList.MaxIconsCreated == 0) window.BuyList.MaxIconsCreated = 12;
             ((RectTransform)window.BuyList.transform).sizeDelta = new Vector2(100f, 2000f);
             // The list made its rows when the common menu was made: it makes them again, from the laid row, when next used.
             typeof(UI.BuildingList).GetField("maskComponent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(window.BuyList, null);
             UI.CardListTabButtonGroup tabs = window.TabGroup;
-            if (tabs.ButtonList.Length > 0) return;
             tabs.ButtonList = Enumerable.Range(0, 3).Select(i => LiveChild(tabs.gameObject, "Tab" + i).AddComponent<UI.ButtonBase>()).ToArray();
             tabs.ButtonTextList = tabs.ButtonList.Select(b => LiveChild(b.gameObject, "Text").AddComponent<UnityEngine.UI.Text>()).ToArray();
         }
@@ -97,7 +94,7 @@ public static partial class EngineContent
         {
             var root = GetComponent<UI.BuildingListButtonRoot>();
             Machikoro.CardViewModel card = root.GetCard();
-            if (card != null) root.ButtonScript.Button.name = card.Bid + (root.AddedLabel != null && root.AddedLabel.activeSelf ? "_in_deck" : "");
+            if (card != null && UiSceneManager.Instance.TopSceneView is UiScene.UiSceneDeckEdit) root.ButtonScript.Button.name = card.Bid + (root.AddedLabel != null && root.AddedLabel.activeSelf ? "_in_deck" : "");
         }
     }
 }
