@@ -64,7 +64,7 @@ public static partial class EngineContent
         {
             UI.CommonMenuUi common = UIManager.Instance.GetCommonMenuUi();
             UI.CardListRoot window = common == null ? null : common.CardListWindow;
-            if (window == null || window.TabGroup.ButtonList.Length > 0) return;
+            if (window == null || window.TabGroup.ButtonList.Length > 0 || !(UiSceneManager.Instance.TopSceneView is UiScene.UiSceneDeckEdit)) return;
             UI.BuildingListButtonRoot row = window.BuyList.ObjectPrefab.GetComponentInChildren<UI.BuildingListButtonRoot>(true);
             // The card growth content may have laid the rows already (their buttons named by card id there).
             if (row.GetComponents<CardName>().Length == 0) LayCardButton(row, UI.EButtonID.Building_Type);
