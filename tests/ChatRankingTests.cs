@@ -47,13 +47,15 @@ public class ChatRankingTests : IClassFixture<LinkServerFixture>, System.IDispos
         Assert.Equal(gold + 100, vm.PlayerInfo.Gold);
         Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new RankingApiTask()).Error);
 
-        // This period: the rival alone has points, in its league; the player, with none yet, is in league S now.
+        // This period: the rival has points, in its league; the player, with none yet, is not listed and is in league S now.
+        // (Players of earlier tests may be listed too.)
         var current = vm.RankingIndividual;
-        Assert.Equal(new[] { rivalId }, current.Rankers.Select(r => r.Id));
-        Assert.Equal(RankingLeagueType.C, current.Rankers[0].Ranking.League);
-        Assert.Equal(30, current.Rankers[0].Ranking.Point);
+        var rivalRow = current.Rankers.Single(r => r.Id == rivalId);
+        Assert.DoesNotContain(current.Rankers, r => r.Id == vm.PlayerInfo.PlayerId);
+        Assert.Equal(RankingLeagueType.C, rivalRow.Ranking.League);
+        Assert.Equal(30, rivalRow.Ranking.Point);
         Assert.Equal(RankingLeagueType.S, current.MyPlayer.Ranking.League);
-        Assert.Equal("Alpha", vm.RankingTeam.Rankers.Single().Name);
+        Assert.Contains(vm.RankingTeam.Rankers, r => r.Name == "Alpha");
         Assert.Equal(30, vm.RankingTeam.MyTeam.Ranking.Point);
 
         // The last period: the player first with its 250 points, played in league D; the team plays in league S now.
