@@ -1,6 +1,6 @@
 // The battle menu's engine content that is not shipped, beyond the friend room's (EngineContent.Online.cs): the
 // quest groups' rows (ranking, friend) with their detail buttons, the quest buttons' texts, the map detail's quest,
-// the matching choice's buttons, the friend sub-menu's buttons, the helper select's rows, and the event and raid groups' rows.
+// the matching choice's buttons, the friend sub-menu's buttons, the helper select's rows, the event and raid groups' rows, and the quest room's item buttons.
 using System.Linq;
 using UnityEngine;
 
@@ -41,6 +41,10 @@ public static partial class EngineContent
         var detail = menu.MapDetailePrefab.GetComponent<UI.BattleMenuMapDetail>();
         LayMenuObjects(detail.QuestPrefab.GetComponent<UI.BattleMenuQuestButton>(), 1);
         MenuButton(detail.gameObject, UI.EButtonID.Common_Back);
+        // The quest room's item buttons (BattleMenuSelectItemButton00 ..), one an item of the room's list.
+        var info = menu.QuestInfoPrefab.GetComponents<UI.BattleMenuQuestInfo>().FirstOrDefault() ?? menu.QuestInfoPrefab.AddComponent<UI.BattleMenuQuestInfo>();
+        MenuArray(info, "ItemList", Enumerable.Range(0, 5).Select(i => "Item" + i).ToArray());
+        for (int i = 0; i < info.ItemList.Length; i++) info.ItemList[i].ButtonBase.ButtonID = UI.EButtonID.BattleMenuSelectItemButton00 + i;
     }
 }
 

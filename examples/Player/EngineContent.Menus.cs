@@ -518,6 +518,14 @@ public static partial class EngineContent
             // A title's row selects it (the view reads the row from the button).
             titleRow.gameObject.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.PlayerTitleSelectListButton;
             break;
+        case UI.DiceSelectList diceList:
+            diceList.RowNum = 4; // the player's dice shown at once
+            break;
+        case UI.DiceListButton diceRow:
+            // A die's row selects it; named by its die (Dice0, Dice1 ...).
+            diceRow.ButtonID = UI.EButtonID.DiceListButtonId;
+            diceRow.gameObject.AddComponent<DiceRowName>();
+            break;
         case UI.PlayerTitleDetailWindowMenu titleDetail:
             MenuButton(titleDetail.gameObject, UI.EButtonID.Common_Back); // the window's own close
             break;
@@ -667,5 +675,14 @@ class UnderPopUp : MonoBehaviour
         if (popUp && !covered) { was = button.interactable; button.interactable = false; }
         else if (!popUp && covered) button.interactable = was;
         covered = popUp;
+    }
+}
+
+/// <summary>Names a dice select's row after the die it shows, so that a press can name it.</summary>
+class DiceRowName : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        name = "Dice" + GetComponent<UI.DiceListButton>().DiceId;
     }
 }

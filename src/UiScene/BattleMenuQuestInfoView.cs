@@ -102,6 +102,16 @@ namespace UiScene
 				EngineSingleton<UiSceneManager>.Instance.CreateScene(sceneId, SceneId);
 				return true;
 			}
+			foreach (BattleMenuQuestInfoItemButton item in battleMenu.QuestInfo.ItemList ?? new BattleMenuQuestInfoItemButton[0])
+			{
+				if (item != null && buttonPressed == item.ButtonBase)
+				{
+					// An item's button takes the item into the battle, or leaves it again.
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
+					item.SetIsUseItem(!item.IsSelected);
+					return true;
+				}
+			}
 			if (buttonPressed == battleMenu.QuestInfo.ReadyButton)
 			{
 				AudioManager.PlaySystemSound((int)Sound.SeId.SE_04);
@@ -109,7 +119,7 @@ namespace UiScene
 				{
 					// A solo quest is played against the computer: no room to match in.
 					DiceSelectMenuMainViewModel dice = GetViewModel<DiceSelectMenuMainViewModel>((int)UiSceneId.DiceSelectMenuMain);
-					MachikoroClient.ViewModel.UpdateBattlePlayerSettings(viewModel.DeckIndex, dice.SelectDiceId, new List<int>(), viewModel.Helper);
+					MachikoroClient.ViewModel.UpdateBattlePlayerSettings(viewModel.DeckIndex, dice.SelectDiceId, battleMenu.QuestInfo.GetEnabledItemIdList(), viewModel.Helper);
 					MachikoroClient.ViewModel.SetNextQuestId(viewModel.Room.QuestId);
 					isStartingComBattle = ExecWebApiTask(new WebApi.BattleComStartTask(viewModel.Room.QuestId, 1, 0, viewModel.Helper));
 					return true;
@@ -118,7 +128,7 @@ namespace UiScene
 				// A partner room's master leads the pair, unless its leader has left to search (it is the partner).
 				PhotonClient photon = EngineSingleton<PhotonManager>.Instance.Client;
 				bool isDoublesHost = photon.LocalPlayer.IsMasterClient && photon.RoomSearchPartnerId == 0;
-				GetViewModel<BattleMenuQuestMatchingViewModel>(sceneId).Setup(SceneId, viewModel.Room.QuestId, viewModel.DeckIndex, new List<int>(), viewModel.Helper, isDoublesHost);
+				GetViewModel<BattleMenuQuestMatchingViewModel>(sceneId).Setup(SceneId, viewModel.Room.QuestId, viewModel.DeckIndex, battleMenu.QuestInfo.GetEnabledItemIdList(), viewModel.Helper, isDoublesHost);
 				ChangeNextScene(sceneId, false);
 				return true;
 			}

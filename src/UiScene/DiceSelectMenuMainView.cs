@@ -269,9 +269,10 @@ namespace UiScene
 			
 			if (yes)
 			{
-				// Only now is the choice written to the view model; the scene closes on the next
-				// tick in ExecSelected.
+				// Only now is the choice written to the view model and posted; the scene closes in
+				// ExecSelected once the post's screen is gone.
 				viewModel.UpdateDiceInfo(selectedDiceId);
+				ExecWebApi(new WebApi.PlayerDice(selectedDiceId));
 				
 				this.state = State.Selected;
 				

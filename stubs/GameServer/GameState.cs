@@ -42,6 +42,7 @@ public class PlayerData
     public string Name { get; set; } = "";
     public string Comment { get; set; } = "";
     public int AvatarId { get; set; }
+    public int DiceId { get; set; }
     public int Level { get; set; } = 1;
     public int Exp { get; set; }
     public int Gold { get; set; }
@@ -171,6 +172,12 @@ public class Catalog
         new ShopProduct { Id = 10, Group = "TicketChara", Cost = new ItemAmount { Type = "Ticket", Num = 3 }, Product = new[] { new ItemAmount { Type = "Card", Id = 302, Num = 1 } } },
         new ShopProduct { Id = 11, Group = "TicketDeco", Cost = new ItemAmount { Type = "Ticket", Num = 1 }, Product = new[] { new ItemAmount { Type = "Flag", Id = 1, Num = 1 } } },
         new ShopProduct { Id = 12, Group = "TicketDice", Cost = new ItemAmount { Type = "Ticket", Num = 2 }, Product = new[] { new ItemAmount { Type = "Item", Id = 0, Num = 1 } } },
+        // The battle items of the quest room (ids 20000 + the battle item's), bought for a battle at its start.
+        new ShopProduct { Id = 20001, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 100 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 1, Num = 1 } } },
+        new ShopProduct { Id = 20002, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 100 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 2, Num = 1 } } },
+        new ShopProduct { Id = 20003, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 100 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 3, Num = 1 } } },
+        new ShopProduct { Id = 20004, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 100 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 4, Num = 1 } } },
+        new ShopProduct { Id = 20005, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 300 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 5, Num = 1 } } },
     };
     public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
     public int ExpPerLevel { get; set; } = 100;

@@ -187,6 +187,8 @@ public class Api
         case "player/avatar":
             Me(req).AvatarId = (int)req.Long("avatar_id", Me(req).AvatarId);
             return new JsonObject { ["player"] = state.Status(Me(req)) };
+        case "player/dice":
+            return Loadout.PickDice(state, Me(req), (int)req.Long("dice_id"));
         case "player/#":
             return new JsonObject { ["player"] = state.Profile(state.PlayerById(ulong.Parse(req.Path[1]))) };
         case "player/search/sid/#":
@@ -256,6 +258,7 @@ public class Api
         case "items/#/use":
             return state.UseItem(Me(req), int.Parse(req.Path[1]));
         case "battle/com/start":
+            Loadout.Spend(state, Me(req), Loadout.Csv(req.Str("items")), Loadout.Csv(req.Str("battle_shop_items")));
             return state.BattleComStart(Me(req), (int)req.Long("quest_id"), req.Str("settings"));
         case "battle/com/result":
             return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), req.Str("battle_check") ?? "");
@@ -267,6 +270,7 @@ public class Api
         case "battle/multi/fail/result":
             return state.BattleFail(Me(req), (ulong)req.Long("battle_id"));
         case "battle/multi/start":
+            Loadout.SpendMember(state, Me(req), req.Str("detail_json"));
             return state.BattleMultiStart(Me(req), req.Str("room_id"), (int)req.Long("quest_id"), req.Str("detail_json"), req.Str("settings"));
         case "battle/multi/result":
             return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), null);
