@@ -18,7 +18,7 @@ public class BattleSceneTests : IClassFixture<LinkServerFixture>, IDisposable
 
     /// <summary>Taps the button, as the Player's --press does, runs frames until the top screen is a T, and taps the
     /// screen as many times as its first-visit help asks.</summary>
-    static void Open<T>(UI.ButtonBase button, int helpPages = 0) where T : UiSceneView
+    internal static void Open<T>(UI.ButtonBase button, int helpPages = 0) where T : UiSceneView
     {
         Assert.NotNull(button);
         button.onReleased.Invoke();

@@ -177,7 +177,7 @@ public class Catalog
         new ShopProduct { Id = 20002, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 100 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 2, Num = 1 } } },
         new ShopProduct { Id = 20003, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 100 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 3, Num = 1 } } },
         new ShopProduct { Id = 20004, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 100 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 4, Num = 1 } } },
-        new ShopProduct { Id = 20005, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 300 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 5, Num = 1 } } },
+        new ShopProduct { Id = 20005, Group = "BattleOneTimeItem", Cost = new ItemAmount { Type = "Gold", Num = 700 }, Product = new[] { new ItemAmount { Type = "BattleOneTimeItem", Id = 5, Num = 1 } } },
     };
     public List<MissionData> Missions { get; set; } = new List<MissionData> { new MissionData { Id = 1, Reward = new ItemAmount { Type = "Gold", Num = 100 } } };
     public int ExpPerLevel { get; set; } = 100;
