@@ -18,23 +18,26 @@ public static class Loadout
         return new JsonObject { ["player"] = state.Status(me) };
     }
 
-    /// <summary>Spends the items and the battle items' prices of a battle start; nothing is spent when one is short.</summary>
-    public static void Spend(GameState state, PlayerData me, IEnumerable<int> items, IEnumerable<int> shopItems)
+    /// <summary>Starts a battle (start) that takes along the items and battle items, and spends them, the items one each and
+    /// the battle items at their prices; when one is short, or the start fails, nothing is spent.</summary>
+    public static JsonObject Spend(GameState state, PlayerData me, IEnumerable<int> items, IEnumerable<int> shopItems, Func<JsonObject> start)
     {
         foreach (var item in items.GroupBy(id => id))
             if (me.Items.GetValueOrDefault(item.Key) < item.Count()) throw new ApiError("ITEM_0001", "no such item left");
         var products = shopItems.Select(id => state.Catalog.Shop.FirstOrDefault(x => x.Id == id && x.Group == "BattleOneTimeItem")
             ?? throw new ApiError("SHOP_0001", "no such battle item")).ToList();
         if (products.Where(x => x.Cost.Type == "Gold").Sum(x => x.Cost.Num) > me.Gold) throw new ApiError("SHOP_0003", "not enough gold");
+        JsonObject answer = start();
         foreach (int id in items) me.Items[id]--;
         foreach (var product in products) state.Pay(me, product.Cost);
+        return answer;
     }
 
-    /// <summary>A room battle's start: spends what the player's own entry of the members' details takes along.</summary>
-    public static void SpendMember(GameState state, PlayerData me, string detailJson)
+    /// <summary>A room battle's start: what the player's own entry of the members' details takes along is spent.</summary>
+    public static JsonObject SpendMember(GameState state, PlayerData me, string detailJson, Func<JsonObject> start)
     {
         var detail = JsonNode.Parse(detailJson ?? "[]").AsArray().FirstOrDefault(d => (string)d["player_id"] == me.Id.ToString());
-        if (detail != null) Spend(state, me, Ids(detail["items"]), Ids(detail["battle_shop_items"]));
+        return Spend(state, me, Ids(detail?["items"]), Ids(detail?["battle_shop_items"]), start);
     }
 
     /// <summary>The ids of a list as a solo start sends it, a text of ids and commas.</summary>

@@ -258,8 +258,8 @@ public class Api
         case "items/#/use":
             return state.UseItem(Me(req), int.Parse(req.Path[1]));
         case "battle/com/start":
-            Loadout.Spend(state, Me(req), Loadout.Csv(req.Str("items")), Loadout.Csv(req.Str("battle_shop_items")));
-            return state.BattleComStart(Me(req), (int)req.Long("quest_id"), req.Str("settings"));
+            return Loadout.Spend(state, Me(req), Loadout.Csv(req.Str("items")), Loadout.Csv(req.Str("battle_shop_items")),
+                () => state.BattleComStart(Me(req), (int)req.Long("quest_id"), req.Str("settings")));
         case "battle/com/result":
             return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), req.Str("battle_check") ?? "");
         // An interrupted battle: the one the player started and never closed, to resume or to give up.
@@ -270,8 +270,8 @@ public class Api
         case "battle/multi/fail/result":
             return state.BattleFail(Me(req), (ulong)req.Long("battle_id"));
         case "battle/multi/start":
-            Loadout.SpendMember(state, Me(req), req.Str("detail_json"));
-            return state.BattleMultiStart(Me(req), req.Str("room_id"), (int)req.Long("quest_id"), req.Str("detail_json"), req.Str("settings"));
+            return Loadout.SpendMember(state, Me(req), req.Str("detail_json"),
+                () => state.BattleMultiStart(Me(req), req.Str("room_id"), (int)req.Long("quest_id"), req.Str("detail_json"), req.Str("settings")));
         case "battle/multi/result":
             return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), null);
         case "present/list":
