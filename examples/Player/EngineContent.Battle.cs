@@ -72,6 +72,8 @@ public static partial class EngineContent
         enemyRoot.ChangeCoins = Seats<UI.ChangeCoinList>(assets.UiPrefabs[0].Prefab);
         // The player's own panel's button that hands the player's turns to the auto-play.
         Child(assets.UiPrefabs[0].Prefab, "AutoPlayButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Start_Auto_Play;
+        // The button that opens the stamp window.
+        enemyRoot.ChatButton.ButtonID = UI.EButtonID.Chat_Open;
         // A seat's panel: a placement badge a place, a deck picture a count of cards (none, few, many).
         foreach (UI.BattleEnemyInfo seat in enemyRoot.EnemyList)
         {
@@ -86,6 +88,7 @@ public static partial class EngineContent
             }).ToArray();
             // Its chat balloon shows a stamp in a stamp list's button.
             (seat.ChatBallon.ChatStampPrefab = GameObject.CreatePlaceholder("ChatStampListButton")).AddComponent<UI.ChatStampListButtonRoot>();
+            seat.ChatBallon.gameObject.AddComponent<StampBalloonLog>();
         }
         // The battle log: a speech bubble a seat.
         GameObject log = assets.ScenePrefabs.First(d => d.Prefab.name == BattlePrefabs.KludgyBattleLogCanvas.ToString()).Prefab;

@@ -1,6 +1,7 @@
 // The online part's engine content that is not shipped: the global menu's chat (its open button and its window,
 // with the channel group tabs, the channel list and the conversation list with their rows, the message field
-// and the send button), and its stamp window's list.
+// and the send button), and its stamp window (the stamp type tabs, the list, the send button and the animator), which
+// the battle's chat button opens.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -39,6 +40,45 @@ public static partial class EngineContent
         GameObject stampRow = GameObject.CreatePlaceholder("ChatStampListButton");
         stampRow.AddComponent<UI.ChatStampListButtonRoot>();
         ChatRowList(stamps, stampRow);
+        LayStampWindow(stampRoot, stampRow);
+    }
+
+    /// <summary>The stamp window: its root (hidden until it opens) holds a tab a stamp type, the list (a row's button picks
+    /// a stamp) and the send button; the tabs' and the rows' select groups report to the window's root, and its animator
+    /// plays the show and hide animations, whose ends the window waits for.</summary>
+    static void LayStampWindow(UI.ChatStampRoot stampRoot, GameObject stampRow)
+    {
+        var window = (UI.ChatStampWindow)ChatField(stampRoot, "window");
+        var root = (GameObject)ChatField(window, "root");
+        foreach (string name in new[] { "stampList", "stampTypeButtonGroup", "sendButton", "emptyStampObject" })
+        {
+            object part = ChatField(window, name);
+            (part is GameObject g ? g.transform : ((Component)part).transform).SetParent(root.transform, false);
+        }
+        var tabs = (UI.SelectButtonGroup)ChatField(window, "stampTypeButtonGroup");
+        tabs.gameObject.AddComponent<StampSelectListener>();
+        ChatField(window, "stampTypeButtons", Enum.GetValues(typeof(Machikoro.ChatStampType)).Cast<Machikoro.ChatStampType>().Skip(1).Select(type =>
+        {
+            var tab = Child(tabs.gameObject, "Stamp_" + type).AddComponent<UI.ChatStampTypeButton>();
+            tab.ButtonID = UI.EButtonID.Stamp_Type;
+            ChatField(tab, "Type", type);
+            return SelectTab(tab);
+        }).ToArray());
+        // A row's button is on the object of its stamp's script, which the selected button is asked for.
+        UI.ChatStampListButton stampButton = stampRow.GetComponent<UI.ChatStampListButtonRoot>().GetButton();
+        UnityEngine.Object.DestroyImmediate(((UI.ButtonBase)ChatField(stampButton, "button")).gameObject);
+        var row = (UI.ButtonBase)ChatField(stampButton, "button", stampButton.gameObject.AddComponent<UI.ButtonBase>());
+        row.ButtonID = UI.EButtonID.Stamp_Item;
+        row.ButtonType = UI.EButtonType.Button_Type_Select_Keep;
+        stampButton.gameObject.AddComponent<StampRowName>();
+        GameObject list = ((Component)ChatField(window, "stampList")).gameObject;
+        list.AddComponent<UI.SelectButtonGroup>();
+        list.AddComponent<StampSelectListener>().Stamps = true;
+        ((UI.ButtonBase)ChatField(window, "sendButton")).ButtonID = UI.EButtonID.Stamp_Send;
+        // The animation events reach the window's own object, which holds the animator.
+        ChatField(window, "animator", window.gameObject.AddComponent<Animator>());
+        window.gameObject.AddComponent<StampWindowAnimatorController>();
+        root.SetActive(false);
     }
 
     /// <summary>The chat: the open button, and the window whose root (hidden until it opens) holds the tabs, the lists,
@@ -184,6 +224,75 @@ class ChatChannelName : MonoBehaviour
     {
         UI.ChatChannelItem.DispData data = GetComponent<UI.ChatChannelItem>().GetDispData();
         if (data != null) name = "Channel_" + data.Channeltype;
+    }
+}
+
+/// <summary>The stamp window's animator controller (content that is not shipped): a trigger (Show, Hide) plays its state,
+/// whose clip's end sends the clip's animation event (OnShowingAnimEnd, OnHidingAnimEnd) to the animator's object.</summary>
+class StampWindowAnimatorController : MonoBehaviour
+{
+    static readonly string[][] States = { new[] { "Show", "OnShowingAnimEnd" }, new[] { "Hide", "OnHidingAnimEnd" } };
+    Animator animator;
+    string playing;
+
+    void Awake() { animator = GetComponent<Animator>(); }
+
+    void Update()
+    {
+        foreach (string[] state in States)
+        {
+            if (!animator.GetBool(state[0])) continue;
+            animator.SetBool(state[0], false);
+            animator.Play("Base Layer." + state[0]);
+            playing = state[1];
+            return;
+        }
+        if (playing == null || animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) return;
+        string animationEvent = playing;
+        playing = null;
+        SendMessage(animationEvent);
+    }
+}
+
+/// <summary>Names a stamp row's button after its stamp ("stamp_001" ...), so that a press can name it.</summary>
+class StampRowName : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        Machikoro.ChatStampData data = GetComponent<UI.ChatStampListButton>().GetStampData();
+        if (data != null) name = data.Id2;
+    }
+}
+
+/// <summary>The stamp window's serialized listeners: a select group's change goes to the window's root, the type tabs' to
+/// its type change, the list's rows' (Stamps) to its stamp change.</summary>
+class StampSelectListener : MonoBehaviour
+{
+    public bool Stamps;
+
+    void Awake()
+    {
+        var root = GetComponentInParent<UI.ChatStampRoot>();
+        GetComponent<UI.SelectButtonGroup>().onSelectChange.AddListener(Stamps ? root.SelectedStampChanged : root.SelectedTypeChanged);
+    }
+}
+
+/// <summary>Prints the stamp that a battle seat's chat balloon shows ("battle chat: seat N label"; seat 0 is the player's
+/// own), each time it is shown.</summary>
+class StampBalloonLog : MonoBehaviour
+{
+    Machikoro.ChatStampData shown;
+
+    void LateUpdate()
+    {
+        UI.ChatStampListButton stamp = GetComponentInChildren<UI.ChatStampListButton>(true);
+        Machikoro.ChatStampData data = GetComponent<UI.BattleChatBalloon>().IsVisible && stamp != null ? stamp.GetStampData() : null;
+        if (data != null && data != shown)
+        {
+            int seat = Array.IndexOf(GetComponentInParent<UI.BattleEnemyInfoRoot>().EnemyList, GetComponentInParent<UI.BattleEnemyInfo>());
+            Console.WriteLine("battle chat: seat " + seat + " " + data.Label);
+        }
+        shown = data;
     }
 }
 

@@ -112,7 +112,7 @@ namespace UI
 			}
 			if (chatStamp != null)
 			{
-				chatStamp.gameObject.SetActive(false);
+				chatStamp.CloseMenu();
 			}
 			if (talkMessageWindowRoot != null)
 			{
