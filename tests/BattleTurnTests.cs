@@ -41,7 +41,7 @@ public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposa
     }
 
     /// <summary>A finger's down and up on the active button, as the Player's --press.</summary>
-    static bool Tap(UI.ButtonBase button)
+    internal static bool Tap(UI.ButtonBase button)
     {
         if (button == null || !button.isActiveAndEnabled) return false;
         var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);

@@ -72,8 +72,9 @@ public static partial class EngineContent
         enemyRoot.ChangeCoins = Seats<UI.ChangeCoinList>(assets.UiPrefabs[0].Prefab);
         // The player's own panel's button that hands the player's turns to the auto-play.
         Child(assets.UiPrefabs[0].Prefab, "AutoPlayButton").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Start_Auto_Play;
-        // The button that opens the stamp window.
+        // The button that opens the stamp window, shown once the battle's turns are decided.
         enemyRoot.ChatButton.ButtonID = UI.EButtonID.Chat_Open;
+        enemyRoot.ChatButton.gameObject.SetActive(false);
         // A seat's panel: a placement badge a place, a deck picture a count of cards (none, few, many).
         foreach (UI.BattleEnemyInfo seat in enemyRoot.EnemyList)
         {
