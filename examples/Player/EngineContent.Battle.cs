@@ -46,6 +46,7 @@ public static partial class EngineContent
         if (string.IsNullOrEmpty(AvatarManager.Instance.AvatarPrefabName)) AvatarManager.Instance.AvatarPrefabName = "BattleAvatar";
         // The battle scene holds none of the objects its code takes from the prefabs it instantiates.
         BattleScene scene = UnityEngine.Object.FindObjectOfType<BattleScene>();
+        scene.gameObject.AddComponent<BattleEndLog>();
         foreach (string name in BattleSceneAssignedFields)
         {
             FieldInfo f = typeof(BattleScene).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

@@ -431,6 +431,18 @@ public static partial class EngineContent
                 .Select(id => Child(profile.gameObject, "Change" + id)).ToArray();
             for (int i = 0; i < 3; i++) MenuButton(profile.ChangeButton[i], new[] { UI.EButtonID.InputNameRename, UI.EButtonID.ChangeComment, UI.EButtonID.ChangePlayerTitle }[i]);
             break;
+        case UI.PlayerProfileMenuRoot profileRoot when profileRoot.TagControl.TagList == null || profileRoot.TagControl.TagList.Length == 0:
+            // The profile's tabs, in the order of PlayerProfileMenuRoot.TabType: profile, battle score, replays.
+            profileRoot.TagControl.TagList = new[] { UI.EButtonID.ProfileTabProfile, UI.EButtonID.ProfileTabBattleScore, UI.EButtonID.ProfileTabReplay }
+                .Select(id => { var tag = Child(profileRoot.TagControl.gameObject, id.ToString()).AddComponent<UI.ButtonBase>(); tag.ButtonID = id; return SelectTab(tag); }).ToArray();
+            break;
+        case UI.ReplayListButton replayRow:
+            // A replay's row: its play and protect buttons (named after the row's replay, ReplayRowLog), a sprite a rank.
+            (replayRow.PlayStartButton = Child(replayRow.gameObject, "ReplayPlayStart")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ReplayPlayStart;
+            (replayRow.FavoriteButton = Child(replayRow.gameObject, "ReplayFavorite")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ReplayFavorite;
+            replayRow.RankSprites = BlankSprites((int)Machikoro.Battle.Constant.MaxPlayers);
+            replayRow.gameObject.AddComponent<ReplayRowLog>();
+            break;
         case UI.EditCommentMenu comment:
             MenuButton(comment.gameObject, UI.EButtonID.Common_Window_Ok);
             MenuButton(comment.gameObject, UI.EButtonID.Common_Window_No);

@@ -40,6 +40,8 @@ public static partial class EngineContent
             turn.ChangeCardsButton.ButtonID = UI.EButtonID.Battle_SwitchCards;
             Child(turn.ConfirmBtns, "Confirm").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Confirm;
             Child(turn.CancelButton, "Cancel").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Battle_Cancel;
+            // A replay's controls: show them, change the speed, end the replay.
+            foreach (UI.EButtonID id in new[] { UI.EButtonID.Battle_Replay_Toggle, UI.EButtonID.Battle_Replay_Change, UI.EButtonID.Battle_Replay_End }) MenuButton(turn.ReplayRoot, id);
             // A card's button takes the card's name (its bid), so that a press picks the card the guide asks for.
             battle.UiPrefabs[0].Prefab.GetComponent<UI.BattleEnemyInfoRoot>().DrawCards.BattleCardPrefab.AddComponent<BattleCardButtonName>();
             // The result's next button, which the guide points at (by the next button's id) at the battle's end.

@@ -7,7 +7,7 @@ namespace UI
 {
     /// <summary>
     /// Result screen after a battle: one page (ranking, raid, team, challenge or reward) plays its
-    /// presentation, then the bottom menu's next button closes the screen.
+    /// presentation, then the bottom menu's next button closes the screen (its replay save keeps the battle's replay).
     /// </summary>
     public class BattleResult : EngineBehaviour
     {
@@ -47,6 +47,7 @@ namespace UI
             TeamPlayers = teamPlayers;
             HelpPlayer = helpPlayer;
             BottomMenu.ButtonNext.onReleased.AddListener(OnNext);
+            BottomMenu.ReplaySave.onReleased.AddListener(OnReplaySave);
         }
 
         public void SetQuestData(QuestResult questResult, float battleTime)
@@ -112,6 +113,18 @@ namespace UI
         public void EnableGachaTouch(bool enable)
         {
             GachaTouch.SetActive(enable);
+        }
+
+        /// <summary>
+        /// The replay sent with the result is kept in the player's replays (the profile's replay tab), once.
+        /// </summary>
+        private void OnReplaySave()
+        {
+            if (BottomMenu.ReplaySave.interactable)
+            {
+                BottomMenu.ReplaySave.interactable = false;
+                UiScene.AppUiSceneView.ExecWebApi(new WebApi.BattleBattleIdReplaySave(BattleId));
+            }
         }
 
         private void OnNext()

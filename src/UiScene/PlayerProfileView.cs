@@ -76,6 +76,16 @@ namespace UiScene
 				GetViewModel<InOtherTownMenuViewModel>((int)UiSceneId.InOtherTownMenu).Setup(viewModel.PlayerName, viewModel.AvatarId, viewModel.PlayerLv, viewModel.PlayerTitleId);
 				ChangeNextScene((int)UiSceneId.InOtherTownMenu, false);
 			}
+			else if (WebApi.WebApiManager.WebApi.IsSucceeded && WebApi.WebApiManager.WebApi is WebApi.BattleReplayPlayerIdBattleId replayApi)
+			{
+				PlayReplay(replayApi.BattleId);
+			}
+			else if (WebApi.WebApiManager.WebApi.IsSucceeded && WebApi.WebApiManager.WebApi.ApiId >= WebApi.ApiId.BattleReplayList && WebApi.WebApiManager.WebApi.ApiId <= WebApi.ApiId.BattleReplayPlayerIdList)
+			{
+				// The replay list (listed, saved, protected) is in: the replay tab shows it.
+				viewModel.RefreshReplayList();
+				profileMenu.UpdateReplayList(viewModel);
+			}
 			else if (WebApi.WebApiManager.WebApi.IsSucceeded)
 			{
 				viewModel.RefreshPlayerProfile();
@@ -127,7 +137,24 @@ namespace UiScene
 				return true;
 			case EButtonID.ProfileTabReplay:
 				ChangeTab(PlayerProfileMenuRoot.TabType.Replay);
-				return true;
+				return ExecApi(viewModel.IsMyProfile ? (WebApi.WebApiBase)new WebApi.BattleReplayList() : new WebApi.BattleReplayPlayerIdList(viewModel.PlayerId));
+			case EButtonID.ReplayFavorite:
+			case EButtonID.ReplayPlayStart:
+				{
+					// A row's protect toggles its protection; its play fetches the replay to play.
+					ReplayListButton row = buttonPressed.GetComponentInParent<ReplayListButton>();
+					Replay replay = (row != null) ? viewModel.GetReplayData(row.GetDataIndex()) : null;
+					if (replay == null)
+					{
+						return false;
+					}
+					AudioManager.PlaySystemSound((int)Sound.SeId.SE_01);
+					if (buttonPressed.ButtonID == EButtonID.ReplayPlayStart)
+					{
+						return ExecApi(new WebApi.BattleReplayPlayerIdBattleId(viewModel.PlayerId, replay.battleId));
+					}
+					return ExecApi(replay.isFavorite ? (WebApi.WebApiBase)new WebApi.BattleReplayReplayIdProtectOff(replay.uniqueId) : new WebApi.BattleReplayReplayIdProtectOn(replay.uniqueId));
+				}
 			case EButtonID.InputNameRename:
 				GetViewModel<EtcMenuChangeNameViewModel>((int)UiSceneId.EtcMenuChangeName).Setup();
 				return OpenEdit(UiSceneId.EtcMenuChangeName);
@@ -158,6 +185,20 @@ namespace UiScene
 		{
 			// Only a profile open on the screen stack is closed (the battle scene asks at every end).
 			if (UiSceneManager.Instance.IsSceneStacked((int)UiSceneId.PlayerProfile)) OnBack();
+		}
+
+		/// <summary>
+		/// The replay fetched is played: the battle scene replays its settings and commands.
+		/// </summary>
+		private void PlayReplay(ulong battleId)
+		{
+			var replay = LitJson.JsonMapper.ToObject<Machikoro.Battle.BattleReplay>(MachikoroClient.ViewModel.RefReplay.Replay);
+			BattleParams battleParams = MachikoroClient.BattleParams;
+			battleParams.BattleId = battleId;
+			battleParams.BattleSettings = replay.Settings;
+			battleParams.BattleResume = null;
+			battleParams.BattleReplay = replay;
+			ChangeLevel("Battle");
 		}
 
 		/// <summary>
@@ -221,6 +262,14 @@ namespace UiScene
 				api = new WebApi.TeamTeamIdRequestPlayerIdReject(MachikoroClient.ViewModel.MyTeamId, playerId);
 				break;
 			}
+			return ExecApi(api);
+		}
+
+		/// <summary>
+		/// Sends a request about the shown player; its answer is taken in Tick.
+		/// </summary>
+		private bool ExecApi(WebApi.WebApiBase api)
+		{
 			if (api == null)
 			{
 				return false;

@@ -116,13 +116,15 @@ namespace WebApi
             return ranks;
         }
 
-        // The replay is the settings and every command of the battle, as BattleContext replays it.
+        // The replay is the settings and every command of the battle, as BattleContext replays it, and
+        // the battle's last message (its winner), which the replay's end is checked against.
         public static string CreateReplay(BattleContext battle, int playerIndex)
         {
             var replay = new BattleReplay();
             replay.PlayerId = battle.PlayerSettings[playerIndex].PlayerId;
             replay.Settings = battle.Settings;
             replay.Commands = BattleCommand.CompressCommandArray(battle.CommandHistory);
+            replay.LastMessage = battle.MessageHistory.FindLast(m => m.Type == BattleMessageType.PlayerWin);
             return JsonMapper.ToJson(replay);
         }
 

@@ -103,6 +103,8 @@ public class PlayerData
     public int StaminaMax { get; set; } = 10;
     // The card lent to other players' battles (0: the first card), which growth and sale leave alone.
     public ulong HelperCard { get; set; }
+    // The battles' replays: the last result's, and those saved (Replays.cs).
+    public List<ReplayData> Replays { get; set; } = new List<ReplayData>();
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -310,6 +312,7 @@ public partial class GameState
     private ulong NextId() => saved.NextId++;
     public ulong NewTeamId() => NextId();
     public ulong NewCardId() => NextId();
+    public ulong NewReplayId() => NextId();
     public List<GachaData> TutorialGachas => catalog.TutorialGachas;
     public List<TeamData> Teams => saved.Teams;
     public List<ReportData> Reports => saved.Reports;
@@ -648,6 +651,7 @@ public partial class GameState
         if (!p.OpenBattles.ContainsKey(battleId)) throw new ApiError("BATTLE_0002", "no such battle in progress");
         if (check != null && !QuestRewards.Checks(battleId, rank, replay, check)) throw new ApiError("BATTLE_0003", "the battle result does not match its check");
         p.OpenBattles.Remove(battleId, out int questId);
+        Replays.Keep(p, battleId, questId, rank, replay, check == null);
         bool won = rank == 1;
         var (gold, exp, items) = QuestRewards.For(questId, won, won && !p.QuestClears.ContainsKey(questId));
         p.Gold += gold;

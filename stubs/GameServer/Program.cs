@@ -144,6 +144,7 @@ public class Api
         if (path == "kpi/progress") return Kpi.Progress(state, req.Player, req.Str("progress_code"));
         if ((path.StartsWith("friends") || path.StartsWith("mutes") || path.StartsWith("player/search/name")) && Friends.Dispatch(state, Me(req), req, path) is JsonNode friendAnswer) return friendAnswer;
         if (path.StartsWith("cards/") && Cards.Dispatch(state, Me(req), req, path) is JsonNode cardAnswer) return cardAnswer;
+        if (path.StartsWith("battle/") && path.Contains("replay") && Replays.Dispatch(state, Me(req), req, path) is JsonNode replayAnswer) return replayAnswer;
         if (path.StartsWith("tutorial/next/") && Tutorial.Dispatch(state, Me(req), req, path) is JsonNode tutorialAnswer) return tutorialAnswer;
         switch (path)
         {

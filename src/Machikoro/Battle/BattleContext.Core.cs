@@ -334,8 +334,12 @@ namespace Machikoro.Battle
 			// A command is applied only once the scene has shown what the last one caused.
 			while (CommandQueue.Count > 0 && MessageQueue.Count == 0 && !IsEnd && resumeWaitingPlayer < 0)
 			{
-				BattleCommand command = CommandQueue.Dequeue();
-				if (ApplyCommand(command))
+				BattleCommand command = CommandQueue.Peek();
+				bool applied = ApplyCommand(command);
+				// A replay's commands are all queued at its start: each waits for the state it was applied in.
+				if (!applied && IsReplaying) { break; }
+				CommandQueue.Dequeue();
+				if (applied)
 				{
 					CommandHistory.Add(command);
 					TurnCommandHistory.Add(command);
