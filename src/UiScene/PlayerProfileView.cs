@@ -8,7 +8,8 @@ namespace UiScene
 	/// Player profile: the profile, battle score and replay tabs, and the sub menu of actions on
 	/// the player (friend request, cheer, mute, chat, report, a visit to their town). Each action
 	/// that changes the friendship goes to the server and the sub menu is rebuilt from the answer;
-	/// the visit fetches the player's shown deck and opens their town.
+	/// the visit fetches the player's shown deck and opens their town. The replay tab lists the player's saved
+	/// replays, a row's buttons protect one (or not) and play it in the battle scene.
 	/// </summary>
 	public class PlayerProfileView : HomeMenuViewBase
 	{
