@@ -105,7 +105,7 @@ class QuestDecideButton : MonoBehaviour
     {
         foreach (UI.BattleMenuQuestSelectForSingleDetaile detail in Object.FindObjectsOfType<UI.BattleMenuQuestSelectForSingleDetaile>())
         {
-            if (detail.DecideButton == null || detail.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Common_Window_Ok)) continue;
+            if (detail.DecideButton == null || detail.DecideButton.GetComponentsInChildren<UI.ButtonBase>(true).Any(b => b.ButtonID == UI.EButtonID.Common_Window_Ok)) continue;
             var decide = new GameObject("QuestDecide");
             decide.transform.SetParent(detail.DecideButton.transform, false);
             var button = decide.AddComponent<UI.ButtonBase>();

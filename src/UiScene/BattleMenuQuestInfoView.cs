@@ -30,6 +30,8 @@ namespace UiScene
 			{
 				BattleRoomViewModel room = viewModel.Room;
 				battleMenu.QuestInfo.Show(room.RoomMode, room.QuestId, room.PlayerCount, string.Empty);
+				// A solo quest's room is offline: its ready button takes its id and title from that state.
+				if (room.RoomMode == RoomMode.Offline) battleMenu.QuestInfo.SetRoomState(RoomState.Offline);
 				ShowPlayerInfo();
 
 				GlobalMenuUi globalMenu = UIManager.Instance.GetGlobalMenuUi();
