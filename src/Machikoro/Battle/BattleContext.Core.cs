@@ -497,6 +497,23 @@ namespace Machikoro.Battle
 			for (int i = 0; i < PlayerCount; i++)
 			{
 				PlayerViewModel player = Players[i];
+				// A tutorial that plays its intro places the cards its script names, each on its row in the column of
+				// its lowest dice value (one that skips the intro has its scene place them).
+				TutorialBattleBase tutorial = TutorialController;
+				if (tutorial != null && !tutorial.SkipIntro && tutorial.InitialCards != null && i < tutorial.InitialCards.Length)
+				{
+					for (int c = 0; c < tutorial.InitialCards[i].cardBiDs.Length; c++)
+					{
+						ulong cardId = player.GetBattleCardIdInTalon(tutorial.InitialCards[i].cardBiDs[c]);
+						if (!IsValidBattleCardId(cardId)) { continue; }
+						Location cardLoc = new Location(GetBattleCard(cardId).Battle.DiceValueMin - 1, tutorial.InitialCards[i].locations[c]);
+						if (Stage.PlacePlayerCard(i, cardId, cardLoc) < 0) { continue; }
+						player.InitialSetupCount++;
+						player.CardsInTalon.Remove(cardId);
+						PushMessage(PlaceInitialCard.Create(this, i, cardId, cardLoc));
+					}
+					continue;
+				}
 				while (player.InitialSetupCount < player.MaxInitialSetupCount)
 				{
 					ulong id = player.GetNextInitialRandomCard();
