@@ -120,10 +120,10 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
         UnityEngine.PlayerLoop.Reset();
     }
 
-    [Fact]
-    public void BothPlayersReadyInAFriendRoomStartOneBattleWhoseCommandsCrossTheRoom()
+    /// <summary>Started and logged in, this Player makes a friend room from the battle menu and gets ready in it; a friend
+    /// joins from another device and gets ready too: the master seats both and the battle is started on the server.</summary>
+    internal static (PhotonClient host, PhotonClient guest, BattleSettings settings) StartFriendBattle()
     {
-        // Started and logged in, this Player makes a friend room from the battle menu and gets ready in it.
         const int friendQuestId = 5001001;
         LogIn();
         ChatTests.RunTask(new WebApi.VariousInfoUpdateApiTask(true));
@@ -150,12 +150,26 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
         BattleSettings battleSettings = Machikoro.MachikoroClient.ViewModel.CurrentMultiBattle.battle_settings;
         Assert.Equal(new ulong[] { host.PlayerId, 900000302 }, Array.ConvertAll(battleSettings.PlayerSettings, p => p.PlayerId));
         Run(() => guest.PlayerIndex == 1 && guest.RoomPlayerSettings != null, host, guest);
+        return (host, guest, battleSettings);
+    }
+
+    /// <summary>The battle of these settings on the device of that client (a rejoined one's from the room's model and commands).</summary>
+    internal static BattleContext NewBattle(BattleSettings s, PhotonClient client, BattleResume resume = null)
+    {
+        var battle = new BattleContext();
+        battle.Setup(s, null, ResourceManager.GetAIDatabase(s.Version), ResourceManager.GetBattleCardDatabase(s.Version),
+            ResourceManager.GetBattleDiceDatabase(s.Version), ResourceManager.GetBattleItemDatabase(s.Version),
+            ResourceManager.GetBattleChallengeDatabase(s.Version), client.ClientIndex, null, client, resume, null);
+        return battle;
+    }
+
+    [Fact]
+    public void BothPlayersReadyInAFriendRoomStartOneBattleWhoseCommandsCrossTheRoom()
+    {
+        var (host, guest, battleSettings) = StartFriendBattle();
 
         // The battle's commands cross the room: the master's own comes back to it, the friend's reaches it.
-        var battle = new BattleContext();
-        battle.Setup(battleSettings, null, ResourceManager.GetAIDatabase(battleSettings.Version), ResourceManager.GetBattleCardDatabase(battleSettings.Version),
-            ResourceManager.GetBattleDiceDatabase(battleSettings.Version), ResourceManager.GetBattleItemDatabase(battleSettings.Version),
-            ResourceManager.GetBattleChallengeDatabase(battleSettings.Version), host.ClientIndex, null, host, null, null);
+        var battle = NewBattle(battleSettings, host);
         battle.CommandClientReady();
         guest.EventBattleCommand(Machikoro.Battle.Command.ClientReady.Create(guest.ClientIndex, guest.PlayerIndex));
         Run(() => { host.Service(); battle.HandleCommand(); return battle.State == BattleState.DecideStartPlayer; }, guest);

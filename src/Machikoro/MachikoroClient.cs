@@ -733,6 +733,10 @@ namespace Machikoro
 		/// </summary>
 		public void SetupBattleForResume(ulong battleId, Battle.BattleResume resume)
 		{
+			// The server keeps the settings cut (BattleMultiStart): the rejoined room's player settings give back what was cut.
+			BattleSettings room = CreateMultiplayerBattleSetting(EngineSingleton<PhotonManager>.Instance.Client);
+			CutUnnecessaryPlayerSetting(ref room);
+			RestoreCutBattleSettingData(ref resume.Settings, null);
 			battleParams = new BattleParams
 			{
 				BattleId = battleId,

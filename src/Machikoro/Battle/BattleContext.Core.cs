@@ -222,8 +222,8 @@ namespace Machikoro.Battle
 			if (IsReplaying) { return; }
 			// While another player rejoins, the commands wait until it is back in the battle.
 			if (resumeWaitingPlayer >= 0) { heldCommands.Add(command); return; }
-			// An NPC seat's commands are made by each client for itself: the room takes a client's commands only for its own seat.
-			if (IsOnlineMode && PhotonClient != null && !IsNpc(command.PlayerIndex)) { PhotonClient.EventBattleCommand(command); }
+			// An NPC's or an absent player's seat's commands are made by each client for itself: the room takes a client's commands only for its own seat.
+			if (IsOnlineMode && PhotonClient != null && !IsNpc(command.PlayerIndex) && IsPlayerConnected(command.PlayerIndex)) { PhotonClient.EventBattleCommand(command); }
 			else { PushCommand(command); }
 		}
 
@@ -307,7 +307,6 @@ namespace Machikoro.Battle
 					{
 						// The player who rejoined is back: the battle goes on, with the commands held meanwhile.
 						resumeWaitingPlayer = -1;
-						PushMessage(EndPlayerResumeWaiting.Create(this));
 						foreach (var held in heldCommands) { SendCommand(held); }
 						heldCommands.Clear();
 					}
@@ -318,7 +317,6 @@ namespace Machikoro.Battle
 					resumeWaitingPlayer = command.PlayerIndex;
 					Players[command.PlayerIndex].IsReady = false;
 					KeepRoomBattle(false);
-					PushMessage(StartPlayerResumeWaiting.Create(this));
 				}
 				else if (command.Type == PlayerStateCommandType.GameEnd)
 				{
@@ -436,7 +434,7 @@ namespace Machikoro.Battle
 
 		/// <summary>
 		/// Moves the battle on until it has to wait for a seat's command. Seats played by the AI are
-		/// given their Auto command here, an NPC's by each client, another's by the master client.
+		/// given their Auto command here, an NPC's or an absent player's by each client, another's by the master client.
 		/// </summary>
 		public void UpdateState()
 		{
@@ -445,6 +443,8 @@ namespace Machikoro.Battle
 			{
 				case BattleState.WaitingClientReady:
 					for (int i = 0; i < PlayerCount; i++) { if (!IsNpc(i) && !Players[i].IsReady) { return; } }
+					// A battle rejoined online goes on with its turn once all are ready: its scene shows no choice of the first player.
+					if (IsResumeMode && IsOnlineMode) { State = BattleState.StartPlayerTurn; break; }
 					if (StartPlayerIndex < 0 || StartPlayerIndex >= PlayerCount) { StartPlayerIndex = RandomInt(0, PlayerCount); }
 					PushMessage(DecideStartPlayer.Create(this));
 					State = BattleState.DecideStartPlayer;
@@ -452,13 +452,7 @@ namespace Machikoro.Battle
 				case BattleState.DecideStartPlayer:
 					for (int i = 0; i < PlayerCount; i++) { if (!IsNpc(i) && !Players[i].HasDecidedFirstPlayer) { return; } }
 					// A resumed battle goes on with the turn its model was saved at.
-					if (IsResumeMode)
-					{
-						State = BattleState.StartPlayerTurn;
-						foreach (var command in resumeTurnCommands) { PushCommand(command); }
-						resumeTurnCommands.Clear();
-						break;
-					}
+					if (IsResumeMode) { State = BattleState.StartPlayerTurn; break; }
 					PushMessage(DecideStartPlayerEnd.Create(this));
 					PlaceInitialCards();
 					PushMessage(StartGame.Create(this));
@@ -472,11 +466,13 @@ namespace Machikoro.Battle
 					break;
 				case BattleState.StartPlayerTurn:
 					StartCurrentPlayerTurn(false);
+					foreach (var command in resumeTurnCommands) { PushCommand(command); }
+					resumeTurnCommands.Clear();
 					break;
 				case BattleState.RollDiceWaiting:
 				case BattleState.TurnCardWaiting:
 				case BattleState.DiscardWaiting:
-					if (CommandQueue.Count == 0 && (IsMasterClient || IsNpc(CurrentPlayerIndex)) && IsPlayerControlledByAi(CurrentPlayerIndex) && !IsReplaying)
+					if (CommandQueue.Count == 0 && (IsMasterClient || IsNpc(CurrentPlayerIndex) || !IsPlayerConnected(CurrentPlayerIndex)) && IsPlayerControlledByAi(CurrentPlayerIndex) && !IsReplaying)
 					{
 						if (State == BattleState.RollDiceWaiting) { CommandAutoRollDice(CurrentPlayerIndex); }
 						else if (State == BattleState.TurnCardWaiting) { CommandAutoActivateTurnCard(CurrentPlayerIndex); }
