@@ -335,7 +335,8 @@ namespace Machikoro.Battle
 				BattleCommand command = CommandQueue.Peek();
 				bool applied = ApplyCommand(command);
 				// A replay's commands are all queued at its start: each waits for the state it was applied in.
-				if (!applied && IsReplaying) { break; }
+				// Online, a command that came with the one before it waits while the turn passes on to the next seat.
+				if (!applied && (IsReplaying || State == BattleState.EndPlayerTurn || State == BattleState.StartTurn || State == BattleState.StartPlayerTurn)) { break; }
 				CommandQueue.Dequeue();
 				if (applied)
 				{
