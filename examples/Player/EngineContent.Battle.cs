@@ -195,6 +195,8 @@ public static partial class EngineContent
         foreach (UI.DiceGaugeComponent g in gauge.DiceGauges.Concat(gauge.OtherGauges))
         {
             g.ParentDiceGauge = gauge;
+            // The marker's sweep: x from -300 to 300 (a tab 50 wide), 600 a second (twice that for two dice).
+            g.GaugeSize = 300; g.GaugeSpeed = 600; g.GaugeSpeedTwo = 1200;
             g.TabList = Enumerable.Range(1, 12).Select(i => Child(g.gameObject, "Tab" + i).AddComponent<UI.DiceGaugeTab>()).ToArray();
             foreach (UI.DiceGaugeTab tab in g.TabList) tab.ParentDiceGauge = gauge;
         }

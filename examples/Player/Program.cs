@@ -4,8 +4,8 @@
 // loads "SplashScreen" and runs frames, printing each scene that loads and each menu screen that opens.
 // Usage: Player [--frames N] [--press NAME[@FRAME]]...   (a press taps the active game button of that ButtonID or name;
 // "--press FIELD=TEXT" types TEXT into the active input field of that name; "--tap NAME[@FRAME]" touches the screen
-// over the active object of that name or path, e.g. card_0/building, a town building; "--hold NAME[@FRAME]" touches it for a
-// second; "--key KEY[@FRAME]" presses a key, e.g. Escape, the back key). It prints each line the chat window shows, and
+// over the active object of that name or path, e.g. card_0/building, a town building; "--hold NAME[@FRAME[@SECONDS]]" touches it, or holds
+// that game button, for SECONDS (one by default); "--key KEY[@FRAME]" presses a key, e.g. Escape, the back key). It prints each line the chat window shows, and
 // stops when the game quits.
 using System;
 using System.Collections.Generic;
@@ -26,7 +26,7 @@ static class Program
             {
                 string[] p = args[++i].Split('@');
                 string kind = args[i - 1] == "--press" ? "" : args[i - 1].Substring(2) + ":";
-                presses.Enqueue(new KeyValuePair<string, int>(kind + p[0], p.Length > 1 ? int.Parse(p[1]) : 0));
+                presses.Enqueue(new KeyValuePair<string, int>(kind + p[0] + (p.Length > 2 ? "@" + p[2] : ""), p.Length > 1 ? int.Parse(p[1]) : 0));
             }
         }
         string resources = Environment.GetEnvironmentVariable("RESOURCES_PATH");
@@ -44,6 +44,7 @@ static class Program
         for (int frame = 0; frame < frames && !Application.isQuitting; frame++)
         {
             PlayerLoop.Frame();
+            foreach (var release in releases.Where(r => r.Key == Time.frameCount).ToList()) release.Value();
             string screen = CurrentScreen();
             if (screen != null && screen != lastScreen)
             {
@@ -65,6 +66,8 @@ static class Program
         return 0;
     }
 
+    static readonly List<KeyValuePair<int, Action>> releases = new List<KeyValuePair<int, Action>>();
+
     /// <summary>The top menu screen of the stacked menu system.</summary>
     static string CurrentScreen()
     {
@@ -85,13 +88,22 @@ static class Program
         }
         if (name.StartsWith("tap:") || name.StartsWith("hold:"))
         {
-            string[] path = name.Substring(name.IndexOf(':') + 1).Split(new[] { '/' }, 2);
+            string[] held = name.Split('@');
+            int frames = (int)((held.Length > 1 ? float.Parse(held[1], System.Globalization.CultureInfo.InvariantCulture) : 1f) / PlayerLoop.FrameTime);
+            string[] path = held[0].Substring(name.IndexOf(':') + 1).Split(new[] { '/' }, 2);
+            UI.ButtonBase gameButton = name.StartsWith("hold:") ? Button(path[0]) : null;
+            if (gameButton != null)
+            {
+                var down = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+                gameButton.OnPointerDown(down);
+                releases.Add(new KeyValuePair<int, Action>(Time.frameCount + frames, () => gameButton.OnPointerUp(down)));
+                return true;
+            }
             GameObject found = GameObject.Find(path[0]);
             Transform target = found == null ? null : path.Length > 1 ? found.transform.Find(path[1]) : found.transform;
             if (target == null || Camera.main == null) return false;
             Vector2 point = Camera.main.WorldToScreenPoint(target.position);
             if (name.StartsWith("tap:")) { Input.Tap(point); return true; }
-            int frames = (int)(1f / PlayerLoop.FrameTime);
             Input.QueueTouch(1, 0, point, TouchPhase.Began);
             for (int f = 2; f <= frames; f++) Input.QueueTouch(f, 0, point, TouchPhase.Stationary);
             Input.QueueTouch(frames + 1, 0, point, TouchPhase.Ended);
@@ -107,12 +119,17 @@ static class Program
             if (field != null) field.text = name.Substring(eq + 1);
             return field != null;
         }
-        UI.ButtonBase button = UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
-            .LastOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
+        UI.ButtonBase button = Button(name);
         if (button == null) return false;
         var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
         button.OnPointerDown(pointer);
         button.OnPointerUp(pointer);
         return true;
+    }
+
+    static UI.ButtonBase Button(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
+            .LastOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
     }
 }
