@@ -91,7 +91,7 @@ static class Program
             string[] held = name.Split('@');
             int frames = (int)((held.Length > 1 ? float.Parse(held[1], System.Globalization.CultureInfo.InvariantCulture) : 1f) / PlayerLoop.FrameTime);
             string[] path = held[0].Substring(name.IndexOf(':') + 1).Split(new[] { '/' }, 2);
-            UI.ButtonBase gameButton = name.StartsWith("hold:") ? Button(path[0]) : null;
+            UI.ButtonBase gameButton = name.StartsWith("hold:") && path.Length == 1 ? Button(path[0]) : null;
             if (gameButton != null)
             {
                 var down = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
