@@ -274,7 +274,7 @@ public class Api
             return Loadout.SpendMember(state, Me(req), req.Str("detail_json"),
                 () => state.BattleMultiStart(Me(req), req.Str("room_id"), (int)req.Long("quest_id"), req.Str("detail_json"), req.Str("settings")));
         case "battle/multi/result":
-            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), null);
+            return state.BattleResult(Me(req), (ulong)req.Long("battle_id"), (int)req.Long("my_rank"), req.Str("replay"), null, req.Str("member_ranks"));
         case "present/list":
             return new JsonObject { ["present_list"] = state.PresentList(Me(req)) };
         case "present/open":

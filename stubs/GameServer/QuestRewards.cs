@@ -31,6 +31,9 @@ public static class QuestRewards
         return (reward == null ? 0 : (int)reward["Gold"], reward == null ? 0 : (int)reward["Exp"], items);
     }
 
+    /// <summary>Whether the quest is a two-on-two (its BattleMode 8).</summary>
+    public static bool IsTwoOnTwo(int questId) => (int?)master.Value.quests.FirstOrDefault(q => (int)q["Id"] == questId)?["BattleMode"] == 8;
+
     /// <summary>Whether the result's check is the hash of its battle, rank and replay, as the client makes it.</summary>
     public static bool Checks(ulong battleId, int rank, string replay, string check)
     {
