@@ -6,10 +6,14 @@ using Machikoro.Model;
 using Xunit;
 
 // An online battle whose master leaves mid-battle and comes back, as the program joins it: the friend's battle plays
-// the absent seat, the master rejoins its seat and goes on from the room's model and commands, both battles end alike
-// and the master's result is posted.
+// the absent seat, the master rejoins its seat, the friend's battle (the room's master now) has it resume at a turn's
+// start and shows the waiting notice until it is back; it goes on from the room's model and commands, both battles end
+// alike and the master's result is posted.
 public class OnlineResumeTests : IClassFixture<LinkServerFixture>
 {
+    /// <summary>The resume waiting notices that the battles showed, in order.</summary>
+    static readonly List<BattleMessageType> notices = new List<BattleMessageType>();
+
     /// <summary>Runs the devices' battles as their scenes do: each shows its messages and plays its own seat as auto-play does.</summary>
     static void Play(Func<bool> done, params (BattleContext battle, PhotonClient client)[] devices)
     {
@@ -22,7 +26,9 @@ public class OnlineResumeTests : IClassFixture<LinkServerFixture>
                 b.HandlePlayerStateCommand();
                 b.HandleCommand();
                 b.UpdateState();
-                while (b.PeekMessage().Type != BattleMessageType.None) b.GetMessage();
+                for (var m = b.GetMessage(); m.Type != BattleMessageType.None; m = b.GetMessage()) {
+                    if (m.Type == BattleMessageType.StartPlayerResumeWaiting || m.Type == BattleMessageType.EndPlayerResumeWaiting) notices.Add(m.Type);
+                }
                 string step = b.State + "/" + b.Round + "/" + b.CurrentPlayerIndex + "/" + b.CommandHistory.Count;
                 if (sent.TryGetValue(b, out string last) && last == step) continue;
                 sent[b] = step;
@@ -57,8 +63,11 @@ public class OnlineResumeTests : IClassFixture<LinkServerFixture>
         WebApi.AppWebApi.UpdatePlayerModel(new PlayerStatus { id = settings.PlayerSettings[first.LocalPlayerIndex].PlayerId, safe_name = "host" });
         PhotonRoom.Instance.RejoinDisconnectedRoom(settings.AppId, settings.Region, settings.RoomName, settings);
         OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); return PhotonRoom.Instance.LastError == WebApiErrorCode.OK && host.RoomPlayerSettings != null; }, guest);
-        host.EventPlayerStateCommand(Machikoro.Battle.Command.StartResume.Create(first.LocalPlayerIndex, first.LocalPlayerIndex));
-        OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); friend.HandlePlayerStateCommand(); return !friend.Players[first.LocalPlayerIndex].IsReady; }, guest);
+        // The friend's battle, the room's master now, has it resume at the next turn's start and shows the waiting notice.
+        bool resumed = false;
+        host.OnPlayerStateCommandAction += c => resumed |= c.Type == PlayerStateCommandType.StartResume;
+        Play(() => { host.Service(); return resumed; }, (friend, guest));
+        Assert.Equal(new[] { BattleMessageType.StartPlayerResumeWaiting }, notices);
         // The server recalls the settings as they were sent, cut of the cards.
         BattleSettings recalled = LitJson.JsonMapper.ToObject<BattleSettings>(LitJson.JsonMapper.ToJson(settings));
         MachikoroClient.CutUnnecessaryPlayerSetting(ref recalled);
@@ -67,7 +76,10 @@ public class OnlineResumeTests : IClassFixture<LinkServerFixture>
         var back = OnlineTests.NewBattle(MachikoroClient.BattleParams.BattleSettings, host, MachikoroClient.BattleParams.BattleResume);
         back.AdjustRandomToRandCount();
         back.CommandPlayerStateReady(true, back.LocalPlayerIndex);
+        // Its own ready comes back to it first (the two devices' battles share one queue of player state commands here).
+        OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); back.HandlePlayerStateCommand(); return back.Players[back.LocalPlayerIndex].IsReady; }, host);
         Play(() => back.IsEnd && friend.IsEnd, (friend, guest), (back, host));
+        Assert.Equal(new[] { BattleMessageType.StartPlayerResumeWaiting, BattleMessageType.EndPlayerResumeWaiting }, notices);
         Assert.Equal(friend.WinnerPlayerIndex, back.WinnerPlayerIndex);
         Assert.Equal(Array.ConvertAll(friend.Players, p => p.Coin), Array.ConvertAll(back.Players, p => p.Coin));
 

@@ -222,8 +222,8 @@ namespace Machikoro.Battle
 			if (IsReplaying) { return; }
 			// While another player rejoins, the commands wait until it is back in the battle.
 			if (resumeWaitingPlayer >= 0) { heldCommands.Add(command); return; }
-			// An NPC's or an absent player's seat's commands are made by each client for itself: the room takes a client's commands only for its own seat.
-			if (IsOnlineMode && PhotonClient != null && !IsNpc(command.PlayerIndex) && IsPlayerConnected(command.PlayerIndex)) { PhotonClient.EventBattleCommand(command); }
+			// An NPC's or an absent (or not yet resumed) player's seat's commands are made by each client for itself: the room takes a client's commands only for its own seat.
+			if (IsOnlineMode && PhotonClient != null && !IsNpc(command.PlayerIndex) && IsPlayerConnected(command.PlayerIndex) && (IsPlayerReady(command.PlayerIndex) || State == BattleState.WaitingClientReady)) { PhotonClient.EventBattleCommand(command); }
 			else { PushCommand(command); }
 		}
 
@@ -269,6 +269,20 @@ namespace Machikoro.Battle
 			PhotonClient.RoomBattleCommandHistry = BattleCommand.CompressCommandArray(CommandHistory);
 		}
 		int resumeWaitingPlayer = -1;
+		// The room resumes the battle for a player who left and came back (connected, not ready): the battle waits for it
+		// from the room's model and commands, complete, until it is ready again.
+		void WaitForResume()
+		{
+			if (resumeWaitingPlayer >= 0) { return; }
+			for (int i = 0; i < PlayerCount; i++)
+			{
+				if (IsNpc(i) || Players[i].ClientIndex == ClientIndex || !Players[i].IsConnected || Players[i].IsReady) { continue; }
+				resumeWaitingPlayer = i;
+				KeepRoomBattle(false);
+				PushMessage(StartPlayerResumeWaiting.Create(this));
+				return;
+			}
+		}
 		List<BattleCommand> heldCommands = new List<BattleCommand>();
 		List<BattleCommand> resumeTurnCommands = new List<BattleCommand>();
 
@@ -291,7 +305,12 @@ namespace Machikoro.Battle
 			IsConnected = PhotonClient.IsJoinedRoom;
 			for (int i = 0; i < PlayerCount; i++)
 			{
-				if (!IsNpc(i) && Players[i].ClientIndex != ClientIndex) { Players[i].IsConnected = PhotonClient.CurrentRoom != null && PhotonClient.CurrentRoom.Players.ContainsKey(PlayerSettings[i].PhotonId); }
+				if (IsNpc(i) || Players[i].ClientIndex == ClientIndex) { continue; }
+				bool connected = PhotonClient.CurrentRoom != null && PhotonClient.CurrentRoom.Players.ContainsKey(PlayerSettings[i].PhotonId);
+				// One who leaves mid-battle is played as absent until it is back and has resumed; its coming back is noted for the master.
+				if (!connected && State != BattleState.WaitingClientReady) { Players[i].IsReady = false; }
+				if (connected && !Players[i].IsConnected) { isExistNotStartResumeUser = true; }
+				Players[i].IsConnected = connected;
 			}
 		}
 
@@ -307,16 +326,14 @@ namespace Machikoro.Battle
 					{
 						// The player who rejoined is back: the battle goes on, with the commands held meanwhile.
 						resumeWaitingPlayer = -1;
+						PushMessage(EndPlayerResumeWaiting.Create(this));
 						foreach (var held in heldCommands) { SendCommand(held); }
 						heldCommands.Clear();
 					}
 				}
-				else if (command.Type == PlayerStateCommandType.StartResume && IsOnlineMode && IsValidPlayerIndex(command.PlayerIndex) && Players[command.PlayerIndex].ClientIndex != ClientIndex)
+				else if (command.Type == PlayerStateCommandType.StartResume && IsOnlineMode)
 				{
-					// Another player rejoins from the room's model and commands: the battle waits for it, with the room's commands complete.
-					resumeWaitingPlayer = command.PlayerIndex;
-					Players[command.PlayerIndex].IsReady = false;
-					KeepRoomBattle(false);
+					WaitForResume();
 				}
 				else if (command.Type == PlayerStateCommandType.GameEnd)
 				{
@@ -470,6 +487,13 @@ namespace Machikoro.Battle
 					State = BattleState.StartPlayerTurn;
 					break;
 				case BattleState.StartPlayerTurn:
+					// The master has a player who came back resume at a turn's start, where each scene takes the notice.
+					if (isExistNotStartResumeUser && IsMasterClient)
+					{
+						isExistNotStartResumeUser = false;
+						WaitForResume();
+						if (resumeWaitingPlayer >= 0) { PhotonClient.EventPlayerStateCommand(StartResume.Create(ClientIndex, LocalPlayerIndex)); break; }
+					}
 					StartCurrentPlayerTurn(false);
 					foreach (var command in resumeTurnCommands) { PushCommand(command); }
 					resumeTurnCommands.Clear();
@@ -477,7 +501,7 @@ namespace Machikoro.Battle
 				case BattleState.RollDiceWaiting:
 				case BattleState.TurnCardWaiting:
 				case BattleState.DiscardWaiting:
-					if (CommandQueue.Count == 0 && (IsMasterClient || IsNpc(CurrentPlayerIndex) || !IsPlayerConnected(CurrentPlayerIndex)) && IsPlayerControlledByAi(CurrentPlayerIndex) && !IsReplaying)
+					if (CommandQueue.Count == 0 && (IsMasterClient || IsNpc(CurrentPlayerIndex) || !IsPlayerConnected(CurrentPlayerIndex) || !IsPlayerReady(CurrentPlayerIndex)) && IsPlayerControlledByAi(CurrentPlayerIndex) && !IsReplaying)
 					{
 						if (State == BattleState.RollDiceWaiting) { CommandAutoRollDice(CurrentPlayerIndex); }
 						else if (State == BattleState.TurnCardWaiting) { CommandAutoActivateTurnCard(CurrentPlayerIndex); }

@@ -59,7 +59,10 @@ public static class RoomEndpoints
         public long Created;
 
         public IEnumerable<Actor> Active { get { return Actors.Where(a => !a.Inactive); } }
-        public int Master { get { return Active.Select(a => a.Nr).DefaultIfEmpty(0).Min(); } }
+        int master;
+        /// <summary>The master client stays while it is in the room; when it leaves, the lowest active actor takes
+        /// over, and one who comes back is not master again (as on Photon).</summary>
+        public int Master { get { if (!Active.Any(a => a.Nr == master)) master = Active.Select(a => a.Nr).DefaultIfEmpty(0).Min(); return master; } }
         public bool IsFull { get { return Max > 0 && Active.Count() >= Max; } }
     }
 
