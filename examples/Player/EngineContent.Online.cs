@@ -194,6 +194,9 @@ public static partial class EngineContent
     /// scene takes their buttons), and the turn order's boxes that the room's players pick.</summary>
     static void LayOnlineBattleContent()
     {
+        // The battle prints its notice while it waits for a player who comes back.
+        BattleScene scene = UnityEngine.Object.FindObjectOfType<BattleScene>();
+        if (scene != null && scene.GetComponent<ResumeWaitingLog>() == null) scene.gameObject.AddComponent<ResumeWaitingLog>();
         GameObject[] prefabs = Resources.Load<GameObject>("BattleSceneAssets").GetComponent<SceneAssets>().UiPrefabs.Select(d => d.Prefab).ToArray();
         GameObject window = prefabs.First(p => p.name == "BattleEnemyWindow");
         if (window.GetComponentsInChildren<UI.ButtonBase>(true).All(b => b.ButtonID != UI.EButtonID.Battle_Start_Auto_Play))
@@ -313,5 +316,23 @@ class ShownTextLog : MonoBehaviour
         if (text == null || string.IsNullOrEmpty(text.text) || text.text == shown) return;
         shown = text.text;
         Console.WriteLine(prefix + shown);
+    }
+}
+
+/// <summary>Prints the battle's notice while it waits for a player who left and comes back ("battle notice: TEXT", the
+/// log bubble's text) and its closing ("battle notice closed").</summary>
+class ResumeWaitingLog : MonoBehaviour
+{
+    bool shown;
+
+    void LateUpdate()
+    {
+        bool waiting = GetComponent<BattleScene>().GetCurrentState() == BattleScene.State.OnPlayerResumeWaiting;
+        if (waiting == shown) return;
+        if (!waiting) { shown = false; Console.WriteLine("battle notice closed"); return; }
+        KludgyBattlePlayerLog bubble = FindObjectsOfType<KludgyBattlePlayerLog>().FirstOrDefault(l => l.IsPlaying);
+        if (bubble == null) return;
+        shown = true;
+        Console.WriteLine("battle notice: " + bubble.TargetLogText.text);
     }
 }
