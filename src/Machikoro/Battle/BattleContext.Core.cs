@@ -487,9 +487,11 @@ namespace Machikoro.Battle
 					State = BattleState.StartPlayerTurn;
 					break;
 				case BattleState.StartPlayerTurn:
-					// The master has a player who came back resume at a turn's start, where each scene takes the notice.
+					// The master has a player who came back resume at a turn's start, once its scene has shown what came before:
+					// each scene takes the notice there.
 					if (isExistNotStartResumeUser && IsMasterClient)
 					{
+						if (MessageQueue.Count > 0) { break; }
 						isExistNotStartResumeUser = false;
 						WaitForResume();
 						if (resumeWaitingPlayer >= 0) { PhotonClient.EventPlayerStateCommand(StartResume.Create(ClientIndex, LocalPlayerIndex)); break; }
