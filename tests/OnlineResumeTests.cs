@@ -59,7 +59,7 @@ public class OnlineResumeTests : IClassFixture<LinkServerFixture>
         int round = friend.Round;
         Play(() => friend.Round >= round + 2, (friend, guest));
 
-        // Started again, it rejoins its seat, has the room resume the battle and goes on from the room's model and commands.
+        // Started again, it rejoins its seat and, once the room resumes the battle, goes on from the room's model and commands.
         WebApi.AppWebApi.UpdatePlayerModel(new PlayerStatus { id = settings.PlayerSettings[first.LocalPlayerIndex].PlayerId, safe_name = "host" });
         PhotonRoom.Instance.RejoinDisconnectedRoom(settings.AppId, settings.Region, settings.RoomName, settings);
         OnlineTests.Run(() => { UnityEngine.PlayerLoop.Frame(); return PhotonRoom.Instance.LastError == WebApiErrorCode.OK && host.RoomPlayerSettings != null; }, guest);
