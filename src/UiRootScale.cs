@@ -286,7 +286,7 @@ public enum UiSceneId
     BattleMenuTop = BattleTopMenu,
     Mission1 = MissionMenuMain,
     FriendMenu = FriendMenuMain,
-    ShopMenu = ShopMenuMain,
+    ShopMenu = ShopMenuGacha,
     RankingReward = RankingRewardList,
     TeamEmblemSelectMenu = TeamEmblemSelect,
     TeamHomeMenu = TeamHome,

@@ -203,8 +203,8 @@ public class Catalog
     // Home's banners: the gold gacha's, through the year.
     public List<BannerData> Banners { get; set; } = new List<BannerData> { new BannerData { Id = 1, Priority = 1,
         StartAt = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc), EndAt = new DateTime(2028, 1, 1, 0, 0, 0, DateTimeKind.Utc), Action = "GachaGold" } };
-    // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above).
-    public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" } };
+    // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above; BeforeChapter1: the tutorial's, after its first gacha).
+    public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" }, new ReviewPointData { Id = 2, Point = "BeforeChapter1" } };
     // The picture qualities the option screen offers (its quality row: ids 1 to 3), each an engine quality level and its effects.
     public List<QualityData> Qualities { get; set; } = new List<QualityData>
     {
