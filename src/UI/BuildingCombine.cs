@@ -44,6 +44,12 @@ namespace UI
 
 		protected override WebApi.WebApiBase CreateConfirmApi()
 		{
+			// The combiner tutorial's combine moves the tutorial on through its own step.
+			GameProgress progress = EngineSingleton<TutorialManager>.Instance.CurrentProgress.GetCombinerTutorialGameProgress();
+			if (progress != GameProgress.None)
+			{
+				return new WebApi.TutorialNextBuildup(progress, BaseCard.UniqueId, GetUniqueIds(materials));
+			}
 			return new WebApi.CardsBuildup(BaseCard.UniqueId, GetUniqueIds(materials));
 		}
 	}

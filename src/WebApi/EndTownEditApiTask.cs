@@ -50,7 +50,8 @@ namespace WebApi
             var cardsB = (b.cards ?? new List<CardModel>()).Select(c => c.id + ":" + c.x + ":" + c.y).OrderBy(s => s);
             var tilesA = (a.tiles ?? new int[0][]).SelectMany(row => row);
             var tilesB = (b.tiles ?? new int[0][]).SelectMany(row => row);
-            return cardsA.SequenceEqual(cardsB) && tilesA.SequenceEqual(tilesB);
+            // no tiles sent and blank tiles are the same town
+            return cardsA.SequenceEqual(cardsB) && (tilesA.SequenceEqual(tilesB) || !tilesA.Concat(tilesB).Any(t => t != 0));
         }
 
         public override IEnumerator TaskCoroutine()

@@ -15,7 +15,7 @@ public static class Cards
         switch (path)
         {
         case "cards/buildup/#":
-            return Buildup(state, me, Owned(me, req.Path[2]), Materials(me, req));
+            return Buildup(state, me, req, req.Path[2]);
         case "cards/evolve/#":
             return Evolve(state, me, Owned(me, req.Path[2]), Materials(me, req));
         case "cards/awaken/#":
@@ -56,6 +56,9 @@ public static class Cards
         if (pattern != null) body["success_pattern"] = pattern;
         return body;
     }
+
+    /// <summary>The build-up of a card (by its id) with the materials the request sends.</summary>
+    public static JsonObject Buildup(GameState state, PlayerData me, Request req, string cardId) => Buildup(state, me, Owned(me, cardId), Materials(me, req));
 
     /// <summary>The base gains each material's exp (its MaterialExp times its level), up to its max level's.</summary>
     static JsonObject Buildup(GameState state, PlayerData me, CardData card, List<CardData> materials)

@@ -1,6 +1,6 @@
 // Stand-in for the game server's tutorial steps that do more than move the player on: the tutorial's gacha draws a card
 // from the tutorial gacha of its step (the first gacha's at step 1000, the character gacha's at 3000), the tutorial's
-// build-up levels the chosen card with the materials given (spent); each then moves on as tutorial/next/step does.
+// build-up levels the chosen card with the materials given as cards/buildup does; each then moves on as tutorial/next/step does.
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -30,14 +30,8 @@ public static class Tutorial
         }
         case "tutorial/next/buildup":
         {
-            CardData card = me.Cards.FirstOrDefault(c => c.Id == (ulong)req.Long("card_id")) ?? throw new ApiError("CARD_0001", "no such card");
-            var materials = (req.Str("add_cards") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(ulong.Parse).ToList();
-            if (materials.Contains(card.Id) || materials.Any(id => me.Cards.All(c => c.Id != id))) throw new ApiError("CARD_0002", "bad materials");
-            me.Cards.RemoveAll(c => materials.Contains(c.Id));
-            card.Level += materials.Count;
-            JsonObject status = state.TutorialNextStep(me, posted);
-            JsonObject model = state.FullModel(me);
-            model["status"] = status["status"].DeepClone();
+            JsonObject model = Cards.Buildup(state, me, req, req.Long("card_id").ToString());
+            model["status"] = state.TutorialNextStep(me, posted)["status"].DeepClone();
             return model;
         }
         }
