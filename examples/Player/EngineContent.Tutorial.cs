@@ -1,6 +1,6 @@
 // The tutorial part's engine content that is not shipped: the prologue scene's menu prefab (the avatar choice with a
-// button a first avatar and the decide button, the name input with its field, its text and its button), and the close
-// button of the information web view that Home past the tutorial opens.
+// button a first avatar and the decide button, the name input with its field, its text and its button), the close
+// button of the information web view that Home past the tutorial opens, and the tutorial presents' card.
 using System.Linq;
 using UnityEngine;
 
@@ -28,6 +28,18 @@ public static partial class EngineContent
                 // Its close button (the back button's id: a tap beside the card closes it).
                 if (popup.CloseButtonBG != null) popup.CloseButtonBG.ButtonID = UI.EButtonID.Common_Back;
             }
+        // The tutorial's presents: the card they show (a card with its detail view), an effect a rarity (silver, gold,
+        // rainbow) and the button that closes the card (the back button's id).
+        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "CommonMenuUi"))
+        {
+            var present = data.Prefab.GetComponent<UI.CommonMenuUi>().TutorialPresentCardUIPrefab.GetComponent<UI.TutorialPresentCardUI>();
+            if (present.BattleCardPrefab.GetComponents<UI.BattleCard>().Length > 0) continue;
+            LayBattleCard(present.BattleCardPrefab);
+            present.EffectList = new[] { "Silver", "Gold", "Rainbow" }.Select(name => Child(present.gameObject, name).AddComponent<ParticleSystem>()).ToArray();
+            Child(present.gameObject, "PresentCardClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
+            // Kept inactive, so that its Awake (which registers its buttons with it) runs when it is first shown.
+            present.gameObject.SetActive(false);
+        }
         // The dice gauge's button (a tap rolls), which the first tutorial battle's guide points at.
         SceneAssets battle = Resources.Load<GameObject>("BattleSceneAssets").GetComponents<SceneAssets>().FirstOrDefault();
         GameObject gauge = battle == null ? null : battle.UiPrefabs.First(d => d.Prefab.name == "BattleDiceGauge").Prefab;

@@ -153,7 +153,7 @@ public static class Cards
     }
 
     /// <summary>The client's master data, read from its Resources folder (RESOURCES_PATH, else the repository's).</summary>
-    static class Master
+    public static class Master
     {
         static readonly Dictionary<string, JsonArray> tables = new Dictionary<string, JsonArray>();
 

@@ -569,7 +569,7 @@ public partial class GameState
         }
     }
 
-    private void Give(PlayerData p, ItemAmount a)
+    public void Give(PlayerData p, ItemAmount a)
     {
         switch (a.Type)
         {

@@ -303,8 +303,6 @@ public class Api
             return state.ShopBoxBuy(Me(req));
         case "player/title/#":
             return state.SetTitle(Me(req), int.Parse(req.Path[2]));
-        case "tutorial/next/step":
-            return state.TutorialNextStep(Me(req), (int)req.Long("status", -1));
         }
         throw new ApiError("ROUTE_ERROR", "no API at " + string.Join("/", req.Path));
     }
