@@ -499,9 +499,9 @@ namespace Machikoro.Battle
 			{
 				PlayerViewModel player = Players[i];
 				// A tutorial that plays its intro places the cards its script names, each on its row in the column of
-				// its lowest dice value (one that skips the intro has its scene place them).
+				// its lowest dice value (one that skips the intro has its scene place them; a seat it names none for, its own).
 				TutorialBattleBase tutorial = TutorialController;
-				if (tutorial != null && !tutorial.SkipIntro && tutorial.InitialCards != null && i < tutorial.InitialCards.Length)
+				if (tutorial != null && !tutorial.SkipIntro && tutorial.InitialCards != null && i < tutorial.InitialCards.Length && tutorial.InitialCards[i].cardBiDs != null)
 				{
 					for (int c = 0; c < tutorial.InitialCards[i].cardBiDs.Length; c++)
 					{
