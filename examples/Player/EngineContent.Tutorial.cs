@@ -60,6 +60,17 @@ public static partial class EngineContent
                 .GetComponent<UI.GachaMenuDeicedButtonManager>().SingleButton.Button.ButtonID = UI.EButtonID.Shop_Single_Gacha;
         // The quest list's decide button as the battle menu's guide names it (beside the one the menus lay).
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleMenu") new GameObject("QuestButtons").AddComponent<QuestDecideButton>();
+        // The card present's reveal (the common menu's): its card, an effect a rarity (silver, gold, rainbow), and its close (the back button's id, which ends the reveal).
+        foreach (PrefabData data in common.UiPrefabs.Where(d => d.Prefab.name == "CommonMenuUi"))
+        {
+            UI.TutorialPresentCardUI present = data.Prefab.GetComponent<UI.CommonMenuUi>().TutorialPresentCardUIPrefab.GetComponent<UI.TutorialPresentCardUI>();
+            if (present.BattleCardPrefab.name == "PresentCard") continue;
+            LayBattleCard(present.BattleCardPrefab = GameObject.CreatePlaceholder("PresentCard"));
+            present.EffectList = new[] { "Silver", "Gold", "Rainbow" }.Select(name => Child(present.gameObject, name).AddComponent<ParticleSystem>()).ToArray();
+            Child(present.gameObject, "PresentCardClose").AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Common_Back;
+            // Inactive: it wakes at its first show, making its card and taking its buttons from the menu that built it.
+            present.gameObject.SetActive(false);
+        }
         GameObject assets = Resources.Load<GameObject>("PrologueSceneAssets");
         if (assets.GetComponents<SceneAssets>().Length > 0) return;
         assets.AddComponent<SceneAssets>().UiPrefabs = new[] { new PrefabData { Prefab = PrologueMenuUiPrefab() } };

@@ -159,6 +159,11 @@ public class Catalog
     // The tutorial's gachas (the client's tutorial products 1 and 2): the first gacha's buildings, the character gacha's characters.
     public List<GachaData> TutorialGachas { get; set; } = new List<GachaData> { new GachaData { Id = 1, Price = 0, Cards = new[] { 102, 104, 105, 106 } },
         new GachaData { Id = 2, Price = 0, Cards = new[] { 301, 302, 303 } } };
+    // The presents given as the tutorial reaches a step (the client's SOGameProgressData items): diamonds, then a card.
+    public Dictionary<int, ItemAmount[]> TutorialPresents { get; set; } = new Dictionary<int, ItemAmount[]>
+    {
+        [2040] = new[] { new ItemAmount { Type = "Diamond", Num = 100 } }, [2050] = new[] { new ItemAmount { Type = "Card", Id = 105, Num = 1 } },
+    };
     public List<ShopProduct> Shop { get; set; } = new List<ShopProduct>
     {
         new ShopProduct { Id = 1, Group = "Diamond", Cost = new ItemAmount { Type = "Money", Num = 120 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 10 } } },
@@ -203,8 +208,10 @@ public class Catalog
     // Home's banners: the gold gacha's, through the year.
     public List<BannerData> Banners { get; set; } = new List<BannerData> { new BannerData { Id = 1, Priority = 1,
         StartAt = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc), EndAt = new DateTime(2028, 1, 1, 0, 0, 0, DateTimeKind.Utc), Action = "GachaGold" } };
-    // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above).
-    public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" } };
+    // The review prompts the client shows at its review points (RankC: after a ranking result in league S or above;
+    // AfterChapter1Gacha: as the tutorial unlocks the home menu).
+    public List<ReviewPointData> ReviewPoints { get; set; } = new List<ReviewPointData> { new ReviewPointData { Id = 1, Point = "RankC" },
+        new ReviewPointData { Id = 2, Point = "AfterChapter1Gacha" } };
     // The picture qualities the option screen offers (its quality row: ids 1 to 3), each an engine quality level and its effects.
     public List<QualityData> Qualities { get; set; } = new List<QualityData>
     {
@@ -894,8 +901,14 @@ public partial class GameState
     {
         int i = Array.IndexOf(TutorialSteps, posted);
         if (i < 0 || i + 1 == TutorialSteps.Length) throw new ApiError("TUTORIAL_0001", "no tutorial step after " + posted);
+        if (p.Tutorial >= TutorialSteps[i + 1] || !catalog.TutorialPresents.TryGetValue(TutorialSteps[i + 1], out var presents)) presents = Array.Empty<ItemAmount>();
         p.Tutorial = Math.Max(p.Tutorial, TutorialSteps[i + 1]);
-        return TutorialStatus(p);
+        foreach (ItemAmount present in presents) Give(p, present);
+        if (presents.Length == 0) return TutorialStatus(p);
+        // A step with presents answers with the player's cards too.
+        JsonObject model = FullModel(p);
+        model["status"] = p.Tutorial;
+        return model;
     }
 
     //------------------------------------------------------------------ card box, player titles
