@@ -34,6 +34,10 @@ public static partial class EngineContent
         var soloTitle = soloDetail.QuestDetaile.TitleBG;
         soloTitle.BGSpriteList = null;
         soloTitle.OutlineColorList = null;
+        // The quest list's arrows: the previous and the next quest of the group.
+        var soloList = menu.QuestSoloPrefab.GetComponent<UI.BattleMenuQuestSelectForSingle>().QuesetList;
+        soloList.PrevButton.ButtonID = UI.EButtonID.BattleMenuPrevQuest;
+        soloList.NextButton.ButtonID = UI.EButtonID.BattleMenuNextQuest;
         foreach (GameObject row in new[] { rankingRow, groups.FriendBattleList.ObjectPrefab })
             MenuButton(row, UI.EButtonID.BattleMenuQuestDetail);
         // A quest button's texts and marks (the friend quests' and the map detail's quest), deeper than placeholders are filled.
