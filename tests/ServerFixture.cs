@@ -86,6 +86,24 @@ public class LinkServerFixture : IDisposable
         Restart();
     }
 
+    /// <summary>Stops the server, changes its saved player of that id (edit, then the cards given, as a draw gives them)
+    /// and starts it again.</summary>
+    public void EditPlayer(ulong id, Action<System.Text.Json.Nodes.JsonNode> edit, params int[] cards)
+    {
+        Dispose();
+        string path = Path.Combine(dataDir, "state.json");
+        var state = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path));
+        var player = System.Linq.Enumerable.Single(state["Players"].AsArray(), p => (ulong)p["Id"] == id);
+        edit(player);
+        foreach (int card in cards)
+        {
+            player["Cards"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["Id"] = (ulong)state["NextId"], ["CardId"] = card });
+            state["NextId"] = (ulong)state["NextId"] + 1;
+        }
+        File.WriteAllText(path, state.ToJsonString());
+        Start();
+    }
+
     private static bool Answers()
     {
         try {

@@ -43,19 +43,11 @@ public class TutorialCombinerTests : IClassFixture<LinkServerFixture>, System.ID
         TownEditTests.GoHome();
         ulong me = MachikoroClient.ViewModel.PlayerInfo.PlayerId;
         TestData.EndProgram();
-        server.Dispose();
-        string path = Path.Combine(server.DataDir, "state.json");
-        JsonNode state = JsonNode.Parse(File.ReadAllText(path));
-        JsonNode player = state["Players"].AsArray().Single(p => (ulong)p["Id"] == me);
-        player["Tutorial"] = (int)GameProgress.Match6PostDeck;
-        player["QuestClears"] = new JsonObject(new[] { 1001, 1002, 1003, 1004, 1001002, 1001003 }.Select(q => new System.Collections.Generic.KeyValuePair<string, JsonNode>(q.ToString(), 1)));
-        foreach (int card in new[] { 1107, 1201 })
+        server.EditPlayer(me, player =>
         {
-            player["Cards"].AsArray().Add(new JsonObject { ["Id"] = (ulong)state["NextId"], ["CardId"] = card });
-            state["NextId"] = (ulong)state["NextId"] + 1;
-        }
-        File.WriteAllText(path, state.ToJsonString());
-        server.Restart();
+            player["Tutorial"] = (int)GameProgress.Match6PostDeck;
+            player["QuestClears"] = new JsonObject(new[] { 1001, 1002, 1003, 1004, 1001002, 1001003 }.Select(q => new System.Collections.Generic.KeyValuePair<string, JsonNode>(q.ToString(), 1)));
+        }, 1107, 1201);
 
         // Its next start goes Home, where the market's guide asks for the market, the flower shop, the vacant lot, the
         // combine and the back button; then the battle menu opens.

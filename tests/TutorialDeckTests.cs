@@ -37,17 +37,7 @@ public class TutorialDeckTests : IClassFixture<LinkServerFixture>, System.IDispo
         TownEditTests.GoHome();
         ulong me = MachikoroClient.ViewModel.PlayerInfo.PlayerId;
         TestData.EndProgram();
-        server.Dispose();
-        string path = Path.Combine(server.DataDir, "state.json");
-        JsonNode state = JsonNode.Parse(File.ReadAllText(path));
-        JsonNode player = state["Players"].AsArray().Single(p => (ulong)p["Id"] == me);
-        for (int i = 0; i < 2; i++)
-        {
-            player["Cards"].AsArray().Add(new JsonObject { ["Id"] = (ulong)state["NextId"], ["CardId"] = 302 });
-            state["NextId"] = (ulong)state["NextId"] + 1;
-        }
-        File.WriteAllText(path, state.ToJsonString());
-        server.Restart();
+        server.EditPlayer(me, player => { }, 302, 302);
         TownEditTests.GoHome();
 
         // The deck editor: the bakery out, a thief in, the second thief refused with its message.
@@ -69,7 +59,7 @@ public class TutorialDeckTests : IClassFixture<LinkServerFixture>, System.IDispo
         // The server's battle deck: the wheat field and the first thief (its cards are ids of the player's cards).
         ulong wheat = deck.Cards.First(c => MachikoroClient.ViewModel.GetCard(c.id).Bid == "wheat_field").id;
         ulong thief = deck.Cards.First(c => MachikoroClient.ViewModel.GetCard(c.id).Bid == "thief").id;
-        string Saved() => string.Join(",", JsonNode.Parse(File.ReadAllText(path))["Players"].AsArray().Single(p => (ulong)p["Id"] == me)["Decks"][1]["Cards"].AsArray()
+        string Saved() => string.Join(",", JsonNode.Parse(File.ReadAllText(Path.Combine(server.DataDir, "state.json")))["Players"].AsArray().Single(p => (ulong)p["Id"] == me)["Decks"][1]["Cards"].AsArray()
             .Select(c => (ulong)c["Id"]).OrderBy(id => id));
         Assert.True(TestData.Frames(() => Saved() == string.Join(",", new[] { wheat, thief }.OrderBy(id => id))), Saved());
     }
