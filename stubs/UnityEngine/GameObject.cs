@@ -302,7 +302,9 @@ namespace UnityEngine
             for (Type t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     // A clone's events are its own: the listeners added at run time are not copied.
-                    if (!f.IsInitOnly && !(f.GetValue(from) is Events.UnityEventBase)) f.SetValue(to, f.GetValue(from));
+                    if (!f.IsInitOnly && !(f.GetValue(from) is Events.UnityEventBase))
+                        // A list is the clone's own, as the engine makes each instance's lists anew.
+                        f.SetValue(to, f.GetValue(from) is System.Collections.IList list && !(list is Array) ? Activator.CreateInstance(list.GetType(), list) : f.GetValue(from));
         }
 
         static void Remap(Component c, Dictionary<Object, Object> map)
