@@ -22,16 +22,6 @@ public class AudioManager : EngineSingleton<AudioManager> {
 		Voice
 	}
 
-	/// <summary>
-	/// システム効果音のID（PlaySystemSound に渡す）
-	/// </summary>
-	public static class SystemSEnum {
-		/// <summary>
-		/// ボタン選択（選択SE）
-		/// </summary>
-		public const int BUTTON = (int)Sound.SeId.SE_01;
-	}
-
 
 	/// <summary>
 	///Mixier of My Group name

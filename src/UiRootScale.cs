@@ -1,6 +1,4 @@
-// The other names the screens use for the screen id.
-global using UiSceneID = UiSceneId;
-global using EUiSceneId = UiSceneId;
+// The other name the engine uses for the screen id.
 global using EngineScene = UiSceneId;
 using UnityEngine;
 
@@ -262,43 +260,9 @@ public enum UiSceneId
     GLOBAL_MENU = GlobalMenu,
     TITLE_MENU_MAIN = TitleMenuMain,
     PROLOGUE_MENU_MAIN = PrologueMenuMain,
-    HOME_MENU_MAIN = HomeMenuMain,
     MULTI_BATTLE_RESUME = MultiBattleResume,
-    PLAYER_PROFILE = PlayerProfile,
-    LOGIN_BONUS = LoginBonusMenu,
-    INFORMATION = Infomation,
-    MISSIONMENU_DETAIL = MissionMenuInfo,
-    MENU_COMBINER_LIST = CombinerList,
-    NOTIFY_CARD_OVER_MAX = OverMaxCardNum,
-    NUM_OF_SELECTED_AS_HELP = NumOfSelectedAsHelp,
-    NUM_OF_WARE_ASKED_TO_CHEER = NumOfWareAsledToCheer,
-    RANKING_RESULT_COMPLETE = RankingResult,
-    RANKING_RESULT_INDUCTION_TO_REVIEW = InductionToReview,
-    SHOP_EVENT_CONTENT_DETAIL = ShopMenuEventContentDetail,
-    AVATAR_GET_INFO_MENU = AvatarGetInfo,
-    BattleMenu_QuestGroupMapSelect = BattleMenuQuestMapSelect,
-    BattleMenu_QuestGroupSelect = BattleMenuQuestGroupSelect,
-    BattleMenu_QuestInfo = BattleMenuQuestInfo,
-    BattleMenu_RoomPassword = BattleMenuRoomPasswordInput,
-    BattleMenuQuestGroupMapSelect = BattleMenuQuestMapSelect,
-    BattleMenuSelectMatchingContent = BattleMenuSelectMatching,
-    BattleMenuSelectForSingle = BattleMenuQuestSelectForSingle,
-    BattleMenuTop = BattleTopMenu,
-    Mission1 = MissionMenuMain,
-    FriendMenu = FriendMenuMain,
     ShopMenu = ShopMenuGacha,
     RankingReward = RankingRewardList,
-    TeamEmblemSelectMenu = TeamEmblemSelect,
-    TeamHomeMenu = TeamHome,
-    TeamBoardDetail = TeamMenuBoardDetail,
-    TeamBoardCreate = TeamMenuBoardCreate,
-    ItemDetailWindow = ItemDetaileWindow,
-    ItemDetaileWindowView = ItemDetaileWindow,
-    DetailWindow_Item = ItemDetaileWindow,
-    LogInBonusMenuView = LoginBonusMenu,
-    DiceSelect = DiceSelectMenuMain,
-    DiceWindowView = DiceWindow,
-    InputCodeView = EtcInputCodeMenu,
 }
 
 /// <summary>

@@ -5175,10 +5175,5 @@ namespace Machikoro
 			return requestUrl;
 		}
 		#endregion
-
-		// The menus import this under the name UiState; none of them reads a value of it.
-		public enum UiStateTag
-		{
-		}
 	}
 }

@@ -16,11 +16,6 @@ namespace UiScene
 			ListState = listState;
 		}
 
-		public void SetListState(TeamListView.ListState listState)
-		{
-			ListState = listState;
-		}
-
 		/// <summary>
 		/// The teams of the list, as the team API left them in MachikoroClient's view model.
 		/// </summary>

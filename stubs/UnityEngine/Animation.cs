@@ -19,7 +19,6 @@ namespace UnityEngine
         internal float normalized, clipLength;
 
         public int fullPathHash { get { return fullPath; } }
-        public int shortNameHash { get { return shortName; } }
         public float normalizedTime { get { return normalized; } }
         public float length { get { return clipLength; } }
         public bool IsName(string name)

@@ -21,9 +21,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         internal static void Advance(float dt)
         {
             frameCount++;
@@ -36,7 +33,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Unknown = 42 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application
@@ -58,11 +54,7 @@ namespace UnityEngine
                 return dataPath;
             }
         }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-        public static string streamingAssetsPath { get { return Resources.RootPath; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static string unityVersion { get { return "2017.4.0f1"; } }
         public static string version { get; set; } = "1.0.0";
@@ -71,7 +63,6 @@ namespace UnityEngine
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage { get { return SystemLanguage.Japanese; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static bool isQuitting { get; private set; }
         public static void Quit() { isQuitting = true; PlayerLoop.SendApplicationMessage("OnApplicationQuit", null); }
         public static void OpenURL(string url) { Debug.Log("[OpenURL] " + url); }
@@ -108,17 +99,13 @@ namespace UnityEngine
         {
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
         }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
-        /// <summary>Forgets what was read, so the next call reads the file again (a new run of the player).</summary>
-        public static void Reload() { values = null; }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         public static bool Quiet { get; set; }
         static void Write(LogType type, object message)
         {
@@ -139,12 +126,10 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(CultureInfo.InvariantCulture, format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogAssertion(object message) { Write(LogType.Assert, message); }
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
         public static void Break() { }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 }

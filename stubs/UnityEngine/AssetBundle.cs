@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public bool Contains(string assetName) { return entries.ContainsKey(Path.GetFileNameWithoutExtension(assetName)); }
-        public string[] GetAllAssetNames() { return entries.Keys.ToArray(); }
         public T LoadAsset<T>(string assetName) where T : Object
         {
             return entries.TryGetValue(Path.GetFileNameWithoutExtension(assetName), out byte[] data) ? Resources.FromData(assetName, data, typeof(T)) as T : null;

@@ -1,10 +1,8 @@
 // Stand-in for the engine's UnityEngine.EventSystems: UIBehaviour (the base of the UI components),
-// BaseRaycaster, EventSystem (the current system, the selected object and the pointers resting on UI objects), the
-// event data and the pointer handler interfaces. Nothing is raycast: a host program (the Player, a test)
-// presses and releases a UI object through EventSystem.Press/Release, which sends the pointer events
-// to the object's handlers as a tap on it would.
+// BaseRaycaster, EventSystem (the current system and the selected object), the event data and the pointer handler
+// interfaces. Nothing is raycast: no pointer rests on a UI object; a host program (the Player, a test) calls a UI
+// object's pointer handlers itself, as a tap on it would.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
@@ -29,26 +27,19 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
-        public EventSystem currentEventSystem { get; private set; }
-        public GameObject selectedObject { get { return currentEventSystem != null ? currentEventSystem.currentSelectedGameObject : null; } }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; } = -1;
-        public Vector2 position { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> systems = new List<EventSystem>();
-        readonly Dictionary<int, PointerEventData> pointers = new Dictionary<int, PointerEventData>();
         GameObject selected;
 
         public static EventSystem current
@@ -72,43 +63,6 @@ namespace UnityEngine.EventSystems
             if (selected != null) foreach (UI.Selectable s in selected.GetComponents<UI.Selectable>()) s.SetSelected(true);
         }
 
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-        /// <summary>True while the pointer (-1 the mouse, else a finger id) rests on a UI object.</summary>
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return pointers.TryGetValue(pointerId, out PointerEventData p) && p.pointerEnter != null;
-        }
-
-        /// <summary>Host: the pointer enters and presses the UI object (enter and down events).</summary>
-        public void Press(GameObject target, int pointerId = -1, Vector2 position = default(Vector2))
-        {
-            var data = new PointerEventData(this) { pointerId = pointerId, position = position, pointerEnter = target };
-            pointers[pointerId] = data;
-            Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
-            data.pointerPress = Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-        }
-
-        /// <summary>Host: the pointer lifts from the object it pressed and leaves it (up and exit events).</summary>
-        public void Release(int pointerId = -1)
-        {
-            if (!pointers.TryGetValue(pointerId, out PointerEventData data)) return;
-            if (data.pointerPress != null) Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
-            Send<IPointerExitHandler>(data.pointerEnter, h => h.OnPointerExit(data));
-            pointers.Remove(pointerId);
-        }
-
-        /// <summary>Calls the handlers on the nearest object, from target up its parents, that has one; returns that object.</summary>
-        static GameObject Send<T>(GameObject target, System.Action<T> call) where T : IEventSystemHandler
-        {
-            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
-            {
-                T[] handlers = t.gameObject.GetComponents<Component>().OfType<T>()
-                    .Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
-                if (handlers.Length == 0) continue;
-                foreach (T h in handlers) call(h);
-                return t.gameObject;
-            }
-            return null;
-        }
+        public bool IsPointerOverGameObject(int pointerId) { return false; }
     }
 }

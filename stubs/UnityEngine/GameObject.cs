@@ -55,7 +55,6 @@ namespace UnityEngine
         {
             get { return !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool isStatic { get; set; }
         public Scene scene { get { return new Scene(sceneHandle); } }
         public bool CompareTag(string t) { return tag == t; }
 
@@ -238,7 +237,6 @@ namespace UnityEngine
             return Live.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Live.Where(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();

@@ -308,7 +308,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction { internal IEnumerator routine; internal bool done; }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -343,7 +342,6 @@ namespace UnityEngine
         internal Func<bool> doneWhen;
         public bool isDone { get { return doneWhen == null || doneWhen(); } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
     }
 }

@@ -103,7 +103,6 @@ namespace UnityEngine
             }
             set { shared = value; instanced = true; }
         }
-        public Mesh sharedMesh { get { return shared; } set { shared = value; instanced = false; } }
     }
 
     public class Renderer : Component

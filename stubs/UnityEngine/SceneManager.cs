@@ -15,13 +15,7 @@ namespace UnityEngine.SceneManagement
         readonly int handle;
         internal Scene(int handle) { this.handle = handle; }
         public string name { get { return SceneManager.NameOf(handle); } }
-        public bool isLoaded { get { return handle == SceneManager.activeHandle; } }
         public int buildIndex { get { return -1; } }
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return GameObject.Live.Where(g => g.sceneHandle == h && g.transform.parent == null && !g.dontDestroy).ToArray();
-        }
     }
 
     public static class SceneManager

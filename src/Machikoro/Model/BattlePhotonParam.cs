@@ -8,7 +8,6 @@ namespace Machikoro.Model
 	[Serializable]
 	public class BattlePhotonParam
 	{
-		public string room_name;
 		public string app_version;
 	}
 }

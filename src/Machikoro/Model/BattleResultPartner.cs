@@ -9,6 +9,5 @@ namespace Machikoro.Model
 	public class BattleResultPartner
 	{
 		public ulong player_id;
-		public int friendship_point;
 	}
 }

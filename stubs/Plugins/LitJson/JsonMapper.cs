@@ -30,8 +30,6 @@ namespace LitJson
             table[typeof(TValue)] = input => importer((TJson)input);
         }
 
-        public static void UnregisterExporters() { customExporters.Clear(); }
-        public static void UnregisterImporters() { customImporters.Clear(); }
 
         //------------------------------------------------------------------ reading
 

@@ -31,7 +31,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
         public const short GameClosed = 32764;
         public const short GameFull = 32765;
         public const short GameIdAlreadyExists = 32766;
-        public const short InternalServerError = -1;
     }
 
     public static class OperationCode

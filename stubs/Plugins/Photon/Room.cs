@@ -25,8 +25,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
         public TypedLobby() { Name = string.Empty; Type = LobbyType.Default; }
         public TypedLobby(string name, LobbyType type) { Name = name ?? string.Empty; Type = type; }
 
-        public bool IsDefault { get { return string.IsNullOrEmpty(Name) && Type == LobbyType.Default; } }
-
         public override string ToString() { return "lobby '" + Name + "'[" + Type + "]"; }
     }
 
@@ -60,7 +58,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
         public string Name { get; protected set; }
         public Hashtable CustomProperties { get; protected set; }
         public int PlayerCount { get; protected set; }
-        public bool removedFromList;
 
         public RoomInfo(string name, Hashtable properties)
         {
