@@ -41,6 +41,35 @@ public class TutorialTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         Assert.Equal(new[] { 1104, 1105, 1101, 1102 }, battle.PlayerSettings.Single().Cards.Select(c => c.Id));
     }
 
+    [Fact]
+    public void TheTutorialGachaPostedAgainAfterItsStepGivesNoSecondCard()
+    {
+        // A new player whose next step is the first gacha (1000).
+        server.SetCatalog("TutorialStart", (int)GameProgress.Match4PostDeck);
+        LogInAsTitleDoes(newPlayer: true, untilScene: null);
+        int before = MachikoroClient.ViewModel.ServerModel.player_cards.Length;
+
+        var draw = PostGacha();
+        Assert.True(draw.IsSucceeded);
+        Assert.Single(draw.response.product_player_cards);
+        Assert.Equal(before + 1, MachikoroClient.ViewModel.ServerModel.player_cards.Length);
+
+        // Posted again, its step past: refused, and the server's player has no second card.
+        Assert.True(PostGacha().IsFailed);
+        var saved = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(server.DataDir, "state.json")));
+        var player = saved["Players"].AsArray().Single(p => (string)p["DId"] == MachikoroClient.ViewModel.d_id);
+        Assert.Equal((int)GameProgress.Gacha1Done, (int)player["Tutorial"]);
+        Assert.Equal(before + 1, player["Cards"].AsArray().Count);
+    }
+
+    private static WebApi.TutorialNextGacha PostGacha()
+    {
+        var gacha = new WebApi.TutorialNextGacha(1, GameProgress.Gacha1Done);
+        UiScene.AppUiSceneView.ExecWebApi(gacha);
+        for (int frame = 0; frame < 3000 && !gacha.IsFinished; frame++) PlayerLoop.Frame();
+        return gacha;
+    }
+
     /// <summary>Starts the program and taps as a player does (Start, OK on the first login's download pop-up) until the
     /// title's login succeeds and, if named, that scene loads.</summary>
     private void LogInAsTitleDoes(bool newPlayer, string untilScene)

@@ -894,12 +894,14 @@ public partial class GameState
 
     public JsonObject TutorialStatus(PlayerData p) => new JsonObject { ["status"] = p.Tutorial, ["player"] = Status(p) };
 
-    /// <summary>The client posts the step it leaves; the player moves on to the step after it (never back).</summary>
+    /// <summary>The client posts the step it leaves; the player moves on to the step after it. A step the player is
+    /// past is refused (the client may be ahead of the server: its quest clears move it on too).</summary>
     public JsonObject TutorialNextStep(PlayerData p, int posted)
     {
         int i = Array.IndexOf(TutorialSteps, posted);
         if (i < 0 || i + 1 == TutorialSteps.Length) throw new ApiError("TUTORIAL_0001", "no tutorial step after " + posted);
-        p.Tutorial = Math.Max(p.Tutorial, TutorialSteps[i + 1]);
+        if (posted < p.Tutorial) throw new ApiError("TUTORIAL_0001", "the player is past tutorial step " + posted);
+        p.Tutorial = TutorialSteps[i + 1];
         return TutorialStatus(p);
     }
 

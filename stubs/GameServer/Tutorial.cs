@@ -31,10 +31,9 @@ public static class Tutorial
         }
         case "tutorial/next/step":
         {
-            // A step reached for the first time gives its present: the items of its SOGameProgressData.
-            int before = me.Tutorial;
+            // The step reached gives its present: the items of its SOGameProgressData.
             JsonObject status = state.TutorialNextStep(me, posted);
-            JsonNode data = me.Tutorial == before ? null : Cards.Master.Table("SOGameProgressData").FirstOrDefault(d => (int)d["Id"] == me.Tutorial);
+            JsonNode data = Cards.Master.Table("SOGameProgressData").FirstOrDefault(d => (int)d["Id"] == me.Tutorial);
             if (data?["Items"] is not JsonArray items || items.Count == 0) return status;
             foreach (JsonNode item in items)
             {
