@@ -6,13 +6,20 @@ using Xunit;
 
 public class CardGrowthTests : IClassFixture<LinkServerFixture>, System.IDisposable
 {
+    private readonly LinkServerFixture server;
+
+    public CardGrowthTests(LinkServerFixture server)
+    {
+        this.server = server;
+    }
+
     public void Dispose()
     {
         TestData.EndProgram();
     }
 
     /// <summary>Cards drawn at once are a card's materials (its level from the master data's exp table), a
-    /// protected card is refused for sale, and two sold pay their prices.</summary>
+    /// protected card is refused for sale, and two sold pay their prices; the card book keeps them all.</summary>
     [Fact]
     public void CardsGrowOnTheServer()
     {
@@ -35,6 +42,8 @@ public class CardGrowthTests : IClassFixture<LinkServerFixture>, System.IDisposa
         Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new CardsSell(drawn.Skip(2).ToList())).Error);
         Assert.Equal(gold + price, vm.PlayerInfo.Gold);
         Assert.Null(vm.GetCard(drawn[3]));
+        // The card book keeps the cards spent and sold.
+        Assert.All(draw.response.product_player_cards, c => Assert.Equal(CardBookStatus.Won, vm.TryGetCardBookStatus(c.card_id)));
     }
 
     /// <summary>The first quest costs a heart, spent as its battle starts; the heart item and the shop's hearts restore them.</summary>
@@ -57,5 +66,23 @@ public class CardGrowthTests : IClassFixture<LinkServerFixture>, System.IDisposa
         Assert.Equal(hearts, vm.ServerModel.player.heart);
         Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new ShopBuy(3)).Error);
         Assert.Equal(hearts + 6, vm.ServerModel.player.heart);
+    }
+
+    /// <summary>A player at 0 hearts gets one back each healing interval since its heal time: the server counts them,
+    /// the client shows them and the first quest spends one.</summary>
+    [Fact]
+    public void HeartsComeBackWithTime()
+    {
+        MachikoroViewModel vm = MenuTests.LogIn();
+        long moved = MachikoroClient.ServerUnixTime - 2 * MachikoroClient.GameConfig.heart_healing_interval - 60;
+        server.EditPlayer(vm.PlayerInfo.PlayerId, player => { player["Heart"] = 0; player["LastHealAt"] = moved; });
+        ChatTests.RunTask(new LoginApiTask(true));
+        Assert.True(TestData.Frames(() => vm.PlayerInfo.Heart == 2));
+        ChatTests.RunTask(new VariousInfoUpdateApiTask(true));
+        vm.SetNextQuestId(1001001);
+        vm.UpdateBattlePlayerSettings(0, 0, new List<int>(), null);
+        Assert.Equal(WebApiErrorCode.OK, ChatTests.RunTask(new BattleComStartTask(vm.NextQuestId, 1, 0, null)).Error);
+        MenuTests.Call(new WebApi.Player(WebApi.Player.Flags.All, true));
+        Assert.Equal(1, vm.ServerModel.player.heart);
     }
 }

@@ -2,7 +2,7 @@
 // recipe (cards/evolve/#), awakened with character cards (cards/awaken/#), cards sold (cards/sell) and a card
 // protected or not (cards/#/protect/on|off), the helper card set (cards/#/set/helper), each computed from the
 // client's master data (Resources/SO*.json: the cards, their level tables, evolve recipes and awakening data);
-// and a quest's cost (hearts, stamina) spent, an item's restore.
+// and a quest's cost (hearts, stamina) spent, an item's restore, hearts and stamina back with time.
 using System.Text.Json.Nodes;
 
 namespace GameServer;
@@ -136,6 +136,25 @@ public static class Cards
             state.Pay(me, new ItemAmount { Type = "Diamond", Num = num });
             break;
         }
+        Refill(me);
+    }
+
+    /// <summary>Hearts and stamina come back one each healing interval of the game config (SOGameConfig) since the
+    /// heal time, up to the max; the time passed toward the next stays. Below the max a heal time runs (from now
+    /// when none ran), at the max or above none does.</summary>
+    public static void Refill(PlayerData me)
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        (me.Heart, me.LastHealAt) = Refill(me.Heart, me.HeartMax, me.LastHealAt, Master.Config("heart_healing_interval"), now);
+        (me.Stamina, me.LastStaminaHealAt) = Refill(me.Stamina, me.StaminaMax, me.LastStaminaHealAt, Master.Config("stamina_healing_interval"), now);
+    }
+
+    static (int, long) Refill(int count, int max, long healAt, int interval, long now)
+    {
+        if (count >= max) return (count, 0);
+        if (healAt <= 0) return (count, now);
+        int healed = (int)Math.Clamp((now - healAt) / interval, 0, max - count);
+        return count + healed >= max ? (max, 0) : (count + healed, healAt + healed * interval);
     }
 
     /// <summary>An item used: a heart or stamina restore (SOItems' SubItemType) adds its SubItemOption, a full restore fills to the max.</summary>
@@ -174,6 +193,11 @@ public static class Cards
                 return table;
             }
         }
+
+        static JsonNode config;
+
+        /// <summary>A value of the game config (Resources/SOGameConfig.json).</summary>
+        public static int Config(string name) => (int)(config ??= JsonNode.Parse(File.ReadAllText(Path.Combine(Folder(), "SOGameConfig.json"))))["Data"][name];
 
         public static JsonNode Card(int cardId) => Table("SOCards").FirstOrDefault(c => (int)c["Id"] == cardId);
 

@@ -97,15 +97,20 @@ public class PlayerData
     public int TitleId { get; set; }
     // The player's tickets (the ticket shop's price), given as rewards.
     public int Ticket { get; set; }
-    // Hearts and stamina: spent by the quests that cost them, restored by items and the shop (above the max too).
+    // Hearts and stamina: spent by the quests that cost them, restored by items and the shop (above the max too), and
+    // one back each healing interval from the heal time (unix seconds; 0 when none is coming back) up to the max.
     public int Heart { get; set; } = 5;
     public int HeartMax { get; set; } = 5;
+    public long LastHealAt { get; set; }
     public int Stamina { get; set; } = 10;
     public int StaminaMax { get; set; } = 10;
+    public long LastStaminaHealAt { get; set; }
     // The card lent to other players' battles (0: the first card), which growth and sale leave alone.
     public ulong HelperCard { get; set; }
     // The battles' replays: the last result's, and those saved (Replays.cs).
     public List<ReplayData> Replays { get; set; } = new List<ReplayData>();
+    // The card book: each card kind the player has ever had, spent ones too.
+    public HashSet<int> Book { get; set; } = new HashSet<int>();
 }
 
 /// <summary>A price or a thing given: its item type (Gold, Diamond, Money, Item ...), id and number.</summary>
@@ -401,6 +406,7 @@ public partial class GameState
         ["avatar_id"] = p.AvatarId, ["level"] = p.Level, ["exp"] = p.Exp, ["gold"] = p.Gold,
         ["diamond_free"] = p.Diamond, ["diamond_ios"] = 0, ["diamond_android"] = 0,
         ["heart"] = p.Heart, ["heart_max"] = p.HeartMax, ["stamina"] = p.Stamina, ["stamina_max"] = p.StaminaMax, ["friend_max"] = 30,
+        ["last_heal_at_"] = p.LastHealAt, ["last_stamina_heal_at_"] = p.LastStaminaHealAt,
         ["cheer"] = new JsonObject { ["cheered"] = false, ["sent_count"] = GameServer.Friends.SentToday(p) },
         ["koro_ticket"] = p.Ticket,
         ["helper_card"] = GameServer.Cards.Helper(p) is CardData helper ? Card(helper) : null,
@@ -434,8 +440,15 @@ public partial class GameState
         ["my_team"] = GameServer.Teams.Info(this, p), // the player's team with its members, as the team routes answer it
         ["having_flags"] = new JsonObject { ["player_title"] = new JsonArray(p.Titles.Select(id => (JsonNode)id).ToArray()), ["town_bg"] = new JsonArray() },
         // The card book: every card kind the player has owned is won.
-        ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
+        ["card_book_list"] = new JsonArray(Book(p).Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };
+
+    /// <summary>The card book, with the kinds of the cards the player holds now.</summary>
+    HashSet<int> Book(PlayerData p)
+    {
+        p.Book.UnionWith(p.Cards.Select(c => c.CardId));
+        return p.Book;
+    }
 
     public JsonObject DeckHeader(PlayerData p) => new JsonObject
     {
@@ -780,10 +793,12 @@ public partial class GameState
 
     static readonly string[] Leagues = { "None", "D", "C", "B", "A", "S", "SS", "SSS" };
 
-    /// <summary>What every request of a player brings: its ranking period moves on (closing the last one it
-    /// played in), and a battle started with another player as helper counts for that helper.</summary>
+    /// <summary>What every request of a player brings: its hearts and stamina come back with the time passed, its
+    /// ranking period moves on (closing the last one it played in), a battle started with another player as helper
+    /// counts for that helper, and the card book keeps the cards had since the last.</summary>
     public void EntryRequest(PlayerData p, string path, long helperId)
     {
+        GameServer.Cards.Refill(p);
         ulong now = RankingIdAt(DateTime.UtcNow);
         if (p.RankingId != now)
         {
@@ -806,6 +821,7 @@ public partial class GameState
             helper.HelpCount++;
             helper.HelpGold += catalog.HelpGold;
         }
+        Book(p);
     }
 
     int PointsIn(PlayerData q, ulong rankingId) =>
