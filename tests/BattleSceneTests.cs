@@ -75,7 +75,13 @@ public class BattleSceneTests : IClassFixture<LinkServerFixture>, IDisposable
         Assert.Equal(scene.Battle.WinnerPlayerIndex == 0, vm.LastQuestResult.IsSucceeded);
         Assert.Same(vm.LastQuestResult, result.QuestResult);
 
+        // The battle menu loads again with no exception (its lists' rows laid again).
+        string thrown = null;
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception) thrown = thrown ?? message; };
+        Application.logMessageReceived += onLog;
         result.BottomMenu.ButtonNext.onReleased.Invoke();
         Assert.True(TestData.Frames(() => SceneManager.GetActiveScene().name == AppScene.BattleMenu && Top != null));
+        Application.logMessageReceived -= onLog;
+        Assert.Null(thrown);
     }
 }

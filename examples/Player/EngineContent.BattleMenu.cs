@@ -15,17 +15,17 @@ public static partial class EngineContent
         var menu = prefab.GetComponent<UI.BattleMenuUi>();
         var groups = menu.QuestGroupSelectPrefab.GetComponent<UI.BattleMenuQuestGroupSelect>();
         if (groups.RankingBattleList.ObjectPrefab != null && groups.RankingBattleList.ObjectPrefab.GetComponents<UI.BattleMenuTopQuestButton>().Length > 0) return;
-        // The ranking battles' rows as the friend battles' (a button on the row); on each row its detail button (the map detail).
-        GameObject rankingRow = GameObject.CreatePlaceholder("TopQuestButton");
-        rankingRow.AddComponent<UI.BattleMenuTopQuestButton>();
-        rankingRow.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
-        rankingRow.AddComponent<QuestGroupName>();
-        ChatRowList(groups.RankingBattleList, rankingRow);
-        groups.RankingBattleList.RowNum = 2; // two ranking battles a page (one, doubles)
-        // The event and raid groups' rows (the event button's list), named the same way.
-        GameObject eventRow = Object.Instantiate(rankingRow);
-        ChatRowList(groups.QuestBattleList, eventRow);
-        groups.QuestBattleList.RowNum = 2;
+        // The ranking battles' rows as the friend battles' (a button on the row), two a page (one, doubles), and the event and
+        // raid groups' rows (the event button's list), named the same way; on each ranking row its detail button (the map detail).
+        foreach (UI.BattleMenuTopQuestList list in new[] { groups.RankingBattleList, groups.QuestBattleList })
+        {
+            GameObject row = GameObject.CreatePlaceholder("TopQuestButton");
+            row.AddComponent<UI.BattleMenuTopQuestButton>();
+            row.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.BattleMenuQuestModeSelectIcon;
+            row.AddComponent<QuestGroupName>();
+            ChatRowList(list, row);
+            list.RowNum = 2;
+        }
         // The event or raid quest's detail (the quest select for one): its quest button's title shows no art by difficulty;
         // a raid's two buttons make a room (Common_Window_Ok, the leader's) or join one (BattleMenuBattleStart).
         var soloDetail = menu.QuestSoloPrefab.GetComponent<UI.BattleMenuQuestSelectForSingle>().QuestPrefab.GetComponent<UI.BattleMenuQuestSelectForSingleDetaile>();
@@ -38,7 +38,7 @@ public static partial class EngineContent
         var soloList = menu.QuestSoloPrefab.GetComponent<UI.BattleMenuQuestSelectForSingle>().QuesetList;
         soloList.PrevButton.ButtonID = UI.EButtonID.BattleMenuPrevQuest;
         soloList.NextButton.ButtonID = UI.EButtonID.BattleMenuNextQuest;
-        foreach (GameObject row in new[] { rankingRow, groups.FriendBattleList.ObjectPrefab })
+        foreach (GameObject row in new[] { groups.RankingBattleList.ObjectPrefab, groups.FriendBattleList.ObjectPrefab })
             MenuButton(row, UI.EButtonID.BattleMenuQuestDetail);
         // A quest button's texts and marks (the friend quests' and the map detail's quest), deeper than placeholders are filled.
         LayMenuObjects(menu.QuestPrefab.GetComponent<UI.BattleMenuQuest>().QuestList.QuestPrefab.GetComponent<UI.BattleMenuQuestButton>(), 1);
