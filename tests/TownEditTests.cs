@@ -96,6 +96,31 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     }
 
     [Fact]
+    public void ASecondBackgroundBoughtIsChosenInTownEditAndStandsAtTheNextStart()
+    {
+        HomeScene home = GoHome();
+        MachikoroViewModel vm = MachikoroClient.ViewModel;
+        // Gold bought twice pays for the town shop's seaside, which the server keeps beside the default fields.
+        Run(new WebApi.ShopList(ShopType.Gold));
+        Run(new WebApi.ShopBuy(vm.GetShopProducts(ShopType.Gold).Single().ProductId));
+        Run(new WebApi.ShopBuy(vm.GetShopProducts(ShopType.Gold).Single().ProductId));
+        Run(new WebApi.ShopList(ShopType.TownBase));
+        Run(new WebApi.ShopBuy(vm.GetShopProducts(ShopType.TownBase).Single().ProductId));
+        Assert.Equal(new[] { 1, 2 }, vm.AvailableTownBgList);
+
+        // The town edit's background list: its last row picks the seaside; back saves it with the town.
+        Assert.True(Press(UI.EButtonID.Machi_Town));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.UiSceneHomeEdit));
+        Assert.True(Press(UI.EButtonID.CreateTown_SelectBG));
+        Assert.True(Press(UI.EButtonID.Select_TownBG));
+        Assert.Equal(2, home.TownEditor.MapType);
+        Assert.True(Press(UI.EButtonID.Common_Back));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView));
+        TestData.EndProgram();
+        Assert.Equal(2, GoHome().TownEditor.MapType);
+    }
+
+    [Fact]
     public void AnotherPlayersTownOpensFromTheirProfile()
     {
         // Another player, made as a second device makes one: its starter cards stand in its town.

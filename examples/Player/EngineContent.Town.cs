@@ -9,10 +9,10 @@ public static partial class EngineContent
     static partial void LayTownContent()
     {
         // The cards' rarity frames (a sprite a rarity, in each view) and category icons (a sprite a category),
-        // as the gacha's result cards show them, and the leagues' icons.
+        // as the gacha's result cards show them, the leagues' icons and the town backgrounds' (a sprite a town base id).
         int rarities = System.Enum.GetNames(typeof(Machikoro.RarityImageType)).Length;
         foreach (var set in new[] { ("RarityIconsRight", rarities), ("RarityIconsCenter", rarities), ("RarityIconsLeft", rarities),
-            ("CategoryIcons", System.Enum.GetNames(typeof(Machikoro.CardCategory)).Length),
+            ("CategoryIcons", System.Enum.GetNames(typeof(Machikoro.CardCategory)).Length), ("TownDeckBgIcons", 4),
             // The ranking leagues' icons (a sprite a league), in the lists and in the ranking result.
             ("RankingLeagueIcons", 8), ("RankingLeagueIconsResult", 8), ("RankingLeagueIconsLong", 8) })
         {
@@ -69,7 +69,7 @@ public static partial class EngineContent
 
     /// <summary>The town edit menu: a button a mode (road, building, remove, preview and its end, reset, background,
     /// the buildings' show and hide), the road list (a road a row, one selected in its group, each row named
-    /// Road_Type_...) and the background list (a background a row).</summary>
+    /// Road_Type_...) and the background list (a background a row, one selected in its group).</summary>
     static void LayTownEditMenu(UI.MachiEditMenu edit)
     {
         foreach (var (button, id) in new[] { (edit.RoadButton, UI.EButtonID.CreateTown_Road), (edit.BuildingButton, UI.EButtonID.CreateTown_Building),
@@ -88,10 +88,13 @@ public static partial class EngineContent
         select.ButtonID = UI.EButtonID.CreateTown_Road;
         select.ButtonType = UI.EButtonType.Button_Type_Select_Keep;
         UI.TownBGList bgs = edit.TownBGList.GetComponentInChildren<UI.TownBGList>(true);
+        bgs.gameObject.AddComponent<UI.SelectButtonGroup>();
         bgs.ObjectPrefab = GameObject.CreatePlaceholder("TownBGListRow");
         GameObject bg = Child(bgs.ObjectPrefab, "TownBGButton");
         bg.AddComponent<UI.TownBGButton>();
-        bg.AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.Select_TownBG;
+        var pick = bg.AddComponent<UI.ButtonBase>();
+        pick.ButtonID = UI.EButtonID.Select_TownBG;
+        pick.ButtonType = UI.EButtonType.Button_Type_Select_Keep;
     }
 
     /// <summary>Home's entry screens: the login bonus's card (ten day slots with a stamp each, a reward a slot with its

@@ -95,6 +95,8 @@ public class PlayerData
     public int CardMax { get; set; } = 200;
     public HashSet<int> Titles { get; set; } = new HashSet<int>();
     public int TitleId { get; set; }
+    // The town backgrounds the player has (flag ids): a new player's default (fields), and those bought or given.
+    public HashSet<int> TownBgs { get; set; } = new HashSet<int> { 2000001 };
     // The player's tickets (the ticket shop's price), given as rewards.
     public int Ticket { get; set; }
     // Hearts and stamina: spent by the quests that cost them, restored by items and the shop (above the max too).
@@ -166,7 +168,7 @@ public class Catalog
         // The other shops of the shop's top menu: hearts and stamina for diamonds (a base and a bonus), a town for gold, the card box, the passport and an event set in the store, a ticket's card, character, decoration and dice.
         new ShopProduct { Id = 3, Group = "Heart", Cost = new ItemAmount { Type = "Diamond", Num = 5 }, Product = new[] { new ItemAmount { Type = "Heart", Num = 5 }, new ItemAmount { Type = "Heart", Num = 1 } } },
         new ShopProduct { Id = 4, Group = "Stamina", Cost = new ItemAmount { Type = "Diamond", Num = 5 }, Product = new[] { new ItemAmount { Type = "Stamina", Num = 10 }, new ItemAmount { Type = "Stamina", Num = 2 } } },
-        new ShopProduct { Id = 5, Group = "TownBase", Cost = new ItemAmount { Type = "Gold", Num = 3000 }, Product = new[] { new ItemAmount { Type = "Item", Id = 2, Num = 1 } } },
+        new ShopProduct { Id = 5, Group = "TownBase", Cost = new ItemAmount { Type = "Gold", Num = 3000 }, Product = new[] { new ItemAmount { Type = "Flag", Id = 2000002, Num = 1 } } },
         new ShopProduct { Id = 6, Group = "CardBoxSize", Cost = new ItemAmount { Type = "Diamond", Num = 10 }, Product = new[] { new ItemAmount { Type = "CardBoxSize", Num = 10 } } },
         new ShopProduct { Id = 7, Group = "Passport", Cost = new ItemAmount { Type = "Money", Num = 480 }, Product = new[] { new ItemAmount { Type = "Passport", Num = 30 } } },
         new ShopProduct { Id = 8, Group = "ItemSet", Cost = new ItemAmount { Type = "Money", Num = 240 }, Product = new[] { new ItemAmount { Type = "DiamondCharge", Num = 20 }, new ItemAmount { Type = "Gold", Num = 1000 } } },
@@ -364,10 +366,10 @@ public partial class GameState
         };
         foreach (int cardId in catalog.StarterCards) p.Cards.Add(new CardData { Id = NextId(), CardId = cardId });
         foreach (var item in catalog.StarterItems) p.Items[item.Key] = item.Value;
-        // Deck 0 is the home (town) deck, deck 1 the first battle deck; both hold the starter cards.
+        // Deck 0 is the home (town) deck, deck 1 the first battle deck; both hold the starter cards, on the default background.
         foreach (string name in new[] { "Home", "Deck 1" })
         {
-            var deck = new DeckData { Id = NextId(), Name = name };
+            var deck = new DeckData { Id = NextId(), Name = name, MapBase = 1 };
             for (int i = 0; i < p.Cards.Count; i++) deck.Cards.Add(new DeckCard { Id = p.Cards[i].Id, X = i, Y = 0 });
             p.Decks.Add(deck);
         }
@@ -432,7 +434,7 @@ public partial class GameState
         ["player_items"] = Items(p),
         ["deck_header"] = DeckHeader(p),
         ["my_team"] = GameServer.Teams.Info(this, p), // the player's team with its members, as the team routes answer it
-        ["having_flags"] = new JsonObject { ["player_title"] = new JsonArray(p.Titles.Select(id => (JsonNode)id).ToArray()), ["town_bg"] = new JsonArray() },
+        ["having_flags"] = new JsonObject { ["player_title"] = new JsonArray(p.Titles.Select(id => (JsonNode)id).ToArray()), ["town_bg"] = new JsonArray(p.TownBgs.Order().Select(id => (JsonNode)id).ToArray()) },
         // The card book: every card kind the player has owned is won.
         ["card_book_list"] = new JsonArray(p.Cards.Select(c => c.CardId).Distinct().Select(id => (JsonNode)new JsonObject { ["card_id"] = id, ["status"] = "won" }).ToArray()),
     };
@@ -579,7 +581,7 @@ public partial class GameState
         case "Diamond": case "DiamondCharge": p.Diamond += a.Num; break;
         case "Exp": AddExp(p, a.Num); break;
         case "CardBoxSize": p.CardMax += a.Num; break;
-        case "Flag": p.Titles.Add(a.Id); break;
+        case "Flag": (a.Id / 1000000 == 2 ? p.TownBgs : p.Titles).Add(a.Id); break; // a town background (type 2) or a title
         case "Ticket": p.Ticket += a.Num; break;
         case "Heart": p.Heart += a.Num; break;
         case "Stamina": p.Stamina += a.Num; break;
