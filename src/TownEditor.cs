@@ -814,7 +814,9 @@ public class TownEditor : EngineBehaviour
                         }
                         if (clickedBuildingID < 0)
                         {
-                            SetSelectedBuilding(-1);
+                            // A building standing on another stays picked till it is moved off.
+                            if (currentSelectBuildingID < 0 || CanPutOnCurrentSelectBuilding())
+                                SetSelectedBuilding(-1);
                         }
                         else
                         {

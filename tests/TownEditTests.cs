@@ -96,6 +96,31 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     }
 
     [Fact]
+    public void ABuildingMovedOntoAnotherStaysPickedAndBackStaysInTheEditTillItIsMovedOff()
+    {
+        HomeScene home = GoHome();
+        TownEditor editor = home.TownEditor;
+        TownBase town = editor.GetTownBase();
+        Assert.True(Press(UI.EButtonID.Machi_Town));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.UiSceneHomeEdit));
+        // The first building, picked and moved right onto the second: back stays in the edit, the building picked.
+        Input.Tap(Engine.MainCamera.Camera.WorldToScreenPoint(town.GetBuildingPos(0)));
+        Assert.True(Frames(() => editor.IsBuildingSelected()));
+        Assert.True(Press(UI.EButtonID.CreateTown_CursorRight));
+        Assert.True(Press(UI.EButtonID.Common_Back));
+        Frames(() => false, 200);
+        Assert.True(UiSceneManager.Instance.TopSceneView is UiScene.UiSceneHomeEdit && editor.IsBuildingSelected() && editor.IsBuildingOverlap());
+
+        // A touch on the ground moves it there, off the other (it is not let go where it stood); back saves the town.
+        Input.Tap(Engine.MainCamera.Camera.WorldToScreenPoint(town.GetBuildingPos(1) + new Vector3(0, 0, -7.5f)));
+        Assert.True(Frames(() => !editor.IsBuildingOverlap(), 200));
+        Assert.True(Press(UI.EButtonID.Common_Back));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.HomeMenuMainView));
+        var tiles = MachikoroClient.ViewModel.GetTownDeck().Cards.Select(c => (c.x, c.y)).ToList();
+        Assert.Equal(tiles.Count, tiles.Distinct().Count());
+    }
+
+    [Fact]
     public void ASecondBackgroundBoughtIsChosenInTownEditAndStandsAtTheNextStart()
     {
         HomeScene home = GoHome();

@@ -213,6 +213,18 @@ namespace UiScene
 		}
 
 		/// <summary>
+		/// Back stays in the edit while a building stands on another (the editor tints it), so such a town is not posted.
+		/// </summary>
+		public override bool OnBack()
+		{
+			if (viewModel.TownEditor != null && viewModel.TownEditor.IsBuildingOverlap())
+			{
+				return true;
+			}
+			return base.OnBack();
+		}
+
+		/// <summary>
 		/// Opened over the home town: back goes to the home menu, through FadeOut and its save.
 		/// </summary>
 		protected override bool ChangeHomeLevel()
