@@ -55,6 +55,11 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Window_Close);
         var vm = MachikoroClient.ViewModel;
 
+        // The deck editor opens on the player's current deck; back, Home loads again.
+        Open<UiScene.UiSceneDeckEdit>(UI.EButtonID.Machi_Deck_Edit);
+        Assert.Equal(vm.CurrentDeckIndex, UiSceneManager.Instance.GetViewModel<UiScene.UiSceneDeckEditViewModel>((int)UiSceneId.DeckEdit).DeckIndex);
+        Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Back);
+
         // The card menu's combiner lists the battle cards the server gave the player (its characters under their own tab).
         Open<UiScene.HomeMenuMainView>(UI.EButtonID.HomeTab_Card);
         PlayerLoop.RunUntil(() => false, 100); // the sub-menu opens
@@ -81,10 +86,6 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.NotEmpty(listed);
         Assert.Equal(vm.Missions.Where(m => m.IsActive).Select(m => m.Id).OrderBy(id => id), listed.OrderBy(id => id));
         Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Back);
-
-        // The deck editor opens on the player's current deck.
-        Open<UiScene.UiSceneDeckEdit>(UI.EButtonID.Machi_Deck_Edit);
-        Assert.Equal(vm.CurrentDeckIndex, UiSceneManager.Instance.GetViewModel<UiScene.UiSceneDeckEditViewModel>((int)UiSceneId.DeckEdit).DeckIndex);
     }
 
     [Fact]

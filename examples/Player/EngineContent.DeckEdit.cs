@@ -71,8 +71,8 @@ public static partial class EngineContent
             row.gameObject.AddComponent<CardRowName>();
             if (window.BuyList.MaxIconsCreated == 0) window.BuyList.MaxIconsCreated = 12;
             ((RectTransform)window.BuyList.transform).sizeDelta = new Vector2(100f, 2000f);
-            // The list made its rows when the common menu was made: it makes them again, from the laid row, when next used.
-            typeof(UI.BuildingList).GetField("maskComponent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(window.BuyList, null);
+            // The list made its rows when the common menu was made (shown): they are named as the laid row is.
+            foreach (UI.BuildingListButtonRoot live in window.BuyList.GetComponentsInChildren<UI.BuildingListButtonRoot>(true)) live.gameObject.AddComponent<CardRowName>();
             UI.CardListTabButtonGroup tabs = window.TabGroup;
             tabs.ButtonList = Enumerable.Range(0, 3).Select(i => LiveChild(tabs.gameObject, "Tab" + i).AddComponent<UI.ButtonBase>()).ToArray();
             tabs.ButtonTextList = tabs.ButtonList.Select(b => LiveChild(b.gameObject, "Text").AddComponent<UnityEngine.UI.Text>()).ToArray();
