@@ -895,8 +895,8 @@ public class PhotonRoom : EngineSingleton<PhotonRoom>
 				yield break;
 			}
 
-		 	// The settings appear once the master has run DetermineBattlePlayers.
-		 	if (photon.RoomPlayerSettings != null) {
+		 	// The state appears once the master has run DetermineBattlePlayers, after its settings and NPC list.
+		 	if (photon.RoomState != PhotonClient.GameState.None) {
 				break;			
 			}
 			
@@ -996,6 +996,7 @@ public class PhotonRoom : EngineSingleton<PhotonRoom>
 			}
 		}
 		
+		photon.RoomRandomSeed     = new System.Random().Next();
 		photon.RoomPlayerSettings = playerSettings;
 		photon.RoomNpcList        = npcList;
 		// RoomState is set last, so other clients see the settings and NPC list before the state

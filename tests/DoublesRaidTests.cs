@@ -92,6 +92,12 @@ public class DoublesRaidTests : IClassFixture<LinkServerFixture>
 
         // The ticket is spent: a second start finds none left.
         Assert.NotEqual(WebApiErrorCode.OK, ChatTests.RunTask(new WebApi.BattleMultiStartTask(0, items, 0, true)).Error);
+
+        // The raiders beat the boss (the last seat): this Player, the second raider, clears the raid as the first does.
+        var result = new WebApi.BattleMultiResult(Machikoro.MachikoroClient.ViewModel.CurrentMultiBattle.id, 1, new List<int> { 1, 0, 2 }, "");
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(result).Error);
+        MenuTests.Call(new WebApi.Quests());
+        Assert.True(Machikoro.MachikoroClient.ViewModel.GetQuestStatus(raidQuestId).IsCleared);
         guest.Disconnect();
         host.Disconnect();
         UnityEngine.PlayerLoop.Reset();

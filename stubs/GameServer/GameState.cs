@@ -653,18 +653,17 @@ public partial class GameState
         return new JsonObject { ["battle"] = new JsonObject { ["id"] = id, ["quest_id"] = questId } };
     }
 
-    /// <summary>Closes an open battle of the player with the quest's reward for a win (rank 1, or in a two-on-two the seat
-    /// paired with rank 1's) or a loss; a win clears the quest. A result with a check (a battle against the computer) is
-    /// taken only when it matches.</summary>
+    /// <summary>Closes an open battle of the player with the quest's reward for a win (rank 1, or a seat of rank 1's team: in
+    /// a two-on-two its pair, in a raid the other raiders) or a loss; a win clears the quest. A result with a check (a battle
+    /// against the computer) is taken only when it matches.</summary>
     public JsonObject BattleResult(PlayerData p, ulong battleId, int rank, string replay, string check, string memberRanks = null)
     {
         if (!p.OpenBattles.ContainsKey(battleId)) throw new ApiError("BATTLE_0002", "no such battle in progress");
         if (check != null && !QuestRewards.Checks(battleId, rank, replay, check)) throw new ApiError("BATTLE_0003", "the battle result does not match its check");
         p.OpenBattles.Remove(battleId, out int questId);
         Replays.Keep(p, battleId, questId, rank, replay, check == null);
-        // A two-on-two's seats alternate between the pairs (0 and 2, 1 and 3), as the client's teams do.
         var ranks = GameServer.Loadout.Csv(memberRanks).ToList();
-        bool won = rank == 1 || QuestRewards.IsTwoOnTwo(questId) && ranks.Contains(rank) && ranks.Contains(1) && ranks.IndexOf(rank) % 2 == ranks.IndexOf(1) % 2;
+        bool won = rank == 1 || ranks.Contains(rank) && ranks.Contains(1) && QuestRewards.Team(questId, ranks.IndexOf(rank), ranks.Count) == QuestRewards.Team(questId, ranks.IndexOf(1), ranks.Count);
         var (gold, exp, items) = QuestRewards.For(questId, won, won && !p.QuestClears.ContainsKey(questId));
         p.Gold += gold;
         AddExp(p, exp);

@@ -31,8 +31,15 @@ public static class QuestRewards
         return (reward == null ? 0 : (int)reward["Gold"], reward == null ? 0 : (int)reward["Exp"], items);
     }
 
-    /// <summary>Whether the quest is a two-on-two (its BattleMode 8).</summary>
-    public static bool IsTwoOnTwo(int questId) => (int?)master.Value.quests.FirstOrDefault(q => (int)q["Id"] == questId)?["BattleMode"] == 8;
+    /// <summary>The team of a seat of the quest's battle, as the client's teams are: a two-on-two's pairs alternate (its
+    /// BattleMode 8: seats 0 and 2, 1 and 3), a raid's raiders are one and its boss, the last seat, the other (BattleMode 10,
+    /// 11); the seat itself in a battle of no teams.</summary>
+    public static int Team(int questId, int seat, int seats) => (int?)master.Value.quests.FirstOrDefault(q => (int)q["Id"] == questId)?["BattleMode"] switch
+    {
+        8 => seat % 2,
+        10 or 11 => seat == seats - 1 ? 1 : 0,
+        _ => seat,
+    };
 
     /// <summary>Whether the result's check is the hash of its battle, rank and replay, as the client makes it.</summary>
     public static bool Checks(ulong battleId, int rank, string replay, string check)
