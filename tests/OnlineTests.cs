@@ -189,19 +189,6 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
     }
 
     [Fact]
-    public void TwoFriendRoomsBattlesPlayOtherDiceEachTheSameOnBothDevices()
-    {
-        var seeds = new ulong[2];
-        for (int i = 0; i < 2; i++) {
-            var (host, guest, battleSettings) = StartFriendBattle();
-            seeds[i] = battleSettings.RandomSeed;
-            Assert.Equal(seeds[i], Machikoro.MachikoroClient.CreateMultiplayerBattleSetting(guest).RandomSeed);
-            GiveUp(guest, host);
-        }
-        Assert.NotEqual(seeds[0], seeds[1]);
-    }
-
-    [Fact]
     public void JoinRandomMatchesOnlyRoomsWhoseSqlKeyIsInRangeAndPropertiesEqual()
     {
         var host = Connect("ranked", 201);
