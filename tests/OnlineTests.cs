@@ -175,16 +175,12 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
         Run(() => { host.Service(); battle.HandleCommand(); return battle.State == BattleState.DecideStartPlayer; }, guest);
         Assert.Equal(2, battle.CommandHistory.Count);
 
-        GiveUp(guest, host);
-    }
-
-    /// <summary>Given up as the title's give-up does: the next test's login finds no online battle to resume.</summary>
-    internal static void GiveUp(params PhotonClient[] clients)
-    {
+        // Given up as the title's give-up does: the next test's login finds no online battle to resume.
         var giveUp = new WebApi.BattleMultiFailResult(Machikoro.MachikoroClient.ViewModel.CurrentMultiBattle.id);
         WebApi.WebApiManager.Start(giveUp);
         Assert.True(TestData.Frames(() => giveUp.IsFinished));
-        foreach (var client in clients) client.Disconnect();
+        guest.Disconnect();
+        host.Disconnect();
         UnityEngine.PlayerLoop.Reset();
     }
 
