@@ -996,6 +996,7 @@ public class PhotonRoom : EngineSingleton<PhotonRoom>
 			}
 		}
 		
+		photon.RoomRandomSeed     = new System.Random().Next();
 		photon.RoomPlayerSettings = playerSettings;
 		photon.RoomNpcList        = npcList;
 		// RoomState is set last, so other clients see the settings and NPC list before the state

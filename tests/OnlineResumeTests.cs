@@ -47,6 +47,8 @@ public class OnlineResumeTests : IClassFixture<LinkServerFixture>
     public void TheMasterWhoLeftMidBattleComesBackAndBothBattlesEndAlikeWithItsResultPosted()
     {
         var (host, guest, settings) = OnlineTests.StartFriendBattle();
+        // The friend's seat starts: its turn comes first once the master is back, its commands reaching the battle started again.
+        settings.StartPlayerIndex = 1;
         ulong battleId = MachikoroClient.ViewModel.CurrentMultiBattle.id;
         var first = OnlineTests.NewBattle(settings, host);
         var friend = OnlineTests.NewBattle(settings, guest);

@@ -175,13 +175,30 @@ public class OnlineTests : IClassFixture<LinkServerFixture>
         Run(() => { host.Service(); battle.HandleCommand(); return battle.State == BattleState.DecideStartPlayer; }, guest);
         Assert.Equal(2, battle.CommandHistory.Count);
 
-        // Given up as the title's give-up does: the next test's login finds no online battle to resume.
+        GiveUp(guest, host);
+    }
+
+    /// <summary>Given up as the title's give-up does: the next test's login finds no online battle to resume.</summary>
+    internal static void GiveUp(params PhotonClient[] clients)
+    {
         var giveUp = new WebApi.BattleMultiFailResult(Machikoro.MachikoroClient.ViewModel.CurrentMultiBattle.id);
         WebApi.WebApiManager.Start(giveUp);
         Assert.True(TestData.Frames(() => giveUp.IsFinished));
-        guest.Disconnect();
-        host.Disconnect();
+        foreach (var client in clients) client.Disconnect();
         UnityEngine.PlayerLoop.Reset();
+    }
+
+    [Fact]
+    public void TwoFriendRoomsBattlesPlayOtherDiceEachTheSameOnBothDevices()
+    {
+        var seeds = new ulong[2];
+        for (int i = 0; i < 2; i++) {
+            var (host, guest, battleSettings) = StartFriendBattle();
+            seeds[i] = battleSettings.RandomSeed;
+            Assert.Equal(seeds[i], Machikoro.MachikoroClient.CreateMultiplayerBattleSetting(guest).RandomSeed);
+            GiveUp(guest, host);
+        }
+        Assert.NotEqual(seeds[0], seeds[1]);
     }
 
     [Fact]

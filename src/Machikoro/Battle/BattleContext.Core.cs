@@ -125,18 +125,17 @@ namespace Machikoro.Battle
 
 			State = BattleState.WaitingClientReady;
 			IsReady = true;
-			// Online, the client hands the room's commands (those come before this battle too) to it.
-			if (photonClient != null) { photonClient.SetBattleContext(this); }
-
 			if (IsResumeMode && resume.Commands != null)
 			{
-				// Online, the commands of the turn the room's model starts are applied again once that turn starts.
+				// Online, the commands of the turn the room's model starts are applied again once that turn starts, before the room's.
 				foreach (var command in resume.Commands)
 				{
-					if (IsOnlineMode && IsCurrentTurnCommand(command)) { resumeTurnCommands.Add(command); }
+					if (IsOnlineMode && IsCurrentTurnCommand(command)) { PushCommand(command); }
 					else { CommandHistory.Add(command); }
 				}
 			}
+			// Online, the client hands the room's commands (those come before this battle too) to it.
+			if (photonClient != null) { photonClient.SetBattleContext(this); }
 			if (IsReplayMode && replay.Commands != null)
 			{
 				foreach (var command in BattleCommand.DecompressCommandArray(replay.Commands)) { PushCommand(command); }
@@ -284,7 +283,6 @@ namespace Machikoro.Battle
 			}
 		}
 		List<BattleCommand> heldCommands = new List<BattleCommand>();
-		List<BattleCommand> resumeTurnCommands = new List<BattleCommand>();
 
 		public void CheckCommandSaveData()
 		{
@@ -352,8 +350,8 @@ namespace Machikoro.Battle
 				BattleCommand command = CommandQueue.Peek();
 				bool applied = ApplyCommand(command);
 				// A replay's commands are all queued at its start: each waits for the state it was applied in.
-				// Online, a command that came with the one before it waits while the turn passes on to the next seat.
-				if (!applied && (IsReplaying || State == BattleState.EndPlayerTurn || State == BattleState.StartTurn || State == BattleState.StartPlayerTurn)) { break; }
+				// Online, a command that came with the one before it waits while the clients get ready or the turn passes on.
+				if (!applied && (IsReplaying || State == BattleState.WaitingClientReady || State == BattleState.EndPlayerTurn || State == BattleState.StartTurn || State == BattleState.StartPlayerTurn)) { break; }
 				CommandQueue.Dequeue();
 				if (applied)
 				{
@@ -496,9 +494,7 @@ namespace Machikoro.Battle
 						WaitForResume();
 						if (resumeWaitingPlayer >= 0) { PhotonClient.EventPlayerStateCommand(StartResume.Create(ClientIndex, LocalPlayerIndex)); break; }
 					}
-					StartCurrentPlayerTurn(false);
-					foreach (var command in resumeTurnCommands) { PushCommand(command); }
-					resumeTurnCommands.Clear();
+					StartCurrentPlayerTurn(ContinuousTurnCount > 0);
 					break;
 				case BattleState.RollDiceWaiting:
 				case BattleState.TurnCardWaiting:
