@@ -78,9 +78,11 @@ static class Program
 
     /// <summary>Taps the active, interactable game button whose ButtonID or object has that name as a finger
     /// does: pointer down (onPressed) and up (a select button selected, then onReleased, where the game counts
-    /// a click). The last made is the instance the game registered (a placeholder's nested prefab copy comes before it).</summary>
+    /// a click). The last made is the instance the game registered (a placeholder's nested prefab copy comes before it).
+    /// A press waits while the scene transition has the game's input off: the game drops each touch, key and click then.</summary>
     static bool Press(string name)
     {
+        if (!InputManager.IsInstanced || !InputManager.IsEnabled) return false;
         if (name.StartsWith("key:"))
         {
             Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), name.Substring(4)));
@@ -127,9 +129,13 @@ static class Program
         return true;
     }
 
+    /// <summary>The button a touch reaches: none while the top screen fades in or out (the game drops each click
+    /// then), and one that is interactable as the engine's Selectable counts it, a CanvasGroup above it included.</summary>
     static UI.ButtonBase Button(string name)
     {
+        UiSceneView top = UiSceneManager.IsInstanced ? UiSceneManager.Instance.TopSceneView : null;
+        if (top != null && !top.IsStateTick) return null;
         return UnityEngine.Object.FindObjectsOfType<UI.ButtonBase>()
-            .LastOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.interactable);
+            .LastOrDefault(b => (b.ButtonID.ToString() == name || b.name == name) && b.IsInteractable());
     }
 }
