@@ -66,6 +66,7 @@ static class Program
         return 0;
     }
 
+    static int readySince = -1;
     static readonly List<KeyValuePair<int, Action>> releases = new List<KeyValuePair<int, Action>>();
 
     /// <summary>The top menu screen of the stacked menu system.</summary>
@@ -122,7 +123,11 @@ static class Program
             return field != null;
         }
         UI.ButtonBase button = Button(name);
-        if (button == null) return false;
+        // A button is pressed once it has stood ready for ten frames: a pop-up swallows the presses of its first five.
+        if (button == null) { readySince = -1; return false; }
+        if (readySince < 0) readySince = Time.frameCount;
+        if (Time.frameCount - readySince < 10) return false;
+        readySince = -1;
         var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
         button.OnPointerDown(pointer);
         button.OnPointerUp(pointer);
