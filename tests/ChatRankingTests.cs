@@ -37,7 +37,7 @@ public class ChatRankingTests : IClassFixture<LinkServerFixture>, System.IDispos
         rival["RankingExpStart"] = (int)rival["Exp"] - 30;
         state["Players"].AsArray().Add(rival);
         me["RankingId"] = (ulong)me["RankingId"] - 1;
-        me["RankingExpStart"] = (int)me["RankingExpStart"] - 250;
+        me["RankingExpStart"] = (int)me["Exp"] - 250;
         state["Teams"].AsArray().Add(JsonNode.Parse("{\"Id\":900,\"Name\":\"Alpha\",\"Members\":{\"" + me["Id"] + "\":\"leader\",\"" + rivalId + "\":\"member\"}}"));
         File.WriteAllText(statePath, state.ToJsonString());
         server.Restart();
