@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 
 /// <summary>
@@ -47,7 +48,7 @@ public static class AppDynamicConfig {
 	static float GetFloat(string key) {
 		string value = GetString(key);
 		float result = 0;
-		if (float.TryParse(value, out result)) {
+		if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result)) {
 			return result;
 		}
 		return result;
