@@ -219,9 +219,20 @@ public class BattleCardEffect : EngineBehaviour
 		}
 
 		CardRarity rarity = cardData.Rarity;
+		DestroyEffect( this.particleOnActivate);
+		DestroyEffect( this.particlePower);
+		DestroyEffect( this.particlePowerSub);
+		DestroyEffect( this.particleDecideDice);
+		DestroyEffect( this.particleBuild);
+		this.particleOnActivate = null;
+		this.particlePower = null;
+		this.particlePowerSub = null;
+		this.particleDecideDice = null;
+		this.particleBuild = null;
+		this.powerDelay = this.powerSubDelay = this.decideDiceDelay = this.buildDelay = 0.0f;
         GameObject particlePrefab = GetParticlePrefab( this.cardData);
 		if ( null != particlePrefab) {
-			// Each call to SetBuildingData instantiates new child effects and never destroys the
+			// Each call to SetBuildingData instantiates new child effects after destroying the
 			// previous ones.
 			GameObject go = EngineBehaviour.InstantiatePrefab( particlePrefab, this.gameObject, false);
 			this.particleOnActivate = go.GetComponent<ParticleScaling>();
@@ -927,6 +938,13 @@ public class BattleCardEffect : EngineBehaviour
             }
         }
     }
+
+    private void DestroyEffect( Component effect)
+	{
+		if ( effect != null) {
+			Destroy( effect.gameObject);
+		}
+	}
 
     void PlayPowerEffectSound()
 	{
