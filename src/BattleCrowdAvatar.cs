@@ -100,6 +100,7 @@ public class BattleCrowdAvatar : EngineBehaviour
         this.currentRoadId = this.roadData.GetNearestRoadId(initPos);
         Vector3 roadPos = roadData.GetPosition(this.currentRoadId);
         this.targetPos = roadPos;
+        this.meetingPos = roadPos;
 
         this.SetScale(scale);
         this.minorRoleMode = EMode.Normal;
