@@ -249,6 +249,10 @@ public class BattleMedalEffect : EngineBehaviour
                 // Any overshoot is carried into the next wait, so a long frame does not push back
                 // the steady ticking.
                 soundTimer = soundInterval - soundTimer;
+                if (IsDiamond)
+                {
+                    soundDuration = -1;
+                }
             }
         }
     }
