@@ -36,8 +36,7 @@ public class BattleResumeDataManager : EngineSingleton<BattleResumeDataManager>
     /// </summary>
     public BattleResume LoadBattleResume()
     {
-        // Settings is never read back here, so the result always has null Settings even if the
-        // settings file exists.
+        // Settings is read back here along with the other parts when the settings file exists.
         BattleSettings settings         = null;
         BattleCommand[] comamnds        = null;
         BattleModel model               = null;
@@ -46,6 +45,17 @@ public class BattleResumeDataManager : EngineSingleton<BattleResumeDataManager>
         {
             // A missing file leaves that part null, while a file that fails to load or parse makes
             // the whole result null.
+            if (ExistSettingFile())
+            {
+                string json;
+                if (!SaveDataManager.LoadString(out json, SETTING_FILE_NAME, FILE_EXTENTION))
+                {
+                    return null;
+                }
+
+                settings = JsonMapper.ToObject<BattleSettings>(json);
+            }
+
             if (ExistCommandFile())
             {
                 string json;
