@@ -36,6 +36,7 @@ public class BattleRoadData
     /// </summary>
     public void Setup()
     {
+        this.roadCount = 0;
         for (int i = 0; i < BattleRoadData.kMaxRoadDataNum; i++)
         {
             this.roadData[i].isRegisted = false;
@@ -182,8 +183,7 @@ public class BattleRoadData
     {
         for (int i = 0; i < BattleRoadData.kMaxRoadDataNum; i++)
         {
-            // The links are appended, not replaced, so a second full run with no new AddRoadData
-            // repeats every link.
+            // The links are rebuilt on each run, so a full run can be repeated after roads are added.
             this.setupConnectData(i);
         }
     }
@@ -199,6 +199,7 @@ public class BattleRoadData
             return;
         }
 
+        this.roadData[roadId].connectRoadIdList.Clear();
         Vector3 pos = this.roadData[roadId].pos;
         for (int i = 0; i < BattleRoadData.kMaxRoadDataNum; i++)
         {
