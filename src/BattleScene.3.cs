@@ -152,7 +152,7 @@ public partial class BattleScene : SceneBase
 				
 					// With ChangesShowingGoalTiming, the goal landmarks are shown before the goal
 					// text. Otherwise the goal text comes first.
-					if (ChangesShowingGoalTiming)
+					if (ChangesShowingGoalTiming && objectiveLandMarks.Count > 0)
 					{
 						sm.CurrentState.Step = (int)EEntryState.ShowGoalLandmark;
 					}
@@ -304,7 +304,7 @@ public partial class BattleScene : SceneBase
 					// counts it down first.
 					waitTimer = 1.5f;
 					
-					if (ChangesShowingGoalTiming)
+					if (ChangesShowingGoalTiming || objectiveLandMarks.Count == 0)
 					{
 						sm.CurrentState.Step = (int)EEntryState.End;
 					}
