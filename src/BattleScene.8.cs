@@ -115,9 +115,11 @@ public partial class BattleScene : SceneBase
                     // Coin messages are not animated here. They are buffered with their neighbours
                     // and played later, together, in the CoinEffectStart and CoinEffect steps.
                     BufferedCardEffectMessages.Add(new CardEffectMessagePack(){ Message=message, Prev=prevMessage, Next=nextMessage });
-                    // A GetCoin that directly follows a TakeCoin is consumed without being
-                    // buffered. OnCardEffectCoin reaches it later through the pack's Next field.
-                    if (message.Type == BattleMessageType.CardEffectTakeCoin && nextMessage.Type == BattleMessageType.CardEffectGetCoin)
+                    // A GetCoin that directly follows a TakeCoin for the same player and card is
+                    // consumed without being buffered. OnCardEffectCoin reaches it later through
+                    // the pack's Next field.
+                    if (message.Type == BattleMessageType.CardEffectTakeCoin && nextMessage.Type == BattleMessageType.CardEffectGetCoin &&
+                        nextMessage.PlayerIndex == message.PlayerIndex && nextMessage.BattleCardId == message.BattleCardId)
                     {
                         Battle.GetMessage();
                         nextMessage = Battle.PeekMessage();
