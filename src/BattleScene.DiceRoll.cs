@@ -748,7 +748,7 @@ public partial class BattleScene : SceneBase
                     if(Battle.PlayerTurnState.IsDiceMatched && Battle.LandmarkEffect.IsMatchingDiceRuleEnabled)
                     {
                         string toastString = ResourceManager.BattleTextTable.GetFormatText("StatusEffAnotherTurn");
-                        int toastPos = PlayerIndexToPosIndex(lastMessage.playerIndex);
+                        int toastPos = PlayerIndexToPosIndex(lastMessage.PlayerIndex);
                         statusEffect.StartEffectPlayerPos(BattlePrefabs.EffBattlePlus1, toastPos, toastString);
                         AudioManager.PlaySystemSound((int)Sound.SeId.SE_100, 1f, false);
 
