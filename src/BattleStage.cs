@@ -228,10 +228,9 @@ public class BattleStage : EngineInitializeBehaviour {
     public void DeactivateLandmark(ulong battleCardId) {
         for(int i = 0; i < cardInstances.Length; ++i) {
             for(int j = 0; j < cardInstances[i].Length; ++j) {
-                // Only the first cell that matches the id is deactivated, then the scan stops.
+                // Every cell that matches the id is deactivated, so all cells of a wide landmark are covered.
                 if(cardInstances[i][j].BattleCardId == battleCardId) {
                     cardInstances[i][j].DeactivateLandmark();
-                    return;
                 }
             }
         }
@@ -271,7 +270,7 @@ public class BattleStage : EngineInitializeBehaviour {
             // The offset cell may fall off the board. In that case GetPrimaryBattleStageCard
             // returns null and the cell is skipped.
             BattleStageCard primaryStageCard = GetPrimaryBattleStageCard(loc + new Machikoro.Battle.Location(i, 0));
-            if(primaryStageCard != null) {
+            if(primaryStageCard != null && primaryStageCard.Card != null) {
                 int w = primaryStageCard.Width;
                 Machikoro.Battle.Location primaryLoc = primaryStageCard.Location;
                 for(int j = 0; j < w; ++j) {
