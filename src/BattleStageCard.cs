@@ -449,6 +449,11 @@ public class BattleStageCard : EngineBehaviour
             return;
         }
 
+        if (modelRoot == null)
+        {
+            return;
+        }
+
         var anim = modelRoot.GetComponent<Animation>();
         if (anim != null && anim.GetClip("loop") != null)
         {
