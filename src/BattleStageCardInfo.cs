@@ -95,8 +95,11 @@ public class BattleStageCardInfo : EngineBehaviour
 	private void Awake()
 	{
 		OverwriteRoot.SetActive(false);
-		// Read in Awake so SetZoomScale(false) can restore the prefab's original scale; this uses
-		// the serialized RectTransform, since the GetComponent fallback only runs later in Start.
+		// Read in Awake so SetZoomScale(false) can restore the prefab's original scale; this falls
+		// back to GetComponent when the serialized RectTransform is unassigned.
+		if (RectTransform == null) {
+			RectTransform = GetComponent<RectTransform>();
+		}
 		baseScale = RectTransform.localScale.x;
 	}
 
