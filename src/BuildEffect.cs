@@ -101,6 +101,7 @@ public class BuildEffect : EngineBehaviour
 			RarityList[i].SetActive(i == rarityIndex);
 		}
 
+		StopCoroutine("PlaySmokeCoroutine");
 		// Started by name so StopCoroutine with the same string can stop it.
 		StartCoroutine("PlayCoroutine");
 	}
