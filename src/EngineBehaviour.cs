@@ -57,7 +57,7 @@ public class EngineBehaviour : MonoBehaviour
         MonoBehaviour[] objs = (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>());
         List<I> list = new List<I>();
         foreach (MonoBehaviour obj in objs) {
-            I _interface = obj.GetComponent(typeof(I)) as I;
+            I _interface = obj as I;
             if (_interface != null) {
                 list.Add(_interface);
             }
