@@ -238,7 +238,7 @@ public class GestureManager : EngineSingleton<GestureManager>
                 pinchAcceptCount = 10;
             }
         }
-        else if(InputManager.InputCount == 2)
+        if(InputManager.InputCount == 2)
         {
             // A second finger arriving outside the window leaves pinchState unchanged, so no new
             // pinch starts.
