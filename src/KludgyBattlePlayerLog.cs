@@ -38,7 +38,7 @@ public class KludgyBattlePlayerLog : EngineBehaviour
 	{
 		this.unskippableTimer = this.unskippableTime = unskippableTime;
 		this.closeTimer = this.closeTime = closeTime;
-		this.canSkip = false;
+		this.canSkip = unskippableTime <= 0.0f;
 
 		TargetLogText.alignment = TextAnchor.MiddleLeft;
 		TargetLogText.text = text;
