@@ -354,9 +354,9 @@ namespace Machikoro.Battle
             if (aiData.OnlyAttackPlayer) {
                 int myIndex = game.GetMyPlayerIndex();
                 if (game.IsQuestBattle && !BattleUtils.IsTeamBattle(game.BattleMode) && !IsSameTeam(playerIndex, myIndex) && game.IsPlayerAlive(myIndex)) {
-                    // The selectable-bits test here checks this AI's own index bit, while the
-                    // index added to the list is the local player's.
-                    int targetPlayerIndexBit = 1 << playerIndex;
+                    // The selectable-bits test here checks the local player's index bit, which is
+                    // the index added to the list.
+                    int targetPlayerIndexBit = 1 << myIndex;
                     if ((targetableBits & targetPlayerIndexBit) != 0) {
                         targetOrderWork.Add(myIndex);
                         targetCountWork++;
@@ -426,13 +426,15 @@ namespace Machikoro.Battle
             }
             CardViewModel card = GetBattleCardData(battleCardId);
             UpdateTargetOrder(aiData, card.Battle.Effect, card.Battle.EffectParam, false);
+            if (targetOrderWork.Count == 0) {
+                return -1;
+            }
 
             // When the card has no effect parameter, the coin argument stands in for the income.
             // Zero or negative income just takes the top of the order.
             int income = (card.Battle.EffectParam != null ) ? card.Battle.EffectParam.Income : coin;
             if (income <= 0) {
-                // Reads index 0 without a count check. This relies on UpdateTargetOrder with
-                // permitEmpty false having found at least one targetable player.
+                // Reads index 0. An empty order has already returned -1 above.
                 return targetOrderWork[0];
             }
 
