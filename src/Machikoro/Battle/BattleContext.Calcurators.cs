@@ -35,6 +35,7 @@ namespace Machikoro.Battle
 			IsReach = src.IsReach;
             IsWarning = src.IsWarning;
             IsUndetermined = src.IsUndetermined;
+            IsBlockedAtivatingLandmark = src.IsBlockedAtivatingLandmark;
 
             for(int i = 0; i < IncomeInfos.Length; i++)
             {
@@ -75,6 +76,8 @@ namespace Machikoro.Battle
             IncomeTimes = src.IncomeTimes;
             IncomeBonus = src.IncomeBonus;
             Suspended = src.Suspended;
+            IgnoreBonus = src.IgnoreBonus;
+            IsTaken = src.IsTaken;
 
             LandmarkBonus       = src.LandmarkBonus;
             ComboBonus          = src.ComboBonus;
