@@ -120,10 +120,11 @@ namespace Machikoro.Battle
         {
             var valueInfo = GetDiceValueSimulation(playerIndex);
 
-            if (undeterminedCard) { coin = 0; }
+            int diff = coin - valueInfo.Coins;
+            if (undeterminedCard) { diff = 0; }
 
-            valueInfo.Income += coin;
-            valueInfo.Coins += coin;
+            valueInfo.Income += diff;
+            valueInfo.Coins += diff;
             valueInfo.IsUnspecified |= isUnspecified;
         }
 
