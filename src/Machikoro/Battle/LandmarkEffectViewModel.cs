@@ -144,9 +144,9 @@ namespace Machikoro.Battle {
                         for (var j = 0; j < valuesLength; j++) { RollableDiceNumBits |= 1 << (values[j] & 0x1f); }
                         break;
                     case CardLandmarkEffect.ForceDiceNum:
-                        // Each value replaces the set, so only the last value stays. This shift is
+                        // The values together replace the set, so only they stay. This shift is
                         // not masked.
-                        for (var j = 0; j < valuesLength; j++) { RollableDiceNumBits = 1 << values[j]; }
+                        for (var j = 0; j < valuesLength; j++) { RollableDiceNumBits = ((j == 0) ? 0 : RollableDiceNumBits) | (1 << values[j]); }
                         break;
                     case CardLandmarkEffect.IncreaseDiceValue:
                         IncreasingDiceValue += value;
