@@ -153,8 +153,8 @@ namespace Machikoro.Battle
 				if (round < Round) return true;
 				// Comparisons go from round to turn order index to continuous turn count, each
 				// checked only in the order shown.
-				if (playerOrderIndex < CurrentPlayerOrderIndex) return true;
-				if ((playerOrderIndex == CurrentPlayerOrderIndex) && continuousTurnCount < ContinuousTurnCount) return true;
+				if (round == Round && playerOrderIndex < CurrentPlayerOrderIndex) return true;
+				if (round == Round && (playerOrderIndex == CurrentPlayerOrderIndex) && continuousTurnCount < ContinuousTurnCount) return true;
 
 				//Readyコマンドより前に処理されるコマンドの場合はfalse
 				return false;
@@ -262,8 +262,8 @@ namespace Machikoro.Battle
 				if (round > Round) return true;
 				// Mirrors AllPlayerReady.IsThereafterTurnCommand with the comparisons turned
 				// around.
-				if (playerOrderIndex > CurrentPlayerOrderIndex) return true;
-				if ((playerOrderIndex == CurrentPlayerOrderIndex) && continuousTurnCount > ContinuousTurnCount) return true;
+				if (round == Round && playerOrderIndex > CurrentPlayerOrderIndex) return true;
+				if (round == Round && (playerOrderIndex == CurrentPlayerOrderIndex) && continuousTurnCount > ContinuousTurnCount) return true;
 
 				//Readyコマンドより前に処理されるコマンドの場合はfalse
 				return false;
