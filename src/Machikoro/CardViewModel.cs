@@ -370,22 +370,24 @@ namespace Machikoro
 		}
 		
 		/// <summary>
-		/// Cards in any deck sort to the back; if both are in decks a is always placed after b.
-		/// Ties in level return 1, never 0, so the order is not symmetric.
+		/// Cards in any deck sort to the back; among cards with the same deck state the lower
+		/// level comes first, and equal levels compare as 0.
 		/// </summary>
 		public static int EvolveMatCheck(CardViewModel a, CardViewModel b)
 		{
 			var cli = MachikoroClient.ViewModel;
-			if (cli.IsCardInAnyDeck(a.UniqueId)) {
+			var inA = cli.IsCardInAnyDeck(a.UniqueId);
+			var inB = cli.IsCardInAnyDeck(b.UniqueId);
+			if (inA && !inB) {
 				// aが編成されていればaを後ろへ.
 				return 1;
 			}
-			if (cli.IsCardInAnyDeck(b.UniqueId)) {
+			if (inB && !inA) {
 				// bが編成されていればbを後ろへ.
 				return -1;
 			}
 			// レベルの低いものを前へ.
-			return (a.Level < b.Level) ? -1 : 1;
+			return a.Level.CompareTo(b.Level);
 		}
 
 		public override string ToString()
