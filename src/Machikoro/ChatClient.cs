@@ -55,7 +55,7 @@ namespace Machikoro {
             var id = MachikoroClient.ViewModel.ServerModel.player.id;
             // Smaller id first, so both players derive the same room, e.g. ids 42 and 7 both give
             // "7-42".
-            var channelId = Mathf.Min(id, targetPlayerId).ToString() + "-" + Mathf.Max(id, targetPlayerId).ToString();
+            var channelId = Math.Min(id, targetPlayerId).ToString() + "-" + Math.Max(id, targetPlayerId).ToString();
             return OpenNewRoom("one_to_one", channelId, ChildAddedFunc, ChildRemovedFunc, ChildAddFailedFunc);
         }
 
@@ -105,7 +105,7 @@ namespace Machikoro {
                 var id = MachikoroClient.ViewModel.ServerModel.player.id;
                 // Must build the same "min-max" id as OpenOneToOneChat, or the message goes to a
                 // different room.
-                channel_id = Mathf.Min(id, channelId).ToString() + "-" + Mathf.Max(id, channelId).ToString();
+                channel_id = Math.Min(id, channelId).ToString() + "-" + Math.Max(id, channelId).ToString();
             }
 
             data.Add("channel_type", channelType);
