@@ -76,9 +76,9 @@ public class ChatConnectionManager : EngineSingleton<ChatConnectionManager> {
 	public IFirebase OpenOneToOneChat(ulong targetPlayerId, ChildAddedDelegate ChildAddedFunc) {
 		ulong myId = MachikoroClient.ViewModel.ServerModel.player.id;
 		// Putting the smaller id first gives both players the same room, e.g. ids 42 and 7 both
-		// give "7-42". Mathf.Min and Mathf.Max take floats, so very large ids can lose precision
+		// give "7-42". Math.Min and Math.Max compare the ulong ids directly, so the full id appears
 		// in the room name.
-		string roomId = Mathf.Min(myId, targetPlayerId) + "-" + Mathf.Max(myId, targetPlayerId);
+		string roomId = Math.Min(myId, targetPlayerId) + "-" + Math.Max(myId, targetPlayerId);
 		
 		return OpenNewRoom("one_to_one", roomId, ChildAddedFunc);
 	}
