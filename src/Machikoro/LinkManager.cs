@@ -29,8 +29,8 @@ namespace Machikoro {
 				currentActivity.Call("setListener", new AndroidActivityListener());
 				LinkSystem.Log("Initialize START");
 				// An empty token starts the system with no credentials. If ViewModel is null, this
-				// takes the else branch and throws.
-				if (MachikoroClient.ViewModel != null && string.IsNullOrEmpty(MachikoroClient.ViewModel.LinkAccessToken)) {
+				// also starts the system with no credentials.
+				if (MachikoroClient.ViewModel == null || string.IsNullOrEmpty(MachikoroClient.ViewModel.LinkAccessToken)) {
 					LinkSystem.Initialize(null, null, null, null, null);
 				} else {
 					string accessToken = MachikoroClient.ViewModel.LinkAccessToken;
