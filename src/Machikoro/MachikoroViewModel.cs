@@ -623,8 +623,7 @@ namespace Machikoro
 				{
 					return EEvolePermission.ProtectedFavorite;
 				}
-				// This assumes playerInfo.HelperCard is set when checkProtection is true.
-				if (playerInfo.HelperCard.UniqueId == card.UniqueId)
+				if (IsHelperCard (card.UniqueId))
 				{
 					return EEvolePermission.ProtectedHelper;
 				}
@@ -697,7 +696,7 @@ namespace Machikoro
 						continue;
 					}
 					// お気に入りなら次へ
-					if (cd.IsFavorite || playerInfo.HelperCard.UniqueId == cd.UniqueId) 
+					if (cd.IsFavorite || IsHelperCard (cd.UniqueId)) 
 					{
 						continue;
 					}
