@@ -612,13 +612,13 @@ namespace Machikoro {
 
 					FourPlayers = new BattleRecordInfoViewModel();
 					FourPlayers.BattleCount = data.four_players_count;
-					// The fourth place is derived: total battles minus first to third places.
+					// The fourth place is derived: four-player battles minus first to third places.
 					// Example: 40 battles with 10, 8 and 7 gives 15.
 					FourPlayers.RankList = new int[]{
 						data.four_players_1st_count,
 						data.four_players_2nd_count,
 						data.four_players_3rd_count,
-						data.battle_count - (
+						data.four_players_count - (
 							data.four_players_1st_count +
 							data.four_players_2nd_count +
 							data.four_players_3rd_count
@@ -658,7 +658,7 @@ namespace Machikoro {
 						data.four_players_1st_count,
 						data.four_players_2nd_count,
 						data.four_players_3rd_count,
-						data.battle_count - (
+						data.four_players_count - (
 							data.four_players_1st_count +
 							data.four_players_2nd_count +
 							data.four_players_3rd_count
