@@ -273,7 +273,7 @@ namespace Machikoro
         public static int IdComparisonAsc(PlayerListItemViewModel a, PlayerListItemViewModel b)
         {
             // Orders by the unsigned id directly, which avoids subtracting two ulong values.
-            return (a.Id < b.Id) ? -1 : 1;
+            return (a.Id < b.Id) ? -1 : ((a.Id == b.Id) ? 0 : 1);
         }
         public static int IdComparisonDesc(PlayerListItemViewModel a, PlayerListItemViewModel b)
         {
