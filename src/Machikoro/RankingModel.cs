@@ -222,9 +222,9 @@ namespace Machikoro
                 MyPlayer.RefreshMyPlayerStatus();
             }
 
-            if (model != null && model.rankers != null)
+            if (model != null && model.rankers != null && model.rankers.solo != null)
             {
-                // Only rankers is checked for null. A null solo list here throws.
+                // Both rankers and its solo list are checked for null.
                 Rankers = model.rankers.solo.Select(a => new PlayerListItemViewModel(a)).ToList();
             }
             else
