@@ -366,21 +366,22 @@ namespace Machikoro
 			
 			var localSave = MachikoroClient.ViewModel.LocalSaveModel;
 			// The local save keeps a consecutive-login count. It starts at 1 on the first login.
-			if (localSave.LoginAt == 0) {
+			if (localSave.LoginAt <= 0) {
 				localSave.LoginAt = now;
 				localSave.LoginDays = 1;
 				EngineSingleton<MachikoroClient>.Instance.SaveSaveModel();
 			} else if (localSave.LoginAt > 0) {
 				var last = MachikoroClient.UnixTimeToDateTime(localSave.LoginAt);
 				var current = MachikoroClient.UnixTimeToDateTime(now);
-				// LoginAt is only set on the first login, so span is measured from that first
-				// login. span 1 adds a day. span above 1 stores -1, and because -1 matches neither
-				// branch, later logins leave both values unchanged.
+				// LoginAt is moved to the login that last changed the count, so span is measured
+				// from that login. span 1 adds a day. span above 1 starts the count again at 1.
 				var span = (current - last).Days;
 				if (span == 1) {
 					localSave.LoginDays++;
+					localSave.LoginAt = now;
 				} else if (span > 1) {
-					localSave.LoginAt = -1;
+					localSave.LoginAt = now;
+					localSave.LoginDays = 1;
 				}
 				EngineSingleton<MachikoroClient>.Instance.SaveSaveModel();
 			}
