@@ -229,7 +229,7 @@ namespace Machikoro
 			waitTimer = moveTime * 3;
 
 			// 常駐メニューのテキストにも反映
-			status.SetDiamondValue( holdDiamond, holdDiamond + giveDiamonds, 0.5f, 0.6f );
+			status.SetDiamondValue( holdDiamond, Mathf.Max( holdDiamond, giveDiamonds ), 0.5f, 0.6f );
 
 			state = State.PresentDiamond;
 		}
