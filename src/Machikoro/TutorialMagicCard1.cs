@@ -267,7 +267,7 @@ namespace Machikoro
 				IncrementState = false;
 				HideWindow();
 				ClearNaviagtion();
-				currentState = State.Select_Double_Confirm;
+				currentState = State.Select_Card_Select;
 			}
 		}
 		private void ExecSelect_Card_Select()
