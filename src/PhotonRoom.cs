@@ -363,6 +363,8 @@ public class PhotonRoom : EngineSingleton<PhotonRoom>
 			
 			if (room == null) {
 				// roomへの接続に失敗
+				RaiseError(photon, WebApiErrorCode.PHOTON_UNEXPECTED_ERROR);
+				yield break;
 			}
 			
 			//roomKeyはTeamBの2人からのマッチング条件として保存
@@ -765,7 +767,7 @@ public class PhotonRoom : EngineSingleton<PhotonRoom>
 					}
 					
 					//マスカーが自分じゃなくなって抜けるのはどういう状況？
-					if(isMaster) {
+					if(photon.LocalPlayer.IsMasterClient) {
 						photon.RoomError = WebApiErrorCode.PHOTON_2ON2_LOST_HOST_PLAYER;
 						RaiseError(photon, WebApiErrorCode.PHOTON_2ON2_LOST_HOST_PLAYER);
 						yield break;
