@@ -110,6 +110,12 @@ public class PhotonViewer : EngineBehaviour
         }
 
         PhotonClient client = PhotonManager.Instance.Client;
+
+        if (client == null)
+        {
+            return;
+        }
+
         LoadBalancingPeer peer = client.loadBalancingPeer;
         peer.TrafficStatsEnabled = true;
         TrafficStatsGameLevel stats = peer.TrafficStatsGameLevel;
