@@ -278,6 +278,7 @@ public class RoadData
             }
         }
         roadCount = 0;
+        buildingList.Clear();
 
         DeleteAllRegistryNpc();
     }
@@ -443,6 +444,7 @@ public class RoadData
         while (!isEndCalc)
         {
             isEndCalc = true;
+            bool isUpdated = false;
             for (int i = 0; i < RoadCount; ++i)
             {
                 int r = GetRow(i);
@@ -475,6 +477,7 @@ public class RoadData
                             if (pointList[h, w] < 0 || pointList[h, w] > connectPoint)
                             {
                                 pointList[h, w] = connectPoint;
+                                isUpdated = true;
                             }
                         }
                     }
@@ -486,8 +489,8 @@ public class RoadData
                 int r = GetRow(i);
                 int c = GetCol(i);
                 // Repeats until every road has a score. A road not reachable from the start never
-                // gets one, and then this loop does not end.
-                if (pointList[r, c] < 0)
+                // gets one, so the loop also ends once a pass changes no score.
+                if (pointList[r, c] < 0 && isUpdated)
                 {
                     isEndCalc = false;
                     break;
