@@ -807,12 +807,12 @@ public class TownBase : EngineBehaviour
       GetUpAllBuiding();
     }
 
-    // The loop writes to cell (0,0) on every pass and advances x and y from the placed position.
+    // The loop recomputes every cell of the grid.
     int ecy = 0;
-    for (; y < gridHeightNum; ++y)
+    for (; ecy < gridHeightNum; ++ecy)
     {
       int ecx = 0;
-      for (; x < gridWidthNum; ++x)
+      for (; ecx < gridWidthNum; ++ecx)
       {
         UpdateGridData(ecx, ecy, ERoadType.Type_None);
       }
@@ -1924,6 +1924,8 @@ public class TownBase : EngineBehaviour
         inputTime = 0.0f;
       }
     }
+
+    touchingBuildingID = hitIndex;
   }
 
   /// <summary>
