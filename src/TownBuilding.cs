@@ -161,12 +161,12 @@ public class TownBuilding : EngineBehaviour
 		building = new GameObject("building");
 		building.transform.parent = this.transform;
 		EngineBehaviour.InstantiatePrefab(buildingPrefab, building, true);
-		buildingControl = this.transform.GetComponentInChildren<BuildingControl>();
+		buildingControl = building.GetComponentInChildren<BuildingControl>();
 		if (buildingControl != null) {
 			// 建物見た目調整
 			buildingControl.SetTownSettings();
 		}
-		constructionSign = this.transform.GetComponentInChildren<ConstructionSign>();
+		constructionSign = building.GetComponentInChildren<ConstructionSign>();
 		if (constructionSign != null) {
 			// アイコン更新
 			constructionSign.SetCardIcon(CardData);
