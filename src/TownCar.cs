@@ -132,6 +132,7 @@ public class TownCar : EngineBehaviour
             return;
         }
 		
+        isVisible = visible;
         carObject.SetActive (visible);
     }
 
