@@ -165,6 +165,7 @@ namespace TownCreation
 			// when its layout was never loaded.
 			IsOthersTown = false;
 			IsTeamTown = true;
+			baseDeck = null;
 
 			var textAsset = ResourceManager.GetTextAsset("TeamTownDataList");
 			if( textAsset == null ) return;
