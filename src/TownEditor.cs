@@ -230,6 +230,7 @@ public class TownEditor : EngineBehaviour
                         startHitGridY = -1;
                         IsTownDirty = true;
                     }
+                    startHitGridY = -1;
                 }
 
                 if (currentSelectBuildingID >= 0)
@@ -387,9 +388,12 @@ public class TownEditor : EngineBehaviour
 
         SetSelectedBuilding(-1);
 
-        // In every mode the real buildings are hidden afterwards and the icons stay visible. The
-        // None-mode raise above is undone here.
-        townBase.SetVisibleAllBuiding(false);
+        // Outside None mode the real buildings are hidden afterwards and the icons stay visible.
+        // The None-mode raise above is kept.
+        if (editMode != EEditorMode.None)
+        {
+            townBase.SetVisibleAllBuiding(false);
+        }
         UpdateAllIconBuildingsMaterialColor();
 
         Resources.UnloadUnusedAssets();
@@ -1173,7 +1177,7 @@ public class TownEditor : EngineBehaviour
         {
             // The loop index is used as a building ID, which is valid only while the icon and
             // building lists stay aligned.
-            if (buildingIconList[i].cardData.UniqueId == card.UniqueId)
+            if (buildingIconList[i].cardData != null && buildingIconList[i].cardData.UniqueId == card.UniqueId)
             {
                 DeleteBuilding(i);
                 UpdateAllIconBuildingsMaterialColor();
@@ -1227,13 +1231,17 @@ public class TownEditor : EngineBehaviour
     {
         for (int i = 0; i < buildingIconList.Count; ++i)
         {
+            if (buildingIconList[i].GameObject == null)
+            {
+                continue;
+            }
             buildingIconList[i].GameObject.SetActive(visible);
         }
     }
     void SetIconBuildingPos(int townBuildingID, Vector3 pos)
     {
         BuildingIconData data = GetIconDataFromTownBaseID(townBuildingID);
-        if (data == null)
+        if (data == null || data.GameObject == null)
         {
             return;
         }
@@ -1242,7 +1250,7 @@ public class TownEditor : EngineBehaviour
     void ChangeIconBuildingMaterialColor(int townBuildingID, Color color)
     {
         BuildingIconData data = GetIconDataFromTownBaseID(townBuildingID);
-        if (data == null)
+        if (data == null || data.GameObject == null)
         {
             return;
         }
