@@ -534,6 +534,11 @@ public class TownNpcActorManager : EngineBehaviour
             }
         }
 
+        if( buildingDataList.Count <= 0 )
+        {
+            return false;
+        }
+
         // priorityでソート
         for( int i = 0; i < buildingDataList.Count; i++ )
         {
@@ -1529,10 +1534,13 @@ public class TownNpcActorManager : EngineBehaviour
 
         if (roadId < 0 )
         {
-            // The slot's object already exists here; returning false leaves it placed but with the
-            // controller not set up.
+            // The slot's object already exists here; it is removed and the slot freed before
+            // returning false.
             if( spaceIndex < 0 || blankSpaceList.Count <= spaceIndex )
             {
+                GameObject.DestroyObject(obj);
+                npcList[listIndex].parent = null;
+                npcList[listIndex].npc = null;
                 return false;
             }
 
