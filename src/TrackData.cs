@@ -279,9 +279,10 @@ public class TrackData
             trackDataList[i].masu.row = trackDataList[i + 1].masu.row;
             trackDataList[i].masu.col = trackDataList[i + 1].masu.col;
             trackDataList[i].stationId = trackDataList[i + 1].stationId;
-            // connectInfo is not shifted along with the other fields, so the chosen pairs stay at
-            // their old indices.
+            // connectInfo is shifted along with the other fields, so the chosen pairs move with
+            // their tracks.
             trackDataList[i].connectInfoAll = trackDataList[i + 1].connectInfoAll;
+            trackDataList[i].connectInfo = trackDataList[i + 1].connectInfo;
         }
         trackDataList[trackCount - 1].masu.row = 0;
         trackDataList[trackCount - 1].masu.col = 0;
@@ -289,6 +290,10 @@ public class TrackData
         if (trackDataList[trackCount - 1].connectInfoAll != null)
         {
             trackDataList[trackCount - 1].connectInfoAll = new List<TrackData.SMasuInfo>();
+        }
+        if (trackDataList[trackCount - 1].connectInfo != null)
+        {
+            trackDataList[trackCount - 1].connectInfo = new TrackData.SMasuInfo[2];
         }
         trackCount--;
     }
