@@ -177,9 +177,9 @@ namespace UI
                 if (IsModeSide) {
                     viewPos = viewSize / 2f - objectSize / 2f;
                 } else {
-                    // The vertical axis runs opposite to horizontal, so the half-object offset
-                    // changes sign.
-                    viewPos = viewSize / 2f + objectSize / 2f;
+                    // Scroll distance grows the same way on both axes, so the half-object offset
+                    // keeps its sign.
+                    viewPos = viewSize / 2f - objectSize / 2f;
                 }
                 break;
             case SCROLL_TARGET_POSITION.BUTTOM: viewPos = viewSize; break;
