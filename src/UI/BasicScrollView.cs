@@ -42,7 +42,7 @@ namespace UI
             {
                 RectTransform objrt = objectList[i].GetComponent<RectTransform>();
                 float posX = objrt.rect.width + HorizontalMargin;
-                float posY = objrt.rect.height + VerticalMargin;
+                float posY = objrt.rect.height;
 
                 objectList[i].transform.localPosition = new Vector3(x, -y, 0);
                 
