@@ -121,6 +121,7 @@ namespace UI
             SelectedAIId = playerData.AiId;
             isShowing = true;
 
+            StopCoroutine("HideRoutine");
             this.gameObject.SetActive(true);
             WindowAnimator.Play(AnimationNameHash_In);
         }
