@@ -101,7 +101,9 @@ public class BattleEnemyInfo : EngineInitializeBehaviour
 		// their player colors in SetPlayer.
 		playerLabel = GetComponentsInChildren<PlayerLabel>(true);
 		Engine.SceneBase.RegisterButtons( gameObject );
-		CardManager.SetAllowChangeState( true );
+		if( CardManager != null ){
+			CardManager.SetAllowChangeState( true );
+		}
 
 		// The gauge labels are collected without the inactive flag, so labels that are inactive
 		// during Awake are never colored.
