@@ -550,9 +550,9 @@ namespace UI
 
         public CardViewModel GetConfirmedCard()
         {
-            // While landmarks are in View, the landmark pick is returned even if the hand also
-            // holds one.
-            if (LandMarkCards.CurrentState == CardHandManager.EHandState.View)
+            // A landmark pick (the row shows it in View) is returned even if the hand also holds
+            // one.
+            if (LandMarkCards.ConfirmedCard != null)
             {
                 return LandMarkCards.ConfirmedCard;
             }
@@ -568,7 +568,7 @@ namespace UI
 
         public CardViewModel GetTouchingCard()
         {
-            if (LandMarkCards.CurrentState == CardHandManager.EHandState.View)
+            if (LandMarkCards.CurrentState == CardHandManager.EHandState.Select)
             {
                 return LandMarkCards.TouchingCard;
             }
