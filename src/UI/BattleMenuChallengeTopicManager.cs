@@ -99,7 +99,10 @@ namespace UI
 
                 // Index i must stay below the number of root slots; a quest with more challenges
                 // than slots overflows the array.
-                this.challengeTopicList[i].SetData(challenge.Name, isClear, rate, item);
+                if (this.challengeTopicList[i] != null)
+                {
+                    this.challengeTopicList[i].SetData(challenge.Name, isClear, rate, item);
+                }
 			}
 		}
 
@@ -112,7 +115,10 @@ namespace UI
 
             for (var i = 0; i < this.challengeTopicList.Length; ++i)
             {
-                this.challengeTopicList[i].SetData(string.Empty, false, 0f, null);
+                if (this.challengeTopicList[i] != null)
+                {
+                    this.challengeTopicList[i].SetData(string.Empty, false, 0f, null);
+                }
             }
         }
     }
