@@ -55,7 +55,7 @@ namespace UI
             items = new BattleMenuHelperSelectListItemRoot[objectList.Length];
             for(int i = 0; i < items.Length; i++)
             {
-                items[i] = objectList[i].GetComponentInChildren<BattleMenuHelperSelectListItemRoot>();
+                items[i] = objectList[i].GetComponentInChildren<BattleMenuHelperSelectListItemRoot>(true);
             }
             UpdateObjects (0);
 
