@@ -182,9 +182,8 @@ namespace UI
 			GameObject selectGroupObj = InstantiateUiPrefab( QuestGroupSelectPrefab, true );
 			if( selectGroupObj != null )
 			{
-				// Unlike the others this lookup skips inactive children, so an inactive component
-				// here would be null and Hide would throw.
-				QuestGroupSelect = selectGroupObj.GetComponentInChildren<BattleMenuQuestGroupSelect>();
+				// Like the others this lookup includes inactive children.
+				QuestGroupSelect = selectGroupObj.GetComponentInChildren<BattleMenuQuestGroupSelect>( true );
 				RegisterButtons( selectGroupObj );
 
 				// 初期状態は閉じる
