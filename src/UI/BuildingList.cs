@@ -85,7 +85,7 @@ namespace UI
         public List<CardViewModel> GetCardsInOrder()
         {
             var list = new List<CardViewModel>();
-            for (int i = 0; i < dataList.Count; i++)
+            for (int i = 0; i < buttonsInUse && i < dataList.Count; i++)
             {
                 if (dataList[i].card != null)
                     list.Add(dataList[i].card);
