@@ -334,6 +334,8 @@ namespace UI
                 case ECardViewInfo.SellPrice:
                     RarityImage.gameObject.SetActive(false);
                     CostRoot.SetActive(true);
+                    if (type == ECardViewInfo.SellPrice) CostValue.SetValue(cardListItem.Card.SellPrice);
+                    else CostValue.SetValue(cardListItem.Card.BattlePrice);
                     LevelNumValue.gameObject.SetActive(false);
                     ExpRoot.SetActive(false);
                     AwakenRoot.SetActive(false);
