@@ -124,9 +124,9 @@ namespace UI
 		public float End()
 		{
 			if (this.PlayerIndex < 0) { return 0f; }
-			// No net change was accumulated, so there is nothing to animate out and the caller
-			// waits 0 seconds.
-			if (this.basePoint == 0) { return 0f; }
+			// No net change was accumulated and nothing is shown, so there is nothing to animate
+			// out and the caller waits 0 seconds.
+			if (this.basePoint == 0 && !this.shows) { return 0f; }
 
 			//最大値がどんだけかかるか
 			float maxTime = 0.5f;
@@ -148,6 +148,7 @@ namespace UI
 			}
 
 			this.basePoint = 0;
+			this.shows = false;
 
 			return maxTime;
 		}
@@ -166,7 +167,7 @@ namespace UI
 			this.basePoint += changeCoins;
 
 			//表示
-			if (this.basePoint != 0)
+			if (this.basePoint != 0 || this.shows)
 			{
 				this.shows |= this.basePoint != 0;
 				if (!this.shows) { return false; }
