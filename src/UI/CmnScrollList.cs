@@ -304,6 +304,7 @@ namespace UI {
 		/// </summary>
 		/// <param name="delta">Delta.</param>
 		protected virtual void UpdateScrollInput( Vector2 delta ) {
+			this.scrollCount = 2;
 			delta.x = 0;
 			// Only vertical movement counts; pixels are turned into a fraction of the scroll
 			// range, so maxScroll must be positive, which UpdateScroll checks before calling.
