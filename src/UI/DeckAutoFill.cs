@@ -28,6 +28,8 @@ namespace UI
 		public ButtonBase[] Btn5List;
 		public AutoDeckText[] Text5List;
 
+		private Coroutine hideCoroutine;
+
 		public bool IsShowing{ get; private set;}
 		
 		public AutoDeckWindow.EAutoType CurrentType{get; private set;}
@@ -166,7 +168,7 @@ namespace UI
 			
 			IsShowing = true;
 			Root.SetActive(true);
-			this.StopCoroutine( HideRoutine() );
+			if( hideCoroutine != null ) this.StopCoroutine( hideCoroutine );
 			WindowAnim.Play("SortWiindowOpen");
 		}
 		
@@ -176,7 +178,7 @@ namespace UI
 			
 			IsShowing = false;
 			WindowAnim.Play("SortWiindowClose");
-			this.StartCoroutine( HideRoutine() );
+			hideCoroutine = this.StartCoroutine( HideRoutine() );
 		}
 		
 		public IEnumerator HideRoutine()
@@ -291,6 +293,8 @@ namespace UI
 
 		public AutoDeckText[] AutoTypeText;
 
+		private Coroutine hideCoroutine;
+
 		public bool IsShowing{ get; private set;}
 		
 		public void Setup( EAutoFillType autoType, EDice dice, ERarity rarity, ECount count, ETrend trend, ELevel level, EFavorite favorite )
@@ -319,7 +323,7 @@ namespace UI
 			
 			IsShowing = true;
 			Root.SetActive(true);
-			this.StopCoroutine( HideRoutine() );
+			if( hideCoroutine != null ) this.StopCoroutine( hideCoroutine );
 			WindowAnim.Play("SortWiindowOpen");
 		}
 		
@@ -329,7 +333,7 @@ namespace UI
 			
 			IsShowing = false;
 			WindowAnim.Play("SortWiindowClose");
-			this.StartCoroutine( HideRoutine() );
+			hideCoroutine = this.StartCoroutine( HideRoutine() );
 		}
 		
 		public IEnumerator HideRoutine()
