@@ -83,7 +83,11 @@ namespace UI
             int min = battle.DiceValueMin;
             // Columns that do not hold the card are unaffected, because RemoveBuilding returns
             // when no UniqueId matches.
-            int max = battle.DiceValueMax + battle.Width - 1;
+            int max = battle.DiceValueMin + battle.Width - 1;
+            if (max < min)
+            {
+                max = min;
+            }
             for (int i = min; i <= max; i++)
             {
                 // 範囲外の場合は最後の列を変更する
