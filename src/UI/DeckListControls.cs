@@ -74,7 +74,7 @@ namespace UI
     }
 
     /// <summary>
-    /// Last value passed to UpdateDeckIndex. SetLocationMid reselects the icon at this index.
+    /// Last value passed to UpdateDeckIndex. SetLocationMid reselects the icon at this index minus one.
     /// </summary>
     int deckIndex;
 
@@ -99,7 +99,7 @@ namespace UI
     /// </summary>
     public void SetLocationMid(bool forEdit)
     {
-      DeckSeletionIcons.SetSelectionIndex(deckIndex);
+      DeckSeletionIcons.SetSelectionIndex(deckIndex - 1);
       int hash = GetAnimationHash(AnimationType.MidIdle, forEdit);
       SlideAnimation.Play(hash);
     }
