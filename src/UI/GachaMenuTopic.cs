@@ -76,7 +76,7 @@ namespace UI
                 // EndAt of zero or less means the draw has no end time.
                 bool isViewLimit = viewModel.EndAt > 0;
                 // A per-draw material setting can hide the time limit even when EndAt is set.
-                if (materialData.IsDisableViewTimeLimit)
+                if (materialData != null && materialData.IsDisableViewTimeLimit)
                 {
                     isViewLimit = false;
                 }
