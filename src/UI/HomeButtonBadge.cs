@@ -154,6 +154,11 @@ namespace UI
 					CountText.text = count.ToString();
 				}
 			}
+			else if (iconState == AnimationState.StartOpen && !CountIcon.activeSelf)
+			{
+				// A pending open whose icon has not appeared yet is dropped straight to Close.
+				iconState = AnimationState.Close;
+			}
 			else if (CountIcon.activeSelf && 
 				iconState != AnimationState.StartClose &&
 				iconState != AnimationState.Closing &&
