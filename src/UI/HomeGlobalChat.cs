@@ -45,8 +45,7 @@ namespace UI
 
 		public void HideMenu(bool force = false)
 		{
-			// Without force, this call only clears any pending reopen; the banner itself is left
-			// in its current state.
+			// Without force, this call clears any pending reopen and slides the banner out.
 			reqStart = false;
 			if (force)
 			{
@@ -59,6 +58,7 @@ namespace UI
 			{
 				return;
 			}
+			StartClose();
 		}
 
 		public void StartViewMessage(string text)
