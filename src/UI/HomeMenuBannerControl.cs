@@ -379,6 +379,7 @@ namespace UI
                         bannerIndex = bannerList.Count - 1;
                     }
                 }
+                currentMovementX = 0;
                 // Not forced, so the Out and In animations play and the state becomes Changing,
                 // which stops further swipe input until the new banner is shown.
                 ChangeBanner(bannerIndex);
