@@ -137,6 +137,8 @@ namespace UI
 				return;
 			}
 
+			this.CurrentSubMenuType = SubMenuType.None;
+
 			// 戻るボタンを押したとき用のサブメニュー作成
 			if (SubMenuPrefab != null && SubMenuRoot != null)
 			{
