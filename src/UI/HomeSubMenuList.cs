@@ -38,6 +38,8 @@ namespace UI
 
         private Sprite[] iconTextureList;
 
+        private int shownTopIndex;
+
         public HomeSubMenuListButtonRoot GetButton(int index)
         {
             // Negative indexes are not checked.
@@ -93,7 +95,11 @@ namespace UI
         {
             for (int index = 0; index < buttonScriptList.Length; index++)
             {
-                int itemIndex = buttonScriptList[index].ButtonScript.ItemIndex;
+                int itemIndex = shownTopIndex + index;
+                if (itemIndex >= itemList.Count)
+                {
+                    continue;
+                }
                 buttonScriptList[index].ButtonScript.UpdateBadge(itemList[itemIndex].badgeNum);
             }
         }
@@ -136,6 +142,7 @@ namespace UI
 
         protected override void UpdateObjects(int topIndex)
         {
+            shownTopIndex = topIndex;
             if (objectList == null || itemList == null || iconTextureList == null)
             {
                 return;
