@@ -139,6 +139,9 @@ namespace UI
 						DigitList[i].gameObject.SetActive(false);
 					}
 				}
+				if(CenterAlignment){
+					UpdateAlignement();
+				}
 				return;
 			}
 
