@@ -228,6 +228,7 @@ namespace UI
 				}
 				isInputLeftButton = false;
 				isInputRightButton = false;
+				currentMovementX = 0;
 			}
 		}
 
