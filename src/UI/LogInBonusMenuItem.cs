@@ -251,10 +251,10 @@ namespace UI
 				ItemNumActive.SetActive((itemNum > 1));
 				break;
 			case ItemType.Flag:
-				// GetData's result is used without a null check here, unlike in SetIconType.
+				// GetData's result may be null, as in SetIconType; then no title data is looked up.
 				FlagData flagData = ResourceManager.FlagDatabase.GetData(itemId);
-				int typeId = FlagTypeUtils.FlagIdToId(flagData.Type, itemId);
-				PlayerTitleData titleData = ResourceManager.PlayerTitleDatabase.GetPlayerTitleData(typeId);
+				int typeId = flagData != null ? FlagTypeUtils.FlagIdToId(flagData.Type, itemId) : 0;
+				PlayerTitleData titleData = flagData != null ? ResourceManager.PlayerTitleDatabase.GetPlayerTitleData(typeId) : null;
 				PlayerTitleRarityType rarity = PlayerTitleRarityType.None;
 				if (titleData != null)
 				{
