@@ -11,8 +11,8 @@ namespace UI
 	public class LogInBonusMenuItemIcon : EngineBehaviour
 	{
 		/// <summary>
-		/// Reset to None in Start, so a type set before Start runs is overwritten until
-		/// SetBonusItemType is called again.
+		/// Reset to None in Start unless SetBonusItemType has already been called before
+		/// Start runs.
 		/// </summary>
 		public ItemType ItemType;
 		public GameObject Gold;
@@ -36,11 +36,15 @@ namespace UI
 		#endregion
 
 		CardListItem cardListItem;
+		bool bonusItemTypeSet;
 		
 		// Use this for initialization
 		void Start ()
 		{
-			ItemType = ItemType.None;
+			if (!bonusItemTypeSet)
+			{
+				ItemType = ItemType.None;
+			}
 		}
 
 		// Update is called once per frame
@@ -57,6 +61,7 @@ namespace UI
 			// Only the child matching the type stays active; any other type, including None, hides
 			// all four.
 			ItemType = type;
+			bonusItemTypeSet = true;
 
 			if (Gold != null)
 			{
