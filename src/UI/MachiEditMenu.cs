@@ -70,9 +70,9 @@ public class MachiEditMenu : EngineInitializeBehaviour
 		// The outgoing mode's list is hidden before the new buttons are set up; StartRoadMode and
 		// StartTownBGMode show their list before calling here, so switching between road and
 		// background mode hides the old list, not the new one.
-		if( mode == EMachiMenuMode.Mode_Road ){
+		if( mode == EMachiMenuMode.Mode_Road && newMode != EMachiMenuMode.Mode_Road ){
 			HideRoadList();
-		} else if( mode == EMachiMenuMode.Mode_TownBG ) {
+		} else if( mode == EMachiMenuMode.Mode_TownBG && newMode != EMachiMenuMode.Mode_TownBG ) {
 			HideTownBGList();
 		}
 		// The town name shows only in preview; every switch clears it and only Mode_Preview turns
@@ -117,7 +117,7 @@ public class MachiEditMenu : EngineInitializeBehaviour
 			ShowBuildingButton.SetActive( false );
 			HideBuildingButton.SetActive( false );
 			PreviewEndButton.SetActive( false );
-			ShowRemoveButton( false );
+			RemoveButton.SetActive( false );
 			break;
 		case EMachiMenuMode.Mode_TownBG:
 			BuildingButton.SetActive( true );
@@ -140,7 +140,7 @@ public class MachiEditMenu : EngineInitializeBehaviour
 			PreviewButton.SetActive( false );
 			ShowBuildingButton.SetActive( false );
 			HideBuildingButton.SetActive( false );
-			ShowRemoveButton( false );
+			RemoveButton.SetActive( false );
 			if( TownNameTextRoot != null ) {
 				TownNameTextRoot.SetActive( true );
 			}
