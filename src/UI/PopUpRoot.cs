@@ -11,7 +11,7 @@ namespace UI {
     public class PopUpInfo {
         public string text;//!< ラベルに表示するテキスト.
         public EPopUpLayout layoutType;//!< ボタン配置の種類.
-        public TextAnchor alignment;//!<ラベルのアラインメント. デフォルトはアンカーのデフォルトに合わせて中央.
+        public TextAnchor alignment = TextAnchor.MiddleCenter;//!<ラベルのアラインメント. デフォルトはアンカーのデフォルトに合わせて中央.
         public int fontSize = 24;//!< ラベルのフォントサイズを別途指定する場合.
         /// <summary>
         /// Always four entries; layouts with fewer buttons leave the rest with a default ID and no
@@ -151,7 +151,7 @@ namespace UI {
                 openWaitFrame--;
             }
             // Escape closes only single-button pop-ups here, and it runs no button callback.
-            if (popUpInfo != null && popUpInfo.layoutType == EPopUpLayout.Button1 && Input.GetKeyUp(KeyCode.Escape)) {
+            if (isShowing && popUpInfo != null && popUpInfo.layoutType == EPopUpLayout.Button1 && Input.GetKeyUp(KeyCode.Escape)) {
                 AudioManager.PlaySystemSound(700);
                 CloseMenu();
             }
