@@ -199,9 +199,10 @@ namespace UI
     /// </summary>
     public void UpdateTagEnable()
     {
-      // The team tag needs a joined team and a MyTeam in the current team data. The same flag also
-      // enables the old team tag.
+      // The team tag needs a joined team and a MyTeam in the current team data. The old team tag
+      // uses the last-period team data instead.
       var hasTese = MachikoroClient.ViewModel.IsJoinedTeam
+        && MachikoroClient.ViewModel.RankingTeam != null
         && MachikoroClient.ViewModel.RankingTeam.MyTeam != null;
 
       // 現在のランキング
@@ -220,7 +221,8 @@ namespace UI
         var team = model.RankingTeamLast;
 
         rankingTagList.SetTagEnableFromTagType(RankingInfoListType.IndividualLast, true);
-        rankingTagList.SetTagEnableFromTagType(RankingInfoListType.TeamLast, hasTese);
+        rankingTagList.SetTagEnableFromTagType(RankingInfoListType.TeamLast,
+          model.IsJoinedTeam && team != null && team.MyTeam != null);
       }
     }
 
