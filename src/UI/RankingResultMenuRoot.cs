@@ -304,7 +304,7 @@ namespace UI
           {
             return ResourceManager.CommonTextTable.GetText("RankingResultInfo01");
           }
-          else if (placement <= 3)
+          else if (placement >= 2 && placement <= 3)
           {
             return ResourceManager.CommonTextTable.GetFormatText("RankingResultInfo02", placement);
           }
