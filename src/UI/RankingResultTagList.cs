@@ -17,8 +17,7 @@ namespace UI
 		public RankingTag[]		TagList;					//!< タグリスト
 
 		/// <summary>
-		/// Never assigned in the shown code, so GetCurrenTag returns the default value unless it is
-		/// set elsewhere.
+		/// Assigned by SetCurrentTag and returned by GetCurrenTag.
 		/// </summary>
 		private Machikoro.RankingInfoListType	currentTag;		//!< 現在のタグ
 
@@ -32,6 +31,8 @@ namespace UI
 		//****************************************************************
 		public void SetCurrentTag( Machikoro.RankingInfoListType tagType )
 		{
+			currentTag = tagType;
+
 			// Null entries are skipped. If several tags share the same type, all of them are
 			// enabled.
 			foreach( var tag in TagList )
