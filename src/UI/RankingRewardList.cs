@@ -107,9 +107,8 @@ namespace UI
             // Truncates to the number of whole rows that fit in the view.
             int showNum = (int)(parentSize / objectSize);
 
-            // When all lines fit, the full height of every line is used instead of zero, so a
-            // short list still scrolls.
-            float maxRect = objectSize * (objNum > showNum ? (objNum - showNum): objNum);
+            // When all lines fit, the scroll range is zero, so a short list does not scroll.
+            float maxRect = objectSize * (objNum > showNum ? (objNum - showNum): 0);
 
             maxScroll = maxRect;
 
