@@ -24,6 +24,8 @@ namespace UI
 
 		public bool IsShowing { get; private set; }
 
+		private Coroutine hideCoroutine;
+
 		private static readonly int AnimationNameHash_In
 			= UnityEngine.Animator.StringToHash ("Base Layer.In");
 
@@ -63,6 +65,10 @@ namespace UI
 			}
 
 			this.IsShowing = true;
+			if (this.hideCoroutine != null) {
+				this.StopCoroutine (this.hideCoroutine);
+				this.hideCoroutine = null;
+			}
 			// The object is activated before Play, since an inactive Animator cannot start a
 			// state.
 			this.gameObject.SetActive (true);
@@ -78,8 +84,8 @@ namespace UI
 			this.IsShowing = false;
 			this.Animation.Play (AnimationNameHash_Out);
 			// IsShowing is already false while Out plays, so ShowMenu can run again before the
-			// hide finishes; the coroutine would still deactivate the object afterward.
-			this.StartCoroutine (HideCoroutine());
+			// hide finishes; ShowMenu then stops the pending coroutine.
+			this.hideCoroutine = this.StartCoroutine (HideCoroutine());
 		}
 
 		private void Init()
