@@ -34,8 +34,8 @@ public class ReplayListButton : EngineBehaviour
 	/// <summary>
 	/// The state hashes are computed once and shared by all rows.
 	/// </summary>
-	static readonly int AnimationNameHash_FavoriteOn = Animator.StringToHash("Base Layer.FavoriteOn");
-	static readonly int AnimationNameHash_FavoriteOff = Animator.StringToHash("Base Layer.FavoriteOff");
+	static readonly int AnimationNameHash_FavoriteOn = Animator.StringToHash("favorite.FavoriteOn");
+	static readonly int AnimationNameHash_FavoriteOff = Animator.StringToHash("favorite.FavoriteOff");
 
 	// ボタンデータを更新
 	public void SetButtonData(int Id, UiScene.Replay replay, bool isMyReplay, bool isDelete = false)
