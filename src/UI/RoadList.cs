@@ -9,7 +9,7 @@ namespace UI
     /// </summary>
     public class RoadList : BasicList
     {
-        private int preSelected;
+        private int preSelected = -10;
         
 
         public int MapType { get; set; }
