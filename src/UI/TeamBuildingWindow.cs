@@ -35,6 +35,8 @@ namespace UI
 
         public bool IsShowing { get { return gameObject.activeSelf; } }
 
+        private UnityEngine.Coroutine hideCoroutine;
+
         private void Awake()
         {
             UnityEngine.GameObject battleCardobj;
@@ -88,10 +90,15 @@ namespace UI
         /// </summary>
         public void ShowMenu()
         {
-            // Calling it while already shown does not restart the In animation.
-            if (IsShowing)
+            // Calling it while already shown does not restart the In animation, unless it is hiding.
+            if (IsShowing && hideCoroutine == null)
             {
                 return;
+            }
+            if (hideCoroutine != null)
+            {
+                StopCoroutine(hideCoroutine);
+                hideCoroutine = null;
             }
 			
             gameObject.SetActive(true);
@@ -111,7 +118,11 @@ namespace UI
             Animation.Play(AnimationNameHash_Out);
             // The object stays active until the Out clip finishes, so IsShowing remains true
             // during the fade-out.
-            StartCoroutine(HideRoutine());
+            if (hideCoroutine != null)
+            {
+                StopCoroutine(hideCoroutine);
+            }
+            hideCoroutine = StartCoroutine(HideRoutine());
         }
 
         /// <summary>
@@ -125,6 +136,7 @@ namespace UI
             {
                 yield return null;
             }
+            hideCoroutine = null;
             gameObject.SetActive(false);
         }
     }
