@@ -207,6 +207,14 @@ namespace UI
             {
                 state = WindowState.Requesting;
             }
+            else if (!model.IsRecruiting)
+            {
+                state = WindowState.NotRecruiting;
+            }
+            else if (model.Members.Count >= model.MemberMax)
+            {
+                state = WindowState.FullMember;
+            }
             else
             {
                 state = WindowState.Requestable;
