@@ -755,7 +755,7 @@ namespace UiScene
 		{
 			var task = viewModel.ApiTaskRandomRaidRoomJoinForTeam();
 			// The view waits for the response only if the task was created and started. Otherwise
-			// it stays StartQuestReq.
+			// the caller returns it to Start.
 			if (task != null && ExecWebApiTask(task))
 			{
 				state = State.JoiningRaidRoom;
@@ -818,12 +818,22 @@ namespace UiScene
 
 			case BattleMenuSelectMatchingContentViewModel.MatchingType.TeamPartnerMatching:
 				//チームプレイヤー検索
-				JoinRaidRoomForTeam();
+				if (!JoinRaidRoomForTeam())
+				{
+					state = State.Start;
+				}
 				break;
 
 			case BattleMenuSelectMatchingContentViewModel.MatchingType.RandomPartnerMatching:
 				//誰でもプレイヤー検索
-				JoinRaidRoomForRandom();
+				if (!JoinRaidRoomForRandom())
+				{
+					state = State.Start;
+				}
+				break;
+
+			default:
+				state = State.Start;
 				break;
 			}
 		}
