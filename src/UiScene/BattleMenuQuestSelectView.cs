@@ -690,7 +690,7 @@ namespace UiScene
                 case QuestGroup.EventRanking:
                     {
                         // Two-on-two ranking battles depend on the matching type picked earlier;
-                        // MatchingType.None does nothing and leaves the state at StartQuestReq.
+                        // MatchingType.None or a join that is not started returns the state to None.
                         if (questData.BattleMode != BattleMode.TwoOnTwo)
                         {
                             SelectRankingBattleQuest();
@@ -701,15 +701,22 @@ namespace UiScene
                             switch (viewModel.SelectedMatchingType)
                             {
                                 case BattleMenuSelectMatchingContentViewModel.MatchingType.None:
+                                    state = State.None;
                                     break;
                                 case BattleMenuSelectMatchingContentViewModel.MatchingType.PasscodeMatching:
                                     ChangeInputPasscodeScene();
                                     break;
                                 case BattleMenuSelectMatchingContentViewModel.MatchingType.TeamPartnerMatching:
-                                    JoinPartnerRoomForTeam();
+                                    if (!JoinPartnerRoomForTeam())
+                                    {
+                                        state = State.None;
+                                    }
                                     break;
                                 case BattleMenuSelectMatchingContentViewModel.MatchingType.RandomPartnerMatching:
-                                    JoinPartnerRoomForRandom();
+                                    if (!JoinPartnerRoomForRandom())
+                                    {
+                                        state = State.None;
+                                    }
                                     break;
                             }
                         }
