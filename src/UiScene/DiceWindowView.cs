@@ -92,10 +92,14 @@ namespace UiScene
 		// シーンのフェードアウト中
 		protected override bool FadeOut(bool isFirstFrame)
 		{
+			if (diceWindow == null)
+			{
+				return true;
+			}
+			
 			if (isFirstFrame)
 			{
-				// Assumes the window was found in Init, which holds because FadeIn goes back when
-				// it is missing.
+				// The window was found in Init; without it there is no close animation to wait on.
 				diceWindow.StartCloseAnimation();
 				return false;
 			}
