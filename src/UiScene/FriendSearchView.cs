@@ -302,11 +302,15 @@ namespace UiScene
 			
 			var webApi = new WebApi.PlayerSearchSid( inputId );
 			// Buttons are disabled before the call; if ExecWebApi returns false the state stays
-			// Main and nothing re-enables them here.
+			// Main and the buttons are enabled again here.
 			friendSearchMenu.SetAllButtonInterracterble( false ); 
 			if (ExecWebApi (webApi))
 			{
 				currentState = State.ApiSearchId;
+			}
+			else
+			{
+				friendSearchMenu.SetAllButtonInterracterble( true );
 			}
 		}
 		
@@ -329,6 +333,10 @@ namespace UiScene
 			if (ExecWebApi (webApi))
 			{
 				currentState = State.ApiSearchName;
+			}
+			else
+			{
+				friendSearchMenu.SetAllButtonInterracterble( true );
 			}
 		}
 		
