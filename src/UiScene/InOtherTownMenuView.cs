@@ -13,7 +13,7 @@ namespace UiScene
 	{
 		/// <summary>
 		/// The order of these values matters: OnButtonClicked ignores input while the state sorts
-		/// before InTown.
+		/// before InTown or from EndFadeWait on.
 		/// </summary>
 		private enum State
 		{
@@ -174,8 +174,8 @@ namespace UiScene
 
 		public override bool OnButtonClicked(ButtonBase buttonPressed)
 		{
-			// Button presses are ignored until the visited town is shown.
-			if (currentState < State.InTown)
+			// Button presses are ignored until the visited town is shown and once the return has started.
+			if (currentState < State.InTown || currentState >= State.EndFadeWait)
 			{
 				return true;
 			}
