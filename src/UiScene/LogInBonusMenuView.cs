@@ -173,10 +173,12 @@ namespace UiScene
 				// 窓開閉アニメーション終了待ち
 				if ( !logInBonusMenu.IsPlayingStartAnim() )
 				{
-					// Init and FadeIn both set WindowAnimeEndWait, so this Stamp call runs whether
-					// or not PlaysStampAnim is set; StampAnimeEndWait only waits on it when
-					// PlaysStampAnim is true.
-					logInBonusMenu.StampAnimation( LogInBonusMenuStamp.StampAnimNameNum.Stamp, viewModel.RewardIndex );
+					// Init and FadeIn both set WindowAnimeEndWait; this Stamp call runs only when
+					// PlaysStampAnim is set, and StampAnimeEndWait only waits on it then.
+					if ( viewModel.PlaysStampAnim )
+					{
+						logInBonusMenu.StampAnimation( LogInBonusMenuStamp.StampAnimNameNum.Stamp, viewModel.RewardIndex );
+					}
 					WindowStatus = WindowState.StampAnimeEndWait;
 				}
 				break;
