@@ -140,7 +140,7 @@ namespace UiScene
             PlaysStampAnim = isFirst;
             IsAutoPreventableAllButtonToEndScene = isFirst;
             // ログイン報酬演出.
-            IsFlare = isFirst;
+            IsFlare = isFlare;
             IsMenuComplete = false;
 
             BonusItemList = new List<ItemViewModel>();
