@@ -172,6 +172,7 @@ namespace UiScene
 				OnEndOpenMailApi (api);
 				currentState = State.Main;
 			} else {
+				mailMenu.SetAllButtonInterracterble (true);
 				currentState = State.Main;
 			}
 		}
@@ -582,9 +583,9 @@ namespace UiScene
 						}
 					}
 				}
-				// This merge check runs even for entries that are still listed; when an earlier
-				// claimed entry shares their type and id, their count is added to it.
-				for (int j = 0; j < list.Count; j++) {
+				// This merge check runs only for claimed entries; when an earlier claimed entry
+				// shares their type and id, their count is added to it.
+				for (int j = 0; isAdd && j < list.Count; j++) {
 					if (list [j].ItemType == oldMailList [i].PresentType && list [j].ItemId == oldMailList [i].PresentId) {
 						isAdd = false;
 						int sumCount = list [j].ItemNum + oldMailList [i].PresentCount;
