@@ -153,6 +153,7 @@ namespace UiScene
             // Flags are reset here, so a retry starts with clean command results.
             this.getStartResumeCommand = false;
             this.getGemeEndCommand = false;
+            this.broadcastStartResumeCommand = false;
             // Subscribed before the rejoin so no command sent during the rejoin is missed. Each
             // retry adds the handler again while it is only removed once.
             EngineSingleton<PhotonManager>.Instance.Client.OnPlayerStateCommandAction += this.OnPlayerStateCommandEvent;
@@ -337,9 +338,8 @@ namespace UiScene
                         // マスタークライアントならバトルレジュームコマンドを送る。
                         if (photonClient.LocalPlayer.IsMasterClient == true)
                         {
-                            // Only the master client sends StartResume, once per view instance;
-                            // this flag is never cleared, so a retry after an error does not send
-                            // it again.
+                            // Only the master client sends StartResume, once per rejoin attempt;
+                            // this flag is cleared when a retry starts the rejoin again.
                             if (this.broadcastStartResumeCommand == false)
                             {
                                 // 自分の順番番号を探す。
