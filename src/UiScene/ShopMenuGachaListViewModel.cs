@@ -63,7 +63,7 @@ namespace UiScene
 				GachaViewModel = Machikoro.MachikoroClient.ViewModel.GetGachaProduct( gachaList[i] );
 				var vm = new UI.GachaMenuLinenupList.ViewModel();
 				vm.ViewType =UI.GachaMenuLinenupList.IconViewType.Title;
-				vm.Title = ResourceManager.CommonTextTable.GetFormatText("GachaLineupBaseTitle",GachaViewModel.Title);
+				vm.Title = ResourceManager.CommonTextTable.GetFormatText("GachaLineupBaseTitle",GachaViewModel != null ? GachaViewModel.Title : string.Empty);
 				linenupList.Add( vm );
 				SetupCardList(false);
 			}
