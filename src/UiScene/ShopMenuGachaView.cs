@@ -719,7 +719,7 @@ namespace UiScene
             //デッキに組み込まれているカード使用する場合は確認ポップアップを出す
             if (selectGacha != null
                 && selectGacha.Price.Type == ItemType.Card
-                && IsUseFromPutInTown(selectGacha.Price.Id, selectGacha.Price.Num))
+                && IsUseFromPutInTown(selectGacha.Price.Id, selectGacha.Price.Num * gachaCount))
             {
                 StartGachaConfirmUseInTownCard();
                 return;
