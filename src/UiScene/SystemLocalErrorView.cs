@@ -79,7 +79,8 @@ namespace UiScene
 		{
 			
 			// エラー通知中
-			if (EngineSingleton<UIManager>.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal))
+			if (EngineSingleton<UIManager>.Instance.IsShowingPopUpWindow(PopUpWindowType.Normal)
+				|| EngineSingleton<UIManager>.Instance.IsShowingPopUpWindow(PopUpWindowType.Error))
 			{
 				return;
 			}
