@@ -411,9 +411,7 @@ namespace UiScene
 			var viewModel = GetViewModel<TermsOfServiceViewModel>((int)UiSceneId.TermsOfService);
 			// Agreement retries the login with agreesTos set. Otherwise the title returns to idle
 			// with the start button shown.
-			if (viewModel.IsAgreed)
-				Login(agreesTos: true);
-			else
+			if (!viewModel.IsAgreed || !Login(agreesTos: true))
 				OnLoginFailed();
 			return true;
 		}
