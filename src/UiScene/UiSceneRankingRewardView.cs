@@ -85,11 +85,10 @@ namespace UiScene
                     break;
             }
 
-            // The loop walks ranks from last to first and keeps overwriting the index, so the
-            // final value is the lowest index whose rank threshold is at or below the placement.
-            // With thresholds 1, 11, 51 and placement 20, indices 1 and 0 both qualify only if 20
-            // >= their rank; index 1 (rank 11) is last kept before index 0 (rank 1) overwrites it,
-            // so the result is 0.
+            // The loop walks ranks from last to first and stops at the first match, so the
+            // value is the highest index whose rank threshold is at or below the placement.
+            // With thresholds 1, 11, 51 and placement 20, indices 1 and 0 both qualify; index 1
+            // (rank 11) is found first, so the result is 1.
             if (DefaultScrollRankingPlacement > 0)
             {
                 var ranks = RankingLeagueData.ranks;
@@ -103,6 +102,7 @@ namespace UiScene
                     if (DefaultScrollRankingPlacement >= rank.rank)
                     {
                         DefaultScrollRankingPlacementIndex = index;
+                        break;
                     }
                 }
             }
