@@ -277,7 +277,6 @@ namespace UiScene
             {
                 state = State.Error;
 			}
-            state = State.Infomation;
 		}
 
 		private void ExecInfomation(){
