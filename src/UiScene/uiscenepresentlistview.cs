@@ -85,10 +85,14 @@ namespace UiScene
                         break;
                     case ItemType.Flag:
                         int flagId = itemList[i].ItemId;
-                        // flagData is dereferenced without a null check, unlike the other lookups.
+                        // flagData is null-checked like the other lookups.
                         FlagData flagData = ResourceManager.FlagDatabase.GetData(flagId);
-                        int titleId = FlagTypeUtils.FlagIdToId(flagData.Type, flagId);
-                        PlayerTitleData titleData = ResourceManager.PlayerTitleDatabase.GetPlayerTitleData(titleId);
+                        PlayerTitleData titleData = null;
+                        if (flagData != null)
+                        {
+                            int titleId = FlagTypeUtils.FlagIdToId(flagData.Type, flagId);
+                            titleData = ResourceManager.PlayerTitleDatabase.GetPlayerTitleData(titleId);
+                        }
 
                         if (titleData != null)
                         {
