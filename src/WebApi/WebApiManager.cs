@@ -258,7 +258,11 @@ namespace WebApi
                         return false;
                     });
 
-                    if (www.error == null)
+                    if (errorCode == WebApiErrorCode.TimeOut)
+                    {
+                        wwwText = null;
+                    }
+                    else if (www.error == null)
                     {
                         errorCode = WebApiErrorCode.OK;
                         wwwText = www.text;
@@ -282,7 +286,7 @@ namespace WebApi
 
             bool result = false;
             {
-                errorCode = WebApiErrorCode.OK;
+                if (errorCode == WebApiErrorCode.OK)
                 try
                 {
                     JsonData jsonData = JsonMapper.ToObject(wwwText);
