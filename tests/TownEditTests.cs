@@ -209,6 +209,19 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
     }
 
     [Fact]
+    public void ATownTurnedIntoTheTeamTownSavesNothingIntoTheDeckItHeld()
+    {
+        var deck = TownDeck(new CardModel { id = 11, card_id = 103, x = 0, y = 0 });
+        // The same town data, loaded from the deck, then laid out as the team town: saving writes none of its layout back.
+        var town = new TownData();
+        town.SetToDeck(deck, false);
+        town.SetTeamData(new List<TeamCardViewModel>());
+        town.SaveToDeck();
+        Assert.Equal(1, deck.MapType);
+        Assert.All(deck.Tiles.SelectMany(row => row), tile => Assert.Equal(0, tile.RoadType));
+    }
+
+    [Fact]
     public void TownGoldHashChangesWithEachValueTheServerChecks()
     {
         string hash = MachikoroClient.GetTownGoldHash(5UL, 120, 3, "ticket-a");

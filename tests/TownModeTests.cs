@@ -54,6 +54,21 @@ public class TownModeTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         TownEditTests.Run(new WebApi.DecksDeckIdPost(deckId, LitJson.JsonMapper.ToObject<Machikoro.Model.DeckModel>(saved)));
     }
 
+    [Fact]
+    public void ARouteIsFoundWhenSomeRoadIsCutOffFromTheOthers()
+    {
+        TownBase town = TownEditTests.GoHome().TownEditor.GetTownBase();
+        // Two roads in opposite corners: the steps from the first never reach the second, and the count still ends.
+        var roads = new RoadData();
+        roads.AddRoadInfo(0, 0, ref town);
+        roads.AddRoadInfo(11, 14, ref town);
+        var points = new int[TownEditor.GridHeightNum, TownEditor.GridWidthNum];
+        var route = System.Threading.Tasks.Task.Run(() => roads.GetRootPointListFromPos(roads.GetPos(0), ref points, TownEditor.GridHeightNum, TownEditor.GridWidthNum));
+        Assert.True(route.Wait(5000));
+        Assert.Equal(1, points[0, 1]);
+        Assert.Equal(-1, points[11, 14]);
+    }
+
     static int Roads(System.Func<int, int, ERoadType> tile)
     {
         return Enumerable.Range(0, TownEditor.GridWidthNum).Sum(x => Enumerable.Range(0, TownEditor.GridHeightNum).Count(y => tile(x, y) == ERoadType.Type_Road));
