@@ -34,8 +34,10 @@ public class ResumeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         ulong battleId = MachikoroClient.BattleParams.BattleId;
         scene.StartAutoPlay();
         for (int i = 0; i < 5000 && !(scene.Battle.Round == 2 && scene.GetCurrentState() == BattleScene.State.OnRollDice); i++) PlayerLoop.Frame();
+        BattleResumeDataManager.Instance.SaveBattleSetting(scene.Battle.Settings);
         BattleResume saved = BattleResumeDataManager.Instance.LoadBattleResume();
         Assert.Equal(2, saved.Model.Round);
+        Assert.Equal(scene.Battle.Settings.QuestId, saved.Settings.QuestId);
 
         // The program stops mid-battle and starts again over the same data: Start, then Yes to the resume.
         TestData.StartProgram();
@@ -44,8 +46,11 @@ public class ResumeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.True(TestData.Frames(() => MachikoroClient.ViewModel.RecallComBattle != null && UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal)));
         Assert.Equal(battleId, MachikoroClient.ViewModel.RecallComBattle.battle.id);
         for (int i = 0; i < 100; i++) PlayerLoop.Frame(); // the pop-up opens
+        int replaced = MachikoroClient.ViewModel.Stats.ReplacedCardCount;
         Assert.True(TestData.Press(UI.EButtonID.Common_Window_Yes));
         Assert.True(TestData.Frames(() => (scene = Battle()) != null && scene.GetCurrentState() == BattleScene.State.OnStartPlayerTurn));
+        // The saved cards are laid again on empty places: none of them counts as a replaced card.
+        Assert.Equal(replaced, MachikoroClient.ViewModel.Stats.ReplacedCardCount);
         Assert.True(scene.Battle.IsResumeMode);
         Assert.Equal(battleId, scene.BattleId);
         Assert.Equal(saved.Model.Round, scene.Battle.Round);
