@@ -102,9 +102,9 @@ namespace UI
 
                 var flagData = ResourceManager.FlagDatabase.GetData( flagId );
 
-                var newId = FlagTypeUtils.FlagIdToId( flagData.Type, flagId );
+                var newId = ( flagData != null ) ? FlagTypeUtils.FlagIdToId( flagData.Type, flagId ) : 0;
 
-                var titleData = ResourceManager.PlayerTitleDatabase.GetPlayerTitleData( newId );
+                var titleData = ( flagData != null ) ? ResourceManager.PlayerTitleDatabase.GetPlayerTitleData( newId ) : null;
 
                 if( titleData != null )
                 {
