@@ -65,6 +65,20 @@ public class ChatRankingTests : IClassFixture<LinkServerFixture>, System.IDispos
         Assert.Equal(RankingLeagueType.S, vm.RankingTeam.MyTeam.Ranking.League);
     }
 
+    [Fact]
+    public void APeriodsResultOutOfRankIsToldSo()
+    {
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(UnityEngine.PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        var result = new UnityEngine.GameObject("result").AddComponent<UI.RankingResultMenuRoot>();
+        result.RankingInfo = new UnityEngine.GameObject("info").AddComponent<UnityEngine.UI.Text>();
+        result.Animator = result.gameObject.AddComponent<UnityEngine.Animator>();
+
+        // Placement 0 is out of rank: the result tells that, not a rank among the top three.
+        result.StartRankingResult(RankingType.Individual, RankingLeagueType.D, 0, null);
+        Assert.Equal(ResourceManager.CommonTextTable.GetText("RankingResultInfo03"), result.RankingInfo.text);
+    }
+
     public void Dispose()
     {
         TestData.EndProgram();

@@ -35,6 +35,22 @@ public class TownHomeEntryTests : IClassFixture<LinkServerFixture>, System.IDisp
         Assert.Equal(gold, vm.ServerModel.player.gold);
     }
 
+    [Fact]
+    public void ABonusFlagMissingFromTheMasterDataShowsNoTitleRarity()
+    {
+        ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.CoSetupMasterData());
+        Assert.True(UnityEngine.PlayerLoop.RunUntil(() => ResourceManager.IsMasterDataReady, 1000));
+        var item = new UnityEngine.GameObject("item");
+        item.SetActive(false);
+        var bonus = item.AddComponent<UI.LogInBonusMenuItem>();
+        var rarity = new UnityEngine.GameObject("rarity");
+        bonus.TitleRarityList = new[] { rarity };
+
+        // A flag id that the master data lacks fills the icon with no title rarity shown.
+        bonus.SetLogInBonusItem(ItemType.Flag, 1, 1009999);
+        Assert.False(rarity.activeSelf);
+    }
+
 
     // The run's other tests log in with no login bonus.
     public void Dispose()
