@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Machikoro;
 using WebApi;
 using Xunit;
@@ -44,6 +45,26 @@ public class CardGrowthTests : IClassFixture<LinkServerFixture>, System.IDisposa
         Assert.Null(vm.GetCard(drawn[3]));
         // The card book keeps the cards spent and sold.
         Assert.All(draw.response.product_player_cards, c => Assert.Equal(CardBookStatus.Won, vm.TryGetCardBookStatus(c.card_id)));
+    }
+
+    /// <summary>An evolution takes the lowest-level card of the recipe's material, also when all of them stand in decks.</summary>
+    [Fact]
+    public void AnEvolutionTakesTheLowestLevelMaterial()
+    {
+        MachikoroViewModel vm = MenuTests.LogIn();
+        ulong me = vm.PlayerInfo.PlayerId;
+        server.EditPlayer(me, player => { }, 102, 102); // the material of card 103's recipe
+        server.EditPlayer(me, player =>
+        {
+            var materials = player["Cards"].AsArray().Where(c => (int)c["CardId"] == 102).ToList();
+            materials[1]["Level"] = 3;
+            materials[1]["Exp"] = ResourceManager.CardDatabase.CalcRequiredExp(102, 3);
+            for (int i = 0; i < 2; i++) player["Decks"][1]["Cards"].AsArray().Add(new JsonObject { ["Id"] = (ulong)materials[i]["Id"], ["X"] = 2 + i, ["Y"] = 0 });
+        });
+        ChatTests.RunTask(new LoginApiTask(true));
+        ChatTests.RunTask(new VariousInfoUpdateApiTask(true));
+        CardViewModel baseCard = Enumerable.Range(0, vm.CardCount).Select(vm.GetCardByIndex).First(c => c.Id == 103);
+        Assert.Equal(1, vm.GetEvolveMaterialList(baseCard).Single().Level);
     }
 
     /// <summary>The first quest costs a heart, spent as its battle starts; the heart item and the shop's hearts restore them.</summary>

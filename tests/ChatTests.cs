@@ -51,11 +51,9 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
         }
     }
 
-    [Fact]
-    public void AMessageSentByAnotherPlayerShowsInTheOpenChatWindow()
+    /// <summary>Started (the Engine object with its managers) and logged in; the update after the login starts the chat.</summary>
+    private static void StartAndLogIn()
     {
-        // Started (the Engine object with its managers) and logged in; the update after the login starts the chat
-        // on the global channel.
         PlayerLoop.Reset();
         EngineContent.Lay();
         PlayerLoop.Frame();
@@ -66,6 +64,14 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
         Assert.Equal(WebApiErrorCode.OK, RunTask(new LoginSteps()).Error);
         MachikoroClient.ViewModel.OnLogin();
         Assert.Equal(WebApiErrorCode.OK, RunTask(new VariousInfoUpdateApiTask(true)).Error);
+    }
+
+    [Fact]
+    public void AMessageSentByAnotherPlayerShowsInTheOpenChatWindow()
+    {
+        // Started (the Engine object with its managers) and logged in; the update after the login starts the chat
+        // on the global channel.
+        StartAndLogIn();
         Assert.True(ChatManager.Instance.IsAuthed);
         Assert.Equal(ChatChannelType.Global, ChatManager.Instance.CurrentChannel.ChannelType);
 
@@ -88,5 +94,28 @@ public class ChatTests : IClassFixture<LinkServerFixture>, IDisposable
         // The message shows as the window's last line, with its sender.
         Assert.True(TestData.Frames(() => texts().Contains(body)));
         Assert.Contains("neighbour", texts());
+    }
+
+    /// <summary>A one-to-one message to a player of a nine-digit id (as a server of many players gives) tells that
+    /// player of it: the room's name holds both ids whole.</summary>
+    [Fact]
+    public void AOneToOneMessageTellsAReceiverOfANineDigitId()
+    {
+        StartAndLogIn();
+
+        // The receiver's client listens for the players who talk to it.
+        const ulong receiverId = 123456789;
+        ChatClient.Notification told = null;
+        var receiver = new ChatClient();
+        receiver.Init(MachikoroClient.ViewModel.HostFirebase, OtherPlayer().chatToken);
+        var me = MachikoroClient.ViewModel.ServerModel.player;
+        AppWebApi.UpdatePlayerModel(new Machikoro.Model.PlayerStatus { id = receiverId });
+        receiver.SetNotificationReceiver(n => told = n);
+        AppWebApi.UpdatePlayerModel(me);
+
+        ChatManager.Instance.BeginOneToOneChat(receiverId, "neighbour", 0);
+        ChatManager.Instance.SendChatMessage("hello");
+        Assert.True(TestData.Frames(() => told != null));
+        Assert.Equal(me.id, told.playerId);
     }
 }
