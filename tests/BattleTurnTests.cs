@@ -98,4 +98,42 @@ public class BattleTurnTests : IClassFixture<LinkServerFixture>, System.IDisposa
         Assert.True(rolls >= 2);
         MenuTests.Call(new BattleComFailResult(MachikoroClient.BattleParams.BattleId)); // given up: the next login finds none to resume
     }
+
+    [Fact]
+    public void AHandCardPickedWhileTheLandmarkRowIsInViewAndALandmarkPickedAreTheConfirmedCard()
+    {
+        BattleScene scene = StartQuestBattle(6);
+        BattleContext battle = scene.Battle;
+        int me = battle.LocalPlayerIndex;
+        UI.BattleCard pick = null;
+        // On its turn's build, with a drawn card in the hand, the hand is put to rest and the landmark row in view, as the
+        // board's map view and the roll's wait do.
+        for (int frame = 0; frame < 30000 && pick == null; frame++) {
+            PlayerLoop.Frame();
+            if (frame % 10 != 0 || battle.CurrentPlayerIndex != me) continue;
+            if (scene.GetCurrentState() == BattleScene.State.OnRollDice) Tap(TestData.Button(UI.EButtonID.Battle_Dice_Gauge));
+            if (scene.GetCurrentState() != BattleScene.State.OnTurnCard) continue;
+            if (scene.enemyInfo.ShowingLandmarks) { Tap(TestData.Button(UI.EButtonID.Battle_SwitchCards)); continue; }
+            UI.BattleCard card = Object.FindObjectsOfType<UI.BattleCard>().FirstOrDefault(c => c.GetComponentInParent<UI.CardHandManager>() != null && c.GetComponentInParent<UI.CardDrawManager>() == null
+                && c.Card != null && battle.Players[me].DrawnCards.Contains(c.Card.Card.UniqueId));
+            if (card == null) continue;
+            scene.enemyInfo.NormalHandCardView(me);
+            pick = card;
+        }
+        Assert.NotNull(pick);
+        // The first tap opens the hand, the second picks the card.
+        for (int i = 0; i < 20; i++) PlayerLoop.Frame();
+        Tap(pick.CardButton);
+        for (int i = 0; i < 20; i++) PlayerLoop.Frame();
+        Tap(pick.CardButton);
+        Assert.Equal(UI.CardHandManager.EHandState.View, scene.enemyInfo.LandMarkCards.CurrentState);
+        Assert.Equal(pick.Card.Card.UniqueId, scene.enemyInfo.GetConfirmedCard()?.UniqueId);
+        // A landmark picked from its row (the switch button shows the hand, then the row), which the row then shows in view, is
+        // the confirmed card too.
+        Assert.True(Tap(TestData.Button(UI.EButtonID.Battle_SwitchCards)) && Tap(TestData.Button(UI.EButtonID.Battle_SwitchCards)));
+        UI.BattleCard landmark = scene.enemyInfo.LandMarkCards.GetBattleCard(0);
+        Assert.True(Tap(landmark.CardButton));
+        Assert.Equal(landmark.Card.Card.UniqueId, scene.enemyInfo.GetConfirmedCard()?.UniqueId);
+        MenuTests.Call(new BattleComFailResult(MachikoroClient.BattleParams.BattleId));
+    }
 }
