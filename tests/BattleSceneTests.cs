@@ -84,4 +84,23 @@ public class BattleSceneTests : IClassFixture<LinkServerFixture>, IDisposable
         Application.logMessageReceived -= onLog;
         Assert.Null(thrown);
     }
+
+    [Fact]
+    public void TheAutoPlayWindowOpenedAgainWhileItClosesStaysOpen()
+    {
+        BattleScene scene = BattleTurnTests.StartQuestBattle(0);
+        // Once the battle's first roll is up, as the player's own panel's button opens it.
+        Assert.True(TestData.Frames(() => scene.GetCurrentState() == BattleScene.State.OnRollDice));
+        UI.BattleAutoPlayWindow window = scene.autoPlayWindow;
+        Machikoro.Battle.PlayerViewModel me = scene.Battle.Players[scene.Battle.LocalPlayerIndex];
+        window.ShowMenu(me);
+        PlayerLoop.RunUntil(() => false, 60);
+        window.HideMenu();
+        PlayerLoop.RunUntil(() => false, 2);
+        window.ShowMenu(me);
+        // The close's routine, still waiting on its animation, leaves the window opened again shown.
+        PlayerLoop.RunUntil(() => false, 90);
+        Assert.True(window.IsShowing && window.gameObject.activeSelf);
+        MenuTests.Call(new WebApi.BattleComFailResult(MachikoroClient.BattleParams.BattleId));
+    }
 }
