@@ -254,7 +254,7 @@ namespace UI
 			obj = InstantiateUiPrefab(AvatarGetInfoPrefab);
 			if (obj != null)
 			{
-				AvatarGetInfo = obj.GetComponentInChildren<AvatarGetInfo>();
+				AvatarGetInfo = obj.GetComponentInChildren<AvatarGetInfo>(true);
 				RegisterButtons(obj);
 				AvatarGetInfo.HideMenu();
 			}
