@@ -90,9 +90,7 @@ namespace UI
 			obj = InstantiateUiPrefab(GrantCodeMenuPrefab);
 			if (obj != null)
 			{
-				// Without true, inactive children are not searched. The GrantCodeMenu component
-				// must sit on an active object in the prefab, or the next HideMenu call throws.
-				GrantCodeMenuRoot = obj.GetComponentInChildren<GrantCodeMenu>();
+				GrantCodeMenuRoot = obj.GetComponentInChildren<GrantCodeMenu>(true);
 				RegisterButtons(obj);
 				GrantCodeMenuRoot.HideMenu();
 			}
