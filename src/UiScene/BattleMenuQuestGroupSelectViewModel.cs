@@ -882,17 +882,20 @@ namespace UiScene
 			else
 			{
 				switch (viewModel.SelectedMatchingType) {
-					// No type chosen means nothing happens and state stays StartQuestReq.
+					// No type chosen, or a join that is not started, returns the state to None.
 					case BattleMenuSelectMatchingContentViewModel.MatchingType.None:
+						state = State.None;
 						break;
 					case BattleMenuSelectMatchingContentViewModel.MatchingType.PasscodeMatching:	// 部屋の合言葉マッチング				
 						ChangeInputPasscodeScene( questId );	
 						break;
 					case BattleMenuSelectMatchingContentViewModel.MatchingType.TeamPartnerMatching:	// チームプレイヤーマッチング
-						JoinPartnerRoomForTeam( );
+						if( !JoinPartnerRoomForTeam( ) )
+							state = State.None;
 						break;
 					case BattleMenuSelectMatchingContentViewModel.MatchingType.RandomPartnerMatching:	// ランダムプレイヤーマッチング
-						JoinPartnerRoomForRandom();
+						if( !JoinPartnerRoomForRandom() )
+							state = State.None;
 						break;				
 				}
 			}
