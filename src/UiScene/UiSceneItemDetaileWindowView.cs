@@ -72,11 +72,15 @@ namespace UiScene
         }
 
         /// <summary>
-        /// Assumes itemWindow is not null; the scene has already left through OnBack when it is
-        /// missing.
+        /// Without itemWindow, left through OnBack in FadeIn, there is no close animation to wait on.
         /// </summary>
         protected override bool FadeOut(bool isFirstFrame)
         {
+            if (itemWindow == null)
+            {
+                return true;
+            }
+
             if (isFirstFrame)
             {
                 itemWindow.StartCloseAnimation();
