@@ -231,6 +231,23 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
     }
 
     [Fact]
+    public void TheReceivedPresentsListNamesEachItemAndLeavesATitleWithNoDataUnnamed()
+    {
+        LogIn();
+        var received = new UiScene.UiScenePresentListViewModel();
+        // A title the client's master data does not hold (flag 1000002), then 500 gold.
+        received.Setup(UiScene.PresentListType.MailPresent, "", (ref List<ItemViewModel> items) =>
+        {
+            items.Clear();
+            items.Add(new ItemViewModel());
+            items[0].Setup(ItemType.Flag, 1000002, 1);
+            items.Add(new ItemViewModel());
+            items[1].Setup(ItemType.Gold, 0, 500);
+        });
+        Assert.Equal(new[] { null, ResourceManager.CommonTextTable.GetText("PriceTypeGold") }, received.PresentList.Select(p => p.ItemName));
+    }
+
+    [Fact]
     public void AGoldPriceThePlayerCannotPayIsRefusedAndGivesNothing()
     {
         MachikoroViewModel vm = LogIn();

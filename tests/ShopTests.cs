@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Machikoro;
 using WebApi;
@@ -30,6 +31,19 @@ public class ShopTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal((size + 10, size + 20), (levelUp.CurrentBoxSize, levelUp.NextBoxSize));
         Assert.Equal((size + 10, diamonds - 10), (vm.MaxCardCount, vm.PlayerInfo.Diamond));
         Assert.False(vm.IsCardOverflow);
+    }
+
+    [Fact]
+    public void AGachaLineupOfSeveralGachasTitlesEachAndListsTheCardsOfThoseOnSale()
+    {
+        MachikoroViewModel vm = MenuTests.LogIn();
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new GachaList()).Error);
+        // A parking gacha's lineup holds its next rates' gachas too (20021, 20011), which the shop may not sell.
+        var lineup = new UiScene.ShopMenuGachaListViewModel();
+        lineup.Setup("Lineup", new List<int> { 20021, 20011, 20001 });
+        var titles = lineup.LinenupList.Where(row => row.ViewType == UI.GachaMenuLinenupList.IconViewType.Title).Select(row => row.Title).ToList();
+        Assert.Equal(3, titles.Count);
+        Assert.Equal(vm.GetGachaProduct(20001).Title + ": lineup", titles[2]);
     }
 
     [Fact]
