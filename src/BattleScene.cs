@@ -282,7 +282,7 @@ public partial class BattleScene : SceneBase {
 	public int PosIndexToPlayerIndex(int posIndex) {
         // PosIndex is based on LocalPlayerIndex as 0, and PlayerIndex is index that is memorized in BattleModel
         // index moves like: **(0)**(1)(2)(3) -> (3)**(0)(1)(2) ~ (1)(2)(3)**(0).
-		int playerIndex = (posIndex + ClientPosIndex) % (int)Constant.MaxPlayers;
+		int playerIndex = (posIndex + ClientPosIndex) % Constant.MaxPlayers;
 		// The table row is PlayerCount, so PlayerCount must be 0-4 and columns outside the table's
 		// filled entries give -1 for unused seats.
 		return PosIndexToPlayerIndexTable[PlayerCount, playerIndex];
@@ -295,7 +295,7 @@ public partial class BattleScene : SceneBase {
 		if (posIndex >= 0) {
 			// Adding MaxPlayerCount before the modulo keeps the result non-negative. Example:
 			// table seat 0 with ClientPosIndex 2 gives (0 - 2 + 4) % 4 = 2.
-			posIndex = (posIndex - ClientPosIndex + (int)Constant.MaxPlayers) % (int)Constant.MaxPlayers;
+			posIndex = (posIndex - ClientPosIndex + Constant.MaxPlayers) % Constant.MaxPlayers;
 		}
 		return posIndex;
 	}
@@ -325,11 +325,11 @@ public partial class BattleScene : SceneBase {
 		// Canvas positions of the player panels are captured only once, from the first call that
 		// finds a player with data; later calls reuse them even if the panels move.
 		if( this.PlayerEffectPosListInCanvas == null || this.PlayerEffectPosListInCanvas.Length == 0 ) {
-			for (int i = 0; i < (int)Constant.MaxPlayers; i++ ) {
+			for (int i = 0; i < Constant.MaxPlayers; i++ ) {
 				BattleEnemyInfo playerInfo = this.enemyInfo.EnemyList[i];
 				if (playerInfo != null && playerInfo.PlayerData != null) {
 					if (this.PlayerEffectPosListInCanvas == null || this.PlayerEffectPosListInCanvas.Length == 0) {
-						this.PlayerEffectPosListInCanvas = new Vector3[(int)Constant.MaxPlayers];
+						this.PlayerEffectPosListInCanvas = new Vector3[Constant.MaxPlayers];
 					}
 					this.PlayerEffectPosListInCanvas[i] = playerInfo.transform.position;
 				}
@@ -337,7 +337,7 @@ public partial class BattleScene : SceneBase {
 		}
 
 		if( this.PlayerEffectPosListInCanvas != null && this.PlayerEffectPosListInCanvas.Length > 0 ) {
-			for (int i = 0; i < (int)Constant.MaxPlayers; i++) {
+			for (int i = 0; i < Constant.MaxPlayers; i++) {
 				BattleEnemyInfo playerInfo = this.enemyInfo.EnemyList[i];
 				if (playerInfo != null && playerInfo.PlayerData != null) {
 					Vector3 unprojectedDest = this.PlayerEffectPosListInCanvas[i];

@@ -79,7 +79,7 @@ public static partial class EngineContent
         // A seat's panel: a placement badge a place, a deck picture a count of cards (none, few, many).
         foreach (UI.BattleEnemyInfo seat in enemyRoot.EnemyList)
         {
-            seat.PlacementTextures = BlankSprites(2 * (int)Machikoro.Battle.Constant.MaxPlayers);
+            seat.PlacementTextures = BlankSprites(2 * Machikoro.Battle.Constant.MaxPlayers);
             seat.DeckSprites = BlankSprites(3);
             // Its coins: a digit a place (three places), each an image of the image font.
             seat.MoneyLabel.DigitList = Enumerable.Range(0, 3).Select(i =>
@@ -122,7 +122,7 @@ public static partial class EngineContent
         // A card's base plane: a plane of each rarity and width a player colour (blocks of eight), the
         // landmark's unbuilt and built planes of each width, and a colour plane of each width of five kinds.
         var plane = assets.ScenePrefabs[2].Prefab.AddComponent<CardBasePlane>();
-        plane.ColorPrefabs = Placeholders("ColorPlane", 8 * (int)Machikoro.Battle.Constant.MaxPlayers);
+        plane.ColorPrefabs = Placeholders("ColorPlane", 8 * Machikoro.Battle.Constant.MaxPlayers);
         plane.LandMarkPrefabs = Placeholders("LandmarkPlane", 4);
         plane.CardColorPrefabs = Placeholders("CardColorPlane", 10);
         // The enemy window's draws are laid out from its view spot.
@@ -139,7 +139,7 @@ public static partial class EngineContent
         foreach (BattlePrefabs effect in new[] { BattlePrefabs.EffOneBuilding, BattlePrefabs.EffTwoBuilding })
         {
             var build = assets.ScenePrefabs.First(d => d.Prefab.name == effect.ToString()).Prefab.AddComponent<BuildEffect>();
-            build.SmokeMaterials = Enumerable.Range(0, (int)Machikoro.Battle.Constant.MaxPlayers).Select(i => Resources.Load<Material>("Smoke" + i)).ToArray();
+            build.SmokeMaterials = Enumerable.Range(0, Machikoro.Battle.Constant.MaxPlayers).Select(i => Resources.Load<Material>("Smoke" + i)).ToArray();
             build.RarityList = Placeholders("Rarity", 4);
         }
         // The turn order list: a place a seat; a player's info with a badge a placement, a built landmark's icon.
@@ -147,7 +147,7 @@ public static partial class EngineContent
         var turnList = turns.AddComponent<UI.BattleTurnPlayerList>();
         turnList.PlayerInfoNulls = Seats<Transform>(turns).Select(t => t.gameObject).ToArray();
         var turnInfo = turnList.PlayerInfoPrefab.AddComponent<UI.BattleTurnPlayerInfo>();
-        turnInfo.PlacementTextures = BlankSprites(2 * (int)Machikoro.Battle.Constant.MaxPlayers);
+        turnInfo.PlacementTextures = BlankSprites(2 * Machikoro.Battle.Constant.MaxPlayers);
         turnInfo.LandMarks = Enumerable.Range(0, 8).Select(i => Child(turnInfo.gameObject, "Landmark" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
         // The crowd: an avatar.
         assets.ScenePrefabs.First(d => d.Prefab.name == "BattleCrowdAvatarPrefab").Prefab.AddComponent<BattleCrowdAvatar>();

@@ -440,7 +440,7 @@ public static partial class EngineContent
             // A replay's row: its play and protect buttons (named after the row's replay, ReplayRowLog), a sprite a rank.
             (replayRow.PlayStartButton = Child(replayRow.gameObject, "ReplayPlayStart")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ReplayPlayStart;
             (replayRow.FavoriteButton = Child(replayRow.gameObject, "ReplayFavorite")).AddComponent<UI.ButtonBase>().ButtonID = UI.EButtonID.ReplayFavorite;
-            replayRow.RankSprites = BlankSprites((int)Machikoro.Battle.Constant.MaxPlayers);
+            replayRow.RankSprites = BlankSprites(Machikoro.Battle.Constant.MaxPlayers);
             replayRow.gameObject.AddComponent<ReplayRowLog>();
             break;
         case UI.EditCommentMenu comment:

@@ -229,7 +229,7 @@ public static partial class EngineContent
     /// <summary>A child of the prefab for each seat, carrying T.</summary>
     static T[] Seats<T>(GameObject prefab) where T : Component
     {
-        var seats = new T[(int)Machikoro.Battle.Constant.MaxPlayers];
+        var seats = new T[Machikoro.Battle.Constant.MaxPlayers];
         for (int i = 0; i < seats.Length; i++)
         {
             GameObject seat = GameObject.CreatePlaceholder(typeof(T).Name + i);
