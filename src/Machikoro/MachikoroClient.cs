@@ -621,7 +621,7 @@ namespace Machikoro
 					players[i] = WebApi.BattleComStartTask.CreateNpcSeat(quest, ResourceManager.QuestDatabase, Array.Find(quest.NpcList, n => n.Id == photon.RoomNpcList[i]), i);
 				}
 			}
-			settings.RandomSeed = (ulong)(uint)photon.RoomRandomSeed;
+			settings.RandomSeed = (uint)photon.RoomRandomSeed;
 			settings.RoomName = photon.CurrentRoom.Name;
 			settings.AppId = photon.AppId;
 			settings.Region = photon.CloudRegion;

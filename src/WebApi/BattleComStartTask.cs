@@ -62,7 +62,7 @@ namespace WebApi
             BattleConfig config = ResourceManager.BattleConfig;
 
             var settings = new BattleSettings();
-            settings.RandomSeed = (ulong)(uint)new System.Random().Next();
+            settings.RandomSeed = (uint)new System.Random().Next();
             settings.Version = config.Version;
             settings.EffectOrder = config.EffectOrder;
             settings.MaxInitialCardNum = config.MaxInitialCardNum;
