@@ -23,8 +23,8 @@ namespace Machikoro.Model
 		public PlayerDataModel[] friends_mute;
 		public PlayerDataModel[] friends_search;
 		public PlayerDataModel ref_player_profile;
-		public PlayerDataModel[] battle_player_profiles = new PlayerDataModel[4];
-		public PlayerDataModel[] help_card_player_profile = new PlayerDataModel[4];
+		public PlayerDataModel[] battle_player_profiles = new PlayerDataModel[Machikoro.Battle.Constant.MaxPlayers];
+		public PlayerDataModel[] help_card_player_profile = new PlayerDataModel[Machikoro.Battle.Constant.MaxPlayers];
 		public PlayerDataModel[] town_people_profiles;
 		public BattleReplayInfo[] replays;
 		public BattleReplayModel ref_replay;
