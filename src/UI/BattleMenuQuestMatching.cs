@@ -27,10 +27,10 @@ namespace UI
 		public void SetRoomPlayerInfo( int playerIndex, int playerId, string name, int avatarId, bool isReady, bool isEntry )
 		{
 			var player = playerList[playerIndex];
-			// Seats whose one-based number reaches the room size are muted; with PlayerNum 4 that
-			// is only index 3.
-			bool isMute = (PlayerNum <= (playerIndex + 1));
-			player.SetPlayerInfo(playerId, name, isReady, avatarId, isEntry == false, isMute );
+			// The seat whose one-based number reaches the room size is the last player's, which
+			// joins with its own sound; with PlayerNum 4 that is index 3.
+			bool isLastPlayer = (PlayerNum <= (playerIndex + 1));
+			player.SetPlayerInfo(playerId, name, isReady, avatarId, isEntry == false, isLastPlayer );
 		}
 
 		public void SetRoomPlayerNum( int entryPlayerNum, int numPlayers )
