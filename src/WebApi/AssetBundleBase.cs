@@ -54,12 +54,12 @@ namespace WebApi
 
             string infoString = www.text;
             string error = www.error;
-            // A download error ends the routine with whatever Error was set by the wait loop,
-            // which may be OK.
+            // A download error fails the routine.
             if ( !string.IsNullOrEmpty( error ) )
             {
                 Debug.LogError( "AssetBundleInfo Get Failed :" + error );
                 Debug.LogError( "URL:" + url );
+                this.Error = WebApiErrorCode.WwwError;
                 www.Dispose();
                 yield break;
             }
@@ -69,9 +69,14 @@ namespace WebApi
             // Developerのアプリ固有の情報を取得して、
             // アセットバンドル依存ファイルのダウンロードデータを取得する
             AdditionalInfoList infoList = AssetBundles.AssetBundleManager.GetAssetBundleDeveloperInfo( infoString );
-            // A config that cannot be parsed ends the routine without changing Error.
+            // A config that cannot be parsed fails the routine; after a timeout (nothing read)
+            // Error stays TimeOut.
             if ( infoList == null )
             {
+                if ( this.Error == WebApiErrorCode.OK )
+                {
+                    this.Error = WebApiErrorCode.AssetBundleInfoFailed;
+                }
                 yield break;
             }
 
@@ -101,6 +106,7 @@ namespace WebApi
                 if ( !string.IsNullOrEmpty( error ) )
                 {
                     Debug.LogError( "AssetBundleInfo Get Failed :" + error );
+                    this.Error = WebApiErrorCode.WwwError;
                     nairaWww.Dispose();
                     yield break;
                 }
@@ -110,10 +116,15 @@ namespace WebApi
                 // developer config.
                 bool isSuccess = AssetBundleManager.SetupBundleManager( infoString, infoList );
 
+                // After a timeout (nothing read) the setup fails and Error stays TimeOut.
                 if ( !isSuccess )
                 {
                     // インフォシートの取得失敗
                     Debug.LogError( "infoList fail." );
+                    if ( this.Error == WebApiErrorCode.OK )
+                    {
+                        this.Error = WebApiErrorCode.AssetBundleInfoFailed;
+                    }
                     yield break;
                 }
             }
@@ -121,6 +132,7 @@ namespace WebApi
             {
                 // インフォシートの取得失敗
                 Debug.LogError( "infoList fail." );
+                this.Error = WebApiErrorCode.AssetBundleInfoFailed;
                 yield break;
             }
 
