@@ -91,4 +91,56 @@ public class SdkTests : IClassFixture<LinkServerFixture>
         Assert.Equal(WebApiErrorCode.LinkLib_UNAVAILABLE_CHILD_WITHOUT_PARENT, Run(new CoLinkPurchaseItem("diamond_120", 120, true)).Error);
         PlayerPrefs.DeleteKey("LinkBirthDate");
     }
+
+    [Fact]
+    public void TheBundleCheckFailsWhenTheDownloadHostGivesNoUsableInfo()
+    {
+        AppInitializer.Initialize();
+        // A download host that answers each file it has by its name, and 404 for any other.
+        var files = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        port.Start();
+        string host = "http://127.0.0.1:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/";
+        port.Stop();
+        var http = new System.Net.HttpListener();
+        http.Prefixes.Add(host);
+        http.Start();
+        new Thread(() => {
+            while (http.IsListening) {
+                try {
+                    var context = http.GetContext();
+                    string text;
+                    if (files.TryGetValue(Path.GetFileName(context.Request.Url.AbsolutePath), out text)) {
+                        byte[] body = System.Text.Encoding.UTF8.GetBytes(text);
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                    } else {
+                        context.Response.StatusCode = 404;
+                    }
+                    context.Response.Close();
+                } catch (Exception) { }
+            }
+        }) { IsBackground = true }.Start();
+        var version = MachikoroClient.ViewModel.VersionModel;
+        string hostDl = version.host_dl;
+        version.host_dl = host;
+        try {
+            // No developer config to download.
+            Assert.Equal(WebApiErrorCode.WwwError, Run(new CoAssetBundleInfo()).Error);
+            // A page in place of the developer config.
+            files["developer_config.json"] = "<html></html>";
+            Assert.Equal(WebApiErrorCode.AssetBundleInfoFailed, Run(new CoAssetBundleInfo()).Error);
+            // A developer config for another asset version.
+            files["developer_config.json"] = "{\"versionText\": \"other\", \"assetBundleInfo\": {\"url\": \"" + host + "info.json\"}}";
+            Assert.Equal(WebApiErrorCode.AssetBundleInfoFailed, Run(new CoAssetBundleInfo()).Error);
+            // A developer config for this app whose info sheet is not there.
+            files["developer_config.json"] = "{\"assetBundleInfo\": {\"url\": \"" + host + "info.json\"}}";
+            Assert.Equal(WebApiErrorCode.WwwError, Run(new CoAssetBundleInfo()).Error);
+            // An info sheet without its list of bundles.
+            files["info.json"] = "{\"version\": 1}";
+            Assert.Equal(WebApiErrorCode.AssetBundleInfoFailed, Run(new CoAssetBundleInfo()).Error);
+        } finally {
+            version.host_dl = hostDl;
+            http.Stop();
+        }
+    }
 }
