@@ -66,4 +66,24 @@ public class ShopTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.NotEqual(WebApiErrorCode.OK, MenuTests.Call(new PlayerTitle(2)).Error);
         Assert.Equal(1, vm.PlayerInfo.PlayerTitleId);
     }
+
+    [Fact]
+    public void AGachaPaidWithCardsKeepsBackOnlyTheFavoritesOfThatCard()
+    {
+        TownEditTests.GoHome();
+        MachikoroViewModel vm = MachikoroClient.ViewModel;
+        // The player's starter cards are one 101 and one 103; the 103 is made a favorite.
+        CardViewModel other = Enumerable.Range(0, vm.CardCount).Select(vm.GetCardByIndex).First(c => c.Id != 101);
+        TownEditTests.Run(new CardsCardIdProtectOn(other.UniqueId));
+        Assert.True(TownEditTests.Press(UI.EButtonID.Machi_Gacha));
+        Assert.True(TownEditTests.Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.ShopMenuGachaView && TestData.Button(UI.EButtonID.Shop_Gacha_Button) != null));
+        // The server stand-in prices its gachas in gold: this one is priced a card 101 a draw, as a card-priced gacha is.
+        PriceInfo price = vm.GetGachaProduct(20001).Price;
+        (price.Type, price.Id, price.Num) = (ItemType.Card, 101, 1);
+        Assert.True(TownEditTests.Press(UI.EButtonID.Shop_Gacha_Button));
+        Assert.True(TownEditTests.Frames(() => UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Normal) || UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Error)));
+        // The draw is asked for (the shop's question), not refused as unaffordable (an error window).
+        Assert.False(UIManager.Instance.IsShowingPopUpWindow(UI.PopUpWindowType.Error));
+        Assert.StartsWith("Use 1 " + ResourceManager.CardDatabase.GetCardData(101).FullName, UIManager.Instance.GetPopUpWindowInstance().TextField.text);
+    }
 }

@@ -907,13 +907,12 @@ namespace UiScene
         /// <returns></returns>
         private int GetCardCount(int cardId)
         {
-            // This counts favorites across all cards, not only cards with cardId, and takes them
-            // off this card's count.
+            // The favorites of this card are kept back: they are taken off its count.
             int favoriteNum = 0;
             for (int i = 0; i < MachikoroClient.ViewModel.CardCount; i++)
             {
                 var card = MachikoroClient.ViewModel.GetCardByIndex(i);
-                if (card != null && card.IsFavorite)
+                if (card != null && card.Id == cardId && card.IsFavorite)
                     favoriteNum++;
             }
 
