@@ -273,8 +273,7 @@ namespace UI
         }
 
         /// <summary>
-        /// Returns the number of the given card held minus all favourite cards of any id, floored
-        /// at zero.
+        /// Returns the number of the given card held minus its favourite cards, floored at zero.
         /// </summary>
         private int GetCardCount(int cardId)
         {
@@ -282,7 +281,7 @@ namespace UI
             for (int i = 0, count = MachikoroClient.ViewModel.CardCount; i < count; i++)
             {
                 var cardView = MachikoroClient.ViewModel.GetCardByIndex(i);
-                if (cardView != null && cardView.IsFavorite)
+                if (cardView != null && cardView.Id == cardId && cardView.IsFavorite)
                 {
                     favoriteCount++;
                 }
