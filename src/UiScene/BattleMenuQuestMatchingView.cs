@@ -497,6 +497,12 @@ namespace UiScene
 						}
 						break;
 					}
+				case BackState.ReqBack:
+					{
+						// Matching is cancelled: back to the previous screen (Uninit leaves the room).
+						Back(GetBackSceneId());
+						break;
+					}
 			}
 		}
 
