@@ -84,6 +84,7 @@ namespace UiScene
 				OnEndGetPresentApi (api);
 				currentState = State.Main;
 			} else {
+				presentMenu.SetAllButtonInterracterble (true);
 				currentState = State.Main;
 			}
 		}
