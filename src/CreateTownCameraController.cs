@@ -864,7 +864,7 @@ public class CreateTownCameraController : EngineBehaviour
 			{
 
 				//見てるモードと作るモードの切り替え
-				if( viewType == EViewTypw.Edit )
+				if( viewType == EViewTypw.Preview )
 				{
 					SetUpEditCameraInfo();
 					targetLookAt = PreviewLookAt;

@@ -231,4 +231,25 @@ public class TownEditTests : IClassFixture<LinkServerFixture>, System.IDisposabl
         Assert.NotEqual(hash, MachikoroClient.GetTownGoldHash(5UL, 120, 4, "ticket-a"));
         Assert.NotEqual(hash, MachikoroClient.GetTownGoldHash(5UL, 120, 3, "ticket-b"));
     }
+
+    [Fact]
+    public void ADoubleTapInTownEditSwitchesTheCameraBetweenTheViewAndTheEdit()
+    {
+        HomeScene home = GoHome();
+        CreateTownCameraController camera = home.TownCamera;
+        Assert.True(Press(UI.EButtonID.Machi_Town));
+        Assert.True(Frames(() => UiSceneManager.Instance.TopSceneView is UiScene.UiSceneHomeEdit));
+        Frames(() => false, 20);
+        // Home's town is seen in the view; two taps on the ground within a quarter second switch to the edit, two more back.
+        Assert.Equal(CreateTownCameraController.EViewTypw.Preview, camera.ViewType);
+        Vector2 ground = Engine.MainCamera.Camera.WorldToScreenPoint(home.TownEditor.GetTownBase().GridCenterPos(7, 9));
+        foreach (var next in new[] { CreateTownCameraController.EViewTypw.Edit, CreateTownCameraController.EViewTypw.Preview })
+        {
+            Input.Tap(ground);
+            Frames(() => false, 3);
+            Input.Tap(ground);
+            Assert.True(Frames(() => camera.ViewType == next, 30));
+            Frames(() => false, 30);
+        }
+    }
 }
