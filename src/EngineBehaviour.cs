@@ -223,8 +223,9 @@ public class EngineBehaviour : MonoBehaviour
 
     public static float NormalizeSignedDegrees(float degrees)
     {
-        // The result lies in [-180, 180); 0 maps to -180, not 0.
-        return NormalizeUnsignedDegrees(degrees) - 180.0f;
+        // The result lies in [-180, 180), e.g. 270 gives -90 and 90 stays 90.
+        float unsignedDegrees = NormalizeUnsignedDegrees(degrees);
+        return (unsignedDegrees >= 180.0f) ? unsignedDegrees - 360.0f : unsignedDegrees;
     }
 
     protected void cacheAudioSource()
