@@ -67,4 +67,18 @@ public class HomeTests : IClassFixture<LinkServerFixture>, System.IDisposable
         TestData.EndProgram();
         server.SetCatalog("Missions", JsonNode.Parse("[{\"Id\":1,\"Reward\":{\"Type\":\"Gold\",\"Num\":100}}]"));
     }
+
+    [Fact]
+    public void TheAvatarWindowClosesOnBackOnceItsOutAnimationHasEnded()
+    {
+        TownEditTests.GoHome();
+        UI.AvatarWindow window = UIManager.Instance.GetHomeMenuUi().AvatarWindow;
+        window.ShowMenu(true, new UiScene.LocalAvatarData { avatarImageId = 1, name = "avatar" });
+        TownEditTests.Frames(() => false, 60);
+        // Back plays the one-second Out animation: the window stays till it ends, then hides.
+        window.ButtonClicked(window.BackButton);
+        TownEditTests.Frames(() => false, 15);
+        Assert.True(window.gameObject.activeSelf);
+        Assert.True(TownEditTests.Frames(() => !window.gameObject.activeSelf, 90));
+    }
 }

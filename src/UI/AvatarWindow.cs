@@ -155,7 +155,7 @@ namespace UI {
             yield return new WaitForSeconds(0.1f);
 
             //アニメはIdleに戻った
-            while (!IsPlayingAnimation()) {
+            while (IsPlayingAnimation()) {
                 yield return new WaitForSeconds(0.1f);
             }
 
