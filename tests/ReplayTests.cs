@@ -26,4 +26,15 @@ public class ReplayTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Equal(scene.BattleId, profile.GetReplayData(0).battleId);
         Assert.False(profile.GetReplayData(0).isFavorite);
     }
+
+    [Fact]
+    public void ThePlayersOwnProfileOpenedInABattleShowsItsPlayerId()
+    {
+        // The player's own profile, as the battle's player icon opens it: its ID is shown as on Home.
+        MenuTests.LogIn();
+        Assert.Equal(WebApiErrorCode.OK, MenuTests.Call(new PlayerPlayerId(MachikoroClient.ViewModel.PlayerInfo.PlayerId)).Error);
+        var profile = new UiScene.PlayerProfileViewModel();
+        profile.Setup(MachikoroClient.ViewModel.PlayerProfile, UiScene.ProfileType.BattleProfile, false, false);
+        Assert.True(profile.CanViewPlayerIndex);
+    }
 }

@@ -523,14 +523,13 @@ namespace UiScene
 			this.ProfileType = profileType;
 			this.CanGoTown = canGoTown;
 			this.CanPlayReplay = canPlayReplay;
-			// IsMyProfile is read before RefreshPlayerProfile sets it below, so here it holds the
-			// value from the previous profile, false on the first Setup.
-			this.CanViewPlayerIndex = profileType != ProfileType.BattleProfile || IsMyProfile;
 			this.BattleContext = battleContext;
 			// -1 marks a profile opened outside a battle.
 			this.QuestId = BattleContext == null ? -1 : BattleContext.Settings.QuestId;
 			this.SetAiId(startAiId);
 			RefreshPlayerProfile(profile, profile.FriendState);
+			// IsMyProfile is set by RefreshPlayerProfile above, for this profile.
+			this.CanViewPlayerIndex = profileType != ProfileType.BattleProfile || IsMyProfile;
 			// Auto play is allowed by default and turned off only by a tutorial that sets
 			// NoAutoPlay.
 			CanAutoPlay = true;
