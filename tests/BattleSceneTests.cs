@@ -103,4 +103,16 @@ public class BattleSceneTests : IClassFixture<LinkServerFixture>, IDisposable
         Assert.True(window.IsShowing && window.gameObject.activeSelf);
         MenuTests.Call(new WebApi.BattleComFailResult(MachikoroClient.BattleParams.BattleId));
     }
+
+    [Fact]
+    public void TheBattleMenuClearedHidesItsBackgroundWithItsPanels()
+    {
+        TownEditTests.GoHome();
+        Open<UiScene.BattleMenuMainView>(TestData.Button(UI.EButtonID.Machi_Battle));
+        UI.BattleMenuUi menu = UIManager.Instance.GetBattleMenuUi();
+        UI.BattleMenuBG background = menu.BG;
+        Assert.True(background.gameObject.activeSelf);
+        menu.Reset();
+        Assert.False(background.gameObject.activeSelf);
+    }
 }

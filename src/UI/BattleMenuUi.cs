@@ -440,6 +440,10 @@ namespace UI
 			if( ConvergeFriend != null ){
 				ConvergeFriend.Hide();
 			}
+
+			if( BG != null ){
+				BG.Hide();
+			}
 			
 			if( SelectMatchingRoot != null ){
 				SelectMatchingRoot.Hide();
