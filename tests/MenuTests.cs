@@ -316,4 +316,23 @@ public class MenuTests : IClassFixture<LinkServerFixture>, System.IDisposable
         Assert.Empty(vm.FriendList);
         Assert.Equal(0, second("friends/all", "{}").GetProperty("friends").GetArrayLength());
     }
+
+    [Fact]
+    public void HomesSubMenuListsTakeNoScrollWhileAScreenStandsOverHome()
+    {
+        // Home, logged in as the first test does, with its information page over it.
+        AssetBundles.AssetBundleManager.CleanCache();
+        TestData.StartProgram();
+        for (int frame = 0; frame < 20000 && !(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.InformationView); frame++)
+        {
+            PlayerLoop.Frame(); System.Threading.Thread.Sleep(1);
+            if (frame % 300 == 299) TestData.Press(UiSceneManager.IsInstanced && UiSceneManager.Instance.TopSceneView is UiScene.SystemWebApiErrorView ? UI.EButtonID.Common_Window_Yes : UI.EButtonID.Title_Start);
+        }
+        PlayerLoop.RunUntil(() => false, 100);
+        UI.HomeSubMenuRoot cardMenu = UIManager.Instance.GetHomeMenuUi().FooterMenuRoot.GetSubMenu(UI.HomeMenuRoot.SubMenuType.Card);
+        Assert.False(cardMenu.MenuList.AllowInput);
+        // Closed, Home's sub-menu lists take drags again.
+        Open<UiScene.HomeMenuMainView>(UI.EButtonID.Common_Window_Close);
+        Assert.True(cardMenu.MenuList.AllowInput);
+    }
 }

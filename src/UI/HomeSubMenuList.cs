@@ -40,6 +40,12 @@ namespace UI
 
         private int shownTopIndex;
 
+        /// <summary>
+        /// Input as the sub-menu allows it (HomeSubMenuRoot.SetEnableInputList); Update derives
+        /// AllowInput from it each frame.
+        /// </summary>
+        public bool EnableInput = true;
+
         public HomeSubMenuListButtonRoot GetButton(int index)
         {
             // Negative indexes are not checked.
@@ -133,9 +139,10 @@ namespace UI
                 }
             }
 
-            // Input to the list is blocked while any button shows its nav, and this runs every
-            // frame, so an AllowInput value set from outside lasts only until the next frame.
-            this.AllowInput = !isChildShown;
+            // Input to the list is blocked while any button shows its nav or the sub-menu has it
+            // off, and this runs every frame, so an AllowInput value set from outside lasts only
+            // until the next frame: EnableInput is the one to set.
+            this.AllowInput = this.EnableInput && !isChildShown;
 
             base.Update();
         }

@@ -117,7 +117,7 @@ namespace UI
         {
             if (MenuList != null)
             {
-                MenuList.AllowInput = isEnable;
+                MenuList.EnableInput = isEnable;
             }
         }
 
