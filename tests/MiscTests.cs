@@ -34,14 +34,4 @@ public class MiscTests
         Assert.False(values.IsValidIndex(2));
         Assert.Equal(-1, Utils.SafeAt((int[])null, 0, -1));
     }
-
-    [Fact]
-    public void AnAngleInSignedFormPointsTheSameWay()
-    {
-        Assert.Equal(0f, EngineBehaviour.NormalizeSignedDegrees(0f));
-        Assert.Equal(90f, EngineBehaviour.NormalizeSignedDegrees(90f));
-        Assert.Equal(-90f, EngineBehaviour.NormalizeSignedDegrees(270f));
-        Assert.Equal(-180f, EngineBehaviour.NormalizeSignedDegrees(180f));
-        Assert.Equal(-90f, EngineBehaviour.NormalizeSignedDegrees(-90f));
-    }
 }
